@@ -1,0 +1,13 @@
+using Valnonex.Api.DbClient;
+using Valnonex.Hosting.Contracts;
+
+namespace Valnonex.ServiceRepository.BizLogic.Persistence
+{
+    public class DbProvider : Api.DbClient.DbProvider
+    {
+        public DbProvider(IDependencyResolver resolver) : base(resolver)
+        {
+        }
+
+    }
+}

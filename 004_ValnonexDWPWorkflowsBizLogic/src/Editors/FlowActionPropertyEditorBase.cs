@@ -1,0 +1,46 @@
+using Valnonex.ComponentModel;
+using Valnonex.DWP.Workflows.Contracts.Editors;
+using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;
+using Newtonsoft.Json;
+using WorkflowBuilder.Custom.Configurations.Editors;
+using Valnonex.Common.Json;
+using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
+using Valnonex.DWP.Workflows.Contracts.Document;
+
+namespace Valnonex.DWP.Workflows.BizLogic.Editors
+{
+	/// <summary>
+	/// Base for all editors: holds the shared static Name, the per-call context and the
+	/// configuration parsed from JSON.
+	/// </summary>
+	public abstract class FlowActionPropertyEditorBase<T> : IFlowActionEditor
+		where T : class, IFlowActionEditorConfiguration, new()
+	{
+		public static string Name { get; protected set; }
+
+		string IFlowActionEditor.Name => Name;
+
+		protected FlowActionEditorContext Context { get; private set; }
+
+		public IFlowActionEditor InitContext(FlowActionEditorContext context)
+		{
+			// Context is replaced on every call, so one editor instance shared by the container
+			// carries the last caller's document.
+			Context = context;
+			// Returns itself so the factory can chain initialisation onto the lookup.
+			return this;
+		}
+
+		IFlowActionEditorConfiguration IFlowActionEditor.Configuration => Configuration;
+
+		protected T Configuration { get; private set; }
+
+		public void InitConfiguration(string json) => Configuration = GetConfiguration(json);
+
+		protected virtual T GetConfiguration(string json) => json?.FromJson<T>();
+
+		public abstract object GetDisplayValue(ValuePlaceholder valuePlaceholder,
+											   FlowActionPropertyInfo actionProperty,
+                                               FlowActionItemBase documentAction);
+    }
+}

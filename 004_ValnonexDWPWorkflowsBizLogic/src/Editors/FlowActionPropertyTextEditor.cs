@@ -1,0 +1,16 @@
+using Valnonex.DWP.Workflows.Contracts.Services;
+
+namespace Valnonex.DWP.Workflows.BizLogic.Editors
+{
+    public class FlowActionPropertyTextEditor : FlowActionPropertyCommonEditor
+    {
+        public FlowActionPropertyTextEditor(IValueTypeService valueTypeService) : base(valueTypeService)
+        {
+        }
+
+        static FlowActionPropertyTextEditor()
+        {
+            Name = "wfdesigner-action-editor-string";
+        }
+    }
+}

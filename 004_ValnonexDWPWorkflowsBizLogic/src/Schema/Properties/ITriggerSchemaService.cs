@@ -1,0 +1,14 @@
+using Valnonex.DWP.Workflows.Contracts;
+using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
+using Valnonex.DWP.Workflows.Contracts.Document;
+
+namespace Valnonex.DWP.Workflows.BizLogic.Schema.Properties
+{
+    /// <summary>
+    /// Works out which entity a trigger property refers to.
+    /// </summary>
+    public interface ITriggerSchemaService
+    {
+        (string Name, bool PropertyChangedOnly) GetPropertyEntityName(FlowActionPropertyInfo property, FlowActionItemBase referencedAction, IValueType propertyValue);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Valnonex.Pandora.Contracts
+{
+    /// <summary>
+    /// CreateAndEdit is the 0 default; None is 3, not zero.
+    /// </summary>
+    public enum ContentWidgetDialogPurpose
+    {
+        CreateAndEdit = 0,
+        Create = 1,
+        Edit = 2,
+        None = 3,
+    }
+}

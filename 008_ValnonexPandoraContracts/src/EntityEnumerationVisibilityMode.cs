@@ -1,0 +1,12 @@
+namespace Valnonex.Pandora.Contracts
+{
+    /// <summary>
+    /// None is the 0 default and is distinct from Hidden.
+    /// </summary>
+    public enum EntityEnumerationVisibilityMode
+    {
+        None = 0,
+        Hidden = 1,
+        Visible = 2,
+    }
+}

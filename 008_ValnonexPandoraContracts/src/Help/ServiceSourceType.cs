@@ -1,0 +1,11 @@
+namespace Valnonex.Pandora.Contracts.Help
+{
+    /// <summary>
+    /// Where a help entry's service description comes from.
+    /// </summary>
+    public enum ServiceSourceType
+    {
+        Default = 0,
+        OpenApi
+    }
+}

@@ -1,0 +1,12 @@
+namespace Valnonex.Pandora.Contracts.Internationalization
+{
+    /// <summary>
+    /// Which language set to return.
+    /// </summary>
+    public enum LanguageFilter
+    {
+        Ui,
+        Email,
+        All
+    }
+}

@@ -1,0 +1,12 @@
+namespace Valnonex.Pandora.Contracts.Security
+{
+    /// <summary>
+    /// Denied is -1, below Undefined at 0, so it orders lowest when levels are compared.
+    /// </summary>
+    public enum AccessLevel
+    {
+        Denied = -1,
+        Undefined = 0,
+        Allowed = 1
+    }
+}

@@ -1,0 +1,10 @@
+#pragma warning disable 1591
+
+internal abstract class Resources 
+{
+	
+	protected Resources()
+	{
+	}
+}
+#pragma warning restore 1591

@@ -1,0 +1,19 @@
+using Valnonex.Workflows.Activities.Common.Data;
+using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Common;
+
+namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Schema
+{
+    public class TopStaticTreeViewItemViewModel : StaticTreeViewItemViewModel
+    {
+        /// <summary>
+        /// A top node that loads its children immediately on construction rather than waiting to be
+        /// expanded.
+        /// </summary>
+        public TopStaticTreeViewItemViewModel(SchemaObjectDescriptor descriptor, string filterId,
+                                              string parentExpression, string additionalFilter, TreeViewItemViewModel parent, bool lazyLoadChildren)
+            : base(descriptor, "", filterId, parentExpression, additionalFilter, parent, lazyLoadChildren)
+        {
+            LoadChildren();
+        }
+    }
+}
