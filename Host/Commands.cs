@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Valnonex.Hosting;
+
+namespace Valnonex.Host
+{
+    /// <summary>The Host's two commands.</summary>
+    public sealed class Commands
+    {
+        private static readonly JsonSerializerSettings OutputSettings = new JsonSerializerSettings
+        {
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            Formatting = Formatting.Indented,
+            Error = (_, e) => e.ErrorContext.Handled = true,
+        };
+
+        private readonly DependencyContainer _container;
+        private readonly List<Assembly> _assemblies;
+
+        public Commands(DependencyContainer container, IEnumerable<Assembly> modules)
+        {
+            _container = container;
+            _assemblies = modules.Concat(new[] { typeof(DependencyContainer).Assembly }).ToList();
+        }
+
+        public int Run(string[] args)
+        {
+            try
+            {
+                if (args[0] == "list")
+                {
+                    foreach (var r in _container.Registrations.OrderBy(r => r.Service.FullName))
+                        Console.WriteLine(r.Service.FullName + (string.IsNullOrEmpty(r.Name) ? "" : " [" + r.Name + "]"));
+                    return 0;
+                }
+                if (args[0] == "call" && args.Length >= 3)
+                {
+                    object result = Call(args.Skip(1).ToList());
+                    Console.WriteLine(JsonConvert.SerializeObject(result, OutputSettings));
+                    return 0;
+                }
+                Console.WriteLine("usage: list | call [--new <json array>] <service or class> <method> [json ...]");
+                return 2;
+            }
+            catch (Exception ex)
+            {
+                while (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+                Console.WriteLine("error: " + ex.GetType().FullName + ": " + ex.Message);
+                return 1;
+            }
+        }
+
+        private object Call(List<string> args)
+        {
+            JArray ctorArgs = null;
+            if (args[0] == "--new")
+            {
+                ctorArgs = JArray.Parse(args[1]);
+                args = args.Skip(2).ToList();
+            }
+            Type type = FindType(args[0]);
+            string methodName = args[1];
+            List<JToken> values = args.Skip(2).Select(ParseArgument).ToList();
+
+            object target = null;
+            bool isStatic = type.IsAbstract && type.IsSealed;
+            if (!isStatic)
+            {
+                if (ctorArgs != null)
+                    target = Construct(type, ctorArgs);
+                else if (_container.IsRegistered(type))
+                    target = _container.Get(type);
+                else if (!type.GetMethods(BindingFlags.Public | BindingFlags.Static).Any(m => m.Name == methodName))
+                    target = _container.Get(type);
+            }
+
+            BindingFlags flags = BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance | BindingFlags.Static);
+            IEnumerable<MethodInfo> methods = (target?.GetType() ?? type).GetMethods(flags).Concat(type.IsInterface ? type.GetMethods() : new MethodInfo[0])
+                .Where(m => m.Name == methodName && Fits(m.GetParameters(), values.Count));
+            foreach (MethodInfo method in methods.OrderBy(m => m.GetParameters().Length))
+            {
+                if (!TryConvert(method.GetParameters(), values, out object[] converted))
+                    continue;
+                MethodInfo callable = method.IsGenericMethodDefinition ? null : method;
+                if (callable == null) continue;
+                object result = callable.Invoke(callable.IsStatic ? null : target, converted);
+                if (result is System.Threading.Tasks.Task task)
+                {
+                    task.GetAwaiter().GetResult();
+                    PropertyInfo resultProperty = task.GetType().GetProperty("Result");
+                    result = resultProperty != null && resultProperty.PropertyType.Name != "VoidTaskResult" ? resultProperty.GetValue(task) : null;
+                }
+                object[] outs = method.GetParameters().Where(p => p.ParameterType.IsByRef).Select(p => converted[p.Position]).ToArray();
+                return outs.Length == 0 ? result : new { result, @out = outs };
+            }
+            throw new MissingMethodException(type.FullName, methodName + " with " + values.Count + " argument(s)");
+        }
+
+        private static bool Fits(ParameterInfo[] parameters, int count)
+            => count <= parameters.Length && parameters.Skip(count).All(p => p.IsOptional || p.ParameterType.IsByRef && p.IsOut);
+
+        private static bool TryConvert(ParameterInfo[] parameters, List<JToken> values, out object[] converted)
+        {
+            converted = new object[parameters.Length];
+            for (int i = 0; i < parameters.Length; i++)
+            {
+                Type parameterType = parameters[i].ParameterType;
+                if (parameterType.IsByRef) parameterType = parameterType.GetElementType();
+                if (i >= values.Count)
+                {
+                    converted[i] = parameters[i].IsOptional ? parameters[i].DefaultValue : null;
+                    continue;
+                }
+                try
+                {
+                    converted[i] = values[i].Type == JTokenType.Null ? null : values[i].ToObject(parameterType);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private static object Construct(Type type, JArray args)
+        {
+            foreach (ConstructorInfo ctor in type.GetConstructors().Where(c => c.GetParameters().Length == args.Count))
+                if (TryConvert(ctor.GetParameters(), args.ToList(), out object[] converted))
+                    return ctor.Invoke(converted);
+            throw new MissingMethodException(type.FullName, ".ctor with " + args.Count + " argument(s)");
+        }
+
+        private static JToken ParseArgument(string text)
+        {
+            try { return JToken.Parse(text); }
+            catch (JsonReaderException) { return new JValue(text); }
+        }
+
+        private Type FindType(string name)
+        {
+            List<Type> types = _assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => t.FullName == name || t.Name == name).ToList();
+            if (types.Count == 0) throw new TypeLoadException("No type named " + name);
+            if (types.Count > 1 && types.Any(t => t.FullName != name))
+                throw new AmbiguousMatchException(name + " names " + string.Join(", ", types.Select(t => t.FullName)));
+            return types[0];
+        }
+
+        /// <summary>Splits a command line: white space separates, single or double quotes group.</summary>
+        public static string[] Split(string line)
+        {
+            var parts = new List<string>();
+            var current = new StringBuilder();
+            char quote = '\0';
+            bool inToken = false;
+            foreach (char c in line)
+            {
+                if (quote != '\0')
+                {
+                    if (c == quote) quote = '\0'; else current.Append(c);
+                }
+                else if (c == '\'' || c == '"' && current.Length == 0)
+                {
+                    quote = c; inToken = true;
+                }
+                else if (char.IsWhiteSpace(c))
+                {
+                    if (inToken) { parts.Add(current.ToString()); current.Clear(); inToken = false; }
+                }
+                else
+                {
+                    current.Append(c); inToken = true;
+                }
+            }
+            if (inToken) parts.Add(current.ToString());
+            return parts.ToArray();
+        }
+    }
+}

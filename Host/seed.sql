@@ -1,0 +1,1 @@
+-- Seed of the Host's in-process database: the tables and rows the modules' jobs read.

@@ -1,0 +1,11 @@
+// Stand-in for the remote servers the modules call: starts the local replacements named in the settings.
+namespace Stubs
+{
+    public static class LocalServers
+    {
+        /// <summary>Starts each local replacement whose address setting is present (127.0.0.1 only).</summary>
+        public static void StartAll()
+        {
+        }
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the application platform: the start sequence of the application server.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Valnonex.Hosting;
+using Valnonex.Hosting.Contracts;
+
+namespace Stubs
+{
+    /// <summary>
+    /// Builds the container, registers the platform's own services, seeds the data layer, starts
+    /// the local server replacements and runs every module's registrator, in that order.
+    /// </summary>
+    public static class PlatformBootstrap
+    {
+        public static DependencyContainer Start(IDictionary<string, string> settings, IEnumerable<Assembly> modules)
+        {
+            StubSettings.Load(settings);
+            string basePath = StubSettings.Get("ApplicationBasePath") ?? Path.Combine(Path.GetTempPath(), "valnonex-app");
+            Directory.CreateDirectory(basePath);
+            StubSettings.Set("ApplicationBasePath", basePath);
+
+            var container = new DependencyContainer();
+            ContainerFactory.Container = container;
+            ContainerFactory.Resolver = container;
+            PlatformServices.Register(container);
+            PlatformServices.Seed(StubSettings.Get("SeedSql"));
+            LocalServers.StartAll();
+
+            foreach (Assembly module in modules)
+            {
+                foreach (Type type in module.GetTypes().Where(t => typeof(IDependencyRegistrator).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface))
+                {
+                    var registrator = (IDependencyRegistrator)Activator.CreateInstance(type, true);
+                    registrator.Register(container, container);
+                }
+            }
+            return container;
+        }
+    }
+}
