@@ -17,6 +17,7 @@ namespace Valnonex.Host
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
             Formatting = Formatting.Indented,
             Error = (_, e) => e.ErrorContext.Handled = true,
+            Converters = { new Newtonsoft.Json.Converters.StringEnumConverter() },
         };
 
         private readonly DependencyContainer _container;

@@ -35,8 +35,8 @@ namespace Valnonex.ReportingServices.Services
 
     private const String ParmConsoleUrl = "U4UCONSOLEURL";
     private const String LegacyFileName = "LegacyReports.xml";
-    private const String PathReportsLogo = @"Images\ReportsLogo.png";
-    private const String PathDefaultReportsLogo = @"Images\Logos\DefaultReportsLogo.png";
+    private static readonly String PathReportsLogo = Path.Combine("Images", "ReportsLogo.png");
+    private static readonly String PathDefaultReportsLogo = Path.Combine("Images", "Logos", "DefaultReportsLogo.png");
     /// <summary>
     /// The standart extension of a report file
     /// </summary>
@@ -311,7 +311,7 @@ namespace Valnonex.ReportingServices.Services
         }
 
         // Check if reports logo is created. If not, copy the default reports logo
-        string wmDirectory = Path.GetFullPath(talnerex.SPS.Config.Provider.Settings.ApplicationBasePath).TrimEnd('\\') + "\\WM\\";
+        string wmDirectory = Path.Combine(Path.GetFullPath(talnerex.SPS.Config.Provider.Settings.ApplicationBasePath), "WM");
         string logoFile = Path.Combine(wmDirectory, PathReportsLogo);
         string defaultLogoFile = Path.Combine(wmDirectory, PathDefaultReportsLogo);
 

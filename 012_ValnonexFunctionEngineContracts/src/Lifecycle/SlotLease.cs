@@ -54,7 +54,7 @@ public sealed class SlotLease : IDisposable
     {
         // Only an active lease can be renewed; the new expiry counts from now, not from the old
         // expiry.
-        if (Volatile.Read(location: ref _state) != (int)LeaseState.Active) return false;
+        if (State != LeaseState.Active) return false;
         ExpiresAt = DateTime.UtcNow + extension;
         return true;
     }

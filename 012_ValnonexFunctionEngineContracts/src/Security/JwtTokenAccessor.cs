@@ -90,11 +90,12 @@ namespace Valnonex.FunctionEngine.Contracts.Security
         /// didn't fire early enough (e.g. token had &lt; refresh-window of life but was accepted).</summary>
         public void Refresh()
         {
+            string refused = _token;
             lock (_lock)
             {
-                // A thread that was queued behind another refresh finds a fresh token here and
+                // A thread that was queued behind another refresh finds a new token here and
                 // does not exchange again.
-                if (!IsValid())
+                if (ReferenceEquals(_token, refused))
                 {
                     Exchange(RefreshReason.Reactive406);
                 }

@@ -6,6 +6,8 @@ namespace Stubs
         /// <summary>Starts each local replacement whose address setting is present (127.0.0.1 only).</summary>
         public static void StartAll()
         {
+            if (StubSettings.Get("ReportServerUrl") != null) Servers.ReportServer.Start(StubSettings.Get("ReportServerUrl"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("TokenExchangeUrl"))) Servers.TokenExchangeServer.Start(StubSettings.Get("TokenExchangeUrl"));
         }
     }
 }

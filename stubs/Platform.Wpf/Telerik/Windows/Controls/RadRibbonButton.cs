@@ -1,0 +1,9 @@
+// Stand-in for the Telerik UI for WPF library.
+using System.Windows.Controls;
+namespace Telerik.Windows.Controls
+{
+    public class RadRibbonButton : Button
+    {
+        public string Text { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the Telerik UI for WPF library.
+namespace Telerik.Windows.Controls
+{
+    public class Windows7Theme : Theme
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Telerik UI for WPF library.
+namespace Telerik.Windows.Documents.Layout
+{
+    public enum RadTextAlignment
+    {
+        Left,
+        Center,
+        Right,
+        Justify
+    }
+}

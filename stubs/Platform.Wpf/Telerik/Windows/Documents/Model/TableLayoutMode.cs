@@ -1,0 +1,9 @@
+// Stand-in for the Telerik UI for WPF library.
+namespace Telerik.Windows.Documents.Model
+{
+    public enum TableLayoutMode
+    {
+        AutoFit,
+        Fixed
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the application platform.
+namespace Valnonex.WPF.Controls.Asql
+{
+    public enum AsqlEditorSourceState
+    {
+        Valid,
+        Invalid,
+    }
+}

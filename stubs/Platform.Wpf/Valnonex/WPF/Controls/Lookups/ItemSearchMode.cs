@@ -1,0 +1,10 @@
+// Stand-in for the platform's WPF controls (Valnonex.WPF.Controls).
+namespace Valnonex.WPF.Controls.Lookups
+{
+    public enum ItemSearchMode
+    {
+        Disabled,
+        Offline,
+        Online
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the platform's WPF controls (Valnonex.WPF.Controls).
+using System.Activities.Presentation.PropertyEditing;
+namespace Valnonex.WPF.Controls
+{
+    /// <summary>Base of the platform's dialog property value editors.</summary>
+    public class ValueEditorBase : DialogPropertyValueEditor
+    {
+    }
+}

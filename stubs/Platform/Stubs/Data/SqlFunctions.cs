@@ -1,0 +1,82 @@
+// Stand-in for the application platform: SQL Server functions the modules' SQL uses, as SQLite functions.
+using System;
+using System.Globalization;
+using Mono.Data.Sqlite;
+
+namespace Stubs.Data
+{
+    /// <summary>ISNULL, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF and CURRENTUSERID for SQLite.</summary>
+    public static class SqlFunctions
+    {
+        private static bool _registered;
+
+        public static void RegisterAll()
+        {
+            if (_registered) return;
+            _registered = true;
+            foreach (Type type in typeof(SqlFunctions).GetNestedTypes())
+                if (typeof(SqliteFunction).IsAssignableFrom(type)) SqliteFunction.RegisterFunction(type);
+        }
+
+        internal static string Now(bool utc) => (utc ? DateTime.UtcNow : DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture);
+
+        [SqliteFunction(Name = "ISNULL", Arguments = 2, FuncType = FunctionType.Scalar)]
+        public class IsNull : SqliteFunction
+        {
+            public override object Invoke(object[] args) => args[0] == null || args[0] is DBNull ? args[1] : args[0];
+        }
+
+        [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
+        public class GetDate : SqliteFunction
+        {
+            public override object Invoke(object[] args) => Now(false);
+        }
+
+        [SqliteFunction(Name = "GETUTCDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
+        public class GetUtcDate : SqliteFunction
+        {
+            public override object Invoke(object[] args) => Now(true);
+        }
+
+        [SqliteFunction(Name = "NEWID", Arguments = 0, FuncType = FunctionType.Scalar)]
+        public class NewId : SqliteFunction
+        {
+            public override object Invoke(object[] args) => Guid.NewGuid().ToString();
+        }
+
+        [SqliteFunction(Name = "LEN", Arguments = 1, FuncType = FunctionType.Scalar)]
+        public class Len : SqliteFunction
+        {
+            public override object Invoke(object[] args) => args[0] == null || args[0] is DBNull ? (object)DBNull.Value : Convert.ToString(args[0], CultureInfo.InvariantCulture).TrimEnd().Length;
+        }
+
+        /// <summary>The signed-in user of the stand-in: the CurrentUserId setting (NULL when unset).</summary>
+        [SqliteFunction(Name = "CURRENTUSERID", Arguments = 0, FuncType = FunctionType.Scalar)]
+        public class CurrentUserId : SqliteFunction
+        {
+            public override object Invoke(object[] args) => (object)StubSettings.Get("CurrentUserId") ?? DBNull.Value;
+        }
+
+        /// <summary>DATEDIFF(part, start, end) for year, month, day, hour, minute, second.</summary>
+        [SqliteFunction(Name = "DATEDIFF", Arguments = 3, FuncType = FunctionType.Scalar)]
+        public class DateDiff : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[1] == null || args[1] is DBNull || args[2] == null || args[2] is DBNull) return DBNull.Value;
+                DateTime a = ToDate(args[1]), b = ToDate(args[2]);
+                switch (Convert.ToString(args[0]).ToLowerInvariant())
+                {
+                    case "year": case "yy": case "yyyy": return (long)(b.Year - a.Year);
+                    case "month": case "mm": case "m": return (long)((b.Year - a.Year) * 12 + b.Month - a.Month);
+                    case "day": case "dd": case "d": return (long)(b.Date - a.Date).TotalDays;
+                    case "hour": case "hh": return (long)Math.Floor((b - a).TotalHours);
+                    case "minute": case "mi": case "n": return (long)Math.Floor((b - a).TotalMinutes);
+                    default: return (long)Math.Floor((b - a).TotalSeconds);
+                }
+            }
+
+            private static DateTime ToDate(object value) => value is DateTime d ? d : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the application platform.
+namespace Valnonex.Contracts.Platform.Schema.DataContracts
+{
+    public enum RemoveObjectType
+    {
+        Fragment,
+        Relation,
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the application platform.
+namespace Valnonex.Contracts.Platform.Schema.DataContracts
+{
+    public class SchemaValidationResult
+    {
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the application platform.
+namespace Valnonex.Services.Client
+{
+    public enum AuthenticationType
+    {
+        None,
+        Windows,
+        Jwt,
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the application platform.
+namespace Valnonex.Services.Client.ResourceManagement
+{
+    public interface ILocalPathProvider
+    {
+    }
+}

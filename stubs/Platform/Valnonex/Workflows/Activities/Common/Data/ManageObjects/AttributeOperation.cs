@@ -1,0 +1,12 @@
+// Stand-in for the application platform.
+namespace Valnonex.Workflows.Activities.Common.Data.ManageObjects
+{
+    public enum AttributeOperation
+    {
+        None,
+        NoChange,
+        Set,
+        Update,
+        Clear,
+    }
+}

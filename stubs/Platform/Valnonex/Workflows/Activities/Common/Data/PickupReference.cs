@@ -1,0 +1,7 @@
+// Stand-in for the application platform.
+namespace Valnonex.Workflows.Activities.Common.Data
+{
+    public abstract class PickupReference
+    {
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the application platform: the compliance rule engine's event service.
+using System;
+
+namespace talnerex.SPS.Contracts.ComplianceRules
+{
+    public interface IComplianceRuleEventService
+    {
+        void RegisterEvent(EventContextDTO context);
+        void EnableRule(Guid ruleObjectId);
+        void DisableRule(Guid ruleObjectId);
+    }
+}

@@ -1,0 +1,114 @@
+// Stand-in for the application platform: a request for the fragments (rows) of one class.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Stubs.Data;
+
+namespace talnerex.SPS.DataLayer
+{
+    /// <summary>
+    /// Reads the rows of one class: <c>SELECT columns FROM class WHERE Where ORDER BY (extension)</c>,
+    /// translated by <see cref="Asql"/>. The result is <see cref="DataSet"/>.Tables[0], named after the class.
+    /// </summary>
+    public class FragmentRequestBase
+    {
+        private readonly List<FragmentRequestExtension> _extensions = new List<FragmentRequestExtension>();
+
+        public FragmentRequestBase(string className, ColumnSelectOption columnSelectOption)
+            : this(className, columnSelectOption, null)
+        {
+        }
+
+        public FragmentRequestBase(string className, ColumnSelectOption columnSelectOption, string columns)
+        {
+            ClassName = className ?? throw new ArgumentNullException(nameof(className));
+            ColumnSelectOption = columnSelectOption;
+            Columns = columns;
+            AsqlParameters = new AsqlParameterCollection();
+        }
+
+        public FragmentRequestBase(Guid classId, ColumnSelectOption columnSelectOption)
+            : this(classId, columnSelectOption, null)
+        {
+        }
+
+        public FragmentRequestBase(Guid classId, ColumnSelectOption columnSelectOption, string columns)
+            : this(SPSDataEngineSchemaReader.ClassGetNameFromID(classId) ?? throw new ArgumentException("Unknown class ID " + classId, nameof(classId)), columnSelectOption, columns)
+        {
+        }
+
+        public string ClassName { get; }
+        public Guid ClassID => SPSDataEngineSchemaReader.ClassGetIDFromName(ClassName);
+        public ColumnSelectOption ColumnSelectOption { get; set; }
+        public string Columns { get; set; }
+        public string Where { get; set; }
+        public string OrderBy { get; set; }
+        /// <summary>At most this many rows (0: all).</summary>
+        public int TopClause { get; set; }
+        public int PageSize { get; set; }
+        public int PageIndex { get; set; }
+        public bool AllowDistinct { get; set; }
+        public bool SuppressSecurityColumns { get; set; }
+        public bool SuppressTypeIDHelperColumn { get; set; }
+        public AsqlParameterCollection AsqlParameters { get; }
+        public DataSet DataSet { get; private set; }
+
+        public FragmentRequestExtension AddExtension(FragmentRequestExtension extension)
+        {
+            _extensions.Add(extension);
+            return extension;
+        }
+
+        /// <summary>The SQL this request runs.</summary>
+        public string ToSql()
+        {
+            string columns = Columns;
+            if (string.IsNullOrWhiteSpace(columns))
+                columns = (ColumnSelectOption & (ColumnSelectOption.All | ColumnSelectOption.AllSpecified)) != 0 || ColumnSelectOption == ColumnSelectOption.None ? "*" : "ID";
+            if (columns.Trim() == "*") columns = null;
+            var ordered = _extensions.OfType<FragmentRequestExtensionOrdered>().ToList();
+            string order = OrderBy;
+            if (string.IsNullOrWhiteSpace(order) && ordered.Count > 0) order = string.Join(", ", ordered.Select(o => o.ToOrderExpression()).Where(s => s.Length > 0));
+            int top = TopClause, skip = 0;
+            var window = ordered.FirstOrDefault(o => o.Count > 0);
+            if (window != null) { top = top > 0 ? Math.Min(top, window.Count) : window.Count; skip = window.Start; }
+            if (PageSize > 0) { top = PageSize; skip = PageSize * Math.Max(0, PageIndex); }
+            return Asql.Select(ClassName, columns, Where, order, top, AllowDistinct, skip);
+        }
+
+        /// <summary>Runs the request; the rows are in DataSet.Tables[0].</summary>
+        public virtual void Load()
+        {
+            DataTable table = SqlDb.Query(ToSql(), AsqlParameters);
+            table.TableName = ClassName;
+            var set = new DataSet();
+            set.Tables.Add(table);
+            DataSet = set;
+        }
+
+        /// <summary>Rows of a class: the columns (ASQL) where the condition holds.</summary>
+        public static DataTable SimpleLoad(Guid classId, string columns, string where = null)
+        {
+            var request = new FragmentRequestBase(classId, ColumnSelectOption.Specified, columns) { Where = where };
+            request.Load();
+            return request.DataSet.Tables[0];
+        }
+
+        public static DataTable SimpleLoad(Guid classId, string columns, string where, string orderBy)
+        {
+            var request = new FragmentRequestBase(classId, ColumnSelectOption.Specified, columns) { Where = where, OrderBy = orderBy };
+            request.Load();
+            return request.DataSet.Tables[0];
+        }
+
+        public static DataTable SimpleLoad(string className, string columns, string where = null)
+        {
+            var request = new FragmentRequestBase(className, ColumnSelectOption.Specified, columns) { Where = where };
+            request.Load();
+            return request.DataSet.Tables[0];
+        }
+
+        public static DataTable BasicLoad(Guid classId, string columns, string where = null) => SimpleLoad(classId, columns, where);
+    }
+}

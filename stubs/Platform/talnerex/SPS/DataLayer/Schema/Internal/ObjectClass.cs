@@ -1,0 +1,25 @@
+// Stand-in for the application platform: a schema class (one table of fragments).
+using System;
+using System.Collections.Generic;
+using talnerex.SPS.DataLayer.Schema;
+
+namespace talnerex.SPS.DataLayer.Schema.Internal
+{
+    /// <summary>A class of the schema (row of SchemaObjectClass; its data in the table of the same name).</summary>
+    public class ObjectClass
+    {
+        public Guid ID { get; set; }
+        public string Name { get; set; }
+        public string DisplayName { get; set; }
+        public string InternalName => Name;
+        public ObjectClassType ClassType { get; set; }
+        /// <summary>The attributes: the columns of the class table.</summary>
+        public SchemaItemCollection<ObjectAttribute> AttributeTable { get; } = new SchemaItemCollection<ObjectAttribute>();
+        /// <summary>Meta information (SchemaMetaInfo rows with Target 'Class').</summary>
+        public Dictionary<string, string> MetaInfo { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>The object types this class is part of.</summary>
+        public List<ObjectType> UsedInTypes { get; } = new List<ObjectType>();
+
+        public override string ToString() => Name;
+    }
+}
