@@ -119,7 +119,9 @@ namespace Valnonex.Host
                 }
                 try
                 {
-                    converted[i] = values[i].Type == JTokenType.Null ? null : values[i].ToObject(parameterType);
+                    converted[i] = values[i].Type == JTokenType.Null ? null
+                        : parameterType == typeof(System.Data.DataRow) && values[i] is JObject row ? ToDataRow(row)
+                        : values[i].ToObject(parameterType);
                 }
                 catch (Exception)
                 {
@@ -127,6 +129,20 @@ namespace Valnonex.Host
                 }
             }
             return true;
+        }
+
+        /// <summary>A JSON object as the one row of a table whose columns are its properties (text holding a GUID becomes a Guid).</summary>
+        private static System.Data.DataRow ToDataRow(JObject json)
+        {
+            var table = new System.Data.DataTable();
+            foreach (JProperty p in json.Properties())
+                table.Columns.Add(p.Name, typeof(object));
+            System.Data.DataRow row = table.NewRow();
+            foreach (JProperty p in json.Properties())
+                row[p.Name] = p.Value.Type == JTokenType.Null ? DBNull.Value
+                    : p.Value.Type == JTokenType.String && Guid.TryParse((string)p.Value, out Guid id) ? id : ((JValue)p.Value).Value;
+            table.Rows.Add(row);
+            return row;
         }
 
         private static object Construct(Type type, JArray args)

@@ -22,6 +22,9 @@ namespace Valnonex.CUSTUtility.Core
         /// 1024 = 1 KiB
         /// </summary>
         [Description("Binary IEC")]
-        BinaryIec
+        BinaryIec,
+
+        [Description("Numeric SI")]
+        NumericSI
     }
 }

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Security.Principal;
 using System.Text;
 using System.Xml;
+using JetBrains.Annotations;
 
 namespace Valnonex.CUSTUtility.Core {
 

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using update4u.SPS.Contracts.ComplianceRules;
-using update4u.SPS.Engines;
+using talnerex.SPS.Contracts.ComplianceRules;
+using talnerex.SPS.Engines;
 
 namespace Valnonex.CUSTUtility.Core
 {

@@ -1,7 +1,5 @@
-using Valnonex.BizLogic.Common;
 using Valnonex.Contracts.Common;
 using Valnonex.Contracts.Platform;
-using Microsoft.Practices.ServiceLocation;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -11,8 +9,6 @@ using System.IO;
 using System.ServiceProcess;
 using System.Linq;
 using System.Collections;
-using Valnonex.ServiceConnection.Contracts;
-using Valnonex.ServiceConnection.BizLogic;
 using System.Management;
 using CUST.CommonFunctions;
 using System.Web;

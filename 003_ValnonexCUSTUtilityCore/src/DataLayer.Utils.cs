@@ -241,9 +241,9 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
         /// The sql text is used as a string.Format pattern even when args is empty, so literal
         /// braces in it must be doubled. Only the first table of the result becomes Data.
         /// </summary>
-        public static SqlResult LoadSqlTableWithTimeout(string sql, int commandTimeout, params object[] args)
+        public static CUSTUtility.Core.SqlResult LoadSqlTableWithTimeout(string sql, int commandTimeout, params object[] args)
         {
-            var result = new SqlResult(new DataTable(), null)
+            var result = new CUSTUtility.Core.SqlResult(new DataTable(), null)
             {
                 Sql = string.Format(sql, args),
             };
@@ -262,11 +262,11 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             }
             catch (Exception ex)
             {
-                return new SqlResult(ex, "SQL Query failed.") { Sql = result.Sql };
+                return new CUSTUtility.Core.SqlResult(ex, "SQL Query failed.") { Sql = result.Sql };
             }
         }
 
-        public static SqlResult LoadTable(string tableName, string whereClause = null, int commandTimeout = 30)
+        public static CUSTUtility.Core.SqlResult LoadTable(string tableName, string whereClause = null, int commandTimeout = 30)
         {
             // Brackets in the table name are escaped by doubling "]"; the where clause is inserted
             // unescaped inside parentheses.
@@ -274,16 +274,16 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             return LoadSqlTableWithTimeout(sql, commandTimeout);
         }
 
-        public static SqlResult LoadSqlTable(string sql, params object[] args)
+        public static CUSTUtility.Core.SqlResult LoadSqlTable(string sql, params object[] args)
         {
             return LoadSqlTableWithTimeout(sql, 30, args);
         }
 
-        public static SqlResult LoadRemoteSqlTable(string connectString, int commandTimeout, string sql, params object[] args)
+        public static CUSTUtility.Core.SqlResult LoadRemoteSqlTable(string connectString, int commandTimeout, string sql, params object[] args)
         {
             // With no args the sql is used as is, so braces need no escaping here, unlike
             // LoadSqlTableWithTimeout.
-            var result = new SqlResult(new DataTable(), null)
+            var result = new CUSTUtility.Core.SqlResult(new DataTable(), null)
             {
                 Sql = args.Length < 1 ? sql : string.Format(sql, args),
             };
@@ -307,7 +307,7 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             {
                 // On failure the result built above is replaced, so Sql is not kept in the
                 // returned error result.
-                result = new SqlResult(ex, null);
+                result = new CUSTUtility.Core.SqlResult(ex, null);
             }
             finally
             {
@@ -317,9 +317,9 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             return result;
         }
 
-        public static SqlResult UpdateRemoteSqlTable(string connectString, int commandTimeout, string sql, params object[] args)
+        public static CUSTUtility.Core.SqlResult UpdateRemoteSqlTable(string connectString, int commandTimeout, string sql, params object[] args)
         {
-            var result = new SqlResult(new DataTable(), null)
+            var result = new CUSTUtility.Core.SqlResult(new DataTable(), null)
             {
                 Sql = args.Length < 1 ? sql : string.Format(sql, args),
             };
@@ -341,7 +341,7 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             }
             catch (Exception ex)
             {
-                result = new SqlResult(ex, null);
+                result = new CUSTUtility.Core.SqlResult(ex, null);
             }
             finally
             {
@@ -442,12 +442,12 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             return dt.Rows.Count > 0;
         }
 
-        public static string GetClassDisplayExpression(ObjectClass spsClass, bool reload = false, bool sv = false)
+        public static string GetClassDisplayExpression(this ObjectClass spsClass, bool reload = false, bool sv = false)
         {
             return spsClass == null ? null : GetClassDisplayExpression(spsClass.Name, reload, sv);
         }
 
-        public static string GetClassDisplayExpression(SPSClass spsClass, bool reload = false, bool sv = false)
+        public static string GetClassDisplayExpression(this SPSClass spsClass, bool reload = false, bool sv = false)
         {
             return spsClass == null ? null : GetClassDisplayExpression(spsClass.Name, reload, sv);
         }
@@ -534,13 +534,13 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             return new GenericResult<string, PickupCorrection>(!string.IsNullOrWhiteSpace(result), result, pickup, null);
         }
 
-        public static string GetTypeDisplayExpression(SPSType type, bool reload = false)
+        public static string GetTypeDisplayExpression(this SPSType type, bool reload = false)
         {
             // type must not be null; it is dereferenced without a check.
             return GetTypeDisplayExpression(type.Name, reload);
         }
 
-        public static string GetTypeDisplayExpression(ObjectType type, bool reload = false)
+        public static string GetTypeDisplayExpression(this ObjectType type, bool reload = false)
         {
             return GetTypeDisplayExpression(type.Name, reload);
         }

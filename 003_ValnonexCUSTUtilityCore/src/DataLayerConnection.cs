@@ -1,13 +1,12 @@
 using Valnonex.Contracts.Common;
-using Valnonex.ServiceConnection.BizLogic.Extensions;
 using Valnonex.StorageService.BizLogic;
 using Valnonex.StorageService.Contracts.DataContracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.Instrumentation;
-using update4u.SPS.Security;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.Instrumentation;
+using talnerex.SPS.Security;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -189,7 +188,7 @@ namespace Valnonex.CUSTUtility.Core
         public static Version GetExpectedVersion()
         {
             var asm = Assembly.GetAssembly(typeof(SPSClass));
-            var typ = asm.GetType("update4u.SPS.DataLayer.Schema.Builder.SchemaUpdater");
+            var typ = asm.GetType("talnerex.SPS.DataLayer.Schema.Builder.SchemaUpdater");
             var fld = typ.GetField("MajorMax", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
             var maj = (int)fld.GetValue(null);
             fld = typ.GetField("MinorMax", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);

@@ -46,7 +46,7 @@ namespace Valnonex.CUSTUtility.Core
 			{
 				// The cast result is uploaded, while info is returned and logged. That is why the
 				// provider and storage ids are written to both objects below.
-				var target = (StorageFileInfo) info;
+				var target = (Valnonex.StorageService.Contracts.DataContracts.StorageFileInfo) info;
 				try
 				{
 					// check for incoming ProviderID and StorageId from given Info
@@ -154,7 +154,7 @@ namespace Valnonex.CUSTUtility.Core
 							CommandTimeout = timeout,
 							Connection = conn
 						};
-						cmd.CommandText = $"DELETE f FROM [Files] AS f WHERE [FileId]='{info.FileGuid}';";
+						cmd.CommandText = $"DELETE f FROM [Files] AS f WHERE [FileGuid]='{info.FileGuid}';";
 						cmd.ExecuteScalar();
 					}
 				}
@@ -393,7 +393,7 @@ namespace Valnonex.CUSTUtility.Core
 			             "SELECT f1.[UniqueFileId] FROM [DWPFileInfo] AS f1 INNER JOIN @objects AS o ON o.[TypeID]=f1.[ObjectTypeId] AND o.[ObjectId]=f1.[ObjectId] LEFT JOIN [DWPFileInfo] AS f2 ON f2.[ObjectTypeId]=o.[TypeID] AND f2.[ObjectId]=o.[ObjectId] AND f2.[ID] <> f1.[ID] WHERE f2.[ID] IS NULL;";
 			// The lookup always uses 30 seconds; timeout applies only to the deletion. A failed
 			// lookup is not reported and ends up as "No Files were found".
-			SqlResult resSqlTable = LoadRemoteSqlTable(databaseConnectionString, 30, sql);
+			CUSTUtility.Core.SqlResult resSqlTable = LoadRemoteSqlTable(databaseConnectionString, 30, sql);
 			if (resSqlTable.Ok && resSqlTable.Data != null)
 			{
 				foreach (DataRow row in resSqlTable.Data.Rows)
@@ -673,7 +673,7 @@ namespace Valnonex.CUSTUtility.Core
 
 			// ObjectID and TypeID are cut from fixed positions in Folder: 36 characters starting
 			// at positions 5 and 42. A Folder in any other layout makes the CONVERT fail in SQL.
-			SqlResult resSqlTable = LoadRemoteSqlTable(databaseConnectionString, 30, $@"SELECT [Name],[Comment],[Folder],[UploadedBy],[UploadedOn],[Data],[ID] AS [FileID],[FileGuid],[Thumbnail],CONVERT(UNIQUEIDENTIFIER,SUBSTRING([Folder],5,36)) AS [ObjectID],CONVERT(UNIQUEIDENTIFIER,SUBSTRING([Folder],42,36)) AS [TypeID] FROM [Files] WHERE ID = {fileId}");
+			CUSTUtility.Core.SqlResult resSqlTable = LoadRemoteSqlTable(databaseConnectionString, 30, $@"SELECT [Name],[Comment],[Folder],[UploadedBy],[UploadedOn],[Data],[ID] AS [FileID],[FileGuid],[Thumbnail],CONVERT(UNIQUEIDENTIFIER,SUBSTRING([Folder],5,36)) AS [ObjectID],CONVERT(UNIQUEIDENTIFIER,SUBSTRING([Folder],42,36)) AS [TypeID] FROM [Files] WHERE ID = {fileId}");
 			if (resSqlTable.Ok && resSqlTable.Data != null)
 			{
 				// Only the first row is mapped, since the loop returns on its first pass. FileGuid

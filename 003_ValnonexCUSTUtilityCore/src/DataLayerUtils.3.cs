@@ -5,16 +5,15 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Query;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.Utility;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Query;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.Utility;
 using System.Security.AccessControl;
-using update4u.SPS.Contracts.ServiceManager.DataContracts;
-using update4u.SPS.DataLayer.Query.Expressions;
-using update4u.SPS.DataLayer.Transaction;
-using Valnonex.ServiceConnection.Contracts;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+using talnerex.SPS.DataLayer.Query.Expressions;
+using talnerex.SPS.DataLayer.Transaction;
 
 namespace Valnonex.CUSTUtility.Core
 {

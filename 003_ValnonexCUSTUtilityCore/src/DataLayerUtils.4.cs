@@ -10,11 +10,10 @@ namespace Valnonex.CUSTUtility.Core
     using System.Security.Principal;
     using System.Text;
     using System.Xml;
-    using update4u.SPS.DataLayer.Command;
-    using update4u.SPS.DataLayer.CustUtil;
-    using update4u.SPS.DataLayer.Schema.Internal;
-    using update4u.SPS.Instrumentation;
-    using update4u.SPS.Utility;
+    using talnerex.SPS.DataLayer.Command;
+    using talnerex.SPS.DataLayer.Schema.Internal;
+    using talnerex.SPS.Instrumentation;
+    using talnerex.SPS.Utility;
     using DataColumn = System.Data.DataColumn;
     using DataRow = System.Data.DataRow;
     using DataRowVersion = System.Data.DataRowVersion;
@@ -52,8 +51,8 @@ namespace Valnonex.CUSTUtility.Core
                 // Replace the built-in No/Yes texts with the localized pickup strings. This runs
                 // after the thread culture is switched, so the display strings follow the
                 // requested LCID.
-                DataTable yesNoTable = update4u.SPS.DataLayer.FragmentRequestBase.SimpleLoad(
-                        update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ClassGetIDFromName("SPSGeneralPickupYesNo"),
+                DataTable yesNoTable = talnerex.SPS.DataLayer.FragmentRequestBase.SimpleLoad(
+                        talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ClassGetIDFromName("SPSGeneralPickupYesNo"),
                         "Value,DisplayString"
                     );
                 foreach (DataRow r in yesNoTable.Rows)
@@ -66,8 +65,8 @@ namespace Valnonex.CUSTUtility.Core
                     else
                         ret.BoolDisplays[false] = r.GetString("DisplayString");
                 }
-                ret.Object = update4u.SPS.DataLayer.ObjectRequest.GetSPSObject(typeId, objectId);
-                update4u.SPS.DataLayer.Schema.Internal.ObjectType objType = update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectTypes[typeId];
+                ret.Object = talnerex.SPS.DataLayer.ObjectRequest.GetSPSObject(typeId, objectId);
+                talnerex.SPS.DataLayer.Schema.Internal.ObjectType objType = talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectTypes[typeId];
                 ClassInclusion[] includedClasses = objType.IncludedClasses(CardinalitySelection.All);
                 foreach (ClassInclusion includeClass in includedClasses)
                 {
@@ -89,7 +88,7 @@ namespace Valnonex.CUSTUtility.Core
                                     !a.Name.In(StringComparison.OrdinalIgnoreCase, ObjectResolutionExcludedColumns) &&
                                     !a.Name.StartsWith("UsedInType", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    if (a.RelationOtherSide.ClassType == update4u.SPS.DataLayer.Schema.ObjectClassType.Pickup)
+                                    if (a.RelationOtherSide.ClassType == talnerex.SPS.DataLayer.Schema.ObjectClassType.Pickup)
                                     {
                                         int? v = instRow.GetNInteger(a.DbColumnName);
                                         if (v.HasValue)
@@ -108,7 +107,7 @@ namespace Valnonex.CUSTUtility.Core
                                     }
                                     else
                                     {
-                                        update4u.SPS.DataLayer.FragmentRequestRelated frr = ret.Object.Related[includeClass.Name, a.Name];
+                                        talnerex.SPS.DataLayer.FragmentRequestRelated frr = ret.Object.Related[includeClass.Name, a.Name];
                                         // A relation may yield several referenced ids per fragment
                                         // instance. All of them are collected under the target
                                         // class id so each class is queried only once further
@@ -133,7 +132,7 @@ namespace Valnonex.CUSTUtility.Core
                 // expression for every collected id at once instead of one query per reference.
                 foreach (KeyValuePair<Guid, SortedList<Guid, string>> cidd in ret.RelationDisplays)
                 {
-                    update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls = update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cidd.Key];
+                    talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls = talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cidd.Key];
                     GenericResult<string, PickupCorrection> clsDisp = LoadClassDisplayExpression(cls, false, true);
                     // Fall back to a Title attribute, then to a Name attribute, when the class has
                     // no display expression. If none of these exist, the placeholder text from the
@@ -142,7 +141,7 @@ namespace Valnonex.CUSTUtility.Core
                     if (string.IsNullOrWhiteSpace(clsDisp.Data) && cls.AttributeTable.TryGetValue("Name", out ObjectAttribute nameAttr)) clsDisp.Data = nameAttr.Name;
                     if (!string.IsNullOrWhiteSpace(clsDisp.Data))
                     {
-                        var data = update4u.SPS.DataLayer.FragmentRequestBase.SimpleLoad(
+                        var data = talnerex.SPS.DataLayer.FragmentRequestBase.SimpleLoad(
                                 cls.ID,
                                 clsDisp.Data + " AS Dex,ID",
                                 "ID IN (" + cidd.Value.Keys.JoinQuoted(",", '\'') + ")"
@@ -160,7 +159,7 @@ namespace Valnonex.CUSTUtility.Core
                 }
                 foreach (KeyValuePair<Guid, SortedList<int, string>> cidd in ret.PickupDisplays)
                 {
-                    update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls = update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cidd.Key];
+                    talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls = talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cidd.Key];
                     GenericResult<string, PickupCorrection> clsDisp = LoadClassDisplayExpression(cls, false, true);
                     // A pickup correction may rename the value and display columns. Without one,
                     // the standard "Value" and "DisplayString" columns are used, so line 143 is
@@ -169,7 +168,7 @@ namespace Valnonex.CUSTUtility.Core
                     if (string.IsNullOrWhiteSpace(clsDisp.Data)) clsDisp.Data = clsDisp.Data2?.DisplayStringColumn ?? "DisplayString";
                     if (!string.IsNullOrWhiteSpace(clsDisp.Data))
                     {
-                        var data = update4u.SPS.DataLayer.FragmentRequestBase.SimpleLoad(
+                        var data = talnerex.SPS.DataLayer.FragmentRequestBase.SimpleLoad(
                                 cls.ID,
                                 clsDisp.Data + " AS Dex," + valueColumn + " AS Value",
                                 valueColumn + " IN (" + cidd.Value.Keys.Join(",") + ")"
@@ -199,7 +198,7 @@ namespace Valnonex.CUSTUtility.Core
         public static GenericResult<string> TypeIdColumn(string className)
         {
             return
-                update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls) ?
+                talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls) ?
                     TypeIdColumn(cls) :
                     new GenericResult<string>(false, null, "Class '" + className + "' does not exist.");
         }
@@ -207,39 +206,39 @@ namespace Valnonex.CUSTUtility.Core
         public static GenericResult<string> TypeIdColumn(string className, string separator)
         {
             return
-                update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls) ?
+                talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls) ?
                     TypeIdColumn(cls, separator) :
                     new GenericResult<string>(false, null, "Class '" + className + "' does not exist.");
         }
 
-        public static GenericResult<string> TypeIdColumn(update4u.SPS.DataLayer.Schema.SPSClass cls)
+        public static GenericResult<string> TypeIdColumn(this talnerex.SPS.DataLayer.Schema.SPSClass cls)
         {
-            return TypeIdColumn(update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID]);
+            return TypeIdColumn(talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID]);
         }
 
-        public static GenericResult<string> TypeIdColumn(update4u.SPS.DataLayer.Schema.SPSClass cls, string separator)
+        public static GenericResult<string> TypeIdColumn(this talnerex.SPS.DataLayer.Schema.SPSClass cls, string separator)
         {
-            return TypeIdColumn(update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID], separator);
+            return TypeIdColumn(talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID], separator);
         }
 
-        public static GenericResult<string> TypeIdColumn(update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls)
+        public static GenericResult<string> TypeIdColumn(this talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls)
         {
             return TypeIdColumn(cls, " ");
         }
 
-        public static GenericResult<string> TypeIdColumn(update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls, string separator)
+        public static GenericResult<string> TypeIdColumn(this talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls, string separator)
         {
             // Classes listed in _forceUsedInType skip the direct column checks and always derive
             // the type from their UsedInType links.
             if (!cls.Name.In(StringComparison.OrdinalIgnoreCase, _forceUsedInType))
             {
-                if (!cls.ClassType.In(update4u.SPS.DataLayer.Schema.ObjectClassType.Object, update4u.SPS.DataLayer.Schema.ObjectClassType.Object_Helper, update4u.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object))
+                if (!cls.ClassType.In(talnerex.SPS.DataLayer.Schema.ObjectClassType.Object, talnerex.SPS.DataLayer.Schema.ObjectClassType.Object_Helper, talnerex.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object))
                     return new GenericResult<string>(false, null, "Class '" + cls.Name + "' has no accessible Type-ID in its instance data.");
                 // Data classes that carry their own TypeID column return that column. Object
                 // classes return ID, because an object's ID is its type id.
-                if (cls.ClassType.In(update4u.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object) && cls.AttributeTable.Contains("TypeID"))
+                if (cls.ClassType.In(talnerex.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object) && cls.AttributeTable.Contains("TypeID"))
                     return new GenericResult<string>("TypeID");
-                if (cls.ClassType.In(update4u.SPS.DataLayer.Schema.ObjectClassType.Object) && cls.AttributeTable.Contains("ID"))
+                if (cls.ClassType.In(talnerex.SPS.DataLayer.Schema.ObjectClassType.Object) && cls.AttributeTable.Contains("ID"))
                     return new GenericResult<string>("ID");
             }
             List<ObjectType> usedIn = cls.UsedInTypeTable.ToList();
@@ -260,27 +259,27 @@ namespace Valnonex.CUSTUtility.Core
 
         public static GenericResult<string> TypeNameColumn(string className)
         {
-            if (!update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls)) return new GenericResult<string>(false, null, "Class '" + className + "' does not exist.");
+            if (!talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls)) return new GenericResult<string>(false, null, "Class '" + className + "' does not exist.");
             return TypeNameColumn(cls);
         }
 
         public static GenericResult<string> TypeNameColumn(string className, string separator)
         {
-            if (!update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls)) return new GenericResult<string>(false, null, "Class '" + className + "' does not exist.");
+            if (!talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls)) return new GenericResult<string>(false, null, "Class '" + className + "' does not exist.");
             return TypeNameColumn(cls, separator);
         }
 
-        public static GenericResult<string> TypeNameColumn(update4u.SPS.DataLayer.Schema.SPSClass cls)
+        public static GenericResult<string> TypeNameColumn(talnerex.SPS.DataLayer.Schema.SPSClass cls)
         {
-            return TypeNameColumn(update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID]);
+            return TypeNameColumn(talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID]);
         }
 
-        public static GenericResult<string> TypeNameColumn(update4u.SPS.DataLayer.Schema.SPSClass cls, string separator)
+        public static GenericResult<string> TypeNameColumn(talnerex.SPS.DataLayer.Schema.SPSClass cls, string separator)
         {
-            return TypeNameColumn(update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID], separator);
+            return TypeNameColumn(talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectClasses[cls.ID], separator);
         }
 
-        public static GenericResult<string> TypeNameColumn(update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls)
+        public static GenericResult<string> TypeNameColumn(talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls)
         {
             return TypeNameColumn(cls, " ");
         }
@@ -289,15 +288,15 @@ namespace Valnonex.CUSTUtility.Core
         /// This mirrors the type-id logic but returns names. There is no SPSCommonClassBase
         /// shortcut here, so several using types always produce a CASE expression.
         /// </summary>
-        public static GenericResult<string> TypeNameColumn(update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls, string separator)
+        public static GenericResult<string> TypeNameColumn(talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls, string separator)
         {
             if (!cls.Name.In(StringComparison.OrdinalIgnoreCase, _forceUsedInType))
             {
-                if (!cls.ClassType.In(update4u.SPS.DataLayer.Schema.ObjectClassType.Object, update4u.SPS.DataLayer.Schema.ObjectClassType.Object_Helper, update4u.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object))
+                if (!cls.ClassType.In(talnerex.SPS.DataLayer.Schema.ObjectClassType.Object, talnerex.SPS.DataLayer.Schema.ObjectClassType.Object_Helper, talnerex.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object))
                     return new GenericResult<string>(false, null, "Class '" + cls.Name + "' has no accessible Type-Name in its instance data.");
-                if (cls.ClassType.In(update4u.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, update4u.SPS.DataLayer.Schema.ObjectClassType.Empty_Object) && cls.AttributeTable.Contains("TypeID"))
+                if (cls.ClassType.In(talnerex.SPS.DataLayer.Schema.ObjectClassType.Additional_Object_Data, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object_Helper, talnerex.SPS.DataLayer.Schema.ObjectClassType.Empty_Object) && cls.AttributeTable.Contains("TypeID"))
                     return new GenericResult<string>("JOIN(BasicSchemaObjectType, L.TypeID = R.ID).Name");
-                if (cls.ClassType.In(update4u.SPS.DataLayer.Schema.ObjectClassType.Object) && cls.AttributeTable.Contains("ID"))
+                if (cls.ClassType.In(talnerex.SPS.DataLayer.Schema.ObjectClassType.Object) && cls.AttributeTable.Contains("ID"))
                     return new GenericResult<string>("Name");
             }
             List<ObjectType> usedIn = cls.UsedInTypeTable.ToList();
@@ -310,10 +309,10 @@ namespace Valnonex.CUSTUtility.Core
         {
             SortedList<string, string> ret = new SortedList<string, string>();
             string[] relaxed = new string[] { "PDRDwpConfigurationClass", "PDRDwpFrontendConfigurationClass" };
-            update4u.SPS.DataLayer.Schema.Internal.ObjectType globalKonfigType = update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectTypes["SPSGlobalConfigurationType"];
+            talnerex.SPS.DataLayer.Schema.Internal.ObjectType globalKonfigType = talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ObjectTypes["SPSGlobalConfigurationType"];
             // The global configuration is one fixed object, addressed by hard-coded type and
             // object ids. An empty object yields an empty list.
-            update4u.SPS.DataLayer.SPSObject globalKonfig = update4u.SPS.DataLayer.ObjectRequest.GetSPSObject(new Guid("383bfa4a-188d-4f5e-aa71-f01ad7191354"), new Guid("cc0ea0cd-a84a-487c-ae1d-a68ef33e7de1"));
+            talnerex.SPS.DataLayer.SPSObject globalKonfig = talnerex.SPS.DataLayer.ObjectRequest.GetSPSObject(new Guid("383bfa4a-188d-4f5e-aa71-f01ad7191354"), new Guid("cc0ea0cd-a84a-487c-ae1d-a68ef33e7de1"));
             if (!globalKonfig.IsEmpty)
             {
                 // Single-cardinality classes hold one row each. Their keys take the form
@@ -378,7 +377,7 @@ namespace Valnonex.CUSTUtility.Core
                     }
 
                     SortedSortedList<string, string> globalConf = new SortedSortedList<string, string>(StringComparer.OrdinalIgnoreCase, StringComparer.OrdinalIgnoreCase);
-                    DataTable dt = update4u.SPS.DataLayer.FragmentRequestBase.SimpleLoad(update4u.SPS.DataLayer.SPSDataEngineSchemaReader.ClassGetIDFromName("PDRDwpConfigurationClass"),
+                    DataTable dt = talnerex.SPS.DataLayer.FragmentRequestBase.SimpleLoad(talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ClassGetIDFromName("PDRDwpConfigurationClass"),
                             "Key,Value"
                         );
                     foreach (DataRow r in dt.Rows)
@@ -432,19 +431,19 @@ namespace Valnonex.CUSTUtility.Core
                     }
                     if (disableHistory)
                     {
-                        var nodes = spsXml.SelectNodes("//update4u.SPS.History");
+                        var nodes = spsXml.SelectNodes("//talnerex.SPS.History");
                         foreach (XmlElement el in nodes)
                         {
                             // The connection string taken from the database wins over the one in
                             // the XML. The database name is then blanked, and the same value is
                             // written back both to the XML and to the database row, so both stay
                             // consistent.
-                            ConnectionString cs = new ConnectionString(globalConf.TryGetValue("update4u.SPS.History", "databaseConnectString", out string cf) ? cf : el.GetAttribute("databaseConnectString"));
+                            ConnectionString cs = new ConnectionString(globalConf.TryGetValue("talnerex.SPS.History", "databaseConnectString", out string cf) ? cf : el.GetAttribute("databaseConnectString"));
                             cs.Set(ConnectionString.Kind.Database, "");
                             el.SetAttribute("databaseConnectString", cs.ToString());
                             // Single quotes are doubled so that the connection string stays inside
                             // the SQL string literal.
-                            cmds.Add("UPDATE PDRDwpConfigurationClass SET [Value]='" + cs.ToString().Replace("'", "''") + "' WHERE [Key]='update4u.SPS.History-databaseConnectString';");
+                            cmds.Add("UPDATE PDRDwpConfigurationClass SET [Value]='" + cs.ToString().Replace("'", "''") + "' WHERE [Key]='talnerex.SPS.History-databaseConnectString';");
                         }
                     }
 
@@ -480,7 +479,7 @@ namespace Valnonex.CUSTUtility.Core
             {
                 // The LEFT JOIN keeps the schema row even when the product version table is empty.
                 // In that case Version is null and defaults to "1.0".
-                SqlResult productVersionRes = LoadSqlTable("SELECT TOP 1 s.[Main],s.[Minor],p.[Version] FROM [SchemaVersion] AS s LEFT JOIN [SchemaProductVersion] AS p ON 1=1");
+                CUSTUtility.Core.SqlResult productVersionRes = LoadSqlTable("SELECT TOP 1 s.[Main],s.[Minor],p.[Version] FROM [SchemaVersion] AS s LEFT JOIN [SchemaProductVersion] AS p ON 1=1");
                 bool hasProdVer = productVersionRes.Ok && productVersionRes.Data.Rows.Count > 0;
                 if (hasProdVer)
                 {

@@ -20,10 +20,7 @@ using Valnonex.CUSTUtility.Core.Reflection;
 using Valnonex.CUSTUtility.Core.Services;
 using Valnonex.CUSTUtility.Core.ServiceTypes;
 using Valnonex.Common.Configuration;
-using Valnonex.ServiceConnection.BizLogic;
-using Valnonex.WilmaPortal.Common;
 using talnerex.ServiceManager.BizLogic;
-using talnerex.ServiceManager.BizLogic.Contracts.Classes;
 using talnerex.SPS.Config;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.Command;
@@ -47,7 +44,7 @@ namespace Valnonex.CUSTUtility.Core
 				// The LEFT JOIN ON 1=1 still returns the schema version row when
 				// SchemaProductVersion has no row. The product Version column is then null, and
 				// "1.0" is passed as its fallback.
-				SqlResult res = LoadRemoteSqlTable(connectString, 30, "SELECT TOP 1 s.[Main],s.[Minor],p.[Version] FROM [SchemaVersion] AS s LEFT JOIN [SchemaProductVersion] AS p ON 1=1");
+				CUSTUtility.Core.SqlResult res = LoadRemoteSqlTable(connectString, 30, "SELECT TOP 1 s.[Main],s.[Minor],p.[Version] FROM [SchemaVersion] AS s LEFT JOIN [SchemaProductVersion] AS p ON 1=1");
 				if (res.Ok && res.Data.Rows.Count > 0)
 				{
 					// TOP 1 limits this loop to a single pass.

@@ -1,17 +1,14 @@
 using Valnonex.DataLayer.Common;
 using System;
 using System.Collections.Generic;
-using update4u.SPS.DataLayer.Context;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.Contracts.GenericEntity;
-using update4u.SPS.Utility;
-using update4u.SPS.Instrumentation;
-using update4u.SPS.Security;
-using update4u.SPS.Security.Sessions;
+using talnerex.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.Utility;
+using talnerex.SPS.Instrumentation;
+using talnerex.SPS.Security;
 using Microsoft.Data.SqlClient;
-using update4u.SPS.DataLayer;
-using update4u.SPS.Contracts;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.Contracts;
 using Valnonex.Contracts.Common;
 
 namespace Valnonex.CUSTUtility.Core
@@ -194,7 +191,7 @@ namespace Valnonex.CUSTUtility.Core
             public static Model LdapConnector { get { return GetModel("SPSGenericConnectorTypeLdap"); } }
             public static Model AdConnectorConfiguration { get { return GetModel("SPSGenericConnectorConfigurationTypeLDAP"); } }
             public static Model AdGroup { get { return GetModel("SPSSecurityGroupTypeAD"); } }
-            public static Model AdjustingEntry { get { return GetModel("SSPSIATransactionTypeCorrect"); } }
+            public static Model AdjustingEntry { get { return GetModel("SPSIATransactionTypeCorrect"); } }
             public static Model Alert { get { return GetModel("SPSActivityTypeAlert"); } }
             [Obsolete("The CI SPSAlertDescriptorType no longer exists", true)]
             public static Model AlertDefinition { get { return GetModel("SPSAlertDescriptorType"); } }
@@ -214,7 +211,7 @@ namespace Valnonex.CUSTUtility.Core
             [Obsolete("The CI SPSTargetingAutoAssignmentType no longer exists", true)]
             public static Model AutomaticAssignment { get { return GetModel("SPSTargetingAutoAssignmentType"); } }
             public static Model BaseForm { get { return GetModel("SPSFormTypeBase"); } }
-            public static Model BookingEntry { get { return GetModel("SCTMBookingEntryType"); } }
+            public static Model BookingEntry { get { return GetModel("CTMBookingEntryType"); } }
             public static Model BusinessContact { get { return GetModel("SPSContactType"); } }
             public static Model BusinessPartner { get { return GetModel("SPSSupplierType"); } }
             public static Model BusinessRule { get { return GetModel("PLRERuleType"); } }

@@ -1,16 +1,13 @@
-using Valnonex.DataLayer.Common.FileInfo;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Parameters;
-using update4u.SPS.DataLayer.Queries;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.Security;
-using update4u.SPS.Utility;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.Security;
+using talnerex.SPS.Utility;
 
 namespace Valnonex.CUSTUtility.Core
 {

@@ -1,6 +1,6 @@
 using System.IO;
-using update4u.SPS.Config;
-using update4u.SPS.DataLayer;
+using talnerex.SPS.Config;
+using talnerex.SPS.DataLayer;
 
 namespace Valnonex.CUSTUtility.Core
 {
@@ -56,7 +56,7 @@ namespace Valnonex.CUSTUtility.Core
             /// DatabaseConnectionString from SpecificProvider with fallback on Configuration Provider
             /// </summary>
             public static string DatabaseConnectionString =>
-                (string)(_dataLayerConnection?.Production ?? (ConnectionString) Provider.Settings["update4u.SPS.DataLayer-databaseConnectString"]);
+                (string)(_dataLayerConnection?.Production ?? (ConnectionString) Provider.Settings["talnerex.SPS.DataLayer-databaseConnectString"]);
 
 
             /// <summary>
@@ -64,27 +64,27 @@ namespace Valnonex.CUSTUtility.Core
             /// </summary>
             public static string DatabaseConnector => 
                 _dataLayerConnection?.ProductionConnector ?? 
-                Provider.Settings["update4u.SPS.DataLayer-databaseConnector"];
+                Provider.Settings["talnerex.SPS.DataLayer-databaseConnector"];
 
 
             /// <summary>
             /// FileStorageConnectionString from SpecificProvider with fallback on Configuration Provider
             /// </summary>
             public static string FileStorageConnectionString =>
-                (string)(_dataLayerConnection?.Storage ?? (ConnectionString)Provider.Settings["update4u.SPS.DatabaseFileStorage-connectionString"]);
+                (string)(_dataLayerConnection?.Storage ?? (ConnectionString)Provider.Settings["talnerex.SPS.DatabaseFileStorage-connectionString"]);
 
 
             /// <summary>
             /// HistoryConnectionString from SpecificProvider with fallback on Configuration Provider
             /// </summary>
             public static string HistoryConnectionString =>
-                (string)(_dataLayerConnection?.Archive ?? (ConnectionString) Provider.Settings["update4u.SPS.History-databaseConnectString"]);
+                (string)(_dataLayerConnection?.Archive ?? (ConnectionString) Provider.Settings["talnerex.SPS.History-databaseConnectString"]);
 
 
             /// <summary>
             ///  HistoryConnector with fallback on Configuration Provider
             /// </summary>
-            public static string HistoryConnector => _dataLayerConnection?.HistoryConnector ?? Provider.Settings["update4u.SPS.History-databaseConnector"];
+            public static string HistoryConnector => _dataLayerConnection?.HistoryConnector ?? Provider.Settings["talnerex.SPS.History-databaseConnector"];
         }
     }
 }

@@ -58,6 +58,7 @@ namespace Valnonex.CUSTUtility.Core
                 {"MPLCustomizingConfigPackageType", "MPLCustomizingConfigPackage", "MPL Customizing Configuration-Package"},
                 {"MPLProjectSettingsType", "MPLProjectSettings", "MPL Project Settings"},              
                 {"MPLSMWSActivityTransmissionType", "MPLSMWSActivityTransmission", "SMWS Ticket Transmission"},
+                {"MyFormType", "MyFormClassBase", "My Form"},
                 {"PDRActionType", "PDRActionClassBase", "UUX Action"}, 
                 {"PDRApplicationType", "PDRApplicationClassBase", "UUX Application"}, 
                 {"PDRConfigurationPackageType", "PDRConfigurationPackageClassBase", "Configuration Package"},               

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer.Schema.Internal;
 
 namespace Valnonex.CUSTUtility.Core
 {

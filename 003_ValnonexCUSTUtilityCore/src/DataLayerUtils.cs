@@ -6,14 +6,12 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using update4u.SPS.Config;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Attributes;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Storage;
-using update4u.SPS.Instrumentation;
+using talnerex.SPS.Config;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.Instrumentation;
 #if !EXCLUDE_BIZLOGIC
-using update4u.SPS.Security;
+using talnerex.SPS.Security;
 using Valnonex.Hosting;
 using Valnonex.StorageService.BizLogic;
 #endif
@@ -261,7 +259,7 @@ namespace Valnonex.CUSTUtility.Core
 
             try
             {
-                if (HostingUtils.LocalStorageService is StorageService storageService)
+                if (HostingUtils.LocalStorageService is StorageService.BizLogic.StorageService storageService)
                 {
                     string name;
                     var stream = storageService.DownloadSelected(new[] {data.FileGuid}, out name);
@@ -762,7 +760,7 @@ namespace Valnonex.CUSTUtility.Core
 
         private static object DbNullString(DateTime? value)
         {
-            return value == null ? _dbNullValue : value.Value.ToString("yyyy-MM-dd HH.mm.ss", CultureInfo.InvariantCulture);
+            return value == null ? _dbNullValue : value.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
         #endregion

@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using update4u.SPS.Annotations;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Reflection;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.Utility;
+using JetBrains.Annotations;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.Utility;
 
 namespace Valnonex.CUSTUtility.Core
 {

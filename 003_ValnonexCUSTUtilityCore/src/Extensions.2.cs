@@ -8,10 +8,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Data.SqlClient;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Query;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Query;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
 
 namespace Valnonex.CUSTUtility.Core
 {
@@ -765,7 +765,7 @@ namespace Valnonex.CUSTUtility.Core
 		public static string ColumnName(this BaseExpression col) =>
 			(string) Assembly
 				.GetAssembly(typeof(BaseExpression))
-				.GetType("update4u.SPS.DataLayer.Query.BaseExpression")
+				.GetType("talnerex.SPS.DataLayer.Query.BaseExpression")
 				.GetField("_dataSetColumnName", 
 					BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public)
 				?.GetValue(col);

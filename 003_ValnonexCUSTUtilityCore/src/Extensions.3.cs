@@ -5,12 +5,11 @@ using System.Data;
 using System.Globalization;
 using Valnonex.Contracts.Platform.Journal;
 using Valnonex.BizLogic.Common.Journal;
-using update4u.SPS.DataLayer;
-using Query = update4u.SPS.DataLayer.Query;
-using update4u.SPS.Contracts.Exceptions;
-using update4u.SPS.Utility;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer;
+using Query = talnerex.SPS.DataLayer.Query;
+using talnerex.SPS.Utility;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
 
 namespace Valnonex.CUSTUtility.Core
 {
@@ -745,7 +744,7 @@ namespace Valnonex.CUSTUtility.Core
             this SPSObject spsObject,
             Guid userFragmentId,
             string htmlText,
-            global::update4u.SPS.Contracts.ServiceManager.DataContracts.ActivityAction journalKind,
+            global::talnerex.SPS.Contracts.ServiceManager.DataContracts.ActivityAction journalKind,
             bool visibleInPortal = false,
             bool publish = true,
             params JournalEntryParameterBase[] parameters)

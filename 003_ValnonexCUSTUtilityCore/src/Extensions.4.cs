@@ -6,9 +6,9 @@ using System.Globalization;
 using System.Linq;
 using System.Management;
 using System.Security.Principal;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema;
-using Schema = update4u.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using Schema = talnerex.SPS.DataLayer.Schema;
 
 namespace Valnonex.CUSTUtility.Core {
 	public static partial class Extensions {
@@ -118,7 +118,7 @@ namespace Valnonex.CUSTUtility.Core {
 		// System.Data Extension
 		public static bool IsDeletedOrDetached(this DataRow row) => row.RowState == DataRowState.Deleted || row.RowState == DataRowState.Detached;
 
-		// update4u.SPS.DataLayer.Schema Extension
+		// talnerex.SPS.DataLayer.Schema Extension
 		public static string GetSvAttributeModelInfo(this Schema.SPSAttribute attribute) {
 			// Strips "Type" from the enum name, so StringType becomes "String". A result looks
 			// like "String 50, not-null, 'x', localizable".
@@ -141,7 +141,7 @@ namespace Valnonex.CUSTUtility.Core {
 			return modelInfo;
 		}
 
-		// update4u.SPS.DataLayer Extension
+		// talnerex.SPS.DataLayer Extension
 		public static List<DataRow> GetFragments(this SPSObject spsObject, string className) {
 			List<DataRow> result = new List<DataRow>();
 			int index = spsObject.GetFragmentCount(className);

@@ -29,13 +29,8 @@ namespace Valnonex.CUSTUtility.Core
     using System.Json;
     using System.Xml.Linq;
     using System.Net.Mail;
-    using Valnonex.DataLayer.Platform;
     using talnerex.ServiceManager.BizLogic;
-    using talnerex.ServiceManager.BizLogic.Maintenance;
-    using talnerex.ServiceManager.Common;
-    using talnerex.SPS.Reporting.Services;
     using Microsoft.Data.SqlClient;
-    using talnerex.SPS.Security;
     using Valnonex.Hosting.Contracts;
 
     public static partial class Extensions

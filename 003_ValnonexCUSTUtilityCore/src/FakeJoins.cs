@@ -1,6 +1,6 @@
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

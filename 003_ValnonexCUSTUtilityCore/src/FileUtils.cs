@@ -10,7 +10,6 @@ using System.Text;
 using System.Web.UI.WebControls;
 using System.Xml;
 using Microsoft.Win32;
-using update4u.SPS.Common.Utility;
 
 namespace Valnonex.CUSTUtility.Core
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using update4u.SPS.DataLayer;
+using talnerex.SPS.DataLayer;
 
 namespace Valnonex.CUSTUtility.Core
 {

@@ -71,6 +71,7 @@ namespace Valnonex.CUSTUtility.Core {
         /// </summary>
         /// <param name="data"></param>
         /// <param name="message"></param>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
         public GenericResult(T1 data, string message = null) {
             this.Ok = true;
             this.Data = data;

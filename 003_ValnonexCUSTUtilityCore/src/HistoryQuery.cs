@@ -1,6 +1,4 @@
 using Valnonex.CUSTUtility.Properties;
-using Valnonex.DataLayer.Commands;
-using Valnonex.DataLayer.ValueObjects;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
 using System.Web;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer.Schema.Internal;
 using System.Drawing;
 
 namespace Valnonex.CUSTUtility.Core

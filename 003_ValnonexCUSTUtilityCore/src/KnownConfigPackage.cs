@@ -1,8 +1,5 @@
 using Valnonex.Contracts.Common;
 using Valnonex.Contracts.Common.ConfigurationProject;
-using Valnonex.IO;
-using Valnonex.Serialization;
-using Valnonex.Utilities;
 using Microsoft.CSharp;
 using System;
 using System.CodeDom;

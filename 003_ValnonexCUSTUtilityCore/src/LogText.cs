@@ -2,7 +2,7 @@ using Valnonex.CUSTUtility.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using update4u.SPS.Instrumentation;
+using talnerex.SPS.Instrumentation;
 
 namespace Valnonex.CUSTUtility.Core
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using update4u.SPS.Instrumentation;
+using talnerex.SPS.Instrumentation;
 
 namespace Valnonex.CUSTUtility.Core
 {
@@ -22,7 +22,7 @@ namespace Valnonex.CUSTUtility.Core
 				{
 					// The bin folder override is set just before each first creation. Cached
 					// lookups never touch it.
-					update4u.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = Path.Combine(update4u.SPS.Config.Provider.Instance.ApplicationBasePath, "bin");
+					talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = Path.Combine(talnerex.SPS.Config.Provider.Instance.ApplicationBasePath, "bin");
 					result = LoggerManager.GetLog();
 					_loggers[DefaultLoggerKey] = result;
 				}
@@ -41,7 +41,7 @@ namespace Valnonex.CUSTUtility.Core
 
 			if (!_loggers.TryGetValue(key, out ILogger result))
 			{
-				update4u.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = Path.Combine(update4u.SPS.Config.Provider.Instance.ApplicationBasePath, "bin");
+				talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = Path.Combine(talnerex.SPS.Config.Provider.Instance.ApplicationBasePath, "bin");
 				result = string.IsNullOrWhiteSpace(name) ? LoggerManager.GetLog() : LoggerManager.GetLog(name);
 				_loggers[key] = result;
 			}

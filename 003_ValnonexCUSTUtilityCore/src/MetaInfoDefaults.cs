@@ -7,9 +7,9 @@ namespace Valnonex.CUSTUtility.Core
 	using System.Diagnostics;
 	using System.Linq;
 	using Newtonsoft.Json;
-	using update4u.SPS.DataLayer;
-	using update4u.SPS.DataLayer.Schema;
-	using update4u.SPS.DataLayer.Schema.Internal;
+	using talnerex.SPS.DataLayer;
+	using talnerex.SPS.DataLayer.Schema;
+	using talnerex.SPS.DataLayer.Schema.Internal;
 
 	/// <summary>
 	/// Helps that MetaInfoEditor always show all usual meta information items.

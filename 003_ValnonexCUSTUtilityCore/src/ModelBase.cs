@@ -2,8 +2,8 @@ namespace Valnonex.CUSTUtility.Core
 {
     using System;
     using System.Linq;
-    using update4u.SPS.DataLayer.Schema;
-    using update4u.SPS.DataLayer.Schema.Internal;
+    using talnerex.SPS.DataLayer.Schema;
+    using talnerex.SPS.DataLayer.Schema.Internal;
 
     public class ModelBase
     {
@@ -36,14 +36,14 @@ namespace Valnonex.CUSTUtility.Core
         {
             private SPSType _spsType;
 
-            private update4u.SPS.DataLayer.Schema.Internal.ObjectType _objType;
+            private talnerex.SPS.DataLayer.Schema.Internal.ObjectType _objType;
 
             public Type(SPSType type)
             {
                 _spsType = type;
             }
 
-            public Type(update4u.SPS.DataLayer.Schema.Internal.ObjectType type)
+            public Type(talnerex.SPS.DataLayer.Schema.Internal.ObjectType type)
             {
                 _objType = type;
             }
@@ -70,14 +70,14 @@ namespace Valnonex.CUSTUtility.Core
         {
             private SPSClass _spsClass;
 
-            private update4u.SPS.DataLayer.Schema.Internal.ObjectClass _objClass;
+            private talnerex.SPS.DataLayer.Schema.Internal.ObjectClass _objClass;
 
             public Class(SPSClass cls)
             {
                 _spsClass = cls;
             }
 
-            public Class(update4u.SPS.DataLayer.Schema.Internal.ObjectClass cls)
+            public Class(talnerex.SPS.DataLayer.Schema.Internal.ObjectClass cls)
             {
                 _objClass = cls;
             }
@@ -103,14 +103,14 @@ namespace Valnonex.CUSTUtility.Core
         {
             private SPSAttribute _spsAttribute;
 
-            private update4u.SPS.DataLayer.Schema.Internal.ObjectAttribute _objAttribute;
+            private talnerex.SPS.DataLayer.Schema.Internal.ObjectAttribute _objAttribute;
 
             public Attribute(SPSAttribute attribute)
             {
                 _spsAttribute = attribute;
             }
 
-            public Attribute(update4u.SPS.DataLayer.Schema.Internal.ObjectAttribute attribute)
+            public Attribute(talnerex.SPS.DataLayer.Schema.Internal.ObjectAttribute attribute)
             {
                 _objAttribute = attribute;
             }

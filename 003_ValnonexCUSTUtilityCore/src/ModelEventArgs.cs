@@ -42,9 +42,9 @@ namespace Valnonex.CUSTUtility.Core
 	/// </summary>
 	public class TransactionEventArgs : EventArgs
 	{
-		public update4u.SPS.DataLayer.Transaction.SPSTransaction Transaction { get; private set; }
+		public talnerex.SPS.DataLayer.Transaction.SPSTransaction Transaction { get; private set; }
 
-		public TransactionEventArgs(update4u.SPS.DataLayer.Transaction.SPSTransaction transaction)
+		public TransactionEventArgs(talnerex.SPS.DataLayer.Transaction.SPSTransaction transaction)
 		{
 			Transaction = transaction;
 		}

@@ -10,7 +10,7 @@ namespace Valnonex.CUSTUtility.Core
     using System.Linq;
     using System.Security.Cryptography;
     using System.Threading;
-    using update4u.SPS.DataLayer;
+    using talnerex.SPS.DataLayer;
 
     /// <summary>
     /// Manages a global repository of custom data within the domain MPL. Containers will be created on demand when written to.
@@ -319,7 +319,7 @@ namespace Valnonex.CUSTUtility.Core
         /// Because the error flag is true, any use of this property is a compile error.
         /// </summary>
         [Obsolete("Please obtain the Storage connection otherwise.", true)]
-        public static string DatabaseFileStorage => update4u.SPS.Config.Provider.Settings["update4u.SPS.DatabaseFileStorage-connectionString"];
+        public static string DatabaseFileStorage => talnerex.SPS.Config.Provider.Settings["talnerex.SPS.DatabaseFileStorage-connectionString"];
 
         #endregion
 
@@ -741,7 +741,7 @@ namespace Valnonex.CUSTUtility.Core
                             // as an ARGB integer. For example, "#FF0000" is parsed as hex and
                             // "-65536" as an integer. A null stored value would make StartsWith
                             // throw.
-                            obj = value.ParseColor(new[] { "#", "0x" }.Any(a => value.StartsWith(a)) ? ColorFormat.HexString : ColorFormat.ArgbInt).Data;
+                            obj = value.ParseColor(new[] { "#", "0x" }.Any(a => value.StartsWith(a)) ? ColorFormat.Hex : ColorFormat.Int).Data;
                             break;
                         default:
                             // String, Text and the remaining types keep the raw text. Password
@@ -2173,7 +2173,7 @@ namespace Valnonex.CUSTUtility.Core
                                 break;
                             case ValueDataType.Color:
                                 // A null raw value makes StartsWith throw here.
-                                var colorResult = RawValue.ParseColor(new[] { "#", "0x" }.Any(a => RawValue.StartsWith(a)) ? ColorFormat.HexString : ColorFormat.ArgbInt);
+                                var colorResult = RawValue.ParseColor(new[] { "#", "0x" }.Any(a => RawValue.StartsWith(a)) ? ColorFormat.Hex : ColorFormat.Int);
                                 if (colorResult.Ok)
                                 {
                                     _resolvedValue = colorResult.Data;

@@ -2,8 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema.Internal;
 
 
 namespace Valnonex.CUSTUtility.Core

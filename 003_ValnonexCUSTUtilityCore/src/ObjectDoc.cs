@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer.Schema.Internal;
 
 namespace Valnonex.CUSTUtility.Core
 {
@@ -17,6 +17,6 @@ namespace Valnonex.CUSTUtility.Core
 
     public class ObjectDocClass
     {
-        public update4u.SPS.DataLayer.Schema.Internal.ObjectClass Class;
+        public talnerex.SPS.DataLayer.Schema.Internal.ObjectClass Class;
     }
 }

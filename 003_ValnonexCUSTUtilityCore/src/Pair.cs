@@ -156,7 +156,7 @@ namespace Valnonex.CUSTUtility.Core
         /// </summary>
         /// <param name="first">The first value of the pair.</param>
         /// <param name="second">The second value of the pair.</param>
-        public Pair(TFirst first, TSecond second)
+        public Pair(TFirst first, TSecond second = default)
         {
             First = first;
             Second = second;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using update4u.SPS.DataLayer;
+using talnerex.SPS.DataLayer;
 
 namespace Valnonex.CUSTUtility.Core
 {
@@ -40,7 +40,7 @@ namespace Valnonex.CUSTUtility.Core
             {
                 _defaults = new List<PlcvSearchableField>();
 
-                Schema.Internal.ObjectClass oClass;
+                talnerex.SPS.DataLayer.Schema.Internal.ObjectClass oClass;
                 if (SPSDataEngineSchemaReader.ObjectClasses.TryGetValue("PLCVSearchableField", out (oClass)))
                 {
                     // ObjectID is aliased so the row can be read by that name below.

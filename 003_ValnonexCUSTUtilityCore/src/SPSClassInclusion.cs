@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using update4u.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema;
 
 namespace Valnonex.CUSTUtility.Core
 {

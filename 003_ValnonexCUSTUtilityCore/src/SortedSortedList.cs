@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Diagnostics.Contracts;
-using update4u.SPS.DataLayer.Helper;
 
 namespace Valnonex.CUSTUtility.Core
 {

@@ -1,7 +1,7 @@
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.Config;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.Config;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -11,9 +11,9 @@ using System.Management;
 using System.Net.Sockets;
 using System.Security.Principal;
 using System.ServiceProcess;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.Security;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.Security;
 
 
 

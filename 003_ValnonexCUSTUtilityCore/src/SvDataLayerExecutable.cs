@@ -4,10 +4,8 @@ using System.Globalization;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using update4u.SPS.DataLayer.Common;
-using update4u.SPS.DataLayer.PermissionSystem;
-using update4u.SPS.DataLayer.Query;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer.Query;
+using talnerex.SPS.DataLayer.Schema.Internal;
 
 namespace Valnonex.CUSTUtility.Core
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-using Valnonex.CUSTUtility.Core.Extensions;
+using static Valnonex.CUSTUtility.Core.Extensions;
 
 
 

@@ -16,21 +16,14 @@ using System.ServiceProcess;
 using System.Security.Principal;
 
 
-using update4u.SPS.Config;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Action;
-using update4u.SPS.DataLayer.Action.Parameter;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.Engines.Drivers;
-using Valnonex.Extensions;
-using Valnonex.Logging;
+using talnerex.SPS.Config;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema.Internal;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Json;
-using update4u.Common;
 using Valnonex.CUSTUtility.Core;
 using Microsoft.Practices.ServiceLocation;
-using static update4u.XmlConfigHelper;
 using Valnonex.CUSTUtility.Extensions;
 using Microsoft.CSharp.RuntimeBinder;
 using Binder = Microsoft.CSharp.RuntimeBinder.Binder;

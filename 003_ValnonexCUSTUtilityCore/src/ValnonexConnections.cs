@@ -66,14 +66,14 @@ namespace Valnonex.CUSTUtility.Core
         /// </summary>
         private static SortedList<string, ValnonexConnections.Key> _keyIndex = new SortedList<string, ValnonexConnections.Key>(StringComparer.OrdinalIgnoreCase)
         {
-            { "update4u.SPS.History-databaseConnectString", Key.History },
-            { "update4u.SPS.DatabaseFileStorage-connectionString", Key.Storage },
-            { "update4u.SPS.PerformanceMonitor-dataStorageConnectString", Key.PerformanceMonitor },
+            { "talnerex.SPS.History-databaseConnectString", Key.History },
+            { "talnerex.SPS.DatabaseFileStorage-connectionString", Key.Storage },
+            { "talnerex.SPS.PerformanceMonitor-dataStorageConnectString", Key.PerformanceMonitor },
             { "Valnonex.ServiceLayer-workerMonitoringConnectionString", Key.Monitoring },
             { "Valnonex.ServiceLayer-workerPersistenceConnectionString", Key.Persistence },
-            { "update4u.DataWarehouse-databaseConnectionString", Key.Warehouse },
-            { "update4u.DataWarehouse-cubeConnectionString", Key.WarehouseCube },
-            { "update4u.SPS.Connector.SPS25-databaseConnectString", Key.Sps25 },
+            { "talnerex.DataWarehouse-databaseConnectionString", Key.Warehouse },
+            { "talnerex.DataWarehouse-cubeConnectionString", Key.WarehouseCube },
+            { "talnerex.SPS.Connector.SPS25-databaseConnectString", Key.Sps25 },
             { "M42.MPL.DbLogging-ArchiverConnectString", Key.MplLogging },
         };
 

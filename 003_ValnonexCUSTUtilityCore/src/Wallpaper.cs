@@ -10,7 +10,7 @@ using Microsoft.Win32;
 using System.Security.Cryptography;
 
 using Valnonex.Contracts.Common;
-using talnerex.SPS.Utility; using talnerex.SPS.Contracts; using talnerex.SPS.Config; using talnerex.SPS.Instrumentation; using talnerex.SPS.Security; using Valnonex.BizLogic.Common; using Valnonex.Common; using Valnonex.StorageService.BizLogic; using Valnonex.StorageService.Contracts; using ServiceContracts = Valnonex.StorageService.Contracts; using Valnonex.ServiceConnection.Contracts; using Valnonex.ServiceConnection.BizLogic; using Valnonex.ServiceRepository.BizLogic; using Contracts = Valnonex.StorageService.Contracts; using Valnonex.CUSTUtility.Core.Extensions; using talnerex.SPS.Engines;
+using talnerex.SPS.Utility; using talnerex.SPS.Contracts; using talnerex.SPS.Config; using talnerex.SPS.Instrumentation; using talnerex.SPS.Security; using Valnonex.BizLogic.Common; using Valnonex.Common; using Valnonex.StorageService.Contracts; using ServiceContracts = Valnonex.StorageService.Contracts; using Contracts = Valnonex.StorageService.Contracts; using static Valnonex.CUSTUtility.Core.Extensions; using talnerex.SPS.Engines;
 
 
 

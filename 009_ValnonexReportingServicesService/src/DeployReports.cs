@@ -10,6 +10,7 @@ using Valnonex.ReportingServices.Services.ReportServer2010;
 using Valnonex.Common;
 using Valnonex.Resources;
 using talnerex.SPS.Instrumentation;
+using ILog = talnerex.SPS.Instrumentation.ILog;
 using talnerex.SPS.Utility.Progress;
 
 namespace Valnonex.ReportingServices.Services

@@ -4,10 +4,10 @@ namespace Valnonex.CUSTUtility.Core.Ticketing
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
-    using update4u.SPS.Instrumentation;
-    using update4u.ServiceManager.BizLogic.Components;
-    using update4u.SPS.DataLayer;
-    using update4u.SPS.DataLayer.Schema.Internal;
+    using talnerex.SPS.Instrumentation;
+    using talnerex.ServiceManager.BizLogic.Components;
+    using talnerex.SPS.DataLayer;
+    using talnerex.SPS.DataLayer.Schema.Internal;
 
     public static class TicketingUtil
     {

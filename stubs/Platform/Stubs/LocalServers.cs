@@ -8,6 +8,8 @@ namespace Stubs
         {
             if (StubSettings.Get("ReportServerUrl") != null) Servers.ReportServer.Start(StubSettings.Get("ReportServerUrl"));
             if (!string.IsNullOrEmpty(StubSettings.Get("TokenExchangeUrl"))) Servers.TokenExchangeServer.Start(StubSettings.Get("TokenExchangeUrl"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("EmpirumServerUrl"))) Servers.EmpirumServer.Start(StubSettings.Get("EmpirumServerUrl"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("SilverbackTagsUrl"))) Servers.SilverbackServer.Start(StubSettings.Get("SilverbackTagsUrl"));
         }
     }
 }

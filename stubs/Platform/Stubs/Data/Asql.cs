@@ -20,10 +20,12 @@ namespace Stubs.Data
     ///   [Expression-ObjectID]); <c>T(Class)[expr]</c>: expr evaluated on that fragment.</item>
     /// <item><c>UsedInTypeX</c>: the object's ID when the object is of type X (its row in the type table X), else NULL;
     ///   <c>UsedInTypeX.RelatedClass.Y</c> navigates on from there.</item>
-    /// <item><c>Attr.X</c> (Attr a relation attribute): X of the target row, by the SchemaObjectAttribute row of Attr
+    /// <item><c>Attr.X</c> / <c>Attr[expr]</c> (Attr a relation attribute): X (expr) of the target row, by the SchemaObjectAttribute row of Attr
     ///   (1:n through the column, n:m through the relation table); <c>Attr.ID</c> of a 1:n attribute is the column itself.</item>
     /// <item><c>SUBQUERY(Class AS A, expr, condition)</c>: a correlated sub-select (first value), <c>EXISTS(SUBQUERY(..))</c>
     ///   and <c>x IN SUBQUERY(..)</c> test all rows.</item>
+    /// <item><c>Count(All|Distinct, expr)</c> (also Sum/Min/Max/Avg): the SQL aggregate; <c>A.*</c> counts rows.</item>
+    /// <item><c>COMBINE(Class AS A, expr, condition)</c>: the values of expr over the rows, concatenated; <c>Cast(expr, type)</c>: CAST.</item>
     /// <item><c>JOIN(Class, L.a = R.b).X</c> / <c>JOIN(Class, L.a = R.b)[expr]</c>: LEFT JOIN on the given condition (L the
     ///   current row, R the joined one).</item>
     /// </list>
@@ -35,8 +37,10 @@ namespace Stubs.Data
         {
             "AND", "OR", "NOT", "IS", "NULL", "IN", "LIKE", "AS", "CASE", "WHEN", "THEN", "ELSE", "END", "EXISTS",
             "BETWEEN", "DISTINCT", "ASC", "DESC", "SELECT", "FROM", "WHERE", "ESCAPE", "COLLATE", "ON", "BY",
-            "ORDER", "GROUP", "HAVING", "UNION", "ALL", "TRUE", "FALSE", "NOCASE", "CAST", "TOP", "LIMIT", "GLOB",
+            "ORDER", "GROUP", "HAVING", "UNION", "ALL", "TRUE", "FALSE", "NOCASE", "TOP", "LIMIT", "GLOB",
         };
+
+        private static readonly HashSet<string> Aggregates = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "COUNT", "SUM", "MIN", "MAX", "AVG" };
 
         private sealed class Query
         {
@@ -202,6 +206,45 @@ namespace Stubs.Data
                 }
                 int next = NextSignificant(t, i + 1, end);
                 bool isCall = tok.Kind == Kind.Ident && next < end && t[next].Text == "(";
+                if (isCall && tok.Text.Equals("COMBINE", StringComparison.OrdinalIgnoreCase))
+                {
+                    int close = Matching(t, next, end);
+                    sb.Append(SubQuery(t, next + 1, close, scope, false, true, "group_concat({0}, '')"));
+                    prevPrev = prevSignificant; prevSignificant = new Token { Kind = Kind.Op, Text = ")" };
+                    i = close;
+                    continue;
+                }
+                if (isCall && tok.Text.Equals("CAST", StringComparison.OrdinalIgnoreCase))
+                {
+                    int close = Matching(t, next, end);
+                    var args = SplitArgs(t, next + 1, close);
+                    if (args.Count == 2)
+                    {
+                        // ASQL Cast(expr, type)
+                        string type = string.Concat(args[1].Select(x => x.Text)).Trim().ToLowerInvariant();
+                        string sqlType = type == "int" || type == "integer" || type == "long" || type == "bool" || type == "boolean" ? "INTEGER" : type == "float" || type == "double" || type == "decimal" ? "REAL" : "TEXT";
+                        sb.Append("CAST(").Append(Emit(args[0], 0, args[0].Count, scope, defaultPoint)).Append(" AS ").Append(sqlType).Append(")");
+                        prevPrev = prevSignificant; prevSignificant = new Token { Kind = Kind.Op, Text = ")" };
+                        i = close;
+                        continue;
+                    }
+                }
+                if (isCall && Aggregates.Contains(tok.Text))
+                {
+                    // ASQL aggregate form Count(All|Distinct, expr); alias.* counts rows
+                    int close = Matching(t, next, end);
+                    var args = SplitArgs(t, next + 1, close);
+                    string first = string.Concat(args[0].Select(x => x.Text)).Trim();
+                    if (args.Count == 2 && (first.Equals("ALL", StringComparison.OrdinalIgnoreCase) || first.Equals("DISTINCT", StringComparison.OrdinalIgnoreCase)))
+                    {
+                        string arg = string.Concat(args[1].Select(x => x.Text)).Trim();
+                        string inner = arg.EndsWith("*") ? "*" : Emit(args[1], 0, args[1].Count, scope, defaultPoint);
+                        sb.Append(tok.Text.ToUpperInvariant()).Append('(').Append(first.Equals("DISTINCT", StringComparison.OrdinalIgnoreCase) && inner != "*" ? "DISTINCT " : "").Append(inner).Append(')');
+                        prevPrev = prevSignificant; prevSignificant = new Token { Kind = Kind.Op, Text = ")" };
+                        i = close;
+                        continue;
+                    }
+                }
                 if (isCall && tok.Text.Equals("SUBQUERY", StringComparison.OrdinalIgnoreCase))
                 {
                     int close = Matching(t, next, end);
@@ -228,7 +271,7 @@ namespace Stubs.Data
             return sb.ToString();
         }
 
-        private string SubQuery(List<Token> t, int start, int end, Query outer, bool bare, bool allRows)
+        private string SubQuery(List<Token> t, int start, int end, Query outer, bool bare, bool allRows, string aggregate = null)
         {
             var args = SplitArgs(t, start, end);
             if (args.Count < 2) throw new FormatException("ASQL: SUBQUERY needs (Class AS Alias, Expression[, Condition])");
@@ -238,6 +281,7 @@ namespace Stubs.Data
             var q = new Query { Table = cls, Alias = alias, Parent = outer };
             string expr = Emit(args[1], 0, args[1].Count, q, q.Base);
             string cond = args.Count > 2 ? Emit(args[2], 0, args[2].Count, q, q.Base) : null;
+            if (aggregate != null) expr = string.Format(aggregate, expr);
             string sql = "SELECT " + expr + " FROM " + From(q) + (string.IsNullOrWhiteSpace(cond) ? "" : " WHERE " + cond) + (allRows ? "" : " LIMIT 1");
             return bare ? sql : "(" + sql + ")";
         }
@@ -300,6 +344,15 @@ namespace Stubs.Data
                 }
                 return p.Alias + ".[ID]";
             }
+            // Attr[expr]: an expression on the row the relation attribute points at
+            if (after < end && t[after].Kind == Kind.Bracket && FindAttribute(cur.Table, last.text)?.TargetClassName != null)
+            {
+                Point p = Navigate(cur, "N", last.text, null);
+                string inner = t[after].Text.Substring(1, t[after].Text.Length - 2);
+                var innerTokens = Tokenize(inner);
+                after++;
+                return "(" + Emit(innerTokens, 0, innerTokens.Count, scope, p) + ")";
+            }
             return Column(cur, last.text, segs.Count > 1 || s > 0);
         }
 
@@ -311,7 +364,7 @@ namespace Stubs.Data
                 return Navigate(cur, "N", name, null).Alias + ".[ID]";
             if (name.StartsWith("Related", StringComparison.OrdinalIgnoreCase) && SPSDataEngineSchemaReader.ObjectClasses.Contains(name.Substring(7)))
                 return Navigate(cur, "N", name, null).Alias + ".[ID]";
-            if (!qualified && columns.Count > 0) return Quote(name);
+            if (!qualified && columns.Count > 0 && cur.Alias == cur.Owner.Alias) return Quote(name);
             return cur.Alias + "." + Quote(name);
         }
 

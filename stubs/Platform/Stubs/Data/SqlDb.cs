@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
@@ -28,10 +29,12 @@ namespace Stubs.Data
     ///   after the attribute holds this fragment's ID and whose RelationTargetColumn holds the target's ID.</item>
     /// <item>SchemaMetaInfo(Target, Name, [Key], Value): meta information (Target 'Class' or 'Type', Name of the
     ///   class/type, Key such as DisplayExpression).</item>
+    /// <item>For the modules' raw SQL, the Host seed adds SchemaObjectAttribute.BelongsToSchemaObjectClass / ValueType
+    ///   (generated from ClassID / Type), the views BasicSchemaObjectType / BasicSchemaObjectClass and [Schema-MetaInfo].</item>
     /// </list>
     /// GUID columns are declared UNIQUEIDENTIFIER (read back as System.Guid; compared without case), bit
     /// columns BIT, dates DATETIME, integers INT. SQL Server forms that SQLite lacks are rewritten minimally
-    /// (<see cref="Rewrite"/>); ISNULL, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF and CURRENTUSERID are functions.
+    /// (<see cref="Rewrite"/>, ISNULL( becomes IFNULL(); sysobjects / sys.objects is a view of the tables and views); OBJECT_ID, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF and CURRENTUSERID are functions.
     /// </summary>
     public static class SqlDb
     {
@@ -55,6 +58,12 @@ namespace Stubs.Data
                 _connection?.Dispose();
                 _connection = new SqliteConnection("Data Source=:memory:;Version=3;BinaryGUID=False;DateTimeFormat=ISO8601");
                 _connection.Open();
+                // SQL Server's catalogue as far as the modules ask it: tables and views of this database
+                using (var cmd = _connection.CreateCommand())
+                {
+                    cmd.CommandText = "CREATE VIEW sysobjects AS SELECT name, name AS object_id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE type END AS type FROM sqlite_master WHERE type IN ('table', 'view')";
+                    cmd.ExecuteNonQuery();
+                }
                 _version++;
             }
         }
@@ -72,20 +81,98 @@ namespace Stubs.Data
             CreateMissingTypeTables();
         }
 
-        /// <summary>Runs a script of several statements (the seed): GUID columns get NOCASE collation.</summary>
+        /// <summary>
+        /// Runs a script of several statements (the seed): GUID columns get NOCASE collation; a statement
+        /// that names the table of a type listed in SchemaObjectType before it exists creates it first.
+        /// </summary>
         public static void RunScript(string sql)
         {
             sql = Regex.Replace(sql, @"\bUNIQUEIDENTIFIER\b(?!\s+COLLATE)", "UNIQUEIDENTIFIER COLLATE NOCASE", RegexOptions.IgnoreCase);
             lock (Gate)
             {
-                using (var cmd = Connection.CreateCommand())
+                foreach (string statement in SplitStatements(sql))
                 {
-                    cmd.CommandText = sql;
-                    cmd.Transaction = _transaction;
-                    cmd.ExecuteNonQuery();
+                    for (int attempt = 0; ; attempt++)
+                    {
+                        try
+                        {
+                            using (var cmd = Connection.CreateCommand())
+                            {
+                                cmd.CommandText = statement;
+                                cmd.Transaction = _transaction;
+                                cmd.ExecuteNonQuery();
+                            }
+                            break;
+                        }
+                        catch (SqliteException e) when (attempt < 5 && TryCreateTypeTable(e.Message))
+                        {
+                        }
+                    }
                 }
                 _version++;
             }
+        }
+
+        private static bool TryCreateTypeTable(string error)
+        {
+            var m = Regex.Match(error ?? "", @"no such table: (?:main\.)?(\S+)");
+            if (!m.Success || !TableExists("SchemaObjectType")) return false;
+            string name = m.Groups[1].Value.Trim('[', ']', '"');
+            if (Convert.ToInt64(Scalar("SELECT COUNT(*) FROM SchemaObjectType WHERE Name = @n", new Dictionary<string, object> { { "@n", name } })) == 0) return false;
+            using (var cmd = Connection.CreateCommand())
+            {
+                cmd.CommandText = "CREATE TABLE [" + name.Replace("]", "]]") + "] (ID UNIQUEIDENTIFIER COLLATE NOCASE PRIMARY KEY)";
+                cmd.Transaction = _transaction;
+                cmd.ExecuteNonQuery();
+            }
+            _version++;
+            return true;
+        }
+
+        /// <summary>Splits a script at the semicolons outside strings, comments and BEGIN..END blocks.</summary>
+        private static IEnumerable<string> SplitStatements(string sql)
+        {
+            var sb = new StringBuilder();
+            int depth = 0;
+            for (int i = 0; i < sql.Length; i++)
+            {
+                char c = sql[i];
+                if (c == '\'' || c == '"' || c == '[')
+                {
+                    char close = c == '[' ? ']' : c;
+                    int j = sql.IndexOf(close, i + 1);
+                    if (j < 0) j = sql.Length - 1;
+                    sb.Append(sql, i, j - i + 1);
+                    i = j;
+                    continue;
+                }
+                if (c == '-' && i + 1 < sql.Length && sql[i + 1] == '-')
+                {
+                    int j = sql.IndexOf('\n', i);
+                    i = j < 0 ? sql.Length : j;
+                    sb.Append('\n');
+                    continue;
+                }
+                if (char.IsLetter(c) && (i == 0 || !char.IsLetterOrDigit(sql[i - 1]) && sql[i - 1] != '_'))
+                {
+                    int j = i;
+                    while (j < sql.Length && (char.IsLetterOrDigit(sql[j]) || sql[j] == '_')) j++;
+                    string word = sql.Substring(i, j - i);
+                    if (word.Equals("BEGIN", StringComparison.OrdinalIgnoreCase) && Regex.IsMatch(sb.ToString(), @"\bTRIGGER\b", RegexOptions.IgnoreCase)) depth++;
+                    else if (word.Equals("END", StringComparison.OrdinalIgnoreCase) && depth > 0) depth--;
+                    sb.Append(word);
+                    i = j - 1;
+                    continue;
+                }
+                if (c == ';' && depth == 0)
+                {
+                    if (sb.ToString().Trim().Length > 0) yield return sb.ToString();
+                    sb.Clear();
+                    continue;
+                }
+                sb.Append(c);
+            }
+            if (sb.ToString().Trim().Length > 0) yield return sb.ToString();
         }
 
         private static void CreateMissingTypeTables()
@@ -140,7 +227,10 @@ namespace Stubs.Data
         public static DataTable Query(string sql, IEnumerable<KeyValuePair<string, object>> parameters)
         {
             DataSet set = QuerySet(sql, parameters);
-            return set.Tables.Count > 0 ? set.Tables[0] : new DataTable("Table");
+            if (set.Tables.Count == 0) return new DataTable("Table");
+            DataTable table = set.Tables[0];
+            set.Tables.Remove(table);
+            return table;
         }
 
         /// <summary>Runs SQL that may hold several SELECTs; one table per result set.</summary>
@@ -164,9 +254,13 @@ namespace Stubs.Data
             }
         }
 
+        private static readonly Regex GuidText = new Regex(@"^[{(]?[0-9A-Fa-f]{8}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{12}[)}]?$");
+        private static readonly Regex DateText = new Regex(@"^\d{4}-\d{2}-\d{2}([ T]\d{2}:\d{2}(:\d{2}(\.\d+)?)?)?$");
+
         /// <summary>
         /// Reads one result set. A column's type is its declared type, else the type of its values;
-        /// integers come back as Int32 (as SQL Server's int) unless declared BIGINT or too large.
+        /// integers come back as Int32 (as SQL Server's int) unless declared BIGINT or too large; text of
+        /// an undeclared (expression) column that is all GUIDs or all ISO dates comes back as Guid / DateTime.
         /// </summary>
         private static DataTable ReadTable(IDataReader reader)
         {
@@ -200,6 +294,18 @@ namespace Stubs.Data
                 string declared = string.Empty;
                 try { declared = reader.GetDataTypeName(i) ?? string.Empty; } catch (Exception) { }
                 if (mixed) type = typeof(object);
+                else if (type == typeof(string) && declared.Length == 0 && rows.Count > 0)
+                {
+                    // an expression over GUID or date columns comes back as text: give it the column's type again
+                    Type parsed = rows.TrueForAll(r => r[i] is DBNull || GuidText.IsMatch((string)r[i])) ? typeof(Guid)
+                        : rows.TrueForAll(r => r[i] is DBNull || DateText.IsMatch((string)r[i])) ? typeof(DateTime) : null;
+                    if (parsed != null)
+                    {
+                        type = parsed;
+                        foreach (var row in rows)
+                            if (!(row[i] is DBNull)) row[i] = parsed == typeof(Guid) ? (object)Guid.Parse((string)row[i]) : DateTime.Parse((string)row[i], System.Globalization.CultureInfo.InvariantCulture);
+                    }
+                }
                 else if (type == typeof(long) && declared.IndexOf("BIGINT", StringComparison.OrdinalIgnoreCase) < 0
                          && rows.TrueForAll(r => r[i] is DBNull || ((long)r[i] >= int.MinValue && (long)r[i] <= int.MaxValue)))
                 {
@@ -350,22 +456,65 @@ namespace Stubs.Data
         /// <summary>
         /// Minimal rewrite of SQL Server forms: dbo./[dbo]. prefixes, WITH (NOLOCK), N'..' literals,
         /// SELECT TOP n (moved to LIMIT n of the same SELECT), DELETE t WHERE / DELETE a FROM t AS a,
-        /// UPDATE a SET .. FROM t a JOIN .. (SQLite's UPDATE t AS a SET .. FROM ..), #date# literals.
+        /// UPDATE a SET .. FROM t a JOIN .. (SQLite's UPDATE t AS a SET .. FROM ..), #date# literals,
+        /// ISNULL( (a keyword in SQLite) to IFNULL(, DATEDIFF(day, ..) to DATEDIFF('day', ..), '+' next to a string literal to '||'.
         /// </summary>
         public static string Rewrite(string sql)
         {
             if (string.IsNullOrEmpty(sql)) return sql;
-            string s = Regex.Replace(sql, @"(\[[^\]]+\]|\w+)\.(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
+            string s = RewriteOutputInto(RewriteIfTableExists(RewriteVariables(sql)));
+            s = Regex.Replace(s, @"(\[[^\]]+\]|\w+)\.(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w\]])(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bsys\.(objects|tables)\b", "sysobjects", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
             s = Regex.Replace(s, @"#(\d{4}-\d{2}-\d{2}[ T\d:.]*)#", "'$1'");
             s = Regex.Replace(s, @"\bDELETE\s+(?!FROM\b)(\[[^\]]+\]|[\w\-]+)\s+(WHERE\b|;|$)", "DELETE FROM $1 $2", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(\[[^\]]+\]|[\w\-]+)\s+(AS\s+)?\1\b", "DELETE FROM $2 AS $1", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bDATEDIFF\s*\(\s*(\w+)\s*,", "DATEDIFF('$1',", RegexOptions.IgnoreCase);
             s = RewriteUpdateFrom(s);
             s = RewriteTop(s);
             s = RewriteConcat(s);
+            return s;
+        }
+
+        /// <summary>
+        /// IF EXISTS (SELECT * FROM information_schema.tables WHERE TABLE_NAME = 'T') a [ELSE b]: SQLite has no IF,
+        /// so the branch is chosen here (a when table T exists, else b or a statement without rows).
+        /// </summary>
+        private static string RewriteIfTableExists(string s)
+        {
+            var m = Regex.Match(s, @"^\s*IF\s+EXISTS\s*\(\s*SELECT\s+\*\s+FROM\s+information_schema\.tables\s+WHERE\s+TABLE_NAME\s*=\s*'([^']+)'\s*\)\s*(.*?)(?:\s+ELSE\s+(.*))?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (!m.Success) return s;
+            return TableExists(m.Groups[1].Value) ? m.Groups[2].Value : m.Groups[3].Success ? m.Groups[3].Value : "SELECT NULL WHERE 0";
+        }
+
+        /// <summary>
+        /// DECLARE @t TABLE (..); INSERT/UPDATE .. OUTPUT Inserted.[C] INTO @t ..; SELECT .. FROM @t: SQLite has no
+        /// table variables, so the statement returns the column itself (.. RETURNING [C]).
+        /// </summary>
+        private static string RewriteOutputInto(string s)
+        {
+            var m = Regex.Match(s, @"^\s*DECLARE\s+(@\w+)\s+TABLE\s*\([^;]*\)\s*;\s*(.*?)\s+OUTPUT\s+Inserted\.(\[?\w+\]?)\s+INTO\s+\1\b(.*?)\s*;\s*SELECT\s+[^;]*?\s+FROM\s+\1\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            return m.Success ? m.Groups[2].Value + m.Groups[4].Value + " RETURNING " + m.Groups[3].Value : s;
+        }
+
+        /// <summary>
+        /// A T-SQL variable set once ("DECLARE @v type; SELECT @v = expr FROM ...;"): the declaration and the
+        /// assignment go, and each later use of @v becomes the sub-select "(SELECT expr FROM ...)".
+        /// </summary>
+        private static string RewriteVariables(string s)
+        {
+            foreach (Match declaration in Regex.Matches(s, @"\bDECLARE\s+(@\w+)\s+\w+(\s*\([^)]*\))?\s*;?", RegexOptions.IgnoreCase).Cast<Match>().Reverse())
+            {
+                string name = declaration.Groups[1].Value;
+                Match set = Regex.Match(s, @"\bSELECT\s+" + name + @"\s*=\s*(.+?)\s+(FROM\b[^;]*);?", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                if (!set.Success || set.Index < declaration.Index) continue;
+                string value = "(SELECT " + set.Groups[1].Value + " " + set.Groups[2].Value.Trim() + ")";
+                s = s.Remove(set.Index, set.Length).Remove(declaration.Index, declaration.Length);
+                s = Regex.Replace(s, Regex.Escape(name) + @"\b", value);
+            }
             return s;
         }
 
@@ -395,37 +544,108 @@ namespace Stubs.Data
             return s.Substring(0, m.Index) + head + after;
         }
 
-        /// <summary>String concatenation with '+' next to a string literal becomes '||'.</summary>
+        private static readonly HashSet<string> StringFunctions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "ISNULL", "IFNULL", "COALESCE", "CONVERT", "CAST", "LTRIM", "RTRIM", "TRIM", "UPPER", "LOWER", "SUBSTRING", "SUBSTR", "REPLACE", "LEFT", "RIGHT",
+        };
+
+        private static readonly HashSet<string> ChainBreaks = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ",", "AND", "OR", "NOT", "WHEN", "THEN", "ELSE", "END", "CASE", "SELECT", "FROM", "WHERE", "AS", "=", "<", ">", "<=", ">=", "<>", "!=", "LIKE", "IN", "IS", "ON", "BY", "SET", ";",
+        };
+
+        /// <summary>
+        /// String concatenation: a '+' whose operand is a string literal, a parenthesised part that
+        /// concatenates strings, or a string function (ISNULL, COALESCE, ...) with a literal inside becomes
+        /// '||', and so does every '+' of the same chain (operands joined by '+' only).
+        /// </summary>
         private static string RewriteConcat(string s)
         {
-            if (s.IndexOf('+') < 0) return s;
-            var sb = new StringBuilder(s.Length);
-            bool inString = false;
-            for (int i = 0; i < s.Length; i++)
+            if (s.IndexOf('+') < 0 || s.IndexOf('\'') < 0) return s;
+            var tokens = new List<string>();
+            for (int i = 0; i < s.Length;)
             {
                 char c = s[i];
-                if (inString)
+                int j = i + 1;
+                if (c == '\'')
                 {
-                    sb.Append(c);
-                    if (c == '\'') { if (i + 1 < s.Length && s[i + 1] == '\'') { sb.Append('\''); i++; } else inString = false; }
-                    continue;
+                    while (j < s.Length) { if (s[j] == '\'') { if (j + 1 < s.Length && s[j + 1] == '\'') j += 2; else { j++; break; } } else j++; }
                 }
-                if (c == '\'') { inString = true; sb.Append(c); continue; }
-                if (c == '+')
+                else if (c == '[') { j = s.IndexOf(']', i); j = j < 0 ? s.Length : j + 1; }
+                else if (char.IsWhiteSpace(c)) { while (j < s.Length && char.IsWhiteSpace(s[j])) j++; }
+                else if (char.IsLetterOrDigit(c) || c == '_' || c == '@') { while (j < s.Length && (char.IsLetterOrDigit(s[j]) || s[j] == '_' || s[j] == '.')) j++; }
+                else if ((c == '<' || c == '>' || c == '!') && j < s.Length && (s[j] == '=' || s[j] == '>')) j++;
+                tokens.Add(s.Substring(i, j - i));
+                i = j;
+            }
+            int n = tokens.Count;
+            var match = new int[n];
+            var stack = new Stack<int>();
+            for (int i = 0; i < n; i++)
+            {
+                match[i] = -1;
+                if (tokens[i] == "(") stack.Push(i);
+                else if (tokens[i] == ")" && stack.Count > 0) { int o = stack.Pop(); match[o] = i; match[i] = o; }
+            }
+            var concat = new bool[n];
+            Func<int, int> prev = k => { k--; while (k >= 0 && tokens[k].Trim().Length == 0) k--; return k; };
+            Func<int, int> next = k => { k++; while (k < n && tokens[k].Trim().Length == 0) k++; return k; };
+            Func<int, int, bool> groupConcat = null;
+            groupConcat = (open, close) =>
+            {
+                for (int k = open + 1; k < close; k++)
+                    if (tokens[k] == "+" && IsStringOperand(tokens, match, prev(k), next(k), groupConcat)) return true;
+                return false;
+            };
+            for (int i = 0; i < n; i++)
+                if (tokens[i] == "+" && IsStringOperand(tokens, match, prev(i), next(i), groupConcat)) concat[i] = true;
+            // the whole chain of a concatenating '+'
+            for (int i = 0; i < n; i++)
+            {
+                if (!concat[i]) continue;
+                for (int dir = -1; dir <= 1; dir += 2)
                 {
-                    int p = sb.Length - 1;
-                    while (p >= 0 && char.IsWhiteSpace(sb[p])) p--;
-                    int n = i + 1;
-                    while (n < s.Length && char.IsWhiteSpace(s[n])) n++;
-                    if (p >= 0 && sb[p] == '\'' || n < s.Length && (s[n] == '\'' || s[n] == 'N' && n + 1 < s.Length && s[n + 1] == '\''))
+                    int k = i + dir;
+                    while (k >= 0 && k < n)
                     {
-                        sb.Append("||");
-                        continue;
+                        string t = tokens[k].Trim();
+                        if (t == ")" && dir < 0 && match[k] >= 0) { k = match[k] - 1; continue; }
+                        if (t == "(" && dir > 0 && match[k] >= 0) { k = match[k] + 1; continue; }
+                        if (t == "(" || t == ")" || ChainBreaks.Contains(t)) break;
+                        if (t == "+") concat[k] = true;
+                        k += dir;
                     }
                 }
-                sb.Append(c);
             }
+            var sb = new StringBuilder(s.Length + 8);
+            for (int i = 0; i < n; i++) sb.Append(concat[i] ? "||" : tokens[i]);
             return sb.ToString();
+        }
+
+        private static bool IsStringOperand(List<string> tokens, int[] match, int left, int right, Func<int, int, bool> groupConcat)
+        {
+            return IsStringSide(tokens, match, left, true, groupConcat) || IsStringSide(tokens, match, right, false, groupConcat);
+        }
+
+        private static bool IsStringSide(List<string> tokens, int[] match, int k, bool left, Func<int, int, bool> groupConcat)
+        {
+            if (k < 0 || k >= tokens.Count) return false;
+            string t = tokens[k];
+            if (t.StartsWith("'")) return true;
+            int open, close;
+            if (left && t == ")" && match[k] >= 0) { open = match[k]; close = k; }
+            else if (!left && t == "(" && match[k] >= 0) { open = k; close = match[k]; }
+            else if (!left && k + 1 < tokens.Count && tokens[k + 1] == "(" && match[k + 1] >= 0) { open = k + 1; close = match[k + 1]; }
+            else return false;
+            int f = open - 1;
+            while (f >= 0 && tokens[f].Trim().Length == 0) f--;
+            bool function = f >= 0 && (char.IsLetter(tokens[f][0]) || tokens[f][0] == '_');
+            if (function && StringFunctions.Contains(tokens[f]))
+            {
+                for (int m = open + 1; m < close; m++) if (tokens[m].StartsWith("'")) return true;
+                return groupConcat(open, close);
+            }
+            return !function && groupConcat(open, close);
         }
 
         private static string RewriteTop(string s)
@@ -435,7 +655,7 @@ namespace Stubs.Data
                 var m = TopRegex.Match(s);
                 if (!m.Success) return s;
                 string count = m.Groups[2].Value;
-                string replaced = "SELECT" + m.Groups[1].Value;
+                string replaced = "SELECT" + m.Groups[1].Value + " ";
                 int start = m.Index + m.Length;
                 // end of this SELECT: the closing parenthesis at depth 0, a ';' or the end
                 int depth = 0, i = start;

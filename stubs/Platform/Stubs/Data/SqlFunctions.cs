@@ -5,7 +5,7 @@ using Mono.Data.Sqlite;
 
 namespace Stubs.Data
 {
-    /// <summary>ISNULL, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF and CURRENTUSERID for SQLite.</summary>
+    /// <summary>OBJECT_ID, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF and CURRENTUSERID for SQLite.</summary>
     public static class SqlFunctions
     {
         private static bool _registered;
@@ -20,10 +20,16 @@ namespace Stubs.Data
 
         internal static string Now(bool utc) => (utc ? DateTime.UtcNow : DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture);
 
-        [SqliteFunction(Name = "ISNULL", Arguments = 2, FuncType = FunctionType.Scalar)]
-        public class IsNull : SqliteFunction
+        /// <summary>OBJECT_ID('[dbo].[Name]'): the name when such a table or view exists (see the sysobjects view), else NULL.</summary>
+        [SqliteFunction(Name = "OBJECT_ID", Arguments = 1, FuncType = FunctionType.Scalar)]
+        public class ObjectId : SqliteFunction
         {
-            public override object Invoke(object[] args) => args[0] == null || args[0] is DBNull ? args[1] : args[0];
+            public override object Invoke(object[] args)
+            {
+                string name = Convert.ToString(args[0], CultureInfo.InvariantCulture) ?? string.Empty;
+                name = name.Substring(name.LastIndexOf('.') + 1).Trim('[', ']');
+                return SqlDb.TableExists(name) ? (object)name : DBNull.Value;
+            }
         }
 
         [SqliteFunction(Name = "GETDATE", Arguments = 0, FuncType = FunctionType.Scalar)]
@@ -50,11 +56,11 @@ namespace Stubs.Data
             public override object Invoke(object[] args) => args[0] == null || args[0] is DBNull ? (object)DBNull.Value : Convert.ToString(args[0], CultureInfo.InvariantCulture).TrimEnd().Length;
         }
 
-        /// <summary>The signed-in user of the stand-in: the CurrentUserId setting (NULL when unset).</summary>
+        /// <summary>The signed-in user's SPSUserClassBase fragment ID: the SpsUserFragmentID setting (NULL when unset).</summary>
         [SqliteFunction(Name = "CURRENTUSERID", Arguments = 0, FuncType = FunctionType.Scalar)]
         public class CurrentUserId : SqliteFunction
         {
-            public override object Invoke(object[] args) => (object)StubSettings.Get("CurrentUserId") ?? DBNull.Value;
+            public override object Invoke(object[] args) => (object)StubSettings.Get("SpsUserFragmentID") ?? DBNull.Value;
         }
 
         /// <summary>DATEDIFF(part, start, end) for year, month, day, hour, minute, second.</summary>

@@ -24,6 +24,8 @@ namespace Valnonex.Common
             return items.Count == 0 ? "1 = 0" : column + " IN (" + string.Join(", ", items.Distinct()) + ")";
         }
 
+        public static string BuildInCondition<T>(string column, IEnumerable<T> values) => BuildInCondition(column, (IEnumerable)values);
+
         /// <summary>Doubles single quotes.</summary>
         public static string PrepareString(string value) => value?.Replace("'", "''");
 

@@ -1,5 +1,6 @@
 // Stand-in for the application platform: value conversions.
 using System;
+using System.Globalization;
 
 namespace Valnonex.Common
 {
@@ -10,6 +11,52 @@ namespace Valnonex.Common
         {
             if (value is Guid guid) return guid;
             return value != null && value != DBNull.Value && Guid.TryParse(value.ToString().Trim(), out Guid parsed) ? parsed : defaultValue;
+        }
+
+        /// <summary>The value as a Guid, else Guid.Empty.</summary>
+        public static Guid ParseGuid(this object value) => ParseGuid(value, Guid.Empty);
+
+        private static bool IsNull(object value) => value == null || value == DBNull.Value;
+
+        /// <summary>The value as text; null for null/DBNull.</summary>
+        public static string ParseString(this object value) => IsNull(value) ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+
+        public static string ParseString(this object value, string defaultValue) => IsNull(value) ? defaultValue : Convert.ToString(value, CultureInfo.InvariantCulture);
+
+        public static int ParseInt(this object value, int defaultValue) => IsNull(value) || (value is string s && !decimal.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out _)) ? defaultValue : ParseInt(value);
+
+        /// <summary>The value as an integer (numbers are truncated, text parsed), else 0.</summary>
+        public static int ParseInt(this object value)
+        {
+            if (IsNull(value)) return 0;
+            if (value is bool b) return b ? 1 : 0;
+            if (value is IConvertible && !(value is string)) return (int)Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+            return decimal.TryParse(value.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out decimal d) ? (int)d : 0;
+        }
+
+        /// <summary>The value as a decimal, else 0.</summary>
+        public static decimal ParseDecimal(this object value)
+        {
+            if (IsNull(value)) return 0m;
+            if (value is IConvertible && !(value is string)) return Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+            return decimal.TryParse(value.ToString(), NumberStyles.Any, CultureInfo.InvariantCulture, out decimal d) ? d : 0m;
+        }
+
+        /// <summary>The value as a bool (bool, non-zero number, "true"/"1"), else false.</summary>
+        public static bool ParseBool(this object value)
+        {
+            if (IsNull(value)) return false;
+            if (value is bool b) return b;
+            if (value is string s) return s.Trim() == "1" || bool.TryParse(s.Trim(), out bool p) && p;
+            return Convert.ToDecimal(value, CultureInfo.InvariantCulture) != 0;
+        }
+
+        /// <summary>The value as a DateTime (a DateTime or its text), else DateTime.MinValue.</summary>
+        public static DateTime ParseDateTime(this object value)
+        {
+            if (IsNull(value)) return DateTime.MinValue;
+            if (value is DateTime dt) return dt;
+            return DateTime.TryParse(value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out DateTime parsed) ? parsed : DateTime.MinValue;
         }
     }
 }

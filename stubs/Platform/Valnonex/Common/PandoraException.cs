@@ -17,11 +17,11 @@ namespace Valnonex.Common
         {
         }
     
-        public PandoraException(bool isUserError, string key, string message, params object[] args)
-            : base(args != null && args.Length > 0 ? string.Format(message, args) : message)
+        public PandoraException(bool isUserFriendlyMessage, string messageId, string mesasageDefaultTemplate, params object[] args)
+            : base(args != null && args.Length > 0 ? string.Format(mesasageDefaultTemplate, args) : mesasageDefaultTemplate)
         {
-            IsUserError = isUserError;
-            Key = key;
+            IsUserError = isUserFriendlyMessage;
+            Key = messageId;
         }
     
         public PandoraException(Exception innerException) : base(innerException?.Message, innerException)

@@ -14,5 +14,8 @@ namespace Valnonex.Resources
 
         /// <summary>The text of <paramref name="key"/> for <see cref="Type"/>, formatted with <paramref name="args"/>; the key itself when no resource holds it.</summary>
         public string GetTypeString(string key, params object[] args) => args == null || args.Length == 0 ? key : string.Format(key, args);
+
+        /// <summary>The text of <paramref name="key"/> among the resources of <see cref="Type"/>'s assembly; the key itself when none holds it.</summary>
+        public string GetAsmString(string key, params object[] args) => GetTypeString(key, args);
     }
 }

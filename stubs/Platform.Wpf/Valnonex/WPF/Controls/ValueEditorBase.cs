@@ -5,5 +5,7 @@ namespace Valnonex.WPF.Controls
     /// <summary>Base of the platform's dialog property value editors.</summary>
     public class ValueEditorBase : DialogPropertyValueEditor
     {
+        /// <summary>Set by the designer host when the workflow is opened read-only.</summary>
+        public bool IsReadOnly { get; set; }
     }
 }

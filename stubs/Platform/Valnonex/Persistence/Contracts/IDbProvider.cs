@@ -14,12 +14,12 @@ namespace Valnonex.Persistence.Contracts
     {
         DataTable GetData(string tableName, string columnList, string whereExpression, params (string Name, object Value)[] parameters);
         DataTable GetData(string tableName, string columnList, QueryOptions options);
-        IEnumerable<T> GetData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory);
-        IEnumerable<T> GetData<T>(string tableName, string columnList, QueryOptions options, Func<DataRow, T> factory);
+        T[] GetData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory);
+        T[] GetData<T>(string tableName, string columnList, QueryOptions options, Func<DataRow, T> factory);
         DataTable GetUnsecureData(string tableName, string columnList, string whereExpression, params (string Name, object Value)[] parameters);
         DataTable GetUnsecureData(string tableName, string columnList, QueryOptions options);
-        IEnumerable<T> GetUnsecureData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory);
-        IEnumerable<T> GetUnsecureData<T>(string tableName, string columnList, QueryOptions options, Func<DataRow, T> factory);
+        T[] GetUnsecureData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory);
+        T[] GetUnsecureData<T>(string tableName, string columnList, QueryOptions options, Func<DataRow, T> factory);
         /// <summary>All columns except the excluded ones.</summary>
         DataTable GetDataColumnExclude(string tableName, IEnumerable<string> excludedColumns, QueryOptions options);
         /// <summary>The class rows (table named after the class) and their localizations (table "Class-CI", rows whose Owner is one of them).</summary>
@@ -43,6 +43,9 @@ namespace Valnonex.Persistence.Contracts
         int GetRecordCount(string tableName, string whereExpression, (string Name, object Value)[] parameters = null, bool unsecure = false);
 
         DataTable ExecuteQuery(string sql, params (string Name, object Value)[] parameters);
+
+        /// <summary>Runs a stored procedure and reads each row; the stand-in database has none, so this throws NotSupportedException.</summary>
+        T[] ExecuteStoredProcedure<T>(string procedureName, Func<IDataRecord, T> read, Action<System.Data.Common.DbCommand> parameters);
 
         /// <summary>Runs the work in one transaction (committed when it returns, rolled back when it throws).</summary>
         void RunInUiTransaction(Action action);

@@ -10,6 +10,8 @@ namespace Valnonex.Persistence.Contracts
         public Guid Id { get; set; }
     
         public string Name { get; set; }
+
+        public string DisplayName { get; set; }
     
         public bool IsSimpleType { get; set; }
     

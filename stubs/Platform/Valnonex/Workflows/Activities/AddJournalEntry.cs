@@ -3,5 +3,8 @@ namespace Valnonex.Workflows.Activities
 {
     public class AddJournalEntry
     {
+        public const string PropertyName_EntryType = "EntryType";
+        public const string PropertyName_Parameters = "Parameters";
+        public const string PropertyName_ParametersState = "ParametersState";
     }
 }

@@ -3,5 +3,6 @@ namespace Valnonex.Workflows.Activities
 {
     public class UpdateFragmentsActivity
     {
+        public const string PropertyName_ConfigureFragments = "ConfigureFragments";
     }
 }

@@ -15,6 +15,7 @@ namespace talnerex.SPS.DataLayer
         PrimaryKey = 1,
         All = 2,
         AllColumns = 2,
+        r_AllColumns = 2,
         AllSpecified = 4,
         Specified = 8,
         Select = 8,

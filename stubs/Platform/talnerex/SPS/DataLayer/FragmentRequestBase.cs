@@ -28,6 +28,16 @@ namespace talnerex.SPS.DataLayer
             AsqlParameters = new AsqlParameterCollection();
         }
 
+        /// <summary>A page of rows (pageSize 0: all) ordered by the (column, direction) pairs given.</summary>
+        public FragmentRequestBase(string className, ColumnSelectOption columnSelectOption, string columns, int pageIndex, int pageSize, string[] orderBy)
+            : this(className, columnSelectOption, columns)
+        {
+            PageIndex = pageIndex;
+            PageSize = pageSize;
+            if (orderBy != null && orderBy.Length > 0)
+                OrderBy = string.Join(", ", Enumerable.Range(0, (orderBy.Length + 1) / 2).Select(i => orderBy[2 * i] + (2 * i + 1 < orderBy.Length ? " " + orderBy[2 * i + 1] : "")));
+        }
+
         public FragmentRequestBase(Guid classId, ColumnSelectOption columnSelectOption)
             : this(classId, columnSelectOption, null)
         {
@@ -52,7 +62,14 @@ namespace talnerex.SPS.DataLayer
         public bool SuppressSecurityColumns { get; set; }
         public bool SuppressTypeIDHelperColumn { get; set; }
         public AsqlParameterCollection AsqlParameters { get; }
+        /// <summary>Row security of the request (the stand-in has no row security, so it changes nothing).</summary>
+        public Security.IsSecured IsSecured { get; set; }
+        /// <summary>Only fragments of objects of these types (null: any type).</summary>
+        public Guid[] RestrictToTypeIds { get; set; }
         public DataSet DataSet { get; private set; }
+
+        /// <summary>Makes the request show the tables of an object it was loaded with (ObjectRequest).</summary>
+        internal void AttachTo(DataSet objectDataSet) => DataSet = objectDataSet;
 
         public FragmentRequestExtension AddExtension(FragmentRequestExtension extension)
         {
@@ -74,7 +91,14 @@ namespace talnerex.SPS.DataLayer
             var window = ordered.FirstOrDefault(o => o.Count > 0);
             if (window != null) { top = top > 0 ? Math.Min(top, window.Count) : window.Count; skip = window.Start; }
             if (PageSize > 0) { top = PageSize; skip = PageSize * Math.Max(0, PageIndex); }
-            return Asql.Select(ClassName, columns, Where, order, top, AllowDistinct, skip);
+            string where = Where;
+            if (RestrictToTypeIds != null)
+            {
+                string types = string.Join(" OR ", RestrictToTypeIds.Select(SPSDataEngineSchemaReader.TypeGetNameFromID).Where(n => n != null).Select(n => "UsedInType" + n + " IS NOT NULL"));
+                types = types.Length == 0 ? "1 = 0" : "(" + types + ")";
+                where = string.IsNullOrWhiteSpace(where) ? types : "(" + where + ") AND " + types;
+            }
+            return Asql.Select(ClassName, columns, where, order, top, AllowDistinct, skip);
         }
 
         /// <summary>Runs the request; the rows are in DataSet.Tables[0].</summary>

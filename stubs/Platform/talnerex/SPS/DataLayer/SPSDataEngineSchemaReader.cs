@@ -41,6 +41,9 @@ namespace talnerex.SPS.DataLayer
 
         public static string TypeGetNameFromID(Guid typeId) => ObjectTypes.TryGetValue(typeId, out ObjectType t) ? t.Name : null;
 
+        /// <summary>The display name of a type in the current culture (the stand-in has one: SchemaObjectType.DisplayName, else the name).</summary>
+        public static string TypeGetCultureInfo(string typeName) => ObjectTypes.TryGetValue(typeName, out ObjectType t) ? t.DisplayName ?? t.Name : null;
+
         /// <summary>The ID of the main class of a type.</summary>
         public static Guid TypeGetClassIDFromID(Guid typeId) => ObjectTypes.TryGetValue(typeId, out ObjectType t) && t.BaseDataDefinition != null ? t.BaseDataDefinition.ID : Guid.Empty;
 
@@ -72,6 +75,20 @@ namespace talnerex.SPS.DataLayer
         {
             using (var md5 = MD5.Create())
                 return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(name.ToUpperInvariant())));
+        }
+
+        /// <summary>The relations of the schema: one per relation attribute (SchemaObjectAttribute rows with a target class).</summary>
+        public static List<ObjectRelation> ObjectRelations
+            => ObjectClasses.SelectMany(c => c.AttributeTable).Where(a => a.IsRelation).Select(a => new ObjectRelation(a)).ToList();
+
+        /// <summary>The attribute with this ID (SchemaObjectAttribute.ID) and its class, or null.</summary>
+        public static SPSReaderAttribute GetReaderAttribute(Guid attributeId)
+        {
+            foreach (ObjectClass c in ObjectClasses)
+                foreach (ObjectAttribute a in c.AttributeTable)
+                    if (a.ID == attributeId && attributeId != Guid.Empty)
+                        return new SPSReaderAttribute { ID = a.ID, Name = a.Name, BelongsToClass = c.Name, BelongsToClassID = c.ID };
+            return null;
         }
 
         /// <summary>Forgets the loaded schema (read again on next use).</summary>
@@ -130,7 +147,7 @@ namespace talnerex.SPS.DataLayer
                     foreach (DataRow row in SqlDb.Query("SELECT name FROM sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%'", null).Rows)
                     {
                         string name = (string)row[0];
-                        if (classes.Contains(name) || typeTables.Contains(name) || name.StartsWith("Schema", StringComparison.OrdinalIgnoreCase)) continue;
+                        if (classes.Contains(name) || typeTables.Contains(name) || name.StartsWith("Schema", StringComparison.OrdinalIgnoreCase) || name.Equals("sysobjects", StringComparison.OrdinalIgnoreCase)) continue;
                         var c = new ObjectClass { ID = NameToId(name), Name = name, DisplayName = name, ClassType = ObjectClassType.Class };
                         classes.Add(c.ID, c.Name, c);
                         byId[c.ID] = c;

@@ -10,5 +10,8 @@ namespace talnerex.SPS.Instrumentation
         void Warning(string message);
         void Error(string message);
         void Error(string message, Exception exception);
+        void Debug(string format, params object[] args);
+        void Info(string format, params object[] args);
+        void Warning(string format, params object[] args);
     }
 }

@@ -18,6 +18,10 @@ namespace talnerex.SPS.Instrumentation
         public void Error(string message) => Write("ERROR", message);
         public void Error(string message, System.Exception exception) => Write("ERROR", message + " " + exception);
 
+        public void Debug(string format, params object[] args) => Write("DEBUG", string.Format(format, args));
+        public void Info(string format, params object[] args) => Write("INFO", string.Format(format, args));
+        public void Warning(string format, params object[] args) => Write("WARN", string.Format(format, args));
+
         private void Write(string level, string message) => Trace.WriteLine(level + " " + Name + ": " + message);
     }
 }

@@ -5,5 +5,7 @@ namespace Telerik.Windows.Controls.GridView
     public class GridViewRowItem : Control
     {
         public bool IsSelected { get; set; }
+
+        public bool IsCurrent { get; set; }
     }
 }

@@ -11,6 +11,7 @@ namespace Valnonex.Contracts.Platform.Globalization
         public string Title { get; set; }
         public string Name { get; set; }
         public string FlagImagePath { get; set; }
+        public string LanguageFlagImagePath => FlagImagePath;
         /// <summary>The language (its LCID is <see cref="LCID"/>).</summary>
         public System.Globalization.CultureInfo Language => System.Globalization.CultureInfo.GetCultureInfo(LCID);
         public System.Globalization.CultureInfo Culture => Language;

@@ -8,7 +8,7 @@ namespace Valnonex.Services.Description.Contracts
     /// <summary>Describes a request or response contract: its root descriptor and the types it uses.</summary>
     public class ContractInfo
     {
-        public JObject ContractDescriptor { get; set; }
+        public JToken ContractDescriptor { get; set; }
     
         public Dictionary<string, JToken> UsedTypes { get; set; } = new Dictionary<string, JToken>();
     }

@@ -34,5 +34,10 @@ namespace talnerex.SPS.DataLayer.Schema
         BigVarChar = 28,
         VirtualAttribute = 29,
         VarBinary = 30,
+        InvalidType = 31,
+        StringType = 32,
+        ChoiceType = 33,
+        DecimalType = 34,
+        SystemAttributeObjectId = 35,
     }
 }

@@ -15,6 +15,14 @@ namespace talnerex.SPS.DataLayer.Transaction
             SqlDb.BeginTransaction();
         }
 
+        private SPSTransaction(bool ambient)
+        {
+            _ended = true;
+        }
+
+        /// <summary>The running transaction (a handle that neither commits nor ends it), or null outside one.</summary>
+        public static SPSTransaction Current => SqlDb.InTransaction ? new SPSTransaction(true) : null;
+
         public void Commit()
         {
             _committed = true;

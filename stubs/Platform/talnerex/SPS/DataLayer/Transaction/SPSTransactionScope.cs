@@ -31,7 +31,7 @@ namespace talnerex.SPS.DataLayer.Transaction
         }
 
         /// <summary>A scope with history context (who/what changed): recorded nowhere by the stand-in.</summary>
-        public SPSTransactionScope(object historyContext) : this(SPSTransactionScopeOption.Required)
+        public SPSTransactionScope(History.HistoryContext historyContext) : this(SPSTransactionScopeOption.Required)
         {
         }
 

@@ -20,6 +20,18 @@ namespace Valnonex.Contracts.Platform.Schema.DataContracts
         ID,
         Binary,
         Image,
-        Enum
+        Enum,
+        VarChar,
+        BigVarChar,
+        Memo,
+        Int,
+        Long,
+        Float,
+        Bool,
+        Guid,
+        Id,
+        Amount,
+        Currency,
+        Choice
     }
 }

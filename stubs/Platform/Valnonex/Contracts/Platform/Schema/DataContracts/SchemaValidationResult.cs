@@ -1,7 +1,18 @@
 // Stand-in for the application platform.
 namespace Valnonex.Contracts.Platform.Schema.DataContracts
 {
+    /// <summary>Outcome of checking an ASQL column list or condition against the schema.</summary>
     public class SchemaValidationResult
     {
+        public bool IsValid { get; set; }
+        public string ErrorMessage { get; set; }
+        public SchemaValidationResultColumn[] Columns { get; set; } = new SchemaValidationResultColumn[0];
+    }
+
+    public class SchemaValidationResultColumn
+    {
+        public string Name { get; set; }
+        public string AttributeName { get; set; }
+        public QueryAttributeType DataType { get; set; }
     }
 }

@@ -22,6 +22,35 @@ namespace talnerex.SPS.DataLayer.Schema.Internal
 
         public bool IsRelation => TargetClassName != null;
 
+        /// <summary>The same as <see cref="Type"/>.</summary>
+        public AttributeType AttributeValueType { get => Type; set => Type = value; }
+        public ObjectClass BelongsToSchemaObjectClass => Class;
+        private string _displayName;
+        /// <summary>The display name; the name when none is set.</summary>
+        public string DisplayName { get => _displayName ?? Name; set => _displayName = value; }
+        public string CustomDisplayName { get; set; }
+        public string DbColumnName => Name;
+        public AttributeAllowNull AllowNull { get; set; } = AttributeAllowNull.Yes;
+        public int AttributeLength { get; set; }
+        public int Precision { get; set; }
+        public int Scale { get; set; }
+        public bool AutoNumbering { get; set; }
+        public bool IsInternalSchema { get; set; }
+        public bool IsVirtual { get; set; }
+        public bool IsUsedInTypeAttribute { get; set; }
+        public AttributeTimeStamp IsTimeStamp { get; set; }
+        public AttributeRelationRole RoleInRelation { get; set; }
+        /// <summary>Meta information (SchemaMetaInfo rows with Target 'Attribute', Name 'Class.Attribute').</summary>
+        public SchemaMetaInfoCollection MetaInfo { get; } = new SchemaMetaInfoCollection();
+        /// <summary>The target class of a relation attribute (null for plain columns).</summary>
+        public ObjectClass RelationOtherSide => TargetClassName != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(TargetClassName, out ObjectClass c) ? c : null;
+        /// <summary>The column of the target class the relation points at.</summary>
+        public ObjectAttribute RelationAttributeOtherSide => RelationOtherSide != null && RelationOtherSide.AttributeTable.TryGetValue(TargetColumn ?? "ID", out ObjectAttribute a) ? a : null;
+        /// <summary>The attribute holding the ID of a virtual relation (none in the stand-in).</summary>
+        public ObjectAttribute IDForVirtualRelation => null;
+        /// <summary>The relation this attribute is one end of.</summary>
+        public ObjectRelation ImplementedRelation => IsRelation ? new ObjectRelation(this) : null;
+
         public override string ToString() => Name;
     }
 }

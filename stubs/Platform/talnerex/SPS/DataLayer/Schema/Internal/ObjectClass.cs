@@ -6,7 +6,7 @@ using talnerex.SPS.DataLayer.Schema;
 namespace talnerex.SPS.DataLayer.Schema.Internal
 {
     /// <summary>A class of the schema (row of SchemaObjectClass; its data in the table of the same name).</summary>
-    public class ObjectClass
+    public class ObjectClass : BasicSchemaPublicClass, IDataDefinition
     {
         public Guid ID { get; set; }
         public string Name { get; set; }
@@ -16,9 +16,15 @@ namespace talnerex.SPS.DataLayer.Schema.Internal
         /// <summary>The attributes: the columns of the class table.</summary>
         public SchemaItemCollection<ObjectAttribute> AttributeTable { get; } = new SchemaItemCollection<ObjectAttribute>();
         /// <summary>Meta information (SchemaMetaInfo rows with Target 'Class').</summary>
-        public Dictionary<string, string> MetaInfo { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public SchemaMetaInfoCollection MetaInfo { get; } = new SchemaMetaInfoCollection();
         /// <summary>The object types this class is part of.</summary>
         public List<ObjectType> UsedInTypes { get; } = new List<ObjectType>();
+
+        public string CustomDisplayName { get; set; }
+        /// <summary>The types the class is part of (the same as <see cref="UsedInTypes"/>).</summary>
+        public List<ObjectType> UsedInTypeTable => UsedInTypes;
+        /// <summary>True when the class holds several fragments per object (meta information Multiple = True).</summary>
+        public bool IsUsedMultipleInAnyType => MetaInfo.TryGetValue("Multiple", out string multiple) && string.Equals(multiple, "True", StringComparison.OrdinalIgnoreCase);
 
         public override string ToString() => Name;
     }

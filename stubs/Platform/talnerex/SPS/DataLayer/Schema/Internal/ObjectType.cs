@@ -1,11 +1,12 @@
 // Stand-in for the application platform: a schema object type (a set of classes).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace talnerex.SPS.DataLayer.Schema.Internal
 {
     /// <summary>An object type of the schema (row of SchemaObjectType; its objects in the table of the same name).</summary>
-    public class ObjectType
+    public class ObjectType : BasicSchemaPublicClass, IConfigurationItem
     {
         public Guid ID { get; set; }
         public string Name { get; set; }
@@ -15,7 +16,22 @@ namespace talnerex.SPS.DataLayer.Schema.Internal
         /// <summary>The classes the type is made of (SchemaObjectTypeClass).</summary>
         public List<ObjectClass> RelatedClasses { get; } = new List<ObjectClass>();
         /// <summary>Meta information (SchemaMetaInfo rows with Target 'Type').</summary>
-        public Dictionary<string, string> MetaInfo { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public SchemaMetaInfoCollection MetaInfo { get; } = new SchemaMetaInfoCollection();
+
+        public string CustomDisplayName { get; set; }
+
+        /// <summary>The display name in the current culture (the stand-in keeps one display name).</summary>
+        public string CurrentCultureDisplayName => DisplayName ?? Name;
+        /// <summary>The same as <see cref="BaseDataDefinition"/>.</summary>
+        public ObjectClass SchemaObjectClass => BaseDataDefinition;
+        /// <summary>The attribute holding the type's running number (meta information AutoNumberAttribute of the main class), or null.</summary>
+        public ObjectAttribute AutoNumberAttribute
+            => BaseDataDefinition != null && MetaInfo.TryGetValue("AutoNumberAttribute", out string name) && name != null && BaseDataDefinition.AttributeTable.TryGetValue(name, out ObjectAttribute a) ? a : null;
+        /// <summary>Classes the type has exactly once (the main class and the other single classes).</summary>
+        public List<ObjectClass> RelatedClassesSingleMandatory => RelatedClasses.Where(c => c == BaseDataDefinition).ToList();
+        public List<ObjectClass> RelatedClassesSingleOptional => RelatedClasses.Where(c => c != BaseDataDefinition && !c.IsUsedMultipleInAnyType).ToList();
+        public List<ObjectClass> RelatedClassesMultiMandatory => new List<ObjectClass>();
+        public List<ObjectClass> RelatedClassesMultiOptional => RelatedClasses.Where(c => c != BaseDataDefinition && c.IsUsedMultipleInAnyType).ToList();
 
         public override string ToString() => Name;
     }

@@ -1,0 +1,87 @@
+// Stand-in for the mobile device management server's tag API (GET .../tags with a bearer token) on 127.0.0.1, tags kept in memory.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+
+namespace Stubs.Servers
+{
+    /// <summary>
+    /// Answers GET on the tags address with {"TagDefinitions":[...]} of the tags it holds; a request
+    /// without a bearer token gets 401, any other path 404.
+    /// </summary>
+    public sealed class SilverbackServer
+    {
+        private static readonly object StartLock = new object();
+        private static SilverbackServer _current;
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly string _path;
+
+        private SilverbackServer(string tagsUrl)
+        {
+            Url = tagsUrl;
+            var uri = new Uri(tagsUrl);
+            _path = uri.AbsolutePath.TrimEnd('/');
+            _listener.Prefixes.Add(uri.Scheme + "://" + uri.Host + ":" + uri.Port + "/");
+            _listener.Start();
+            new Thread(Loop) { IsBackground = true, Name = "SilverbackServer" }.Start();
+        }
+
+        public static SilverbackServer Current => _current;
+
+        public string Url { get; }
+
+        /// <summary>The tags the server holds (Id, Name, Description).</summary>
+        public List<Dictionary<string, string>> Tags { get; } = new List<Dictionary<string, string>>();
+
+        public static SilverbackServer Start(string tagsUrl)
+        {
+            lock (StartLock)
+            {
+                if (_current != null && _current.Url == tagsUrl) return _current;
+                _current?._listener.Close();
+                return _current = new SilverbackServer(tagsUrl);
+            }
+        }
+
+        private void Loop()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = _listener.GetContext(); }
+                catch (Exception) { return; }
+                try { Handle(context); }
+                catch (Exception) { try { context.Response.Abort(); } catch (Exception) { } }
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            string auth = context.Request.Headers["Authorization"];
+            string body;
+            if (context.Request.HttpMethod != "GET" || context.Request.Url.AbsolutePath.TrimEnd('/') != _path)
+            {
+                context.Response.StatusCode = 404;
+                body = "{}";
+            }
+            else if (auth == null || !auth.StartsWith("Bearer ", StringComparison.Ordinal) || auth.Length <= 7)
+            {
+                context.Response.StatusCode = 401;
+                body = "{}";
+            }
+            else
+            {
+                lock (Tags) body = JsonConvert.SerializeObject(new { TagDefinitions = Tags.ToList() });
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            context.Response.ContentType = "application/json";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.OutputStream.Close();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the application platform: a named in-process cache of one key/value kind.
+using System;
+using System.Collections.Generic;
+
+namespace Valnonex.Common.Collections
+{
+    public interface ICollectionCache<TKey, TValue>
+    {
+        TValue AddOrGetExisting(TKey key, Func<TValue> factory);
+        void AddEntry(TKey key, TValue value);
+        bool TryGetEntry(TKey key, out TValue value);
+        bool TryGetCacheItem(TKey key, out TValue value);
+        void RemoveEntry(TKey key);
+        void Clear();
+        IEnumerable<TValue> Values { get; }
+        int Count { get; }
+        /// <summary>Called with the key and value of each entry removed (explicitly or on expiry).</summary>
+        Action<TKey, TValue> RemovedCallback { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the application platform: sequence helpers.
+using System;
+using System.Collections.Generic;
+
+namespace Valnonex.Common.Extensions
+{
+    public static class EnumerableExtensions
+    {
+        /// <summary>The first element of each key, in order.</summary>
+        public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
+        {
+            var seen = new HashSet<TKey>();
+            foreach (T item in source)
+                if (seen.Add(keySelector(item)))
+                    yield return item;
+        }
+    }
+}

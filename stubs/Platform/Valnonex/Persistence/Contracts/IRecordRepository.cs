@@ -1,0 +1,25 @@
+// Stand-in for the application platform: reads and writes the records of one type.
+using System;
+
+namespace Valnonex.Persistence.Contracts
+{
+    public interface IRecordRepository<T> where T : DbRecord
+    {
+        string TypeName { get; }
+        /// <summary>The stored record, or null when there is none.</summary>
+        T Get(Guid id);
+        /// <summary>A new, not yet stored record (OnCreating runs).</summary>
+        T GetNewRecord();
+        T GetNewRecord(Guid id);
+        bool DataExists(Guid id);
+        /// <summary>Stores a new record, running the behaviours; fails when a behaviour set ValidationError.</summary>
+        void Add(T record);
+        /// <summary>Stores a changed record, running the behaviours (context.OldValue: the stored state).</summary>
+        void Modify(T record);
+        void Add(T record, BehaviorActionContext context);
+        void Modify(ref T record, BehaviorActionContext context);
+        void Remove(T record, BehaviorActionContext context);
+        void Remove(Guid id);
+        void Remove(T record);
+    }
+}

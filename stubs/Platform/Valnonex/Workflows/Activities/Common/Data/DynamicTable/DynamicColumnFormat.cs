@@ -1,7 +1,0 @@
-// Stand-in for the application platform.
-namespace Valnonex.Workflows.Activities.Common.Data.DynamicTable
-{
-    public class DynamicColumnFormat
-    {
-    }
-}

@@ -1,0 +1,7 @@
+// Stand-in for the application platform (workflow activity runtime): a designer-side type only, so the stub assembly loads without WF4.
+namespace Valnonex.Workflows.Activities
+{
+    public class CreateCollection<T>
+    {
+    }
+}

@@ -1,0 +1,53 @@
+// Stand-in for the application platform: one fragment (row) of a class.
+using System;
+using System.Data;
+
+namespace talnerex.SPS.DataLayer
+{
+    public class SPSFragment
+    {
+        public SPSFragment(Guid classId, DataRow row)
+        {
+            ClassID = classId;
+            Row = row;
+        }
+
+        public Guid ClassID { get; }
+        public string ClassName => SPSDataEngineSchemaReader.ClassGetNameFromID(ClassID);
+        public DataRow Row { get; }
+        public Guid FragmentID => Row.Table.Columns.Contains("ID") && Row["ID"] is Guid id ? id : Guid.Empty;
+
+        public object this[string column]
+        {
+            get => Row[column];
+            set => Row[column] = value;
+        }
+
+        /// <summary>The data set the fragment's row (and any localization rows) belong to.</summary>
+        public DataSet FragmentDataSet => Row?.Table.DataSet;
+
+        /// <summary>The table of the fragment's class.</summary>
+        public DataTable FragmentTable => Row?.Table;
+
+        /// <summary>True when no fragment was found.</summary>
+        public bool IsEmpty => Row == null || Row.RowState == DataRowState.Deleted || Row.RowState == DataRowState.Detached;
+
+        /// <summary>Writes the fragment's row (insert or update).</summary>
+        public void Update()
+        {
+            if (Row == null) throw new InvalidOperationException("The fragment does not exist.");
+            SPSObject.SaveRows(Row.Table);
+            Row.Table.AcceptChanges();
+        }
+
+        /// <summary>Deletes the fragment's row.</summary>
+        public void Delete()
+        {
+            if (IsEmpty) return;
+            DataTable table = Row.Table;
+            Row.Delete();
+            SPSObject.SaveRows(table);
+            table.AcceptChanges();
+        }
+    }
+}

@@ -1,0 +1,47 @@
+// Stand-in for the application platform: the general section of the global configuration.
+using System;
+
+namespace talnerex.SPS.Utility.GlobalConfiguration
+{
+    public class GlobalConfigurationInfo : ConfigurationSection
+    {
+        public CultureConfigInfo CultureConfiguration { get; private set; }
+        public bool IsDeveloperMode { get; private set; }
+        public string LicensedFor { get; private set; }
+        public string DefaultWindowTitle { get; private set; }
+        public bool ForceNewLookForEveryone { get; private set; }
+        public bool DisableHamletSearch { get; private set; }
+        public bool HideTicketCreationFromGlobalSearch { get; private set; }
+        public bool HideOptionAllFromGlobalSearch { get; private set; }
+        public CurrencyInfo DefaultCurrency { get; private set; }
+        public string ExtraOrigins { get; private set; }
+        public bool GlobalSearchOnlyByDisplayString { get; private set; }
+        public string AlternativeBrowserPath { get; private set; }
+        public Guid DefaultReportSubscriptionEmailDescriptor { get; private set; }
+        public int SubscriptionsPerDayLimit { get; private set; }
+        public Guid PortalApplication { get; private set; }
+        public bool EnableProductTours { get; private set; }
+        public bool UserDataAllowedInProductTours { get; private set; }
+
+        public override void Reload()
+        {
+            CultureConfiguration = new CultureConfigInfo();
+            IsDeveloperMode = Flag("DeveloperMode");
+            LicensedFor = Text("LicensedFor", string.Empty);
+            DefaultWindowTitle = Text("DefaultWindowTitle", string.Empty);
+            ForceNewLookForEveryone = Flag("ForceNewLookForEveryone");
+            DisableHamletSearch = Flag("DisableHamletSearch");
+            HideTicketCreationFromGlobalSearch = Flag("HideTicketCreationFromGlobalSearch");
+            HideOptionAllFromGlobalSearch = Flag("HideOptionAllFromGlobalSearch");
+            DefaultCurrency = new CurrencyInfo { CurrencyCode = Text("DefaultCurrencyCode", "EUR") };
+            ExtraOrigins = Text("ExtraOrigins", string.Empty);
+            GlobalSearchOnlyByDisplayString = Flag("GlobalSearchOnlyByDisplayString");
+            AlternativeBrowserPath = Text("AlternativeBrowserPath", string.Empty);
+            DefaultReportSubscriptionEmailDescriptor = Id("DefaultReportSubscriptionEmailDescriptor");
+            SubscriptionsPerDayLimit = Number("SubscriptionsPerDayLimit", 10);
+            PortalApplication = Id("PortalApplication");
+            EnableProductTours = Flag("EnableProductTours");
+            UserDataAllowedInProductTours = Flag("UserDataAllowedInProductTours");
+        }
+    }
+}
