@@ -23,7 +23,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Json;
 using Valnonex.CUSTUtility.Core;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valnonex.CUSTUtility.Extensions;
 using Microsoft.CSharp.RuntimeBinder;
 using Binder = Microsoft.CSharp.RuntimeBinder.Binder;

@@ -8,5 +8,8 @@ namespace Valnonex.Pandora.Contracts
         All = 0,
         Specified = 1,
         ExceptSpecified = 2,
+        // Members the business logic (part 007) uses.
+        Allow = 1000,
+        Deny = 1001,
     }
 }

@@ -9,5 +9,8 @@ namespace Valnonex.Pandora.Contracts
         Create = 1,
         Edit = 2,
         None = 3,
+        // Members the business logic (part 007) uses.
+        Wizard = 1000,
+        WizardCreate = 1001,
     }
 }

@@ -15,5 +15,10 @@ namespace Valnonex.Pandora.Contracts
         Currency = 12,
         ConfigurationItem = 22,
         DataDefinition = 23,
+        // Members the business logic (part 007) uses.
+        DateTime = 1000,
+        ExtendedDecimal = 1001,
+        Resource = 1002,
+        ScriptItem = 1003,
     }
 }

@@ -9,5 +9,8 @@ namespace Valnonex.Pandora.Contracts
         Ad = 2,
         Internal = 3,
         Mws = 4,
+        // Members the business logic (part 007) uses.
+        AzureActiveDirectory = 1000,
+        Ldap = 1001,
     }
 }

@@ -8,5 +8,9 @@ namespace Valnonex.Pandora.Contracts
         None = 0,
         Hidden = 1,
         Visible = 2,
+        // Members the business logic (part 007) uses.
+        Default = 1000,
+        Independent = 1001,
+        Normal = 1002,
     }
 }

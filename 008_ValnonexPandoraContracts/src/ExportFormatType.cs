@@ -8,5 +8,9 @@ namespace Valnonex.Pandora.Contracts
         Xml = 1,
         Csv = 2,
         Excel = 3,
+        // Members the business logic (part 007) uses.
+        CSV = 1000,
+        SPS = 1001,
+        XLS = 1002,
     }
 }

@@ -1,3 +1,4 @@
+using Valnonex.Pandora.Contracts.Entity;
 using Valnonex.Pandora.Contracts.ConfigurationProject;
 using Valnonex.Pandora.Contracts.DataQuery;
 using Valnonex.Pandora.Contracts.DataQuery.Filter;

@@ -1,3 +1,4 @@
+using Valnonex.Pandora.Contracts.Entity;
 using Valnonex.Pandora.Contracts.Export;
 using Valnonex.Pandora.Contracts.Internationalization;
 

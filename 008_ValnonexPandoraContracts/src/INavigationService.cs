@@ -36,6 +36,6 @@ namespace Valnonex.Pandora.Contracts
         /// <summary>
         /// Only the columns in allowedColumns are updated.
         /// </summary>
-        void UpdateNavigationItem(Persistence.Contracts.JsonDataRow itemData, string[] allowedColumns);
+        void UpdateNavigationItem(Generic.JsonDataRow itemData, string[] allowedColumns);
     }
 }

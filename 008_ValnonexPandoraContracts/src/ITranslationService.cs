@@ -1,4 +1,3 @@
-using Valnonex.Persistence.Contracts.SchemaObjects;
 using Valnonex.Pandora.Contracts.Internationalization;
 using System;
 using System.Collections.Generic;

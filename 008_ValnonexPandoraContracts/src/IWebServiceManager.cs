@@ -1,3 +1,4 @@
+using Valnonex.Pandora.Contracts.EntityService;
 using Valnonex.Pandora.Contracts.Help;
 using Valnonex.Services.Description.Contracts;
 using System;

@@ -1,6 +1,4 @@
 using Valnonex.Persistence.Contracts;
-using Valnonex.Pandora.Contracts.Wizards.Objects;
-using Valnonex.Pandora.Contracts.Wizards.Projects;
 
 namespace Valnonex.Pandora.Contracts
 {

@@ -88,9 +88,9 @@ namespace Valnonex.Pandora.Contracts
         public override int GetHashCode()
         {
             int hashCode = this.ImplementationType?.GetHashCode() ?? 0;
-            hashCode = hashCode * 397 ^ this.ActionName?.GetHashCode() ?? 0;
-            hashCode = hashCode * 397 ^ this.HttpMethod?.GetHashCode() ?? 0;
-            hashCode = hashCode * 397 ^ this.RouteTemplate?.GetHashCode() ?? 0;
+            hashCode = hashCode * 397 ^ (this.ActionName?.GetHashCode() ?? 0);
+            hashCode = hashCode * 397 ^ (this.HttpMethod?.GetHashCode() ?? 0);
+            hashCode = hashCode * 397 ^ (this.RouteTemplate?.GetHashCode() ?? 0);
             return hashCode;
         }
     }

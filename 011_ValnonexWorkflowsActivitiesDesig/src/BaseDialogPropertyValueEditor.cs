@@ -15,7 +15,7 @@ using Valnonex.Workflows.Activities.Design.ArgumentEditor;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments;
 using Valnonex.Workflows.Activities.Design.Converters;
 using Valnonex.Workflows.Activities.Design.Properties;
-using WorkflowModelManager = Valnonex.Workflows.Activities.Design.Model.WorkflowModelManager;
+using WorkflowModelManager = Valnonex.Workflows.Activities.Design.WorkflowModelManager;
 
 namespace Valnonex.Workflows.Activities.Design
 {

@@ -7,7 +7,7 @@ using System.Activities.Presentation.PropertyEditing;
 using System.Windows;
 using System.Windows.Data;
 using Valnonex.Workflows.Activities.Design.Converters;
-using WorkflowModelManager = Valnonex.Workflows.Activities.Design.Model.WorkflowModelManager;
+using WorkflowModelManager = Valnonex.Workflows.Activities.Design.WorkflowModelManager;
 
 namespace Valnonex.Workflows.Activities.Design
 {

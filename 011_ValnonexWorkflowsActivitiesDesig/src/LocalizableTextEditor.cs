@@ -54,7 +54,7 @@ namespace Valnonex.Workflows.Activities.Design
             // dialog; any other parameter opens the variable/expression browser.
             var commandParameter = CustomEditModeSwitchButton.LastCommandParameter;
 
-            EditorArguments.LocalizationTextEditorArgumentsAttribute editorAttribute;
+            ArgumentEditor.EditorArguments.LocalizationTextEditorArgumentsAttribute editorAttribute;
             ModelItem activityModelItem;
 
             PrepareIncomingData(propertyValue, out editorAttribute, out activityModelItem);

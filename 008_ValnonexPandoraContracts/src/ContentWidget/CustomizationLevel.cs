@@ -8,6 +8,12 @@ namespace Valnonex.Pandora.Contracts.ContentWidget
         Original,
         Customized,
         Personalized,
-        Partnered
+        Partnered,
+        // Members the business logic (part 007) uses.
+        Default = 1000,
+        None = 1001,
+        Overlayway = 1002,
+        Partner = 1003,
+        TemplateOnly = 1004,
     }
 }

@@ -1,6 +1,8 @@
+using Valnonex.Pandora.Contracts.Entity;
 using System;
 using System.Collections.Generic;
 using Valnonex.Persistence.Contracts;
+using Valnonex.Pandora.Contracts.Generic;
 using Valnonex.Pandora.Contracts.DataQuery;
 
 namespace Valnonex.Pandora.Contracts.ContentWidget

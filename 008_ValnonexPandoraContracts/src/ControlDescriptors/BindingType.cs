@@ -6,6 +6,9 @@ namespace Valnonex.Pandora.Contracts.ControlDescriptors
     public enum BindingType
     {
         OneWay,
-        TwoWay
+        TwoWay,
+        // Members the business logic (part 007) uses.
+        Default = 1000,
+        ValueAttribute = 1001,
     }
 }

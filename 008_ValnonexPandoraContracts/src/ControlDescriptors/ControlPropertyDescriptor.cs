@@ -1,5 +1,4 @@
 using System;
-using Valnonex.Pandora.Contracts.ControlDescriptors.Mapping;
 
 namespace Valnonex.Pandora.Contracts.ControlDescriptors
 {

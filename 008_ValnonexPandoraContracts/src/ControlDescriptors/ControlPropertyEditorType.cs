@@ -6,6 +6,7 @@ namespace Valnonex.Pandora.Contracts.ControlDescriptors
     /// </summary>
     public enum ControlPropertyEditorType
     {
+        NA = -1,
         String = 0,
         Boolean,
         Integer,

@@ -19,7 +19,7 @@ namespace Valnonex.Pandora.Contracts.ControlDescriptors {
         }
 
         public override bool CanConvert(Type objectType) {
-            return objectType.IsSubclassOf(typeof(SupportedWidgetTypeConverter));
+            return (Nullable.GetUnderlyingType(objectType) ?? objectType) == typeof(SupportedWidgetType);
         }
     }
 }

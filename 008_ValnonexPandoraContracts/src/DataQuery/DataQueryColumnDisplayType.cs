@@ -8,6 +8,11 @@ namespace Valnonex.Pandora.Contracts.DataQuery
         Visible = 0,
         InvisibleByDefault = 1,
         None = 2,
-        Hidden = 3
+        Hidden = 3,
+        // Members the business logic (part 007) uses.
+        Default = 1000,
+        Edit = 1001,
+        Invisible = 1002,
+        Regular = 1003,
     }
 }

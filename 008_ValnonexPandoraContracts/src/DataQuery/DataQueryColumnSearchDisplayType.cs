@@ -7,6 +7,8 @@ namespace Valnonex.Pandora.Contracts.DataQuery
     {
         Visible = 0,
         Hidden = 1,
-        Automatic = 2
+        Automatic = 2,
+        // Members the business logic (part 007) uses.
+        Default = 1000,
     }
 }

@@ -7,6 +7,9 @@ namespace Valnonex.Pandora.Contracts.DataQuery
     {
         Desktop,
         Tablet,
-        Mobile
+        Mobile,
+        // Members the business logic (part 007) uses.
+        Console = 1000,
+        MobileOrOther = 1001,
     }
 }

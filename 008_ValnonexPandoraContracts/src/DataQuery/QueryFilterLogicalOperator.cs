@@ -6,6 +6,8 @@ namespace Valnonex.Pandora.Contracts.DataQuery
     public enum QueryFilterLogicalOperator
     {
         And = 1,
-        Or = 2
+        Or = 2,
+        // Members the business logic (part 007) uses.
+        and = 1000,
     }
 }

@@ -39,5 +39,13 @@ namespace Valnonex.Pandora.Contracts.DataQuery
         ContainsAllWords = 22,
         DoesNotContainAnyWord = 23,
         DoesNotContainAllWords = 24,
+        // Members the business logic (part 007) uses.
+        CONTAINS = 1000,
+        ENDS_WITH = 1001,
+        IsNotNull = 1002,
+        IsNull = 1003,
+        LIKE = 1004,
+        NotBetween = 1005,
+        STARTS_WITH = 1006,
     }
 }

@@ -40,12 +40,12 @@ namespace Valnonex.Pandora.Contracts.DataQuery
             public override bool CanWrite => true;
 
             /// <summary>
-            /// Serializing the same type from inside its own converter; writing relies on the
-            /// serializer not re-entering this converter.
+            /// Writes Name, Value and Type as a plain object, so the serializer does not come back
+            /// to this converter.
             /// </summary>
             public override void WriteJson(JsonWriter writer, QueryFilterParameter value, JsonSerializer serializer)
             {
-                serializer.Serialize(writer, value);
+                serializer.Serialize(writer, new { value.Name, value.Value, value.Type });
             }
             
             private object GetCorrectlyTypedParameterValue(QueryFilterParameter parameter)

@@ -1,3 +1,4 @@
+using Valnonex.Powershell.Contracts.Operations;
 using System.Text.RegularExpressions;
 
 namespace Valnonex.Pandora.Contracts.DynamicOperations

@@ -7,23 +7,23 @@ namespace Valnonex.Pandora.Contracts.Generic
     /// </summary>
     public interface IFragmentService
     {
-        Guid Add(string ddName, Persistence.Contracts.JsonDataRow fragmentData);
+        Guid Add(string ddName, JsonDataRow fragmentData);
 
         /// <summary>
         /// Only the columns in allowedColumns are written; the overload without it writes the whole
         /// row.
         /// </summary>
-        void Update(string ddName, Persistence.Contracts.JsonDataRow fragmentData, string[] allowedColumns);
+        void Update(string ddName, JsonDataRow fragmentData, string[] allowedColumns);
 
-        void Update(string ddName, Persistence.Contracts.JsonDataRow fragmentData);
+        void Update(string ddName, JsonDataRow fragmentData);
 
-        Persistence.Contracts.JsonDataTable GetList(string ddName, FragmentListRequest request);
+        JsonDataTable GetList(string ddName, FragmentListRequest request);
 
-        Persistence.Contracts.JsonDataTable Get(string ddName, Guid fragmentId);
+        JsonDataTable Get(string ddName, Guid fragmentId);
 
         void Delete(string ddName, Guid fragmentId);
 
-        Persistence.Contracts.JsonDataTable GetRelationItems(string ddName, Guid fragmentId, string relationName, FragmentListRequest request);
+        JsonDataTable GetRelationItems(string ddName, Guid fragmentId, string relationName, FragmentListRequest request);
 
         /// <summary>
         /// Removes one link, identified by relationFragmentId, from the named relation.

@@ -6,6 +6,8 @@ namespace Valnonex.Pandora.Contracts.Help
     public enum ServiceSourceType
     {
         Default = 0,
-        OpenApi
+        OpenApi,
+        // Members the business logic (part 007) uses.
+        CloudSynchronization = 1000,
     }
 }

@@ -1,5 +1,3 @@
-using Valnonex.Contracts.Common.Objects;
-using Valnonex.Persistence.Contracts.IntrospectedMetadata;
 using System;
 
 namespace Valnonex.Pandora.Contracts.Internationalization

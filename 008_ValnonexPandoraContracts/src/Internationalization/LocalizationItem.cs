@@ -1,5 +1,4 @@
 using Valnonex.Contracts.Common;
-using Valnonex.Contracts.Platform.Query;
 using Valnonex.Services.Description.Contracts;
 using System;
 using System.Collections.Generic;
@@ -8,11 +7,8 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text.RegularExpressions;
-using Valnonex.Pandora.Contracts.QueryBuilder;
-using Valnonex.Pandora.Contracts.OOB;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Valnonex.Pandora.Contracts.ActivityLog;
 
 namespace Valnonex.Pandora.Contracts.Internationalization
 {

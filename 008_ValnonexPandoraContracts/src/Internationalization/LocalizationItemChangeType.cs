@@ -7,6 +7,10 @@ namespace Valnonex.Pandora.Contracts.Internationalization
     {
         Added,
         Updated,
-        NotExists
+        NotExists,
+        // Members the business logic (part 007) uses.
+        Changed = 1000,
+        New = 1001,
+        NotFound = 1002,
     }
 }

@@ -12,6 +12,12 @@ namespace Valnonex.Pandora.Contracts.Internationalization
         ConfigurationItemDisplayName,
         Pickup,
         Data,
-        SystemData
+        SystemData,
+        // Members the business logic (part 007) uses.
+        ClassDisplayName = 1000,
+        EnumValueDisplayName = 1001,
+        GenericData = 1002,
+        String = 1003,
+        TypeDisplayName = 1004,
     }
 }

@@ -7,6 +7,9 @@ namespace Valnonex.Pandora.Contracts.Licensing
     {
         Pdf = 1,
         Dat = 2,
-        Html = 3
+        Html = 3,
+        // Members the business logic (part 007) uses.
+        m42ServiceManager = 1000,
+        m42TestReport = 1001,
     }
 }

@@ -7,6 +7,9 @@ namespace Valnonex.Pandora.Contracts.Search
     {
         GlobalDefault = 1,
         Standard = 2,
-        Ai = 3
+        Ai = 3,
+        // Members the business logic (part 007) uses.
+        PSQLMeilisearch = 1000,
+        SQLS = 1001,
     }
 }

@@ -7,6 +7,11 @@ namespace Valnonex.Pandora.Contracts.Security
     {
         Denied = -1,
         Undefined = 0,
-        Allowed = 1
+        Allowed = 1,
+        // Members the business logic (part 007) uses.
+        FULL = 1000,
+        Inactive = 1001,
+        NONE = 1002,
+        UNDEFINED = 1003,
     }
 }

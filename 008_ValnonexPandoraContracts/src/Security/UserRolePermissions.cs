@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Valnonex.Pandora.Contracts.ObjectsDiff;
-using update4u.SPS.BizLayer.Common.Security;
+using talnerex.SPS.BizLayer.Common.Security;
 
 namespace Valnonex.Pandora.Contracts.Security
 {
@@ -56,10 +56,10 @@ namespace Valnonex.Pandora.Contracts.Security
                         },
                         Permission = new AccessPermission
                         {
-                            CreateAccess = typeRule.CreateAccess,
-                            DeleteAccess = typeRule.DeleteAccess,
-                            ReadAccess = typeRule.ReadAccess,
-                            WriteAccess = typeRule.WriteAccess,
+                            CreateAccess = (AccessLevel)typeRule.CreateAccess,
+                            DeleteAccess = (AccessLevel)typeRule.DeleteAccess,
+                            ReadAccess = (AccessLevel)typeRule.ReadAccess,
+                            WriteAccess = (AccessLevel)typeRule.WriteAccess,
                             InternalId = typeRule.InternalID,
                         }
                     });

@@ -10,6 +10,12 @@ namespace Valnonex.Pandora.Contracts.User
         EndUser = 0,
         AdvancedUser = 10,
         Agent = 1,
-        Administrator = 15
+        Administrator = 15,
+        // Members the business logic (part 007) uses.
+        Portal = 1000,
+        PortalAdmin = 1001,
+        PortalProvider = 1002,
+        PortalUser = 1003,
+        SmartClient = 1004,
     }
 }

@@ -47,7 +47,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentLookups
                 {
                     // The server is queried on every search with RequestOptions as set on the
                     // attribute; a failed call gives an empty list.
-                    var designServices = SchemaMetadataClient.GetDataDefinitions(key: null, options: RequestOptions);
+                    var designServices = SchemaMetadataClient.GetDataDefinitions(startsWith: null, options: RequestOptions);
                     if (!designServices.IsValid)
                         return Enumerable.Empty<object>();
 

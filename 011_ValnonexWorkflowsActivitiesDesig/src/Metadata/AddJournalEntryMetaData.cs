@@ -14,7 +14,6 @@ using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Parameters;
 using Valnonex.Workflows.Activities.Design.ArgumentLookups;
 using Valnonex.Workflows.Activities.Design.Properties;
 using System.Windows;
-using Valnonex.Workflows.Activities.Design.Improvements;
 using Valnonex.Workflows.Activities.Design.Services;
 using Valnonex.Contracts.Platform.Data;
 using System.Text.RegularExpressions;
@@ -319,12 +318,12 @@ namespace Valnonex.Workflows.Activities.Design.Metadata
             // Fetches the three template columns of the fragment whose Value equals the entry
             // type; take -1 requests all rows.
             return DataServiceClient.GetFragmentList(
-                    fragmentType: StaticPickupList.SPSJournalEntryPickupType,
-                    filter: $@"Value = {entryType}",
+                    dataDefinition: StaticPickupList.SPSJournalEntryPickupType,
+                    where: $@"Value = {entryType}",
                     columns: "HeaderTemplate, BodyTemplate, PortalBodyTemplate",
-                    from: 0,
-                    take: -1,
-                    orderedBy: null);
+                    start: 0,
+                    count: -1,
+                    orderBy: null);
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using System.Reflection;
 using Valnonex.Workflows.Activities.Common.Features;
 using Valnonex.Workflows.Activities.Common.Managers;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments;
+using Valnonex.Workflows.Activities.Design.Controls.AddActivityGeneric;
 
 namespace Valnonex.Workflows.Activities.Design.Metadata
 {

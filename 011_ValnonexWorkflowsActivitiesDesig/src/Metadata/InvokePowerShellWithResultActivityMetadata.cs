@@ -1,5 +1,6 @@
 using System;
 using System.Activities.Presentation.Metadata;
+using System.Activities.Presentation.PropertyEditing;
 using System.ComponentModel;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments;

@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Valnonex.Services.Client.ResourceManagement;
 
 namespace Valnonex.Workflows.Activities.Design.Services

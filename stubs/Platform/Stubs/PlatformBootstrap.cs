@@ -25,19 +25,49 @@ namespace Stubs
             var container = new DependencyContainer();
             ContainerFactory.Container = container;
             ContainerFactory.Resolver = container;
+            CommonServiceLocator.ServiceLocator.SetLocatorProvider(() => new ContainerServiceLocator(container));
             PlatformServices.Register(container);
             PlatformServices.Seed(StubSettings.Get("SeedSql"));
             LocalServers.StartAll();
 
             foreach (Assembly module in modules)
             {
-                foreach (Type type in module.GetTypes().Where(t => typeof(IDependencyRegistrator).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface))
+                foreach (Type type in LoadableTypes(module).Where(t => IsRegistrator(t)))
                 {
                     var registrator = (IDependencyRegistrator)Activator.CreateInstance(type, true);
                     registrator.Register(container, container);
                 }
             }
             return container;
+        }
+
+        /// <summary>The module's types that can be loaded (a type that needs WF4 cannot on Mono).</summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly module)
+        {
+            try
+            {
+                return module.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+
+        /// <summary>
+        /// True for a registrator class. A type whose fields need an assembly Mono does not have
+        /// (System.Activities: WF4) cannot be inspected and is not one.
+        /// </summary>
+        private static bool IsRegistrator(Type type)
+        {
+            try
+            {
+                return typeof(IDependencyRegistrator).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface;
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
     }
 }

@@ -21,6 +21,8 @@ namespace Stubs
             container.RegisterSingletonType<Valnonex.Workflows.Contracts.Bookmark.IBookmarkRepository, Valnonex.Services.Workflow.BookmarkRepository>();
             container.RegisterSingletonType<Valnonex.Common.ILog, Valnonex.Common.TraceLogger>(false);
             container.RegisterSingletonType<Valnonex.Queue.Contracts.IQueueTaskFactory, Valnonex.Queue.Contracts.QueueTaskFactory>();
+            container.RegisterSingletonType<Valnonex.Common.Collections.ICacheProvider, Valnonex.Common.Collections.CacheProvider>(false);
+            container.RegisterSingletonType<Valnonex.ServiceConnection.Contracts.IServiceConnectionOperationProvider, Valnonex.ServiceConnection.BizLogic.Operations.ServiceConnectionOperationProvider>();
             container.RegisterSingletonType<Valnonex.Services.Workflow.Executor.IWorkflowFactoryActivator, Valnonex.Services.Workflow.Executor.WorkflowFactoryActivator>();
             container.RegisterSingletonType<Valnonex.Blob.Contracts.IBlobService, Valnonex.Blob.Contracts.FolderBlobService>();
             container.RegisterSingletonType<Valnonex.Contracts.Common.IBackgroundProcessManager, Valnonex.Contracts.Common.BackgroundProcessManager>(false);

@@ -1,5 +1,6 @@
 using Valnonex.Pandora.Contracts.ContentWidget.Widget;
 using Valnonex.Persistence.Contracts;
+using Valnonex.Pandora.Contracts.Generic;
 using System;
 
 namespace Valnonex.Pandora.Contracts.ContentWidget.Dashboard

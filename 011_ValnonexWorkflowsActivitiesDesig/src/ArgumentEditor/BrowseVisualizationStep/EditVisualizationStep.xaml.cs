@@ -23,7 +23,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.BrowseVisualizatio
             // named picker exists by then.
             this.Loaded += (e, a) =>
                 {
-                    this.ImagePicker.ImagesProvider = new RemoteImagesProvider(new ResourceManagement.DownloadResourceVisitor(serviceFactory), serviceFactory);
+                    this.ImagePicker.ImagesProvider = new RemoteImagesProvider(new Valnonex.Services.Client.ResourceManagement.DownloadResourceVisitor(serviceFactory), serviceFactory);
                 };
         }
 

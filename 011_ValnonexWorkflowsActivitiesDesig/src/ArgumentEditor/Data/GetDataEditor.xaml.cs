@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Activities.Presentation.Model;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
-using Valnonex.Workflows.Activities.Common.CommonAttributes;
 using Valnonex.Workflows.Activities.Common.Data;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.BrowseObjects;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Controls;
@@ -14,7 +13,6 @@ using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseObject;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.ContentRequest;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data;
-using Valnonex.Workflows.Activities.Design.CommandLibrary;
 using Valnonex.Workflows.Activities.Design.Properties;
 using Valnonex.WPF.Controls.Lookups;
 

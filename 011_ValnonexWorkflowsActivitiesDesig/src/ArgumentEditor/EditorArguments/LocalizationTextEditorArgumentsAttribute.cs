@@ -1,5 +1,4 @@
 using System;
-using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Localization;
 
 namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments
 {

@@ -205,6 +205,16 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments
 
 
         /// <summary>
+        /// The short form the metadata classes use: base type, target types and multi-select, then
+        /// whether variables and expressions are allowed; static and dynamic picks stay allowed
+        /// unless turned off by name.
+        /// </summary>
+        public RelatedObjectEditorArgumentsAttribute(SchemaObjectDescriptor requestContext, List<SchemaObjectDescriptor> possibleReferenceTypes, bool multiSelect, bool allowVariable = true, bool isScriptable = true, bool allowStatic = true, bool allowDynamic = true)
+            : this(requestContext, possibleReferenceTypes, multiSelect, allowStatic, allowDynamic, allowVariable, isScriptable, null)
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="RelatedObjectEditorArgumentsAttribute" /> class with the properties of
         /// the specified source Object, Makes a deep copy of the object
         /// </summary>

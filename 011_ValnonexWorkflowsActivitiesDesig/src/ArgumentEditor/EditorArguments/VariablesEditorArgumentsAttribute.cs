@@ -10,8 +10,8 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments
         /// <summary>
         /// Filters variables by type, as passing false for doNotFilterVariablesByType does.
         /// </summary>
-        public VariablesEditorArgumentsAttribute(bool allowCreateNew, ArgumentDirection? argumentDirection)
-            : this(allowCreateNew, argumentDirection, false)
+        public VariablesEditorArgumentsAttribute(bool allowVariables, ArgumentDirection? defaultArugment)
+            : this(allowVariables, defaultArugment, false)
         {
         }
 

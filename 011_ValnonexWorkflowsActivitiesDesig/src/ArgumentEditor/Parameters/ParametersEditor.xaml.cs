@@ -2,7 +2,6 @@ using System.CodeDom.Compiler;
 using System.Windows;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Controls;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Parameters;
-using Valnonex.Workflows.Activities.ScriptActivity.XamlDesigns;
 
 namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.Parameters
 {

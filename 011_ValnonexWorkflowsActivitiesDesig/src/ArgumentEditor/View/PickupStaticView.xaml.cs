@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Valnonex.Workflows.Activities.Design.ArgumentEditor.Common;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Controls;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Base;
 

@@ -74,7 +74,7 @@ public class BrowsePickupViewModel : BrowseContainerViewModel, ILoadDataContaine
     {
         // Switching mode builds a request without the current content, so the new sub-editor
         // starts with no selection.
-        var modelRequest = ContentRequestHelper.CreateModelItemArgumentContentRequest(_request.ActivityModelItem, _request.EditorArguments, _request.EditorArguments.MultiSelect, _request.IsReadOnly);
+        var modelRequest = ContentRequestHelper.CreateModelItemArgumentContentRequest<PickupEditorArgumentsAttribute, PickupReference>(_request.ActivityModelItem, _request.EditorArguments, _request.EditorArguments.MultiSelect, _request.IsReadOnly);
 
         LoadContent(mode, modelRequest);
         if (DynamicContent != null)

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseObject;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.WhereExpression;
 using Valnonex.Workflows.Activities.Design.Controls;
-using Valnonex.Workflows.Activities.Design.WorkflowDesigner;
 
 namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.WhereExpression
 {

@@ -43,8 +43,17 @@ namespace Valnonex.Workflows.Activities.Design.Controls.Localization
             return popup.ShowDialog() ?? false;
         }
 
+        /// <summary>
+        /// Saving validates the texts; the dialog closes as confirmed only when the save went
+        /// through, otherwise it stays open showing the error.
+        /// </summary>
         private void OnOKClick(object sender, RoutedEventArgs e)
         {
+            ViewModel.SaveCommand.Execute(null);
+            if (ViewModel.SaveDataFinished)
+            {
+                DialogResult = true;
+            }
         }
     }
 }

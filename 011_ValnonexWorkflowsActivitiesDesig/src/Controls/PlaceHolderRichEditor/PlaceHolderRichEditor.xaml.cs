@@ -1,8 +1,6 @@
 using ActiproSoftware.Text.Implementation;
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
-using Valnonex.Workflows.Activities.Common.Data.DynamicTable;
 using Valnonex.Workflows.Activities.Common.Data.PlaceHolder;
-using Valnonex.Workflows.Activities.Common.Exceptions;
 using Valnonex.Workflows.Activities.Common.Managers;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Common;
 using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.View;
@@ -216,11 +214,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor
 															  fontBackground,
 															  fontForecolor,
 															  this.PlaceholderBorderBrush);
-				CopyableInlineUIContainer placeholder = PlaceholderHelper.CreatePlaceholder(style);
-
-				this.richEditor.InsertInline(placeholder);
-
-				this.richEditor.UpdateEditorLayout();
+				PlaceholderHelper.InsertPlaceholder(this, style);
 
 				// Inserting an inline resets the caret formatting, so the toolbar state read
 				// before insertion is applied again to text typed next.

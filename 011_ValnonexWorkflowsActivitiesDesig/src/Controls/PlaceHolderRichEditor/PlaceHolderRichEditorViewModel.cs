@@ -11,8 +11,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using Valnonex.Workflows.Activities.Common.Data;
-using Valnonex.Workflows.Activities.Common.Data.DynamicTable;
-using Valnonex.Workflows.Activities.Common.Exceptions;
 using Valnonex.Workflows.Activities.Common.Managers;
 using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.ViewModel;
 

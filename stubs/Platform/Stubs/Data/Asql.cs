@@ -16,7 +16,7 @@ namespace Stubs.Data
     /// <item><c>Col</c>, <c>[Col]</c>, <c>[Expression-ObjectID]</c>: a column of the class table (qualified with the
     ///   query's alias when the table has it; else left as written, e.g. a select alias).</item>
     /// <item><c>base.X</c>: X of the outermost query's row; <c>A.X</c>: X of the row of SUBQUERY alias A.</item>
-    /// <item><c>T(Class).X</c>, <c>RelatedClass.X</c>: X of the fragment of Class of the same object (LEFT JOIN on
+    /// <item><c>T(Class).X</c>, <c>RelatedClass.X</c>, <c>Class.X</c> (Class not an attribute): X of the fragment of Class of the same object (LEFT JOIN on
     ///   [Expression-ObjectID]); <c>T(Class)[expr]</c>: expr evaluated on that fragment.</item>
     /// <item><c>UsedInTypeX</c>: the object's ID when the object is of type X (its row in the type table X), else NULL;
     ///   <c>UsedInTypeX.RelatedClass.Y</c> navigates on from there.</item>
@@ -423,6 +423,14 @@ namespace Stubs.Data
             else
             {
                 ObjectAttribute attr = FindAttribute(cur.Table, name);
+                if ((attr == null || attr.TargetClassName == null) && !SqlDb.Columns(cur.Table).Contains(name) && SPSDataEngineSchemaReader.ObjectClasses.Contains(name))
+                {
+                    // Class.X: the fragment of that class of the same object, as T(Class).X
+                    p = new Point { Alias = alias, Table = name, Owner = owner };
+                    owner.Joins.Add("LEFT JOIN " + Quote(name) + " AS " + alias + " ON " + alias + ".[Expression-ObjectID] = " + cur.ObjectId);
+                    owner.JoinCache[key] = p;
+                    return p;
+                }
                 if (attr == null || attr.TargetClassName == null)
                     throw new InvalidOperationException("ASQL: cannot follow " + cur.Table + "." + name + ": no SchemaObjectAttribute row with a target class for it");
                 p = new Point { Alias = alias, Table = attr.TargetClassName, Owner = owner };

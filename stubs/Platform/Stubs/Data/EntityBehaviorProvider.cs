@@ -6,7 +6,8 @@ using Valnonex.Persistence.Contracts;
 
 namespace Stubs.Data
 {
-    /// <summary>Keeps the behaviours by key; entity behaviours run on saves, other kinds (delete behaviours) are handed out by GetRegistered.</summary>
+    /// <summary>Keeps the behaviours by key; entity behaviours run on saves, other kinds (delete behaviours) are handed out by GetRegistered.
+    /// A behaviour registered as Lazy&lt;object&gt; (module configs) is built on first use.</summary>
     public class EntityBehaviorProvider : IEntityBehaviorProvider
     {
         private readonly List<IEntityBehavior> _global = new List<IEntityBehavior>();
@@ -34,7 +35,7 @@ namespace Stubs.Data
         public IEnumerable<object> GetRegistered(string key)
         {
             lock (_keyed)
-                return _keyed.Where(p => string.Equals(p.Key, key, StringComparison.OrdinalIgnoreCase)).Select(p => p.Value).ToList();
+                return _keyed.Where(p => string.Equals(p.Key, key, StringComparison.OrdinalIgnoreCase)).Select(p => p.Value is Lazy<object> lazy ? lazy.Value : p.Value).ToList();
         }
     }
 }

@@ -10,5 +10,9 @@ namespace Valnonex.Resources
         public static string GetString(Type type, string key) => new ResHelper(type).GetTypeString(key);
 
         public static string GetString(string key) => key;
+
+        /// <summary>A global resource of an assembly: no resources are held here, so the key itself, or null with NullIfNotFound.</summary>
+        public static string GetGlobalResourceString(string assemblyName, string key, ResourceRetrievingOption option) =>
+            option == ResourceRetrievingOption.NullIfNotFound ? null : key;
     }
 }

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using SchemaType = Valnonex.Contracts.Platform.Schema.DataContracts.SchemaType;
 using System.Linq;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
 using Valnonex.Data.Asql;
-using Valnonex.Services.Platform.Config.DataContracts;
-using Valnonex.Services.Platform.Schema.DataContracts;
 using Valnonex.Workflows.Activities.Design.Services;
-using Valnonex.Contracts.Platform.Shared;
 
 namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Asql
 {

@@ -17,7 +17,6 @@ using Valnonex.Workflows.Activities.Design.ArgumentEditor.Common.StringMatching;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Base;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.ContentRequest;
-using Valnonex.Workflows.Activities.Design.ControlUtilities.Commands;
 using Valnonex.Workflows.Activities.Design.Properties;
 
 namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowsePickup

@@ -2,11 +2,10 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
 {
     using System.Collections.Generic;
     using System.Windows.Input;
-    using Contracts.Platform.Schema.DataContracts;
+    using Valnonex.Contracts.Platform.Schema.DataContracts;
     using Data;
     using Valnonex.Workflows.Activities.Common.Data;
     using Valnonex.Workflows.Activities.Common.Data.ManageObjects;
-    using Names;
     using Properties;
     using ViewModel.Base;
     using ArgumentEditor.Data;

@@ -12,7 +12,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
         private readonly string _icon;
         private readonly AttributeValueBaseViewModel _value;
 
-        private Common.Data.ManageObjects.AttributeOperation _operation;
+        private Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation _operation;
 
         private System.Activities.Presentation.Model.ModelItem _activityModelItem;
 
@@ -63,14 +63,14 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
         {
             if (_value == null || _value.IsEmpty)
             {
-                if (Operation == Common.Data.ManageObjects.AttributeOperation.Update)
+                if (Operation == Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation.Update)
                 {
-                    Operation = Common.Data.ManageObjects.AttributeOperation.None;
+                    Operation = Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation.None;
                 }
             }
             else
             {
-                Operation = Common.Data.ManageObjects.AttributeOperation.Update;
+                Operation = Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation.Update;
             }
             // ParentModel must be set before the value raises ValueChanged; instances made by
             // Clone have a null ParentModel and would fail here.
@@ -89,13 +89,13 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
                 {
                     _operations = new System.Collections.Generic.List<ListItem<Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation>>();
 
-                    _operations.Add(new ListItem<Common.Data.ManageObjects.AttributeOperation>(Common.Data.ManageObjects.AttributeOperation.None, Valnonex.Workflows.Activities.Design.Properties.Resources.AttributeOperationNone));
-                    _operations.Add(new ListItem<Common.Data.ManageObjects.AttributeOperation>(Common.Data.ManageObjects.AttributeOperation.Update, Valnonex.Workflows.Activities.Design.Properties.Resources.AttributeOperationUpdate));
+                    _operations.Add(new ListItem<Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation>(Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation.None, Valnonex.Workflows.Activities.Design.Properties.Resources.AttributeOperationNone));
+                    _operations.Add(new ListItem<Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation>(Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation.Update, Valnonex.Workflows.Activities.Design.Properties.Resources.AttributeOperationUpdate));
 
                     // skip clear operation for multi fragments and required attributes
                     if (!(_value is MultiFragmentAttributeViewModel) && (this.RequirementLevel != RequirementLevel.BusinessRequired))
                     {
-                        _operations.Add(new ListItem<Common.Data.ManageObjects.AttributeOperation>(Common.Data.ManageObjects.AttributeOperation.Clear, Valnonex.Workflows.Activities.Design.Properties.Resources.AttributeOperationClear));
+                        _operations.Add(new ListItem<Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation>(Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation.Clear, Valnonex.Workflows.Activities.Design.Properties.Resources.AttributeOperationClear));
                     }
                 }
 
@@ -199,7 +199,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
             }
         }
 
-        public Common.Data.ManageObjects.AttributeOperation Operation
+        public Valnonex.Workflows.Activities.Common.Data.ManageObjects.AttributeOperation Operation
         {
             get
             {

@@ -62,7 +62,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
             }
         }
 
-        public ObjectAttributesViewModel(SchemaObjectDescriptor schemaObjectDescriptor, ObjectAttributesMode mode, ModelItem activityModelItem, AddFragments addFragments, SchemaDataDefinition schemaDataDefinition) : this(schemaObjectDescriptor, mode, activityModelItem)
+        public ObjectAttributesViewModel(SchemaObjectDescriptor schemaObjectDescriptor, ObjectAttributesMode mode, ModelItem activityModelItem, AddFragments addFragments, SchemaDataDefinition schemaDataDefinition = null) : this(schemaObjectDescriptor, mode, activityModelItem)
         {
             _addFragments = addFragments;
             _schemaDataDefinition = schemaDataDefinition;
@@ -73,7 +73,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
             _objectConfiguration = objectConfiguration;
         }
 
-        public ObjectAttributesViewModel(SchemaObjectDescriptor schemaObjectDescriptor, ObjectAttributesMode mode, ModelItem activityModelItem, UpdateFragments updateFragments, SchemaDataDefinition schemaDataDefinition) : this(schemaObjectDescriptor, mode, activityModelItem)
+        public ObjectAttributesViewModel(SchemaObjectDescriptor schemaObjectDescriptor, ObjectAttributesMode mode, ModelItem activityModelItem, UpdateFragments updateFragments, SchemaDataDefinition schemaDataDefinition = null) : this(schemaObjectDescriptor, mode, activityModelItem)
         {
             _updateFragments = updateFragments;
             _schemaDataDefinition = schemaDataDefinition;

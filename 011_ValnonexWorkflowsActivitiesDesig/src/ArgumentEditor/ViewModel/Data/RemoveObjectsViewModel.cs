@@ -3,6 +3,7 @@ using System.Activities.Presentation.Model;
 using System.Windows.Input;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
 using Valnonex.WPF.Controls.Commands;
+using Valnonex.Workflows.Activities.Common.Data.ManageObjects;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Common;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Base;
 using Valnonex.Workflows.Activities.Design.Properties;

@@ -158,7 +158,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
                 initValue = varRef.Expression;
             }
 
-            var viewModel = new BrowseVariableExpressionViewModel(AttributeViewModel.ActivityModelItem, valueType, initValue, excludeActivityVariables: false, isReadOnly: IsReadOnly);
+            var viewModel = new BrowseVariableExpressionViewModel(AttributeViewModel.ActivityModelItem, valueType, initValue, isReadOnly: IsReadOnly);
             this._viewModel = viewModel;
             return viewModel;
         }

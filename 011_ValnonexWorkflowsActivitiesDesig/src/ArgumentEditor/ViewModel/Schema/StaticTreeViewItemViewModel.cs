@@ -2,7 +2,6 @@
 
 using Valnonex.Workflows.Activities.Common.Data;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Common;
-using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Expression;
 using Valnonex.Workflows.Activities.Design.Services;
 using System.Linq;
 
@@ -157,7 +156,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Schema
 			}
 
             // At most 999 children are fetched. LoadChildren re-sorts them by display text anyway.
-            var serviceResult = DataServiceClient.GetFragmentList(descriptor.SchemaObjectName, filtering, fields, offset: 0, count: 999, sorting: "DisplayExpression,DESC");
+            var serviceResult = DataServiceClient.GetFragmentList(descriptor.SchemaObjectName, filtering, fields, start: 0, count: 999, orderBy: "DisplayExpression,DESC");
 
             if (!serviceResult.IsValid)
             {

@@ -1,5 +1,4 @@
 using Valnonex.Workflows.Activities.Common.Data;
-using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Common;
 
 namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Schema
 {

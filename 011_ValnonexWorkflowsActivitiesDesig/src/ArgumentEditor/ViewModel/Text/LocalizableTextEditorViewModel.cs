@@ -7,13 +7,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
-using Valnonex.Workflows.Activities.Common.Data.DynamicTable;
 using Valnonex.Workflows.Activities.Common.Managers;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Clients;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Common;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Base;
-using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.PlaceHolders;
 using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor;
 using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.View;
 using Valnonex.Common;
@@ -24,9 +22,8 @@ using Valnonex.Workflows.Activities.Design.Properties;
 using Valnonex.Workflows.Activities.Design.Services;
 using Valnonex.Workflows.Activities.Common.Data;
 using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.ViewModel;
-using Valnonex.Workflows.Activities.Design.Services.Resources;
 using Valnonex.WPF.Controls;
-using Valnonex.WPF.Controls.ContentDialog;
+using DynamicTable = Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.DynamicTable;
 
 namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Text
 {
@@ -599,7 +596,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Text
             string result = String.Empty;
             if (PlaceHolderViewModel.DicDynamicTablesInLocales.ContainsKey(key) && PlaceHolderViewModel.DicDynamicTablesInLocales[key].Count > 0)
             {
-                List<DynamicTable.DynamicTable> dynamicTables = PlaceHolderViewModel.DicDynamicTablesInLocales[key]
+                List<DynamicTable> dynamicTables = PlaceHolderViewModel.DicDynamicTablesInLocales[key]
                         .Select(d => d.Value.Model).ToList();
 
                 // save default query parameters to table model 

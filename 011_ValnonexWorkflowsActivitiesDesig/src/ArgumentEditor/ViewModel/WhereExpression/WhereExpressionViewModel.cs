@@ -8,7 +8,6 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Valnonex.Common.EntitySchema;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
 using Valnonex.WPF.Controls.Commands;
 using Valnonex.Workflows.Activities.Common.Data;
@@ -387,7 +386,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.WhereExp
         {
             // The default name uses the current count, so after a removal it can repeat an
             // existing name; duplicate-name validation reports that.
-            Parameters.Add(new Parameter(this){ Name = string.Format("Parameter{0}", Parameters.Count) });
+            Parameters.Add(new Parameter(this, false){ Name = string.Format("Parameter{0}", Parameters.Count) });
         }
 
         /// <summary>
@@ -463,7 +462,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.WhereExp
             // listeners see the new text once without the parameter, then again when Parameters
             // changes.
             Expression = Expression + expressionOperation + string.Format(syntax, expression, parameterName);
-            var parameter = new Parameter(this) { Name = parameterName };
+            var parameter = new Parameter(this, false) { Name = parameterName };
             parameter.AdjustType(type);
             Parameters.Add(parameter);
         }

@@ -50,6 +50,8 @@ namespace Valnonex.Common.Collections
 
         public IEnumerable<TValue> Values => _items.Values.Where(i => i.Expires >= DateTime.UtcNow).Select(i => i.Value).ToList();
 
+        public IEnumerable<KeyValuePair<string, TValue>> All => _items.Where(i => i.Value.Expires >= DateTime.UtcNow).Select(i => new KeyValuePair<string, TValue>(i.Key.ToString(), i.Value.Value)).ToList();
+
         public int Count => _items.Count;
     }
 }

@@ -13,6 +13,8 @@ namespace Valnonex.Common.Collections
         void RemoveEntry(TKey key);
         void Clear();
         IEnumerable<TValue> Values { get; }
+        /// <summary>The entries that have not expired, keyed by the text of their keys (as a distributed cache stores them).</summary>
+        IEnumerable<KeyValuePair<string, TValue>> All { get; }
         int Count { get; }
         /// <summary>Called with the key and value of each entry removed (explicitly or on expiry).</summary>
         Action<TKey, TValue> RemovedCallback { get; set; }

@@ -14,5 +14,8 @@ namespace Valnonex.Common.Extensions
                 if (seen.Add(keySelector(item)))
                     yield return item;
         }
+
+        /// <summary>The values joined with the separator.</summary>
+        public static string Join(this IEnumerable<string> values, string separator) => string.Join(separator, values);
     }
 }

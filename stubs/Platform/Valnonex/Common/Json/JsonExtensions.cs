@@ -12,5 +12,7 @@ namespace Valnonex.Common.Json
         public static object FromJson(this string json, Type type) => json == null ? null : JsonConvert.DeserializeObject(json, type);
     
         public static string ToJson(this object value) => JsonConvert.SerializeObject(value);
+
+        public static Newtonsoft.Json.Linq.JObject ToJObject(this object value) => Newtonsoft.Json.Linq.JObject.FromObject(value);
     }
 }

@@ -12,7 +12,7 @@ namespace Valnonex.Hosting.Contracts
     /// the given name. Elements:
     /// <c>&lt;register service="Type, Assembly" type="Type, Assembly" name="" singleton="true" /&gt;</c>
     /// and <c>&lt;behavior type="Type, Assembly" key="SchemaTypeName" /&gt;</c>; the behaviour is built
-    /// by the resolver and handed to the registered entity behaviour provider.
+    /// by the resolver on first use and handed to the registered entity behaviour provider.
     /// </summary>
     public abstract class DependencyRegistratorBase
     {
@@ -37,7 +37,8 @@ namespace Valnonex.Hosting.Contracts
                             (bool?)element.Attribute("singleton") ?? false, (bool?)element.Attribute("overwrite") ?? true);
                         break;
                     case "behavior":
-                        object behavior = resolver.Activate(type);
+                        // built on first use, so a behaviour may depend on services of modules registered later
+                        object behavior = new Lazy<object>(() => resolver.Activate(type));
                         object provider = resolver.Get(Type.GetType("Valnonex.Persistence.Contracts.IEntityBehaviorProvider", true));
                         provider.GetType().GetMethod("Register", new[] { typeof(object), typeof(string) })
                             .Invoke(provider, new[] { behavior, (string)element.Attribute("key") });

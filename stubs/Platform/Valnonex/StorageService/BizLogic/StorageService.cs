@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.IO.Compression;
+using System.Linq;
 using Newtonsoft.Json;
 using Stubs.Data;
 using Valnonex.StorageService.Contracts;
@@ -78,6 +79,19 @@ namespace Valnonex.StorageService.BizLogic
             File.Delete(Path.Combine(Folder, fileId + ".json"));
             if (SqlDb.TableExists("DWPFileInfo"))
                 SqlDb.Execute("DELETE FROM DWPFileInfo WHERE FileId = @fileId", new Dictionary<string, object> { { "@fileId", fileId } });
+        }
+
+        public StorageFileInfo[] GetFiles(Guid objectId, string filter) =>
+            Directory.GetFiles(Folder, "*.json")
+                .Select(p => JsonConvert.DeserializeObject<StorageFileInfo>(File.ReadAllText(p)))
+                .Where(i => i.ObjectId == objectId && (string.IsNullOrEmpty(filter) || (i.Name ?? "").IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0))
+                .ToArray();
+
+        public void SaveFileInfo(StorageFileInfo info)
+        {
+            if (info == null) throw new ArgumentNullException(nameof(info));
+            if (info.FileId == Guid.Empty) info.FileId = Guid.NewGuid();
+            File.WriteAllText(Path.Combine(Folder, info.FileId + ".json"), JsonConvert.SerializeObject(info));
         }
 
         private string Content(Guid fileId)

@@ -17,5 +17,11 @@ namespace Valnonex.StorageService.Contracts
         Stream DownloadSelected(Guid[] fileIds, out string name);
 
         void DeleteFile(Guid fileId);
+
+        /// <summary>The files stored for an object whose names contain the filter (empty filter: all).</summary>
+        StorageFileInfo[] GetFiles(Guid objectId, string filter);
+
+        /// <summary>Stores the description of a file (no content yet).</summary>
+        void SaveFileInfo(StorageFileInfo info);
     }
 }

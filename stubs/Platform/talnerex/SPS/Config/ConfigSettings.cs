@@ -15,8 +15,8 @@ namespace talnerex.SPS.Config
         /// <summary>Where the server looks for its binaries; defaults to ApplicationBasePath\bin.</summary>
         public string OverrideApplicationBinFolder { get; set; }
 
-        /// <summary>The folder of the server's binaries: the override when set, else the bin folder of the base path.</summary>
-        public string ApplicationBinFolder => OverrideApplicationBinFolder ?? System.IO.Path.Combine(ApplicationBasePath, "bin");
+        /// <summary>The folder of the server's binaries: the override when set, else the folder the host runs from.</summary>
+        public string ApplicationBinFolder => OverrideApplicationBinFolder ?? AppDomain.CurrentDomain.BaseDirectory;
 
         public string GetString(string key, string defaultValue = null) => this[key] ?? defaultValue;
 

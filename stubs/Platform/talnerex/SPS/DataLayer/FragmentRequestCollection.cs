@@ -12,6 +12,9 @@ namespace talnerex.SPS.DataLayer
 
         public void Add(FragmentRequestBase request) => _items.Add(request);
 
+        /// <summary>Adds a request for all columns of a class.</summary>
+        public void Add(string className) => Add(new FragmentRequestBase(className, ColumnSelectOption.All));
+
         public int Count => _items.Count;
 
         public FragmentRequestBase this[string className]

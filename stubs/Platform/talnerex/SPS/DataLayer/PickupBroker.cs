@@ -20,6 +20,9 @@ namespace talnerex.SPS.DataLayer
             return table;
         }
 
+        /// <summary>All rows of a pickup table (as <see cref="GetPickupAllDataTable"/>).</summary>
+        public DataTable GetPickupDataTable(string pickupName) => GetPickupAllDataTable(pickupName);
+
         /// <summary>Nothing is cached here, so a reload only checks that the table exists.</summary>
         public void ReloadPickupTable(string pickupName)
         {

@@ -42,5 +42,11 @@ namespace talnerex.SPS.DataLayer
 
         /// <summary>Loads the localized schema texts of these cultures (the stand-in keeps the list).</summary>
         public void LoadCultures(int[] lcids) => LoadedCultures = lcids ?? new int[0];
+
+        /// <summary>When each user's cached security data was last refreshed.</summary>
+        public System.Collections.Generic.Dictionary<System.Guid, System.DateTime> SecurityUserCacheRefreshed { get; } = new System.Collections.Generic.Dictionary<System.Guid, System.DateTime>();
+
+        /// <summary>Drops the cached security data (roles, rights) of a user.</summary>
+        public void SecurityUserCacheRefresh(System.Guid userId) => SecurityUserCacheRefreshed[userId] = System.DateTime.UtcNow;
     }
 }

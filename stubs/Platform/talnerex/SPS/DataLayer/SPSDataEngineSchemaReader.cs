@@ -31,6 +31,9 @@ namespace talnerex.SPS.DataLayer
         /// <summary>The object types that are configuration items (every type of the stand-in).</summary>
         public static SchemaItemCollection<ObjectType> ConfigurationItems => ObjectTypes;
 
+        /// <summary>The protection states of data items (objects and fragments), from the seed's SchemaProtectedData table.</summary>
+        public static ProtectedDataItemCollection ProtectedDataItems { get; } = new ProtectedDataItemCollection();
+
         public static IEnumerable<Guid> AllTypeIds => ObjectTypes.Select(t => t.ID).ToArray();
 
         public static Guid ClassGetIDFromName(string className) => ObjectClasses.TryGetValue(className, out ObjectClass c) ? c.ID : Guid.Empty;

@@ -17,6 +17,10 @@ namespace talnerex.SPS.DataLayer
         public DataRow Row { get; }
         public Guid FragmentID => Row.Table.Columns.Contains("ID") && Row["ID"] is Guid id ? id : Guid.Empty;
 
+        private SPSRelatedCollection _related;
+        /// <summary><c>Related[className, attributeName]</c>: the references the fragment's relation attributes hold.</summary>
+        public SPSRelatedCollection Related => _related ?? (_related = new SPSRelatedCollection(this));
+
         public object this[string column]
         {
             get => Row[column];
@@ -37,6 +41,7 @@ namespace talnerex.SPS.DataLayer
         {
             if (Row == null) throw new InvalidOperationException("The fragment does not exist.");
             SPSObject.SaveRows(Row.Table);
+            _related?.Save();
             Row.Table.AcceptChanges();
         }
 

@@ -211,6 +211,9 @@ namespace talnerex.SPS.DataLayer
         /// <summary>Deletes the object with all its fragments.</summary>
         public override void Delete() => new SqliteDbProvider().Delete(TypeID, ObjectID);
 
+        /// <summary>Deletes the object within the given transaction (the stand-in's one connection joins it).</summary>
+        public void Delete(Transaction.SPSTransaction transaction) => Delete();
+
         public override string ToString() => TypeName + " " + ObjectID;
     }
 }

@@ -17,6 +17,7 @@ namespace talnerex.SPS.DataLayer
     public class SPSRelation
     {
         private readonly SPSObject _owner;
+        private readonly SPSFragment _fragment;
         private readonly ObjectAttribute _attribute;
         private readonly List<Guid> _added = new List<Guid>();
         private readonly List<KeyValuePair<Guid, Guid>> _addedForFragment = new List<KeyValuePair<Guid, Guid>>();
@@ -29,9 +30,20 @@ namespace talnerex.SPS.DataLayer
                 throw new ArgumentException("Class " + className + " has no attribute " + attributeName, nameof(attributeName));
         }
 
+        /// <summary>The attribute of one loaded fragment (<c>fragment.Related[className, attributeName]</c>); added references are written by SPSFragment.Update.</summary>
+        public SPSRelation(SPSFragment fragment, string attributeName)
+        {
+            _fragment = fragment;
+            ClassName = fragment.ClassName;
+            if (!SPSDataEngineSchemaReader.ObjectClasses[ClassName].AttributeTable.TryGetValue(attributeName, out _attribute))
+                throw new ArgumentException("Class " + ClassName + " has no attribute " + attributeName, nameof(attributeName));
+        }
+
         public string ClassName { get; }
 
-        private Guid FragmentId => (Guid)_owner[ClassName]["ID"];
+        internal Guid OwnFragmentId => FragmentId;
+
+        private Guid FragmentId => _owner == null ? _fragment.FragmentID : (Guid)_owner[ClassName]["ID"];
 
         /// <summary>The IDs the attribute references, stored and added.</summary>
         public ArrayList GetRef()
@@ -79,8 +91,32 @@ namespace talnerex.SPS.DataLayer
             else throw new ArgumentException("No fragment " + fragmentId + " of class " + ClassName, nameof(fragmentId));
         }
 
+        /// <summary>The rows of the target class the attribute of the fragment references (stored and added).</summary>
+        public DataTable LoadTargets(Guid fragmentId)
+        {
+            ArrayList refs = GetRef(fragmentId);
+            var p = new Dictionary<string, object>();
+            for (int i = 0; i < refs.Count; i++) p["@r" + i] = refs[i];
+            DataTable table = SqlDb.Query("SELECT * FROM " + Asql.Quote(_attribute.TargetClassName ?? ClassName) + " WHERE " + Asql.Quote(_attribute.TargetColumn ?? "ID")
+                + (refs.Count == 0 ? " IS NULL AND 0" : " IN (" + string.Join(", ", p.Keys) + ")"), p);
+            table.TableName = _attribute.TargetClassName ?? ClassName;
+            return table;
+        }
+
+        /// <summary>Removes every reference the attribute of the fragment holds, written at once (in the running transaction).</summary>
+        public void ClearRefs(Transaction.SPSTransaction transaction)
+        {
+            var p = new Dictionary<string, object> { { "@id", FragmentId } };
+            if (_attribute.RelationTable != null)
+                SqlDb.Execute("DELETE FROM " + Asql.Quote(_attribute.RelationTable) + " WHERE " + Asql.Quote(_attribute.Name) + " = @id", p);
+            else
+                SqlDb.Execute("UPDATE " + Asql.Quote(ClassName) + " SET " + Asql.Quote(_attribute.Name) + " = NULL WHERE ID = @id", p);
+            _added.Clear();
+            _addedForFragment.Clear();
+        }
+
         private DataRow FragmentRow(Guid fragmentId)
-            => _owner.ObjectDataSet.Tables[ClassName]?.Rows.Cast<DataRow>().FirstOrDefault(r => r.RowState != DataRowState.Deleted && r["ID"] is Guid id && id == fragmentId);
+            => _owner == null ? (_fragment.FragmentID == fragmentId && !_fragment.IsEmpty ? _fragment.Row : null) : _owner.ObjectDataSet.Tables[ClassName]?.Rows.Cast<DataRow>().FirstOrDefault(r => r.RowState != DataRowState.Deleted && r["ID"] is Guid id && id == fragmentId);
 
         internal void Save()
         {

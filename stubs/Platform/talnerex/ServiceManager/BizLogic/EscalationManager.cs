@@ -1,7 +1,7 @@
 // Stand-in for the application platform: the service manager's escalation calendar.
 namespace talnerex.ServiceManager.BizLogic
 {
-    public class EscalationManager
+    public partial class EscalationManager
     {
         /// <summary>A working period of a day, in minutes after midnight.</summary>
         public class WorkingPeriod

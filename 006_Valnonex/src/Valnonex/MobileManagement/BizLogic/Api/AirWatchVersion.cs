@@ -6,7 +6,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api
     /// </summary>
     public enum AirWatchVersion
     {
-        AirWatch_5_17,
+        AirWatch_5_17 = 1,
         AirWatch_6_1
     }
 }

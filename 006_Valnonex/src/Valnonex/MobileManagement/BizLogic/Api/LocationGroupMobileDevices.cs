@@ -9,7 +9,6 @@ namespace Valnonex.MobileManagement.BizLogic.Api
 
     using Valnonex.MobileManagement.BizLogic.Api.DataContracts;
 
-    using talnerex.SPS.BizLogic.Common;
     using talnerex.SPS.Connectors;
     using talnerex.SPS.Instrumentation;
 

@@ -7,9 +7,6 @@ using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Security;
 using System.ServiceModel.Security.Tokens;
 using talnerex.SPS.DataLayer;
-using talnerex.SPS.DataLayer.Extensions;
-using talnerex.SPS.DataLayer.SPSDataServersAdmin;
-using talnerex.SPS.DataLayer.SPSRemoteServer;
 using talnerex.SPS.Instrumentation;
 using talnerex.SPS.Connectors.Engine;
 
@@ -37,7 +34,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api
         /// </summary>
         private TServiceProxyType _serviceClient;
 
-        protected static readonly Valnonex.Resources.ResHelper _res = Valnonex.Resources.GRM.GetHelper(typeof(MobileDeviceService));
+        protected readonly Valnonex.Resources.ResHelper _res;
 
         #endregion
 
@@ -88,6 +85,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api
         /// </summary>
         protected ServiceBase(ServiceConnectionInfo info, string serviceName)
         {
+            this._res = Valnonex.Resources.GRM.GetHelper(GetType());
             this.ServiceName = serviceName;
             this.ServiceConnectionInfo = info;
             this.InitializeServiceProxy();

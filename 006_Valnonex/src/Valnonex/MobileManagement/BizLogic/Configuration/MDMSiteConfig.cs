@@ -6,9 +6,8 @@ using Valnonex.MobileManagement.BizLogic.Api.DataContracts;
 using Valnonex.Resources;
 using talnerex.SPS.Connectors.Engine;
 using talnerex.SPS.DataLayer;
-using talnerex.SPS.DataLayer.Extensions;
 using talnerex.SPS.Utility;
-using Constants = Valnonex.MobileManagement.BizLogic.Api.Constants;
+using Constants = Valnonex.MobileManagement.BizLogic.Constants;
 
 namespace Valnonex.MobileManagement.BizLogic.Configuration
 {

@@ -10,7 +10,7 @@ namespace Valnonex.MobileManagement.BizLogic.Inventory
     /// <summary>
     /// Returns one fixed sample device with hard-coded values and loads no real data.
     /// </summary>
-    public class TestGroupDevices
+    public class TestGroupDevices : ILocationGroupMobileDevices
     {
         public IList<MobileDevice> GetDevices()
         {
@@ -48,5 +48,10 @@ namespace Valnonex.MobileManagement.BizLogic.Inventory
             });
             return result;
         }
+
+        public IList<MobileConfigurationProfile> GetDeviceConfigurationProfiles() => new List<MobileConfigurationProfile>();
+        public IList<MobileLocationGroup> GetLocationGroups() => new List<MobileLocationGroup>();
+        public IList<MobileDeviceApplication> GetDeviceApplications() => new List<MobileDeviceApplication>();
+        public void Dispose() { }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using Valnonex.Hosting.Contracts;
 using Valnonex.MobileManagement.BizLogic.Api.DataContracts;
-using talnerex.SPS.Contracts.Portal.DataContracts;
 using talnerex.SPS.Contracts.Portal.ServiceContracts;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.Instrumentation;

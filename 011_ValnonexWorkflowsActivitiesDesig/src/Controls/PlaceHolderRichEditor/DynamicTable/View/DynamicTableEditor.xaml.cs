@@ -1,11 +1,9 @@
 using Valnonex.Workflows.Activities.Common.Data;
-using Valnonex.Workflows.Activities.Common.Data.DynamicTable;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Controls;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.ContentRequest;
 using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.ViewModel;
 using Valnonex.Workflows.Activities.Design.Properties;
-using Valnonex.WPF.Controls.Model.DataDefinitions;
 using Microsoft.Windows.Themes;
 using System;
 using System.Activities.Presentation.Model;
@@ -15,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.MaskedInput;
 using DragEventArgs = System.Windows.DragEventArgs;
 using UserControl = System.Windows.Controls.UserControl;
 
@@ -58,7 +55,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
         {
             var columnEditor = CreateColumnEditorWindow(dynamicColumn, ViewModel.ModelItem, ViewModel.IsReadOnly);
             columnEditor.Owner = Window.GetWindow(this);
-            columnEditor.Title = Resources.ObjectAttributeBrowseTitle;
+            columnEditor.Title = Properties.Resources.ObjectAttributeBrowseTitle;
 
             var result = columnEditor.ShowDialog();
 
@@ -78,7 +75,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
 
         private bool ConfirmSchemaObjectChange()
         {
-            var result = MessageBox.Show(Resources.DynamicTableDataDefinitionChangeConfirmation, string.Empty, MessageBoxButton.YesNo);
+            var result = MessageBox.Show(Properties.Resources.DynamicTableDataDefinitionChangeConfirmation, string.Empty, MessageBoxButton.YesNo);
             return result == MessageBoxResult.Yes;
         }
 

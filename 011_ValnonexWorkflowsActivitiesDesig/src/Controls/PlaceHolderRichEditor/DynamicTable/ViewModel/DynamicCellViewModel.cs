@@ -2,9 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using Valnonex.Workflows.Activities.Common.Data.DynamicTable;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Base;
-using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Common;
 
 namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.ViewModel
 {

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Activities.Presentation.Model;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
 using Valnonex.Workflows.Activities.Common.Data;
-using Valnonex.Workflows.Activities.Common.Managers.ObjectReferenceManager;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.Common;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments;

@@ -5,9 +5,7 @@ using System.Windows.Data;
 using System.Xml.Serialization;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
 using Valnonex.Workflows.Activities.Common.Data;
-using Valnonex.Workflows.Activities.Common.Data.DynamicTable;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Base;
-using Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Common;
 
 namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.DynamicTable.ViewModel
 {

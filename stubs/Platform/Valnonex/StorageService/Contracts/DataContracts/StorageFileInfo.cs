@@ -5,6 +5,20 @@ namespace Valnonex.StorageService.Contracts.DataContracts
 {
     public class StorageFileInfo
     {
+        public StorageFileInfo()
+        {
+        }
+
+        /// <summary>A new file to be uploaded to a storage: new IDs, its name and storage from the model.</summary>
+        public StorageFileInfo(GetUploadUrlModel model)
+        {
+            UniqueFileId = Guid.NewGuid();
+            FileId = Guid.NewGuid();
+            Name = model.FileName;
+            StorageId = model.StorageId;
+            UpdatedOn = DateTime.UtcNow;
+        }
+
         public Guid UniqueFileId { get; set; }
         public Guid FileId { get; set; }
         public string Name { get; set; }

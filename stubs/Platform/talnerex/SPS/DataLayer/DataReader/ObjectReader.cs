@@ -15,5 +15,8 @@ namespace talnerex.SPS.DataLayer.DataReader
             DataTable table = SqlDb.Query(Asql.SelectObject(typeName, expression), new Dictionary<string, object> { { "@__objectId", objectId } });
             return table.Rows.Count == 0 || table.Rows[0][0] is DBNull ? null : table.Rows[0][0];
         }
+
+        public static object GetValue(string typeName, Guid objectId, string expression)
+            => GetValue(SPSDataEngineSchemaReader.TypeGetIDFromName(typeName), objectId, expression);
     }
 }

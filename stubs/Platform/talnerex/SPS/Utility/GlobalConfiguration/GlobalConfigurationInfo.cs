@@ -22,12 +22,15 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
         public Guid PortalApplication { get; private set; }
         public bool EnableProductTours { get; private set; }
         public bool UserDataAllowedInProductTours { get; private set; }
+        /// <summary>The ticket types (pickup values, a comma separated literal list) allowed in MS Teams.</summary>
+        public string MSTeamsAllowedTicketTypes { get; private set; }
 
         public override void Reload()
         {
             CultureConfiguration = new CultureConfigInfo();
             IsDeveloperMode = Flag("DeveloperMode");
             LicensedFor = Text("LicensedFor", string.Empty);
+            MSTeamsAllowedTicketTypes = Text("MSTeamsAllowedTicketTypes", "NULL");
             DefaultWindowTitle = Text("DefaultWindowTitle", string.Empty);
             ForceNewLookForEveryone = Flag("ForceNewLookForEveryone");
             DisableHamletSearch = Flag("DisableHamletSearch");

@@ -12,6 +12,8 @@ namespace talnerex.SPS.DataLayer.Schema.Internal
         public string Name { get; set; }
         public string DisplayName { get; set; }
         public string InternalName => Name;
+        /// <summary>The table holding the class data (named after the class).</summary>
+        public string MainTableName => Name;
         public ObjectClassType ClassType { get; set; }
         /// <summary>The attributes: the columns of the class table.</summary>
         public SchemaItemCollection<ObjectAttribute> AttributeTable { get; } = new SchemaItemCollection<ObjectAttribute>();

@@ -1,0 +1,7 @@
+namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.Common.StringMatching
+{
+    public interface IStringMatcher
+    {
+        bool IsMatch(string value);
+    }
+}

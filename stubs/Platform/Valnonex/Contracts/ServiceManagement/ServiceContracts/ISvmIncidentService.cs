@@ -1,0 +1,13 @@
+// Stand-in for the application platform.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+
+namespace Valnonex.Contracts.ServiceManagement.ServiceContracts
+{
+    public interface ISvmIncidentService
+    {
+        void Close(Guid[] incidentObjectIds, IncidentCloseInfo info);
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the application platform.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+
+namespace Valnonex.Contracts.ServiceManagement.ServiceContracts
+{
+    public interface ISvmProblemService
+    {
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the application platform.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+
+namespace Valnonex.Contracts.ServiceManagement.ServiceContracts
+{
+    public interface ITicketService
+    {
+        Guid CreateActivity(TicketType type, TicketCreateInfo createInfo);
+        void Close(CloseIncidentsInfo info, AddJournalEntryInfo journalEntry);
+    }
+}

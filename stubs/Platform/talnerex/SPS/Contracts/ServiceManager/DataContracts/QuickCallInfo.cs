@@ -1,0 +1,11 @@
+// Stand-in for the application platform.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
+{
+    public class QuickCallInfo
+    {
+    }
+}
