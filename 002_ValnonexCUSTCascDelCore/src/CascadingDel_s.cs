@@ -1,6 +1,5 @@
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.BizLayer.Services.IO;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema.Internal;
 using System;
 using System.Collections.Generic;
 using Valnonex.CUSTUtility.Core;

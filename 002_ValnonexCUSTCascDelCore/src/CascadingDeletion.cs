@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using update4u.SPS.BizLayer.Services.Events;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema;
-using update4u.SPS.DataLayer.Schema.Internal;
-using update4u.SPS.DataLayer.Transaction;
+using talnerex.SPS.BizLayer.Services.Events;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema;
+using talnerex.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer.Transaction;
 using Valnonex.CUSTCascDel.Core.CL.Queries;
 using Valnonex.CUSTUtility.Core;
 
@@ -612,6 +612,15 @@ namespace Valnonex.CUSTCascDel.Core
                         // handled. An exception before this point leaves the scope uncompleted, so
                         // the whole batch is rolled back.
                         scope.Complete();
+                    }
+                    // Once the batch is committed, the files stored for the deleted objects go too; a failure is
+                    // reported through FileDeletionError and does not undo the deletion.
+                    if (useStorage && objectsToDelete.Count > 0)
+                    {
+                        var objectIds = objectsToDelete.Flatten().Select(p => p.Second).ToArray();
+                        var files = DataLayerUtils.ListStorageFilesByObjects(StorageConnectString, objectIds);
+                        GenericResult fileResult = files.Ok && files.Data.Length > 0 ? DataLayerUtils.DeleteFiles(StorageConnectString, 30, files.Data.Select(f => f.FileGuid).ToArray()) : files;
+                        if (!fileResult.Ok) FileDeletionError?.Invoke(null, new FileErrorEventArgs(fileResult.Message, fileResult.Exception, objectIds.Select(id => id.ToString()).ToArray()));
                     }
                     // After-deletion events are raised only once the transaction has been
                     // committed. An item that was skipped as invalid still gets an event, with its

@@ -12,9 +12,9 @@ namespace Valnonex.CUSTCascDel.Core.CL
 		};
 
         public static readonly string[] AvailableClasses = new string[] {
-			 "CustM42DeletionClassBase",
-			 "CustM42DeletionClassTarget",
-			 "SpsCommonClassBase",
+			 "CUSTM42DeletionClassBase",
+			 "CUSTM42DeletionClassTarget",
+			 "SPSCommonClassBase",
 		};
 
         public static readonly string[] AvailablePickups = new string[] {

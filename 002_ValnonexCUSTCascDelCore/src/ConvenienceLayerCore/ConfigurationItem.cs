@@ -1,9 +1,8 @@
 using System;
-using update4u.SPS.DataLayer;
-using SPSTransaction = update4u.SPS.DataLayer.Transaction.SPSTransaction;
+using talnerex.SPS.DataLayer;
+using SPSTransaction = talnerex.SPS.DataLayer.Transaction.SPSTransaction;
 using Valnonex.CUSTUtility.Core;
-using update4u.SPS.DataLayer.Transaction;
-using update4u.SPS.Integration.ExchangeInterfaces;
+using talnerex.SPS.DataLayer.Transaction;
 
 namespace ConvenienceLayerCore {
     /// <summary>

@@ -3,12 +3,8 @@ using System.Data;
 using Valnonex.CUSTUtility.Core;
 using ReferenceType=System.String;
 
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Builder.Constraints;
-using update4u.SPS.DataLayer.Transaction;
-using update4u.SPS.DataLayer.UDF;
-using update4u.SPS.Integration.ExchangeInterfaces;
-using update4u.i18n;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Transaction;
 
 namespace ConvenienceLayerCore {
     /// <summary>

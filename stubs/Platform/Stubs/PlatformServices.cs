@@ -14,6 +14,7 @@ namespace Stubs
             container.RegisterSingletonType<IDbProvider, SqliteDbProvider>();
             container.RegisterSingletonType<IEntityBehaviorProvider, EntityBehaviorProvider>();
             container.RegisterSingletonType<IGenericRecordRepositoryProvider, GenericRecordRepositoryProvider>();
+            container.RegisterSingletonType<IEnumerationProvider, EnumerationProvider>();
             // portal order service and legacy service manager task service (the 010 registrator may replace the latter)
             container.RegisterSingletonType<talnerex.SPS.Contracts.Portal.ServiceContracts.ISelfServiceOrder, talnerex.SPS.Portal.SelfServiceOrderService>();
             container.RegisterType<talnerex.SPS.Contracts.ServiceManager.ServiceContracts.ITaskService, talnerex.ServiceManager.BizLogic.Services.TaskService>();
@@ -26,6 +27,7 @@ namespace Stubs
             container.RegisterSingletonType<Valnonex.Services.Workflow.Executor.IWorkflowFactoryActivator, Valnonex.Services.Workflow.Executor.WorkflowFactoryActivator>();
             container.RegisterSingletonType<Valnonex.Blob.Contracts.IBlobService, Valnonex.Blob.Contracts.FolderBlobService>();
             container.RegisterSingletonType<Valnonex.Contracts.Common.IBackgroundProcessManager, Valnonex.Contracts.Common.BackgroundProcessManager>(false);
+            container.RegisterSingletonType<Valnonex.DataProcessing.Contracts.IMessageTaskFactory, Valnonex.DataProcessing.Core.MessageTaskFactory>(false);
         }
 
         /// <summary>Creates the in-process database and runs the seed SQL file (a path; none: empty database).</summary>

@@ -1,9 +1,9 @@
 using System;
 using System.Data;
 using System.Runtime.InteropServices;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.DataReader;
-using update4u.SPS.BizLayer;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.DataReader;
+using talnerex.SPS.BizLayer;
 using Valnonex.CUSTUtility.Core;
 using ConvenienceLayerCore;
 

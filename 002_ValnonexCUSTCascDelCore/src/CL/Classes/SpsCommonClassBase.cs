@@ -3,8 +3,8 @@ namespace Valnonex.CUSTCascDel.Core.CL.Classes
     using System;
     using System.Data;
     using ConvenienceLayerCore;
-    using update4u.SPS.DataLayer;
-    using update4u.SPS.DataLayer.DataReader;
+    using talnerex.SPS.DataLayer;
+    using talnerex.SPS.DataLayer.DataReader;
     
     /// <summary>SPS Common class base
     /// </summary> 

@@ -1,5 +1,5 @@
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Schema.Internal;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Schema.Internal;
 using System;
 using System.Data;
 using System.Collections.Generic;

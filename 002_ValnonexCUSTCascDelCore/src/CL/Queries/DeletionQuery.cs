@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using update4u.SPS.DataLayer;
+using talnerex.SPS.DataLayer;
 using System.Data;
 
 namespace Valnonex.CUSTCascDel.Core.CL.Queries

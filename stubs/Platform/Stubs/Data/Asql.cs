@@ -178,6 +178,8 @@ namespace Stubs.Data
         private string Translate(string expression, Query scope)
         {
             if (string.IsNullOrWhiteSpace(expression)) return expression;
+            // Attr.=X (X of the relation's target, the form the service repository writes) is Attr.X
+            expression = expression.Replace(".=", ".");
             var tokens = Tokenize(expression);
             return Emit(tokens, 0, tokens.Count, scope, scope.Base);
         }

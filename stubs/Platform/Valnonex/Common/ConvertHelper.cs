@@ -52,6 +52,8 @@ namespace Valnonex.Common
         }
 
         /// <summary>The value as a DateTime (a DateTime or its text), else DateTime.MinValue.</summary>
+        public static DateTime ParseDateTime(this object value, DateTime defaultValue) => IsNull(value) ? defaultValue : ParseDateTime(value);
+
         public static DateTime ParseDateTime(this object value)
         {
             if (IsNull(value)) return DateTime.MinValue;

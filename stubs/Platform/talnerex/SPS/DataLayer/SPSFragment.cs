@@ -1,6 +1,7 @@
 // Stand-in for the application platform: one fragment (row) of a class.
 using System;
 using System.Data;
+using System.Linq;
 
 namespace talnerex.SPS.DataLayer
 {
@@ -16,6 +17,21 @@ namespace talnerex.SPS.DataLayer
         public string ClassName => SPSDataEngineSchemaReader.ClassGetNameFromID(ClassID);
         public DataRow Row { get; }
         public Guid FragmentID => Row.Table.Columns.Contains("ID") && Row["ID"] is Guid id ? id : Guid.Empty;
+        public Guid ObjectID => Row.Table.Columns.Contains("Expression-ObjectID") && Row["Expression-ObjectID"] is Guid id ? id : Guid.Empty;
+
+        /// <summary>The type of the owning object: the type made of this class whose table holds the object.</summary>
+        public Guid TypeID
+        {
+            get
+            {
+                var type = Stubs.Data.SqlDb.Query("SELECT t.ID, t.Name FROM SchemaObjectType t JOIN SchemaObjectTypeClass c ON c.TypeID = t.ID WHERE c.ClassID = @class",
+                        new System.Collections.Generic.Dictionary<string, object> { { "@class", ClassID } }).Rows.Cast<DataRow>()
+                    .FirstOrDefault(r => Stubs.Data.SqlDb.TableExists((string)r["Name"])
+                        && Convert.ToInt32(Stubs.Data.SqlDb.Scalar("SELECT COUNT(*) FROM [" + r["Name"] + "] WHERE ID = @id",
+                            new System.Collections.Generic.Dictionary<string, object> { { "@id", ObjectID } })) > 0);
+                return type == null ? Guid.Empty : (Guid)type["ID"];
+            }
+        }
 
         private SPSRelatedCollection _related;
         /// <summary><c>Related[className, attributeName]</c>: the references the fragment's relation attributes hold.</summary>

@@ -209,6 +209,8 @@ namespace talnerex.SPS.DataLayer
         }
 
         /// <summary>Deletes the object with all its fragments.</summary>
+        public void Update(Transaction.SPSTransaction transaction) => Update();
+
         public override void Delete() => new SqliteDbProvider().Delete(TypeID, ObjectID);
 
         /// <summary>Deletes the object within the given transaction (the stand-in's one connection joins it).</summary>

@@ -20,6 +20,7 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
         public M42AccountsConfigurationInfo M42AccountsConfiguration { get; private set; }
         public WorkflowEngineConfigurationInfo WorkflowEngineConfiguration { get; private set; }
         public ServiceDeskConfigurationInfo ServiceDeskConfiguration { get; private set; }
+        public ServiceDeskTimeTrackingConfigurationAttributes ServiceDeskTimeTrackingConfiguration { get; private set; }
 
         public void ReloadSettings()
         {
@@ -29,6 +30,7 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
             M42AccountsConfiguration = new M42AccountsConfigurationInfo();
             WorkflowEngineConfiguration = new WorkflowEngineConfigurationInfo();
             ServiceDeskConfiguration = new ServiceDeskConfigurationInfo();
+            ServiceDeskTimeTrackingConfiguration = new ServiceDeskTimeTrackingConfigurationAttributes();
         }
     }
 }

@@ -1,0 +1,8 @@
+// Stand-in for the application platform: turns a message file of an inbox into a processing task.
+namespace Valnonex.DataProcessing.Contracts
+{
+    public interface IMessageTaskFactory
+    {
+        void CreateTask(string messageFilePath);
+    }
+}

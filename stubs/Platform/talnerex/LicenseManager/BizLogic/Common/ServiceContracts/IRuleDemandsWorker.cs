@@ -1,0 +1,7 @@
+// Stand-in for the application platform: the legacy licence-management engine's worker contract IRuleDemandsWorker.
+namespace talnerex.LicenseManager.BizLogic.Common.ServiceContracts
+{
+    public interface IRuleDemandsWorker
+    {
+    }
+}
