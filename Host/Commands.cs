@@ -166,7 +166,8 @@ namespace Valnonex.Host
             if (types.Count == 0) throw new TypeLoadException("No type named " + name);
             if (types.Count > 1 && types.Any(t => t.FullName != name))
                 throw new AmbiguousMatchException(name + " names " + string.Join(", ", types.Select(t => t.FullName)));
-            return types[0];
+            // one full name in several modules (a client's copy of a contract): the registered one
+            return types.FirstOrDefault(t => _container.IsRegistered(t)) ?? types[0];
         }
 
         /// <summary>Splits a command line: white space separates, single or double quotes group.</summary>

@@ -72,7 +72,8 @@ INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
  ('06000000-0000-4000-8c00-00000000000a', 'SPSAccountClassBase'), ('06000000-0000-4000-8c00-00000000000b', 'SPSUserClassBase'),
  ('06000000-0000-4000-8c00-00000000000c', 'SVCServiceBookingClassBase'), ('06000000-0000-4000-8c00-00000000000d', 'SVCServiceClassBase'),
  ('06000000-0000-4000-8c00-00000000000e', 'SVCServiceProvisioningClassBaseMDMEnrollment'), ('06000000-0000-4000-8c00-00000000000f', 'SPSActivityClassBase'),
- ('06000000-0000-4000-8c00-000000000010', 'PLWEWorkflowDescriptorClassBase'), ('06000000-0000-4000-8c00-000000000011', 'PLSLWorkflowComponentClassCommon');
+ ('06000000-0000-4000-8c00-000000000010', 'PLWEWorkflowDescriptorClassBase'), ('06000000-0000-4000-8c00-000000000011', 'PLSLWorkflowComponentClassCommon'), ('01000000-0000-4000-8c00-0000000000a1', 'SVMChangeTemplateClassBase'),
+ ('01000000-0000-4000-8c00-0000000000a2', 'SPSGenericConnectorClassWorkflow'), ('01000000-0000-4000-8c00-0000000000a3', 'PDRActionClassBase');
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES
  ('6fde3427-ec80-4436-8553-11ecbdb0ab43', 'SPSAssetTypeMobile', 'fa39c26a-fb1a-4912-9576-69095ba38845'),
  ('06000000-0000-4000-8e00-000000000001', 'SPSConnectorTypeMDM', '06000000-0000-4000-8c00-000000000006'),
@@ -309,10 +310,11 @@ INSERT INTO SPSArticleClassBase (ID, [Expression-ObjectID], SSPName, ServiceForm
 -- Editor is installed on PC-001
 INSERT INTO UEMSoftwareInstallationClass (ID, Computer, Software, Installed) VALUES ('13000000-0000-4000-9a09-000000000001', '13000000-0000-4000-9d01-000000000001', '13000000-0000-4000-9a01-000000000001', 1);
 
--- groups G1 (Office rollout, ready for activation, devices PC-001 and Phone-1, software Editor and Browser) and G2 (Pilot, in editing, empty)
+-- groups G1 (Office rollout, ready for activation, on the server as e6000000-...-01 (empirum-objects.json), devices PC-001 and Phone-1,
+-- software Editor and Browser) and G2 (Pilot, in editing, empty, not on the server)
 INSERT INTO UEMGroupAssignmentType (ID) VALUES ('13000000-0000-4000-9b00-000000000001'), ('13000000-0000-4000-9b00-000000000002');
 INSERT INTO UEMGroupAssignmentClass (ID, [Expression-ObjectID], EmpirumId, Name, Description, Status) VALUES
- ('13000000-0000-4000-9b01-000000000001', '13000000-0000-4000-9b00-000000000001', NULL, 'Office rollout', 'Office software', 2),
+ ('13000000-0000-4000-9b01-000000000001', '13000000-0000-4000-9b00-000000000001', 'e6000000-0000-4000-8000-000000000001', 'Office rollout', 'Office software', 2),
  ('13000000-0000-4000-9b01-000000000002', '13000000-0000-4000-9b00-000000000002', NULL, 'Pilot', NULL, 0);
 INSERT INTO UEMGroupDistributionOptions (ID, [Expression-ObjectID], Commands, RolloutStart, RolloutStartmode, RolloutEnd, RolloutEndmode, UserCanPostpone, RevokeCount, RevokeDate) VALUES
  ('13000000-0000-4000-9b02-000000000001', '13000000-0000-4000-9b00-000000000001', 3, NULL, 1, NULL, 0, 0, NULL, NULL),
@@ -331,7 +333,8 @@ INSERT INTO [SchemaRelation-UEMGroupAssignmentClass2SPSArticleClassBase] (Servic
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
  ('120731cd-3391-e111-489e-6cf049029115', 'PLSLComponentClassBase'), ('01000000-0000-4000-8c00-000000000002', 'PLSLXamlComponentClassBase'),
  ('376f5856-3e91-e111-489e-6cf049029115', 'PLSLXamlComponentClassVersion'), ('01000000-0000-4000-8c00-000000000004', 'PLSLXamlComponentClassVersionResource'),
- ('01000000-0000-4000-8c00-000000000005', 'PLSLXamlComponentClassStep'), ('01000000-0000-4000-8c00-000000000006', 'PLSLComponentCategoryClassBase'),
+ ('01000000-0000-4000-8c00-000000000005', 'PLSLXamlComponentClassStep'), ('01000000-0000-4000-8c00-000000000006', 'PLSLComponentCategoryClassBase'), ('01000000-0000-4000-8c00-00000000000d', 'PLSLProcessInstanceClassStep'),
+ ('01000000-0000-4000-8c00-00000000000e', 'PLSLProcessInstanceClassRelatedObject'),
  ('01000000-0000-4000-8c00-000000000007', 'PLSLBinaryComponentClassBase'), ('ab8a6db2-c6c1-e111-37b7-002556cc0845', 'PLSLWorkflowAssemblyLibraryClassAssembly'),
  ('ca0eb5c0-f18e-e111-dd82-002556cc0845', 'PLSLIntermediateStorageClass'), ('01000000-0000-4000-8c00-00000000000a', 'PLWEWorkflowPickupContext'),
  ('01000000-0000-4000-8c00-00000000000b', 'PLSLWorkflowProcessInstanceClassBase'), ('01000000-0000-4000-8c00-00000000000c', 'PLSLProcessInstanceClassBase'),
@@ -342,7 +345,8 @@ INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES
  ('01000000-0000-4000-8e00-000000000002', 'PLSLBinaryComponentType', '120731cd-3391-e111-489e-6cf049029115'),
  ('01000000-0000-4000-8e00-000000000003', 'PLSLComponentCategoryType', '01000000-0000-4000-8c00-000000000006'),
  ('3f84df74-ed0e-e211-3b89-70f1a151ae71', 'PLSLWorkflowProcessInstanceType', '01000000-0000-4000-8c00-00000000000b'),
- ('01000000-0000-4000-8e00-000000000005', 'PLSLWorkflowAssemblyLibraryType', 'ab8a6db2-c6c1-e111-37b7-002556cc0845');
+ ('01000000-0000-4000-8e00-000000000005', 'PLSLWorkflowAssemblyLibraryType', 'ab8a6db2-c6c1-e111-37b7-002556cc0845'),
+ ('01000000-0000-4000-8e00-000000000006', 'PDRActionType', '01000000-0000-4000-8c00-0000000000a3');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
  ('01000000-0000-4000-8e00-000000000001', '120731cd-3391-e111-489e-6cf049029115'), ('01000000-0000-4000-8e00-000000000001', '06000000-0000-4000-8c00-000000000003'),
  ('01000000-0000-4000-8e00-000000000001', '01000000-0000-4000-8c00-000000000002'), ('01000000-0000-4000-8e00-000000000001', '376f5856-3e91-e111-489e-6cf049029115'),
@@ -352,11 +356,15 @@ INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
  ('01000000-0000-4000-8e00-000000000002', '01000000-0000-4000-8c00-000000000007'),
  ('01000000-0000-4000-8e00-000000000003', '01000000-0000-4000-8c00-000000000006'),
  ('3f84df74-ed0e-e211-3b89-70f1a151ae71', '01000000-0000-4000-8c00-00000000000b'), ('3f84df74-ed0e-e211-3b89-70f1a151ae71', '01000000-0000-4000-8c00-00000000000c'),
- ('01000000-0000-4000-8e00-000000000005', 'ab8a6db2-c6c1-e111-37b7-002556cc0845');
+ ('3f84df74-ed0e-e211-3b89-70f1a151ae71', '01000000-0000-4000-8c00-00000000000d'), ('3f84df74-ed0e-e211-3b89-70f1a151ae71', '01000000-0000-4000-8c00-00000000000e'),
+ ('01000000-0000-4000-8e00-000000000005', 'ab8a6db2-c6c1-e111-37b7-002556cc0845'),
+ ('01000000-0000-4000-8e00-000000000006', '01000000-0000-4000-8c00-0000000000a3');
 INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES
  ('Class', 'PLSLXamlComponentClassVersion', 'Multiple', 'True'), ('Class', 'PLSLXamlComponentClassVersionResource', 'Multiple', 'True'),
- ('Class', 'PLSLXamlComponentClassStep', 'Multiple', 'True'), ('Class', 'SPSUserClassBase', 'DisplayExpression', 'LastName');
--- relations: category, creators and lockers (users), current and released version, integration context (pickup by
+ ('Class', 'PLSLXamlComponentClassStep', 'Multiple', 'True'), ('Class', 'PLSLProcessInstanceClassStep', 'Multiple', 'True'),
+ ('Class', 'PLSLProcessInstanceClassRelatedObject', 'Multiple', 'True'), ('Class', 'SPSUserClassBase', 'DisplayExpression', 'LastName');
+-- relations: category, creators and lockers (users), change templates and connectors using a workflow (the delete
+-- behaviour follows them), parent and child processes, current and released version, integration context (pickup by
 -- value), version dependencies (n:m), activity assembly, the workflow version a process instance runs
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
  ('01000000-0000-4000-8a00-000000000001', '120731cd-3391-e111-489e-6cf049029115', 'Category', '01000000-0000-4000-8c00-000000000006', NULL, NULL, NULL),
@@ -371,7 +379,12 @@ INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, T
  ('01000000-0000-4000-8a00-00000000000d', '120731cd-3391-e111-489e-6cf049029115', 'DependedXamlVersions', '376f5856-3e91-e111-489e-6cf049029115', NULL, 'SchemaRelation-PLSLXamlComponentClassVersion2PLSLComponentClassBase', 'DependsOnComponents'),
  ('01000000-0000-4000-8a00-00000000000a', '01000000-0000-4000-8c00-000000000007', 'Assembly', 'ab8a6db2-c6c1-e111-37b7-002556cc0845', NULL, NULL, NULL),
  ('01000000-0000-4000-8a00-00000000000b', '01000000-0000-4000-8c00-00000000000b', 'Workflow', '376f5856-3e91-e111-489e-6cf049029115', NULL, NULL, NULL),
- ('01000000-0000-4000-8a00-00000000000c', '01000000-0000-4000-8c00-000000000006', 'Parent', '01000000-0000-4000-8c00-000000000006', NULL, NULL, NULL);
+ ('01000000-0000-4000-8a00-00000000000c', '01000000-0000-4000-8c00-000000000006', 'Parent', '01000000-0000-4000-8c00-000000000006', NULL, NULL, NULL),
+ ('01000000-0000-4000-8a00-0000000000a1', '01000000-0000-4000-8c00-0000000000a1', 'Workflow', '120731cd-3391-e111-489e-6cf049029115', NULL, NULL, NULL),
+ ('01000000-0000-4000-8a00-0000000000a2', '01000000-0000-4000-8c00-0000000000a2', 'ImportWorkflow', '120731cd-3391-e111-489e-6cf049029115', NULL, NULL, NULL),
+ ('01000000-0000-4000-8a00-0000000000a3', '01000000-0000-4000-8c00-0000000000a3', 'Workflow', '120731cd-3391-e111-489e-6cf049029115', NULL, NULL, NULL),
+ ('01000000-0000-4000-8a00-0000000000b1', '01000000-0000-4000-8c00-00000000000c', 'ParentProcess', '01000000-0000-4000-8c00-00000000000c', 'Expression-ObjectID', NULL, NULL),
+ ('01000000-0000-4000-8a00-0000000000b2', '01000000-0000-4000-8c00-00000000000c', 'ChildProcesses', '01000000-0000-4000-8c00-00000000000c', NULL, 'PLSLProcessInstanceChildProcesses', 'ChildProcess');
 
 CREATE TABLE IF NOT EXISTS PLSLXamlComponentType (ID UNIQUEIDENTIFIER PRIMARY KEY);
 CREATE TABLE IF NOT EXISTS PLSLBinaryComponentType (ID UNIQUEIDENTIFIER PRIMARY KEY);
@@ -388,15 +401,25 @@ CREATE TABLE IF NOT EXISTS PLSLXamlComponentClassVersion (ID UNIQUEIDENTIFIER PR
 CREATE TABLE IF NOT EXISTS [SchemaRelation-PLSLXamlComponentClassVersion2PLSLComponentClassBase] (DependsOnComponents UNIQUEIDENTIFIER, DependedXamlVersions UNIQUEIDENTIFIER);
 CREATE TABLE IF NOT EXISTS PLSLXamlComponentClassVersionResource (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Version UNIQUEIDENTIFIER, [Key] NVARCHAR(400), Value NVARCHAR(4000));
 CREATE TABLE IF NOT EXISTS [PLSLXamlComponentClassVersionResource-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Value NVARCHAR(4000));
-CREATE TABLE IF NOT EXISTS PLSLXamlComponentClassStep (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Version UNIQUEIDENTIFIER, Name NVARCHAR(400), Image NVARCHAR(400), Position INT);
+CREATE TABLE IF NOT EXISTS PLSLXamlComponentClassStep (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Version UNIQUEIDENTIFIER, Name NVARCHAR(400), Image NVARCHAR(400), Icon NVARCHAR(400), Position INT);
 CREATE TABLE IF NOT EXISTS [PLSLXamlComponentClassStep-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(400));
 CREATE TABLE IF NOT EXISTS PLSLComponentCategoryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000), Icon NVARCHAR(400), Parent UNIQUEIDENTIFIER);
 CREATE TABLE IF NOT EXISTS PLSLBinaryComponentClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Assembly UNIQUEIDENTIFIER, ExecuteOnServer BIT, Type NVARCHAR(400), WorkerCompatible BIT);
 CREATE TABLE IF NOT EXISTS PLSLWorkflowAssemblyLibraryClassAssembly (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400), FirstUploadedDate DATETIME, FileCreatedDate DATETIME, LastUploadDate DATETIME, FileProductName NVARCHAR(400), FileVersion NVARCHAR(100), UsedInTypePLSLWorkflowAssemblyLibraryType UNIQUEIDENTIFIER);
 CREATE TABLE IF NOT EXISTS PLSLIntermediateStorageClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ObjectID UNIQUEIDENTIFIER, TypeID UNIQUEIDENTIFIER, ComponentFullTypeName NVARCHAR(400), [User] UNIQUEIDENTIFIER, Data BLOB);
+CREATE TABLE IF NOT EXISTS SVMChangeTemplateClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Workflow UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSGenericConnectorClassWorkflow (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ImportWorkflow UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS PDRActionType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS PDRActionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Workflow UNIQUEIDENTIFIER);
 CREATE TABLE IF NOT EXISTS PLWEWorkflowPickupContext (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), ExecuteOnClient INT);
 CREATE TABLE IF NOT EXISTS PLSLWorkflowProcessInstanceClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, InstanceID UNIQUEIDENTIFIER, Workflow UNIQUEIDENTIFIER, WorkflowName NVARCHAR(200));
-CREATE TABLE IF NOT EXISTS PLSLProcessInstanceClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, State INT, Start DATETIME, [End] DATETIME);
+CREATE TABLE IF NOT EXISTS PLSLProcessInstanceClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, State INT, StateReason INT, Details NVARCHAR(4000), Start DATETIME, [End] DATETIME, LastUpdate DATETIME,
+  InputArguments NTEXT, MetaInfo NTEXT, BookmarkName NVARCHAR(400), BookmarkInputArguments NTEXT, HasPersistencePoint INT, ParentProcess UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS DwpFeatureAdoptionAggregated (Feature INT PRIMARY KEY, Total INT, AdditionalArbitraryData NVARCHAR(4000));
+-- a process's child processes (the processes whose ParentProcess is its object), as an n:m relation table
+CREATE VIEW IF NOT EXISTS PLSLProcessInstanceChildProcesses AS SELECT p.ID AS ChildProcesses, c.ID AS ChildProcess FROM PLSLProcessInstanceClassBase p JOIN PLSLProcessInstanceClassBase c ON c.ParentProcess = p.[Expression-ObjectID];
+CREATE TABLE IF NOT EXISTS PLSLProcessInstanceClassStep (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, WorkflowStep UNIQUEIDENTIFIER, Name NVARCHAR(400), Summary NVARCHAR(4000), Start DATETIME, [End] DATETIME);
+CREATE TABLE IF NOT EXISTS PLSLProcessInstanceClassRelatedObject (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ObjectID UNIQUEIDENTIFIER, TypeID UNIQUEIDENTIFIER, Type INT);
 
 -- integration contexts: 1 runs on the server, 2 on the client
 INSERT INTO PLWEWorkflowPickupContext (ID, Value, DisplayString, ExecuteOnClient) VALUES
@@ -406,7 +429,7 @@ INSERT INTO PLSLComponentCategoryType (ID) VALUES ('01000000-0000-4000-8b00-0000
 INSERT INTO PLSLComponentCategoryClassBase (ID, [Expression-ObjectID], Name, Description, Icon, Parent) VALUES
  ('01000000-0000-4000-8b01-000000000001', '01000000-0000-4000-8b00-000000000001', 'Standard', 'Standard workflows', 'Icons/standard.png', NULL);
 -- workflow W1 "Sample.Approval": versions 1.0 (released) and 1.1 (current, in review), one localized string,
--- one visual step; workflow W2 "Sample.Draft" (inactive, hidden): version 1.0 in review; created by user U1 (006 seed)
+-- one visual step (in each version); workflow W2 "Sample.Draft" (inactive, hidden): version 1.0 in review; created by user U1 (006 seed)
 INSERT INTO PLSLXamlComponentType (ID) VALUES ('01000000-0000-4000-8b00-000000000011'), ('01000000-0000-4000-8b00-000000000012');
 INSERT INTO PLSLComponentClassBase (ID, [Expression-ObjectID], Name, Title, Icon, Description, Type, Category, CreatedDate, CreatedBy, System, Hidden) VALUES
  ('01000000-0000-4000-8b02-000000000011', '01000000-0000-4000-8b00-000000000011', 'Sample.Approval', 'Approval', 'Icons/approval.png', 'Asks for an approval', 2, '01000000-0000-4000-8b01-000000000001', '2026-01-05 10:00:00', '06000000-0000-4000-8f01-000000000001', 0, 0),
@@ -427,9 +450,13 @@ INSERT INTO PLSLXamlComponentClassVersionResource (ID, [Expression-ObjectID], Ve
 INSERT INTO [PLSLXamlComponentClassVersionResource-CI] (ID, Owner, LCID, Value) VALUES
  ('01000000-0000-4000-8b08-000000000001', '01000000-0000-4000-8b07-000000000001', 9, 'Hello'), ('01000000-0000-4000-8b08-000000000002', '01000000-0000-4000-8b07-000000000001', 7, 'Hallo');
 INSERT INTO PLSLXamlComponentClassStep (ID, [Expression-ObjectID], Version, Name, Image, Position) VALUES
- ('01000000-0000-4000-8b09-000000000001', '01000000-0000-4000-8b00-000000000011', '01000000-0000-4000-8b05-000000000112', 'Approve', 'Icons/approve.png', 1);
+ ('01000000-0000-4000-8b09-000000000001', '01000000-0000-4000-8b00-000000000011', '01000000-0000-4000-8b05-000000000112', 'Approve', 'Icons/approve.png', 1),
+ ('01000000-0000-4000-8b09-000000000002', '01000000-0000-4000-8b00-000000000011', '01000000-0000-4000-8b05-000000000111', 'Approve', 'Icons/approve.png', 1);
 INSERT INTO [PLSLXamlComponentClassStep-CI] (ID, Owner, LCID, Name) VALUES
  ('01000000-0000-4000-8b0a-000000000001', '01000000-0000-4000-8b09-000000000001', 9, 'Approve'), ('01000000-0000-4000-8b0a-000000000002', '01000000-0000-4000-8b09-000000000001', 7, 'Genehmigen');
+-- action X1 "Approve order" starts W1
+INSERT INTO PDRActionType (ID) VALUES ('01000000-0000-4000-8b00-000000000051');
+INSERT INTO PDRActionClassBase (ID, [Expression-ObjectID], Name, Workflow) VALUES ('01000000-0000-4000-8b51-000000000001', '01000000-0000-4000-8b00-000000000051', 'Approve order', '01000000-0000-4000-8b02-000000000011');
 -- activity B1 in assembly A1
 INSERT INTO PLSLWorkflowAssemblyLibraryType (ID) VALUES ('338f522c-ddc1-e111-37b7-002556cc0845');
 INSERT INTO PLSLWorkflowAssemblyLibraryClassAssembly (ID, [Expression-ObjectID], Name, FirstUploadedDate, FileCreatedDate, LastUploadDate, FileProductName, FileVersion, UsedInTypePLSLWorkflowAssemblyLibraryType) VALUES
@@ -440,12 +467,23 @@ INSERT INTO PLSLComponentClassBase (ID, [Expression-ObjectID], Name, Title, Icon
 INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], State) VALUES ('01000000-0000-4000-8b03-000000000021', '01000000-0000-4000-8b00-000000000021', 1);
 INSERT INTO PLSLBinaryComponentClassBase (ID, [Expression-ObjectID], Assembly, ExecuteOnServer, Type, WorkerCompatible) VALUES
  ('01000000-0000-4000-8b04-000000000021', '01000000-0000-4000-8b00-000000000021', '01000000-0000-4000-8b31-000000000001', 1, 'Sample.Activities.SendMail, Sample.Activities', 1);
--- process instance P1 of W1 1.0 (instance 0100...0e01, suspended = state 2)
-INSERT INTO PLSLWorkflowProcessInstanceType (ID) VALUES ('01000000-0000-4000-8b00-000000000041');
+-- process instances of W1 1.0: P1 (instance 8e01-...01, suspended = state 32) in its step "Approve", related to activity B1;
+-- P2 completed (2) and P3 terminated (8) a year ago
+INSERT INTO PLSLWorkflowProcessInstanceType (ID) VALUES ('01000000-0000-4000-8b00-000000000041'), ('01000000-0000-4000-8b00-000000000042'), ('01000000-0000-4000-8b00-000000000043');
 INSERT INTO PLSLWorkflowProcessInstanceClassBase (ID, [Expression-ObjectID], InstanceID, Workflow, WorkflowName) VALUES
- ('01000000-0000-4000-8b41-000000000001', '01000000-0000-4000-8b00-000000000041', '01000000-0000-4000-8e01-000000000001', '01000000-0000-4000-8b05-000000000111', 'Sample.Approval');
-INSERT INTO PLSLProcessInstanceClassBase (ID, [Expression-ObjectID], State, Start) VALUES
- ('01000000-0000-4000-8b42-000000000001', '01000000-0000-4000-8b00-000000000041', 2, '2026-01-08 09:00:00');
+ ('01000000-0000-4000-8b41-000000000001', '01000000-0000-4000-8b00-000000000041', '01000000-0000-4000-8e01-000000000001', '01000000-0000-4000-8b05-000000000111', 'Sample.Approval'),
+ ('01000000-0000-4000-8b41-000000000002', '01000000-0000-4000-8b00-000000000042', '01000000-0000-4000-8e01-000000000002', '01000000-0000-4000-8b05-000000000111', 'Sample.Approval'),
+ ('01000000-0000-4000-8b41-000000000003', '01000000-0000-4000-8b00-000000000043', '01000000-0000-4000-8e01-000000000003', '01000000-0000-4000-8b05-000000000111', 'Sample.Approval');
+INSERT INTO PLSLProcessInstanceClassBase (ID, [Expression-ObjectID], State, Start, [End], LastUpdate) VALUES
+ ('01000000-0000-4000-8b42-000000000001', '01000000-0000-4000-8b00-000000000041', 32, '2026-01-08 09:00:00', NULL, '2026-01-08 09:05:00'),
+ ('01000000-0000-4000-8b42-000000000002', '01000000-0000-4000-8b00-000000000042', 2, '2025-01-02 09:00:00', '2025-01-02 10:00:00', '2025-01-02 10:00:00'),
+ ('01000000-0000-4000-8b42-000000000003', '01000000-0000-4000-8b00-000000000043', 8, '2025-01-03 09:00:00', '2025-01-03 10:00:00', '2025-01-03 10:00:00');
+-- the adoption counters the history clean-up adds the removed instances to
+INSERT INTO DwpFeatureAdoptionAggregated (Feature, Total, AdditionalArbitraryData) VALUES (9998, 3, NULL);
+INSERT INTO PLSLProcessInstanceClassStep (ID, [Expression-ObjectID], WorkflowStep, Name, Start, [End]) VALUES
+ ('01000000-0000-4000-8b43-000000000001', '01000000-0000-4000-8b00-000000000041', '01000000-0000-4000-8b09-000000000002', 'Approve', '2026-01-08 09:05:00', NULL);
+INSERT INTO PLSLProcessInstanceClassRelatedObject (ID, [Expression-ObjectID], ObjectID, TypeID, Type) VALUES
+ ('01000000-0000-4000-8b44-000000000001', '01000000-0000-4000-8b00-000000000041', '01000000-0000-4000-8b00-000000000021', '01000000-0000-4000-8e00-000000000002', 0);
 
 -- 002 Valnonex.CUSTCascDel.Core: cascading deletion rules (type CUSTM42DeletionType: main class CUSTM42DeletionClassBase,
 -- its target types in CUSTM42DeletionClassTarget), the demo objects they cascade over (customers -> contracts ->
@@ -528,3 +566,234 @@ INSERT INTO SPSCommonPickupObjectStateReason (ID, Value, DisplayString, Hidden, 
 CREATE TABLE IF NOT EXISTS PLWEWorkflowEngineValidityPickup (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayText NVARCHAR(200), Hidden TINYINT, Position INT, Image NVARCHAR(200));
 INSERT INTO PLWEWorkflowEngineValidityPickup (ID, Value, DisplayText, Hidden, Position, Image) VALUES
  ('02000000-0000-4000-8f02-000000000001', 1, 'Valid', 0, 1, NULL), ('02000000-0000-4000-8f02-000000000002', 2, 'Invalid', 0, 2, NULL), ('02000000-0000-4000-8f02-000000000003', 3, 'Unknown', 1, 3, NULL);
+
+-- 005 Valnonex.LicenseManager.BizLogic: the background operations the overnight run reports its progress in.
+CREATE TABLE IF NOT EXISTS AsyncOperation (ID UNIQUEIDENTIFIER PRIMARY KEY, Name NVARCHAR(200), StatusDetails NVARCHAR(1000),
+  CancellationUrl NVARCHAR(500), InitiatedBy UNIQUEIDENTIFIER, AllowedRoles NVARCHAR(1000), Progress INT, StartTime DATETIME, FinishTime DATETIME);
+
+-- 010 Valnonex.ServiceManager.BizLogic: activity types and classes, a service time profile, announcements,
+-- service communications, workspaces, problems and time records.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES
+ ('06000000-0000-4000-8c00-00000000000f', 'SPSActivityClassBase', 1), ('06000000-0000-4000-8c00-000000000003', 'SPSCommonClassBase', 0),
+ ('06000000-0000-4000-8c00-00000000000b', 'SPSUserClassBase', 1), ('10000000-0000-4000-8c00-000000000001', 'SPSActivityClassGroupTicket', 0),
+ ('10000000-0000-4000-8c00-000000000002', 'SVMServiceTimeProfileClassBase', 1), ('10000000-0000-4000-8c00-000000000003', 'SLMConfigClassBase', 0),
+ ('10000000-0000-4000-8c00-000000000004', 'SVMAnnouncementClassBase', 1), ('7e3d8270-af60-f011-4089-000c29e37e5a', 'ESMActivityClassCommunication', 0),
+ ('10000000-0000-4000-8c00-000000000006', 'ESMWorkspaceClassBase', 1), ('10000000-0000-4000-8c00-000000000007', 'SPSActivityClassTimeTracking', 0),
+ ('10000000-0000-4000-8c00-000000000008', 'SPSScCategoryClassBase', 1), ('10000000-0000-4000-8c00-000000000009', 'SPSScRoleClassBase', 1);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES
+ ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', 'SPSActivityTypeIncident', '06000000-0000-4000-8c00-00000000000f'),
+ ('eb00c531-c171-5de2-a462-358f8dace9ee', 'SPSActivityTypeGroupTicket', '06000000-0000-4000-8c00-00000000000f'),
+ ('10000000-0000-4000-8e00-000000000001', 'SVMServiceTimeProfileType', '10000000-0000-4000-8c00-000000000002'),
+ ('9d7dd6de-2d89-5f24-8abe-7ad06878b582', 'SVMAnnouncementType', '10000000-0000-4000-8c00-000000000004'),
+ ('10000000-0000-4000-8e00-000000000002', 'ESMWorkspaceType', '10000000-0000-4000-8c00-000000000006'),
+ ('10000000-0000-4000-8e00-000000000003', 'SPSScCategoryType', '10000000-0000-4000-8c00-000000000008');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
+ ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '06000000-0000-4000-8c00-000000000003'), ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8c00-000000000007'),
+ ('eb00c531-c171-5de2-a462-358f8dace9ee', '06000000-0000-4000-8c00-000000000003'), ('eb00c531-c171-5de2-a462-358f8dace9ee', '10000000-0000-4000-8c00-000000000001'),
+ ('10000000-0000-4000-8e00-000000000001', '10000000-0000-4000-8c00-000000000003');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SLMConfigClassBase', 'Multiple', 'True'), ('Class', 'SPSActivityClassTimeTracking', 'Multiple', 'True');
+-- n:m relations of announcements (organizational units, users, roles, activities) and workspaces (categories, roles)
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a00-000000000001', '10000000-0000-4000-8c00-000000000004', 'OrgUnits', '06000000-0000-4000-8c00-00000000000b', 'SVMAnnouncementClassBase_OrgUnits', 'Target'),
+ ('10000000-0000-4000-8a00-000000000002', '10000000-0000-4000-8c00-000000000004', 'Users', '06000000-0000-4000-8c00-00000000000b', 'SVMAnnouncementClassBase_Users', 'Target'),
+ ('10000000-0000-4000-8a00-000000000003', '10000000-0000-4000-8c00-000000000004', 'Roles', '10000000-0000-4000-8c00-000000000009', 'SVMAnnouncementClassBase_Roles', 'Target'),
+ ('10000000-0000-4000-8a00-000000000004', '10000000-0000-4000-8c00-000000000004', 'Activities', '06000000-0000-4000-8c00-00000000000f', 'SVMAnnouncementClassBase_Activities', 'Target'),
+ ('10000000-0000-4000-8a00-000000000005', '10000000-0000-4000-8c00-000000000006', 'Categories', '10000000-0000-4000-8c00-000000000008', 'ESMWorkspaceClassBase_Categories', 'Category'),
+ ('10000000-0000-4000-8a00-000000000006', '10000000-0000-4000-8c00-000000000006', 'Roles', '10000000-0000-4000-8c00-000000000009', 'ESMWorkspaceClassBase_Roles', 'Role');
+CREATE TABLE IF NOT EXISTS SPSActivityTypeIncident (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSActivityTypeGroupTicket (ID UNIQUEIDENTIFIER PRIMARY KEY);
+ALTER TABLE SPSActivityClassBase ADD COLUMN TicketNumber NVARCHAR(50);
+ALTER TABLE SPSActivityClassBase ADD COLUMN ParentMergedProblem UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN VisibleInServiceAvailabilityCenter INT;
+ALTER TABLE SPSActivityClassBase ADD COLUMN CommunicationTitle NVARCHAR(400);
+ALTER TABLE SPSActivityClassBase ADD COLUMN Recipient UNIQUEIDENTIFIER;
+ALTER TABLE SPSCommonClassBase ADD COLUMN TypeID UNIQUEIDENTIFIER;
+ALTER TABLE SPSCommonClassBase ADD COLUMN UsedInType UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS SPSActivityClassGroupTicket (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, KnownError INT);
+CREATE TABLE IF NOT EXISTS SVMServiceTimeProfileClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), TimeZoneShift INT, Country INT);
+CREATE TABLE IF NOT EXISTS SLMConfigClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, WeekDayNumber INT, Weekday NVARCHAR(20), StartTime INT, EndTime INT);
+CREATE TABLE IF NOT EXISTS SVMAnnouncementClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ObjectID UNIQUEIDENTIFIER, Subject NVARCHAR(400), CreatedDate DATETIME);
+CREATE TABLE IF NOT EXISTS SVMAnnouncementClassBase_OrgUnits (OrgUnits UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMAnnouncementClassBase_Users (Users UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMAnnouncementClassBase_Roles (Roles UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMAnnouncementClassBase_Activities (Activities UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS ESMActivityClassCommunication (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Message NVARCHAR(4000), CreatedDate DATETIME, Status INT,
+  UsedInTypeSPSActivityTypeIncident UNIQUEIDENTIFIER, UsedInTypeSVMChangeRequestType UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS ESMWorkspaceClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, CreatedDate DATETIME, Title NVARCHAR(200), Description NVARCHAR(400),
+  Creator UNIQUEIDENTIFIER, Icon NVARCHAR(100), Type INT, Activated INT, Visibility INT, DefaultCategory UNIQUEIDENTIFIER, DefaultRole UNIQUEIDENTIFIER, DefaultChangeTemplate UNIQUEIDENTIFIER, DefaultSender NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS ESMWorkspaceClassBase_Categories (Categories UNIQUEIDENTIFIER, Category UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS ESMWorkspaceClassBase_Roles (Roles UNIQUEIDENTIFIER, Role UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSScCategoryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Parent UNIQUEIDENTIFIER, DefaultRecipientRole UNIQUEIDENTIFIER, Workspace UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSScRoleClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200));
+
+-- service time profile P1: Monday to Friday 08:00-17:00 profile time, one hour ahead of UTC
+INSERT INTO SVMServiceTimeProfileClassBase (ID, [Expression-ObjectID], Name, TimeZoneShift, Country) VALUES ('10000000-0000-4000-8f02-000000000001', '10000000-0000-4000-8e02-000000000001', 'Office hours', 60, 49);
+INSERT INTO SLMConfigClassBase (ID, [Expression-ObjectID], WeekDayNumber, Weekday, StartTime, EndTime) VALUES
+ ('10000000-0000-4000-8f03-000000000001', '10000000-0000-4000-8e02-000000000001', 1, 'Monday', 480, 1020), ('10000000-0000-4000-8f03-000000000002', '10000000-0000-4000-8e02-000000000001', 2, 'Tuesday', 480, 1020),
+ ('10000000-0000-4000-8f03-000000000003', '10000000-0000-4000-8e02-000000000001', 3, 'Wednesday', 480, 1020), ('10000000-0000-4000-8f03-000000000004', '10000000-0000-4000-8e02-000000000001', 4, 'Thursday', 480, 1020),
+ ('10000000-0000-4000-8f03-000000000005', '10000000-0000-4000-8e02-000000000001', 5, 'Friday', 480, 1020);
+-- incident I1 (visible in the service availability center, one update) and problems PR1, PR2 (PR2 merged into PR1)
+INSERT INTO SPSActivityTypeIncident (ID) VALUES ('10000000-0000-4000-8e10-000000000001');
+INSERT INTO SPSActivityTypeGroupTicket (ID) VALUES ('10000000-0000-4000-8e11-000000000001'), ('10000000-0000-4000-8e11-000000000002');
+INSERT INTO SPSActivityClassBase (ID, [Expression-ObjectID], Subject, TicketNumber, ParentMergedProblem, VisibleInServiceAvailabilityCenter, CommunicationTitle) VALUES
+ ('10000000-0000-4000-8f10-000000000001', '10000000-0000-4000-8e10-000000000001', 'Mail server down', 'I-1', NULL, 1, 'Mail outage'),
+ ('10000000-0000-4000-8f11-000000000001', '10000000-0000-4000-8e11-000000000001', 'Mail queue stalls', 'P-1', NULL, 0, NULL),
+ ('10000000-0000-4000-8f11-000000000002', '10000000-0000-4000-8e11-000000000002', 'Mail delays', 'P-2', '10000000-0000-4000-8e11-000000000001', 0, NULL);
+INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], State, TypeID, UsedInType) VALUES
+ ('10000000-0000-4000-8f12-000000000001', '10000000-0000-4000-8e10-000000000001', 200, '246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8e10-000000000001'),
+ ('10000000-0000-4000-8f12-000000000002', '10000000-0000-4000-8e11-000000000001', 201, 'eb00c531-c171-5de2-a462-358f8dace9ee', '10000000-0000-4000-8e11-000000000001'),
+ ('10000000-0000-4000-8f12-000000000003', '10000000-0000-4000-8e11-000000000002', 201, 'eb00c531-c171-5de2-a462-358f8dace9ee', '10000000-0000-4000-8e11-000000000002');
+INSERT INTO SPSActivityClassGroupTicket (ID, [Expression-ObjectID], KnownError) VALUES
+ ('10000000-0000-4000-8f13-000000000001', '10000000-0000-4000-8e11-000000000001', 0), ('10000000-0000-4000-8f13-000000000002', '10000000-0000-4000-8e11-000000000002', 0);
+INSERT INTO ESMActivityClassCommunication (ID, [Expression-ObjectID], Message, CreatedDate, Status, UsedInTypeSPSActivityTypeIncident) VALUES
+ ('10000000-0000-4000-8f14-000000000001', '10000000-0000-4000-8e10-000000000001', 'We are looking into it', '2026-12-01 08:00:00', 1, '10000000-0000-4000-8e10-000000000001');
+-- announcement A1 for role R1 and incident I1
+INSERT INTO SPSScRoleClassBase (ID, [Expression-ObjectID], Name) VALUES ('10000000-0000-4000-8f20-000000000001', '10000000-0000-4000-8e20-000000000001', 'Service Desk');
+INSERT INTO SVMAnnouncementClassBase (ID, [Expression-ObjectID], ObjectID, Subject, CreatedDate) VALUES ('10000000-0000-4000-8f21-000000000001', '10000000-0000-4000-8e21-000000000001', '10000000-0000-4000-8e21-000000000001', 'Planned maintenance', '2026-11-30 10:00:00');
+INSERT INTO SVMAnnouncementClassBase_Roles (Roles, Target) VALUES ('10000000-0000-4000-8f21-000000000001', '10000000-0000-4000-8f20-000000000001');
+INSERT INTO SVMAnnouncementClassBase_Activities (Activities, Target) VALUES ('10000000-0000-4000-8f21-000000000001', '10000000-0000-4000-8f10-000000000001');
+-- workspaces W1 (IT, category C1, role R1) and W2 (HR)
+INSERT INTO SPSScCategoryClassBase (ID, [Expression-ObjectID], Name, Parent, DefaultRecipientRole, Workspace) VALUES ('10000000-0000-4000-8f22-000000000001', '10000000-0000-4000-8e22-000000000001', 'Hardware', NULL, '10000000-0000-4000-8f20-000000000001', '10000000-0000-4000-8f23-000000000001');
+INSERT INTO ESMWorkspaceClassBase (ID, [Expression-ObjectID], CreatedDate, Title, Description, Creator, Icon, Type, Activated, Visibility, DefaultCategory, DefaultRole, DefaultSender) VALUES
+ ('10000000-0000-4000-8f23-000000000001', '10000000-0000-4000-8e23-000000000001', '2026-01-01 00:00:00', 'IT', 'IT service desk', '06000000-0000-4000-8f01-000000000001', 'computer', 0, 1, 1, '10000000-0000-4000-8f22-000000000001', '10000000-0000-4000-8f20-000000000001', 'it@example.org'),
+ ('10000000-0000-4000-8f23-000000000002', '10000000-0000-4000-8e23-000000000002', '2026-02-01 00:00:00', 'HR', 'Human resources', '06000000-0000-4000-8f01-000000000001', 'people', 1, 0, 2, NULL, NULL, NULL);
+INSERT INTO ESMWorkspaceClassBase_Categories (Categories, Category) VALUES ('10000000-0000-4000-8f23-000000000001', '10000000-0000-4000-8f22-000000000001');
+INSERT INTO ESMWorkspaceClassBase_Roles (Roles, Role) VALUES ('10000000-0000-4000-8f23-000000000001', '10000000-0000-4000-8f20-000000000001');
+-- time records of user U on incident I1 (the activity type pickup names the kinds of work)
+CREATE TABLE IF NOT EXISTS SPSActivityClassTimeTracking (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, [User] UNIQUEIDENTIFIER, ActivityType INT, Begin DATETIME, [End] DATETIME,
+  Minutes REAL, Description NVARCHAR(400), ManuallyChanged INT, CreatedDate DATETIME);
+CREATE TABLE IF NOT EXISTS SPSActivityPickupTimeTrackingType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100));
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn) VALUES
+ ('10000000-0000-4000-8a00-000000000007', '10000000-0000-4000-8c00-000000000007', 'ActivityType', 0, '10000000-0000-4000-8c00-00000000000a', 'Value');
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-00000000000a', 'SPSActivityPickupTimeTrackingType', 2);
+INSERT INTO SPSActivityPickupTimeTrackingType (ID, Value, DisplayString) VALUES ('10000000-0000-4000-8f30-000000000001', 0, 'Others'), ('10000000-0000-4000-8f30-000000000002', 2, 'Identify resolutions');
+INSERT INTO SPSActivityClassTimeTracking (ID, [Expression-ObjectID], [User], ActivityType, Begin, [End], Minutes, Description, ManuallyChanged, CreatedDate) VALUES
+ ('10000000-0000-4000-8f31-000000000001', '10000000-0000-4000-8e10-000000000001', '06000000-0000-4000-8f01-000000000001', 2, '2026-12-01 09:00:00', '2026-12-01 09:30:00', 30.5, 'analysis', 0, '2026-12-01 09:30:00');
+-- the navigation items, actions, widgets and dialogs the ticket and service request switch turns on and off, and its pickup values
+CREATE TABLE IF NOT EXISTS PDRNavigationItemClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Enabled BIT);
+ALTER TABLE PDRActionClassBase ADD COLUMN Enabled BIT;
+CREATE TABLE IF NOT EXISTS SPSGlobalConfigurationClassServiceDesk (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TicketAndServiceRequestEnabled BIT);
+CREATE TABLE IF NOT EXISTS PDRContentWidgetClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Enabled BIT);
+CREATE TABLE IF NOT EXISTS PDRContentWidgetClassDialog (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Purpose INT);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c01-000000000000', 'PDRNavigationItemClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c01-000000000001', 'PDRActionClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c01-000000000002', 'SPSGlobalConfigurationClassServiceDesk', 0);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c01-000000000003', 'PDRContentWidgetClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c01-000000000004', 'PDRContentWidgetClassDialog', 0);
+INSERT OR IGNORE INTO PDRNavigationItemClassBase (ID, [Expression-ObjectID], Enabled) VALUES ('50984803-48ff-e611-e282-7824af3d4067', '50984803-48ff-e611-e282-7824af3d4067', 0), ('74822efc-47ff-e611-e282-7824af3d4067', '74822efc-47ff-e611-e282-7824af3d4067', 0), ('7b37775e-e4f9-e611-e282-7824af3d4067', '7b37775e-e4f9-e611-e282-7824af3d4067', 0), ('d18725dd-5679-ea11-82bc-8c89a584d8da', 'd18725dd-5679-ea11-82bc-8c89a584d8da', 0), ('e61b9304-1ce1-e511-dd9b-74d02b9d869c', 'e61b9304-1ce1-e511-dd9b-74d02b9d869c', 0), ('ea83e1c9-5679-ea11-82bc-8c89a584d8da', 'ea83e1c9-5679-ea11-82bc-8c89a584d8da', 0);
+INSERT OR IGNORE INTO PDRActionClassBase (ID, [Expression-ObjectID], Enabled) VALUES ('0b09e81a-edbc-e811-689c-8c89a584d876', '0b09e81a-edbc-e811-689c-8c89a584d876', 0), ('12c5c1b9-f75a-e611-3983-7845c4089d11', '12c5c1b9-f75a-e611-3983-7845c4089d11', 0), ('39643b5c-cb08-e711-e682-60e327035d31', '39643b5c-cb08-e711-e682-60e327035d31', 0), ('5950577e-a1c1-e811-699c-8c89a584d876', '5950577e-a1c1-e811-699c-8c89a584d876', 0), ('7ef6f016-8d09-e711-e682-60e327035d31', '7ef6f016-8d09-e711-e682-60e327035d31', 0), ('876235c1-fca7-e611-2ab2-7824af9b4c8c', '876235c1-fca7-e611-2ab2-7824af9b4c8c', 0), ('9ae5c1ce-a188-eb11-ba8d-8cec4ba7be1f', '9ae5c1ce-a188-eb11-ba8d-8cec4ba7be1f', 0), ('9b0fddab-3d15-e711-ec82-60e327035d31', '9b0fddab-3d15-e711-ec82-60e327035d31', 0), ('abe39be4-a1c1-e811-699c-8c89a584d876', 'abe39be4-a1c1-e811-699c-8c89a584d876', 0), ('aff58c47-234c-e711-f586-7824af394f88', 'aff58c47-234c-e711-f586-7824af394f88', 0), ('b3ee0708-a588-eb11-ba8d-8cec4ba7be1f', 'b3ee0708-a588-eb11-ba8d-8cec4ba7be1f', 0), ('b9691000-edbc-e811-689c-8c89a584d876', 'b9691000-edbc-e811-689c-8c89a584d876', 0), ('bfe691a8-4d50-e711-f586-7824af394f88', 'bfe691a8-4d50-e711-f586-7824af394f88', 0), ('d55d9132-0604-e711-e582-60e327035d31', 'd55d9132-0604-e711-e582-60e327035d31', 0);
+INSERT OR IGNORE INTO SPSGlobalConfigurationClassServiceDesk (ID, [Expression-ObjectID], TicketAndServiceRequestEnabled) VALUES ('e733b354-8ff5-e011-ace1-0021974c3aef', 'e733b354-8ff5-e011-ace1-0021974c3aef', 0);
+INSERT OR IGNORE INTO PDRContentWidgetClassBase (ID, [Expression-ObjectID], Enabled) VALUES ('2c1ebb01-b89c-e511-6e89-00248cfe5192', '2c1ebb01-b89c-e511-6e89-00248cfe5192', 0);
+INSERT OR IGNORE INTO PDRContentWidgetClassDialog (ID, [Expression-ObjectID], Purpose) VALUES ('045d3c43-7f9e-ea11-ad84-0c9d921bfedc', '045d3c43-7f9e-ea11-ad84-0c9d921bfedc', 0), ('236685d9-949e-ea11-ad84-0c9d921bfedc', '236685d9-949e-ea11-ad84-0c9d921bfedc', 0), ('e2cd3177-e891-e511-6982-f079595b3ec7', 'e2cd3177-e891-e511-6982-f079595b3ec7', 0);
+CREATE TABLE IF NOT EXISTS SPSGlobalConfigurationPickupTicketType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), Hidden BIT);
+INSERT OR IGNORE INTO SPSGlobalConfigurationPickupTicketType (ID, Value, DisplayString, Hidden) VALUES ('2daa3f72-3c0e-e711-ea82-60e327035d31', 0, 'V0', 1), ('2eaa3f72-3c0e-e711-ea82-60e327035d31', 1, 'V1', 1);
+CREATE TABLE IF NOT EXISTS SVCServiceLevelPickupTicketType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), Hidden BIT);
+INSERT OR IGNORE INTO SVCServiceLevelPickupTicketType (ID, Value, DisplayString, Hidden) VALUES ('d8f375bd-400e-e711-ea82-60e327035d31', 0, 'V0', 1), ('d9f375bd-400e-e711-ea82-60e327035d31', 1, 'V1', 1);
+CREATE TABLE IF NOT EXISTS SVMTaskAssignmentPickupTypes (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), Hidden BIT);
+INSERT OR IGNORE INTO SVMTaskAssignmentPickupTypes (ID, Value, DisplayString, Hidden) VALUES ('dfc28b02-6cca-e911-b79c-d850e6420719', 0, 'V0', 1), ('e1c28b02-6cca-e911-b79c-d850e6420719', 1, 'V1', 1);
+
+-- 004 Valnonex.DWP.Workflows.BizLogic: the workflow designer's catalogue: action categories, functions (with their
+-- category pickup), journal entry templates, workflow steps and triggers with their properties, each with German
+-- (LCID 7) translations in the classes' -CI tables; one XAML workflow that was never released.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
+ ('04000000-0000-4000-8c00-000000000001', 'PLSLComponentCategoryClassBase'), ('04000000-0000-4000-8c00-000000000002', 'DWPWorkflowFunctionClassBase'),
+ ('04000000-0000-4000-8c00-000000000003', 'DWPWorkflowActionClassBase'), ('04000000-0000-4000-8c00-000000000004', 'DWPWorkflowActionClassProperty'),
+ ('04000000-0000-4000-8c00-000000000005', 'DWPWorkflowFunctionPickupCategory'), ('04000000-0000-4000-8c00-000000000006', 'SPSJournalEntryPickupType'),
+ ('04000000-0000-4000-8c00-000000000007', 'PLSLXamlComponentClassBase');
+CREATE TABLE IF NOT EXISTS PLSLComponentCategoryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000), Icon NVARCHAR(400), Parent UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [PLSLComponentCategoryClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(200), Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowFunctionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
+  Code NVARCHAR(4000), Category INT, Enabled BIT, Parameters NVARCHAR(4000), ReturnType NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS [DWPWorkflowFunctionClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowFunctionPickupCategory (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS SPSJournalEntryPickupType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), HeaderTemplate NVARCHAR(4000), BodyTemplate NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowActionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), TechnicalName NVARCHAR(200),
+  Description NVARCHAR(4000), CaptionTemplate NVARCHAR(400), IsTrigger BIT, Category UNIQUEIDENTIFIER, IntegrationContext INT, ImplementationType INT,
+  WorkflowActivity UNIQUEIDENTIFIER, XamlWorkflow UNIQUEIDENTIFIER, PowershellScript NTEXT);
+CREATE TABLE IF NOT EXISTS [DWPWorkflowActionClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(200), Description NVARCHAR(4000), CaptionTemplate NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS DWPWorkflowActionClassProperty (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TechnicalName NVARCHAR(200), Title NVARCHAR(200),
+  EditorTitle NVARCHAR(200), Description NVARCHAR(4000), DataType INT, Editor INT, EditorConfig NVARCHAR(4000), RequiredGroup NVARCHAR(200), Required BIT, Hidden BIT,
+  IsOutput BIT, IsCi BIT, IsMultiple BIT, EntityName NVARCHAR(200), TakeCiFromProperty NVARCHAR(200), Position INT);
+CREATE TABLE IF NOT EXISTS [DWPWorkflowActionClassProperty-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Title NVARCHAR(200), EditorTitle NVARCHAR(200), Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS PLSLXamlComponentClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, CurrentVersion UNIQUEIDENTIFIER, ReleasedVersion UNIQUEIDENTIFIER, IntegrationContext INT, UseWorkflowWorker INT DEFAULT 0);
+
+-- categories C1 (Tickets, German "Tickets (de)") and C2 (Users, no translation)
+INSERT INTO PLSLComponentCategoryClassBase (ID, [Expression-ObjectID], Name, Description) VALUES
+ ('04000000-0000-4000-8a01-000000000001', '04000000-0000-4000-8a00-000000000001', 'Tickets', 'Ticket steps'),
+ ('04000000-0000-4000-8a01-000000000002', '04000000-0000-4000-8a00-000000000002', 'Users', 'User steps');
+INSERT INTO [PLSLComponentCategoryClassBase-CI] (ID, Owner, LCID, Name, Description) VALUES
+ ('04000000-0000-4000-8a02-000000000001', '04000000-0000-4000-8a01-000000000001', 7, 'Tickets (de)', NULL);
+-- function categories 1 Text, 2 Date; functions F1 Upper (enabled, category Text, German description) and F2 AddDays (disabled)
+INSERT INTO DWPWorkflowFunctionPickupCategory (ID, Value, DisplayString) VALUES
+ ('04000000-0000-4000-8b03-000000000001', 1, 'Text'), ('04000000-0000-4000-8b03-000000000002', 2, 'Date');
+INSERT INTO DWPWorkflowFunctionClassBase (ID, [Expression-ObjectID], Name, Description, Code, Category, Enabled, Parameters, ReturnType) VALUES
+ ('04000000-0000-4000-8b01-000000000001', '04000000-0000-4000-8b00-000000000001', 'Upper', 'Upper case', 'text.ToUpper()', 1, 1,
+  '[{"Name":"text","Type":{"DataType":"String"}}]', '{"DataType":"String"}'),
+ ('04000000-0000-4000-8b01-000000000002', '04000000-0000-4000-8b00-000000000002', 'AddDays', 'Adds days', 'date.AddDays(days)', 2, 0,
+  '[{"Name":"date","Type":{"DataType":"DateTime"}},{"Name":"days","Type":{"DataType":"Integer"}}]', '{"DataType":"DateTime"}');
+INSERT INTO [DWPWorkflowFunctionClassBase-CI] (ID, Owner, LCID, Description) VALUES
+ ('04000000-0000-4000-8b02-000000000001', '04000000-0000-4000-8b01-000000000001', 7, 'Grossbuchstaben');
+-- journal entry templates: 1 (two placeholders in the header, one in the body), 2 (none)
+INSERT INTO SPSJournalEntryPickupType (ID, Value, DisplayString, HeaderTemplate, BodyTemplate) VALUES
+ ('04000000-0000-4000-8c03-000000000001', 1, 'Status changed', 'Ticket {TicketNumber} changed by {User}', 'New status: {Status}'),
+ ('04000000-0000-4000-8c03-000000000002', 2, 'Note', 'Note', 'No placeholders');
+-- trigger T1 OnRecordCreation (integration context 10003) with properties CI (CI picker, required) and Condition;
+-- step S1 create_ticket (activity, category C1, caption "{Subject} for {required-group:who}", German name) with
+-- properties Subject (text), User and Group (required group "who"), TicketId (output)
+INSERT INTO DWPWorkflowActionClassBase (ID, [Expression-ObjectID], Name, TechnicalName, Description, CaptionTemplate, IsTrigger, Category, IntegrationContext, ImplementationType, WorkflowActivity, XamlWorkflow) VALUES
+ ('04000000-0000-4000-8d01-000000000001', '04000000-0000-4000-8d00-000000000001', 'Record created', 'OnRecordCreation', 'Starts when a record is created', NULL, 1, NULL, 10003, 0, NULL, NULL),
+ ('04000000-0000-4000-8d01-000000000002', '04000000-0000-4000-8d00-000000000002', 'Create ticket', 'create_ticket', 'Creates a ticket', '{Subject} for {required-group:who}', 0,
+  '04000000-0000-4000-8a01-000000000001', NULL, 0, NULL, NULL);
+INSERT INTO [DWPWorkflowActionClassBase-CI] (ID, Owner, LCID, Name, Description, CaptionTemplate) VALUES
+ ('04000000-0000-4000-8d02-000000000001', '04000000-0000-4000-8d01-000000000002', 7, 'Ticket anlegen', NULL, NULL);
+INSERT INTO DWPWorkflowActionClassProperty (ID, [Expression-ObjectID], TechnicalName, Title, DataType, Editor, EditorConfig, RequiredGroup, Required, Hidden, IsOutput, IsCi, IsMultiple, EntityName, Position) VALUES
+ ('04000000-0000-4000-8d03-000000000001', '04000000-0000-4000-8d00-000000000001', 'CI', 'Configuration Item', 42, 5, NULL, NULL, 1, 0, 0, 1, 1, NULL, 1),
+ ('04000000-0000-4000-8d03-000000000002', '04000000-0000-4000-8d00-000000000001', 'Condition', 'Condition', 3, 12, NULL, NULL, 0, 0, 0, 0, 0, NULL, 2),
+ ('04000000-0000-4000-8d03-000000000011', '04000000-0000-4000-8d00-000000000002', 'Subject', 'Subject', 4, 1, NULL, NULL, 1, 0, 0, 0, 0, NULL, 1),
+ ('04000000-0000-4000-8d03-000000000012', '04000000-0000-4000-8d00-000000000002', 'User', 'User', 42, 5, '{"Dd":"SPSUserClassBase"}', 'who', 0, 0, 0, 1, 0, 'SPSUserType', 2),
+ ('04000000-0000-4000-8d03-000000000013', '04000000-0000-4000-8d00-000000000002', 'Group', 'Group', 42, 5, NULL, 'who', 0, 0, 0, 1, 0, 'SPSGroupType', 3),
+ ('04000000-0000-4000-8d03-000000000014', '04000000-0000-4000-8d00-000000000002', 'TicketId', 'Ticket', 27, 0, NULL, NULL, 0, 0, 1, 0, 0, NULL, 4);
+INSERT INTO [DWPWorkflowActionClassProperty-CI] (ID, Owner, LCID, Title, EditorTitle, Description) VALUES
+ ('04000000-0000-4000-8d04-000000000001', '04000000-0000-4000-8d03-000000000011', 7, 'Betreff', NULL, NULL);
+-- XAML workflow X1 without a released version
+INSERT INTO PLSLXamlComponentClassBase (ID, [Expression-ObjectID], CurrentVersion, ReleasedVersion, IntegrationContext) VALUES
+ ('04000000-0000-4000-8e01-000000000001', '04000000-0000-4000-8e00-000000000001', NULL, NULL, 1);
+-- designer workflows (type DWPWorkflowType, main class DWPWorkflowClassBase): released versions (DWPWorkflowClassVersion,
+-- reached by the ReleasedVersion relation), drafts (DWPWorkflowClassIntermediateVersion), translations; flow W1
+-- (released document, no draft, active 3010)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
+ ('04000000-0000-4000-8c00-000000000011', 'DWPWorkflowClassBase'), ('04000000-0000-4000-8c00-000000000012', 'DWPWorkflowClassVersion'),
+ ('04000000-0000-4000-8c00-000000000013', 'DWPWorkflowClassIntermediateVersion');
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('5b1a6d2e-0004-4000-8000-000000000001', 'DWPWorkflowType', 'Workflow', '04000000-0000-4000-8c00-000000000011');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('5b1a6d2e-0004-4000-8000-000000000001', '04000000-0000-4000-8c00-000000000011');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000011', '04000000-0000-4000-8c00-000000000011', 'ReleasedVersion', '04000000-0000-4000-8c00-000000000012', NULL, NULL, NULL);
+CREATE TABLE IF NOT EXISTS DWPWorkflowType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS DWPWorkflowClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
+  Status INT, IntegrationContext INT, XamlWorkflow UNIQUEIDENTIFIER, ReleasedVersion UNIQUEIDENTIFIER, IsSystem BIT);
+CREATE TABLE IF NOT EXISTS [DWPWorkflowClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(200), Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowClassVersion (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Flow UNIQUEIDENTIFIER, Document NTEXT, MajorVersion INT, MinorVersion INT);
+CREATE TABLE IF NOT EXISTS DWPWorkflowClassIntermediateVersion (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Flow UNIQUEIDENTIFIER, [User] UNIQUEIDENTIFIER, Document NTEXT);
+INSERT INTO DWPWorkflowType (ID) VALUES ('04000000-0000-4000-8f10-000000000001');
+INSERT INTO DWPWorkflowClassBase (ID, [Expression-ObjectID], Name, Description, Status, IntegrationContext, ReleasedVersion, IsSystem) VALUES
+ ('04000000-0000-4000-8f11-000000000001', '04000000-0000-4000-8f10-000000000001', 'Onboarding', 'New employee', 3010, 1, '04000000-0000-4000-8f12-000000000001', 0);
+INSERT INTO DWPWorkflowClassVersion (ID, [Expression-ObjectID], Flow, Document, MajorVersion, MinorVersion) VALUES
+ ('04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f11-000000000001', '{"Trigger":{"Id":"t","Name":"OnRecordCreation"},"Actions":[]}', 1, 0);
+
+
+
+-- compliance rule R1 that starts W1 when a record is created (its name holds W1's row id), rule type and classes
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('04000000-0000-4000-8c00-000000000031', 'SPSComplianceRuleClassBase');
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000031', 'SPSComplianceRuleType', 'Compliance Rule', '04000000-0000-4000-8c00-000000000031');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000031');
+CREATE TABLE IF NOT EXISTS SPSComplianceRuleType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSComplianceRuleClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400), Condition NVARCHAR(4000),
+  GroupByAttribute NVARCHAR(200), ExecutionMode INT, ProcessingMode INT, ConditionType INT, DataDefinitionId UNIQUEIDENTIFIER);
+INSERT INTO SPSComplianceRuleType (ID) VALUES ('04000000-0000-4000-8f30-000000000001');
+INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
+ ('04000000-0000-4000-8f31-000000000001', '04000000-0000-4000-8f30-000000000001', 'Trigger for Workflow Onboarding 04000000-0000-4000-8f11-000000000001 - Create');
+
+-- the user type (a configuration item) the steps' User property picks from (its class SPSUserClassBase is made by the 006 block)
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000001', 'SPSUserType', 'User', '06000000-0000-4000-8c00-00000000000b');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000001', '06000000-0000-4000-8c00-00000000000b');

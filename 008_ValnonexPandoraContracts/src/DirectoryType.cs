@@ -10,7 +10,7 @@ namespace Valnonex.Pandora.Contracts
         Internal = 3,
         Mws = 4,
         // Members the business logic (part 007) uses.
-        AzureActiveDirectory = 1000,
-        Ldap = 1001,
+        AzureActiveDirectory = Azure,
+        Ldap = Ad,
     }
 }

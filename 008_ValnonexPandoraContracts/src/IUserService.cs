@@ -17,10 +17,10 @@ namespace Valnonex.Pandora.Contracts
         /// <summary>
         /// The where expression uses named parameters; postFilter runs on the loaded users.
         /// </summary>
-        UserData[] GetUsers(string whereExpression = null, (string name, object value)[] parameters = null, Func<UserData, bool> postFilter = null);
+        UserData[] GetUsers(string whereExpression = null, (string ColumnName, object Value)[] parameters = null, Func<UserData, bool> postFilter = null);
         /// <summary>
         /// Same query shape as GetUsers, but selected by account.
         /// </summary>
-        UserData[] GetUsersByAccount(string whereExpression = null, (string name, object value)[] parameters = null, Func<UserData, bool> postFilter = null);
+        UserData[] GetUsersByAccount(string whereExpression = null, (string ColumnName, object Value)[] parameters = null, Func<UserData, bool> postFilter = null);
     }
 }

@@ -51,7 +51,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                 assemblyComponents.Add(component);
             }
 
-            var assemblyManager = DependencyResolver.ServiceLocator.Current.GetInstance<RepositoryAssembliesManager>();
+            var assemblyManager = Valnonex.Hosting.Contracts.DependencyResolver.ServiceLocator.Current.GetInstance<RepositoryAssembliesManager>();
 
             var assemblies =
                 assemblyManager.GetAssemblies(

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Valnonex.Resources.Properties;
-using UPortal=talnerex.SPS.Security.Portal;
 using talnerex.SPS.Portal;
 
 namespace Valnonex.ServiceRepository.BizLogic.Components

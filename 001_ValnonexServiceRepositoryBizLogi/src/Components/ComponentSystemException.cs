@@ -1,8 +1,6 @@
 using System.Collections;
 using Valnonex.Hosting.Contracts.DependencyResolver;
-using Valnonex.Resources.Properties;
 using Valnonex.ServiceRepository.Contracts.Components;
-using UPortal=talnerex.SPS.Security.Portal;
 using talnerex.SPS.Portal;
 
 namespace Valnonex.ServiceRepository.BizLogic.Components

@@ -18,7 +18,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         /// <inheritdoc />
         public IEnumerable<LanguageInfo> SupportedLanguages
         {
-            get { return Cultures.ConsoleSupportLanguages; }
+            get { return Cultures.SupportedLanguages; }
         }
 
         /// <summary>
@@ -51,9 +51,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         /// <inheritdoc />
         public int[] ConsoleSupportedCultures
         {
-            // Built from SupportedLanguages, not from ConsoleSupportLanguages, which
-            // SupportedLanguages above returns.
-            get { return GetDistinctLcid(Cultures.SupportedLanguages); }
+            get { return GetDistinctLcid(Cultures.ConsoleSupportLanguages); }
         }
 
         /// <inheritdoc />

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Valnonex.Common;
-using Valnonex.Resources.Properties;
 using Valnonex.ServiceRepository.Contracts.Components.Monitoring;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
 using Valnonex.Workflows.Contracts.Process;
 using talnerex.SPS.Contracts.Portal.DataContracts;
 using talnerex.SPS.DataLayer;
-using Valnonex.Workflows.BizLogic.Persistence;
 using PickupValue = Valnonex.Workflows.Contracts.Process.PickupValue;
 
 namespace Valnonex.ServiceRepository.BizLogic.Components

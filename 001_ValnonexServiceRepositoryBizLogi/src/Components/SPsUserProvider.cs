@@ -23,7 +23,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         {
             using(new SystemDbAccesScope())
             {
-                var userName = DataReader.ClassReader.GetValue(SpsUserClassBase, userId, UserDisplayExpression);
+                var userName = talnerex.SPS.DataLayer.DataReader.ClassReader.GetValue(SpsUserClassBase, userId, UserDisplayExpression);
                 return ConvertHelper.ParseString(userName, null);
             }
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Valnonex.Common;
 using Valnonex.Contracts.Common;
-using Valnonex.Resources.Properties;
+using Valnonex.Resources;
 using Valnonex.ServiceRepository.Contracts;
 using Valnonex.ServiceRepository.Contracts.Components.Monitoring;
 using Valnonex.ServiceRepository.Contracts.ServiceContracts;

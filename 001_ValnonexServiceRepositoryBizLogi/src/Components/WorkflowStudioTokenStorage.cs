@@ -34,8 +34,8 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                 return string.Empty;
             }
 
-            // The returned ID is hashed with a fixed prefix to form the cache key. Lookups must
-            // therefore pass the hashed key, not this ID.
+            // The returned ID is hashed with a fixed prefix to form the cache key; GetToken hashes
+            // the ID it is given the same way.
             string originId = Guid.NewGuid().ToString("N");
             string key = GetKey(originId);
 
@@ -46,7 +46,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
 
         public string GetToken(string key)
         {
-            if (!string.IsNullOrWhiteSpace(key) && _cacheAuthTokens.TryGetEntry(key, out string result))
+            if (!string.IsNullOrWhiteSpace(key) && _cacheAuthTokens.TryGetEntry(GetKey(key), out string result))
             {
                 return result;
             }

@@ -11,6 +11,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Persistence
     using Valnonex.Persistence.Contracts;
     using Valnonex.ServiceRepository.BizLogic.Components.Repositories;
     using Valnonex.ServiceRepository.Contracts.Components;
+    using IDbProvider = Valnonex.ServiceRepository.Contracts.Components.IDbProvider;
     using Valnonex.ServiceRepository.Contracts.DataContracts;
 
     /// <summary>

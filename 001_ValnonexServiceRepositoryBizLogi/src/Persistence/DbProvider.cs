@@ -3,7 +3,7 @@ using Valnonex.Hosting.Contracts;
 
 namespace Valnonex.ServiceRepository.BizLogic.Persistence
 {
-    public class DbProvider : Api.DbClient.DbProvider
+    public class DbProvider : Api.DbClient.DbProvider, Contracts.Components.IDbProvider
     {
         public DbProvider(IDependencyResolver resolver) : base(resolver)
         {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
-using update4u.SPS.DataLayer;
+using talnerex.SPS.DataLayer;
 
 namespace Valnonex.ServiceRepository.BizLogic.Persistence
 {

@@ -8,7 +8,7 @@ using Valnonex.Contracts.Common;
 using Valnonex.Contracts.Platform;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
 using Valnonex.ServiceRepository.Contracts.Queryable;
-using update4u.SPS.DataLayer;
+using talnerex.SPS.DataLayer;
 
 namespace Valnonex.ServiceRepository.BizLogic.Persistence
 {

@@ -15,7 +15,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Persistence
         {
             // The version manager is resolved from the service locator at construction, so one
             // must be registered before any record is built.
-            VersionManager = DependencyResolver.ServiceLocator.Current.GetInstance<XamlComponentVersionManager>();
+            VersionManager = Valnonex.Hosting.Contracts.DependencyResolver.ServiceLocator.Current.GetInstance<XamlComponentVersionManager>();
         }
         public static readonly string PLSLXamlComponentClassBase = "PLSLXamlComponentClassBase";
 

@@ -8,6 +8,7 @@ using Valnonex.Common;
 using Valnonex.Common.DomainModel;
 using Valnonex.Persistence.Contracts;
 using Valnonex.ServiceRepository.Contracts.Components;
+using IDbProvider = Valnonex.ServiceRepository.Contracts.Components.IDbProvider;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
 using Valnonex.ServiceRepository.Contracts.Settings;
 
@@ -94,6 +95,15 @@ namespace Valnonex.ServiceRepository.BizLogic.Persistence
         public IEnumerable<ColumnInfo> GetIntegrationContextColumns()
         {
             return GetIntegrationContextBaseColumns().Select(x => new ColumnInfo(string.Format("T({0}).IntegrationContext.{1}", PLSLXamlComponentClassBase, x.Name), "IntegrationContext" + x.Alias));
+        }
+
+        /// <summary>
+        /// Gets the integration contexts a workflow can be assigned to, from their pickup table.
+        /// </summary>
+        public WorkflowIntegrationContext[] GetIntegrationContexts()
+        {
+            var data = DbProvider.GetData(PLWEWorkflowPickupContext, GetColumnList(GetIntegrationContextBaseColumns()), (string)null);
+            return data.Rows.Cast<DataRow>().Select(row => Adapter.Adapt<DataRow, WorkflowIntegrationContext>(row)).ToArray();
         }
 
         /// <summary>

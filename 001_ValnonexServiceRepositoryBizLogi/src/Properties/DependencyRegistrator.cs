@@ -80,6 +80,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Properties
             // registration wins depends on the container.
             container.RegisterType<IWorkflowInstanceFactory, Valnonex.Services.Workflow.WorkflowInstanceFactory>();
             container.RegisterType<IWorkflowInstanceEventHandler, BizLogic.Engines.WorkflowFactory.EngineWorkflowEventHandler>();
+            LoadModuleConfig(container, "Properties.module.config");
         }
     }
 }

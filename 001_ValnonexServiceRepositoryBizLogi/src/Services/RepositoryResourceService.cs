@@ -13,7 +13,6 @@ using Valnonex.Contracts.ServiceManagement.ServiceContracts;
 using Valnonex.Hosting.Contracts.DependencyResolver;
 
 using Valnonex.Resources;
-using Valnonex.Resources.Core;
 using Valnonex.ServiceConnection.Contracts;
 using Valnonex.ServiceConnection.BizLogic.Operations;
 using Valnonex.ServiceRepository.Common.Package;

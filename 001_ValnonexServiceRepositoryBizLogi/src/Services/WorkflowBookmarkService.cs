@@ -4,7 +4,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
     using System.ServiceModel;
 
     using Valnonex.Common;
-    using Valnonex.Common.Exceptions;
+    using CreateWorkflowBookmarkInfo = Valnonex.ServiceRepository.Contracts.DataContracts.CreateWorkflowBookmarkInfo;
     using Valnonex.ServiceRepository.Contracts.Components;
     using Valnonex.ServiceRepository.Contracts.DataContracts;
     using Valnonex.ServiceRepository.Contracts.Faults;

@@ -11,7 +11,6 @@ using talnerex.SPS.Contracts.Portal.DataContracts;
 using talnerex.SPS.DataLayer;
 using Valnonex.Contracts.Common;
 using Valnonex.Contracts.ServiceManagement;
-using talnerex.SPS.DataLayer.QueryProvider;
 using talnerex.SPS.DataLayer.Schema.Internal;
 
 namespace Valnonex.ServiceRepository.BizLogic.Services

@@ -6,17 +6,11 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Valnonex.Api.DbClient.EntityManager;
-using Valnonex.Api.DbClient.Entitys;
 using Valnonex.BizLogic.Client;
 using Valnonex.Common;
 using Valnonex.Common.Collections;
-using Valnonex.Common.Dictionaries;
 using Valnonex.Common.DomainModel;
-using Valnonex.Configuration.Global;
-using Valnonex.Contracts.Common.Logging;
 using Valnonex.Contracts.Platform.Globalization;
-using Valnonex.Contracts.Platform.Resources;
 using Valnonex.ServiceRepository.BizLogic.Components;
 using Valnonex.ServiceRepository.BizLogic.Components.IntermediateStorage;
 using Valnonex.ServiceRepository.BizLogic.Components.Repositories;
@@ -552,7 +546,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
         public void RevertToVersion(Guid componentId, Guid targetVersionId)
         {
             XamlComponentRecord component = GetAndCheckComponent(componentId);
-            if (!Validator.CanRevertToVersion(component, targetVersionId))
+            if (!Validator.CanRevertToVersion(component, targetVersionId, false))
             {
                 return;
             }

@@ -12,10 +12,10 @@ namespace Valnonex.Pandora.Contracts.ConfigurationProject
     public interface IGenericDataExporter
     {
         /// <summary>
-        /// Each fragment tuple names a fragment, its filters, a title and columns left out of the
-        /// export.
+        /// Each fragment tuple names a class table, columns left out of the export, a filter on its
+        /// rows and the n:m relations exported with it.
         /// </summary>
-        void ExportObject(Stream output, string typeName, IEnumerable<Guid> objectIds, IEnumerable<(string fragmentName, string[] fragmentFilters, string fragmentTitle, string[] excludedColumns)> fragments, Action<DataSet> beforeOutput);
+        void ExportObject(Stream output, string typeName, IEnumerable<Guid> objectIds, IEnumerable<(string tableName, string[] excludedColumns, string whereExpression, string[] includedN2MRelations)> fragments, Action<DataSet> beforeOutput);
 
         /// <summary>
         /// Overload taking fragment options as typed objects instead of tuples.

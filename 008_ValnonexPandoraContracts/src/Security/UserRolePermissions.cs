@@ -75,6 +75,28 @@ namespace Valnonex.Pandora.Contracts.Security
         /// Dictionary keys are ignored; each value becomes one Dimension. Null input gives an empty
         /// array, so an entry with a null value would throw.
         /// </summary>
+        /// <summary>The settings the permissions stand for (the reverse of the constructor); dimensions are keyed by their id.</summary>
+        public RoleSecuritySettings ToRoleSecuritySettings() => new RoleSecuritySettings
+        {
+            RoleID = RoleId,
+            ObjectID = RoleObjectId,
+            Types = (Entities ?? Array.Empty<EntityPermission>()).ToDictionary(e => e.Entity.Id, e => new TypeSecurityRule
+            {
+                TypeID = e.Entity.Id,
+                InternalID = e.Permission.InternalId,
+                ReadAccess = (int)e.Permission.ReadAccess,
+                WriteAccess = (int)e.Permission.WriteAccess,
+                CreateAccess = (int)e.Permission.CreateAccess,
+                DeleteAccess = (int)e.Permission.DeleteAccess,
+            }),
+            CostCenters = ToRules(CostCenterDimensions),
+            Locations = ToRules(LocationDimensions),
+            OrgUnits = ToRules(OrgUnitDimensions),
+        };
+
+        private static System.Collections.Generic.Dictionary<Guid, DimensionSecurityRule> ToRules(Dimension[] dimensions) =>
+            (dimensions ?? Array.Empty<Dimension>()).ToDictionary(d => d.Id, d => new DimensionSecurityRule(d.Id, d.InternalId) { IsInherit = d.Inherit });
+
         internal static Dimension[] ToDimensions(System.Collections.Generic.Dictionary<Guid, DimensionSecurityRule> rules) => rules?.Select(rule => new Dimension { Id = rule.Value.DimensionID, InternalId = rule.Value.InternalID, Inherit = rule.Value.IsInherit })?.ToArray() ?? Array.Empty<Dimension>();
     }
 

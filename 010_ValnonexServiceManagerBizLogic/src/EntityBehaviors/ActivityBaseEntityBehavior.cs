@@ -5,10 +5,9 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
     using System.Data;
     using System.Linq;
     using System.Text;
-    using Contracts.Common.Security;
-    using Contracts.Platform.WebApi;
-    using Contracts.ServiceManagement.DataContracts;
-    using DataContracts;
+    using Valnonex.Contracts.Common.Security;
+    using Valnonex.Contracts.ServiceManagement.DataContracts;
+    using Valnonex.ServiceManager.Contracts.DataContracts;
     using Valnonex.Common;
     using Valnonex.Contracts.Platform.Data;
     using Valnonex.Contracts.Platform.Journal;

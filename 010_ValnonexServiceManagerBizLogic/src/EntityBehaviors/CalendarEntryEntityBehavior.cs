@@ -4,7 +4,7 @@ using System.Linq;
 using Valnonex.Hosting.Contracts;
 using Valnonex.Persistence;
 using Valnonex.Persistence.Contracts;
-using talnerex.ServiceManager.BizLogic.EscalationManager;
+using static talnerex.ServiceManager.BizLogic.EscalationManager;
 using Valnonex.ServiceManager.BizLogic.Entities;
 
 namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors

@@ -7,7 +7,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
     using System.Collections.Generic;
     using Valnonex.Persistence.Contracts;
     using Newtonsoft.Json.Linq;
-    using talnerex.ServiceManager.BizLogic.EscalationManager;
+    using static talnerex.ServiceManager.BizLogic.EscalationManager;
     using System.Linq;
     using Valnonex.BizLogic.Common.UserProfile;
 

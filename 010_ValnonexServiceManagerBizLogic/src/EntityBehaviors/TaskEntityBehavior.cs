@@ -3,7 +3,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
     using System;
     using System.Data;
     using System.Linq;
-    using DatabaseFileStorage;
+    using talnerex.SPS.DatabaseFileStorage;
     using Valnonex.BizLogic.Common.UserProfile;
     using Valnonex.Common;
     using Valnonex.Hosting.Contracts;

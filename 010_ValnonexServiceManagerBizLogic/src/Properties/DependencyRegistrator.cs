@@ -2,7 +2,7 @@ using Valnonex.CommonDbRecords.Contracts;
 using Valnonex.Contracts.Platform.MsTeams;
 using Valnonex.Contracts.ServiceManagement.ServiceContracts;
 using Valnonex.Hosting.Contracts;
-using Valnonex.Logging.Contracts;
+using Valnonex.Common;
 using Valnonex.MasterData.BizLogic.Services;
 using Valnonex.MsTeamsNotification.BizLogic;
 using Valnonex.MsTeamsNotification.BizLogic.NotificationHelper;

@@ -669,7 +669,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                                     .GetData(
                                         "SPSScRoleClassBase",
                                         "T(SPSSecurityClassRole).ID as BaseID, ID",
-                                        null,
+                                        (string)null,
                                         row => (ID: row.Field<Guid>("ID"), BaseID: row.Field<Guid>("BaseID"))))
                             .ToDictionary(t => t.ID, t => t.BaseID);
 

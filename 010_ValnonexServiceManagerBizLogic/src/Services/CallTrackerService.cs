@@ -267,8 +267,8 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     {
                         new JournalEntryDataObjectParameter(
                             name: "caller",
-                            typeId: SVMConst.UserClassId,
-                            id: addEntryInfo.UserID.Value),
+                            classId: SVMConst.UserClassId,
+                            fragmentId: addEntryInfo.UserID.Value),
                         new JournalEntryParameter( name: "user", value: addEntryInfo.UserName ?? string.Empty),
                         new JournalEntryParameter( name: "phoneNumber", value: addEntryInfo.Phone ?? string.Empty)
                     }

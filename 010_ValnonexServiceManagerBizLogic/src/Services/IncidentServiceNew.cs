@@ -36,7 +36,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
             _selfResolutionStatisticsService = selfResolutionStatisticsService;
             // The core service is created directly rather than resolved, so it cannot be swapped
             // through the dependency resolver.
-            _incidentService = new IncidentService();
+            _incidentService = new talnerex.ServiceManager.BizLogic.Services.IncidentService();
         }
 
         public void Accept(AcceptIncidentsInfo acceptInfo)
@@ -83,8 +83,8 @@ namespace Valnonex.ServiceManager.BizLogic.Services
             _selfResolutionStatisticsService.Create(new FeatureTrackingData
             {
                 Application = "SelfServicePortal",
-                Feature = FeatureType.Ticket,
-                UseCase = FeatureTrackingUseCase.Close,
+                Feature = FeatureType.None,
+                UseCase = FeatureTrackingUseCase.Withdrawn,
                 ObjectId = info.ObjectId,
             });
         }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Valnonex.ServiceManager.Contracts.DataContracts;
 using Valnonex.ServiceManager.Contracts.ServiceContracts;
-using talnerex.ServiceManager.BizLogic.EscalationManager;
+using static talnerex.ServiceManager.BizLogic.EscalationManager;
 
 namespace Valnonex.ServiceManager.BizLogic.Services
 {

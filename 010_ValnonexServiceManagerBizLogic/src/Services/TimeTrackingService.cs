@@ -85,7 +85,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                 Description = row.Field<string>("Description") ?? String.Empty,
                 Details = row.Field<string>("Details") ?? String.Empty,
                 Minutes = row.Field<float>("Minutes"),
-                ObjectId = row.Field<Guid>("Id"),
+                ObjectId = row.Field<Guid>("ObjectID"),
                 ReportedEnd = Convert.ToDateTime(row["EndReport"]),
                 ReportedStart = Convert.ToDateTime(row["StartReport"]),
                 ReportedTime = row.Field<string>("ReportedTime") ?? String.Empty,

@@ -5,7 +5,7 @@ using Valnonex.BizLogic.Common.Journal;
 using Valnonex.Common.Html;
 using Valnonex.Contracts.Platform;
 using Valnonex.Contracts.Platform.Journal;
-using Valnonex.Logging.Contracts;
+using Valnonex.Common;
 using Valnonex.Persistence.Contracts;
 using Valnonex.ServiceManager.BizLogic.Utility;
 using talnerex.ServiceManager.Common.Config;

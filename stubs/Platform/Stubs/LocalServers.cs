@@ -8,8 +8,10 @@ namespace Stubs
         {
             if (StubSettings.Get("ReportServerUrl") != null) Servers.ReportServer.Start(StubSettings.Get("ReportServerUrl"));
             if (!string.IsNullOrEmpty(StubSettings.Get("TokenExchangeUrl"))) Servers.TokenExchangeServer.Start(StubSettings.Get("TokenExchangeUrl"));
-            if (!string.IsNullOrEmpty(StubSettings.Get("EmpirumServerUrl"))) Servers.EmpirumServer.Start(StubSettings.Get("EmpirumServerUrl"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("EmpirumServerUrl"))) Servers.EmpirumServer.Start(StubSettings.Get("EmpirumServerUrl")).Load(StubSettings.Get("EmpirumServerObjects"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("AuroraUrl"))) Servers.AuroraServer.Start(StubSettings.Get("AuroraUrl"));
             if (!string.IsNullOrEmpty(StubSettings.Get("SilverbackTagsUrl"))) Servers.SilverbackServer.Start(StubSettings.Get("SilverbackTagsUrl"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("LIS.ServerHostUrl"))) Servers.LisLibraryServer.Start(StubSettings.Get("LIS.ServerHostUrl"));
         }
     }
 }

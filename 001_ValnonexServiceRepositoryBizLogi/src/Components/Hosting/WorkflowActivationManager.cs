@@ -3,7 +3,6 @@ using System;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
 using talnerex.SPS.DataLayer.Command;
 using talnerex.SPS.DataLayer;
-using Valnonex.ServiceRepository.Contracts.Components.Execution;
 using Valnonex.ServiceRepository.BizLogic.Components.Execution;
 
 namespace Valnonex.ServiceRepository.BizLogic.Components.Hosting

@@ -8,7 +8,6 @@ using Valnonex.Blob.Contracts;
 using Valnonex.Common;
 using Valnonex.Common.DomainModel;
 using Valnonex.Resources;
-using Valnonex.Resources.Core;
 using Valnonex.ServiceRepository.BizLogic.Components.Repositories;
 using Valnonex.ServiceRepository.Contracts.Components;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
@@ -250,8 +249,8 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                     // Existing components in this assembly are revalidated against the new file,
                     // and the upload's own folder is passed as an extra probe path for its
                     // dependencies.
-                    Validator.CanRegister(components, canAffectExisting: false, canUpdateExisting: true, 
-                                        additionalPlacePath: new FileInfo(filePath).Directory.FullName);
+                    Validator.CanRegister(components, checkTypeUniquety: false, throwException: true, 
+                                        assembliesFolder: new FileInfo(filePath).Directory.FullName);
                 }
             }
 

@@ -84,8 +84,15 @@ namespace Stubs.Data
         /// <summary>SELECT columns FROM class WHERE where ORDER BY order (LIMIT top).</summary>
         public static string Select(string table, string columns, string where, string orderBy = null, int top = 0, bool distinct = false, int skip = 0)
         {
-            var a = new Asql(table, false);
+            // a type's table (objects of the type, no [Expression-ObjectID]) is queried type-rooted
+            var a = new Asql(table, IsTypeTable(table));
             return a.BuildSelect(columns, where, orderBy, top, distinct, skip, null);
+        }
+
+        private static bool IsTypeTable(string table)
+        {
+            string name = Unbracket(table);
+            return SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(name, out _) && !SqlDb.Columns(name).Contains("Expression-ObjectID");
         }
 
         /// <summary>SELECT columns of one object of a type (the type table row ID = @__objectId).</summary>
@@ -430,6 +437,16 @@ namespace Stubs.Data
                     // Class.X: the fragment of that class of the same object, as T(Class).X
                     p = new Point { Alias = alias, Table = name, Owner = owner };
                     owner.Joins.Add("LEFT JOIN " + Quote(name) + " AS " + alias + " ON " + alias + ".[Expression-ObjectID] = " + cur.ObjectId);
+                    owner.JoinCache[key] = p;
+                    return p;
+                }
+                // R.X of an n:m relation table: its column X holds the IDs of the relation's target class
+                ObjectAttribute viaTable = attr == null ? SPSDataEngineSchemaReader.ObjectClasses.SelectMany(c => c.AttributeTable)
+                    .FirstOrDefault(a => Unbracket(cur.Table).Equals(a.RelationTable, StringComparison.OrdinalIgnoreCase) && name.Equals(a.RelationTargetColumn, StringComparison.OrdinalIgnoreCase)) : null;
+                if (viaTable != null)
+                {
+                    p = new Point { Alias = alias, Table = viaTable.TargetClassName, Owner = owner };
+                    owner.Joins.Add("LEFT JOIN " + Quote(viaTable.TargetClassName) + " AS " + alias + " ON " + alias + "." + Quote(viaTable.TargetColumn ?? "ID") + " = " + cur.Alias + "." + Quote(name));
                     owner.JoinCache[key] = p;
                     return p;
                 }

@@ -24,9 +24,22 @@ namespace Stubs.Data
         {
             Type recordType;
             lock (_recordTypes) if (!_recordTypes.TryGetValue(key, out recordType)) recordType = typeof(T);
-            return new RecordRepository<T>(key, recordType, _behaviors);
+            return new Valnonex.DataLayer.Persistence.SpsRepository<T>(key, recordType, _behaviors);
         }
 
         public IRecordRepository<DbRecord> GetRepository(string key) => GetRepository<DbRecord>(key);
+
+        public DbFragment GetNewFragment(string className)
+        {
+            if (!talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ClassExists(className))
+                throw new ArgumentException("Unknown class " + className, nameof(className));
+            var table = new System.Data.DataTable(className);
+            foreach (string column in SqlDb.Columns(className))
+                table.Columns.Add(column, column == "ID" || column == "Expression-ObjectID" ? typeof(Guid) : typeof(object));
+            var row = table.NewRow();
+            row["ID"] = Guid.NewGuid();
+            table.Rows.Add(row);
+            return new DbFragment(className) { Adapter = new FragmentAdapter(null, className, row) };
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace Stubs.Data
             return list;
         }
 
-        private T Make(SPSObject source) => (T)MakeAs(_recordType, new RecordAdapter(source));
+        private T Make(SPSObject source) => (T)MakeAs(_recordType, new Valnonex.DataLayer.Persistence.SpsDataRelationBaseAdapter<SPSObject>(source));
 
         private static DbRecord MakeAs(Type recordType, RecordAdapter adapter)
         {
@@ -75,6 +75,13 @@ namespace Stubs.Data
             return source == null ? null : Make(source);
         }
 
+        void IRepository<T>.Add(ref T item) => Add(item);
+        void IRepository<T>.Add(ref T item, BehaviorActionContext context) => Add(item, context);
+        void IRepository<T>.Modify(ref T item) => Modify(item);
+        T IRepository<T>.GetNew() => GetNewRecord();
+        T IRepository<T>.GetNew(BehaviorActionContext context) => GetNewRecord();
+        bool IRepository<T>.Has(Guid id) => DataExists(id);
+
         public bool DataExists(Guid id) => ObjectRequest.GetSPSObject(TypeId, id) != null;
 
         public T GetNewRecord() => GetNewRecord(Guid.NewGuid());
@@ -84,6 +91,19 @@ namespace Stubs.Data
             T record = Make(ObjectRequest.CreateObject(TypeId, id));
             Run(EntityBehaviorEvent.Creating, record, new BehaviorActionContext { Action = BehaviorAction.Add, Id = id });
             return record;
+        }
+
+        public bool LoadCultures { get; set; }
+
+        public MinimalEntity GetNewMinimalEntity(DataDescriptor descriptor, BehaviorActionContext context)
+        {
+            T record = GetNewRecord();
+            var data = record.Adapter.ToDataSet().Copy();
+            var classes = descriptor?.Children?.Select(c => c.Name).ToList();
+            if (classes != null)
+                foreach (var table in data.Tables.Cast<System.Data.DataTable>().Where(t => !classes.Contains(t.TableName, StringComparer.OrdinalIgnoreCase)).ToList())
+                    data.Tables.Remove(table);
+            return new MinimalEntity(record, descriptor) { Data = data };
         }
 
         public void Add(T record) => Save(record, BehaviorAction.Add, null);

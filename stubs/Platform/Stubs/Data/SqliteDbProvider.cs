@@ -57,9 +57,8 @@ namespace Stubs.Data
 
         public DataSet GetDataAndLocalization(string tableName, string columnList, string whereExpression)
         {
-            var set = new DataSet();
             DataTable main = GetData(tableName, columnList, whereExpression);
-            set.Tables.Add(main);
+            var set = main.DataSet;
             string ci = Asql.Unbracket(tableName) + "-CI";
             if (SqlDb.TableExists(ci))
             {
@@ -67,6 +66,7 @@ namespace Stubs.Data
                 var ids = idColumn == null ? new List<object>() : main.Rows.Cast<DataRow>().Select(r => r[idColumn]).Where(v => !(v is DBNull)).ToList();
                 DataTable loc = GetData(ci, null, Valnonex.Common.AsqlHelper.BuildInCondition("Owner", ids));
                 loc.TableName = ci;
+                loc.DataSet.Tables.Remove(loc);
                 set.Tables.Add(loc);
             }
             return set;
@@ -166,6 +166,7 @@ namespace Stubs.Data
         private static DataTable Named(DataTable table, string tableName)
         {
             table.TableName = Asql.Unbracket(tableName);
+            if (table.DataSet == null) new DataSet().Tables.Add(table); // as the engine's, the table comes in a data set
             return table;
         }
     }

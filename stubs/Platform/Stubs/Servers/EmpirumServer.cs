@@ -91,6 +91,15 @@ namespace Stubs.Servers
             }
         }
 
+        /// <summary>Adds the objects listed in a JSON file ([{ "ObjectId", "ObjectType", "Name", "ParentObjectId", "CustomProps" }]); no path: none.</summary>
+        public EmpirumServer Load(string jsonPath)
+        {
+            if (string.IsNullOrEmpty(jsonPath)) return this;
+            foreach (CoreObject o in Newtonsoft.Json.JsonConvert.DeserializeObject<List<CoreObject>>(File.ReadAllText(jsonPath)))
+                Add(o.ObjectType, o.Name, o.ParentObjectId, o.CustomProps, o.ObjectId);
+            return this;
+        }
+
         public ISession OpenSession(string userName, string password)
         {
             if (string.IsNullOrEmpty(userName)) throw new UnauthorizedAccessException("No user name given");

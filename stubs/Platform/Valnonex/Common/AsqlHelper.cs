@@ -10,7 +10,7 @@ namespace Valnonex.Common
     public static class AsqlHelper
     {
         /// <summary>"column IN ('a', 'b')" (numbers unquoted); "1 = 0" for no values.</summary>
-        public static string BuildInCondition(string column, IEnumerable values)
+        public static string BuildInCondition(this string column, IEnumerable values)
         {
             var items = new List<string>();
             if (values != null)

@@ -7,7 +7,7 @@ namespace Valnonex.Common
     public static class ConvertHelper
     {
         /// <summary>The value as a Guid (a Guid or its text), else <paramref name="defaultValue"/>.</summary>
-        public static Guid ParseGuid(object value, Guid defaultValue)
+        public static Guid ParseGuid(this object value, Guid defaultValue)
         {
             if (value is Guid guid) return guid;
             return value != null && value != DBNull.Value && Guid.TryParse(value.ToString().Trim(), out Guid parsed) ? parsed : defaultValue;
@@ -15,6 +15,12 @@ namespace Valnonex.Common
 
         /// <summary>The value as a Guid, else Guid.Empty.</summary>
         public static Guid ParseGuid(this object value) => ParseGuid(value, Guid.Empty);
+
+        /// <summary>The text cut to at most <paramref name="maxLength"/> characters (null stays null).</summary>
+        public static string TruncateString(string value, int maxLength) => value == null || value.Length <= maxLength ? value : value.Substring(0, maxLength);
+
+        /// <summary>The text with its quotes doubled, for a SQL string literal.</summary>
+        public static string EncodeDbString(string value) => value?.Replace("'", "''");
 
         private static bool IsNull(object value) => value == null || value == DBNull.Value;
 
@@ -35,6 +41,8 @@ namespace Valnonex.Common
         }
 
         /// <summary>The value as a decimal, else 0.</summary>
+        public static decimal ParseDecimal(this object value, decimal defaultValue) => IsNull(value) ? defaultValue : ParseDecimal(value);
+
         public static decimal ParseDecimal(this object value)
         {
             if (IsNull(value)) return 0m;
@@ -43,6 +51,8 @@ namespace Valnonex.Common
         }
 
         /// <summary>The value as a bool (bool, non-zero number, "true"/"1"), else false.</summary>
+        public static bool ParseBool(this object value, bool defaultValue) => IsNull(value) ? defaultValue : ParseBool(value);
+
         public static bool ParseBool(this object value)
         {
             if (IsNull(value)) return false;
@@ -52,6 +62,10 @@ namespace Valnonex.Common
         }
 
         /// <summary>The value as a DateTime (a DateTime or its text), else DateTime.MinValue.</summary>
+        /// <summary>A time of the given zone as UTC.</summary>
+        public static DateTime LocalTimeToUTC(DateTime localTime, TimeZoneInfo timeZone) =>
+            TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(localTime, DateTimeKind.Unspecified), timeZone ?? TimeZoneInfo.Local);
+
         public static DateTime ParseDateTime(this object value, DateTime defaultValue) => IsNull(value) ? defaultValue : ParseDateTime(value);
 
         public static DateTime ParseDateTime(this object value)

@@ -6,5 +6,11 @@ namespace Valnonex.Common
         private static readonly ILog Logger = new TraceLogger();
 
         public static ILog GetLogger() => Logger;
+
+        public static ILog GetLog() => Logger;
+
+        public static ILog GetLog(System.Type type) => Logger;
+
+        public static ILog GetLog(string name) => Logger;
     }
 }

@@ -24,6 +24,10 @@ namespace Valnonex.Common
             Key = messageId;
         }
     
+        public PandoraException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+
         public PandoraException(Exception innerException) : base(innerException?.Message, innerException)
         {
         }

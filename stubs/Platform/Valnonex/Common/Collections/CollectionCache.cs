@@ -25,6 +25,14 @@ namespace Valnonex.Common.Collections
             return value;
         }
 
+        public TValue AddOrGetExisting(TKey key, Func<TValue> factory, int lifetimeSeconds)
+        {
+            if (TryGetEntry(key, out var value)) return value;
+            value = factory();
+            _items[key] = (value, DateTime.UtcNow.AddSeconds(lifetimeSeconds));
+            return value;
+        }
+
         public void AddEntry(TKey key, TValue value) => _items[key] = (value, Expiry);
 
         public bool TryGetEntry(TKey key, out TValue value)
@@ -49,6 +57,10 @@ namespace Valnonex.Common.Collections
         }
 
         public IEnumerable<TValue> Values => _items.Values.Where(i => i.Expires >= DateTime.UtcNow).Select(i => i.Value).ToList();
+
+        public IEnumerator<string> GetEnumerator() => All.Select(e => e.Key).GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
         public IEnumerable<KeyValuePair<string, TValue>> All => _items.Where(i => i.Value.Expires >= DateTime.UtcNow).Select(i => new KeyValuePair<string, TValue>(i.Key.ToString(), i.Value.Value)).ToList();
 

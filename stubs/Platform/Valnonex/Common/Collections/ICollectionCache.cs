@@ -4,9 +4,12 @@ using System.Collections.Generic;
 
 namespace Valnonex.Common.Collections
 {
-    public interface ICollectionCache<TKey, TValue>
+    /// <summary>Enumerates the keys (as text, as a distributed cache stores them) of the entries that have not expired.</summary>
+    public interface ICollectionCache<TKey, TValue> : IEnumerable<string>
     {
         TValue AddOrGetExisting(TKey key, Func<TValue> factory);
+        /// <summary>Like AddOrGetExisting, the new entry expiring after the given seconds.</summary>
+        TValue AddOrGetExisting(TKey key, Func<TValue> factory, int lifetimeSeconds);
         void AddEntry(TKey key, TValue value);
         bool TryGetEntry(TKey key, out TValue value);
         bool TryGetCacheItem(TKey key, out TValue value);

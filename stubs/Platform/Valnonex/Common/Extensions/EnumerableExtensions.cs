@@ -7,6 +7,14 @@ namespace Valnonex.Common.Extensions
     public static class EnumerableExtensions
     {
         /// <summary>The first element of each key, in order.</summary>
+        /// <summary>The first item of each key, keys compared by the comparer.</summary>
+        public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector, IEqualityComparer<TKey> comparer)
+        {
+            var seen = new HashSet<TKey>(comparer);
+            foreach (var item in source)
+                if (seen.Add(keySelector(item))) yield return item;
+        }
+
         public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
         {
             var seen = new HashSet<TKey>();

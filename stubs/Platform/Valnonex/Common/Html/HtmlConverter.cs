@@ -9,6 +9,15 @@ namespace Valnonex.Common.Html
         private static readonly Regex BreakRegex = new Regex(@"<br\s*/?>|</p>|</div>|</tr>|</li>", RegexOptions.IgnoreCase);
         private static readonly Regex TagRegex = new Regex(@"<[^>]+>");
 
+        private static readonly Regex HtmlTagRegex = new Regex(@"<\s*/?\s*[a-zA-Z][^>]*>");
+
+        /// <summary>True when the text holds an HTML tag.</summary>
+        public static bool IsHtml(string text) => !string.IsNullOrEmpty(text) && HtmlTagRegex.IsMatch(text);
+
+        /// <summary>Encodes the text and keeps its line breaks as &lt;br /&gt;.</summary>
+        public static string ConvertPlainTextToHtml(string text) =>
+            text == null ? null : WebUtility.HtmlEncode(text).Replace("\r\n", "\n").Replace("\n", "<br />");
+
         public static string ConvertHtmlToPlainText(string html)
         {
             if (string.IsNullOrEmpty(html))

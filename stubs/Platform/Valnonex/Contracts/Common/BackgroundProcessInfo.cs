@@ -17,6 +17,17 @@ namespace Valnonex.Contracts.Common
         /// <summary>OperationName and StatusDetails are resource keys to localize.</summary>
         public bool IsLocalizable { get; set; }
         public bool IsFinished => FinishTime.HasValue;
+        /// <summary>Percent done (null when unknown).</summary>
+        public int? Progress { get; set; }
+        /// <summary>Where a request to cancel the process goes (null: none).</summary>
+        public string CancellationUrl { get; set; }
+        public AsyncOperationStatus OperationStatus { get; set; }
+        /// <summary>The process runs outside this server.</summary>
+        public bool IsExternal { get; set; }
+        /// <summary>The process's result or state data (serialized).</summary>
+        public string Data { get; set; }
+        /// <summary>Values for the placeholders of the status message (serialized).</summary>
+        public string MessageData { get; set; }
 
         /// <summary>Copies the members of another process info.</summary>
         protected void CopyMembers(BackgroundProcessInfo source)
@@ -30,6 +41,12 @@ namespace Valnonex.Contracts.Common
             Type = source.Type;
             Cancelable = source.Cancelable;
             IsLocalizable = source.IsLocalizable;
+            Progress = source.Progress;
+            CancellationUrl = source.CancellationUrl;
+            OperationStatus = source.OperationStatus;
+            IsExternal = source.IsExternal;
+            Data = source.Data;
+            MessageData = source.MessageData;
         }
     }
 }

@@ -38,6 +38,29 @@ namespace Valnonex.Contracts.Common
             return result;
         }
 
+        public Guid StartOperation(string operationName, string statusDetails, string cancellationUrl)
+        {
+            var process = new BackgroundProcess { Id = Guid.NewGuid(), OperationName = operationName, StatusDetails = statusDetails, StartTime = DateTime.UtcNow };
+            lock (_processes) _processes[process.Id] = process;
+            return process.Id;
+        }
+
+        public void UpdateOperation(Guid operationId, string statusDetails, int position)
+        {
+            BackgroundProcess process;
+            lock (_processes)
+                if (!_processes.TryGetValue(operationId, out process))
+                    throw new KeyNotFoundException("Unknown operation " + operationId + ".");
+            process.StatusDetails = statusDetails;
+            if (position >= 100)
+                process.FinishTime = DateTime.UtcNow;
+        }
+
+        public void DeleteOperation(Guid operationId)
+        {
+            lock (_processes) _processes.Remove(operationId);
+        }
+
         public BackgroundProcess GetProcess(Guid id)
         {
             BackgroundProcess process;

@@ -13,5 +13,13 @@ namespace Valnonex.Contracts.Common
 
         /// <summary>The process, refreshed by its update action; null when unknown.</summary>
         BackgroundProcess GetProcess(Guid id);
+
+        /// <summary>Starts an operation users follow (no action runs); returns its ID.</summary>
+        Guid StartOperation(string operationName, string statusDetails, string cancellationUrl);
+
+        /// <summary>Sets the status of an operation; at 100 percent it is finished.</summary>
+        void UpdateOperation(Guid operationId, string statusDetails, int position);
+
+        void DeleteOperation(Guid operationId);
     }
 }

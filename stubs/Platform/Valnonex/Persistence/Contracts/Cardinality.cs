@@ -12,6 +12,12 @@ namespace Valnonex.Persistence.Contracts
         OneToZero,
         OneToMany,
         ZeroToMany,
-        ManyToMany
+        ManyToMany,
+        /// <summary>A class an object has exactly once.</summary>
+        Mandatory = OneToOne,
+        /// <summary>A class an object has at most once.</summary>
+        Optional = ZeroToOne,
+        OneOne = OneToOne,
+        One = ZeroToOne
     }
 }

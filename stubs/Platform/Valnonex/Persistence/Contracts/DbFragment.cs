@@ -23,10 +23,18 @@ namespace Valnonex.Persistence.Contracts
         public Guid Id => Adapter == null ? Guid.Empty : Adapter.GetValue<Guid>("ID");
 
         /// <summary>Links this fragment to a target of the n:m relation attribute.</summary>
+        public System.Collections.Generic.List<Guid> GetRelations(string attributeName) => new System.Collections.Generic.List<Guid>(Adapter.GetRelations(attributeName));
+
         public void AddRelation(string attributeName, Guid targetId) => Adapter.AddRelation(attributeName, targetId);
 
         /// <summary>Removes the link to a target of the n:m relation attribute.</summary>
         public void RemoveRelation(string attributeName, Guid targetId) => Adapter.RemoveRelation(attributeName, targetId);
+
+        /// <summary>Removes every link of the n:m relation attribute.</summary>
+        public void ClearRelations(string attributeName)
+        {
+            foreach (Guid target in GetRelations(attributeName)) RemoveRelation(attributeName, target);
+        }
 
         /// <summary>The owning object's ID.</summary>
         public Guid ObjectId => Adapter == null ? Guid.Empty : Adapter.GetValue<Guid>("Expression-ObjectID");

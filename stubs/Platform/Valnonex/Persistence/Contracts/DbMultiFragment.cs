@@ -33,6 +33,10 @@ namespace Valnonex.Persistence.Contracts
 
         public void Remove(T fragment) => fragment.Adapter.Source?.Delete();
 
+        public T CreateFragment() => Add();
+
+        public void RemoveFragment(System.Guid id) => Remove(this.First(f => f.Id == id));
+
         private T Wrap(DataRow row)
         {
             if (!_fragments.TryGetValue(row, out T fragment))

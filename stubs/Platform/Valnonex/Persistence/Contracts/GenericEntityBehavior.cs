@@ -25,6 +25,12 @@ namespace Valnonex.Persistence.Contracts
         public virtual void OnGetting(Guid id, DataDescriptor descriptor) { }
         /// <summary>After an object was read for a dialog (the entity holds its class tables).</summary>
         public virtual void AfterGetting(MinimalEntity minimalEntity, BehaviorActionContext context) { }
+        /// <summary>Whether a step-based save turns the record into another record (type) before it is written.</summary>
+        public virtual bool ReadyToTransform(T dbRecord, BehaviorActionContext context) => false;
+        /// <summary>The record the save continues with (the record itself unless the behaviour turns it into another).</summary>
+        public virtual DbRecord Transform(T dbRecord, BehaviorActionContext context) => dbRecord;
+        /// <summary>Adds the conversions of the record's JSON form between storage and dialog.</summary>
+        public virtual void InitTransformations(System.Collections.Generic.IList<Valnonex.DataLayer.Persistence.Json.Transformation.IRecordTransformation> transformations) { }
 
         void IEntityBehavior.Invoke(EntityBehaviorEvent behaviorEvent, DbRecord record, BehaviorActionContext context)
         {

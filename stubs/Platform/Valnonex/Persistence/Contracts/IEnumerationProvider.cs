@@ -9,5 +9,8 @@ namespace Valnonex.Persistence.Contracts
         DataTable GetEnumeration(string pickupName);
 
         DataTable GetEnumeration(string pickupName, bool unsecure);
+
+        /// <summary>Rows of the pickup class; a non-null discriminator keeps the rows whose Independent flag equals it.</summary>
+        DataTable GetEnumeration(string pickupName, bool? independent);
     }
 }

@@ -10,5 +10,8 @@ namespace Valnonex.Persistence.Contracts
 
         /// <summary>The repository of the type, its records made as the registered record class (else DbRecord).</summary>
         IRecordRepository<DbRecord> GetRepository(string key);
+
+        /// <summary>A new, not yet stored row of the class (a new ID, the other columns empty).</summary>
+        DbFragment GetNewFragment(string className);
     }
 }

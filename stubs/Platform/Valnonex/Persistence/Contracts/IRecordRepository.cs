@@ -3,11 +3,11 @@ using System;
 
 namespace Valnonex.Persistence.Contracts
 {
-    public interface IRecordRepository<T> where T : DbRecord
+    public interface IRecordRepository<T> : IRepository<T> where T : DbRecord
     {
         string TypeName { get; }
         /// <summary>The stored record, or null when there is none.</summary>
-        T Get(Guid id);
+        new T Get(Guid id);
         /// <summary>A new, not yet stored record (OnCreating runs).</summary>
         T GetNewRecord();
         T GetNewRecord(Guid id);
@@ -17,9 +17,13 @@ namespace Valnonex.Persistence.Contracts
         /// <summary>Stores a changed record, running the behaviours (context.OldValue: the stored state).</summary>
         void Modify(T record);
         void Add(T record, BehaviorActionContext context);
-        void Modify(ref T record, BehaviorActionContext context);
-        void Remove(T record, BehaviorActionContext context);
+        new void Modify(ref T record, BehaviorActionContext context);
+        new void Remove(T record, BehaviorActionContext context);
         void Remove(Guid id);
-        void Remove(T record);
+        new void Remove(T record);
+        /// <summary>Read the values of every culture too (the stand-in keeps one value per attribute).</summary>
+        bool LoadCultures { get; set; }
+        /// <summary>A new, not yet stored record (OnCreating runs) in its transfer form, its tables limited to the descriptor's classes.</summary>
+        MinimalEntity GetNewMinimalEntity(DataDescriptor descriptor, BehaviorActionContext context);
     }
 }

@@ -67,6 +67,12 @@ namespace Valnonex.Persistence.Contracts
 
         public DataSet ToDataSet() => Source.ObjectDataSet;
 
+        /// <summary>
+        /// The n:m relation rows the record changes and has not saved yet. Relation links are written
+        /// at once here (FragmentAdapter.AddRelation/RemoveRelation), so the set has no tables.
+        /// </summary>
+        public DataSet ToRelationDataSet() => new DataSet();
+
         /// <summary>A detached copy holding the current values (for OldValue).</summary>
         public RecordAdapter Copy()
         {

@@ -4,8 +4,8 @@ using System;
 namespace Valnonex.Persistence.Contracts
 {
     /// <summary>A class related to a type's main class, with the relation's cardinality.</summary>
-    public class RelatedClassSchema : ObjectClassSchema
+    public class RelatedClassSchema : RelatedClassInfo
     {
-        public Cardinality Cardinality { get; set; }
+        public string Title { get; set; }
     }
 }

@@ -4,19 +4,17 @@ using System.Collections.Generic;
 
 namespace Valnonex.Persistence.Contracts
 {
-    /// <summary>A schema type: its main class and related classes.</summary>
-    public class SchemaObjectInfo
+    /// <summary>
+    /// A schema object named by id and names (a relation's classes and attributes); the schema service
+    /// hands a type out in this form with its main class and related classes.
+    /// </summary>
+    public class SchemaObjectInfo : ObjectTypeSchema
     {
-        public Guid Id { get; set; }
-    
-        public string Name { get; set; }
-
-        public string DisplayName { get; set; }
-    
-        public bool IsSimpleType { get; set; }
-    
-        public ObjectClassSchema MainClass { get; set; }
-    
-        public List<RelatedClassSchema> RelatedClasses { get; set; } = new List<RelatedClassSchema>();
+        /// <summary>The internal name.</summary>
+        public string Name
+        {
+            get => InternalName;
+            set => InternalName = value;
+        }
     }
 }

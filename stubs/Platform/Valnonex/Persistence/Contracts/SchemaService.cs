@@ -6,6 +6,8 @@ using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.Schema;
 using talnerex.SPS.DataLayer.Schema.Internal;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
+using Valnonex.Services.Description.Contracts;
+using AttributeType = talnerex.SPS.DataLayer.Schema.AttributeType;
 
 namespace Valnonex.Persistence.Contracts
 {
@@ -20,7 +22,8 @@ namespace Valnonex.Persistence.Contracts
             info.RelatedClasses.AddRange(type.RelatedClasses.Select(c => new RelatedClassSchema
             {
                 Id = c.ID, Name = c.Name, InternalName = c.Name, Title = c.DisplayName,
-                Cardinality = c.IsUsedMultipleInAnyType ? Cardinality.ZeroToMany : Cardinality.ZeroToOne,
+                Cardinality = c == type.BaseDataDefinition ? Cardinality.OneToOne : c.IsUsedMultipleInAnyType ? Cardinality.ZeroToMany : Cardinality.ZeroToOne,
+                ClassType = ToClassType(c),
             }));
             return info;
         }
@@ -49,8 +52,8 @@ namespace Valnonex.Persistence.Contracts
 
         public bool ClassHasAttribute(string className, string attributeName) => SPSDataEngineSchemaReader.ClassHasAttribute(className, attributeName);
 
-        public string[] ClassUsedInTypes(string className) =>
-            className != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c) ? c.UsedInTypes.Select(t => t.Name).ToArray() : new string[0];
+        public Guid[] ClassUsedInTypes(string className) =>
+            className != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c) ? c.UsedInTypes.Select(t => t.ID).ToArray() : new Guid[0];
 
         public string GetClassDisplayExpression(string className) =>
             className == null ? null : SPSDataEngineSchemaReader.ClassGetMetaInfo(className, "DisplayExpression");
@@ -71,6 +74,210 @@ namespace Valnonex.Persistence.Contracts
 
         public IDataDefinition GetDataDefinitionByName(string className) =>
             className != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c) ? c : null;
+
+        public IConfigurationItem GetConfigurationItemById(Guid typeId) => GetConfigurationItemById(typeId.ToString());
+
+        public IConfigurationItem GetConfigurationItemById(string typeId) =>
+            typeId == null ? null
+            : Guid.TryParse(typeId, out Guid id) ? (SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(id, out ObjectType byId) ? byId : null)
+            : GetConfigurationItemByName(typeId);
+
+        public ObjectClassSchema[] GetAllClasses() => SPSDataEngineSchemaReader.ObjectClasses.Select(c => new ObjectClassSchema
+        {
+            Id = c.ID, Name = c.Name, InternalName = c.Name, DisplayName = c.CurrentCultureDisplayName, Title = c.CurrentCultureDisplayName,
+            SchemaType = SchemaType.Class, ClassType = ToClassType(c),
+        }).ToArray();
+
+        public ObjectClassSchema GetClass(string className) =>
+            className != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c) ? ToSchema(c) : null;
+
+        public ObjectClassSchema GetClassById(Guid classId) =>
+            SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(classId, out ObjectClass c) ? ToSchema(c) : null;
+
+        public Guid GetClassIdByAttributeId(Guid attributeId) =>
+            SPSDataEngineSchemaReader.ObjectClasses.FirstOrDefault(c => c.AttributeTable.Any(a => AttributeId(a) == attributeId))?.ID ?? Guid.Empty;
+
+        public RelationSchema GetRelation(Guid relationId)
+        {
+            var attribute = FindAttribute(relationId);
+            return attribute != null && attribute.IsRelation ? ToRelation(attribute) : null;
+        }
+
+        public IRelation GetRelationById(Guid relationId)
+        {
+            var attribute = FindAttribute(relationId);
+            return attribute != null && attribute.IsRelation ? attribute.ImplementedRelation : null;
+        }
+
+        public IDataDefinition GetDataDefinitionById(Guid classId) =>
+            SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(classId, out ObjectClass c) ? c : null;
+
+        public ObjectClass GetClassByName(string className) =>
+            className != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c) ? c : null;
+
+        public ObjectType GetSpsTypeByName(string typeName) =>
+            typeName != null && SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(typeName, out ObjectType t) ? t : null;
+
+        public DataObjectInfo GetEntityStructure(string typeName)
+        {
+            if (typeName == null || !SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(typeName, out ObjectType type)) return null;
+            return new DataObjectInfo
+            {
+                Name = type.Name,
+                Title = type.CurrentCultureDisplayName,
+                Columns = type.BaseDataDefinition == null ? new ColumnInfo[0] : Columns(type.BaseDataDefinition),
+                Tables = type.RelatedClasses.Select(ToTable).ToArray(),
+            };
+        }
+
+        public TableInfo GetClassStucture(string className) =>
+            className != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c) ? ToTable(c) : null;
+
+        public string GetEntityTitle(Guid typeId) =>
+            SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(typeId, out ObjectType t) ? t.CurrentCultureDisplayName : null;
+
+        public ColumnInfo GetEntityAttribute(string className, string attributeName) =>
+            className != null && attributeName != null && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c)
+            && c.AttributeTable.TryGetValue(attributeName, out ObjectAttribute a) ? ToColumn(a) : null;
+
+        public string GetAttributeDisplayName(Guid attributeId, System.Globalization.CultureInfo culture) => FindAttribute(attributeId)?.DisplayName;
+
+        public ObjectReferenceExpression GetObjectReferenceExpression(string className, string relationName)
+        {
+            if (className == null || relationName == null || !SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass c)
+                || !c.AttributeTable.TryGetValue(relationName, out ObjectAttribute a) || !a.IsRelation)
+                throw new ArgumentException("The class '" + className + "' has no relation '" + relationName + "'.");
+            return new ObjectReferenceExpression { EntityClassName = a.TargetClassName, Expression = className + "." + a.Name };
+        }
+
+        public string GetEntityDisplayNameExpression(string className, string[] typeNames) =>
+            GetClassDisplayExpression(className) ?? (typeNames != null && typeNames.Length > 0 ? GetTypeDisplayExpression(typeNames[0]) : null);
+
+        public string GetEntityNameExpression(string className, string[] typeNames) =>
+            GetEntityDisplayNameExpression(className, typeNames) ?? (ClassHasAttribute(className, "Name") ? "Name" : null);
+
+        public string GetReferenceFilter(string entityTypes, string className, string referenceTo, string expression) => null;
+
+        private static Guid AttributeId(ObjectAttribute a) =>
+            a.ID != Guid.Empty ? a.ID : SPSDataEngineSchemaReader.NameToId(a.Class?.Name + "." + a.Name);
+
+        private static ObjectAttribute FindAttribute(Guid attributeId) =>
+            SPSDataEngineSchemaReader.ObjectClasses.SelectMany(c => c.AttributeTable).FirstOrDefault(a => AttributeId(a) == attributeId);
+
+        private static SchemaObjectInfo Info(ObjectClass c) =>
+            c == null ? null : new SchemaObjectInfo { Id = c.ID, InternalName = c.Name, DisplayName = c.CurrentCultureDisplayName, SchemaType = SchemaType.Class };
+
+        private static SchemaObjectInfo Info(ObjectAttribute a) =>
+            a == null ? null : new SchemaObjectInfo { Id = AttributeId(a), InternalName = a.Name, DisplayName = a.DisplayName, SchemaType = SchemaType.Attribute };
+
+        private static ObjectClassSchema ToSchema(ObjectClass c)
+        {
+            var schema = new ObjectClassSchema
+            {
+                Id = c.ID, Name = c.Name, InternalName = c.Name, DisplayName = c.CurrentCultureDisplayName, Title = c.CurrentCultureDisplayName,
+                DisplayExpression = c.MetaInfo.TryGetValue("DisplayExpression", out string dex) ? dex : null,
+                SchemaType = SchemaType.Class,
+                ClassType = ToClassType(c),
+                UsedInTypes = c.UsedInTypes.Select(t => t.Name).ToArray(),
+            };
+            foreach (var a in c.AttributeTable)
+            {
+                if (a.IsRelation) schema.Relations.Add(ToRelation(a));
+                else schema.Attributes.Add(new AttributeSchema
+                {
+                    Id = AttributeId(a), Name = a.Name, InternalName = a.Name, DisplayName = a.DisplayName, Title = a.DisplayName, SchemaType = SchemaType.Attribute,
+                    Datatype = ToDataType(a.Type), Length = a.AttributeLength, Precision = a.Precision, Scale = a.Scale,
+                    AllowNull = a.AllowNull == AttributeAllowNull.Yes,
+                    ContainsHtml = a.MetaInfo.TryGetValue("ContainsHtml", out string html) && string.Equals(html, "True", StringComparison.OrdinalIgnoreCase),
+                });
+            }
+            return schema;
+        }
+
+        private static ClassType ToClassType(ObjectClass c) =>
+            c.ClassType == ObjectClassType.PickupTable || c.ClassType == ObjectClassType.Pickup || c.ClassType == ObjectClassType.PickUp ? ClassType.Pickup : ClassType.Class;
+
+        private static RelationSchema ToRelation(ObjectAttribute a)
+        {
+            var target = a.RelationOtherSide;
+            var targetColumn = a.RelationAttributeOtherSide;
+            return new RelationSchema
+            {
+                Id = AttributeId(a), Name = a.Name, InternalName = a.Class?.Name + "." + a.Name, DisplayName = a.DisplayName, SchemaType = SchemaType.Relation,
+                TargetClass = a.TargetClassName,
+                Cardinality = a.RelationTable != null ? Cardinality.ManyToMany : Cardinality.ZeroToOne,
+                ClassLeft = Info(a.Class), ClassRight = Info(target),
+                AttributeLeft = Info(a), AttributeRight = Info(targetColumn),
+                DbNxMTableName = a.RelationTable,
+                AttributeNameLeft = a.Name, AttributeNameRight = targetColumn?.Name ?? a.TargetColumn ?? "ID",
+                DisplayNameLeft = a.DisplayName, DisplayNameRight = targetColumn?.DisplayName,
+            };
+        }
+
+        private static TableInfo ToTable(ObjectClass c) => new TableInfo
+        {
+            Name = c.Name,
+            Title = c.CurrentCultureDisplayName,
+            IsArray = c.IsUsedMultipleInAnyType,
+            Columns = Columns(c),
+        };
+
+        private static ColumnInfo[] Columns(ObjectClass c) => c.AttributeTable.Select(ToColumn).ToArray();
+
+        private static ColumnInfo ToColumn(ObjectAttribute a)
+        {
+            var column = a.IsRelation
+                ? new ReferenceColumn
+                {
+                    ReferenceTo = a.TargetClassName, SchemaClassName = a.Class?.Name, ReferenceAttributeName = a.TargetColumn ?? "ID",
+                    IsManyToMany = a.RelationTable != null, MmTableName = a.RelationTable, IsOneToOne = a.RelationTable == null,
+                    RelationType = a.RelationTable != null ? Cardinality.ManyToMany : Cardinality.ZeroToOne,
+                }
+                : new ColumnInfo();
+            column.Id = AttributeId(a);
+            column.Key = a.Name;
+            column.Name = a.Name;
+            column.Title = a.DisplayName;
+            column.Type = a.IsRelation ? ColumnType.Reference : ToColumnType(a.Type);
+            column.Required = a.AllowNull == AttributeAllowNull.No;
+            column.MaxLength = a.AttributeLength > 0 ? a.AttributeLength : (int?)null;
+            column.BelongsToSchemaObjectClass = a.Class?.ID ?? Guid.Empty;
+            return column;
+        }
+
+        private static ColumnType ToColumnType(AttributeType type)
+        {
+            switch (type)
+            {
+                case AttributeType.Integer: case AttributeType.LongInteger: return ColumnType.Int;
+                case AttributeType.Float: case AttributeType.Double: return ColumnType.Double;
+                case AttributeType.Decimal: case AttributeType.Currency: return ColumnType.Decimal;
+                case AttributeType.Date: case AttributeType.DateTime: case AttributeType.Time: return ColumnType.Date;
+                case AttributeType.Boolean: case AttributeType.Bit: return ColumnType.Boolean;
+                case AttributeType.Guid: case AttributeType.ID: case AttributeType.ExpressionGuid: return ColumnType.ObjectId;
+                case AttributeType.Text: case AttributeType.Memo: return ColumnType.LongText;
+                case AttributeType.Blob: case AttributeType.VarBinary: case AttributeType.VariableBinary: return ColumnType.Blob;
+                default: return ColumnType.String;
+            }
+        }
+
+        private static DataType ToDataType(AttributeType type)
+        {
+            switch (type)
+            {
+                case AttributeType.Integer: return DataType.Signed32;
+                case AttributeType.LongInteger: return DataType.Long;
+                case AttributeType.Float: case AttributeType.Double: return DataType.Double;
+                case AttributeType.Decimal: case AttributeType.Currency: return DataType.Currency;
+                case AttributeType.Date: case AttributeType.DateTime: case AttributeType.Time: return DataType.Time;
+                case AttributeType.Boolean: case AttributeType.Bit: return DataType.Bool;
+                case AttributeType.Guid: case AttributeType.ID: case AttributeType.ExpressionGuid: return DataType.Guid;
+                case AttributeType.Text: case AttributeType.Memo: return DataType.Clob;
+                case AttributeType.Blob: case AttributeType.VarBinary: case AttributeType.VariableBinary: return DataType.Blob;
+                case AttributeType.Unknown: return DataType.Unknown;
+                default: return DataType.Unicode;
+            }
+        }
 
         private static SchemaValidationResult Validate(Action run)
         {

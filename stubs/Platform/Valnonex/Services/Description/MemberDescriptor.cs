@@ -19,6 +19,14 @@ namespace Valnonex.Services.Description
 
         public ITypeDescriptor TypeDescriptor { get; set; }
 
+        /// <summary>The resource key of the member's localized title.</summary>
+        public string ResourceKey { get; set; }
+
+        public bool Required { get; set; }
+
+        /// <summary>The longest value allowed (null: no limit).</summary>
+        public int? MaxLength { get; set; }
+
         /// <summary>The member's title, documentation and type (described through the options).</summary>
         public virtual JToken DescribeMember(IDescribeOptions options)
         {

@@ -17,6 +17,11 @@ namespace Valnonex.Services.Description
 
         public virtual IEnumerable<IMemberDescriptor> GetProperties(IDescribeOptions options) => Enumerable.Empty<IMemberDescriptor>();
 
+        /// <summary>Adds a kind's own facts (title, ...) to the type's description in the used types.</summary>
+        protected virtual void AddExtraInfoToDescription(JObject type)
+        {
+        }
+
         public virtual JToken DescribeType(IDescribeOptions options)
         {
             var properties = GetProperties(options).ToList();
@@ -26,6 +31,7 @@ namespace Valnonex.Services.Description
                 options.ContractInfo.UsedTypes[Type] = description;
                 foreach (IMemberDescriptor property in properties)
                     description[property.Name] = property.DescribeMember(options);
+                AddExtraInfoToDescription(description);
             }
             return new JValue(Type);
         }

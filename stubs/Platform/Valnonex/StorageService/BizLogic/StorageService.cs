@@ -87,6 +87,15 @@ namespace Valnonex.StorageService.BizLogic
                 .Where(i => i.ObjectId == objectId && (string.IsNullOrEmpty(filter) || (i.Name ?? "").IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0))
                 .ToArray();
 
+        public StorageFileInfo[] GetFiles(Guid[] fileIds) =>
+            (fileIds ?? new Guid[0]).Select(id => { Content(id); return Describe(id); }).ToArray();
+
+        public void FinishUploading(Guid uniqueFileId)
+        {
+            if (SqlDb.TableExists("DWPFileInfo"))
+                SqlDb.Execute("UPDATE DWPFileInfo SET Uploaded = 1 WHERE UniqueFileId = @uniqueFileId", new Dictionary<string, object> { { "@uniqueFileId", uniqueFileId } });
+        }
+
         public void SaveFileInfo(StorageFileInfo info)
         {
             if (info == null) throw new ArgumentNullException(nameof(info));

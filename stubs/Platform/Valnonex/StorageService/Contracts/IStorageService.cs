@@ -21,6 +21,12 @@ namespace Valnonex.StorageService.Contracts
         /// <summary>The files stored for an object whose names contain the filter (empty filter: all).</summary>
         StorageFileInfo[] GetFiles(Guid objectId, string filter);
 
+        /// <summary>The descriptions of stored files; throws when one of them has no content.</summary>
+        StorageFileInfo[] GetFiles(Guid[] fileIds);
+
+        /// <summary>Marks the upload with this unique file ID as complete.</summary>
+        void FinishUploading(Guid uniqueFileId);
+
         /// <summary>Stores the description of a file (no content yet).</summary>
         void SaveFileInfo(StorageFileInfo info);
     }

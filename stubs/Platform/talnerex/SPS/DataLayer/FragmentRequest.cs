@@ -14,8 +14,14 @@ namespace talnerex.SPS.DataLayer
             FragmentID = fragmentId;
         }
 
+        public FragmentRequest(string className, Guid fragmentId) : this(SPSDataEngineSchemaReader.ClassGetIDFromName(className), fragmentId)
+        {
+        }
+
         public Guid ClassID { get; }
         public Guid FragmentID { get; }
+        /// <summary>Row security setting of the request (the stand-in data layer has no row security).</summary>
+        public Security.IsSecured IsSecured { get; set; }
         /// <summary>Also load the localizations (the class's "-CI" rows) of every culture.</summary>
         public bool GetAllCultures { get; set; }
         /// <summary>The fragment after <see cref="Load"/>; its row is null when there is none with the ID.</summary>
@@ -46,6 +52,9 @@ namespace talnerex.SPS.DataLayer
             request.Load();
             return request.SpsFragment;
         }
+
+        /// <summary>The fragment with the ID, read for the listed columns (the stand-in reads the whole row).</summary>
+        public static SPSFragment GetSPSFragment(Guid classId, Guid fragmentId, string[] columns) => GetSPSFragment(classId, fragmentId);
 
         /// <summary>A new fragment of the class with the ID, not yet written.</summary>
         public static SPSFragment CreateFragment(Guid classId, Guid fragmentId)

@@ -68,6 +68,9 @@ namespace talnerex.SPS.DataLayer
         public Guid[] RestrictToTypeIds { get; set; }
         public DataSet DataSet { get; private set; }
 
+        /// <summary>The name of the table of <see cref="DataSet"/> that holds the selected rows (the class name).</summary>
+        public string SelectTableName => ClassName;
+
         /// <summary>Makes the request show the tables of an object it was loaded with (ObjectRequest).</summary>
         internal void AttachTo(DataSet objectDataSet) => DataSet = objectDataSet;
 
@@ -134,5 +137,18 @@ namespace talnerex.SPS.DataLayer
         }
 
         public static DataTable BasicLoad(Guid classId, string columns, string where = null) => SimpleLoad(classId, columns, where);
+
+        /// <summary>Loads rows ordered by the (column, direction) pairs of order; top rows when top &gt; 0 (after skipping skip rows).</summary>
+        public static DataTable BasicLoad(Guid classId, string columns, string where, int top, int skip, string[] order, string groupBy)
+        {
+            string orderBy = null;
+            if (order != null)
+                for (int i = 0; i + 1 < order.Length; i += 2) orderBy = (orderBy == null ? "" : orderBy + ", ") + order[i] + " " + order[i + 1];
+            DataTable table = SimpleLoad(classId, columns, where, orderBy);
+            if (top <= 0 && skip <= 0) return table;
+            DataTable page = table.Clone();
+            foreach (DataRow row in System.Linq.Enumerable.Take(System.Linq.Enumerable.Skip(table.Rows.Cast<DataRow>(), skip), top > 0 ? top : int.MaxValue)) page.ImportRow(row);
+            return page;
+        }
     }
 }

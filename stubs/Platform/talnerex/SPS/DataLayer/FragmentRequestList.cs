@@ -11,6 +11,8 @@ namespace talnerex.SPS.DataLayer
 
         public void Add(FragmentRequestBase request) => _items.Add(request);
 
+        public int Count => _items.Count;
+
         /// <summary>The results of the last <see cref="Load"/>, one table per request.</summary>
         public DataSet ListDataSet { get; private set; } = new DataSet();
 

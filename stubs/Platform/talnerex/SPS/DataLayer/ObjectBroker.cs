@@ -17,6 +17,13 @@ namespace talnerex.SPS.DataLayer
             return table.Rows.Count == 0 ? null : new SPSFragment(classId, table.Rows[0]);
         }
 
+        /// <summary>The object the request names, loaded.</summary>
+        public static SPSObject GetObject(ObjectRequest request)
+        {
+            request.Load();
+            return request.SpsObject;
+        }
+
         /// <summary>A new object of the type with the given ID (saved by <see cref="SPSObject.Update"/>).</summary>
         public static SPSObject CreateObject(Guid typeId, Guid objectId) => ObjectRequest.CreateObject(typeId, objectId);
     }

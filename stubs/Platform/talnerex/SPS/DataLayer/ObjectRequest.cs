@@ -72,7 +72,9 @@ namespace talnerex.SPS.DataLayer
                 obj.ObjectDataSet.Tables.Add(table);
                 if (table.Rows.Count > 0) exists = true;
             }
-            SpsObject = exists || SpsObject != null ? obj : null;
+            // a missing object is an empty one (IsEmpty) without an ID, as the platform returns it
+            if (!exists && SpsObject == null) obj.ObjectID = Guid.Empty;
+            SpsObject = obj;
             // the listed requests read and change the object's own fragment tables
             foreach (FragmentRequestBase r in FragmentRequestList)
                 r.AttachTo(obj.ObjectDataSet);

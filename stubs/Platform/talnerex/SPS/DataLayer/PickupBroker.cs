@@ -20,6 +20,15 @@ namespace talnerex.SPS.DataLayer
             return table;
         }
 
+        /// <summary>The rows of a pickup table that meet the condition (SQL over the table's columns).</summary>
+        public DataTable GetPickupAllDataTable(string pickupName, string where)
+        {
+            if (!SqlDb.TableExists(pickupName)) throw new ArgumentException("Unknown pickup table " + pickupName, nameof(pickupName));
+            DataTable table = SqlDb.Query("SELECT * FROM " + Asql.Quote(pickupName) + (string.IsNullOrWhiteSpace(where) ? "" : " WHERE " + where), null);
+            table.TableName = pickupName;
+            return table;
+        }
+
         /// <summary>All rows of a pickup table (as <see cref="GetPickupAllDataTable"/>).</summary>
         public DataTable GetPickupDataTable(string pickupName) => GetPickupAllDataTable(pickupName);
 
@@ -41,6 +50,33 @@ namespace talnerex.SPS.DataLayer
                 set.Tables.Add(table);
             }
             return set;
+        }
+
+        /// <summary>The value of a column of the pickup row whose key column has the given value (null when none).</summary>
+        public object GetPickupValue(string pickupName, string column, string keyColumn, object key)
+        {
+            if (!SqlDb.TableExists(pickupName)) return null;
+            object value = SqlDb.Scalar("SELECT " + Asql.Quote(column) + " FROM " + Asql.Quote(pickupName) + " WHERE " + Asql.Quote(keyColumn) + " = @key", new System.Collections.Generic.Dictionary<string, object> { { "@key", key } });
+            return value is DBNull ? null : value;
+        }
+
+        public bool PickupExists(string pickupName) => SqlDb.TableExists(pickupName);
+
+        /// <summary>The pickup table (keyed by ID) in a data set of its own, to change and pass to <see cref="UpdatePickupDataForTable"/>.</summary>
+        public DataSet GetPickupDataForUpdate(string pickupName)
+        {
+            DataTable table = GetPickupAllDataTable(pickupName);
+            if (table.Columns.Contains("ID")) table.PrimaryKey = new[] { table.Columns["ID"] };
+            var set = new DataSet();
+            set.Tables.Add(table);
+            return set;
+        }
+
+        /// <summary>Writes the changed rows of one pickup table of the data set.</summary>
+        public void UpdatePickupDataForTable(string pickupName, DataSet pickupData)
+        {
+            SPSObject.SaveRows(pickupData.Tables[pickupName]);
+            pickupData.Tables[pickupName].AcceptChanges();
         }
 
         /// <summary>Writes the added, changed and deleted rows of the data set's tables.</summary>

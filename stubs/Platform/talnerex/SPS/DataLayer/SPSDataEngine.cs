@@ -14,6 +14,9 @@ namespace talnerex.SPS.DataLayer
         public static SPSDataEngine Instance() => Current;
 
         /// <summary>True once the platform started (the database is open) or the engine was initialized.</summary>
+        /// <summary>A protected (read-only) engine deletes nothing: the DataEngineProtected setting.</summary>
+        public bool IsProtected => string.Equals(Stubs.StubSettings.Get("DataEngineProtected"), "true", System.StringComparison.OrdinalIgnoreCase);
+
         public bool IsInitialized => _initialized || Stubs.Data.SqlDb.Version > 0;
 
         private bool _initialized;

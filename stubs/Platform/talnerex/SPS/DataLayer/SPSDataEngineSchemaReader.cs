@@ -34,7 +34,7 @@ namespace talnerex.SPS.DataLayer
         /// <summary>The protection states of data items (objects and fragments), from the seed's SchemaProtectedData table.</summary>
         public static ProtectedDataItemCollection ProtectedDataItems { get; } = new ProtectedDataItemCollection();
 
-        public static IEnumerable<Guid> AllTypeIds => ObjectTypes.Select(t => t.ID).ToArray();
+        public static Guid[] AllTypeIds() => ObjectTypes.Select(t => t.ID).ToArray();
 
         public static Guid ClassGetIDFromName(string className) => ObjectClasses.TryGetValue(className, out ObjectClass c) ? c.ID : Guid.Empty;
 
@@ -93,6 +93,12 @@ namespace talnerex.SPS.DataLayer
                         return new SPSReaderAttribute { ID = a.ID, Name = a.Name, BelongsToClass = c.Name, BelongsToClassID = c.ID };
             return null;
         }
+
+        /// <summary>The attribute of the class with this name, or null.</summary>
+        public static SPSReaderAttribute ClassGetReaderAttribute(string className, string attributeName) =>
+            className != null && attributeName != null && ObjectClasses.TryGetValue(className, out ObjectClass c) && c.AttributeTable.TryGetValue(attributeName, out ObjectAttribute a)
+                ? new SPSReaderAttribute { ID = a.ID, Name = a.Name, BelongsToClass = c.Name, BelongsToClassID = c.ID }
+                : null;
 
         /// <summary>Forgets the loaded schema (read again on next use).</summary>
         public static void Reset()
@@ -183,6 +189,13 @@ namespace talnerex.SPS.DataLayer
                             if (key == null) continue;
                             if (string.Equals(target, "Type", StringComparison.OrdinalIgnoreCase))
                             { if (types.TryGetValue(name, out ObjectType t)) t.MetaInfo[key] = row[3] as string; }
+                            else if (string.Equals(target, "Attribute", StringComparison.OrdinalIgnoreCase))
+                            {
+                                // Name is "Class.Attribute"
+                                int dot = name?.LastIndexOf('.') ?? -1;
+                                if (dot > 0 && classes.TryGetValue(name.Substring(0, dot), out ObjectClass ac) && ac.AttributeTable.TryGetValue(name.Substring(dot + 1), out ObjectAttribute aa))
+                                    aa.MetaInfo[key] = row[3] as string;
+                            }
                             else if (classes.TryGetValue(name, out ObjectClass c)) c.MetaInfo[key] = row[3] as string;
                         }
                     _classes = classes;

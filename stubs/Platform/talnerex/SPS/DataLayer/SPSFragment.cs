@@ -14,9 +14,12 @@ namespace talnerex.SPS.DataLayer
         }
 
         public Guid ClassID { get; }
+        /// <summary>Row security setting for the update (the stand-in data layer has no row security).</summary>
+        public Security.IsSecured IsSecured { get; set; }
         public string ClassName => SPSDataEngineSchemaReader.ClassGetNameFromID(ClassID);
         public DataRow Row { get; }
         public Guid FragmentID => Row.Table.Columns.Contains("ID") && Row["ID"] is Guid id ? id : Guid.Empty;
+        public Guid ID => FragmentID;
         public Guid ObjectID => Row.Table.Columns.Contains("Expression-ObjectID") && Row["Expression-ObjectID"] is Guid id ? id : Guid.Empty;
 
         /// <summary>The type of the owning object: the type made of this class whose table holds the object.</summary>

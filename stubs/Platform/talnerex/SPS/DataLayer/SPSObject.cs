@@ -89,6 +89,12 @@ namespace talnerex.SPS.DataLayer
         public DataRow this[Guid classId] => this[SPSDataEngineSchemaReader.ClassGetNameFromID(classId)];
 
         /// <summary>The fragment table of a class (read on first use: the object's rows of the class).</summary>
+        /// <summary>The loaded tables of the object's classes, by class name.</summary>
+        public DataTableCollection ClassTable => ObjectDataSet.Tables;
+
+        /// <summary>Whether the table of the class has been loaded into the object.</summary>
+        public bool IsClassTableLoaded(string className) => ObjectDataSet.Tables.Contains(className);
+
         public DataTable GetFragmentTable(string className)
         {
             DataTable table = ObjectDataSet.Tables[className];
@@ -126,6 +132,12 @@ namespace talnerex.SPS.DataLayer
             if (table.Columns.Contains("ID") && row["ID"] is DBNull) row["ID"] = Guid.NewGuid();
             table.Rows.Add(row);
             return row;
+        }
+
+        /// <summary>Drops the class's rows from the object (they are neither copied nor written).</summary>
+        public void RemoveClassTable(string className)
+        {
+            if (ObjectDataSet.Tables.Contains(className)) ObjectDataSet.Tables.Remove(className);
         }
 
         public int GetFragmentCount(string className)

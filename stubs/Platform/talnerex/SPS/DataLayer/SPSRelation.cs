@@ -21,6 +21,7 @@ namespace talnerex.SPS.DataLayer
         private readonly ObjectAttribute _attribute;
         private readonly List<Guid> _added = new List<Guid>();
         private readonly List<KeyValuePair<Guid, Guid>> _addedForFragment = new List<KeyValuePair<Guid, Guid>>();
+        private readonly List<Guid> _removed = new List<Guid>();
 
         public SPSRelation(SPSObject owner, string className, string attributeName)
         {
@@ -67,6 +68,23 @@ namespace talnerex.SPS.DataLayer
             else _owner[ClassName][_attribute.Name] = targetId;
         }
 
+        /// <summary>Removes a reference (an n:m link when the object is written; a 1:n reference at once in the row).</summary>
+        public void RemoveRef(Guid targetId)
+        {
+            if (_attribute.RelationTable != null)
+            {
+                if (!_added.Remove(targetId) && !_removed.Contains(targetId)) _removed.Add(targetId);
+            }
+            else if (_owner[ClassName][_attribute.Name] is Guid current && current == targetId)
+                _owner[ClassName][_attribute.Name] = DBNull.Value;
+        }
+
+        /// <summary>The n:m links removed and not yet written, as (this fragment's ID, target ID).</summary>
+        public IEnumerable<(Guid, Guid)> GetRemovedRefs() => _removed.Select(id => (FragmentId, id)).ToList();
+
+        /// <summary>Adds a reference given as read back by <see cref="GetRef()"/>.</summary>
+        public void AddRef(object targetId) => AddRef((Guid)targetId);
+
         /// <summary>The IDs the attribute of one fragment (of a multi class) references, stored and added.</summary>
         public ArrayList GetRef(Guid fragmentId)
         {
@@ -104,6 +122,8 @@ namespace talnerex.SPS.DataLayer
         }
 
         /// <summary>Removes every reference the attribute of the fragment holds, written at once (in the running transaction).</summary>
+        public void ClearRefs() => ClearRefs(null);
+
         public void ClearRefs(Transaction.SPSTransaction transaction)
         {
             var p = new Dictionary<string, object> { { "@id", FragmentId } };
@@ -128,6 +148,10 @@ namespace talnerex.SPS.DataLayer
                 SqlDb.Execute("INSERT INTO " + Asql.Quote(_attribute.RelationTable) + " (" + Asql.Quote(_attribute.Name) + ", " + Asql.Quote(_attribute.RelationTargetColumn)
                     + ") VALUES (@id, @target)", new Dictionary<string, object> { { "@id", FragmentId }, { "@target", id } });
             _added.Clear();
+            foreach (Guid id in _removed)
+                SqlDb.Execute("DELETE FROM " + Asql.Quote(_attribute.RelationTable) + " WHERE " + Asql.Quote(_attribute.Name) + " = @id AND " + Asql.Quote(_attribute.RelationTargetColumn)
+                    + " = @target", new Dictionary<string, object> { { "@id", FragmentId }, { "@target", id } });
+            _removed.Clear();
         }
     }
 }

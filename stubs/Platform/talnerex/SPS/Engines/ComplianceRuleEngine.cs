@@ -34,5 +34,10 @@ namespace talnerex.SPS.Engines
         {
             lock (_lock) { DisabledRules.Add(ruleObjectId); RuleChanges.Add("Disable:" + ruleObjectId); }
         }
+
+        public void InvalidateRuleCache(Guid ruleObjectId)
+        {
+            lock (_lock) RuleChanges.Add("Invalidate:" + ruleObjectId);
+        }
     }
 }

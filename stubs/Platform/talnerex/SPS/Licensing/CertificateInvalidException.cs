@@ -5,6 +5,10 @@ namespace talnerex.SPS.Licensing
 {
     public class CertificateInvalidException : Exception
     {
+        public CertificateInvalidException(string message) : base(message)
+        {
+        }
+
         public CertificateInvalidException(string message, Exception innerException) : base(message, innerException)
         {
         }

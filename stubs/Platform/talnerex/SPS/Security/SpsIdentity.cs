@@ -26,5 +26,7 @@ namespace talnerex.SPS.Security
         public Guid AccountFragmentID { get; }
         public string AuthenticationType => "SPS";
         public bool IsAuthenticated => true;
+        /// <summary>True for the maker's own service accounts (none here).</summary>
+        public bool IsM42User { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace talnerex.SPS.Security
 {
-    public class SpsPrincipal : IPrincipal
+    public class SpsPrincipal : IPrincipal, Valnonex.Contracts.Common.Security.IM42Principal
     {
         private readonly string[] _roles;
 
@@ -28,13 +28,26 @@ namespace talnerex.SPS.Security
             if (string.IsNullOrEmpty(name)) return null;
             Guid.TryParse(Stubs.StubSettings.Get("SpsUserObjectID"), out Guid objectId);
             Guid.TryParse(Stubs.StubSettings.Get("SpsUserFragmentID"), out Guid fragmentId);
-            return new SpsPrincipal(new SpsIdentity(name, objectId, fragmentId, Guid.Empty, Guid.Empty), new string[0]);
+            Guid.TryParse(Stubs.StubSettings.Get("SpsUserOrgUnit"), out Guid orgUnit);
+            Guid.TryParse(Stubs.StubSettings.Get("SpsUserLocation"), out Guid location);
+            return new SpsPrincipal(new SpsIdentity(name, objectId, fragmentId, Guid.Empty, Guid.Empty), new string[0]) { OrgUnit = orgUnit, Location = location };
         }
 
         /// <summary>The interactive user behind the request: this principal (no impersonation here).</summary>
         public SpsPrincipal InteractivePrincipal => this;
 
         public SpsIdentity Identity { get; }
+
+        /// <summary>The same as <see cref="Identity"/>.</summary>
+        public SpsIdentity M42Identity => Identity;
+
+        public string[] Roles => _roles;
+
+        /// <summary>The user's organisational unit (Guid.Empty when none).</summary>
+        public Guid OrgUnit { get; set; }
+
+        /// <summary>The user's location (Guid.Empty when none).</summary>
+        public Guid Location { get; set; }
 
         IIdentity IPrincipal.Identity => Identity;
 

@@ -22,38 +22,21 @@ namespace Valnonex.BizLogic.Client.CascadeDelete
         public static IList<DeleteObjectInfo> Execute(Guid typeId, params Guid[] objectIds)
             => Execute(objectIds.Select(id => new DeleteObjectInfo { Id = id, TypeId = typeId }).ToList());
 
-        public static IList<DeleteObjectInfo> Execute(IList<DeleteObjectInfo> selected)
+        public static IList<DeleteObjectInfo> Execute(IList<DeleteObjectInfo> selected) => Execute(selected, null, null);
+
+        /// <summary>
+        /// Like <see cref="Execute(IList{DeleteObjectInfo})"/>; the behaviours see the dialog's extra parameters, and
+        /// <paramref name="deleteObject"/> (type ID, object ID), when given, deletes each object instead of the data layer.
+        /// </summary>
+        public static IList<DeleteObjectInfo> Execute(IList<DeleteObjectInfo> selected, string extensionDialogParams, Action<Guid, Guid> deleteObject)
         {
             var provider = ContainerFactory.Resolver.Get<IEntityBehaviorProvider>();
-            var all = new List<DeleteObjectInfo>(selected);
-            var done = new HashSet<Guid>();
             SqlDb.BeginTransaction();
             bool ok = false;
             try
             {
-                for (int i = 0; i < all.Count; i++)
-                {
-                    DeleteObjectInfo current = all[i];
-                    if (!done.Add(current.Id) || current.IsFragment) continue;
-                    string typeName = SPSDataEngineSchemaReader.TypeGetNameFromID(current.TypeId);
-                    foreach (SchemaTypeDeleteBehavior behavior in Behaviors(provider, typeName))
-                    {
-                        foreach (DeleteObjectRelatedObjectsMapper mapper in behavior.GetRelatedObjectMappers() ?? new DeleteObjectRelatedObjectsMapper[0])
-                            foreach (DeleteObjectInfo related in Map(typeName, current.Id, mapper))
-                            {
-                                if (mapper.BlockDelete)
-                                    throw new InvalidOperationException("Delete of " + typeName + " " + current.Id + " is blocked by related object " + related.Id);
-                                if (!all.Any(a => a.Id == related.Id)) all.Add(related);
-                            }
-                        foreach (DeleteObjectInfo related in behavior.GetRelatedObjects(new List<DeleteObjectInfo> { current }) ?? new DeleteObjectInfo[0])
-                        {
-                            if (related.BlockDelete)
-                                throw new InvalidOperationException("Delete of " + typeName + " " + current.Id + " is blocked by related object " + related.Id);
-                            if (!all.Any(a => a.Id == related.Id)) all.Add(related);
-                        }
-                    }
-                }
-                var context = new DeleteObjectsOperationExecutionContext(all);
+                List<DeleteObjectInfo> all = Collect(selected);
+                var context = new DeleteObjectsOperationExecutionContext(all) { ExtensionDialogParams = extensionDialogParams };
                 var behaviors = all.Select(a => SPSDataEngineSchemaReader.TypeGetNameFromID(a.TypeId)).Distinct()
                     .SelectMany(n => Behaviors(provider, n)).Distinct().ToList();
                 foreach (SchemaTypeDeleteBehavior b in behaviors) b.BeforeDelete(context);
@@ -68,6 +51,7 @@ namespace Valnonex.BizLogic.Client.CascadeDelete
                         string cls = SPSDataEngineSchemaReader.ClassGetNameFromID(item.TypeId);
                         if (cls != null) SqlDb.Execute("DELETE FROM " + Asql.Quote(cls) + " WHERE ID = @id", new Dictionary<string, object> { { "@id", item.Id } });
                     }
+                    else if (deleteObject != null) deleteObject(item.TypeId, item.Id);
                     else if (typeName != null) db.Delete(item.TypeId, item.Id);
                 }
                 foreach (SchemaTypeDeleteBehavior b in behaviors) b.AfterDelete(context);
@@ -80,7 +64,38 @@ namespace Valnonex.BizLogic.Client.CascadeDelete
             }
         }
 
-        private static IEnumerable<SchemaTypeDeleteBehavior> Behaviors(IEntityBehaviorProvider provider, string typeName)
+        /// <summary>The selected objects and every object their delete behaviours take along (a blocking object throws).</summary>
+        public static List<DeleteObjectInfo> Collect(IList<DeleteObjectInfo> selected)
+        {
+            var provider = ContainerFactory.Resolver.Get<IEntityBehaviorProvider>();
+            var all = new List<DeleteObjectInfo>(selected);
+            var done = new HashSet<Guid>();
+            for (int i = 0; i < all.Count; i++)
+            {
+                DeleteObjectInfo current = all[i];
+                if (!done.Add(current.Id) || current.IsFragment) continue;
+                string typeName = SPSDataEngineSchemaReader.TypeGetNameFromID(current.TypeId);
+                foreach (SchemaTypeDeleteBehavior behavior in Behaviors(provider, typeName))
+                {
+                    foreach (DeleteObjectRelatedObjectsMapper mapper in behavior.GetRelatedObjectMappers() ?? new DeleteObjectRelatedObjectsMapper[0])
+                        foreach (DeleteObjectInfo related in Map(typeName, current.Id, mapper))
+                        {
+                            if (mapper.BlockDelete)
+                                throw new InvalidOperationException("Delete of " + typeName + " " + current.Id + " is blocked by related object " + related.Id);
+                            if (!all.Any(a => a.Id == related.Id)) all.Add(related);
+                        }
+                    foreach (DeleteObjectInfo related in behavior.GetRelatedObjects(new List<DeleteObjectInfo> { current }) ?? new DeleteObjectInfo[0])
+                    {
+                        if (related.BlockDelete)
+                            throw new InvalidOperationException("Delete of " + typeName + " " + current.Id + " is blocked by related object " + related.Id);
+                        if (!all.Any(a => a.Id == related.Id)) all.Add(related);
+                    }
+                }
+            }
+            return all;
+        }
+
+        internal static IEnumerable<SchemaTypeDeleteBehavior> Behaviors(IEntityBehaviorProvider provider, string typeName)
             => typeName == null ? Enumerable.Empty<SchemaTypeDeleteBehavior>() : provider.GetRegistered(typeName).OfType<SchemaTypeDeleteBehavior>();
 
         private static IEnumerable<DeleteObjectInfo> Map(string typeName, Guid objectId, DeleteObjectRelatedObjectsMapper mapper)

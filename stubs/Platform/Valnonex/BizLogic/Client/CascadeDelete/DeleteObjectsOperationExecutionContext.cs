@@ -12,5 +12,11 @@ namespace Valnonex.BizLogic.Client.CascadeDelete
 
         /// <summary>Every object of the delete: the selected ones and those found related.</summary>
         public IList<DeleteObjectInfo> DeleteObjects { get; }
+
+        /// <summary>Objects the delete behaviours added to the deletion (null: none).</summary>
+        public IList<DeleteObjectInfo> RelatedObjects { get; set; }
+
+        /// <summary>The options the delete dialog's extension passed (JSON), or null.</summary>
+        public string ExtensionDialogParams { get; set; }
     }
 }

@@ -21,6 +21,9 @@ namespace Valnonex.BizLogic.Client.CascadeDelete
         /// <summary>A message shown before the delete (null: none).</summary>
         public virtual string GetMessage(ICollection<DeleteObjectInfo> deletedObjects) => null;
 
+        /// <summary>How the message is shown (None: no message).</summary>
+        public virtual MessageType GetMessageType(ICollection<DeleteObjectInfo> deletedObjects) => MessageType.None;
+
         public virtual void BeforeDelete(DeleteObjectsOperationExecutionContext executionContext)
         {
         }

@@ -6,22 +6,35 @@ namespace Valnonex.BizLogic.Common.UserProfile
 {
     public class UserProfileManager
     {
-        private readonly Dictionary<Guid, int> _languages = new Dictionary<Guid, int>();
+        private readonly Dictionary<Guid, Guid> _languages = new Dictionary<Guid, Guid>();
 
         public static UserProfileManager Instance { get; } = new UserProfileManager();
 
         /// <summary>Sets the current user's language (a supported language's ID).</summary>
-        public void ChangeUserLanguage(int languageId)
+        public void ChangeUserLanguage(Guid languageId)
         {
             var user = talnerex.SPS.Security.SpsPrincipal.Current;
             if (user == null) throw new InvalidOperationException("No signed-in user.");
             lock (_languages) _languages[user.Identity.UserFragmentID] = languageId;
         }
 
-        /// <summary>The language a user chose; null when none.</summary>
-        public int? GetUserLanguage(Guid userFragmentId)
+        /// <summary>The current user's profile: the chosen language (one of the configured console languages), else the thread's culture.</summary>
+        public UserProfile GetUserProfile()
         {
-            lock (_languages) return _languages.TryGetValue(userFragmentId, out int id) ? id : (int?)null;
+            var user = talnerex.SPS.Security.SpsPrincipal.Current;
+            Guid? language = user == null ? null : GetUserLanguage(user.Identity.UserFragmentID);
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            var chosen = language.HasValue
+                ? System.Linq.Enumerable.FirstOrDefault(talnerex.SPS.Utility.GlobalConfiguration.GlobalConfigurationProvider.Instance.GlobalConfiguration.CultureConfiguration.ConsoleSupportLanguages, l => l.ID == language.Value)
+                : null;
+            if (chosen != null) culture = chosen.Language;
+            return new UserProfile(new UserLanguage(culture));
+        }
+
+        /// <summary>The language a user chose; null when none.</summary>
+        public Guid? GetUserLanguage(Guid userFragmentId)
+        {
+            lock (_languages) return _languages.TryGetValue(userFragmentId, out Guid id) ? id : (Guid?)null;
         }
     }
 }

@@ -7,5 +7,11 @@ namespace Valnonex.Contracts.Common.ConfigurationProject
         public bool RestartM42WindowsServices { get; set; }
         public bool RecycleWebApplication { get; set; }
         public SetupDirectiveScriptInfo[] Scripts { get; set; }
+        /// <summary>SQL script files run after installation / before uninstallation (comma-separated names).</summary>
+        public string InstallationSQLFiles { get; set; }
+        public string UninstallationSQLFiles { get; set; }
+        /// <summary>PowerShell script files run after installation / before uninstallation (comma-separated names).</summary>
+        public string InstallationPSFiles { get; set; }
+        public string UninstallationPSFiles { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace Valnonex.Contracts.Platform.Globalization
     /// <summary>A language the system supports.</summary>
     public class LanguageInfo
     {
-        public int ID { get; set; }
+        public Guid ID { get; set; }
         public int LCID { get; set; }
         public string Title { get; set; }
         public string Name { get; set; }

@@ -11,6 +11,11 @@ namespace Valnonex.Contracts.Platform.Journal
             FragmentID = fragmentId;
         }
 
+        public JournalEntryDataObjectParameter(string name, string className, Guid fragmentId)
+            : this(name, talnerex.SPS.DataLayer.SPSDataEngineSchemaReader.ClassGetIDFromName(className), fragmentId)
+        {
+        }
+
         public Guid ClassID { get; }
         public Guid FragmentID { get; }
 

@@ -24,6 +24,11 @@ namespace Valnonex.Services.Description.Contracts
         Table,
         Blob,
         XmlData,
-        Unknown
+        Unknown,
+        DataGridSortService,
+        ccString,
+        ccDateTime,
+        ccReference,
+        ccListOfValues
     }
 }

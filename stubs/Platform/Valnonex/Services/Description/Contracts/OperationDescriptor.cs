@@ -21,6 +21,8 @@ namespace Valnonex.Services.Description.Contracts
         public OperationType SupportedOperation { get; set; }
         public string HttpMethod { get; set; }
         public string ReturnType { get; set; }
+        /// <summary>True for an operation callable without the service's own audience.</summary>
+        public bool IsPublic { get; set; }
     
         /// <summary>Code 0..4 stands for GET, POST, PUT, DELETE, PATCH; the code is kept as text.</summary>
         public void SetHttpMethodCode(int code) => HttpMethod = code.ToString();

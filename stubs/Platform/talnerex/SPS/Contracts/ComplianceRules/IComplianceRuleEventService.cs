@@ -8,5 +8,8 @@ namespace talnerex.SPS.Contracts.ComplianceRules
         void RegisterEvent(EventContextDTO context);
         void EnableRule(Guid ruleObjectId);
         void DisableRule(Guid ruleObjectId);
+
+        /// <summary>Drops the engine's cached copy of the rule (it is read again on the next event).</summary>
+        void InvalidateRuleCache(Guid ruleObjectId);
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for the application platform: an ASQL UPDATE of the rows of one class.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Stubs.Data;
 
 namespace talnerex.SPS.DataLayer.Command
@@ -30,7 +32,12 @@ namespace talnerex.SPS.DataLayer.Command
         public string WhereExpression { get; set; }
         public AsqlParameterCollection AsqlParameters { get; }
 
-        /// <summary>Runs the update; returns the number of rows changed.</summary>
-        public int Execute() => SqlDb.Execute(Asql.Update(ClassName, Attributes, Values, WhereExpression), AsqlParameters);
+        private readonly List<UpdateQueryCommand> _chained = new List<UpdateQueryCommand>();
+
+        /// <summary>Chains another update that runs after this one.</summary>
+        public void Add(UpdateQueryCommand command) => _chained.Add(command);
+
+        /// <summary>Runs the update and the chained ones; returns the number of rows changed.</summary>
+        public int Execute() => SqlDb.Execute(Asql.Update(ClassName, Attributes, Values, WhereExpression), AsqlParameters) + _chained.Sum(c => c.Execute());
     }
 }

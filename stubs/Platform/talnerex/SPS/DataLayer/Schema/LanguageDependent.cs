@@ -4,6 +4,7 @@ namespace talnerex.SPS.DataLayer.Schema
     public enum LanguageDependent
     {
         NotLocalized = 0,
-        Localized = 1
+        Localized = 1,
+        Unsupported = 2
     }
 }

@@ -4,6 +4,8 @@ namespace talnerex.SPS.DataLayer.Schema
     public enum ObjectRelationType
     {
         NAToOneRelation = 0,
-        NAToNBRelation = 1
+        NAToNBRelation = 1,
+        OneToMany = NAToOneRelation,
+        Nm = NAToNBRelation
     }
 }

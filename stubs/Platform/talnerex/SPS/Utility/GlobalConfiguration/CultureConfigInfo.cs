@@ -44,7 +44,8 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
                 .Select(text => int.Parse(text.Trim()))
                 .Select(lcid => new LanguageInfo
                 {
-                    ID = lcid,
+                    // a language object's id; the LCID fills its first four bytes so it is stable across runs
+                    ID = new System.Guid(lcid, 0, 0, new byte[8]),
                     LCID = lcid,
                     Name = System.Globalization.CultureInfo.GetCultureInfo(lcid).EnglishName,
                     Title = System.Globalization.CultureInfo.GetCultureInfo(lcid).NativeName,

@@ -24,6 +24,12 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
         public bool UserDataAllowedInProductTours { get; private set; }
         /// <summary>The ticket types (pickup values, a comma separated literal list) allowed in MS Teams.</summary>
         public string MSTeamsAllowedTicketTypes { get; private set; }
+        /// <summary>The dialog users edit their profile in (null: none).</summary>
+        public Guid? ProfileDialogId { get; private set; }
+        /// <summary>The most words a search condition is built from.</summary>
+        public int MaxWordsPerCondition { get; private set; }
+        /// <summary>Users other than administrators may only use filters with parameters.</summary>
+        public bool AllowParameterizedFiltersOnly { get; private set; }
 
         public override void Reload()
         {
@@ -45,6 +51,9 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
             PortalApplication = Id("PortalApplication");
             EnableProductTours = Flag("EnableProductTours");
             UserDataAllowedInProductTours = Flag("UserDataAllowedInProductTours");
+            ProfileDialogId = Id("ProfileDialogId") is var profileDialog && profileDialog != Guid.Empty ? profileDialog : (Guid?)null;
+            MaxWordsPerCondition = Number("MaxWordsPerCondition", 5);
+            AllowParameterizedFiltersOnly = Flag("AllowParameterizedFiltersOnly");
         }
     }
 }

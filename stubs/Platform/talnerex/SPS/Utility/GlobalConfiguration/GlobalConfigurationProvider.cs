@@ -21,6 +21,8 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
         public WorkflowEngineConfigurationInfo WorkflowEngineConfiguration { get; private set; }
         public ServiceDeskConfigurationInfo ServiceDeskConfiguration { get; private set; }
         public ServiceDeskTimeTrackingConfigurationAttributes ServiceDeskTimeTrackingConfiguration { get; private set; }
+        public LicenseManagementConfigurationInfo LicenseManagementConfiguration { get; private set; }
+        public AssetManagementConfigurationInfo AssetManagementConfiguration { get; private set; }
 
         public void ReloadSettings()
         {
@@ -31,6 +33,8 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
             WorkflowEngineConfiguration = new WorkflowEngineConfigurationInfo();
             ServiceDeskConfiguration = new ServiceDeskConfigurationInfo();
             ServiceDeskTimeTrackingConfiguration = new ServiceDeskTimeTrackingConfigurationAttributes();
+            LicenseManagementConfiguration = new LicenseManagementConfigurationInfo();
+            AssetManagementConfiguration = new AssetManagementConfigurationInfo();
         }
     }
 }

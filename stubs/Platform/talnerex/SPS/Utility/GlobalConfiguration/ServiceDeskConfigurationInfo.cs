@@ -1,7 +1,7 @@
 // Stand-in for the application platform: service desk settings of the global configuration.
 namespace talnerex.SPS.Utility.GlobalConfiguration
 {
-    public class ServiceDeskConfigurationInfo : ConfigurationSection
+    public class ServiceDeskConfigurationInfo : ServiceDeskConfigurationAttributes
     {
         public bool RemoveNewInformationReceivedFlagWhenAcceptForAllUsers { get; private set; }
         public bool RemoveNewInformationReceivedFlagWhenEditingForAllUsers { get; private set; }
@@ -10,9 +10,11 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
         public bool UseFtsInServiceDesk { get; private set; }
         public bool UseFtsInSsp { get; private set; }
         public bool EnableWorkspaces { get; private set; }
+        public string CallTrackerAdditionalPhoneNumberAttributes { get; private set; }
 
         public override void Reload()
         {
+            base.Reload();
             RemoveNewInformationReceivedFlagWhenAcceptForAllUsers = Flag("RemoveNewInformationReceivedFlagWhenAcceptForAllUsers");
             RemoveNewInformationReceivedFlagWhenEditingForAllUsers = Flag("RemoveNewInformationReceivedFlagWhenEditingForAllUsers");
             RemoveNewInformationReceivedFlagWhenTakeOverforAllUsers = Flag("RemoveNewInformationReceivedFlagWhenTakeOverforAllUsers");
@@ -20,6 +22,7 @@ namespace talnerex.SPS.Utility.GlobalConfiguration
             UseFtsInServiceDesk = Flag("UseFtsInServiceDesk");
             UseFtsInSsp = Flag("UseFtsInSsp");
             EnableWorkspaces = Flag("EnableWorkspaces");
+            CallTrackerAdditionalPhoneNumberAttributes = Text("CallTrackerAdditionalPhoneNumberAttributes");
         }
     }
 }

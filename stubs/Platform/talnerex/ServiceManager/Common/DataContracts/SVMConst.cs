@@ -1,4 +1,4 @@
-// Stand-in for the application platform: the legacy service manager's schema IDs and names (the Host seed uses the same IDs).
+// Stand-in for the application platform: the legacy service manager's schema IDs and names (the Host seed defines the same IDs; task, activity class, user class, computer and service types are those the 006/013 seed blocks use).
 using System;
 
 namespace talnerex.ServiceManager.Common.DataContracts
@@ -7,23 +7,23 @@ namespace talnerex.ServiceManager.Common.DataContracts
     {
         public static readonly Guid IncidentTypeId = new Guid("246E04DC-C2E2-5DB6-994E-FF3D18F746D7");
         public static readonly Guid ProblemTypeId = new Guid("EB00C531-C171-5DE2-A462-358F8DACE9EE");
-        public static readonly Guid TaskTypeId = new Guid("39BE5801-BB23-58C7-AA2F-AE41770A0352");
+        public static readonly Guid TaskTypeId = new Guid("06000000-0000-4000-8E00-000000000002");
         public static readonly Guid ServiceRequestTypeId = new Guid("B47F9229-B165-530D-98D1-3D294901E6AD");
         public static readonly Guid ChangeRequestTypeId = new Guid("BAEA41FF-AD4C-5618-8FE1-B1FB5A73C58E");
         public static readonly Guid TicketTypeId = new Guid("CBD327E2-E1E7-5D07-9CA9-161049ECD403");
         public static readonly Guid KbArticleClassId = new Guid("1F3EF283-8D1A-5B07-B7B3-8BD539217182");
-        public static readonly Guid ActivityClassBaseId = new Guid("C2EB2DE1-D54D-5EAA-8AF4-5683B3EECAB5");
+        public static readonly Guid ActivityClassBaseId = new Guid("06000000-0000-4000-8C00-00000000000F");
         public static readonly Guid SPSScRoleClassBaseId = new Guid("AEC22933-E3D4-59A6-A2C5-DDB713DAFE50");
         public static readonly Guid CommunicationClassId = new Guid("25EBBE0D-288D-581D-9F63-B4072F250A97");
         public static readonly Guid ChangeApprovalTypeId = new Guid("1A0904FC-E7DD-582D-A646-36CC0F09C66A");
-        public static readonly Guid UserClassId = new Guid("1EFE885D-597C-5ED4-A565-36FCE87FCBDD");
-        public static readonly Guid ServiceTypeID = new Guid("2446FE7E-9E6A-5FB0-8DAB-E542DDA3BD36");
+        public static readonly Guid UserClassId = new Guid("06000000-0000-4000-8C00-00000000000B");
+        public static readonly Guid ServiceTypeID = new Guid("13000000-0000-4000-8E00-000000000002");
         public static readonly Guid ServiceSetTypeID = new Guid("3B324C7F-974B-585E-A703-87C7FB7C26D4");
         public static readonly Guid ServiceBundleTypeID = new Guid("9108D5CE-C184-5A23-98C5-7C205BAA2854");
         public static readonly Guid SPSPrinterTypeID = new Guid("39D8776D-47E7-525D-BA08-E6D83DB863E2");
         public static readonly Guid SPSPortableStorageTypeID = new Guid("6153E0E8-9C56-5680-B9C5-E3FF87541D7D");
         public static readonly Guid SPSMonitorTypeID = new Guid("954CE3A7-4B1C-5EAE-91F0-748C885AD3DE");
-        public static readonly Guid SPSComputerTypeID = new Guid("F591F13C-E584-5CC2-9E31-D05D06E14505");
+        public static readonly Guid SPSComputerTypeID = new Guid("13000000-0000-4000-8E00-000000000001");
         public static readonly Guid SPSAssetTypeSIMID = new Guid("E1A7C1FC-59F3-5CDB-93FB-3176B5F43D3A");
         public static readonly Guid SPSAssetTypeNetworkDeviceID = new Guid("2C39B13B-86C0-58F4-9C4E-A5AEB1439ED5");
         public static readonly Guid SPSAssetTypeID = new Guid("04A3B849-86DE-5060-88D4-C2D0DAC3F9A0");

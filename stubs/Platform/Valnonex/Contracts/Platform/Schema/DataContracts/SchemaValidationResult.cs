@@ -13,6 +13,8 @@ namespace Valnonex.Contracts.Platform.Schema.DataContracts
     {
         public string Name { get; set; }
         public string AttributeName { get; set; }
+        /// <summary>The same as <see cref="Name"/>.</summary>
+        public string ColumnName => Name;
         public QueryAttributeType DataType { get; set; }
     }
 }

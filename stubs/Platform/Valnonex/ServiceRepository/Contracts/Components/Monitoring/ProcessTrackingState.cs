@@ -4,15 +4,19 @@ using System.Runtime.Serialization;
 
 namespace Valnonex.ServiceRepository.Contracts.Components.Monitoring
 {
+    /// <summary>
+    /// The tracked state of a process (stored in PLSLProcessInstanceClassBase.State): completed (2)
+    /// ends well; canceled, terminated and stopped (4, 8, 16) end as failed.
+    /// </summary>
     [DataContract]
     public enum ProcessTrackingState
     {
-        [EnumMember] Started = 0,
-        [EnumMember] Completed = 1,
-        [EnumMember] Suspended = 2,
-        [EnumMember] Canceled = 3,
-        [EnumMember] Terminated = 4,
-        [EnumMember] Stopped = 5,
-        [EnumMember] Closed = 6
+        [EnumMember] Started = 1,
+        [EnumMember] Completed = 2,
+        [EnumMember] Canceled = 4,
+        [EnumMember] Terminated = 8,
+        [EnumMember] Stopped = 16,
+        [EnumMember] Suspended = 32,
+        [EnumMember] Closed = 64
     }
 }

@@ -9,6 +9,7 @@ namespace Valnonex.Workflows.Activities.Common.Data
         public string Name { get; set; }
         public string VariableName { get; set; }
         public Type VariableType { get; set; }
+        public string TypeName { get; set; }
         public bool IsExpression { get; set; }
         public List<ObjectReference> ObjectReference { get; set; }
     }

@@ -27,5 +27,9 @@ namespace Valnonex.Workflows.Activities.Common.Data
         SchemaType,
         Table,
         View,
+        Type = ObjectType,
+        EntityType = ObjectType,
+        EntityClass = Class,
+        Pickup = Lookup,
     }
 }

@@ -18,5 +18,8 @@ namespace talnerex.SPS.BizLayer.Common.Security
         public Dictionary<Guid, DimensionSecurityRule> Locations { get; set; } = new Dictionary<Guid, DimensionSecurityRule>();
     
         public Dictionary<Guid, DimensionSecurityRule> OrgUnits { get; set; } = new Dictionary<Guid, DimensionSecurityRule>();
+
+        /// <summary>The stored role object the settings are written to.</summary>
+        public talnerex.SPS.DataLayer.SPSObject OriginalObject { get; set; }
     }
 }

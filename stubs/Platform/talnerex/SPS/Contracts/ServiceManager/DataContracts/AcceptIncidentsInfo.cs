@@ -2,10 +2,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Valnonex.Contracts.Platform.Data;
 
 namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {
     public class AcceptIncidentsInfo
     {
+        public Guid[] ObjectIds { get; set; }
     }
 }

@@ -17,6 +17,7 @@ namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
         CallTrackerCallNotAnswered = 11,
         MDMActionSuccess = 12,
         MDMActionFailed = 13,
-        MDMSendMessageSuccess = 14
+        MDMSendMessageSuccess = 14,
+        ES_ESA_Publish = 15
     }
 }

@@ -2,10 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Valnonex.Contracts.Platform.Data;
 
 namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {
     public class CloseIncidentInfo
     {
+        public Guid ObjectId { get; set; }
+        public string SolutionHTML { get; set; }
     }
 }

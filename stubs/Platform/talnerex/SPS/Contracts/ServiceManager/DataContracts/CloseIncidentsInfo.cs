@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Valnonex.Contracts.Platform.Data;
 
 namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {
@@ -10,5 +11,6 @@ namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
         public Guid Id { get; set; }
         public Guid[] ObjectIds { get; set; }
         public bool SkipFailIfAlreadyClosed { get; set; }
+        public string Comments { get; set; }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Valnonex.Contracts.Platform.Data;
 
 namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {

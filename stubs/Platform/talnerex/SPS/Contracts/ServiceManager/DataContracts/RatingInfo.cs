@@ -1,11 +1,13 @@
-// Stand-in for the application platform.
+// Stand-in for the application platform: one rating of an entity.
 using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
 
 namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {
     public class RatingInfo
     {
+        public string EntityType { get; set; }
+        public Guid EntityId { get; set; }
+        public int Rate { get; set; }
+        public string Comments { get; set; }
     }
 }

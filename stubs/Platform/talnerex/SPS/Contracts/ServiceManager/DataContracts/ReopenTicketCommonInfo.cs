@@ -2,10 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Valnonex.Contracts.Platform.Data;
 
 namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {
     public class ReopenTicketCommonInfo
     {
+        public Guid ObjectId { get; set; }
+        public string Comments { get; set; }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Valnonex.Contracts.Platform.Data;
 
 namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {
@@ -10,5 +11,10 @@ namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
         Ticket,
         Incident,
         ServiceRequest,
+        Task,
+        Problem,
+        Change,
+        TaskTicket = Ticket,
+        ChangeRequest = Change,
     }
 }

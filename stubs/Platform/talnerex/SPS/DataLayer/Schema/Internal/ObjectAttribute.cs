@@ -5,7 +5,7 @@ using talnerex.SPS.DataLayer.Schema;
 namespace talnerex.SPS.DataLayer.Schema.Internal
 {
     /// <summary>A column of a class table; relation data from SchemaObjectAttribute when the seed has a row.</summary>
-    public class ObjectAttribute
+    public class ObjectAttribute : IAttribute, ISchemaItem
     {
         public Guid ID { get; set; }
         public string Name { get; set; }
@@ -29,6 +29,7 @@ namespace talnerex.SPS.DataLayer.Schema.Internal
         /// <summary>The display name; the name when none is set.</summary>
         public string DisplayName { get => _displayName ?? Name; set => _displayName = value; }
         public string CustomDisplayName { get; set; }
+        public string CurrentCultureDisplayName => CustomDisplayName ?? DisplayName;
         public string DbColumnName => Name;
         public AttributeAllowNull AllowNull { get; set; } = AttributeAllowNull.Yes;
         public int AttributeLength { get; set; }
@@ -50,6 +51,21 @@ namespace talnerex.SPS.DataLayer.Schema.Internal
         public ObjectAttribute IDForVirtualRelation => null;
         /// <summary>The relation this attribute is one end of.</summary>
         public ObjectRelation ImplementedRelation => IsRelation ? new ObjectRelation(this) : null;
+
+        /// <summary>A column every class table has (ID, object, time stamp, type membership).</summary>
+        public bool IsBasicAttribute => Name == "ID" || Name == "Expression-ObjectID" || Name == "TimeStamp" || (Name?.StartsWith("UsedInType", StringComparison.Ordinal) ?? false);
+        /// <summary>A relation attribute is the destination end (it holds the reference).</summary>
+        public AttributeRelationSide AttributeRelationSide => IsRelation ? AttributeRelationSide.Destination : AttributeRelationSide.None;
+        /// <summary>Meta information ProtectionLevel (a number; none: not protected).</summary>
+        public Valnonex.Persistence.Contracts.ProtectionLevel ProtectionLevel =>
+            MetaInfo.TryGetValue("ProtectionLevel", out string level) && int.TryParse(level, out int l) ? (Valnonex.Persistence.Contracts.ProtectionLevel)l : Valnonex.Persistence.Contracts.ProtectionLevel.None;
+        /// <summary>Meta information DisableHistory.</summary>
+        public bool DisableHistory => MetaInfo.TryGetValue("DisableHistory", out string v) && (v == "1" || string.Equals(v, "True", StringComparison.OrdinalIgnoreCase));
+        /// <summary>Meta information DefaultValue (null when none).</summary>
+        public object DefaultValue => MetaInfo.TryGetValue("DefaultValue", out string v) ? v : null;
+        /// <summary>Meta information LanguageDependent (a number; none: not localized).</summary>
+        public LanguageDependent LanguageDependent =>
+            MetaInfo.TryGetValue("LanguageDependent", out string v) && int.TryParse(v, out int d) ? (LanguageDependent)d : LanguageDependent.NotLocalized;
 
         public override string ToString() => Name;
     }

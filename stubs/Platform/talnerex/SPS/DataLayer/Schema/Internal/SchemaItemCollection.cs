@@ -37,6 +37,9 @@ namespace talnerex.SPS.DataLayer.Schema.Internal
 
         public bool Contains(string name) => name != null && _byName.ContainsKey(name);
 
+        /// <summary>The items that match.</summary>
+        public IEnumerable<T> Filter(Func<T, bool> predicate) => System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(_items, predicate));
+
         public IEnumerator<T> GetEnumerator() => _items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

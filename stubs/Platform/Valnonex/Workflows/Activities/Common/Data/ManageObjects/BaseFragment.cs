@@ -6,6 +6,6 @@ namespace Valnonex.Workflows.Activities.Common.Data.ManageObjects
     public abstract class BaseFragment
     {
         public string DataDefinition { get; set; }
-        public List<BaseAttribute> Attributes { get; set; } = new List<BaseAttribute>();
+        public IList<BaseAttribute> Attributes { get; set; } = new List<BaseAttribute>();
     }
 }

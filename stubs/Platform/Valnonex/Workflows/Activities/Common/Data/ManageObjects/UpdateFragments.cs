@@ -5,7 +5,7 @@ namespace Valnonex.Workflows.Activities.Common.Data.ManageObjects
     /// <summary>Attribute values to set on the fragments the configuration selects.</summary>
     public class UpdateFragments
     {
-        public List<BaseAttribute> Attributes { get; set; } = new List<BaseAttribute>();
+        public IList<BaseAttribute> Attributes { get; set; } = new List<BaseAttribute>();
         public UpdateRemoveConfiguration Configuration { get; set; }
     }
 }

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Valnonex.ServiceRepository.Contracts;
+using Valnonex.ServiceRepository.Contracts.DataContracts;
+using Valnonex.ServiceRepository.Contracts.Components.Monitoring;
+using Valnonex.ServiceRepository.Contracts.Workflows;
+
+namespace Valnonex.ServiceRepository.Contracts.Components
+{
+    public interface IUserProvider
+    {
+        Guid GetCurrentUser();
+        string GetUserNameById(Guid userId);
+        string UserDisplayExpression { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Valnonex.ServiceRepository.Contracts.Components.Monitoring
+{
+    [DataContract]
+    public class ProcessResumeRecord
+    {
+        [DataMember]
+        public Guid ProcessId { get; set; }
+
+        [DataMember]
+        public DateTime EventTime { get; set; }
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Valnonex.ServiceRepository.Contracts.DataContracts
+{
+    /// <summary>
+    /// A category of repository components.
+    /// </summary>
+    [DataContract]
+    public class RepositoryCategory
+    {
+        [DataMember]
+        public Guid Id { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public string Description { get; set; }
+
+        [DataMember]
+        public string Icon { get; set; }
+
+        [DataMember]
+        public string IconUri { get; set; }
+
+        [DataMember]
+        public Guid Parent { get; set; }
+    }
+}

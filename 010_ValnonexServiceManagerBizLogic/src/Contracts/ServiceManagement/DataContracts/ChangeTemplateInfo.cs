@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+using Valnonex.Contracts.Platform.Data;
+using Valnonex.Contracts.ServiceManagement.DataContracts.EQM;
+using Valnonex.Contracts.ServiceManagement.DataContracts.TimeTracking;
+using Valnonex.Contracts.ServiceManagement.DataContracts.CallTracker;
+using Valnonex.Contracts.ServiceManagement.DataContracts.SearchTickets;
+using Valnonex.ServiceManager.Contracts.DataContracts;
+
+namespace Valnonex.Contracts.ServiceManagement.DataContracts
+{
+    public class ChangeTemplateInfo
+    {
+        public int Impact { get; set; }
+        public int Urgency { get; set; }
+        public string Summary { get; set; }
+        public string Description { get; set; }
+        public int ChangeClassification { get; set; }
+        public int TypeOfChange { get; set; }
+    }
+}

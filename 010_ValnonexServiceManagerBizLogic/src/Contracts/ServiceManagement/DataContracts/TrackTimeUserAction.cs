@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+using Valnonex.Contracts.Platform.Data;
+using Valnonex.Contracts.ServiceManagement.DataContracts.EQM;
+using Valnonex.Contracts.ServiceManagement.DataContracts.TimeTracking;
+using Valnonex.Contracts.ServiceManagement.DataContracts.CallTracker;
+using Valnonex.Contracts.ServiceManagement.DataContracts.SearchTickets;
+using Valnonex.ServiceManager.Contracts.DataContracts;
+
+namespace Valnonex.Contracts.ServiceManagement.DataContracts
+{
+    public class TrackTimeUserAction
+    {
+        public Guid ID { get; set; }
+        public TrackTimeItemStatus[] Items { get; set; }
+        public TrackTimeWidgetActionTypes WidgetAction { get; set; }
+        public TrackTimeWidgetTypes WidgetType { get; set; }
+        public string ActionName { get; set; }
+        public Guid ServiceOperation { get; set; }
+    }
+}

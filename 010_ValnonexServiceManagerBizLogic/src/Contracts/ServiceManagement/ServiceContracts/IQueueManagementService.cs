@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+using Valnonex.Contracts.Platform.Data;
+using Valnonex.Contracts.ServiceManagement.DataContracts;
+using Valnonex.Contracts.ServiceManagement.DataContracts.EQM;
+using Valnonex.Contracts.ServiceManagement.DataContracts.TimeTracking;
+using Valnonex.Contracts.ServiceManagement.DataContracts.CallTracker;
+using Valnonex.Contracts.ServiceManagement.DataContracts.SearchTickets;
+using Valnonex.ServiceManager.Contracts.DataContracts;
+
+namespace Valnonex.Contracts.ServiceManagement.ServiceContracts
+{
+    public interface IQueueManagementService
+    {
+        EQMActivityStats PersonalQueuesStatsForPeriod(int days);
+        EQMActivityStats ManagementQueuesStatsForPeriod(int days);
+        void CreateEqmProfile(QueueProfile profile);
+        void ToggleState();
+        EQMInfo GetInfo();
+        QueueOwnership GetOwnership(IEnumerable<Guid> queueObjectIDs);
+        void SetOwnership(QueueOwnership ownership);
+        void UpdateQueueProfile(ActivityQueueInfo info);
+    }
+}

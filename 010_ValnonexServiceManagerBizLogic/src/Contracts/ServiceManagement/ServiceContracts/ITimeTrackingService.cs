@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+using Valnonex.Contracts.Platform.Data;
+using Valnonex.Contracts.ServiceManagement.DataContracts;
+using Valnonex.Contracts.ServiceManagement.DataContracts.EQM;
+using Valnonex.Contracts.ServiceManagement.DataContracts.TimeTracking;
+using Valnonex.Contracts.ServiceManagement.DataContracts.CallTracker;
+using Valnonex.Contracts.ServiceManagement.DataContracts.SearchTickets;
+using Valnonex.ServiceManager.Contracts.DataContracts;
+
+namespace Valnonex.Contracts.ServiceManagement.ServiceContracts
+{
+    public interface ITimeTrackingService
+    {
+        IEnumerable<PersonalTimeTrackingRecord> CollectTimeReportedByUser(Guid userId);
+        IEnumerable<PersonalTimeTrackingRecord> CollectTimeReportedByUser(Guid userId, int timeSpan);
+        IEnumerable<ManagerTimeTrackingRecord> CollectTimeReportedByTeamWhereManagerIsUser(Guid userId);
+        TimeTrackingRecordBase RecordDetails(Guid recordId);
+        bool UpdateTimeTrackingRecord(Guid recordId, TimeTrackingRecordBase record);
+    }
+}

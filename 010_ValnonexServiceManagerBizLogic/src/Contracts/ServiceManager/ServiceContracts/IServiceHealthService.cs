@@ -1,0 +1,22 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
+using Valnonex.Contracts.Platform.Data;
+using Valnonex.Contracts.ServiceManagement.DataContracts;
+using Valnonex.Contracts.ServiceManagement.DataContracts.EQM;
+using Valnonex.Contracts.ServiceManagement.DataContracts.TimeTracking;
+using Valnonex.Contracts.ServiceManagement.DataContracts.CallTracker;
+using Valnonex.Contracts.ServiceManagement.DataContracts.SearchTickets;
+using Valnonex.ServiceManager.Contracts.DataContracts;
+
+namespace Valnonex.ServiceManager.Contracts.ServiceContracts
+{
+    public interface IServiceHealthService
+    {
+        ServiceHealthResponse GetServiceHealth(Guid userID = default(Guid));
+        ServiceCommunicationInfo[] GetServiceCommunications(Guid userID = default(Guid));
+        void Subscribe(Guid serviceID, Guid userID = default(Guid));
+        void Unsubscribe(Guid serviceID, Guid userID = default(Guid));
+    }
+}

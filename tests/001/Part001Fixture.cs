@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using Valnonex.Hosting;
+using Valnonex.ServiceRepository.BizLogic.Services;
+using Xunit;
+
+namespace Valnonex.Tests.Part001
+{
+    /// <summary>
+    /// Starts the platform as the Host does with the seed of tests/001: category K1 (by its row id), workflows W1
+    /// (1.0 released, 1.1 current) and W2 (never released, hidden), activity B1 in assembly A1,
+    /// process instance P1 of W1 (suspended), signed-in user U1. The server's working folder is a
+    /// new "bin" folder of a temporary application folder (the repository keeps its images and
+    /// assemblies beside it, in WM/Images and ServiceRepository/BinaryComponents; blob storage: blob).
+    /// </summary>
+    public abstract class Part001Fixture : IDisposable
+    {
+        protected static readonly Guid K1 = Id("8b01", 1), W1 = Id("8b00", 0x11), W2 = Id("8b00", 0x12), B1 = Id("8b00", 0x21), P1 = Id("8b00", 0x41);
+        protected static readonly Guid W1V10 = Id("8b05", 0x111), W1V11 = Id("8b05", 0x112), W2V10 = Id("8b05", 0x121), A1 = Id("8b31", 1);
+        protected static readonly Guid P1Instance = Id("8e01", 1);
+        protected static readonly Guid U1 = new Guid("06000000-0000-4000-8f01-000000000001");
+
+        protected Part001Fixture()
+        {
+            AppFolder = Path.Combine(Path.GetTempPath(), "h001-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(AppFolder, "bin"));
+            Directory.CreateDirectory(Path.Combine(AppFolder, "WM", "Images", "Workflows"));
+            Directory.CreateDirectory(Path.Combine(AppFolder, "ServiceRepository", "BinaryComponents"));
+            Environment.CurrentDirectory = Path.Combine(AppFolder, "bin");
+            // the server's bin folder (its assembly mapping file) is this test run's, whatever another part's start set
+            _binFolder = talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder;
+            talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = AppDomain.CurrentDomain.BaseDirectory;
+            Container = Stubs.PlatformBootstrap.Start(new Dictionary<string, string>
+            {
+                ["ApplicationBasePath"] = AppFolder,
+                ["SeedSql"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "001", "seed.sql"),
+                ["BlobFolder"] = Path.Combine(AppFolder, "blob"),
+                ["SpsUserName"] = "Doe",
+                ["SpsUserObjectID"] = "06000000-0000-4000-8f00-000000000001",
+                ["SpsUserFragmentID"] = U1.ToString(),
+            }, new[] { typeof(XamlComponentService).Assembly });
+            // the global configuration is process-wide: read it from this start's settings
+            talnerex.SPS.Utility.GlobalConfiguration.GlobalConfigurationProvider.Instance.ReloadSettings();
+        }
+
+        private readonly string _binFolder;
+
+        public void Dispose() => talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = _binFolder;
+
+        protected DependencyContainer Container { get; }
+
+        protected string AppFolder { get; }
+
+        protected T Get<T>() => Container.Get<T>();
+
+        protected static Guid Id(string group, int n) => new Guid($"01000000-0000-4000-{group}-{n:x12}");
+
+        protected static DataTable Sql(string sql, Guid id) => Stubs.Data.SqlDb.Query(sql, new Dictionary<string, object> { { "@id", id } });
+
+        /// <summary>A query result's single value.</summary>
+        protected static object Value(string sql, Guid id) => Sql(sql, id).Rows[0][0];
+
+        /// <summary>WF4 (System.Activities) has no runtime on Mono: a job that loads a workflow stops there.</summary>
+        protected static void AssertStoppedAtWf4(Exception ex)
+        {
+            Assert.NotNull(ex);
+            Assert.True(ex is TypeLoadException || ex is FileNotFoundException || ex.InnerException is TypeLoadException || ex.InnerException is FileNotFoundException,
+                ex.GetType() + ": " + ex.Message);
+            Assert.True(ex.ToString().Contains("System.Activities") || ex.ToString().Contains("DynamicActivity"), ex.ToString());
+        }
+    }
+}
