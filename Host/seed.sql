@@ -59,6 +59,18 @@ INSERT INTO MPLProjectSettingsCustomValue (ID, [Expression-ObjectID], [Key], Val
  ('a3f0c2d1-0003-4000-8000-000000000223', 'a3f0c2d1-0003-4000-8000-000000000210', 'Enabled', 'True', 9, -1, 0, 30, 'a3f0c2d1-0003-4000-8000-000000000210'),
  ('a3f0c2d1-0003-4000-8000-000000000224', 'a3f0c2d1-0003-4000-8000-000000000210', 'Retries', '5', 2, -1, 0, 40, 'a3f0c2d1-0003-4000-8000-000000000210'),
  ('a3f0c2d1-0003-4000-8000-000000000225', 'a3f0c2d1-0003-4000-8000-000000000210', 'Secret', '', 20, -1, 1, 50, 'a3f0c2d1-0003-4000-8000-000000000210');
+-- form publishing: a dialog page (type SPSObjectDialogTabType) with its publishing XML (gzip of <Form Name="Contact"><Field Name="Phone" /></Form>) and a custom string
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('a3f0c2d1-0003-4000-8000-000000000701', 'SPSContentClassObjectDialogTab', 'Dialog Page', 1);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('a3f0c2d1-0003-4000-8000-000000000702', 'SPSCustomStringsClass', 'Custom Strings', 12);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('835dbf3e-4d03-49c1-87cb-bbdaa0dcfebe', 'SPSObjectDialogTabType', 'Dialog Page', 'a3f0c2d1-0003-4000-8000-000000000701');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('835dbf3e-4d03-49c1-87cb-bbdaa0dcfebe', 'a3f0c2d1-0003-4000-8000-000000000702');
+CREATE TABLE IF NOT EXISTS SPSObjectDialogTabType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSContentClassObjectDialogTab (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), FormXml BLOB, ObjectsType INT, IsPublished BIT, PublishingDate DATETIME, PublishingUser UNIQUEIDENTIFIER, ContentUserControl NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS SPSCustomStringsClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Culture NVARCHAR(20), Value NVARCHAR(4000));
+INSERT INTO SPSObjectDialogTabType (ID) VALUES ('a3f0c2d1-0003-4000-8000-000000000710');
+INSERT INTO SPSContentClassObjectDialogTab (ID, [Expression-ObjectID], Name, FormXml, ObjectsType, IsPublished, ContentUserControl) VALUES ('a3f0c2d1-0003-4000-8000-000000000711', 'a3f0c2d1-0003-4000-8000-000000000710', 'Contact',
+ X'1F8B08000000000002FFB371CB2FCA55F04BCC4DB55572CECF2B494C2E51B2B371CB4CCD49818A0664E4E7A52A29E8DBD9E883D4DA0100C3D7484432000000', 0, 0, '/SPS/Forms/Contact.ascx');
+INSERT INTO SPSCustomStringsClass (ID, [Expression-ObjectID], Name, Culture, Value) VALUES ('a3f0c2d1-0003-4000-8000-000000000721', 'a3f0c2d1-0003-4000-8000-000000000710', 'Phone', 'en', 'Phone number');
 
 -- 006 Valnonex.MobileManagement: mobile devices, MDM connector locations (5.17 and 6.1, AirWatch server
 -- at 127.0.0.1), device platform blacklist, device configuration groups, users and accounts, enrolment
@@ -797,3 +809,12 @@ INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
 -- the user type (a configuration item) the steps' User property picks from (its class SPSUserClassBase is made by the 006 block)
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000001', 'SPSUserType', 'User', '06000000-0000-4000-8c00-00000000000b');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000001', '06000000-0000-4000-8c00-00000000000b');
+-- 010 (continued): incident fragment (major incident proposal, affected asset and service) for the incident jobs
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-00000000000a', 'SPSActivityClassIncident', 0);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8c00-00000000000a');
+ALTER TABLE SPSActivityClassBase ADD COLUMN Service UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS SPSActivityClassIncident (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, MajorIncident BIT, MajorIncidentProposalStatus INT,
+  MajorIncidentProposalSource INT, MajorIncidentProposalDate DATETIME, ServiceAffected UNIQUEIDENTIFIER, Asset UNIQUEIDENTIFIER, AssetAffected UNIQUEIDENTIFIER);
+INSERT OR IGNORE INTO SPSActivityClassIncident (ID, [Expression-ObjectID], MajorIncident, MajorIncidentProposalStatus, MajorIncidentProposalSource, Asset, AssetAffected) VALUES
+ ('10000000-0000-4000-8f15-000000000001', '10000000-0000-4000-8e10-000000000001', 0, 0, 2, '10000000-0000-4000-8f16-000000000001', '10000000-0000-4000-8f16-000000000002');
+UPDATE SPSActivityClassBase SET Service = '10000000-0000-4000-8f17-000000000001' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';

@@ -393,11 +393,12 @@ namespace Valnonex.CUSTUtility.Core {
 		#endregion
 
 		/// <summary>
-		/// Null, blank, or rooted-by-slash paths count as not local; otherwise the result is true
+		/// Null, blank, UNC or root-relative paths (a leading "\", or "/" where it is not the directory
+		/// separator, "//" where it is) count as not local; otherwise the result is true
 		/// only when the path root is a fixed drive.
 		/// </summary>
 		public static bool IsPathLocal([CanBeNull] this string path) {
-			if (string.IsNullOrWhiteSpace(path) || path.StartsWithAny(StringComparison.OrdinalIgnoreCase, "/", @"\"))
+			if (string.IsNullOrWhiteSpace(path) || path.StartsWithAny(StringComparison.OrdinalIgnoreCase, @"\", Path.DirectorySeparatorChar == '/' ? "//" : "/"))
 				return false;
 			var pathRoot = Path.GetPathRoot(path);
 			var driveInfo = new DriveInfo(pathRoot);

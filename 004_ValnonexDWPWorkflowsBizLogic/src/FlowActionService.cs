@@ -11,10 +11,8 @@ using Valnonex.DWP.Workflows.BizLogic.Schema.Properties;
 using Valnonex.DWP.Workflows.Contracts;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Document;
-using Valnonex.DWP.Workflows.Contracts.Helpers;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
 using Valnonex.DWP.Workflows.Contracts.Services;
-using Valnonex.DWP.Workflows.Contracts.Transformation.ActionDesigner;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;
 using Valnonex.DWP.Workflows.Contracts.Transformation.ValueTypes;
 using Valnonex.DWP.Workflows.Contracts.Xaml.Transformation;
@@ -320,7 +318,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
         }
 
         /// <inheritdoc />
-        public (string EntityName, FlowActionPropertyInfo PropertyInfo) GetEntityName(
+        public (string entityName, FlowActionPropertyInfo propertyInfo) GetEntityName(
             FlowDocumentModel document, string currentActionId, IValueType propertyType, FlowActionPropertyInfo propertyInfo = null)
         {
             // By default the entity is resolved for the current action and the property passed in.

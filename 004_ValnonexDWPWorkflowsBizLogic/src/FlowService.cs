@@ -4,7 +4,6 @@ using System.Linq;
 using Valnonex.Common;
 using Valnonex.Common.Json;
 using Valnonex.ServiceRepository.BizLogic.Components.Repositories;
-using Valnonex.ServiceRepository.BizLogic.Components.Repositories.SearchProviders;
 using Valnonex.ServiceRepository.Contracts.Components;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
 using Valnonex.Workflows.Activities.Common;
@@ -40,7 +39,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
     {
         private IDependencyResolver _dependencyResolver;
         private IXamlStoreService _xamlStoreService;
-        private IDbProvider _persistenceProvider;
+        private Valnonex.Persistence.Contracts.IDbProvider _persistenceProvider;
         private IUserProvider currentUserProvider;
         private IDocumentValidator _documentValidator;
         private IFlowActionService _flowActionService;
@@ -56,6 +55,26 @@ namespace Valnonex.DWP.Workflows.BizLogic
         private readonly Lazy<IFlowIntermediateRepository> _intermediateRepository;
         private readonly Lazy<IComplianceRuleService> _complianceRuleService;
         private readonly Lazy<IEngineActivationService> _engineActivationService;
+
+        public FlowService(IDependencyResolver dependencyResolver)
+        {
+            _dependencyResolver = dependencyResolver;
+            _xamlStoreService = dependencyResolver.Get<IXamlStoreService>();
+            _persistenceProvider = dependencyResolver.Get<Valnonex.Persistence.Contracts.IDbProvider>();
+            currentUserProvider = dependencyResolver.Get<IUserProvider>();
+            _documentValidator = dependencyResolver.Get<IDocumentValidator>();
+            _flowActionService = dependencyResolver.Get<IFlowActionService>();
+            _flowActionEditorFactory = dependencyResolver.Get<IFlowActionEditorFactory>();
+            _xamlBuilder = dependencyResolver.Get<IXamlBuilder>();
+            _contextLoader = dependencyResolver.Get<IDocumentContextLoader>();
+            _flowDocumentService = dependencyResolver.Get<IDocumentService>();
+            _xamlComponentRepository = new Lazy<IXamlComponentRepository>(dependencyResolver.Get<IXamlComponentRepository>);
+            _flowRepository = new Lazy<IFlowRepository>(dependencyResolver.Get<IFlowRepository>);
+            _intermediateRepository = new Lazy<IFlowIntermediateRepository>(dependencyResolver.Get<IFlowIntermediateRepository>);
+            _complianceRuleService = new Lazy<IComplianceRuleService>(dependencyResolver.Get<IComplianceRuleService>);
+            _engineActivationService = new Lazy<IEngineActivationService>(dependencyResolver.Get<IEngineActivationService>);
+        }
+
         public Guid Create(FlowInfoBase flowInfo)
         {
             // A new flow starts from an empty document model, stored both on the flow and as its

@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Valnonex.DWP.Workflows.BizLogic.Decision;
 using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.BizLogic.Schema;
 using Valnonex.DWP.Workflows.Contracts;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Document;
 using Valnonex.DWP.Workflows.Contracts.Schema;
-using Valnonex.DWP.Workflows.Contracts.Schema.Definitions.Allocations;
 using Valnonex.DWP.Workflows.Contracts.Services;
 using Valnonex.DWP.Workflows.Contracts.Transformation;
 using Valnonex.DWP.Workflows.Contracts.Transformation.ValueTypes;
 using Valnonex.DWP.Workflows.Contracts.Transformation.ValueTypes.Conditional.Function;
-using Valnonex.Workflows.Activities.Common.Extensions;
 
 namespace Valnonex.DWP.Workflows.BizLogic
 {

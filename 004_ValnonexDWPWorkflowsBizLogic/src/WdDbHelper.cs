@@ -42,7 +42,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
 
             // The filter also matches the Expression-ObjectId column, so the returned ID can
             // differ from the id passed in.
-            var rows = _dbProvider.GetData(className, "ID", GetFilterById("@id"), new ("@id", id)).Rows;
+            var rows = _dbProvider.GetData(className, "ID", GetFilterById("@id"), ("@id", id)).Rows;
             if (rows.Count == 0)
             {
                 fragmentId = Guid.Empty;
@@ -109,7 +109,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
         public SchemaObject GetSchemaItem(string schemaName)
         {
             // Classes are looked up before types, so a name present as both resolves to the class.
-            var schemaItem = _schemaService.GetClass(schemaName);
+            SchemaObject schemaItem = _schemaService.GetClass(schemaName);
             if (schemaItem == null)
             {
                 schemaItem = _schemaService.GetType(schemaName);
@@ -126,7 +126,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
 
         private DataRow GetFirstRowData(string className, Guid id, string columns, bool includeObjectId = true)
         {
-            return _dbProvider.GetData(className, columns, GetFilterById("@id", includeObjectId), new ("@id", id)).Rows.Cast<DataRow>().FirstOrDefault();
+            return _dbProvider.GetData(className, columns, GetFilterById("@id", includeObjectId), ("@id", id)).Rows.Cast<DataRow>().FirstOrDefault();
         }
 
         private (Guid id, string displayString) GetItemDetails(string schemaName, Guid id, string displayExpression, bool alsoCheckRelatedObjectId = true)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Valnonex.Api.DbClient;
 using Valnonex.Common;
 using Valnonex.Contracts.Platform.Connector;
 using Valnonex.DataLayer.Persistence.Services;

@@ -1,3 +1,4 @@
+using talnerex.SPS.Utility;
 using Valnonex.Integration.Aurora.General;
 using Valnonex.Integration.Search.Contracts;
 using Valnonex.Pandora.Contracts.Search;

@@ -98,7 +98,7 @@ namespace Valnonex.Pandora.BizLogic
                     {
                         // Without an explicit setting, the default is the WM\Images folder beside
                         // the web application folder.
-                        folder = Path.Combine(path, @"..\WM\Images");
+                        folder = Path.Combine(path, "..", "WM", "Images");
                     }
                 }
                 else

@@ -524,7 +524,7 @@ namespace Valnonex.Pandora.BizLogic
             // Get filter expressions for each schema-class for each relevant data query
             foreach (var widget in GetSearchedDatasets(applicationId))
             {
-                var dataQuery = _dataQuery.Get(widget.DataQueryId);
+                var dataQuery = _dataQuery.Get(widget.DataQueryId, (DeviceType?)null, null);
 
                 // Parse relevant schema classes and get corresponding filter expressions
                 foreach (var entity in widget.Entities.Where(t => validTypes.Contains(t.Name)))
@@ -662,7 +662,7 @@ namespace Valnonex.Pandora.BizLogic
 
         private string[] GetAllowedTypes(IEnumerable<string> types)
         {
-            var result = _schemaService.GetAllTypes();
+            IEnumerable<ObjectTypeInfo> result = _schemaService.GetAllTypes();
             if (types != null)
             {
                 result = result.Where(t => types.Contains(t.InternalName, StringComparer.OrdinalIgnoreCase));

@@ -245,6 +245,40 @@ namespace Valnonex.Pandora.BizLogic
             };
         });
 
+        /// <summary>
+        /// The users (by user ID) whose name contains the filter, for user pickers: at most top
+        /// users (0: all), ordered by last name.
+        /// </summary>
+        public UserMinimumDisplayInfo[] GetAvailableUserDetails(string filter, int top) =>
+            GetUserInfos(string.IsNullOrWhiteSpace(filter)
+                    ? null
+                    : "LastName LIKE @filter OR FirstName LIKE @filter OR IsNull(FirstName + ' ', '') + LastName LIKE @filter",
+                string.IsNullOrWhiteSpace(filter) ? Array.Empty<(string, object)>() : new (string, object)[] { ("@filter", "%" + filter.Trim() + "%") },
+                top);
+
+        /// <summary>The users with the IDs given (IDs that are not GUIDs are left out).</summary>
+        public UserMinimumDisplayInfo[] GetAvailableUserDetailsById(string[] ids)
+        {
+            var guids = (ids ?? Array.Empty<string>()).Select(id => ConvertHelper.ParseGuid(id, Guid.Empty)).Where(id => id != Guid.Empty).Distinct().ToArray();
+            return guids.Length == 0 ? Array.Empty<UserMinimumDisplayInfo>() : GetUserInfos(AsqlHelper.BuildInCondition("ID", guids), Array.Empty<(string, object)>(), 0);
+        }
+
+        private UserMinimumDisplayInfo[] GetUserInfos(string whereExpression, (string, object)[] parameters, int top)
+        {
+            var rows = dbProvider.GetUnsecureData("SPSUserClassBase", "ID, FirstName, LastName, Photo", whereExpression, parameters).Rows.Cast<DataRow>()
+                .Where(row => !string.IsNullOrEmpty(ConvertHelper.ParseString(row["LastName"])))
+                .OrderBy(row => ConvertHelper.ParseString(row["LastName"]), StringComparer.CurrentCultureIgnoreCase);
+            return (top > 0 ? rows.Take(top) : rows)
+                .Select(row => ToUserMinimumDisplayInfo(new UserInfo
+                {
+                    Id = ConvertHelper.ParseGuid(row["ID"]),
+                    FirstName = ConvertHelper.ParseString(row["FirstName"]),
+                    LastName = ConvertHelper.ParseString(row["LastName"]),
+                    Photo = ConvertHelper.ParseString(row["Photo"]),
+                }))
+                .ToArray();
+        }
+
         private static string NormalizePhoto(string value)
         {
             if (!string.IsNullOrEmpty(value) && Array.Exists(DistortedPhotoUrlPatterns, x => value.ToLowerInvariant().StartsWith(x.ToLowerInvariant())))

@@ -35,5 +35,8 @@ namespace Valnonex.Pandora.Contracts
         TileView = 1017,
         UserWidget = 1018,
         WidgetContent = 1019,
+        // Member the service-desk logic (part 010) uses.
+        Form = 1020,
+        SelfServicePortal = 1021,
     }
 }

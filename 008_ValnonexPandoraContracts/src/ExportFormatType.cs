@@ -8,9 +8,9 @@ namespace Valnonex.Pandora.Contracts
         Xml = 1,
         Csv = 2,
         Excel = 3,
-        // Members the business logic (part 007) uses.
-        CSV = 1000,
-        SPS = 1001,
-        XLS = 1002,
+        // Members the business logic (part 007) uses; a name for a level 008 already has takes its value.
+        CSV = Csv,
+        SPS = 1000,
+        XLS = Excel,
     }
 }

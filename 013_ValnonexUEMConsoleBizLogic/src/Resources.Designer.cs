@@ -1,8 +1,10 @@
 #pragma warning disable 1591
 
 
+namespace Valnonex.UEMConsole.BizLogic {
 internal abstract class Resources {
     
     protected Resources() {
     }
+}
 }

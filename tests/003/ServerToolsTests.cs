@@ -70,10 +70,29 @@ namespace Valnonex.Tests.Part003
         }
 
         [Fact]
-        public void PublishForm_refuses_an_installation_path_that_is_not_a_local_drive()
+        public void PublishForm_generates_the_form_under_the_installation_folder_and_flags_the_page_published()
+        {
+            var objectId = new Guid("a3f0c2d1-0003-4000-8000-000000000710");
+            Directory.CreateDirectory(Path.Combine(BasePath, "Web", "Forms"));
+            File.WriteAllText(Path.Combine(BasePath, "Web", "Forms", "Contact.ascx"), "<%@ Control %>");
+            var page = new DialogPageInfo { ObjectID = objectId, TypeName = "SPSContactType" };
+
+            var result = CommonUtils.PublishForm(page, BasePath, "Forms/Contact.ascx", "Forms/Contact.aspx");
+
+            Assert.True(result.Ok, result.Message);
+            string target = File.ReadAllText(Path.Combine(BasePath, "Web", "Forms", "Contact.aspx"));
+            Assert.StartsWith("<%@ Control %>", target);
+            Assert.Contains("<Field Name=\"Phone\" />", target);
+            var row = talnerex.SPS.DataLayer.ObjectRequest.GetSPSObject(new Guid("835dbf3e-4d03-49c1-87cb-bbdaa0dcfebe"), objectId)["SPSContentClassObjectDialogTab"];
+            Assert.True(Convert.ToBoolean(row["IsPublished"]));
+            Assert.Equal("/SPS/Forms/Contact.aspx", row["ContentUserControl"]);
+        }
+
+        [Fact]
+        public void PublishForm_refuses_a_network_installation_path()
         {
             var page = new DialogPageInfo { ObjectID = Guid.NewGuid(), ContentUserControl = "/SPS/Forms/Form.ascx" };
-            var result = CommonUtils.PublishForm(page, BasePath, null, "Forms/Form.aspx");
+            var result = CommonUtils.PublishForm(page, "\\\\server\\share", null, "Forms/Form.aspx");
             Assert.False(result.Ok);
             Assert.Equal("The local installation path is not set ot not rooted as local.", result.Message);
         }

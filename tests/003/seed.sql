@@ -76,3 +76,15 @@ INSERT INTO SPSActivityClassBase (ID, [Expression-ObjectID], TicketNumber) VALUE
 INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], TypeID) VALUES
  ('a3f0c2d1-0003-4000-8000-000000000621', 'a3f0c2d1-0003-4000-8000-000000000601', 'a3f0c2d1-0003-4000-8000-000000000502'),
  ('a3f0c2d1-0003-4000-8000-000000000622', 'a3f0c2d1-0003-4000-8000-000000000602', 'a3f0c2d1-0003-4000-8000-000000000503');
+-- form publishing: a dialog page (type SPSObjectDialogTabType) with its publishing XML (gzip of <Form Name="Contact"><Field Name="Phone" /></Form>) and a custom string
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('a3f0c2d1-0003-4000-8000-000000000701', 'SPSContentClassObjectDialogTab', 'Dialog Page', 1);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('a3f0c2d1-0003-4000-8000-000000000702', 'SPSCustomStringsClass', 'Custom Strings', 12);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('835dbf3e-4d03-49c1-87cb-bbdaa0dcfebe', 'SPSObjectDialogTabType', 'Dialog Page', 'a3f0c2d1-0003-4000-8000-000000000701');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('835dbf3e-4d03-49c1-87cb-bbdaa0dcfebe', 'a3f0c2d1-0003-4000-8000-000000000702');
+CREATE TABLE IF NOT EXISTS SPSObjectDialogTabType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSContentClassObjectDialogTab (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), FormXml BLOB, ObjectsType INT, IsPublished BIT, PublishingDate DATETIME, PublishingUser UNIQUEIDENTIFIER, ContentUserControl NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS SPSCustomStringsClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Culture NVARCHAR(20), Value NVARCHAR(4000));
+INSERT INTO SPSObjectDialogTabType (ID) VALUES ('a3f0c2d1-0003-4000-8000-000000000710');
+INSERT INTO SPSContentClassObjectDialogTab (ID, [Expression-ObjectID], Name, FormXml, ObjectsType, IsPublished, ContentUserControl) VALUES ('a3f0c2d1-0003-4000-8000-000000000711', 'a3f0c2d1-0003-4000-8000-000000000710', 'Contact',
+ X'1F8B08000000000002FFB371CB2FCA55F04BCC4DB55572CECF2B494C2E51B2B371CB4CCD49818A0664E4E7A52A29E8DBD9E883D4DA0100C3D7484432000000', 0, 0, '/SPS/Forms/Contact.ascx');
+INSERT INTO SPSCustomStringsClass (ID, [Expression-ObjectID], Name, Culture, Value) VALUES ('a3f0c2d1-0003-4000-8000-000000000721', 'a3f0c2d1-0003-4000-8000-000000000710', 'Phone', 'en', 'Phone number');

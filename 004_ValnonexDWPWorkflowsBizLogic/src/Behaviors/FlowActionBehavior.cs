@@ -10,7 +10,6 @@ using Valnonex.Contracts.Actions;
 using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Document;
-using Valnonex.DWP.Workflows.Contracts.IActions;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
 using Valnonex.DWP.Workflows.Contracts.Services;
 using Valnonex.DWP.Workflows.Contracts.Transformation;

@@ -52,7 +52,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Behaviors
 
         public override void OnRemoving(FlowRecord dbRecord, BehaviorActionContext context)
         {
-            base.OnRemoved(dbRecord, context);
+            base.OnRemoving(dbRecord, context);
 
             // Only these two integration contexts have linked items to remove. Any other value
             // removes nothing beyond the base behavior.

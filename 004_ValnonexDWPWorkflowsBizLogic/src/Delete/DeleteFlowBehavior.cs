@@ -10,13 +10,11 @@ using Valnonex.Common;
 using Valnonex.Common.Extensions;
 using Valnonex.DWP.Workflows.BizLogic;
 using Valnonex.DWP.Workflows.BizLogic.Services;
-using Valnonex.DWP.Workflows.Contracts.Entities;
 using Valnonex.DWP.Workflows.Contracts.Versioning;
 using Valnonex.Hosting.Contracts;
 using Valnonex.Pandora.BizLogic.Delete;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Persistence.Contracts;
-using Valnonex.ServiceRepository.Common.Engines.Activation.Data;
 using Valnonex.ServiceRepository.Common.Engines.WorkflowFactory;
 using Valnonex.ServiceRepository.Contracts.Workflows;
 

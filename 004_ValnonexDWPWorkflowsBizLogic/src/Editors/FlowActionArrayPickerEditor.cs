@@ -1,5 +1,4 @@
 using System;
-using Valnonex.ComponentModel;
 using Valnonex.DWP.Workflows.Contracts;
 using Valnonex.DWP.Workflows.Contracts.Editors;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;

@@ -1,4 +1,3 @@
-using Valnonex.ComponentModel;
 using Valnonex.DWP.Workflows.Contracts.Editors;
 using Valnonex.DWP.Workflows.Contracts.Services;
 using WorkflowBuilder.Custom.Configurations.Editors;

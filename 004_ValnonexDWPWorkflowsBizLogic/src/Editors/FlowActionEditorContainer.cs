@@ -4,7 +4,6 @@ using Valnonex.DWP.Workflows.Contracts.Editors;
 using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
-using Valnonex.ComponentModel;
 
 namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
-using Valnonex.ComponentModel;
 using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Editors;

@@ -1,5 +1,4 @@
 using System.Linq;
-using Valnonex.ComponentModel;
 using Valnonex.DWP.Workflows.BizLogic.Services;
 using Valnonex.DWP.Workflows.Contracts.Editors;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;

@@ -1,10 +1,10 @@
 using System;
-using Valnonex.ComponentModel;
 using Valnonex.DWP.Workflows.Contracts.Editors;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;
 using Valnonex.DWP.Workflows.Contracts.Transformation.ValueTypes;
 using Valnonex.DWP.Workflows.Contracts.Services;
 using WorkflowBuilder.Custom.Configurations.Editors;
+using Valnonex.DWP.Workflows.Contracts;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Document;
 

@@ -1,4 +1,3 @@
-using Valnonex.ComponentModel;
 using Valnonex.DWP.Workflows.Contracts.Editors;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;
 using Newtonsoft.Json;
@@ -18,7 +17,11 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 	{
 		public static string Name { get; protected set; }
 
-		string IFlowActionEditor.Name => Name;
+		// Editors with the same configuration type share the static Name, so each instance keeps the
+		// value its own static constructor set (it runs just before the first instance is made).
+		private readonly string _name = Name;
+
+		string IFlowActionEditor.Name => _name;
 
 		protected FlowActionEditorContext Context { get; private set; }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Valnonex.Common.Extensions;
-using Valnonex.ComponentModel;
 using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.BizLogic.Services;
 using Valnonex.DWP.Workflows.Contracts.Editors;

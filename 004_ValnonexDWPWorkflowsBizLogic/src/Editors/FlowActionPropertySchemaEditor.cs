@@ -5,7 +5,6 @@ using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.BizLogic.Services;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Document;
-using Valnonex.DWP.Workflows.Contracts.IAM;
 using Valnonex.DWP.Workflows.Contracts.Schema;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;
 using Valnonex.DWP.Workflows.Contracts.Transformation.ValueTypes;

@@ -30,7 +30,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Extensions
             });
         }
 
-        public static InternalReferenceDescriptor[] ToReferenceDescriptors(this IEnumerable<ExpressionBuilderValueInfo> values, ObjectEditorConfiguration targetConfiguration)
+        public static InternalReferenceDescriptor[] ToReferenceDescriptors(this IEnumerable<ExpressionBuilderValueInfo> values, ObjectEditorConfiguration targetConfiguration = null)
         {
             return values
                 .GetDynamicValues()

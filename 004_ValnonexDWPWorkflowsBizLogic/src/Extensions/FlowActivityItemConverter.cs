@@ -35,9 +35,11 @@ namespace Valnonex.DWP.Workflows.BizLogic.Extensions
         }
 
         /// <summary>
-        /// Calls the serializer for the same value. If this converter is registered on that
-        /// serializer, it is used again for the same object.
+        /// Not called: CanWrite is false, so items are written by the serializer's default contract
+        /// (calling the serializer for the same value here would reach this converter again).
         /// </summary>
+        public override bool CanWrite => false;
+
         public override void WriteJson(JsonWriter writer, FlowActivityItem value, JsonSerializer serializer)
         {
             serializer.Serialize(writer, value);

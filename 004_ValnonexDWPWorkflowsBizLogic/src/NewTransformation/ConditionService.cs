@@ -168,7 +168,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             return string.Format(template, a.WrapWithBrackets(), b.WrapWithBrackets());
         }
 
-        public string ToCondition(FlowDocument document, ConditionItem condition, Syntax target)
+        public string ToCondition(FlowDocument document, ConditionItem condition, Syntax target = Syntax.VB)
         {
             // A missing condition yields an expression that is always false in the chosen syntax,
             // so nothing matches.

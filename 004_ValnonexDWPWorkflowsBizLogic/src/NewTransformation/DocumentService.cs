@@ -648,7 +648,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     // variable.
                     if (!isLoopItemConnection)
                     {
-                        VariableService.GetOrAddVariable(document, VariableService.ComposeName(getObject.Id, "TargetId"), ParameterDataType.Guid, isArray: false, defaultValue: targetIdIsVariable ? null : getObject.TargetIdExpression);
+                        VariableService.GetOrAddVariable(document, VariableService.ComposeName(getObject.Id, "TargetId"), ParameterDataType.Guid, isArray: false, defaultValueExpression: targetIdIsVariable ? null : getObject.TargetIdExpression);
                     }
 
                     // The inserted lookup goes through the same parameter adjustment as parsed

@@ -305,7 +305,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         [SuppressMessage("ReSharper", "LocalizableElement")]
         private BaseAttribute GetDtoAttribute(FlowDocument document, ActivityBase activity, ObjectClassSchema dataDefinition, Dictionary<string, FlowItemParameter[]> dto, string attributeName)
         {
-            AttributeSchema attribute = Array.Find(dataDefinition.Attributes, a => a.InternalName == attributeName);
+            AttributeSchema attribute = dataDefinition.Attributes.Find(a => a.InternalName == attributeName);
 
             var valueEb = GetEbValue(dto, "value");
             ExpressionBuilderValue valueEbValue = valueEb?.Value;
@@ -344,8 +344,8 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             // The attribute can sit on either side of a relation. The left side is checked first,
             // and only if nothing matches is the right side used, and the class on the opposite
             // side is taken.
-            string fragmentClass = Array.Find(dataDefinition.Relations, a => a.AttributeNameLeft == attributeName)?.ClassRight.InternalName ??
-                                   Array.Find(dataDefinition.Relations, a => a.AttributeNameRight == attributeName)?.ClassLeft.InternalName;
+            string fragmentClass = dataDefinition.Relations.Find(a => a.AttributeNameLeft == attributeName)?.ClassRight.InternalName ??
+                                   dataDefinition.Relations.Find(a => a.AttributeNameRight == attributeName)?.ClassLeft.InternalName;
             
             // A fragment relation with a static value resolves to the stored object's id and
             // display string. A variable or an empty value falls through to the argument path
@@ -492,7 +492,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                         {
                             Expression = expressionText,
                             IsExpression = true,
-                            ArgumentKey = activity.InternalArguments.AddArgument(ArgumentUtils.GenerateName(), expressionText)
+                            ArgumentKey = activity.InternalArguments.AddArgument<string>(ArgumentUtils.GenerateName(), expressionText)
                         }
                     }
                 }

@@ -38,6 +38,17 @@ namespace Valnonex.DWP.Workflows.BizLogic.PostReleaseActions
         private readonly IDbProvider _dbProvider;
         private readonly Guid _startWorkflowEngineId;
 
+        public ScheduleTriggerPostReleaseAction(IDependencyResolver dependencyResolver)
+        {
+            _dependencyResolver = dependencyResolver;
+            _xamlComponentRepository = new Lazy<IXamlComponentRepository>(dependencyResolver.Get<IXamlComponentRepository>);
+            _engineActivationCreator = new Lazy<IEngineActivationCreator>(dependencyResolver.Get<IEngineActivationCreator>);
+            _engineActivationService = new Lazy<IEngineActivationService>(dependencyResolver.Get<IEngineActivationService>);
+            _dbProvider = dependencyResolver.Get<IDbProvider>();
+            // the workflow start engine (the engine of the activations that start workflows, see DeleteFlowBehavior)
+            _startWorkflowEngineId = new Guid("9F909491-1245-E211-DC8E-BC5FF41A70C0");
+        }
+
         /// <summary>
         /// The serialized names in GetObjectData must match the names handled in IniProperty, or
         /// the values are lost on a round trip.

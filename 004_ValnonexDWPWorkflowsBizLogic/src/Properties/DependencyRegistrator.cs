@@ -9,6 +9,7 @@ using Valnonex.DWP.Workflows.BizLogic.Schema.Properties;
 using Valnonex.DWP.Workflows.BizLogic.Services;
 using Valnonex.DWP.Workflows.BizLogic.Validation;
 using Valnonex.DWP.Workflows.BizLogic.Validation.Validators;
+using Valnonex.DWP.Workflows.BizLogic.ValueTransformation;
 using Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers;
 using Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers.Custom;
 using Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers.Reference;
@@ -64,10 +65,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.Properties
             container.RegisterType<ISchemaExpressionService, SchemaExpressionService>();
             container.RegisterSingletonType<ISchemaAttributeService, SchemaAttributeService>();
             container.RegisterSingletonType<IWdDbHelper, WdDbHelper>();
-            // Resolves the concrete SchemaAttributeService class instead of the interface, so this
-            // named observer registration shares one instance with the interface singleton only if
-            // the container maps the class to that same instance.
-            container.RegisterSingletonType<ISchemaChangeObserver>("SchemaAttributeServiceObserver", _ => resolver.Get<SchemaAttributeService>());
+            // The observer is the interface singleton itself, so clearing its caches clears the
+            // caches the schema browsing reads.
+            container.RegisterSingletonType<ISchemaChangeObserver>("SchemaAttributeServiceObserver", _ => (ISchemaChangeObserver)resolver.Get<ISchemaAttributeService>());
             container.RegisterType<IXamlStoreService, XamlStoreService>();
             container.RegisterType<IXamlBuilder, XamlBuilder>();
             container.RegisterType<ISyntaxService, SyntaxService>();
@@ -144,7 +144,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Properties
             transformationContainer.Register<PickupReferenceTransformer>(typeof(Valnonex.Workflows.Activities.Common.Data.PickupReference));
             transformationContainer.Register<ObjectReferenceTransformer>(typeof(Valnonex.Workflows.Activities.Common.Data.ObjectReference));
             transformationContainer.Register<VisualStepTransformer>(typeof(Valnonex.Workflows.Activities.Common.Data.VisualizationStep));
-            transformationContainer.Register<ObjectAttributeObjectReferenceTransformer>(typeof(Valnonex.Workflows.Activities.Common.Data.ObjectAttributeReference));
+            transformationContainer.Register<ObjectAttributeObjectReferenceTransformer>(typeof(Valnonex.Workflows.Activities.Common.Data.ObjectAttributeObjectReference));
             transformationContainer.Register<ObjectExpressionTransformer>(typeof(Valnonex.Workflows.Activities.Common.Data.ObjectExpression));
             transformationContainer.Register<DateValueTransformer>(typeof(DateTime));
             // Enum is the base type of all enums, so this entry is keyed by that one type rather
@@ -161,6 +161,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.Properties
             entityBehaviorProvider.Register<FlowRecord>(new FlowBehavior(resolver, certificationManager), "DWPWorkflowType");
             entityBehaviorProvider.Register<FlowActionRecord>(new FlowActionBehavior(resolver), "DWPWorkflowActionType");
             entityBehaviorProvider.Register<FlowActionCategoryRecord>(new FlowActionCategoryBehavior(resolver), "PLSLComponentCategoryClassBase");
+
+            // the delete behaviours of the module's types
+            LoadModuleConfig(container, "Properties.module.config");
         }
     }
 }

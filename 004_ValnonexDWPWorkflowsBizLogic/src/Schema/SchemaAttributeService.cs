@@ -80,7 +80,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Schema
                                ?? classSchema.Relations.SingleOrDefault(a => a.AttributeLeft.Id == objectId)
                                ?? classSchema.Relations.SingleOrDefault(a => a.AttributeRight.Id == objectId)
                                ?? _schemaService.GetDataDefinitionById(classSchema.Id)?.AttributeTable.Where(a => a.ID == objectId)
-                                   .Select(a => new AttributeSchemaInternalExtended(a as ObjectAttribute))
+                                   .Select(a => (SchemaObject)new AttributeSchemaInternalExtended(a as ObjectAttribute))
                                    .SingleOrDefault();
 
             return schemaObject;

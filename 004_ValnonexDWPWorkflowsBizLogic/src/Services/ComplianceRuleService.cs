@@ -1,9 +1,7 @@
 using Valnonex.DWP.Workflows.Contracts.Services;
 using System;
 using System.Linq;
-using Valnonex.ServiceRepository.Common.Filters;
 using Valnonex.Persistence.Contracts;
-using Valnonex.DataLayer.Persistence.DataObjects;
 using Valnonex.Hosting.Contracts;
 using System.Data;
 

@@ -10,4 +10,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.Validation
 		/// </summary>
 		IEnumerable<ValidationResult> Validate(object instance, object model, ValidationContext validationContext);
     }
+
+    public interface IValidator<in T> : IValidator
+    {
+		IEnumerable<ValidationResult> Validate(T instance, ValidationContext validationContext);
+    }
 }

@@ -1,4 +1,3 @@
-using Valnonex.DWP.Workflows.Contracts.DataContracts.Versioning.VersionInfos;
 using Valnonex.DWP.Workflows.Contracts.Services;
 using Valnonex.Hosting.Contracts;
 using System.ComponentModel.DataAnnotations;

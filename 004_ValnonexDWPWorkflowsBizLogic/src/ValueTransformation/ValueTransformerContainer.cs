@@ -27,7 +27,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.ValueTransformation
             container.RegisterType<IValueTransformer, TClass>(type.FullName, false);
         }
 
-        public bool TransformerExists(Type type, IValueType valueType)
+        public bool TransformerExists(Type type, IValueType valueType = null)
         {
             return GetTransformerInternal(type, valueType) != null;
         }

@@ -18,7 +18,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Xaml
     /// </summary>
     public class XamlStoreService(IDependencyResolver dependencyResolver, IDbProvider dbProvider, IXamlComponentService xamlComponentSvc) : IXamlStoreService
     {
-        private readonly Lazy<IXamlComponentRepository> _xamlComponentRepository;
+        private readonly Lazy<IXamlComponentRepository> _xamlComponentRepository = new(dependencyResolver.Get<IXamlComponentRepository>);
         private const string XamlTableName = "PLSLXamlComponentClassBase";
         /// <summary>
         /// Stores the xaml and return its ID, with the purpose of return a workflow.
@@ -60,7 +60,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Xaml
                     };
                     registerXamlComponentInfo.Name = GetWorkflowNameFromTitle(registerXamlComponentInfo.Title);
                     
-                    objectId = xamlComponentSvc.Register(registerXamlComponentInfo);
+                    objectId = xamlComponentSvc.Register(new[] { registerXamlComponentInfo });
 
                     // The version can be adjusted only when both the major and minor numbers are
                     // supplied.

@@ -11,6 +11,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using talnerex.LicenseManager.BizLogic.Common.DataContracts;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.Security.Cryptography;
 using Valnonex.Hosting.Contracts;
@@ -171,7 +172,7 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
 
         private static int ConvertIPAddressToNum(string startAddr)
         {
-            return BitConverter.ToInt32(IPAddress.Parse(startAddr).GetAddressBytes().Reverse().ToArray(), 0);
+            return BitConverter.ToInt32(Enumerable.Reverse(IPAddress.Parse(startAddr).GetAddressBytes()).ToArray(), 0);
         }
 
         private string CurrentKey(Guid id)

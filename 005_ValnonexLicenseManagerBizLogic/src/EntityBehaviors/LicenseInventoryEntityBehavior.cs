@@ -16,6 +16,7 @@ using Valnonex.Pandora.Contracts;
 using Valnonex.Resources;
 using talnerex.LicenseManager.BizLogic.Common.DataContracts;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
 
 namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors

@@ -14,8 +14,8 @@ using Valnonex.Resources;
 using talnerex.LicenseManager.BizLogic.Common.DataContracts;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using talnerex.LicenseManager.BizLogic.Components.LicenseDemand;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
-using talnerex.SPS.Licensing.Model.Common;
 
 namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
 {

@@ -4,6 +4,8 @@ using talnerex.LicenseManager.BizLogic.Services;
 using Valnonex.Resources;
 using Valnonex.LicenseManager.BizLogic.Services;
 using talnerex.LicenseManager.BizLogic;
+using Valnonex.Contracts.Common.BackgroundProcessing;
+using Valnonex.Hosting.Contracts;
 
 namespace Valnonex.LicenseManager.BizLogic.Helpers
 {
@@ -27,7 +29,7 @@ namespace Valnonex.LicenseManager.BizLogic.Helpers
             // activated status at 0%.
             if (_notificationId == Guid.Empty)
             {
-                _notificationId = BackgroundProcessNotificationService.StartNotifications(NotificationName, ActivatedNotificationStatus);
+                _notificationId = Service.StartProcessWithUserId(NotificationName, ActivatedNotificationStatus, Guid.Empty);
             }
             else
             {
@@ -37,7 +39,7 @@ namespace Valnonex.LicenseManager.BizLogic.Helpers
                 if (!updated)
                 {
                     LogHelper.LogWarning($"LicenseManagerWorker: cannot update notification {_notificationId}. Creating new.");
-                    _notificationId = BackgroundProcessNotificationService.StartNotifications(NotificationName, ActivatedNotificationStatus);
+                    _notificationId = Service.StartProcessWithUserId(NotificationName, ActivatedNotificationStatus, Guid.Empty);
                 }
             }
         }
@@ -57,6 +59,8 @@ namespace Valnonex.LicenseManager.BizLogic.Helpers
 
         public void SetErrorStatus() => TryUpdateNotificationStatus(_notificationId, ErrorNotificationStatus, 100);
 
+        private static IBackgroundProcessNotificationService Service => ContainerFactory.Resolver.Get<IBackgroundProcessNotificationService>();
+
         private static string GetLocalized(string key) => GRM.GetString(typeof(LicenseManagerService), key);
 
         /// <summary>
@@ -66,7 +70,7 @@ namespace Valnonex.LicenseManager.BizLogic.Helpers
         {
             try
             {
-                BackgroundProcessNotificationService.UpdateStatus(processId, status, progressPercentage);
+                Service.ChangeProcessStatus(processId, status, progressPercentage);
                 return true;
             }
             catch (Exception ex)

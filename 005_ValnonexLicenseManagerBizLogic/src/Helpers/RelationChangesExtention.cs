@@ -26,7 +26,7 @@ namespace Valnonex.LicenseManager.BizLogic.Helpers
             foreach (var item in changes.ChangedItems)
             {
                 // One read per item. A null value here throws on ToString.
-                var displayString = DataReader.ClassReader.GetValue("SPSSoftwareClassBase", item.Id, SoftwareDisplayString).ToString();
+                var displayString = ClassReader.GetValue("SPSSoftwareClassBase", item.Id, SoftwareDisplayString).ToString();
 
                 var attrChange = new AttributeChange()
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Valnonex.LicenseManager.BizLogic.Helpers;
 using talnerex.LicenseManager.BizLogic;
-using talnerex.LicenseManager.BizLogic.Common.AssetManager;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using talnerex.LicenseManager.BizLogic.Components.Processes;
 

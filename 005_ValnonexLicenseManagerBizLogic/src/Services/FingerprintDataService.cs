@@ -5,6 +5,7 @@ using Valnonex.Contracts.LicenseManagement.ServiceContracts;
 using Valnonex.Hosting.Contracts;
 using Valnonex.LicenseManager.BizLogic.Helpers;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
 using IFingerprint = talnerex.LicenseManager.BizLogic.Common.ServiceContracts.IFingerprint;
 

@@ -6,7 +6,6 @@ using Valnonex.LicenseManager.BizLogic.Helpers;
 using talnerex.LicenseManager.BizLogic;
 using Valnonex.Persistence.Contracts;
 using talnerex.LicenseManager.BizLogic.Common;
-using talnerex.LicenseManager.BizLogic.Common.AssetManager;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using talnerex.LicenseManager.BizLogic.Components.Processes;
 

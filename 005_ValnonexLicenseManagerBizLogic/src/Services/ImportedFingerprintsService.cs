@@ -4,7 +4,6 @@ using Valnonex.LicenseManager.BizLogic.Common;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using talnerex.LicenseManager.BizLogic.Components.Processes;
 using talnerex.LicenseManager.BizLogic;
-using talnerex.LicenseManager.BizLogic.Common.AssetManager;
 
 namespace Valnonex.LicenseManager.BizLogic.Services
 {

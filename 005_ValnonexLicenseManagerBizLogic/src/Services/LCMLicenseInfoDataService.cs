@@ -5,6 +5,7 @@ using talnerex.LicenseManager.BizLogic.Common.DataContracts;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using talnerex.LicenseManager.LIS.Common;
 using talnerex.LicenseManager.LIS.Common.DataContracts;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.DataReader;
 using talnerex.SPS.Utility.GlobalConfiguration;

@@ -8,7 +8,6 @@ namespace Valnonex.LicenseManager.BizLogic.Services
     using System;
     using System.Net;
     using System.Text;
-    using talnerex.AssetManager.BizLogic.Common.DataContracts;
     using talnerex.SPS.DataLayer;
     using talnerex.SPS.DataLayer.DataReader;
 
@@ -29,7 +28,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
             const string mergeNoteKey = "<br>";
             var oracleOptionAnalysis = new OracleOptionAnalysis(optionId);
 
-            var dataReaderResult = DataReader.ClassReader.GetValues(SPSDataEngineSchemaReader.ClassGetIDFromName("ASMOracleOptionClassUsage"), optionId,
+            var dataReaderResult = ClassReader.GetValues(SPSDataEngineSchemaReader.ClassGetIDFromName("ASMOracleOptionClassUsage"), optionId,
                                                                     "Summary, Note as Note, Option.Abbrv as Abbrv, Option.Name as Name, \r\n" +
                                                                     "\t\t\t\tT(ASMOracleInstanceClassBase).Name as InstanceName, \r\n" +
                                                                     "\t\t\t\tT(ASMOracleInstanceClassBase).T(SPSApplicationClassInstance).InstalledOn.Name as ComputerName");

@@ -48,7 +48,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
             foreach (var tenantId in tenantIds)
             {
                 //Check directly related OU is set or not
-                var ouIdObject = DataReader.ObjectReader.GetValue("SPSOrgUnitType", tenantId, "RelatedSPSCommonClassBase.OU");
+                var ouIdObject = ObjectReader.GetValue("SPSOrgUnitType", tenantId, "RelatedSPSCommonClassBase.OU");
                 // A unit with no directly related organisational unit fails at once; later ids are
                 // not checked.
                 if(ouIdObject == DBNull.Value)

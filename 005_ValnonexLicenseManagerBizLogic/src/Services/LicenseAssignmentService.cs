@@ -12,9 +12,9 @@ namespace Valnonex.LicenseManager.BizLogic.Services
   {
     public void AssignLicensesToSoftware()
     {
-      // The named mutex is shared with other assignment or import processes; when it is already
-      // held, this run is skipped and logged rather than waiting.
-      using (var mutex = new Mutex(false, Constants.FingerprintAssignmentGlobalSyncName))
+      // The named mutex is the licence assignment's own; when it is already held, this run is
+      // skipped and logged rather than waiting.
+      using (var mutex = new Mutex(false, Constants.LicenseAssignmentGlobalSyncName))
       {
         if (ThreadingHelper.TryEnterMutex(mutex))
         {

@@ -65,14 +65,17 @@ namespace Valnonex.LicenseManager.BizLogic.Services
     {
       ReconciliationWorkflowManager reconciliationWorkflowManager = new ReconciliationWorkflowManager(new ReconciliationParam() {FullScope = true});
       
+      // A failed lock ends the activation; the lock stays with its holder.
+      if (!reconciliationWorkflowManager.TryLock())
+      {
+        LogHelper.LogWarning("Cannot get exclusive lock of " + reconciliationWorkflowManager.GetType().Name + ". Activation of " + GetType().Name + " interrupted.");
+        mutex.ReleaseMutex();
+        return;
+      }
+
       try
       {
         _isRunning = true;
-        // A failed lock is only logged; the engines and the workflow still run.
-        if (!reconciliationWorkflowManager.TryLock())
-        {
-          LogHelper.LogWarning("Cannot get exclusive lock of " + reconciliationWorkflowManager.GetType().Name + ". Activation of " + GetType().Name + " interrupted.");
-        }
         ActivateEngines();
         reconciliationWorkflowManager.RunWorkflow();
         LogHelper.LogDebug("License Manager overnight processing: All engines were activated.");

@@ -6,6 +6,7 @@ using Valnonex.Common;
 using talnerex.LicenseManager.BizLogic.Common.DataContracts;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using Valnonex.LicenseManager.BizLogic.Helpers;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
 using Valnonex.Contracts.LicenseManagement.DataContracts;
 using Valnonex.Contracts.LicenseManagement.ServiceContracts;

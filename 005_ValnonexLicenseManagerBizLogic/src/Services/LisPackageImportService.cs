@@ -179,7 +179,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 
         private string _inboxPath;
         private string _messageInboxPath;
-        private readonly Lazy<IMessageTaskFactory> _messageToTaskConvertor;
+        private readonly Lazy<IMessageTaskFactory> _messageToTaskConvertor = new Lazy<IMessageTaskFactory>(() => Valnonex.Hosting.Contracts.ContainerFactory.Resolver.Get<IMessageTaskFactory>());
 
         private static readonly MessageHandlerSettings _messageHandlerSettings = new MessageHandlerSettings();
     }

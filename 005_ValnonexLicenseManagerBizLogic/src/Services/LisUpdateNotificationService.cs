@@ -5,6 +5,7 @@ using Valnonex.Contracts.Common;
 using Valnonex.DataProcessing.Contracts;
 using Valnonex.LicenseManager.BizLogic.Helpers;
 using Valnonex.Resources;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.Command;
 using talnerex.SPS.DataLayer.DataReader;

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using talnerex.LicenseManager.BizLogic;
 using talnerex.LicenseManager.BizLogic.Components.Utility;
+using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.Command;
 using talnerex.SPS.Utility.GlobalConfiguration;

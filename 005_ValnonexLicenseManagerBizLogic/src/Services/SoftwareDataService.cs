@@ -21,7 +21,7 @@ using Valnonex.LicenseManager.BizLogic.Helpers;
 using Valnonex.Persistence.Contracts;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using talnerex.LicenseManager.BizLogic.Components;
-using talnerex.LicenseManager.BizLogic.LogHelper;
+using static talnerex.LicenseManager.BizLogic.LogHelper;
 using talnerex.LicenseManager.BizLogic.Repository;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.Command;

@@ -12,7 +12,6 @@ using Valnonex.Pandora.Persistence;
 using Newtonsoft.Json;
 using talnerex.LicenseManager.BizLogic.Components;
 using talnerex.LicenseManager.LIS.Common.DataContracts;
-using talnerex.LicenseManager.LIS.Common.LICEnums;
 using talnerex.SPS.DataLayer;
 
 namespace Valnonex.LicenseManager.BizLogic.Services
@@ -58,9 +57,9 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 
         public byte[] DownloadLibraryDocument(string uri, string fileName)
         {
-            // The uri argument is overwritten, so only fileName decides which document is fetched.
-            // fileName is inserted without escaping.
-            uri = $"{GetLisLibraryUri().AbsoluteUri}/sdocuments/file/?fileName={fileName}";
+            // The library address given by the caller is used, else the configured one. fileName is
+            // inserted without escaping.
+            uri = $"{(string.IsNullOrEmpty(uri) ? GetLisLibraryUri().AbsoluteUri : uri.TrimEnd('/'))}/sdocuments/file/?fileName={fileName}";
             var request = CreateLibraryRequest(uri);
             // The OR adds TLS 1.0 to 1.2 to the protocols already enabled for the whole process;
             // it never removes any.

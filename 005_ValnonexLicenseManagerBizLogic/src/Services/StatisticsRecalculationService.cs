@@ -9,7 +9,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
     /// RecoveryObjectsManager.
     /// </summary>
     [PandoraServiceImpl(typeof(IStatisticsRecalculationWorker))]
-    internal class StatisticsRecalculationService : IStatisticsRecalculationWorker
+    internal class StatisticsRecalculationService : IStatisticsRecalculationWorker, Valnonex.Contracts.Common.Services.IActivatable
 	{
 		public void Activate() 
 			=> RecoveryObjectsManager.Instance.RecalculateLCMObjectStatistics();

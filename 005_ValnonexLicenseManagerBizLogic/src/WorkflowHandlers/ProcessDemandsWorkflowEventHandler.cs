@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Valnonex.Contracts.Common.BackgroundProcessing;
-using Valnonex.Contracts.Workflows;
 using Valnonex.LicenseManager.BizLogic.Common;
 using Valnonex.LicenseManager.BizLogic.Helpers;
 using Valnonex.LicenseManager.BizLogic.Services;
@@ -10,7 +9,6 @@ using Valnonex.ServiceRepository.Contracts;
 using Valnonex.ServiceRepository.Contracts.Components.Monitoring;
 using Valnonex.Services.Client;
 using talnerex.LicenseManager.BizLogic;
-using talnerex.LicenseManager.BizLogic.Common.AssetManager;
 using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
 using talnerex.SPS.Instrumentation;
 

@@ -31,6 +31,7 @@ using talnerex.SPS.DataLayer;
 using Valnonex.Pandora.Contracts.Security;
 
 
+using Valnonex.Pandora.Contracts.Entity;
 namespace Valnonex.Pandora.BizLogic.Action
 {
 	public class ActionService : IActionService

@@ -54,6 +54,24 @@ namespace Valnonex.Pandora.BizLogic.Audience
         private static readonly Guid ServiceDeskShareActionObjectId = new Guid("cab47ac4-33f1-c984-428b-08dca7f6388d");
         private static readonly Guid ServiceCatalogShareActionObjectId = new Guid("a4c5f2e1-ddd3-c544-792a-08dcd1840921");
 
+        public AudienceManager(IAudienceRepository repository, IAudienceDimensions audienceDimensions, IEntityDataRepository entityDataRepository,
+            IWidgetInstanceRepository widgetInstanceRepository, INavigationRepository navigationRepository, IDbProvider dbProvider,
+            ISchemaService schemaService, IPandoraUserProfile userProfile, ICacheProvider cacheProvider)
+        {
+            _repository = repository;
+            _audienceDimensions = audienceDimensions;
+            _entityDataRepository = entityDataRepository;
+            _widgetInstanceRepository = widgetInstanceRepository;
+            _navigationRepository = navigationRepository;
+            _dbProvider = dbProvider;
+            _schemaService = schemaService;
+            _userProfile = userProfile;
+            _audienceCache = cacheProvider.CreateDictionary<Guid, AudienceInfo>(nameof(_audienceCache));
+            _audienceCacheById = cacheProvider.CreateDictionary<Guid, AudienceCacheItem>(nameof(_audienceCacheById));
+            // The types whose objects carry an audience are the types made with the audience class.
+            SupportedAudienceTypes = schemaService.ClassUsedInTypes("PDRAudienceClass").Select(schemaService.GetTypeById).Where(t => t != null).ToArray<object>();
+        }
+
         public object[] SupportedAudienceTypes { get; }
         public AudienceInfo GetAggregatedAudience(Guid[] objectIds, bool noCache = false)
         {

@@ -16,6 +16,7 @@ using Valnonex.Pandora.Persistence.Contracts.ConfigurationProject.Entities;
 using Valnonex.Persistence;
 using Valnonex.Persistence.Contracts;
 using talnerex.SPS.DataLayer;
+using DataReader = talnerex.SPS.DataLayer.DataReader;
 
 namespace Valnonex.Pandora.BizLogic.Behaviors
 {

@@ -1,6 +1,6 @@
 using System.Data;
 using System.Linq;
-using update4u.SPS.DataLayer.Transaction;
+using talnerex.SPS.DataLayer.Transaction;
 using Valnonex.Hosting.Contracts;
 using Valnonex.Pandora.Contracts.Internationalization;
 using Valnonex.Pandora.Persistence.Contracts;

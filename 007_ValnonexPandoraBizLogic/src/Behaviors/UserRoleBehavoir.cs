@@ -1,6 +1,6 @@
 using System.Data;
 using System.Data.Common;
-using update4u.SPS.DataLayer.Command;
+using talnerex.SPS.DataLayer.Command;
 using Valnonex.Hosting.Contracts;
 using Valnonex.Pandora.Persistence.Contracts.Entities;
 using Valnonex.Persistence.Contracts;

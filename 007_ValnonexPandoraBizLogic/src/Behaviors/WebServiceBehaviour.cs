@@ -1,4 +1,5 @@
 using Valnonex.Hosting.Contracts;
+using Valnonex.Pandora.Persistence.Contracts;
 using Valnonex.Pandora.Persistence.Contracts.Entities;
 using Valnonex.Persistence.Contracts;
 

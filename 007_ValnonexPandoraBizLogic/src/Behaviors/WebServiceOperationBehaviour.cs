@@ -5,6 +5,7 @@ using Valnonex.Hosting.Contracts;
 using Valnonex.Pandora.BizLogic.DynamicOperations;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.Operations;
+using Valnonex.Pandora.Persistence.Contracts;
 using Valnonex.Pandora.Persistence.Contracts.Entities;
 using Valnonex.Persistence;
 using Valnonex.Persistence.Contracts;

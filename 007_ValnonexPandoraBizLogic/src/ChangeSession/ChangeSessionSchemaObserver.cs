@@ -9,6 +9,7 @@ using Valnonex.Pandora.Persistence.Contracts;
 using Newtonsoft.Json.Linq;
 using Valnonex.Pandora.Persistence.Contracts.ChangeSession;
 using talnerex.SPS.DataLayer.Transaction;
+using SchemaType = Valnonex.Persistence.Contracts.SchemaType;
 
 namespace Valnonex.Pandora.BizLogic.ChangeSession
 {

@@ -34,29 +34,29 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject
         public IConfigurationProjectChange CreateChange(IConfigurationProjectChange item)
         {
             ConfigurationProjectChangeBase result;
-            switch ((ConfigurationProjectArtifactType)item.ArtifactType)
+            switch ((ConfigurationProjectChangeArtifactType)item.ArtifactType)
             {
-                case ConfigurationProjectArtifactType.CiObject:
+                case ConfigurationProjectChangeArtifactType.ConfigurationItem:
                     result = new ConfigurationProjectCiChange(item.Id);
                     break;
-                case ConfigurationProjectArtifactType.DdObject:
+                case ConfigurationProjectChangeArtifactType.DataDefinition:
                     result = new ConfigurationProjectDdChange(item.Id);
                     break;
-                case ConfigurationProjectArtifactType.CiClassInfo:
+                case ConfigurationProjectChangeArtifactType.CiMetaInfo:
                     // Only this case passes the whole item, cast with "as"; if the item is not a
                     // meta-info change, the constructor gets null.
                     result = new ConfigurationProjectCiMetaInfoChange(item as IConfigurationProjectMetaInfoChange);
                     break;
-                case ConfigurationProjectArtifactType.Layout:
+                case ConfigurationProjectChangeArtifactType.Layout:
                     result = new ConfigurationProjectLayoutChange(item.Id);
                     break;
-                case ConfigurationProjectArtifactType.GlobalLocalization:
+                case ConfigurationProjectChangeArtifactType.GlobalLocalization:
                     result = new ConfigurationProjectGlobalLocalizationChange(item.Id);
                     break;
-                case ConfigurationProjectArtifactType.Object:
+                case ConfigurationProjectChangeArtifactType.Object:
                     result = new ConfigurationProjectObjectChange(item.Id);
                     break;
-                case ConfigurationProjectArtifactType.Workflow:
+                case ConfigurationProjectChangeArtifactType.Workflow:
                     result = new ConfigurationProjectWorkflowChange(item.Id);
                     break;
                 default:
@@ -64,8 +64,8 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject
                     return null;
             }
 
-            result.ArtifactType = item.ArtifactType;
-            result.Operation = item.Operation;
+            result.ArtifactType = (ConfigurationProjectChangeArtifactType)item.ArtifactType;
+            result.Operation = (ConfigurationProjectChangeOperation)item.Operation;
             result.ObjectId = item.ObjectId;
             result.ObjectIds = item.ObjectIds;
             result.ObjectName = item.ObjectName;

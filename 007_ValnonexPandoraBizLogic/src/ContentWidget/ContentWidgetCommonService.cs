@@ -17,7 +17,6 @@ using Valnonex.Persistence.Contracts;
 using Valnonex.Pandora.BizLogic.ContentWidget.Cache;
 using Valnonex.Pandora.BizLogic.ContentWidget.CommonSvc;
 using Valnonex.Pandora.BizLogic.ContentWidget.Customization;
-using Valnonex.Pandora.BizLogic.Environment.Context.User;
 using Valnonex.Pandora.BizLogic.Licensing;
 using Valnonex.Pandora.BizLogic.Security;
 using Valnonex.Pandora.Contracts;

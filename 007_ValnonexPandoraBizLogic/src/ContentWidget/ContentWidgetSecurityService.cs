@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GlobalConfigurationProvider = talnerex.SPS.Utility.GlobalConfiguration.GlobalConfigurationProvider;
 
+using Valnonex.Pandora.Contracts.Entity;
 namespace Valnonex.Pandora.BizLogic.ContentWidget
 {
     /// <summary>

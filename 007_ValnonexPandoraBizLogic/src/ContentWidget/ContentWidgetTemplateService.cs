@@ -481,7 +481,7 @@ public class ContentWidgetTemplateService : IContentWidgetTemplateService, ICont
     }
 
     /// <inheritdoc/>
-    public (string expression, bool isExpression) GetParametrizedExpression(Guid templateId,
+    public (string expression, bool allowProcessed) GetParametrizedExpression(Guid templateId,
         ContentWidgetViewControlPath controlPath)
     {
         // Safe mode returns null for a missing view or control instead of throwing.

@@ -19,7 +19,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 		/// </summary>
 		public static void ValidateLayout(LayoutItem layout)
 		{
-			if (((layout.Type != LayoutItemType.PDRLayoutContainerTypeRows) && (layout.Type != LayoutItemType.PDRLayoutContainerTypeSupportGeneratorContainer)) && (layout.Type != LayoutItemType.PDRLayoutContainerTypePathContainer) && (layout.Type != LayoutItemType.PDRLayoutContainerTypeWizard) && layout.Type != LayoutItemType.PDRLayoutContainerTypeLandingPageRows)
+			if ((((LayoutItemType)layout.Type != LayoutItemType.PDRLayoutContainerTypeRows) && ((LayoutItemType)layout.Type != LayoutItemType.PDRLayoutContainerTypeSupportGeneratorContainer)) && ((LayoutItemType)layout.Type != LayoutItemType.PDRLayoutContainerTypePathContainer) && ((LayoutItemType)layout.Type != LayoutItemType.PDRLayoutContainerTypeWizard) && (LayoutItemType)layout.Type != LayoutItemType.PDRLayoutContainerTypeLandingPageRows)
 			{
 				throw new PandoraException("InvalidRootContainerType", "Layouts comparison is not possible. Invalid root container type");
 			}
@@ -27,42 +27,42 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 			{
 				// Only Rows and LandingPageRows roots restrict their direct children; the other
 				// accepted root types pass any child types here.
-				if (layout.Type == LayoutItemType.PDRLayoutContainerTypeRows && layout.Items.Any(row => row.Type != LayoutItemType.PDRLayoutContainerTypeRow))
+				if ((LayoutItemType)layout.Type == LayoutItemType.PDRLayoutContainerTypeRows && layout.Items.Any(row => (LayoutItemType)row.Type != LayoutItemType.PDRLayoutContainerTypeRow))
 				{
 					throw new PandoraException("RootContainerShouldContainOnlyRows", "Layouts comparison is not possible. Root container should contain only rows");
 				}
-				if (layout.Type == LayoutItemType.PDRLayoutContainerTypeLandingPageRows && layout.Items.Any(row => row.Type != LayoutItemType.PDRLayoutContainerTypeLandingPageRow))
+				if ((LayoutItemType)layout.Type == LayoutItemType.PDRLayoutContainerTypeLandingPageRows && layout.Items.Any(row => (LayoutItemType)row.Type != LayoutItemType.PDRLayoutContainerTypeLandingPageRow))
 				{
 					throw new PandoraException("LaindingPageRootContainerShouldContainOnlyDashboardItems", "Layouts comparison is not possible. Lainding page root container should contain only dashboard items");
 				}
-				List<LayoutItem> rowsContainers = layout.Items.Where(row => row.Type == LayoutItemType.PDRLayoutContainerTypeRow && row.Items != null).ToList();
+				List<LayoutItem> rowsContainers = layout.Items.Where(row => (LayoutItemType)row.Type == LayoutItemType.PDRLayoutContainerTypeRow && row.Items != null).ToList();
 				// A row may hold columns or a nested Rows container; rows with null Items are
 				// skipped.
-				if (rowsContainers.Any(row => row.Items.Any(container => container.Type != LayoutItemType.PDRLayoutContainerTypeColumn && container.Type != LayoutItemType.PDRLayoutContainerTypeRows)))
+				if (rowsContainers.Any(row => row.Items.Any(container => (LayoutItemType)container.Type != LayoutItemType.PDRLayoutContainerTypeColumn && (LayoutItemType)container.Type != LayoutItemType.PDRLayoutContainerTypeRows)))
 				{
 					throw new PandoraException("RowsShouldContainOnlyContainers", "Layouts comparison is not possible. Rows should contain only containers");
 				}
-				IEnumerable<LayoutItem> nestedContainers = rowsContainers.Where(row => row.Items != null).SelectMany(row => row.Items.Where(container => container.Type == LayoutItemType.PDRLayoutContainerTypeColumn));
+				IEnumerable<LayoutItem> nestedContainers = rowsContainers.Where(row => row.Items != null).SelectMany(row => row.Items.Where(container => (LayoutItemType)container.Type == LayoutItemType.PDRLayoutContainerTypeColumn));
 				// Only columns are checked for content; nested Rows containers found in rows are
 				// validated by the recursion below instead.
-				if (nestedContainers.Any(container => container.Items != null && container.Items.Any(item => item.Type != LayoutItemType.PDRLayoutTypeWidgetLink && item.Type != LayoutItemType.PDRLayoutTypeReporting && item.Type != LayoutItemType.PDRLayoutContainerTypeTabs && item.Type != LayoutItemType.PDRLayoutTypeCustomControl)))
+				if (nestedContainers.Any(container => container.Items != null && container.Items.Any(item => (LayoutItemType)item.Type != LayoutItemType.PDRLayoutTypeWidgetLink && (LayoutItemType)item.Type != LayoutItemType.PDRLayoutTypeReporting && (LayoutItemType)item.Type != LayoutItemType.PDRLayoutContainerTypeTabs && (LayoutItemType)item.Type != LayoutItemType.PDRLayoutTypeCustomControl)))
 				{
 					throw new PandoraException("InvalidContainerItems", "Layouts comparison is not possible. Containers should contain only controls or tabulated containers");
 				}
 				// Decomposition reaches elements at every depth, so the widget-link and tabs
 				// checks below also cover items that the row and column checks never visit.
 				Dictionary<Guid, LayoutElementInfo> elementsNested = LayoutDecomposer.DecomposeLayout(layout);
-				if (elementsNested.Values.Any(item => item.Item.Type == LayoutItemType.PDRLayoutTypeWidgetLink && item.Item.Items != null && item.Item.Items.Length != 0))
+				if (elementsNested.Values.Any(item => (LayoutItemType)item.Item.Type == LayoutItemType.PDRLayoutTypeWidgetLink && item.Item.Items != null && item.Item.Items.Length != 0))
 				{
 					throw new PandoraException("ControlsShouldNotContainNestedElements", "Layouts comparison is not possible. Controls should not contain nested elements");
 				}
 				// Each tab container is validated once from here, and ValidateTabContainer
 				// recurses into its pages.
-				foreach (var tabContainer in elementsNested.Values.Where(item => item.Item.Type == LayoutItemType.PDRLayoutContainerTypeTabs).Select(i => i.Item))
+				foreach (var tabContainer in elementsNested.Values.Where(item => (LayoutItemType)item.Item.Type == LayoutItemType.PDRLayoutContainerTypeTabs).Select(i => i.Item))
 				{
 					ValidateTabContainer(tabContainer);
 				}
-				IEnumerable<LayoutItem> nestedRowContainers = rowsContainers.Where(row => row.Items != null).SelectMany(row => row.Items.Where(container => container.Type == LayoutItemType.PDRLayoutContainerTypeRows));
+				IEnumerable<LayoutItem> nestedRowContainers = rowsContainers.Where(row => row.Items != null).SelectMany(row => row.Items.Where(container => (LayoutItemType)container.Type == LayoutItemType.PDRLayoutContainerTypeRows));
 				List<LayoutItem> items = nestedRowContainers.ToList();
 				// Recursion lets a nested Rows container hold rows and columns again; only a Rows
 				// child of a row is visited here.
@@ -84,7 +84,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 				return;
 			}
 
-			if (layout.Items.Any(c => c.Type != LayoutItemType.PDRLayoutContainerTypeRows && c.Type != LayoutItemType.PDRLayoutContainerTypePathContainer))
+			if (layout.Items.Any(c => (LayoutItemType)c.Type != LayoutItemType.PDRLayoutContainerTypeRows && (LayoutItemType)c.Type != LayoutItemType.PDRLayoutContainerTypePathContainer))
 			{
 				throw new PandoraException("TabulatedContainerContainsInvalidItems", "Layouts comparison is not possible. Tabulated container contains invalid items");
 			}

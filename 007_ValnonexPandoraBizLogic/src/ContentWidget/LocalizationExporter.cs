@@ -5,6 +5,7 @@ using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.Internationalization;
 using talnerex.SPS.Utility.Export;
 
+using Valnonex.Pandora.Contracts.Entity;
 namespace Valnonex.Pandora.BizLogic.ContentWidget
 {
     public class LocalizationExporter : ILocalizationExporter

@@ -37,6 +37,19 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
         /// Drops both the category list and the localization lookup so the next read reloads each
         /// from its repository.
         /// </summary>
+        /// <summary>
+        /// Every widget category, in the current culture. The stored categories are cached; each call
+        /// localizes its own copies, so the cache keeps the stored text.
+        /// </summary>
+        public WidgetCategoryInfo[] Get()
+        {
+            var categories = _allWidgetCategoriesCache.AddOrGetExisting(AllWidgetCategoriesCacheKey, _widgetCategoryRepository.GetAll)
+                .Select(c => new WidgetCategoryInfo { Id = c.Id, Title = c.Title, Description = c.Description, Image = c.Image })
+                .ToArray();
+            Localize(categories);
+            return categories;
+        }
+
         public void ResetCache()
         {
             this._allWidgetCategoriesCache.RemoveEntry(AllWidgetCategoriesCacheKey);

@@ -3,8 +3,8 @@ using Valnonex.Hosting.Contracts;
 using Valnonex.Pandora.Contracts;
 using System;
 using System.Threading.Tasks;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Command;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Command;
 
 namespace Valnonex.Pandora.BizLogic.Dashboard
 {
@@ -51,7 +51,7 @@ namespace Valnonex.Pandora.BizLogic.Dashboard
                     {
                         var requestCfg = new FragmentRequestBase("PDRDwpConfigurationClass", ColumnSelectOption.MainColums, "ID")
                         {
-                            IsSecured = update4u.SPS.DataLayer.Security.IsSecured.No,
+                            IsSecured = talnerex.SPS.DataLayer.Security.IsSecured.No,
                             Where = "[Key] = 'M42NewDashboardsInitialized'"
                         };
 
@@ -64,7 +64,7 @@ namespace Valnonex.Pandora.BizLogic.Dashboard
                         {
                             log.Info("Starting check M42NewDashboards license...");
 
-                            var isLicensed = update4u.SPS.Licensing.Provider.Instance.IsLicensed("M42NewDashboards");
+                            var isLicensed = talnerex.SPS.Licensing.Provider.Instance.IsLicensed("M42NewDashboards");
 
                             if (!isLicensed)
                             {

@@ -27,7 +27,8 @@ using Valnonex.StorageService.Contracts.DataContracts;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using update4u.SPS.Utility;
+using talnerex.SPS.Utility;
+using ConvertHelper = Valnonex.Common.ConvertHelper;
 
 namespace Valnonex.Pandora.BizLogic.Dashboard
 {

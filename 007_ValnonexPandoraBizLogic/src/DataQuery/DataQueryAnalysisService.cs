@@ -30,7 +30,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
 
         public string StartAnalysis(DataQueryAnalysisInfo info)
         {
-            var dq = _dataQueryService.Get(info.DataQuery);
+            var dq = _dataQueryService.Get(info.DataQuery, (DeviceType?)null, null);
 
             var operationId = Guid.NewGuid().ToString();
 
@@ -181,7 +181,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
                 analysisResult.Results[excludeColumn] = 0;
             }
 
-            var dataQuery = _dataQueryService.Get(analysisResult.Params.DataQuery);
+            var dataQuery = _dataQueryService.Get(analysisResult.Params.DataQuery, (DeviceType?)null, null);
             var watch = Stopwatch.StartNew();
             IPrincipal principal = null;
             try

@@ -1,7 +1,7 @@
 using Valnonex.BizLogic.Client.CascadeDelete;
 using System;
 using System.Linq;
-using update4u.SPS.DataLayer;
+using talnerex.SPS.DataLayer;
 
 namespace Valnonex.Pandora.BizLogic.Delete
 {

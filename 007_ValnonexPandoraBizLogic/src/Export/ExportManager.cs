@@ -25,6 +25,7 @@ using Valnonex.Services.Description.Contracts;
 using talnerex.SPS.DataLayer.Schema.Internal;
 using talnerex.SPS.Utility.Export;
 
+using Valnonex.Pandora.Contracts.Entity;
 namespace Valnonex.Pandora.BizLogic.Export
 {
     public class ExportManager : IExportManager

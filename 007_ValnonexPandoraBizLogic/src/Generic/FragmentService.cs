@@ -8,6 +8,10 @@ using System.Data.Common;
 using System.Linq;
 using talnerex.SPS.DataLayer.Schema;
 
+using Valnonex.Contracts.Platform.Schema.DataContracts;
+using AttributeType = talnerex.SPS.DataLayer.Schema.AttributeType;
+using ClassType = Valnonex.Persistence.Contracts.ClassType;
+using ColumnType = Valnonex.Services.Description.Contracts.ColumnType;
 namespace Valnonex.Pandora.BizLogic.Generic
 {
     public class FragmentService : DataService, IFragmentService
@@ -260,11 +264,32 @@ namespace Valnonex.Pandora.BizLogic.Generic
 
         #region Private methods
 
+        // The schema check reports query attribute types; the JSON columns carry the description column types.
+        private static ColumnType ToColumnType(QueryAttributeType type)
+        {
+            switch (type)
+            {
+                case QueryAttributeType.String: return ColumnType.String;
+                case QueryAttributeType.Text: return ColumnType.Text;
+                case QueryAttributeType.Integer: return ColumnType.Int;
+                case QueryAttributeType.LongInteger: return ColumnType.Number;
+                case QueryAttributeType.Decimal: return ColumnType.Decimal;
+                case QueryAttributeType.Double: return ColumnType.Double;
+                case QueryAttributeType.Boolean: return ColumnType.Boolean;
+                case QueryAttributeType.DateTime:
+                case QueryAttributeType.Date: return ColumnType.Date;
+                case QueryAttributeType.ID: return ColumnType.ObjectId;
+                case QueryAttributeType.DataDefinitionAttribute: return ColumnType.Table;
+                case QueryAttributeType.RelationAttribute: return ColumnType.Reference;
+                default: return ColumnType.Undefined;
+            }
+        }
+
         private JsonDataColumn[] GetColumnsInfo(SchemaValidationResult schema, System.Collections.Generic.IEnumerable<string> localizedColumns = null)
         {
             var localized = localizedColumns != null ? new System.Collections.Generic.HashSet<string>(localizedColumns) : new System.Collections.Generic.HashSet<string>();
 
-            return schema?.Columns.Select(c => new JsonDataColumn(c.ColumnName, c.DataType, (c.DataType == Valnonex.Services.Description.Contracts.ColumnType.Text || c.DataType ==  Valnonex.Services.Description.Contracts.ColumnType.LongText || c.DataType == Valnonex.Services.Description.Contracts.ColumnType.Table) && localized.Contains(c.ColumnName))).ToArray();
+            return schema?.Columns.Select(c => new JsonDataColumn(c.ColumnName, ToColumnType(c.DataType), (ToColumnType(c.DataType) == Valnonex.Services.Description.Contracts.ColumnType.Text || ToColumnType(c.DataType) ==  Valnonex.Services.Description.Contracts.ColumnType.LongText || ToColumnType(c.DataType) == Valnonex.Services.Description.Contracts.ColumnType.Table) && localized.Contains(c.ColumnName))).ToArray();
         }
 
         private void UpdateNonNmRelation(Guid fragmentId, string relationName, Guid relationFragmentId, RelationSchema relation, bool setNull)

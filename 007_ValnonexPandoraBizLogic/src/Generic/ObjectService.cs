@@ -13,6 +13,7 @@ using System.Diagnostics;
 using System.Linq;
 using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.Schema;
+using Cardinality = Valnonex.Persistence.Contracts.Cardinality;
 
 namespace Valnonex.Pandora.BizLogic.Generic
 {
@@ -52,7 +53,7 @@ namespace Valnonex.Pandora.BizLogic.Generic
             var dbTypeInfo = schemaService.GetType(schemaService.GetTypeNameById(typeInfo.Id));
             // An empty base table means the object was not found, and the caller gets null rather
             // than an empty set.
-            return dataSet.Tables[baseTableName].Rows.Count == 0 ? null : new JsonDataSet(dataSet, dbTypeInfo);
+            return dataSet.Tables[baseTableName].Rows.Count == 0 ? null : new JsonDataSet(dataSet, dbTypeInfo.Id, schemaService);
         }
 
         public void Update(string ciName, JsonDataSet objectData, bool full)

@@ -18,7 +18,7 @@ using Valnonex.Pandora.BizLogic.Framework;
 using Valnonex.Pandora.BizLogic.Help.CodeExamples;
 using Valnonex.Pandora.BizLogic.Help.Interfaces;
 using Valnonex.Pandora.BizLogic.Helpers;
-using Valnonex.Pandora.BizLogic.Persistence;
+
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.ConfigurationProject;
 using Valnonex.Pandora.Contracts.Help;

@@ -11,6 +11,7 @@ using Valnonex.Services.Description.Explorers;
 using System;
 using System.Linq;
 
+using Valnonex.Pandora.Contracts.EntityService;
 namespace Valnonex.Pandora.BizLogic.Help
 {
     /// <summary>

@@ -14,6 +14,7 @@ using Valnonex.Hosting.Contracts;
 using Valnonex.Services.Description.Contracts;
 using Valnonex.Common.Json;
 using Valnonex.Persistence.Contracts;
+using MemberInfo = System.Reflection.MemberInfo;
 
 namespace Valnonex.Pandora.BizLogic.Help
 {

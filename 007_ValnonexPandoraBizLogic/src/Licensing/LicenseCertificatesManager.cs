@@ -19,6 +19,7 @@ namespace Valnonex.Pandora.BizLogic.Licensing
     using talnerex.SPS.Config;
     using talnerex.SPS.DataLayer;
     using talnerex.SPS.Licensing;
+    using Provider = talnerex.SPS.Config.Provider;
 
     /// <summary>
     /// LicenseCertificatesManager
@@ -31,8 +32,7 @@ namespace Valnonex.Pandora.BizLogic.Licensing
         /// The certificates path
         /// </summary>
         private static readonly Lazy<string> CertificatesPath = new Lazy<string>(
-            () => Path.GetFullPath(Provider.Instance.ApplicationBasePath) +
-                  "Certificates\\");
+            () => Path.Combine(Path.GetFullPath(Provider.Instance.ApplicationBasePath), "Certificates"));
 
         /// <summary>
         /// The public DSA key
@@ -270,9 +270,9 @@ namespace Valnonex.Pandora.BizLogic.Licensing
 
             cert = cert ?? new LicenseCertificate();
 
-            // File name is the text after the last backslash; for
-            // "C:\app\Certificates\a.certificate" it is "a.certificate".
-            cert.FileName = filePath.Substring(filePath.LastIndexOf(@"\", StringComparison.InvariantCulture) + 1);
+            // File name without its folder; for ".../Certificates/a.certificate" it is
+            // "a.certificate".
+            cert.FileName = Path.GetFileName(filePath);
             if (isNotSigned)
             {
                 // Invalid is a bit set: 1 corrupted, 2 not signed, 4 expired, 8 over limit, 16
@@ -454,7 +454,7 @@ namespace Valnonex.Pandora.BizLogic.Licensing
                                            {
                                                // Users in the excluded states and the fixed system
                                                // user are not counted against the licence.
-                                               IsSecured = Security.IsSecured.Silent,
+                                               IsSecured = talnerex.SPS.DataLayer.Security.IsSecured.Silent,
                                                Where = "T(SPSCommonClassBase).State NOT IN (2026,2024,2025) AND ID <> '" + SystemUserId + "'"
                                          },
                                  new FragmentRequestBase(
@@ -462,7 +462,7 @@ namespace Valnonex.Pandora.BizLogic.Licensing
                                      ColumnSelectOption.CountAll,
                                      "ID")
                                            {
-                                               IsSecured = Security.IsSecured.Silent,
+                                               IsSecured = talnerex.SPS.DataLayer.Security.IsSecured.Silent,
                                                Where =
                                                    "T(SPSCommonClassBase).State IN (700,702,704,706,708,710)"
                                          }

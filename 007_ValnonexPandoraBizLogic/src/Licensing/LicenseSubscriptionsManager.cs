@@ -8,8 +8,8 @@ namespace Valnonex.Pandora.BizLogic.Licensing
     using Valnonex.Common.Collections;
     using Valnonex.Contracts.Platform.Licensing;
     using Valnonex.Pandora.Contracts.Licensing;
-    using update4u.SPS.Licensing;
-    using Provider = update4u.SPS.Config.Provider;
+    using talnerex.SPS.Licensing;
+    using Provider = talnerex.SPS.Config.Provider;
 
     internal sealed class LicenseSubscriptionsManager : ILicenseSubscriptionsManager
     {
@@ -57,10 +57,9 @@ namespace Valnonex.Pandora.BizLogic.Licensing
         }
 
         /// <summary>
-        /// GetFullPath does not add a trailing separator, so the base path must end with one, or
-        /// "Licensing" is joined straight onto the last folder name.
+        /// The Licensing folder under the application base path.
         /// </summary>
-        private static readonly Lazy<string> SubscriptionsPath = new Lazy<string>(() => Path.GetFullPath(Provider.Instance.ApplicationBasePath) + "Licensing\\");
+        private static readonly Lazy<string> SubscriptionsPath = new Lazy<string>(() => Path.Combine(Path.GetFullPath(Provider.Instance.ApplicationBasePath), "Licensing"));
 
         private readonly ILog Log;
 

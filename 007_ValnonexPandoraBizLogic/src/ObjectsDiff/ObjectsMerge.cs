@@ -88,7 +88,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
             return result;
         }
 
-        public virtual TObjDiff MergeDiffs(TObjDiff[] diffs)
+        public virtual TObjDiff MergeDiffs(params TObjDiff[] diffs)
         {
             var fulldiff = new TObjDiff();
             foreach (var diff in diffs)

@@ -19,6 +19,7 @@ using Valnonex.Pandora.BizLogic.ConfigurationProject.Licensing;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration.Exporter;
+using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration.Utils;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.Validation;
 using Valnonex.Pandora.BizLogic.ContentWidget;
 using Valnonex.Pandora.BizLogic.ContentWidget.Customization;

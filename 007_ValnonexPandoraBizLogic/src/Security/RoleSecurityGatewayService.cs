@@ -1,4 +1,5 @@
 using System;
+using talnerex.SPS.DataLayer.Schema.Internal;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.Security;
 

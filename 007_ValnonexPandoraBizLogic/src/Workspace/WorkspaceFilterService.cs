@@ -24,7 +24,7 @@ namespace Valnonex.Pandora.BizLogic.Workspace
         private readonly IRequestPropertiesProvider _requestPropertiesProvider;
         private readonly IPandoraUserProfile _userProfile;
 
-        private static ServiceDeskConfigurationAttributes ServiceDeskConfiguration =>
+        private static ServiceDeskConfigurationInfo ServiceDeskConfiguration =>
             GlobalConfigurationProvider.Instance.ServiceDeskConfiguration;
 
         /// <summary>

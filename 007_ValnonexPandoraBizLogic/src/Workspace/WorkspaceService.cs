@@ -26,7 +26,7 @@ namespace Valnonex.Pandora.BizLogic.Workspace
             _workspaceItemsCache = cacheProvider.Create<string, WorkspaceInfo[]>("WorkspaceItemsCache");
         }
 
-        private static ServiceDeskConfigurationAttributes ServiceDeskConfiguration =>
+        private static ServiceDeskConfigurationInfo ServiceDeskConfiguration =>
             GlobalConfigurationProvider.Instance.ServiceDeskConfiguration;
 
         private const string WorkspaceItemsCacheKey = "WorkspaceItems";

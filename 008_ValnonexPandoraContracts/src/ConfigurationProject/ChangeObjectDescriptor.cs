@@ -12,7 +12,7 @@ namespace Valnonex.Pandora.Contracts.ConfigurationProject
         private const string DdTable = "SchemaObjectClass";
         private const string AttributeTable = "SchemaObjectAttribute";
 
-        public ChangeObjectDescriptor(string name, Guid? id, int? pickupValue)
+        public ChangeObjectDescriptor(string name, Guid? id, int? pickupValue = null)
         {
             Name = name;
             Id = id;

@@ -9,11 +9,11 @@ namespace Valnonex.Pandora.Contracts.ContentWidget
         Customized,
         Personalized,
         Partnered,
-        // Members the business logic (part 007) uses.
+        // Members the business logic (part 007) uses; a name for a level 008 already has takes its value.
         Default = 1000,
         None = 1001,
         Overlayway = 1002,
-        Partner = 1003,
+        Partner = Partnered,
         TemplateOnly = 1004,
     }
 }

@@ -8,9 +8,9 @@ namespace Valnonex.Pandora.Contracts.Internationalization
         Added,
         Updated,
         NotExists,
-        // Members the business logic (part 007) uses.
-        Changed = 1000,
-        New = 1001,
-        NotFound = 1002,
+        // Members the business logic (part 007) uses; a name for a level 008 already has takes its value.
+        Changed = Updated,
+        New = Added,
+        NotFound = NotExists,
     }
 }

@@ -8,10 +8,10 @@ namespace Valnonex.Pandora.Contracts.Security
         Denied = -1,
         Undefined = 0,
         Allowed = 1,
-        // Members the business logic (part 007) uses.
-        FULL = 1000,
-        Inactive = 1001,
-        NONE = 1002,
-        UNDEFINED = 1003,
+        // The names the business logic (part 007) uses for the same levels.
+        FULL = Allowed,
+        NONE = Denied,
+        UNDEFINED = Undefined,
+        Inactive = Undefined,
     }
 }

@@ -4,7 +4,6 @@ using Valnonex.Common;
 using Valnonex.Hosting.Contracts;
 using Valnonex.Persistence;
 using Valnonex.Persistence.Contracts;
-using Valnonex.Pandora.BizLogic.Extensions;
 using Valnonex.Pandora.Contracts.Dialog;
 using Valnonex.ServiceManager.BizLogic.Entities;
 using talnerex.ServiceManager.Common.DataContracts;

@@ -3,10 +3,7 @@ using Valnonex.Persistence.Contracts;
 using Valnonex.Pandora.BizLogic;
 using Valnonex.Pandora.BizLogic.Behaviors;
 using Valnonex.Pandora.Contracts;
-using Valnonex.Pandora.Contracts.Commands;
 using Valnonex.Pandora.Persistence.Contracts;
-using Valnonex.ServiceManager.Contracts.Commands;
-using Valnonex.Pandora.BizLogic.Extensions;
 
 namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
 {
@@ -27,7 +24,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
         {
             base.OnModified(dbRecord, context);
 
-            if (dbRecord.ApplicaionItemFragment.Id == _selfServicePortalApplicationId)
+            if (dbRecord.Application.Id == _selfServicePortalApplicationId)
             {
                 this.SetEnableTicketWizard();
             }
@@ -49,7 +46,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
             var enabledFieldName = "Enabled";
             var widgetFieldName = "Widget";
             var dbProvider = _dependencyResolver.Get<IDbProvider>();
-            var spApplication = _dependencyResolver.Get<ApplicationService>().Get(_selfServicePortalApplicationId);
+            var spApplication = _dependencyResolver.Get<IApplicationService>().Get(_selfServicePortalApplicationId);
             // A null application fails this test and changes nothing; only dock position 0 turns
             // the wizard off.
             if (spApplication?.WizardDockPosition == 0)

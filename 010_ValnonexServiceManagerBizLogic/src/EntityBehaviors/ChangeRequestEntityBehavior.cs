@@ -10,11 +10,8 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
     using Valnonex.Common.Html;
     using Valnonex.Hosting.Contracts;
     using Valnonex.Persistence.Contracts;
-    using Valnonex.Persistence.Contracts.Query;
     using Valnonex.Pandora.Contracts;
     using Valnonex.Pandora.Contracts.Dialog;
-    using Valnonex.Pandora.Contracts.Extensions;
-    using Valnonex.Pandora.Contracts.Persistence.Query;
     using Valnonex.ServiceManager.BizLogic.Entities;
     using Valnonex.ServiceManager.BizLogic.Utility;
     using Valnonex.ServiceManager.Contracts.DataContracts;
@@ -27,8 +24,6 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
     using talnerex.SPS.Contracts.ServiceManager.ServiceContracts;
     using talnerex.SPS.DataLayer;
     using talnerex.SPS.DatabaseFileStorage;
-    using talnerex.SPS.Utility.Common;
-    using talnerex.SPS.Utility.Common.Extensions;
     using talnerex.SPS.Utility.GlobalConfiguration;
     using talnerex.ServiceManager.BizLogic.Components;
 
@@ -318,7 +313,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
                         CreatedDate = dbRecord.ActivityBase.CreatedDate != DateTime.MinValue ? dbRecord.ActivityBase.CreatedDate : DateTime.Now
                     };
 
-                    SlaInfo tightestSla = ServiceLevelAgreement.GetSuitableSLAsForTicket(ticketInfo);
+                    var tightestSla = ServiceLevelAgreement.GetSuitableSLAsForTicket(ticketInfo);
                     dbRecord.ActivityBase.SLA = tightestSla.TightestItem;
                 }
 

@@ -271,8 +271,8 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 
 		private static Guid[] GetActivityAttachmentIDs(Guid activityObjID, Guid activityTypeID)
 		{
-			var storageService = new StorageService();
-			var files = storageService.ListFiles(StorageService.GetFolderName(activityTypeID, activityObjID)).ToArray();
+			var storageService = new talnerex.SPS.DatabaseFileStorage.StorageService();
+			var files = storageService.ListFiles(talnerex.SPS.DatabaseFileStorage.StorageService.GetFolderName(activityTypeID, activityObjID)).ToArray();
 
 			return Array.ConvertAll(files, file => file.FileGuid);
 		}
@@ -763,7 +763,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 		{
 			return (objIDs == null || objIDs.Length <= 0)
 				? default(Guid)
-				: GetSameValueOrDefault(objIDs.Select(id => ConvertHelper.ParseGuid(DataReader.ObjectReader.GetValue(typeID, id, "RelatedSPSActivityClassBase.Category"))));
+				: GetSameValueOrDefault(objIDs.Select(id => ConvertHelper.ParseGuid(talnerex.SPS.DataLayer.DataReader.ObjectReader.GetValue(typeID, id, "RelatedSPSActivityClassBase.Category"))));
 		}
 
 		public CloseTicketSolution GetSolutionFromKbArticle(Guid kbArticleId)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data.Common;
 using AutoMapper;
+using AutoMapper.Configuration;
 using Valnonex.UEMConsole.BizLogic.Factories.Empirum;
 using Valnonex.UEMConsole.Common;
 using Valnonex.UEMConsole.Common.EmpirumCoreService;
@@ -9,11 +10,7 @@ using Valnonex.UEMConsole.Domain.Models;
 using Valnonex.UEMConsole.Domain.Models.Empirum.AssignmentGroups;
 using Valnonex.UEMConsole.Domain.Models.Empirum.AssignmentGroups.Enums;
 using Valnonex.UEMConsole.Domain.Models.Enums;
-using Valnonex.UEMConsole.Domain.Models.OS.AssignmentGroup;
-using Valnonex.UEMConsole.Domain.Models.OS.AssignmentGroup.Schedule;
-using Valnonex.UEMConsole.Domain.Models.OS.AssignmentGroup.UpdatePolicy;
-using Valnonex.UEMConsole.Domain.Models.Persistence;
-using Valnonex.UEMConsole.Domain.Models.Software;
+using Valnonex.SDK.Contracts.Models;
 
 namespace Valnonex.UEMConsole.BizLogic.Add
 {
@@ -25,12 +22,18 @@ namespace Valnonex.UEMConsole.BizLogic.Add
 		/// </summary>
 		private static bool isInit = false;
 
+		// The maps built so far and the mapper over them (rebuilt when a map is added).
+		private static readonly MapperConfigurationExpression Maps = new MapperConfigurationExpression();
+		private static MapperConfiguration configuration;
+		private static IMapper mapper;
+
 		public static void Init()
 		{
 			if (isInit == false)
 			{
 				MapFromAssignmentRecordToEmpirumAssignmentGroupDomain();
 				MapFromDistributionOptionsDomainToAPIDistributionOptions();
+				MapFromDistributionOptionsDomainToSDKDistributionOptions();
 				isInit = true;
 			}
 		}
@@ -38,9 +41,9 @@ namespace Valnonex.UEMConsole.BizLogic.Add
 		public static U Map<T, U>(T source, U destination = default(U))
 		{
 			// Ensure, that custom mapping definitions are set before try to map objects
-			var mapper = Mapper.FindTypeMapFor<T, U>();
+			var typeMap = configuration?.FindTypeMapFor<T, U>();
 
-			if (mapper == null)
+			if (typeMap == null)
 			{
 				// A missing map is only rebuilt for these two type pairs; any other pair reaches
 				// AutoMapper with no custom definition of its own.
@@ -52,14 +55,18 @@ namespace Valnonex.UEMConsole.BizLogic.Add
 				{
 					MapFromDistributionOptionsDomainToAPIDistributionOptions();
 				}
+				if (typeof(T) == typeof(DistributionOptionsDomain) && typeof(U) == typeof(DistributionOptions))
+				{
+					MapFromDistributionOptionsDomainToSDKDistributionOptions();
+				}
 			}
 
 			// For reference types a supplied destination is filled in place; for value types
 			// default(U) is never null, so this branch is always taken.
 			if (destination != null)
-				return Mapper.Map(source, destination);
+				return mapper.Map(source, destination);
 
-			return Mapper.Map<U>(source);
+			return mapper.Map<U>(source);
 		}
 
 		public static int MapDistributionCommandsToOptions(HashSet<DistributionCommandDomain> distributionCommandDomain)
@@ -96,7 +103,7 @@ namespace Valnonex.UEMConsole.BizLogic.Add
 
 		private static void MapFromAssignmentRecordToEmpirumAssignmentGroupDomain()
 		{
-			Mapper.CreateMap<UEMGroupAssignmentType, UEMAssignmentGroupDomain>()
+			Maps.CreateMap<UEMGroupAssignmentType, UEMAssignmentGroupDomain>()
 				.ForMember(destination => destination.EmpirumId, opt => opt.MapFrom(src => src.UEMGroupAssignmentClass.EmpirumId))
 				.ForMember(destination => destination.ObjectID, opt => opt.MapFrom(src => src.Id))
 				.ForMember(destination => destination.ID, opt => opt.MapFrom(src => src.UEMGroupAssignmentClass.Id))
@@ -121,11 +128,12 @@ namespace Valnonex.UEMConsole.BizLogic.Add
 					PXE = src.UEMGroupEmpirumActionOptions.PXE
 				}))
 			;
+			Build();
 		}
 
 		private static void MapFromDistributionOptionsDomainToAPIDistributionOptions()
 		{
-			Mapper.CreateMap<DistributionOptionsDomain, DistributionOption>()
+			Maps.CreateMap<DistributionOptionsDomain, DistributionOption>()
 				.ForMember(destination => destination.ScheduleString, opt => opt.MapFrom(src => src.Scheduler.GetScheduleString()))
 				.ForMember(destination => destination.Wol, opt => opt.MapFrom(src => src.Wol))
 				.ForMember(destination => destination.RevokeCount, opt => opt.MapFrom(src => src.RevokeCount))
@@ -142,6 +150,22 @@ namespace Valnonex.UEMConsole.BizLogic.Add
 						destination.RevokeDate = null;
 					}
 				});
+			Build();
+		}
+
+		private static void MapFromDistributionOptionsDomainToSDKDistributionOptions()
+		{
+			Maps.CreateMap<DistributionOptionsDomain, DistributionOptions>()
+				.ForMember(destination => destination.Schedule, opt => opt.MapFrom(src => src.Scheduler.GetScheduleString()))
+				.ForMember(destination => destination.Commands, opt => opt.MapFrom(src => (int)src.Commands))
+				.ForMember(destination => destination.UserCanPostpone, opt => opt.MapFrom(src => src.UserCanPostpone == UEMAssignmentGroupPostponeOptionDomain.Enabled));
+			Build();
+		}
+
+		private static void Build()
+		{
+			configuration = new MapperConfiguration(Maps);
+			mapper = configuration.CreateMapper();
 		}
 
 	}

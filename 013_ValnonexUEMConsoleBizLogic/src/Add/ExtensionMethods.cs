@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using Valnonex.UEMConsole.Domain.Models.Empirum;
 using Valnonex.UEMConsole.Domain.Models.Enums;
-using Valnonex.UEMConsole.Domain.Models.Windows;
 using Valnonex.UEMConsole.BizLogic.Services.ServiceStore;
 namespace Valnonex.UEMConsole.BizLogic.Add
 {

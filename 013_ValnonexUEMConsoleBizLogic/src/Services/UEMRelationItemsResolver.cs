@@ -4,7 +4,6 @@ using Valnonex.UEMConsole.Common.Add;
 using Valnonex.UEMConsole.Common.Models;
 using Valnonex.UEMConsole.Common.Models.Enums;
 using Valnonex.UEMConsole.Domain.Models.Empirum;
-using Valnonex.UEMConsole.Domain.Models.UIModels;
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -45,9 +44,10 @@ namespace Valnonex.UEMConsole.BizLogic.Services
             object service = Activator.CreateInstance(type, _resolver);
             MethodInfo method = type.GetMethod("GetByParent", BindingFlags.Instance | BindingFlags.Public);
             var result = method.Invoke(service, new object[] { relationQuery.ObjectId, enumModelType });
-            // Null when the method's result is not an IEnumerable<object>, such as a sequence of
-            // value types.
-            return result as IEnumerable<object>;
+            // GetByParent answers with an operation result; its items are in Value.
+            var value = result?.GetType().GetProperty("Value")?.GetValue(result) ?? result;
+            // Null when the items are not an IEnumerable<object>, such as a sequence of value types.
+            return value as IEnumerable<object>;
         }
         #endregion
     }

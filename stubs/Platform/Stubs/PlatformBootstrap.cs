@@ -18,6 +18,8 @@ namespace Stubs
         public static DependencyContainer Start(IDictionary<string, string> settings, IEnumerable<Assembly> modules)
         {
             StubSettings.Load(settings);
+            // a start begins with the server's own bin folder, whatever code of an earlier start set
+            talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = null;
             string basePath = StubSettings.Get("ApplicationBasePath") ?? Path.Combine(Path.GetTempPath(), "valnonex-app");
             Directory.CreateDirectory(basePath);
             StubSettings.Set("ApplicationBasePath", basePath);

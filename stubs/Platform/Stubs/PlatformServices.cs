@@ -22,6 +22,9 @@ namespace Stubs
             // portal order service and legacy service manager task service (the 010 registrator may replace the latter)
             container.RegisterSingletonType<talnerex.SPS.Contracts.Portal.ServiceContracts.ISelfServiceOrder, talnerex.SPS.Portal.SelfServiceOrderService>();
             container.RegisterType<talnerex.SPS.Contracts.ServiceManager.ServiceContracts.ITaskService, talnerex.ServiceManager.BizLogic.Services.TaskService>();
+            container.RegisterType<talnerex.SPS.Contracts.ServiceManager.ServiceContracts.IChangeService, talnerex.ServiceManager.BizLogic.Services.ChangeService>();
+            container.RegisterType<talnerex.SPS.Contracts.Connectors.Empirum.IEmpirumService, talnerex.SPS.Contracts.Connectors.Empirum.EmpirumConnectorService>();
+            container.RegisterType<Valnonex.Contracts.MasterData.ServiceContracts.IAccountService, Valnonex.MasterData.BizLogic.Services.AccountService>();
             // workflow engine parts the service repository (001) uses: bookmark store, logger
             container.RegisterSingletonType<Valnonex.Workflows.Contracts.Bookmark.IBookmarkRepository, Valnonex.Services.Workflow.BookmarkRepository>();
             container.RegisterSingletonType<Valnonex.Common.ILog, Valnonex.Common.TraceLogger>(false);

@@ -4,7 +4,6 @@ using Valnonex.DWP.Workflows.Contracts;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Document;
 using Valnonex.DWP.Workflows.Contracts.Schema;
-using Valnonex.DWP.Workflows.Contracts.Workflows.Triggers;
 
 
 namespace Valnonex.DWP.Workflows.BizLogic.Schema.Properties

@@ -9,6 +9,6 @@ namespace Valnonex.DWP.Workflows.BizLogic.Schema.Properties
     /// </summary>
     public interface ITriggerSchemaService
     {
-        (string Name, bool PropertyChangedOnly) GetPropertyEntityName(FlowActionPropertyInfo property, FlowActionItemBase referencedAction, IValueType propertyValue);
+        (string entityName, bool isCi) GetPropertyEntityName(FlowActionPropertyInfo property, FlowActionItemBase referencedAction, IValueType propertyValue);
     }
 }

@@ -26,7 +26,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Schema.Properties
             _flowActionService = dependencyResolver.Get<IFlowActionService>();
         }
 
-        public (string entityName, bool isEntityCi) GetPropertyEntityName(FlowActionPropertyInfo property, FlowActionItemBase referencedAction, IValueType propertyValue)
+        public (string entityName, bool isCi) GetPropertyEntityName(FlowActionPropertyInfo property, FlowActionItemBase referencedAction, IValueType propertyValue)
         {
             List<string> schemaItems;
 

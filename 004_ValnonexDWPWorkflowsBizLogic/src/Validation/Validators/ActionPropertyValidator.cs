@@ -44,10 +44,10 @@ namespace Valnonex.DWP.Workflows.BizLogic.Validation.Validators
 			this._actionService = (IFlowActionService)validationContext.GetService(typeof(IFlowActionService));
 
 			var validationResults = new List<ValidationResult>();
-			// The document may be null when the context has no "ValidationTarget" entry. The
+			// The document may be null when the context has no "FlowDocument" entry. The
 			// relation-chain check dereferences it whenever a dynamic value survives the relation
 			// check.
-			var document = validationContext.Items.TryGetValue("ValidationTarget", out var target) ? target as FlowDocumentModel : null;
+			var document = validationContext.Items.TryGetValue("FlowDocument", out var target) ? target as FlowDocumentModel : null;
 			switch (model)
 			{
 				case FlowActivityItem actionModel:

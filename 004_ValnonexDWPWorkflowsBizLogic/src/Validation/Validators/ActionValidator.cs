@@ -22,6 +22,8 @@ namespace Valnonex.DWP.Workflows.BizLogic.Validation.Validators
             this.localizationService = localizationService;
         }
 
+        public override IEnumerable<ValidationResult> Validate(FlowActionInfo instance, ValidationContext validationContext) => Validate(instance, null, validationContext);
+
         protected override IEnumerable<ValidationResult> Validate(FlowActionInfo instance, object model, ValidationContext validationContext)
         {
             FlowActivityItem activityItem = model as FlowActivityItem;

@@ -112,7 +112,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
 
         public IList<ConfigurationProjectChangeBase> GetChanges() => _result;
 
-        public void Collect(ConfigurationProject project = null)
+        public void Collect(Contracts.ConfigurationProject.ConfigurationProject project = null)
         {
             // The result is cleared first so an early return leaves no changes from a previous
             // call.

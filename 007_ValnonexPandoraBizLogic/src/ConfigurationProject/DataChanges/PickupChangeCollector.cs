@@ -32,6 +32,12 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
         private readonly List<(Guid TableId, List<string> ColumnNames, int FragmentChangeType, string Condition, Guid? NewId, int? Position, string data)> _fragmentChanges =
             new List<(Guid, List<string>, int, string, Guid?, int?, string)>();
         
+        // The observer passes the changes under the interface's element names; they are the same
+        // values in the same order.
+        void IUpdateChangeCollector.AddFragmentChanges(IEnumerable<(Guid Id, List<string> Attributes, int ChangeType, string SchemaName, Guid? Owner, int? Lcid, string DisplayExpression)> fragmentChanges) => AddFragmentChanges(fragmentChanges);
+
+        void IUpdateChangeCollector.AddRelationChanges(IEnumerable<(Guid Id, Guid InnerAttribute, Guid OuterAttribute, int ChangeType, string SchemaName)> relationChanges) => AddRelationChanges(relationChanges);
+
         public void AddFragmentChanges(
             IEnumerable<(Guid TableId, List<string> ColumnNames, int FragmentChangeType, string Condition, Guid? NewId, int? Position, string data)> fragmentChanges)
         {

@@ -12,7 +12,6 @@ using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.ConfigurationProject;
 using Valnonex.Pandora.Contracts.Licensing;
 using Valnonex.Pandora.Contracts.Security;
-using Valnonex.Pandora.Services.AURORA;
 using Valnonex.Azura.WebApplication.Models.ConfigurationProject;
 
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges

@@ -104,6 +104,12 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
 
         public int Priority => 1;
 
+        // The observer passes the changes under the interface's element names; they are the same
+        // values in the same order.
+        void IUpdateChangeCollector.AddFragmentChanges(IEnumerable<(Guid Id, List<string> Attributes, int ChangeType, string SchemaName, Guid? Owner, int? Lcid, string DisplayExpression)> fragmentChanges) => AddFragmentChanges(fragmentChanges);
+
+        void IUpdateChangeCollector.AddRelationChanges(IEnumerable<(Guid Id, Guid InnerAttribute, Guid OuterAttribute, int ChangeType, string SchemaName)> relationChanges) => AddRelationChanges(relationChanges);
+
         public void AddFragmentChanges(IEnumerable<(Guid SourceRecordId, List<string> ChangedAttributes, int ChangeType, string FragmentCi, Guid? FragmentId, int? FragmentVersion, string SchemaName)> fragmentChanges)
         {
             // Each call replaces the previous set instead of appending to it.

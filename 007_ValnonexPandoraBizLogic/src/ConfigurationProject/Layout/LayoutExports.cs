@@ -4,12 +4,12 @@ using System.Collections.Generic;
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
 {
     /// <summary>
-    /// Object id plus customizations, each stored as id, system flag and published flag.
+    /// Object id plus customizations, each stored as id, user-defined (published) flag and system (partner) flag.
     /// </summary>
     public class TemplateExportInfo
     {
         public Guid? ObjectId { get; set; }
-        public List<(Guid id, bool system, bool published)> Customization { get; } = new List<(Guid id, bool system, bool published)>();
+        public List<(Guid id, bool userDefined, bool system)> Customization { get; } = new List<(Guid id, bool userDefined, bool system)>();
     }
 
     /// <summary>
@@ -21,6 +21,6 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
         public bool System { get; set; }
         public bool Published { get; set; }
         public string Key { get; set; }
-        public List<(Guid id, bool system, bool published)> Customization { get; } = new List<(Guid id, bool system, bool published)>();
+        public List<(Guid id, bool userDefined, bool system)> Customization { get; } = new List<(Guid id, bool userDefined, bool system)>();
     }
 }

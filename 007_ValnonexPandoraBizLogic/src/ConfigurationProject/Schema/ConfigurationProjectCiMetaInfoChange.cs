@@ -29,7 +29,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema
         /// <inheritdoc />
         public override bool IsVirtual => true;
 
-        public ConfigurationProjectCiMetaInfoChange(IConfigurationProjectMetaInfoChange item) : base(item?.Id)
+        public ConfigurationProjectCiMetaInfoChange(IConfigurationProjectMetaInfoChange item) : base(item?.Id ?? Guid.Empty)
         {
             ArtifactType = ConfigurationProjectChangeArtifactType.CiMetaInfo;
             if (item != null)

@@ -4,7 +4,6 @@ using System.Linq;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.Exporter;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration;
-using Valnonex.Pandora.BizLogic.Schema;
 using Valnonex.Pandora.Contracts.ConfigurationProject;
 using Valnonex.Pandora.Contracts.Schema;
 using Valnonex.Contracts.Schema;

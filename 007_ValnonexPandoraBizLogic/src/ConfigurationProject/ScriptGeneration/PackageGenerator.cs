@@ -13,6 +13,7 @@ using Valnonex.Pandora.Contracts.ConfigurationProject;
 using Valnonex.Pandora.Contracts.Export;
 using Valnonex.Pandora.Persistence.Contracts.ConfigurationProject;
 
+using Valnonex.Pandora.Contracts.Entity;
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
 {
     using ConfigurationProject = Valnonex.Pandora.Contracts.ConfigurationProject.ConfigurationProject;
@@ -112,7 +113,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
                     // The packer's return value decides whether the assembly is also marked for
                     // sandbox deployment.
                     assemblyRef.DeployToSandbox =
-                        _filePackageGenerator.PackAssembly(archiveCreator, assemblyRef, appendAssemblyMetadata: true, changeAssemblyVersion: true, projectObjectId: project.ObjectId);
+                        _filePackageGenerator.PackAssembly(archiveCreator, assemblyRef, packageId: project.ObjectId);
                 }
             }
 
@@ -177,7 +178,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
                         continue;
                     }
 
-                    var resultDataSet = exporter.ExportToDataSet(entityObjects, includeLibraryClasses: true, projectObjectId: projectObjectId);
+                    var resultDataSet = exporter.ExportToDataSet(entityObjects, ExportOptions.ObjectAndMnRelations, false, null, null, projectObjectId);
 
                     if (resultDataSet != null && resultDataSet.Tables.Count > 0)
                     {
@@ -259,8 +260,8 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
 
             var projectDataSet = exportManager.ExportToDataSet(
                  projectEntityObjects,
-                 includeLibraryClasses: true,
-                 projectObjectId: projectObjectId
+                 ExportOptions.ObjectAndMnRelations, false, null, null,
+                 projectObjectId
              );
 
             if (projectDataSet == null || projectDataSet.Tables.Count == 0)

@@ -85,7 +85,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
             public Guid PickupAttributeId { get; set; }
         }
 
-        protected List<RelationAttributeData> GetRelationAttributes(IDataDefinition dd, HashSet<string> multiRelationsList, bool allN2MRelations = false)
+        protected List<RelationAttributeData> GetRelationAttributes(IDataDefinition dd, HashSet<string> multiRelationsList = null, bool allN2MRelations = false)
         {
             List<RelationAttributeData> list = new List<RelationAttributeData>();
             // A null data definition yields an empty list, not null.
@@ -144,7 +144,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
             public string TargetClassName { get; set; }
         }
 
-        protected void CalDependenciesInDataSet(DataSet ds, string ddName, HashSet<string> multiRelationsHashSet, bool allN2MRelations, bool addSchemaDependencies = false)
+        protected void CalDependenciesInDataSet(DataSet ds, string ddName, HashSet<string> multiRelationsHashSet = null, bool allN2MRelations = false, bool addSchemaDependencies = false)
         {
             // A null DataSet or empty name records nothing and leaves Creates and DependsOn as
             // they are.

@@ -1,3 +1,4 @@
+using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -30,7 +30,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
             _innerGroupIndex = 0;
         }
 
-        public override IEnumerable<(Stream xmlStream, string filename)> GetXmlConfigFiles()
+        public override IEnumerable<(Stream Stream, string Name)> GetXmlConfigFiles()
         {
             Stream configStream = _xmlConfigCreator.GetConfigFile();
             yield return (configStream, SchemaScriptXml);
@@ -40,7 +40,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
 
         public override IEnumerable<IConfigurationProjectChange> OrderChangesInGroup(IEnumerable<IConfigurationProjectChange> changes) => changes.OrderBy(c => c.Date);
 
-        public override IEnumerable<(Stream schemaScriptStream, string name, string directory)> GetPostScripts(IScriptGeneratorFabric fabric)
+        public override IEnumerable<(Stream Stream, string Name, string Identity)> GetPostScripts(IScriptGeneratorFabric fabric)
         {
             // All final scripts are registered under the last change's major and minor version;
             // Last throws on an empty change list, which the caller avoids by checking Any.
@@ -93,7 +93,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
             _innerGroupIndex++;
         }
 
-        protected override IEnumerable<(Stream schemaScriptStream, string name, string directory)> RegisterScripts(IEnumerable<SchemaChangeScript> preparedScripts, IConfigurationProjectChange change)
+        protected override IEnumerable<(Stream Stream, string Name, string Identity)> RegisterScripts(IEnumerable<SchemaChangeScript> preparedScripts, IConfigurationProjectChange change)
         {
             return _xmlConfigCreator.RegisterScripts(preparedScripts, change, change.SchemaScriptMajor, change.SchemaScriptMinor, change.SchemaScriptBuild);
         }

@@ -8,6 +8,8 @@ using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration;
 using Valnonex.Pandora.Contracts.ConfigurationProject;
 using Valnonex.Common;
 using Valnonex.Contracts.Common.ConfigurationProject;
+using ArtifactType = Valnonex.Pandora.Contracts.ConfigurationProject.ConfigurationProjectChangeArtifactType;
+using Operation = Valnonex.Pandora.Contracts.ConfigurationProject.ConfigurationProjectChangeOperation;
 
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
 {
@@ -35,7 +37,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
 
         internal IEnumerable<(Stream content, string fileName, string scriptSchemaDirectory)> RegisterScripts(IEnumerable<SchemaChangeScript> scripts, 
             IConfigurationProjectChange change,
-            int? majorVersion, int? minorVersion, int? buildVersion)
+            int? majorVersion, int? minorVersion, int? buildVersion = null)
         {
             // A major of zero counts as unset, so minor is only taken when a non-zero major is
             // given; build is taken on its own.
@@ -174,7 +176,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
             var mode = forceMode;
             // Full exports and data-definition updates are merged rather than replaced, except
             // MergeData scripts.
-            if (change.FullExport || (change.ArtifactType == ArtifactType.DataDefinition && change.Operation == Operation.Update))
+            if (change.FullExport || ((ArtifactType)change.ArtifactType == ArtifactType.DataDefinition && (Operation)change.Operation == Operation.Update))
             {
                 if (scriptType != SchemaScriptType.MergeData)
                 {

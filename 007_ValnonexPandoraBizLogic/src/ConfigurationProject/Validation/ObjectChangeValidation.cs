@@ -55,7 +55,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Validation
                         return result;
                     }
 
-                    switch (change.Operation)
+                    switch ((ConfigurationProjectChangeOperation)change.Operation)
                     {
                         case ConfigurationProjectChangeOperation.Add:
                             return ValidateAdd(change);
@@ -204,7 +204,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Validation
             var incompleteDataItemMessage = ConfigurationProjectValidation.GetString("ObjectChangeIncompleteDataItem");
             var dataEmptyMessage = ConfigurationProjectValidation.GetString("ObjectChangeDataEmpty");
             var duplicatedMessage = ConfigurationProjectValidation.GetString("ObjectChangeDuplicated");
-            var isUpdateOperation = change.Operation == ConfigurationProjectChangeOperation.Update;
+            var isUpdateOperation = (ConfigurationProjectChangeOperation)change.Operation == ConfigurationProjectChangeOperation.Update;
 
             // Update requires non-empty Data; Add may omit it and is then checked as an empty
             // list.

@@ -160,7 +160,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget.Customization
                 currentItem.Items = licenseCheck.FilterLicensedItems(currentOriginItem.Items?
                         .Select(layoutItem =>
                         {
-                            switch (layoutItem.Type)
+                            switch ((LayoutItemType)layoutItem.Type)
                             {
                                 case LayoutItemType.Column:
                                 case LayoutItemType.Row:
@@ -169,7 +169,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget.Customization
                                 case LayoutItemType.StackPanel:
                                     break;
                                 default:
-                                    layoutItem.SkipLicenseChecking = true;
+                                    ((Valnonex.Pandora.Contracts.Licensing.ILicensedItem)layoutItem).SkipLicenseChecking = true;
                                     break;
                             }
 

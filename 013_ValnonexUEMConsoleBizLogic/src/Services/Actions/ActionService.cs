@@ -1,4 +1,5 @@
 using System;
+using talnerex.SPS.DataLayer.Command;
 using Valnonex.UEMConsole.Contracts.Models.Actions;
 using Valnonex.UEMConsole.Contracts.Services.Actions;
 
@@ -20,6 +21,11 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Actions
                 Active = true,
                 GroupActionsId = null
             };
+
+            var command = new InsertQueryCommand("UEMActionDetailsClass");
+            foreach (var property in typeof(ActionDetails).GetProperties())
+                command.Values[property.Name == "UEMActionDetailsId" ? "ID" : property.Name] = property.GetValue(actionDetails);
+            command.Execute();
         }
     }
 }

@@ -19,7 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 
 
 namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
@@ -101,7 +101,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
 
         private UEMAssignmentGroupDomain Get(CoreObjectFilter filter)
         {
-            CoreFilterResponse filterResult = _empirumEndpointService.GetObject(filter);
+            CoreFilterResponse filterResult = _empirumEndpointService.GetObject(new[] { filter });
 
             // No response entry gives null, and more than one throws InvalidOperationException.
             CoreObjectFilter resultedObject = filterResult.ResponseObjects.SingleOrDefault();
@@ -133,7 +133,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 ObjectType = "Group",
                 ParentObjectId = parentId.ToString()
             };
-            CoreFilterResponse filterResult = _empirumEndpointService.GetObject(filter);
+            CoreFilterResponse filterResult = _empirumEndpointService.GetObject(new[] { filter });
 
             // Exactly one response entry is expected here; zero or several throw.
             CoreObjectFilter resultedObject = filterResult.ResponseObjects.Single();
@@ -154,7 +154,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 ParentObjectId = parentId
             };
 
-            CoreFilterResponse filterResult = _empirumEndpointService.GetObject(filter);
+            CoreFilterResponse filterResult = _empirumEndpointService.GetObject(new[] { filter });
             CoreObjectFilter resultedObject = filterResult.ResponseObjects.Single();
             // Null tells the UEMConsoleGroup getter to create the group.
             CoreObject uemConsoleGroup = resultedObject.FilteredObjects.SingleOrDefault();

@@ -17,9 +17,9 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
     using System.Linq;
     using Valnonex.UEMConsole.Common.Managers;
     using Valnonex.UEMConsole.Contracts.Models.Empirum;
-    using System.Web.OData;
-    using System.Web.OData.Extensions;
-    using System.Web.OData.Query;
+    using Microsoft.AspNet.OData;
+    using Microsoft.AspNet.OData.Extensions;
+    using Microsoft.AspNet.OData.Query;
     using Valnonex.SDK.Contracts;
 
     public class EmpirumDeviceService : IEmpirumDeviceService,IEmpirumDeviceActionService

@@ -18,7 +18,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Net.Http;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 using Valnonex.UEMConsole.BizLogic.Add;
 using Valnonex.UEMConsole.BizLogic.Helpers;
 
@@ -89,7 +89,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 CustomProps = groupTypeCustomProp
             };
 
-            var response = _empirumEndpointService.GetObject(coreObjectFilter);
+            var response = _empirumEndpointService.GetObject(new[] { coreObjectFilter });
 
             // Single throws unless the response carries exactly one result set, so an empty
             // response fails here instead of yielding an empty list.
@@ -132,7 +132,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 CustomProps = groupTypeCustomProp
             };
 
-            var response = _empirumEndpointService.GetObject(coreObjectFilter);
+            var response = _empirumEndpointService.GetObject(new[] { coreObjectFilter });
             return GetResult(response);
         }
 

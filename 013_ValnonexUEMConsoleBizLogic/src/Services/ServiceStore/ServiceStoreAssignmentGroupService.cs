@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 using Valnonex.Common;
 using Valnonex.Hosting.Contracts;
 using Valnonex.Persistence.Contracts;
 using Valnonex.UEMConsole.Common.Add;
-using Valnonex.UEMConsole.Common.Models.Backup.Structure;
-using Valnonex.UEMConsole.Common.Query;
 using Valnonex.UEMConsole.Common.Services;
 using Valnonex.UEMConsole.Common.Models.Enums.ServiceStore;
 using Valnonex.UEMConsole.Contracts.Entities;
@@ -20,12 +18,10 @@ using Valnonex.UEMConsole.Domain.Models.Empirum.AssignmentGroups;
 using Valnonex.UEMConsole.Domain.Models.Empirum.AssignmentGroups.Enums;
 using Valnonex.UEMConsole.Domain.Models.Enums;
 using Newtonsoft.Json;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Command;
-using update4u.SPS.DataLayer.Security;
-using update4u.SPS.DataLayer.Sql.Query;
-using update4u.SPS.DataLayer.Transaction;
-using Valnonex.UEMConsole.Common.Models.Assignment;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Command;
+using talnerex.SPS.DataLayer.Security;
+using talnerex.SPS.DataLayer.Transaction;
 
 namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
 {
@@ -427,13 +423,41 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
         /// <inheritdoc />
         public void UnassignDevices(UEMAssignmentGroupDomain group, IEnumerable<UEMDeviceDomain> devices)
         {
-            throw new NotSupportedException();
+            var repository = _genericRecordRepositoryProvider.GetRepository(ASSIGNMENTS_TYPE);
+            var dbRecord = repository.Get(group.ObjectID);
+            var assignment = dbRecord.Adapter.GetFragment<UEMGroupAssignmentClass>();
+
+            var behavior = new BehaviorActionContext()
+            {
+                OldValue = repository.GetNewRecord()
+            };
+            behavior.OldValue.Adapter = dbRecord.Adapter.Copy();
+
+            foreach (var deviceId in devices.Select(x => x.ID))
+            {
+                assignment.RemoveRelation("Computers", deviceId);
+            }
+            repository.Modify(ref dbRecord, behavior);
         }
 
         /// <inheritdoc />
         public void UnassignSoftwares(UEMAssignmentGroupDomain group, IEnumerable<UEMSoftwareDomain> devices)
         {
-            throw new NotSupportedException();
+            var repository = _genericRecordRepositoryProvider.GetRepository(ASSIGNMENTS_TYPE);
+            var dbRecord = repository.Get(group.ObjectID);
+            var assignment = dbRecord.Adapter.GetFragment<UEMGroupAssignmentClass>();
+
+            var behavior = new BehaviorActionContext()
+            {
+                OldValue = repository.GetNewRecord()
+            };
+            behavior.OldValue.Adapter = dbRecord.Adapter.Copy();
+
+            foreach (var packageId in devices.Select(x => x.ID))
+            {
+                assignment.RemoveRelation("Services", packageId);
+            }
+            repository.Modify(ref dbRecord, behavior);
         }
 
         /// <inheritdoc />

@@ -8,7 +8,7 @@ using Valnonex.Common;
 using Valnonex.UEMConsole.Contracts.Services.Base;
 using Valnonex.UEMConsole.Contracts.Services.ServiceStore;
 using Valnonex.UEMConsole.Common.Services;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 using Valnonex.UEMConsole.Domain.Models;
 using Valnonex.UEMConsole.Domain.Models.Enums;
 using DefinitionsName = Valnonex.UEMConsole.Common.Const.ColumnDefinitionsName.cs;
@@ -272,7 +272,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
                 _spsComputerClassBaseContainer.BaseClass,
                 columnClause,
                 queryOptions,
-                row => MapRowToUEMDeviceDomain(row));
+                row => MapRowToUEMDeviceDomain(row)).ToArray();
             // The count uses the same where expression but no paging, so Total is the size of the
             // whole matching set, not of the returned page.
             int totalCount = _dbProvider.GetRecordCount(

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 using Valnonex.Hosting.Contracts;
 using Valnonex.Persistence.Contracts;
 using Valnonex.UEMConsole.Contracts.Services.Empirum;

@@ -9,8 +9,8 @@ using Valnonex.UEMConsole.Domain.Models;
 using Valnonex.UEMConsole.Domain.Models.Empirum;
 using Valnonex.UEMConsole.Domain.Models.Enums;
 
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Transaction;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Transaction;
 
 namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
 {
@@ -79,7 +79,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
     {
       var objectRequest = new ObjectRequest(SPSDataEngineSchemaReader.TypeGetIDFromName(GLOBAL_CONFIGURATION_TYPE), item.ServiceStoreSysObjectId)
       {
-        IsSecured = Security.IsSecured.None,
+        IsSecured = talnerex.SPS.DataLayer.Security.IsSecured.None,
         LockForUpdate = true
       };
 

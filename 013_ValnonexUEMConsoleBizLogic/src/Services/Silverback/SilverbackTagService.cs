@@ -22,7 +22,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Silverback
 
             // Waits synchronously, so a failed request surfaces as an AggregateException from
             // Result.
-            string data = client.GetStringAsync("https://mdm-test.example/api/v1/tags").Result;
+            string data = client.GetStringAsync(talnerex.SPS.Config.Provider.Settings.GetString("SilverbackTagsUrl", "https://mdm-test.example/api/v1/tags")).Result;
             var result = JsonConvert.DeserializeObject<SilverbackTagCollection>(data);
             // The body must be an object with a TagDefinitions array. Without it this returns
             // null, and a JSON null body makes result null.

@@ -395,6 +395,19 @@ namespace Stubs.Data
                 {
                     string name = p.Key.StartsWith("@") || p.Key.StartsWith(":") || p.Key.StartsWith("$") ? p.Key : "@" + p.Key;
                     if (cmd.Parameters.Contains(name)) continue;
+                    if (p.Value is System.Collections.IEnumerable list && !(p.Value is string) && !(p.Value is byte[]))
+                    {
+                        // a list value stands for one parameter per item: "IN (@ids)" becomes "IN (@ids_0, @ids_1, ...)"
+                        var names = new List<string>();
+                        foreach (object item in list)
+                        {
+                            string itemName = name + "_" + names.Count;
+                            names.Add(itemName);
+                            cmd.Parameters.Add(new SqliteParameter(itemName, ToDb(item)));
+                        }
+                        cmd.CommandText = Regex.Replace(cmd.CommandText, Regex.Escape(name) + @"\b", names.Count == 0 ? "NULL" : string.Join(", ", names));
+                        continue;
+                    }
                     cmd.Parameters.Add(new SqliteParameter(name, ToDb(p.Value)));
                 }
             return cmd;

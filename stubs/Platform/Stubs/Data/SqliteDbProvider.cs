@@ -45,6 +45,9 @@ namespace Stubs.Data
         public T[] GetUnsecureData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory)
             => GetData(tableName, columnList, whereExpression, factory);
 
+        public T[] GetUnsecureData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory, params (string Name, object Value)[] parameters)
+            => GetData(tableName, columnList, whereExpression, parameters).Rows.Cast<DataRow>().Select(factory).ToArray();
+
         public T[] GetUnsecureData<T>(string tableName, string columnList, QueryOptions options, Func<DataRow, T> factory)
             => GetData(tableName, columnList, options, factory);
 

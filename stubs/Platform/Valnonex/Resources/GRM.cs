@@ -11,6 +11,9 @@ namespace Valnonex.Resources
 
         public static string GetString(string key) => key;
 
+        /// <summary>The text of <paramref name="key"/> in <paramref name="culture"/>; the stand-in holds one text per key.</summary>
+        public static string GetString(Type type, string key, System.Globalization.CultureInfo culture) => GetString(type, key);
+
         /// <summary>A global resource of an assembly: no resources are held here, so the key itself, or null with NullIfNotFound.</summary>
         public static string GetGlobalResourceString(string assemblyName, string key, ResourceRetrievingOption option) =>
             option == ResourceRetrievingOption.NullIfNotFound ? null : key;

@@ -1,5 +1,6 @@
 using Valnonex.Pandora.Contracts;
 
+using Valnonex.Pandora.Contracts.Entity;
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges.Exporter
 {
     /// <summary>

@@ -9,6 +9,7 @@ using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.ConfigurationProject;
 using System.Collections.Generic;
 using talnerex.SPS.DataLayer.Schema;
+using Valnonex.Pandora.Contracts.Entity;
 
 
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges.Exporter

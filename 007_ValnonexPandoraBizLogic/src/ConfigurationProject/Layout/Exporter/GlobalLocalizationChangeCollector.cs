@@ -28,6 +28,12 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout.Exporter
             _dbProvider = dbProvider;
         }
 
+        // The observer passes the changes under the interface's element names; they are the same
+        // values in the same order.
+        void IUpdateChangeCollector.AddFragmentChanges(IEnumerable<(Guid Id, List<string> Attributes, int ChangeType, string SchemaName, Guid? Owner, int? Lcid, string DisplayExpression)> fragmentChanges) => AddFragmentChanges(fragmentChanges);
+
+        void IUpdateChangeCollector.AddRelationChanges(IEnumerable<(Guid Id, Guid InnerAttribute, Guid OuterAttribute, int ChangeType, string SchemaName)> relationChanges) => AddRelationChanges(relationChanges);
+
         public void AddFragmentChanges(
             IEnumerable<(Guid stringFragmentId, List<string> schemasName, int operation, string schemaName, Guid? ownerFragmentId, int? ownerType, string fragmentGroup)>
              fragmentChanges)

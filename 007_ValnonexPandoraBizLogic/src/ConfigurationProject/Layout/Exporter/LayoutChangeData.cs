@@ -4,6 +4,7 @@ using System.Data;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration;
 using Valnonex.Pandora.Contracts;
 
+using Valnonex.Pandora.Contracts.Entity;
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout.Exporter
 {
     public abstract class LayoutChangeData

@@ -39,7 +39,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout.Exporter
         public static readonly Guid PdrContentWidgetTemplateClassBaseId = new Guid(@"11d7630f-1b62-e511-6082-f079595b3ec7");
         public static readonly string PdrContentWidgetTemplateClassBaseDataModelExtention = "DataModelExtention";
         public static readonly string PdrContentWidgetTemplateClassBaseNonVisualControls = "NonVisualControls";
-        public static readonly Guid PdrAudienceClassId = AudienceBaseFragment.ClassId;
+        public static readonly Guid PdrAudienceClassId = Valnonex.Pandora.Persistence.Contracts.AudienceFragment.ClassId;
         private readonly IDbProvider _dbProvider;
 
         public LayoutObjectHelper(IDbProvider dbProvider)

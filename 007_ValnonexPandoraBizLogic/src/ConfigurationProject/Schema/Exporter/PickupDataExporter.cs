@@ -95,7 +95,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter
             var fragments = pickupDataFragmentIds.Select(fragment => new SolutionBuilderFragmentChange
             {
                 Attributes = classObj.AttributeTable.Where(attr => attr != null && !attr.IsBasicAttribute && !attr.IsVirtual && attr.DbColumnName != null).Select(attr => attr.DbColumnName).ToArray(),
-                ChangeType = SolutionBuilderChangeType.UpdateData,
+                ChangeType = SolutionBuilderChangeType.Update,
                 Id = fragment,
                 SchemaName =  pickupName
             }).ToArray();
@@ -123,10 +123,10 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter
             // delete-script call takes.
             var fragments = pickupDataFragmentIds.Select(fragment => new SolutionBuilderFragmentChange
             {
-                ChangeType = SolutionBuilderChangeType.DeleteData,
+                ChangeType = SolutionBuilderChangeType.Delete,
                 Id = fragment,
                 SchemaName = pickupName
-            }).Cast<SolutionBuilderDataChange>().ToArray();
+            }).ToArray();
 
             result.ScriptItems.Add(_changeSessionRepository.GenerateDeleteScriptForObjects(fragments));
 

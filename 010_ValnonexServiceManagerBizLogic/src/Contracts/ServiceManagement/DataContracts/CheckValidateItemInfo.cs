@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CheckValidateItemInfo
     {
+        public bool IsValid { get; set; } = true;
+        public string Message { get; set; }
     }
 }

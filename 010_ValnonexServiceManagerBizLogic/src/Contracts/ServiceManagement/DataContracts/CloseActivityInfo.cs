@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CloseActivityInfo
     {
+        public Guid[] TicketObjectIds { get; set; }
+        public talnerex.SPS.Contracts.ServiceManager.DataContracts.IncidentCloseInfo CloseInfo { get; set; }
     }
 }

@@ -13,5 +13,26 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CloseChangeInitInfo
     {
+        public Guid[] AttachedUserIds { get; set; }
+        public bool NotifyAttachedUsers { get; set; }
+        public bool NotifyRelatedUsers { get; set; }
+        public Guid TicketCategory { get; set; }
+        public string SolutionHtml { get; set; }
+        public Guid[] InitiatorIds { get; set; }
+        public Guid[] AttachmentFileIDs { get; set; }
+        public bool RetireAnnouncementChecked { get; set; }
+        public Guid[] RetireAnnouncements { get; set; }
+        public Guid[] RelatedApprovals { get; set; }
+        public Guid[] RelatedTasks { get; set; }
+        public Guid RelatedProblemCategory { get; set; }
+        public Guid RelatedIncidentCategory { get; set; }
+        public bool CloseRelatedIncidents { get; set; }
+        public bool CloseRelatedProblems { get; set; }
+        public Guid[] RelatedIncidents { get; set; }
+        public bool IsRelatedIncidents { get; set; }
+        public Guid[] RelatedProblems { get; set; }
+        public bool IsRelatedProblems { get; set; }
+        public bool CommunicationMessageVisible { get; set; }
+        public bool SetAffectedServiceHealthStatus { get; set; }
     }
 }

@@ -13,5 +13,22 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CloseIncidentInitInfo
     {
+        public Guid[] AttachedUserIds { get; set; }
+        public bool NotifyAttachedUsers { get; set; }
+        public bool NotifyRelatedUsers { get; set; }
+        public Guid TicketCategory { get; set; }
+        public string SolutionHtml { get; set; }
+        public Guid[] InitiatorIds { get; set; }
+        public Guid[] AttachmentFileIDs { get; set; }
+        public bool RetireAnnouncementChecked { get; set; }
+        public Guid[] RetireAnnouncements { get; set; }
+        public bool CloseRelatedIncidents { get; set; }
+        public int ErrorType { get; set; }
+        public Guid[] RelatedIncidents { get; set; }
+        public string[] IncidentsNoInitiator { get; set; }
+        public bool CommunicationMessageVisible { get; set; }
+        public bool ChangeAffectedServiceHealthStatus { get; set; }
+        public Guid AffectedAssetId { get; set; }
+        public Guid AffectedServiceId { get; set; }
     }
 }

@@ -13,5 +13,21 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CloseProblemInitInfo
     {
+        public Guid[] AttachedUserIds { get; set; }
+        public bool NotifyAttachedUsers { get; set; }
+        public bool NotifyRelatedUsers { get; set; }
+        public Guid TicketCategory { get; set; }
+        public string SolutionHtml { get; set; }
+        public Guid[] InitiatorIds { get; set; }
+        public Guid[] AttachmentFileIDs { get; set; }
+        public bool RetireAnnouncementChecked { get; set; }
+        public Guid[] RetireAnnouncements { get; set; }
+        public int ErrorType { get; set; }
+        public Guid RelatedIncidentCategory { get; set; }
+        public bool CloseRelatedIncidents { get; set; }
+        public Guid[] RelatedIncidents { get; set; }
+        public bool IsRelatedIncidents { get; set; }
+        public Guid IncidentsAffectedAssetId { get; set; }
+        public Guid IncidentsAffectedServiceId { get; set; }
     }
 }

@@ -13,5 +13,15 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CloseTaskInitInfo
     {
+        public Guid[] AttachedUserIds { get; set; }
+        public bool NotifyAttachedUsers { get; set; }
+        public bool NotifyRelatedUsers { get; set; }
+        public Guid TicketCategory { get; set; }
+        public string SolutionHtml { get; set; }
+        public Guid[] InitiatorIds { get; set; }
+        public Guid[] AttachmentFileIDs { get; set; }
+        public Guid[] AutoClosedIncidentObjIDs { get; set; }
+        public Guid[] AutoClosedProblemObjIDs { get; set; }
+        public Guid[] AutoClosedChangeObjIDs { get; set; }
     }
 }

@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CloseTicketSolution
     {
+        public string SolutionText { get; set; }
+        public string SolutionHtml { get; set; }
     }
 }

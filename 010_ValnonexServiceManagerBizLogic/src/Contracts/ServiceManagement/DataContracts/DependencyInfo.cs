@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class DependencyInfo
     {
+        public string Name { get; set; }
+        public Guid ObjectID { get; set; }
     }
 }

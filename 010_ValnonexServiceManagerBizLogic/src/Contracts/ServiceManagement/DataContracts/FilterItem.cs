@@ -13,5 +13,13 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class FilterItem
     {
+        public FilterItem(int value, string displayString)
+        {
+            Value = value;
+            DisplayString = displayString;
+        }
+
+        public int Value { get; set; }
+        public string DisplayString { get; set; }
     }
 }

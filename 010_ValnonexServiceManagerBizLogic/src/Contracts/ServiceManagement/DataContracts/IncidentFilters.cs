@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class IncidentFilters
     {
+        public string AssetWhere { get; set; }
+        public string ServicesWhere { get; set; }
     }
 }

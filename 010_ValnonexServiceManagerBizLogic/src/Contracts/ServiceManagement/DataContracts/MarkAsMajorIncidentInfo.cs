@@ -13,5 +13,10 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class MarkAsMajorIncidentInfo
     {
+        public bool VisibleInSac { get; set; }
+        public string Summary { get; set; }
+        public Guid AffectedServiceID { get; set; }
+        public bool IncludeAffectedServiceInSac { get; set; }
+        public Valnonex.ServiceManager.Contracts.DataContracts.ServiceHealthStatus AffectedServiceHealthStatus { get; set; }
     }
 }

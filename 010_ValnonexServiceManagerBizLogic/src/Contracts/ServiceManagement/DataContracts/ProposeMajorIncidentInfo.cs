@@ -13,5 +13,9 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class ProposeMajorIncidentInfo
     {
+        public Guid AffectedServiceID { get; set; }
+        /// <summary>Who proposed it (stored in MajorIncidentProposalSource; 0 = none).</summary>
+        public int ProposalSource { get; set; }
+        public string Comment { get; set; }
     }
 }

@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class RecoverComputerImageInfo
     {
+        public bool IsPasswordRequired { get; set; }
+        public talnerex.SPS.Contracts.Common.DataContracts.BackupImageInfo[] AvailableImages { get; set; }
     }
 }

@@ -13,5 +13,9 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class RecoverComputerInfo
     {
+        public Guid TicketObjectId { get; set; }
+        public Guid ComputerID { get; set; }
+        public string ImageID { get; set; }
+        public string Password { get; set; }
     }
 }

@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class ReinstallComputerInfo
     {
+        public Guid TicketObjectId { get; set; }
+        public Guid ComputerId { get; set; }
     }
 }

@@ -13,5 +13,9 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class SelectComputerInfo
     {
+        public Guid ComputerId { get; set; }
+        public string ComputerWhereExpression { get; set; }
+        public string ComputerAllWhereExpression { get; set; }
+        public bool ActionNotSupported { get; set; }
     }
 }

@@ -16,5 +16,7 @@ namespace Valnonex.ServiceManager.Contracts.DataContracts
         Green = 0,
         Yellow = 1,
         Red = 2,
+        /// <summary>The state of a new update (the first communication of a major incident).</summary>
+        Open = Green,
     }
 }

@@ -9,12 +9,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using COMMON = Valnonex.UEMConsole.Common;
-using SPS = update4u.SPS.DataLayer;
-using SPSCommand = update4u.SPS.DataLayer.Command;
-using SPSCondition = update4u.SPS.DataLayer.Condition;
-using SPSExpression = update4u.SPS.DataLayer.Expression;
-using SPSObjectType = update4u.SPS.DataLayer.SPSObjectType;
-using SPSTransaction = update4u.SPS.DataLayer.Transaction;
+using SPS = talnerex.SPS.DataLayer;
+using SPSCommand = talnerex.SPS.DataLayer.Command;
+using SPSTransaction = talnerex.SPS.DataLayer.Transaction;
 using Col = Valnonex.UEMConsole.Common.Const.ColumnDefinitionsName.cs;
 
 

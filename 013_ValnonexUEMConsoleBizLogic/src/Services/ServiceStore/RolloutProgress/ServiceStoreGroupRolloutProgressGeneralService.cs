@@ -2,8 +2,6 @@ using Valnonex.Common;
 using Valnonex.UEMConsole.Common.Add;
 using Valnonex.UEMConsole.Common.Const.ColumnDefinitionsName.cs;
 using Valnonex.UEMConsole.Common.Models.Enums.ServiceStore;
-using Valnonex.UEMConsole.Common.Models.ServiceStore;
-using Valnonex.UEMConsole.Common.Models.ServiceStore.QueryRelations;
 using Valnonex.UEMConsole.Common.Services.ServiceStore;
 using Valnonex.UEMConsole.Contracts.Services.ServiceStore.RolloutProgress;
 using Valnonex.UEMConsole.Domain.Models.RolloutProgress;

@@ -15,9 +15,9 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
     using Valnonex.UEMConsole.Contracts.Services.ServiceStore.RolloutProgress;
     using Valnonex.UEMConsole.Domain.Models.RolloutProgress;
 
-    using update4u.SPS.DataLayer;
-    using update4u.SPS.DataLayer.Command;
-    using update4u.SPS.DataLayer.Transaction;
+    using talnerex.SPS.DataLayer;
+    using talnerex.SPS.DataLayer.Command;
+    using talnerex.SPS.DataLayer.Transaction;
 
     using SPSArticleClassBaseColumnDefinitions = Valnonex.UEMConsole.Common.Const.ColumnDefinitionsName.cs.SPSArticleClassBaseColumnDefinitions;
 
@@ -140,7 +140,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             // under the same lock inside the caller's transaction.
             var objectRequest = new ObjectRequest(SPSDataEngineSchemaReader.TypeGetIDFromName(OBJECTS_TYPE), objectInfo.SysObjectID, FragmentSelectOption.Specified)
                                     {
-                                        IsSecured = Security.IsSecured.UnSecure, 
+                                        IsSecured = talnerex.SPS.DataLayer.Security.IsSecured.UnSecure, 
                                         LockForUpdate = true
                                     };
             var fragmentRequest = new FragmentRequestBase(fragmentName, ColumnSelectOption.Specified, string.Empty);

@@ -13,14 +13,13 @@ using DataRow = System.Data.DataRow;
 using DataRowCollection = System.Data.DataRowCollection;
 using DataSet = System.Data.DataSet;
 using DataTable = System.Data.DataTable;
-using update4u.SPS.DataLayer;
-using update4u.SPS.DataLayer.Security;
-using update4u.SPS.DataLayer.Command;
+using talnerex.SPS.DataLayer;
+using talnerex.SPS.DataLayer.Security;
+using talnerex.SPS.DataLayer.Command;
 using UEMRolloutProgressPerAssignmentGroupDomain = Valnonex.UEMConsole.Domain.Models.RolloutProgress.UEMRolloutProgressPerAssignmentGroupDomain;
-using Valnonex.UEMConsole.Contracts.Domain.Models.RolloutProgress;
 using Valnonex.UEMConsole.BizLogic.Helpers;
 using Valnonex.UEMConsole.Domain.Models;
-using update4u.SPS.DataLayer.Transaction;
+using talnerex.SPS.DataLayer.Transaction;
 
 namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
 {
@@ -292,10 +291,10 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             if (uemObjectInfos == null || uemObjectInfos.Count() == 0) return;
 
             // The type ID is looked up by name on each call.
-            int uemRolloutProgressPerAssignmentGroupDomainSpsTypeId = SPSDataEngineSchemaReader.TypeGetIDFromName(OBJECTS_TYPE);
+            Guid uemRolloutProgressPerAssignmentGroupDomainSpsTypeId = SPSDataEngineSchemaReader.TypeGetIDFromName(OBJECTS_TYPE);
             // One request per service object, locked for update, so its rows cannot change between
             // Load and Update.
-            var sps_object_request = new ObjectRequest(uemRolloutProgressPerAssignmentGroupDomainSpsTypeId, uemObjectObjId, FragmentSelectOption.AllMissingFragments) { IsSecured = default(update4u.SPS.DataLayer.Security.IsSecured), LockForUpdate = true };
+            var sps_object_request = new ObjectRequest(uemRolloutProgressPerAssignmentGroupDomainSpsTypeId, uemObjectObjId, FragmentSelectOption.AllMissingFragments) { IsSecured = default(talnerex.SPS.DataLayer.Security.IsSecured), LockForUpdate = true };
 
             var fragmentRequest = new FragmentRequestBase(ServiceStoreDataDefinitions.UEMObjectInfoInGroup.ToDescriptionString(), ColumnSelectOption.AllColumns, string.Empty);
 

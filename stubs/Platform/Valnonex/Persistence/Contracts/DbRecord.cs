@@ -58,6 +58,9 @@ namespace Valnonex.Persistence.Contracts
         /// <summary>The object ID.</summary>
         public virtual Guid Id => Adapter == null ? Guid.Empty : Adapter.GetId();
 
+        /// <summary>Whether the record's object is not stored yet.</summary>
+        public bool IsTransient() => Adapter != null && Adapter.Source.IsNew;
+
         /// <summary>The type name of the object (the repository key).</summary>
         public string EntityName => Adapter?.TypeName;
 

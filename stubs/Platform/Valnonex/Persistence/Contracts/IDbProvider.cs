@@ -19,6 +19,7 @@ namespace Valnonex.Persistence.Contracts
         DataTable GetUnsecureData(string tableName, string columnList, string whereExpression, params (string Name, object Value)[] parameters);
         DataTable GetUnsecureData(string tableName, string columnList, QueryOptions options);
         T[] GetUnsecureData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory);
+        T[] GetUnsecureData<T>(string tableName, string columnList, string whereExpression, Func<DataRow, T> factory, params (string Name, object Value)[] parameters);
         T[] GetUnsecureData<T>(string tableName, string columnList, QueryOptions options, Func<DataRow, T> factory);
         /// <summary>All columns except the excluded ones.</summary>
         DataTable GetDataColumnExclude(string tableName, IEnumerable<string> excludedColumns, QueryOptions options);

@@ -5,5 +5,8 @@ namespace talnerex.SPS.DataLayer
     {
         /// <summary>Deletes the object with all its fragments.</summary>
         public abstract void Delete();
+
+        /// <summary>The object's type ID.</summary>
+        public abstract System.Guid TypeID { get; }
     }
 }

@@ -24,7 +24,7 @@ namespace talnerex.SPS.DataLayer
         }
 
         public Guid ObjectID { get; set; }
-        public Guid TypeID { get; }
+        public override Guid TypeID { get; }
         public bool IsNew { get; private set; }
         /// <summary>Whether saving checks the caller's rights (the stand-in has no row security).</summary>
         public object IsSecured { get; set; }
@@ -142,6 +142,20 @@ namespace talnerex.SPS.DataLayer
 
         public int GetFragmentCount(string className)
             => (ObjectDataSet.Tables[className] ?? (SqlDb.TableExists(className) ? GetFragmentTable(className) : null))?.Rows.Cast<DataRow>().Count(r => r.RowState != DataRowState.Deleted) ?? 0;
+
+        /// <summary>Links <paramref name="targetId"/> through the relation attribute of the class.</summary>
+        public void AddRef(string className, string attribute, Guid targetId) => Related[className, attribute].AddRef(targetId);
+
+        /// <summary>A new object (new object ID) of the same type with copies of the fragments.</summary>
+        public SPSObject CreateCopy() => CreateCopy(true);
+
+        /// <summary>The translated rows of a class by class name; the stand-in keeps no translations, so each is an empty table.</summary>
+        public LanguageTables LanguageTable => new LanguageTables();
+
+        public sealed class LanguageTables
+        {
+            public DataTable this[string className] => new DataTable(className);
+        }
 
         /// <summary>A new object of the same type with copies of the fragments (new IDs).</summary>
         public SPSObject CreateCopy(bool newObjectId)

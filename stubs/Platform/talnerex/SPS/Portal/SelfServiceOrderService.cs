@@ -21,5 +21,23 @@ namespace talnerex.SPS.Portal
                 cmd.Execute();
             }
         }
+
+        /// <summary>
+        /// A repair order is one new booking per given booking (OrderType 20, ProvisioningStatus 0, InstallationBooking the
+        /// given booking, Consumer the recipient); the returned order ID is new. The provisioning workflow does not run here.
+        /// </summary>
+        public Guid CreateRepairOrder(talnerex.SPS.Contracts.Portal.DataContracts.UninstallOrderInfo info, Guid[] bookingObjectIds)
+        {
+            if (info == null) throw new ArgumentNullException(nameof(info));
+            if (bookingObjectIds == null || bookingObjectIds.Length == 0) throw new ArgumentException("No bookings given.", nameof(bookingObjectIds));
+            var orderId = Guid.NewGuid();
+            foreach (Guid booking in bookingObjectIds)
+                Stubs.Data.SqlDb.Execute("INSERT INTO SVCServiceBookingClassBase (ID, [Expression-ObjectID], OrderType, ProvisioningStatus, InstallationBooking, Consumer) "
+                    + "VALUES (@id, @obj, 20, 0, @booking, @consumer)", new System.Collections.Generic.Dictionary<string, object>
+                {
+                    { "@id", Guid.NewGuid() }, { "@obj", Guid.NewGuid() }, { "@booking", booking }, { "@consumer", info.RecipientID },
+                });
+            return orderId;
+        }
     }
 }

@@ -10,15 +10,16 @@ namespace talnerex.SPS.Utility
     public static class PublishFormGenerator
     {
         /// <summary>
-        /// Writes targetPath: the settings XML transformed by the stylesheet (parameters typeName and objectsType),
-        /// or, without a stylesheet file, the settings XML itself. Client scripts of sourcePath (a folder) are copied next to it.
+        /// Writes targetPath: the source control (the file sourcePath) followed by the generated form, that is the settings
+        /// XML transformed by the stylesheet (parameters typeName and objectsType), or, without a stylesheet file, the settings XML itself.
         /// </summary>
         public static void GenerateForm(string settingsXml, DataTable customStrings, string stylesheetPath, string sourcePath, string targetPath, string typeName, ObjectsType objectsType)
         {
             if (string.IsNullOrWhiteSpace(settingsXml)) throw new ArgumentException("The form has no publishing XML.", nameof(settingsXml));
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(targetPath)));
+            if (!File.Exists(sourcePath)) throw new FileNotFoundException("The source control of the form was not found.", sourcePath);
             var settings = new XmlDocument();
             settings.LoadXml(settingsXml);
+            string generated = settings.OuterXml;
             if (File.Exists(stylesheetPath))
             {
                 var transform = new XslCompiledTransform();
@@ -26,14 +27,13 @@ namespace talnerex.SPS.Utility
                 var arguments = new XsltArgumentList();
                 arguments.AddParam("typeName", "", typeName ?? "");
                 arguments.AddParam("objectsType", "", objectsType.ToString());
-                using (var writer = XmlWriter.Create(targetPath, transform.OutputSettings))
+                var output = new StringWriter();
+                using (var writer = XmlWriter.Create(output, transform.OutputSettings))
                     transform.Transform(settings, arguments, writer);
+                generated = output.ToString();
             }
-            else
-                settings.Save(targetPath);
-            if (Directory.Exists(sourcePath))
-                foreach (string script in Directory.GetFiles(sourcePath, "*.js"))
-                    File.Copy(script, Path.Combine(Path.GetDirectoryName(Path.GetFullPath(targetPath)), Path.GetFileName(script)), true);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(targetPath)));
+            File.WriteAllText(targetPath, File.ReadAllText(sourcePath) + Environment.NewLine + generated);
         }
     }
 }

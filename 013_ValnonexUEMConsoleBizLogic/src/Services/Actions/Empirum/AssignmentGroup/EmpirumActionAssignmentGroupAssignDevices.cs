@@ -56,7 +56,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Actions.Empirum.AssignmentGroup
                 var result = _empirumDeviceService.InsertRelationToParent(
                                                                             devices.Select(x => x.EmpirumClientId.ToString()),
                                                                             group.EmpirumId.Value.ToString(),
-                                                                            ModelType.Client
+                                                                            ModelType.ASSIGNMENTGROUP
                                                                         );
 
                 if (result.OperationResultStatus == OperationResultStatus.Done)

@@ -4,7 +4,6 @@ using Valnonex.Hosting.Contracts;
 using Valnonex.UEMConsole.Contracts.Models.Actions;
 using Valnonex.UEMConsole.Contracts.Models.Actions.Empirum;
 using Valnonex.UEMConsole.Contracts.Services.Actions;
-using Valnonex.UEMConsole.Contracts.Services.Common;
 using Valnonex.UEMConsole.Domain.Models;
 using Valnonex.UEMConsole.Domain.Models.Enums;
 

@@ -31,5 +31,27 @@ namespace Valnonex.BizLogic.Common.Journal
             });
             return id;
         }
+
+        /// <summary>
+        /// The user's draft (not yet published) entry on the object. Every entry this store holds is published
+        /// (drafts are not kept), so there is none: null.
+        /// </summary>
+        public static JournalEntry GetUserNotPublishedEntry(Guid objectId, Guid userId) => null;
+
+        /// <summary>
+        /// The object's entries, oldest first, that match the SQL condition <paramref name="where"/> (over the
+        /// JournalEntry columns); the stand-in has no hidden entries, so showHidden changes nothing.
+        /// </summary>
+        public static IList<JournalObjectEntry> GetObjectEntries(Guid objectId, bool showHidden, string where)
+        {
+            if (!SqlDb.TableExists("JournalEntry")) return new List<JournalObjectEntry>();
+            var rows = SqlDb.Query("SELECT * FROM JournalEntry WHERE ObjectID = @obj" + (string.IsNullOrEmpty(where) ? "" : " AND (" + where + ")") + " ORDER BY CreatedDate",
+                new Dictionary<string, object> { { "@obj", objectId } });
+            return rows.Rows.Cast<System.Data.DataRow>().Select(r => new JournalObjectEntry
+            {
+                FullHeader = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm} {1}", r["CreatedDate"], r["Creator"]).Trim(),
+                Body = r["Comments"] as string ?? string.Empty,
+            }).ToList();
+        }
     }
 }

@@ -15,5 +15,6 @@ namespace Valnonex.Contracts.Common.ConfigurationProject
         public PackageSetupDirectives SetupDirectives { get; set; }
         public PackagePrerequisites Prerequisites { get; set; }
         public bool MigratedPackage { get; set; }
+        public bool Sandboxed { get; set; }
     }
 }

@@ -4,6 +4,7 @@ namespace Valnonex.Contracts.Common.ConfigurationProject
     public class PackagePrerequisites
     {
         public string MinimalRequiredProductVersion { get; set; }
+        public string MaximumRequiredProductVersion { get; set; }
         public DependentPackageInfo[] DependentPackages { get; set; }
     }
 }

@@ -35,6 +35,9 @@ namespace talnerex.SPS.DataLayer.Transaction
         {
         }
 
+        /// <summary>Whether the scope's changes leave no history; the stand-in keeps no history, so it only holds the flag.</summary>
+        public bool DisableHistory { get; set; }
+
         public void Complete() => _completed = true;
 
         public void Dispose()

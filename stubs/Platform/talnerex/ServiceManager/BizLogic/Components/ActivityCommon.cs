@@ -55,6 +55,11 @@ namespace talnerex.ServiceManager.BizLogic.Components
             return entry;
         }
 
+        /// <summary>Links the assets and services of the activity's initiator; the stand-in keeps no such relations, so nothing is added.</summary>
+        public static void AddRelatedAssetsServices(SPSObject activity)
+        {
+        }
+
         private static Guid CategoryValue(Guid category, string column, bool inherit)
         {
             var seen = new HashSet<Guid>();

@@ -1,7 +1,9 @@
 // Stand-in for the application platform: a ticket-like activity of the service manager, by its object ID.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using Stubs.Data;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
 using talnerex.SPS.DataLayer;
 
 namespace talnerex.ServiceManager.BizLogic.Components
@@ -38,6 +40,36 @@ namespace talnerex.ServiceManager.BizLogic.Components
                     SqlDb.Execute("UPDATE " + Asql.Quote(cls.Name) + " SET TypeID = @type WHERE [Expression-ObjectID] = @id", id);
             }
             TypeName = target;
+        }
+
+        /// <summary>Writes the ticket values of a new activity on its SPSActivityClassBase and SPSCommonClassBase rows.</summary>
+        public void FillCommonProperties(TicketBaseInfo info, SPSObject entity) => UpdateCommonProperties(info, entity);
+
+        /// <summary>Writes the given (non-null) ticket values on the activity's SPSActivityClassBase and SPSCommonClassBase rows.</summary>
+        public void UpdateCommonProperties(TicketBaseInfo info, SPSObject entity)
+        {
+            DataRow activity = entity["SPSActivityClassBase"];
+            Set(activity, "SLA", info.SLA);
+            Set(activity, "OLA", info.OLA);
+            Set(activity, "RecipientRole", info.ResponsibleRole);
+            Set(activity, "Initiator", info.User);
+            Set(activity, "QueueProfile", info.QueueProfile);
+            Set(entity["SPSCommonClassBase"], "State", info.State);
+        }
+
+        /// <summary>Writes category and template of a new incident; the user becomes the initiator when none is set.</summary>
+        public static void FillSPSActivityClassIncident(IncidentInfo info, Guid userId, SPSObject entity)
+        {
+            DataRow activity = entity["SPSActivityClassBase"];
+            Set(activity, "Category", info.Category);
+            Set(entity["SPSActivityClassIncident"], "QuickCall", info.Template);
+            if (activity != null && activity.Table.Columns.Contains("Initiator") && !(activity["Initiator"] is Guid initiator && initiator != Guid.Empty))
+                activity["Initiator"] = info.User != Guid.Empty ? info.User : userId;
+        }
+
+        private static void Set(DataRow row, string column, object value)
+        {
+            if (row != null && value != null && row.Table.Columns.Contains(column)) row[column] = value;
         }
     }
 }

@@ -8,5 +8,7 @@ namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
 {
     public class AffectedByIncident
     {
+        public Guid AssetId { get; set; }
+        public Guid ServiceId { get; set; }
     }
 }

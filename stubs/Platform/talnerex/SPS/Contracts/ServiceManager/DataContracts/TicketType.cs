@@ -16,5 +16,6 @@ namespace talnerex.SPS.Contracts.ServiceManager.DataContracts
         Change,
         TaskTicket = Ticket,
         ChangeRequest = Change,
+        UserRequest = 6,
     }
 }

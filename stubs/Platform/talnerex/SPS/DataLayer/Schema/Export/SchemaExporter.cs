@@ -29,10 +29,10 @@ namespace talnerex.SPS.DataLayer.Schema.Export
         }
 
         /// <summary>Writes the object's identity, to be deleted on import.</summary>
-        public void SaveDeletion(Guid id, string name)
+        public void SaveDeletion(Guid? id, string name)
         {
             Writer.WriteStartElement(StartElement);
-            WriteIdentifierElements(id, name);
+            WriteIdentifierElements(id ?? Guid.Empty, name);
             Writer.WriteElementString("ActionOnImport", "delete");
             Writer.WriteEndElement();
         }

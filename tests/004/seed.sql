@@ -1,0 +1,126 @@
+-- Seed of the part 004 tests (the platform schema tables, then the 004 block of Host/seed.sql).
+
+-- platform schema: the data engine's schema tables (see stubs/Platform/Stubs/Data/SqlDb.cs).
+-- A class is a table named after it with [ID] (fragment), [Expression-ObjectID] (object) and one column
+-- per attribute; a type is a table named after it holding its objects' IDs (made empty when missing).
+-- Declare GUID columns UNIQUEIDENTIFIER, flags BIT, integers INT, dates DATETIME.
+CREATE TABLE IF NOT EXISTS SchemaObjectType (ID UNIQUEIDENTIFIER PRIMARY KEY, Name NVARCHAR(200) NOT NULL UNIQUE COLLATE NOCASE, DisplayName NVARCHAR(400), BaseClass UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SchemaObjectClass (ID UNIQUEIDENTIFIER PRIMARY KEY, Name NVARCHAR(200) NOT NULL UNIQUE COLLATE NOCASE, DisplayName NVARCHAR(400), ClassType INT, DisplayExpression NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS SchemaObjectTypeClass (TypeID UNIQUEIDENTIFIER NOT NULL, ClassID UNIQUEIDENTIFIER NOT NULL, PRIMARY KEY (TypeID, ClassID));
+CREATE TABLE IF NOT EXISTS SchemaObjectAttribute (ID UNIQUEIDENTIFIER PRIMARY KEY, ClassID UNIQUEIDENTIFIER NOT NULL, Name NVARCHAR(200) NOT NULL COLLATE NOCASE, Type INT, TargetClassID UNIQUEIDENTIFIER, TargetColumn NVARCHAR(200), RelationTable NVARCHAR(400), RelationTargetColumn NVARCHAR(200),
+  BelongsToSchemaObjectClass UNIQUEIDENTIFIER AS (ClassID), ValueType INT AS (Type));
+CREATE TABLE IF NOT EXISTS SchemaMetaInfo (Target NVARCHAR(10) NOT NULL, Name NVARCHAR(200) NOT NULL COLLATE NOCASE, [Key] NVARCHAR(200) NOT NULL COLLATE NOCASE, Value NVARCHAR(4000), PRIMARY KEY (Target, Name, [Key]));
+CREATE VIEW IF NOT EXISTS BasicSchemaObjectType AS SELECT * FROM SchemaObjectType;
+CREATE VIEW IF NOT EXISTS BasicSchemaObjectClass AS SELECT * FROM SchemaObjectClass;
+-- the names the modules' raw SQL reads the meta information by
+CREATE VIEW IF NOT EXISTS [Schema-MetaInfo] AS SELECT Target, Name AS Owner, [Key] AS Name, Value FROM SchemaMetaInfo;
+
+-- 004 Valnonex.DWP.Workflows.BizLogic: the workflow designer's catalogue: action categories, functions (with their
+-- category pickup), journal entry templates, workflow steps and triggers with their properties, each with German
+-- (LCID 7) translations in the classes' -CI tables; one XAML workflow that was never released.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
+ ('04000000-0000-4000-8c00-000000000001', 'PLSLComponentCategoryClassBase'), ('04000000-0000-4000-8c00-000000000002', 'DWPWorkflowFunctionClassBase'),
+ ('04000000-0000-4000-8c00-000000000003', 'DWPWorkflowActionClassBase'), ('04000000-0000-4000-8c00-000000000004', 'DWPWorkflowActionClassProperty'),
+ ('04000000-0000-4000-8c00-000000000005', 'DWPWorkflowFunctionPickupCategory'), ('04000000-0000-4000-8c00-000000000006', 'SPSJournalEntryPickupType'),
+ ('04000000-0000-4000-8c00-000000000007', 'PLSLXamlComponentClassBase');
+CREATE TABLE IF NOT EXISTS PLSLComponentCategoryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000), Icon NVARCHAR(400), Parent UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [PLSLComponentCategoryClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(200), Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowFunctionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
+  Code NVARCHAR(4000), Category INT, Enabled BIT, Parameters NVARCHAR(4000), ReturnType NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS [DWPWorkflowFunctionClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowFunctionPickupCategory (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS SPSJournalEntryPickupType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), HeaderTemplate NVARCHAR(4000), BodyTemplate NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowActionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), TechnicalName NVARCHAR(200),
+  Description NVARCHAR(4000), CaptionTemplate NVARCHAR(400), IsTrigger BIT, Category UNIQUEIDENTIFIER, IntegrationContext INT, ImplementationType INT,
+  WorkflowActivity UNIQUEIDENTIFIER, XamlWorkflow UNIQUEIDENTIFIER, PowershellScript NTEXT);
+CREATE TABLE IF NOT EXISTS [DWPWorkflowActionClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(200), Description NVARCHAR(4000), CaptionTemplate NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS DWPWorkflowActionClassProperty (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TechnicalName NVARCHAR(200), Title NVARCHAR(200),
+  EditorTitle NVARCHAR(200), Description NVARCHAR(4000), DataType INT, Editor INT, EditorConfig NVARCHAR(4000), RequiredGroup NVARCHAR(200), Required BIT, Hidden BIT,
+  IsOutput BIT, IsCi BIT, IsMultiple BIT, EntityName NVARCHAR(200), TakeCiFromProperty NVARCHAR(200), Position INT);
+CREATE TABLE IF NOT EXISTS [DWPWorkflowActionClassProperty-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Title NVARCHAR(200), EditorTitle NVARCHAR(200), Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS PLSLXamlComponentClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, CurrentVersion UNIQUEIDENTIFIER, ReleasedVersion UNIQUEIDENTIFIER, IntegrationContext INT, UseWorkflowWorker INT DEFAULT 0);
+
+-- categories C1 (Tickets, German "Tickets (de)") and C2 (Users, no translation)
+INSERT INTO PLSLComponentCategoryClassBase (ID, [Expression-ObjectID], Name, Description) VALUES
+ ('04000000-0000-4000-8a01-000000000001', '04000000-0000-4000-8a00-000000000001', 'Tickets', 'Ticket steps'),
+ ('04000000-0000-4000-8a01-000000000002', '04000000-0000-4000-8a00-000000000002', 'Users', 'User steps');
+INSERT INTO [PLSLComponentCategoryClassBase-CI] (ID, Owner, LCID, Name, Description) VALUES
+ ('04000000-0000-4000-8a02-000000000001', '04000000-0000-4000-8a01-000000000001', 7, 'Tickets (de)', NULL);
+-- function categories 1 Text, 2 Date; functions F1 Upper (enabled, category Text, German description) and F2 AddDays (disabled)
+INSERT INTO DWPWorkflowFunctionPickupCategory (ID, Value, DisplayString) VALUES
+ ('04000000-0000-4000-8b03-000000000001', 1, 'Text'), ('04000000-0000-4000-8b03-000000000002', 2, 'Date');
+INSERT INTO DWPWorkflowFunctionClassBase (ID, [Expression-ObjectID], Name, Description, Code, Category, Enabled, Parameters, ReturnType) VALUES
+ ('04000000-0000-4000-8b01-000000000001', '04000000-0000-4000-8b00-000000000001', 'Upper', 'Upper case', 'text.ToUpper()', 1, 1,
+  '[{"Name":"text","Type":{"DataType":"String"}}]', '{"DataType":"String"}'),
+ ('04000000-0000-4000-8b01-000000000002', '04000000-0000-4000-8b00-000000000002', 'AddDays', 'Adds days', 'date.AddDays(days)', 2, 0,
+  '[{"Name":"date","Type":{"DataType":"DateTime"}},{"Name":"days","Type":{"DataType":"Integer"}}]', '{"DataType":"DateTime"}');
+INSERT INTO [DWPWorkflowFunctionClassBase-CI] (ID, Owner, LCID, Description) VALUES
+ ('04000000-0000-4000-8b02-000000000001', '04000000-0000-4000-8b01-000000000001', 7, 'Grossbuchstaben');
+-- journal entry templates: 1 (two placeholders in the header, one in the body), 2 (none)
+INSERT INTO SPSJournalEntryPickupType (ID, Value, DisplayString, HeaderTemplate, BodyTemplate) VALUES
+ ('04000000-0000-4000-8c03-000000000001', 1, 'Status changed', 'Ticket {TicketNumber} changed by {User}', 'New status: {Status}'),
+ ('04000000-0000-4000-8c03-000000000002', 2, 'Note', 'Note', 'No placeholders');
+-- trigger T1 OnRecordCreation (integration context 10003) with properties CI (CI picker, required) and Condition;
+-- step S1 create_ticket (activity, category C1, caption "{Subject} for {required-group:who}", German name) with
+-- properties Subject (text), User and Group (required group "who"), TicketId (output)
+INSERT INTO DWPWorkflowActionClassBase (ID, [Expression-ObjectID], Name, TechnicalName, Description, CaptionTemplate, IsTrigger, Category, IntegrationContext, ImplementationType, WorkflowActivity, XamlWorkflow) VALUES
+ ('04000000-0000-4000-8d01-000000000001', '04000000-0000-4000-8d00-000000000001', 'Record created', 'OnRecordCreation', 'Starts when a record is created', NULL, 1, NULL, 10003, 0, NULL, NULL),
+ ('04000000-0000-4000-8d01-000000000002', '04000000-0000-4000-8d00-000000000002', 'Create ticket', 'create_ticket', 'Creates a ticket', '{Subject} for {required-group:who}', 0,
+  '04000000-0000-4000-8a01-000000000001', NULL, 0, NULL, NULL);
+INSERT INTO [DWPWorkflowActionClassBase-CI] (ID, Owner, LCID, Name, Description, CaptionTemplate) VALUES
+ ('04000000-0000-4000-8d02-000000000001', '04000000-0000-4000-8d01-000000000002', 7, 'Ticket anlegen', NULL, NULL);
+INSERT INTO DWPWorkflowActionClassProperty (ID, [Expression-ObjectID], TechnicalName, Title, DataType, Editor, EditorConfig, RequiredGroup, Required, Hidden, IsOutput, IsCi, IsMultiple, EntityName, Position) VALUES
+ ('04000000-0000-4000-8d03-000000000001', '04000000-0000-4000-8d00-000000000001', 'CI', 'Configuration Item', 42, 5, NULL, NULL, 1, 0, 0, 1, 1, NULL, 1),
+ ('04000000-0000-4000-8d03-000000000002', '04000000-0000-4000-8d00-000000000001', 'Condition', 'Condition', 3, 12, NULL, NULL, 0, 0, 0, 0, 0, NULL, 2),
+ ('04000000-0000-4000-8d03-000000000011', '04000000-0000-4000-8d00-000000000002', 'Subject', 'Subject', 4, 1, NULL, NULL, 1, 0, 0, 0, 0, NULL, 1),
+ ('04000000-0000-4000-8d03-000000000012', '04000000-0000-4000-8d00-000000000002', 'User', 'User', 42, 5, '{"Dd":"SPSUserClassBase"}', 'who', 0, 0, 0, 1, 0, 'SPSUserType', 2),
+ ('04000000-0000-4000-8d03-000000000013', '04000000-0000-4000-8d00-000000000002', 'Group', 'Group', 42, 5, NULL, 'who', 0, 0, 0, 1, 0, 'SPSGroupType', 3),
+ ('04000000-0000-4000-8d03-000000000014', '04000000-0000-4000-8d00-000000000002', 'TicketId', 'Ticket', 27, 0, NULL, NULL, 0, 0, 1, 0, 0, NULL, 4);
+INSERT INTO [DWPWorkflowActionClassProperty-CI] (ID, Owner, LCID, Title, EditorTitle, Description) VALUES
+ ('04000000-0000-4000-8d04-000000000001', '04000000-0000-4000-8d03-000000000011', 7, 'Betreff', NULL, NULL);
+-- XAML workflow X1 without a released version
+INSERT INTO PLSLXamlComponentClassBase (ID, [Expression-ObjectID], CurrentVersion, ReleasedVersion, IntegrationContext) VALUES
+ ('04000000-0000-4000-8e01-000000000001', '04000000-0000-4000-8e00-000000000001', NULL, NULL, 1);
+
+-- the user type (a configuration item) the steps' User property picks from
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName) VALUES ('04000000-0000-4000-8c00-000000000021', 'SPSUserClassBase', 'User data');
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000001', 'SPSUserType', 'User', '04000000-0000-4000-8c00-000000000021');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000001', '04000000-0000-4000-8c00-000000000021');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000021', '04000000-0000-4000-8c00-000000000021', 'Manager', 19, '04000000-0000-4000-8c00-000000000021', NULL, NULL, NULL),
+ ('04000000-0000-4000-8a00-000000000022', '04000000-0000-4000-8c00-000000000021', 'LastName', 1, NULL, NULL, NULL, NULL);
+CREATE TABLE IF NOT EXISTS SPSUserClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, LastName NVARCHAR(200), Manager UNIQUEIDENTIFIER);
+
+-- designer workflows (type DWPWorkflowType, main class DWPWorkflowClassBase): released versions (DWPWorkflowClassVersion,
+-- reached by the ReleasedVersion relation), drafts (DWPWorkflowClassIntermediateVersion), translations; flow W1
+-- (released document, no draft, active 3010)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
+ ('04000000-0000-4000-8c00-000000000011', 'DWPWorkflowClassBase'), ('04000000-0000-4000-8c00-000000000012', 'DWPWorkflowClassVersion'),
+ ('04000000-0000-4000-8c00-000000000013', 'DWPWorkflowClassIntermediateVersion');
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('5b1a6d2e-0004-4000-8000-000000000001', 'DWPWorkflowType', 'Workflow', '04000000-0000-4000-8c00-000000000011');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('5b1a6d2e-0004-4000-8000-000000000001', '04000000-0000-4000-8c00-000000000011');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000011', '04000000-0000-4000-8c00-000000000011', 'ReleasedVersion', '04000000-0000-4000-8c00-000000000012', NULL, NULL, NULL);
+CREATE TABLE IF NOT EXISTS DWPWorkflowType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS DWPWorkflowClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
+  Status INT, IntegrationContext INT, XamlWorkflow UNIQUEIDENTIFIER, ReleasedVersion UNIQUEIDENTIFIER, IsSystem BIT);
+CREATE TABLE IF NOT EXISTS [DWPWorkflowClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(200), Description NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS DWPWorkflowClassVersion (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Flow UNIQUEIDENTIFIER, Document NTEXT, MajorVersion INT, MinorVersion INT);
+CREATE TABLE IF NOT EXISTS DWPWorkflowClassIntermediateVersion (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Flow UNIQUEIDENTIFIER, [User] UNIQUEIDENTIFIER, Document NTEXT);
+INSERT INTO DWPWorkflowType (ID) VALUES ('04000000-0000-4000-8f10-000000000001');
+INSERT INTO DWPWorkflowClassBase (ID, [Expression-ObjectID], Name, Description, Status, IntegrationContext, ReleasedVersion, IsSystem) VALUES
+ ('04000000-0000-4000-8f11-000000000001', '04000000-0000-4000-8f10-000000000001', 'Onboarding', 'New employee', 3010, 1, '04000000-0000-4000-8f12-000000000001', 0);
+INSERT INTO DWPWorkflowClassVersion (ID, [Expression-ObjectID], Flow, Document, MajorVersion, MinorVersion) VALUES
+ ('04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f11-000000000001', '{"Trigger":{"Id":"t","Name":"OnRecordCreation"},"Actions":[]}', 1, 0);
+
+-- compliance rule R1 that starts W1 when a record is created (its name holds W1's row id), rule type and classes
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('04000000-0000-4000-8c00-000000000031', 'SPSComplianceRuleClassBase');
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000031', 'SPSComplianceRuleType', 'Compliance Rule', '04000000-0000-4000-8c00-000000000031');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000031');
+CREATE TABLE IF NOT EXISTS SPSComplianceRuleType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSComplianceRuleClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400), Condition NVARCHAR(4000),
+  GroupByAttribute NVARCHAR(200), ExecutionMode INT, ProcessingMode INT, ConditionType INT, DataDefinitionId UNIQUEIDENTIFIER);
+INSERT INTO SPSComplianceRuleType (ID) VALUES ('04000000-0000-4000-8f30-000000000001');
+INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
+ ('04000000-0000-4000-8f31-000000000001', '04000000-0000-4000-8f30-000000000001', 'Trigger for Workflow Onboarding 04000000-0000-4000-8f11-000000000001 - Create');

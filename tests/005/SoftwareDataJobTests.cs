@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Xml;
+using Valnonex.Inventory.Contracts;
+using Valnonex.Inventory.Contracts.Commands;
+using Valnonex.LicenseManager.BizLogic.Services;
+using Xunit;
+
+namespace Valnonex.Tests.Part005
+{
+    /// <summary>Jobs 8 (catalogue data of the software data service) and 11 (software data and Set* operations).</summary>
+    public class SoftwareDataJobTests : Part005Fixture
+    {
+        private static readonly Guid S1 = new Guid("05000000-0000-4000-8f00-000000000041");
+        private static readonly Guid OU2 = new Guid("05000000-0000-4000-8f00-000000000002");
+        private static readonly Guid LicenseModel = new Guid("05000000-0000-4000-8f00-000000000051");
+
+        [Fact]
+        public void SetOperationsChangeTheSoftwareItsInfoShows()
+        {
+            var service = new SoftwareDataService(null);
+
+            service.SetReportingMode(new[] { S1 }, false, true);
+            service.SetLicenseModel(new[] { S1 }, LicenseModel, true);
+
+            var info = service.GetSoftwareInfo(new[] { S1 });
+            Assert.False(info.ReportingEnabled);
+            Assert.False(info.LisAutoSyncEnabled);
+            Assert.Equal(LicenseModel, info.LicenseModel);
+            Assert.Equal(OU2, info.OU);
+            Assert.True(info.IsTenant);
+            Assert.Contains("SoftwareManager.ResetDemands(1,False)", Steps);
+        }
+
+        [Fact]
+        public void UnclassifiedFingerprintsArePackedForTheCatalogue()
+        {
+            FileInfo file = new SoftwareDataService(null).PrepareUnclassifiedLisData();
+
+            string[] lines = File.ReadAllLines(file.FullName);
+            Assert.Equal(new[] { "F1", "F2" }, lines.Skip(1).Select(l => l.Split(';')[1]).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void LastUpdateResultWithErrorsReadsAsFailure()
+        {
+            var result = new LisUpdateResult { Settings = new LisUpdateSettings(), Errors = new System.Collections.Generic.List<LisUpdateError> { new LisUpdateError { Message = "Server not reachable" } } };
+            var xml = new StringBuilder();
+            using (var writer = XmlWriter.Create(xml))
+                new DataContractSerializer(typeof(LisUpdateResult)).WriteObject(writer, result);
+
+            string details = new SoftwareDataService(null).ParseLISLastResultDetails(System.Net.WebUtility.UrlEncode(xml.ToString()));
+
+            // the resource stand-in gives the key "UpdateFailed" (no placeholder for the error list)
+            Assert.Equal("UpdateFailed" + Environment.NewLine, details);
+        }
+    }
+}

@@ -1,0 +1,51 @@
+extern alias p007;
+using System;
+using System.Data;
+using Valnonex.Common;
+using p007::Valnonex.Pandora.BizLogic.Generic;
+using Valnonex.Pandora.Contracts.Generic;
+using p007::Valnonex.Pandora.Persistence;
+using Valnonex.Persistence.Contracts;
+using Xunit;
+
+namespace Valnonex.Tests.Part007
+{
+    public class ObjectServiceTests : Part007Fixture
+    {
+        private const string Workspace = "ESMWorkspaceType", Main = "ESMWorkspaceClassBase";
+
+        private ObjectService Service => new ObjectService(new TraceLogger(), Container.Get<ISchemaService>(), new GenericObjectRepository(), null);
+
+        [Fact]
+        public void ObjectIsReadChangedAndSavedAsADataSet()
+        {
+            var data = Service.Get(Workspace, WS1, false);
+            Assert.Equal("Service desk", data.DataSet.Tables[Main].Rows[0]["Title"]);
+
+            data.DataSet.Tables[Main].Rows[0]["Title"] = "Front desk";
+            data.Id = WS1;
+            Service.Update(Workspace, data, false);
+
+            Assert.Equal("Front desk", Service.Get(Workspace, WS1, false).DataSet.Tables[Main].Rows[0]["Title"]);
+        }
+
+        [Fact]
+        public void UnknownObjectsAreAbsentAndCannotBeChangedOrDeleted()
+        {
+            var unknown = Guid.NewGuid();
+            Assert.Null(Service.Get(Workspace, unknown, false));
+            var data = Service.Get(Workspace, WS1, false);
+            data.Id = unknown;
+            Assert.Throws<ArgumentException>(() => Service.Update(Workspace, data, false));
+            Assert.Throws<ArgumentException>(() => Service.Delete(Workspace, unknown));
+            Assert.Throws<ArgumentException>(() => Service.Get("NoSuchType", WS1, false));
+        }
+
+        [Fact]
+        public void DeletedObjectIsGone()
+        {
+            Service.Delete(Workspace, WS2);
+            Assert.Null(Service.Get(Workspace, WS2, false));
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using Valnonex.Pandora.Contracts.Dialog;
+using Valnonex.Persistence.Contracts;
+using Valnonex.ServiceManager.BizLogic.Entities;
+using Valnonex.ServiceManager.BizLogic.EntityBehaviors;
+using Xunit;
+
+namespace Valnonex.Tests.Part010
+{
+    /// <summary>Job 15: the announcement behaviour (a new announcement made from another one, stamped when added).</summary>
+    public class BehaviourTests : Part010Fixture
+    {
+        [Fact]
+        public void AnnouncementFromAnnouncementCopiesTheSourceAndIsStampedWhenAdded()
+        {
+            var behavior = new AnnouncementEntityBehavior(Container);
+            Container.Get<IEntityBehaviorProvider>().Register(behavior, "SVMAnnouncementType");
+            var records = Container.Get<IGenericRecordRepositoryProvider>();
+            records.RegisterRecordType<AnnouncementRecord>("SVMAnnouncementType");
+            var repository = records.GetRepository<AnnouncementRecord>("SVMAnnouncementType");
+
+            var record = repository.GetNewRecord();
+            behavior.OnCreating(record, new DialogActionContext(Guid.Empty) { Parameters = "fromAnnouncement=true&selectedObjects=" + Announcement });
+            repository.Add(record);
+
+            Assert.Equal("Mail is down on Sunday", Scalar($"SELECT MessageHTML FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{record.Id}'"));
+            Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT Restricted FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{record.Id}'")));
+            Assert.NotEqual(DBNull.Value, Scalar($"SELECT CreatedDate FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{record.Id}'"));
+            Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT COUNT(*) FROM SVMAnnouncementClassBase_Roles WHERE Roles = (SELECT ID FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{record.Id}')")));
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+using Valnonex.Contracts.MasterData.ServiceContracts;
+using Valnonex.Persistence.Contracts;
+using Valnonex.ServiceManager.BizLogic.Services;
+using Xunit;
+
+namespace Valnonex.Tests.Part010
+{
+    /// <summary>Job 4 (major incident proposal), job 5 (reset account check) and job 6 (close dialog: affected asset and service).</summary>
+    public class IncidentJobsTests : Part010Fixture
+    {
+        private IncidentManagementService Incidents => new IncidentManagementService(new JournalService(), Service<IDbProvider>(), Service<IAccountService>(),
+            Service<talnerex.SPS.Contracts.Portal.ServiceContracts.ISelfServiceOrder>());
+
+        [Fact]
+        public void DeclineProposeMajorSetsTheStatusAndWritesTheJournal()
+        {
+            Incidents.DeclineProposeMajor(Incident);
+
+            Assert.Equal(2L, Convert.ToInt64(Scalar($"SELECT MajorIncidentProposalStatus FROM SPSActivityClassIncident WHERE [Expression-ObjectID] = '{Incident}'")));
+            Assert.Equal(98L, Convert.ToInt64(Scalar($"SELECT Action FROM JournalEntry WHERE ObjectID = '{Incident}'")));
+            Assert.Throws<ArgumentException>(() => Incidents.DeclineProposeMajor(Guid.Empty));
+        }
+
+        [Fact]
+        public void CheckResetAccountRefusesNonIncidentsAndIncidentsWithoutAccount()
+        {
+            var problem = Incidents.CheckResetAccount(Problem1, "SPSActivityTypeGroupTicket");
+            Assert.False(problem.IsValid);
+            Assert.Contains("not an incident", problem.Message);
+
+            var incident = Incidents.CheckResetAccount(Incident, "SPSActivityTypeIncident");
+            Assert.False(incident.IsValid);
+            Assert.Equal("ActionDisabled.Message", incident.Message);
+        }
+
+        [Fact]
+        public void AffectedAssetWinsOverTheTicketAssetAndTheServiceFallsBack()
+        {
+            var helper = new CloseTicketHelperService(null, null);
+
+            var affected = helper.GetAffectedByIncident(Incident);
+
+            Assert.Equal(new Guid("10000000-0000-4000-8f16-000000000002"), affected.AssetId);
+            Assert.Equal(new Guid("10000000-0000-4000-8f17-000000000001"), affected.ServiceId);
+            Assert.Null(helper.GetAffectedByIncident(Problem1));
+        }
+    }
+}
