@@ -28,15 +28,13 @@ namespace Stubs.Servers
 
         private static readonly object StartLock = new object();
         private static AuroraServer _current;
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpListener _listener;
 
         private AuroraServer(string url)
         {
             Url = url;
             var uri = new Uri(url);
-            _listener.Prefixes.Add(uri.Scheme + "://" + uri.Host + ":" + uri.Port + "/");
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true, Name = "AuroraServer" }.Start();
+            _listener = ListenerLoop.Start(uri, Handle, "AuroraServer");
         }
 
         public static AuroraServer Current => _current;
@@ -56,17 +54,6 @@ namespace Stubs.Servers
             }
         }
 
-        private void Loop()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception) { try { context.Response.Abort(); } catch (Exception) { } }
-            }
-        }
 
         private void Handle(HttpListenerContext context)
         {

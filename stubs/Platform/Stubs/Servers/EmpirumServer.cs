@@ -26,7 +26,7 @@ namespace Stubs.Servers
         private static readonly Dictionary<string, EmpirumServer> Running = new Dictionary<string, EmpirumServer>(StringComparer.OrdinalIgnoreCase);
 
         private readonly object _gate = new object();
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpListener _listener;
         private readonly HashSet<string> _tokens = new HashSet<string>();
         private int _nextClientId = 1000;
 
@@ -36,9 +36,7 @@ namespace Stubs.Servers
             var uri = new Uri(url);
             Host = uri.Host;
             Port = uri.Port;
-            _listener.Prefixes.Add(uri.Scheme + "://" + uri.Host + ":" + uri.Port + "/");
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true, Name = "EmpirumServer" }.Start();
+            _listener = ListenerLoop.Start(uri, Handle, "EmpirumServer");
         }
 
         public string Url { get; }
@@ -109,17 +107,6 @@ namespace Stubs.Servers
         private string NewId(string objectType)
             => string.Equals(objectType, "Computer", StringComparison.OrdinalIgnoreCase) ? (_nextClientId++).ToString() : Guid.NewGuid().ToString();
 
-        private void Loop()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception) { try { context.Response.Abort(); } catch (Exception) { } }
-            }
-        }
 
         private void Handle(HttpListenerContext context)
         {

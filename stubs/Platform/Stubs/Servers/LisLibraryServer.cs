@@ -19,7 +19,7 @@ namespace Stubs.Servers
     {
         private static readonly object StartLock = new object();
         private static LisLibraryServer _current;
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpListener _listener;
         private readonly string _root;
 
         private LisLibraryServer(string url)
@@ -27,9 +27,7 @@ namespace Stubs.Servers
             Url = url;
             var uri = new Uri(url);
             _root = uri.AbsolutePath.TrimEnd('/') + "/api/libraryinfo/sdocuments";
-            _listener.Prefixes.Add(uri.Scheme + "://" + uri.Host + ":" + uri.Port + "/");
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true, Name = "LisLibraryServer" }.Start();
+            _listener = ListenerLoop.Start(uri, Handle, "LisLibraryServer");
         }
 
         public static LisLibraryServer Current => _current;
@@ -52,17 +50,6 @@ namespace Stubs.Servers
             }
         }
 
-        private void Loop()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception) { try { context.Response.Abort(); } catch (Exception) { } }
-            }
-        }
 
         private void Handle(HttpListenerContext context)
         {

@@ -25,16 +25,14 @@ namespace Stubs.Servers
         private static ReportServer _current;
 
         private readonly Dictionary<string, Item> _items = new Dictionary<string, Item>(StringComparer.OrdinalIgnoreCase);
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpListener _listener;
 
         private ReportServer(string url)
         {
             Url = url;
             var uri = new Uri(url);
             _items["/"] = new Item { Path = "/", TypeName = "Folder" };
-            _listener.Prefixes.Add(uri.Scheme + "://" + uri.Host + ":" + uri.Port + "/");
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true, Name = "ReportServer" }.Start();
+            _listener = ListenerLoop.Start(uri, Handle, "ReportServer");
         }
 
         /// <summary>The running server (null before <see cref="Start"/>).</summary>
@@ -56,17 +54,6 @@ namespace Stubs.Servers
             }
         }
 
-        private void Loop()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception) { try { context.Response.Abort(); } catch (Exception) { } }
-            }
-        }
 
         private void Handle(HttpListenerContext context)
         {

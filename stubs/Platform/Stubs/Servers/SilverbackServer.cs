@@ -17,7 +17,7 @@ namespace Stubs.Servers
     {
         private static readonly object StartLock = new object();
         private static SilverbackServer _current;
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly HttpListener _listener;
         private readonly string _path;
 
         private SilverbackServer(string tagsUrl)
@@ -25,9 +25,7 @@ namespace Stubs.Servers
             Url = tagsUrl;
             var uri = new Uri(tagsUrl);
             _path = uri.AbsolutePath.TrimEnd('/');
-            _listener.Prefixes.Add(uri.Scheme + "://" + uri.Host + ":" + uri.Port + "/");
-            _listener.Start();
-            new Thread(Loop) { IsBackground = true, Name = "SilverbackServer" }.Start();
+            _listener = ListenerLoop.Start(uri, Handle, "SilverbackServer");
         }
 
         public static SilverbackServer Current => _current;
@@ -47,17 +45,6 @@ namespace Stubs.Servers
             }
         }
 
-        private void Loop()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception) { try { context.Response.Abort(); } catch (Exception) { } }
-            }
-        }
 
         private void Handle(HttpListenerContext context)
         {
