@@ -1365,7 +1365,7 @@ namespace Valnonex.Pandora.BizLogic.Export
             {
                 // Columns are given in reverse order. Columns not listed are exported hidden, not
                 // dropped.
-                var columnExports = columns
+                var columnExports = columns.AsEnumerable()
                                         .Reverse()
                                         .Select(column => new ColumnExport
                                         {

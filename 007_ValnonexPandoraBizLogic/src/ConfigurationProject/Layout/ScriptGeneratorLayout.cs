@@ -8,6 +8,7 @@ using Valnonex.Pandora.BizLogic.ConfigurationProject.Layout.Exporter;
 using Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.ConfigurationProject;
+using Valnonex.Pandora.Contracts.Entity;
 using Valnonex.Persistence.Contracts;
 
 namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
@@ -226,9 +227,9 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
             if (_change.Operation == ConfigurationProjectChangeOperation.Create && _layoutExporter.IsAllowedToCreate(widgetInfo.System))
             {
                 foreach (var groupedRelatedObjects in widgetInfo.RelatedObjectsForCreation
-                    .GroupBy(d => d.typeName))
+                    .GroupBy(d => d.type))
                 {
-                    var createChange = _layoutExporter.GenerateCreateLayoutObjectChange(groupedRelatedObjects.Select(o => o.objectId), groupedRelatedObjects.Key, widgetInfo);
+                    var createChange = _layoutExporter.GenerateCreateLayoutObjectChange(groupedRelatedObjects.Select(o => o.id), groupedRelatedObjects.Key, widgetInfo);
                     createChange.ScriptName = groupedRelatedObjects.Key + "_" + widgetInfo.WidgetName;
                     yield return createChange;
 
@@ -239,11 +240,11 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
             if (_change.Operation == ConfigurationProjectChangeOperation.Delete)
             {
                 foreach (var groupedRelatedObjects in widgetInfo.RelatedObjectsForDeletion
-                    .GroupBy(d => d.typeName))
+                    .GroupBy(d => d.type))
                 {
                     yield return new LayoutChangeDataDeleteObjects()
                     {
-                        ObjectsToDelete = groupedRelatedObjects.Select(d => new EntityObject() { ObjectId = d.objectId, TypeName = d.typeName }).ToArray(),
+                        ObjectsToDelete = groupedRelatedObjects.Select(d => new EntityObject() { ObjectId = d.id, TypeName = d.type }).ToArray(),
                         ScriptName = groupedRelatedObjects.Key
                     };
                 }
@@ -255,9 +256,9 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
                 if (_change.FullExport)
                 {
                     foreach (var groupedRelatedObjects in widgetInfo.RelatedObjectsForCreation
-                        .GroupBy(d => d.typeName))
+                        .GroupBy(d => d.type))
                     {
-                        var fullExportChange = _layoutExporter.GenerateFullExportLayoutChange(groupedRelatedObjects.Select(o => o.objectId), groupedRelatedObjects.Key, widgetInfo);
+                        var fullExportChange = _layoutExporter.GenerateFullExportLayoutChange(groupedRelatedObjects.Select(o => o.id), groupedRelatedObjects.Key, widgetInfo);
                         fullExportChange.ScriptName = groupedRelatedObjects.Key + "_" + widgetInfo.WidgetName;
                         yield return fullExportChange;
 
@@ -294,7 +295,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
                                 var layoutViewObjects = grouping.Where(e =>
                                         grouping.Key.Operation == ConfigurationProjectChangeOperation.Delete ||
                                         _layoutHelper.WidgetViewCanBeExported(_layoutHelper
-                                            .GetTemplateViewInfo(e.Id).subtype, _change.SchemaName))
+                                            .GetTemplateViewInfo(e.Id).view, _change.SchemaName))
                                     .Select(g => (id: g.Id,
                                         schemaName: LayoutObjectHelper.PdrContentWidgetTemplateViewType)).ToArray();
                                 if (layoutViewObjects.Length > 0)
@@ -481,7 +482,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
                         
                         yield return new LayoutChangeDataDeleteObjects
                         {
-                            ObjectsToDelete = widgetExportInfo.RelatedObjectsForDeletion.Select(d => new EntityObject() { ObjectId = d.objectId, TypeName = d.typeName }).ToArray(),
+                            ObjectsToDelete = widgetExportInfo.RelatedObjectsForDeletion.Select(d => new EntityObject() { ObjectId = d.id, TypeName = d.type }).ToArray(),
                             ScriptName = _change.SchemaName + "_" + widgetExportInfo.WidgetName + "_uninstall"
                         };
                         break;
@@ -524,7 +525,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
         {
             var objectsToDelete = new List<EntityObject>();
             // Only entries flagged as custom are removed. Item1 is used as the fragment id.
-            var customizationData = widgetExportInfo.Template.Customization.Where(c => c.isCustom).Select(c => new EntityFragment()
+            var customizationData = widgetExportInfo.Template.Customization.Where(c => c.userDefined).Select(c => new EntityFragment()
             {
                 EntityType = LayoutObjectHelper.PdrContentWidgetTemplateCustom,
                 Id = c.Item1
@@ -536,7 +537,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
             foreach (var templateInfo in widgetExportInfo.TemplateView)
             {
                 if (templateInfo.System)
-                    customizationData.AddRange(templateInfo.Customization.Where(c => c.isCustom).Select(c => new EntityFragment()
+                    customizationData.AddRange(templateInfo.Customization.Where(c => c.userDefined).Select(c => new EntityFragment()
                     {
                         EntityType = LayoutObjectHelper.PdrContentWidgetTemplateClassViewCustom,
                         Id = c.Item1
@@ -601,7 +602,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
                         var layoutViewObjects = grouping.Where(e =>
                                 grouping.Key.Operation == ConfigurationProjectChangeOperation.Delete ||
                                 _layoutHelper.WidgetViewCanBeExported(_layoutHelper
-                                    .GetTemplateViewInfo(e.Id).subtype, _change.SchemaName))
+                                    .GetTemplateViewInfo(e.Id).view, _change.SchemaName))
                             .Select(g => (id: g.Id,
                                 schemaName: LayoutObjectHelper.PdrContentWidgetTemplateViewType)).ToArray();
                         if (layoutViewObjects.Length > 0)
