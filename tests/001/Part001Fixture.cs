@@ -15,7 +15,7 @@ namespace Valnonex.Tests.Part001
     /// new "bin" folder of a temporary application folder (the repository keeps its images and
     /// assemblies beside it, in WM/Images and ServiceRepository/BinaryComponents; blob storage: blob).
     /// </summary>
-    public abstract class Part001Fixture : IDisposable
+    public abstract class Part001Fixture
     {
         protected static readonly Guid K1 = Id("8b01", 1), W1 = Id("8b00", 0x11), W2 = Id("8b00", 0x12), B1 = Id("8b00", 0x21), P1 = Id("8b00", 0x41);
         protected static readonly Guid W1V10 = Id("8b05", 0x111), W1V11 = Id("8b05", 0x112), W2V10 = Id("8b05", 0x121), A1 = Id("8b31", 1);
@@ -29,9 +29,6 @@ namespace Valnonex.Tests.Part001
             Directory.CreateDirectory(Path.Combine(AppFolder, "WM", "Images", "Workflows"));
             Directory.CreateDirectory(Path.Combine(AppFolder, "ServiceRepository", "BinaryComponents"));
             Environment.CurrentDirectory = Path.Combine(AppFolder, "bin");
-            // the server's bin folder (its assembly mapping file) is this test run's, whatever another part's start set
-            _binFolder = talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder;
-            talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = AppDomain.CurrentDomain.BaseDirectory;
             Container = Stubs.PlatformBootstrap.Start(new Dictionary<string, string>
             {
                 ["ApplicationBasePath"] = AppFolder,
@@ -44,10 +41,6 @@ namespace Valnonex.Tests.Part001
             // the global configuration is process-wide: read it from this start's settings
             talnerex.SPS.Utility.GlobalConfiguration.GlobalConfigurationProvider.Instance.ReloadSettings();
         }
-
-        private readonly string _binFolder;
-
-        public void Dispose() => talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = _binFolder;
 
         protected DependencyContainer Container { get; }
 
