@@ -598,7 +598,7 @@ INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES
  ('10000000-0000-4000-8e00-000000000001', 'SVMServiceTimeProfileType', '10000000-0000-4000-8c00-000000000002'),
  ('9d7dd6de-2d89-5f24-8abe-7ad06878b582', 'SVMAnnouncementType', '10000000-0000-4000-8c00-000000000004'),
  ('10000000-0000-4000-8e00-000000000002', 'ESMWorkspaceType', '10000000-0000-4000-8c00-000000000006'),
- ('10000000-0000-4000-8e00-000000000003', 'SPSScCategoryType', '10000000-0000-4000-8c00-000000000008');
+ ('3355f9ef-08c5-4ccf-a2ef-671ab73ff62d', 'SPSScCategoryType', '10000000-0000-4000-8c00-000000000008');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
  ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '06000000-0000-4000-8c00-000000000003'), ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8c00-000000000007'),
  ('eb00c531-c171-5de2-a462-358f8dace9ee', '06000000-0000-4000-8c00-000000000003'), ('eb00c531-c171-5de2-a462-358f8dace9ee', '10000000-0000-4000-8c00-000000000001'),
@@ -818,3 +818,656 @@ CREATE TABLE IF NOT EXISTS SPSActivityClassIncident (ID UNIQUEIDENTIFIER PRIMARY
 INSERT OR IGNORE INTO SPSActivityClassIncident (ID, [Expression-ObjectID], MajorIncident, MajorIncidentProposalStatus, MajorIncidentProposalSource, Asset, AssetAffected) VALUES
  ('10000000-0000-4000-8f15-000000000001', '10000000-0000-4000-8e10-000000000001', 0, 0, 2, '10000000-0000-4000-8f16-000000000001', '10000000-0000-4000-8f16-000000000002');
 UPDATE SPSActivityClassBase SET Service = '10000000-0000-4000-8f17-000000000001' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
+
+-- 005 (continued) Valnonex.LicenseManager.BizLogic: the states of background operations; organisational units OU1
+-- (no tenant) and OU2 (tenant); fingerprints F1 and F2 (not classified); the catalogue (LIS) update connector C1; the
+-- licence-state recalculation queue (State 0 queued, 1 running, 2 completed); the licence management settings and
+-- network ranges of the global configuration object; software S1 (reported, not synchronised with the catalogue).
+CREATE TABLE IF NOT EXISTS AsyncOperationState (OperationID UNIQUEIDENTIFIER PRIMARY KEY, Status INT, ChangedBy UNIQUEIDENTIFIER);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES
+ ('05000000-0000-4000-8c00-000000000001', 'SPSOrgUnitClassBase', 'Organizational Unit', 1), ('05000000-0000-4000-8c00-000000000002', 'SPSApplicationClassBase', 'Application', 1),
+ ('05000000-0000-4000-8c00-000000000003', 'SPSLisUpdateConnectorConfigurationClassBase', 'LIS Update Connector Configuration', 1),
+ ('05000000-0000-4000-8c00-000000000010', 'SPSGlobalConfigurationClassLicenseManagement', 'License Management', 0),
+ ('05000000-0000-4000-8c00-000000000011', 'SPSGlobalConfigurationClassNetworkSettings', 'Network Settings', 0), ('05000000-0000-4000-8c00-000000000020', 'SPSSoftwareClassBase', 'Software', 1);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('05000000-0000-4000-8d00-000000000001', 'SPSOrgUnitType', 'Organizational Unit', '05000000-0000-4000-8c00-000000000001'),
+ ('05000000-0000-4000-8d00-000000000002', 'SPSApplicationType', 'Application', '05000000-0000-4000-8c00-000000000002'),
+ ('05000000-0000-4000-8d00-000000000003', 'SPSGenericConnectorConfigurationTypeLisUpdate', 'LIS Update Connector', '05000000-0000-4000-8c00-000000000003'),
+ ('05000000-0000-4000-8d00-000000000020', 'SPSSoftwareType', 'Software', '05000000-0000-4000-8c00-000000000020');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('383bfa4a-188d-4f5e-aa71-f01ad7191354', '05000000-0000-4000-8c00-000000000010'),
+ ('383bfa4a-188d-4f5e-aa71-f01ad7191354', '05000000-0000-4000-8c00-000000000011');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSGlobalConfigurationClassNetworkSettings', 'Multiple', 'True');
+CREATE TABLE IF NOT EXISTS SPSOrgUnitType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSOrgUnitClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), IsTenant BIT);
+INSERT INTO SPSOrgUnitType (ID) VALUES ('05000000-0000-4000-8f00-000000000001'), ('05000000-0000-4000-8f00-000000000002');
+INSERT INTO SPSOrgUnitClassBase (ID, [Expression-ObjectID], Name, IsTenant) VALUES
+ ('05000000-0000-4000-8e00-000000000001', '05000000-0000-4000-8f00-000000000001', 'OU1', 0), ('05000000-0000-4000-8e00-000000000002', '05000000-0000-4000-8f00-000000000002', 'OU2', 1);
+CREATE TABLE IF NOT EXISTS SPSApplicationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSApplicationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Software UNIQUEIDENTIFIER, IgnoreReason INT);
+INSERT INTO SPSApplicationType (ID) VALUES ('05000000-0000-4000-8f00-000000000011'), ('05000000-0000-4000-8f00-000000000012');
+INSERT INTO SPSApplicationClassBase (ID, [Expression-ObjectID], Name, Software, IgnoreReason) VALUES
+ ('05000000-0000-4000-8e00-000000000011', '05000000-0000-4000-8f00-000000000011', 'F1', NULL, 0), ('05000000-0000-4000-8e00-000000000012', '05000000-0000-4000-8f00-000000000012', 'F2', NULL, 0);
+CREATE TABLE IF NOT EXISTS SPSGenericConnectorConfigurationTypeLisUpdate (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSLisUpdateConnectorConfigurationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, OperationId UNIQUEIDENTIFIER);
+INSERT INTO SPSGenericConnectorConfigurationTypeLisUpdate (ID) VALUES ('05000000-0000-4000-8f00-000000000021');
+INSERT INTO SPSLisUpdateConnectorConfigurationClassBase (ID, [Expression-ObjectID], OperationId) VALUES ('05000000-0000-4000-8e00-000000000021', '05000000-0000-4000-8f00-000000000021', NULL);
+CREATE TABLE IF NOT EXISTS LCMObjectStateWorkQueue (ID UNIQUEIDENTIFIER PRIMARY KEY, ObjectID UNIQUEIDENTIFIER, State INT);
+INSERT INTO LCMObjectStateWorkQueue (ID, ObjectID, State) VALUES ('05000000-0000-4000-8b00-000000000001', '05000000-0000-4000-8f00-000000000011', 0),
+ ('05000000-0000-4000-8b00-000000000002', '05000000-0000-4000-8f00-000000000012', 0), ('05000000-0000-4000-8b00-000000000003', '05000000-0000-4000-8f00-000000000021', 1);
+CREATE TABLE IF NOT EXISTS SPSGlobalConfigurationClassLicenseManagement (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, RelevantForSoftwareStatuses NVARCHAR(200),
+  UseComplianceReconciliationWorkflow BIT, RemoteUsageNetworkCredentialsUser NVARCHAR(200), RemoteUsageNetworkCredentialsPassword NVARCHAR(400), RemoteUsageAPIToken NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS SPSGlobalConfigurationClassNetworkSettings (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, StartIPAddress NVARCHAR(50), EndIPAddress NVARCHAR(50), StartIPAddressNum INT, EndIPAddressNum INT);
+INSERT INTO SPSGlobalConfigurationClassLicenseManagement (ID, [Expression-ObjectID], RelevantForSoftwareStatuses, UseComplianceReconciliationWorkflow) VALUES
+ ('05000000-0000-4000-8e00-000000000031', 'cc0ea0cd-a84a-487c-ae1d-a68ef33e7de1', '0,5', 0);
+CREATE TABLE IF NOT EXISTS SPSSoftwareType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSSoftwareClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Version NVARCHAR(50), LicenseModel UNIQUEIDENTIFIER,
+  LicenseProvider UNIQUEIDENTIFIER, GlobalSoftware UNIQUEIDENTIFIER, ToLicense BIT, LISAutoSync BIT, Template UNIQUEIDENTIFIER, AutomaticApproval INT, LISState INT,
+  Manufacturer UNIQUEIDENTIFIER, AssignedCount INT, DemandCount INT, InstallationCount INT);
+INSERT INTO SPSSoftwareType (ID) VALUES ('05000000-0000-4000-8f00-000000000041');
+INSERT INTO SPSSoftwareClassBase (ID, [Expression-ObjectID], Name, Version, ToLicense, LISAutoSync, AutomaticApproval, LISState, AssignedCount, DemandCount) VALUES
+ ('05000000-0000-4000-8e00-000000000041', '05000000-0000-4000-8f00-000000000041', 'S1', '1.0', 1, 0, 0, 0, 3, 4);
+-- S1 belongs to OU2 (the common class gets the columns OU, CostCenter and Location, and the relation OU)
+ALTER TABLE SPSCommonClassBase ADD COLUMN OU UNIQUEIDENTIFIER;
+ALTER TABLE SPSCommonClassBase ADD COLUMN CostCenter UNIQUEIDENTIFIER;
+ALTER TABLE SPSCommonClassBase ADD COLUMN Location UNIQUEIDENTIFIER;
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('05000000-0000-4000-8d00-000000000020', '06000000-0000-4000-8c00-000000000003');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000020', '06000000-0000-4000-8c00-000000000003', 'OU', '05000000-0000-4000-8c00-000000000001', 'Expression-ObjectID');
+INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], OU) VALUES ('05000000-0000-4000-8e00-000000000042', '05000000-0000-4000-8f00-000000000041', '05000000-0000-4000-8f00-000000000002');
+
+-- 007 web services: the web-service catalogue (ServiceManager, WebServiceRepositorySecurity): web servers
+-- (type PLSLWebServerType), WebAPI services (PLSLServiceTypeWebAPI, class PLSLServiceClassBase, whose
+-- TimeStamp the triggers raise on every write, as a row version) and their operations
+-- (PLSLWebServiceOperationType, class PLSLWebServiceOperation, audience in PDRAudienceClass).
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-8c00-000000000002', 'PDRAudienceClass', 0);
+INSERT INTO SchemaObjectClass (ID, Name, ClassType) VALUES
+ ('07000000-0000-4000-8c57-000000000001', 'PLSLWebServerClassBase', 0), ('07000000-0000-4000-8c57-000000000002', 'PLSLServiceClassBase', 0),
+ ('07000000-0000-4000-8c57-000000000003', 'PLSLWebServiceOperation', 0);
+INSERT INTO SchemaObjectType (ID, Name, BaseClass) VALUES
+ ('07000000-0000-4000-8e57-000000000001', 'PLSLWebServerType', '07000000-0000-4000-8c57-000000000001'),
+ ('07000000-0000-4000-8e57-000000000002', 'PLSLServiceTypeWebAPI', '07000000-0000-4000-8c57-000000000002'),
+ ('07000000-0000-4000-8e57-000000000003', 'PLSLWebServiceOperationType', '07000000-0000-4000-8c57-000000000003');
+INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
+ ('07000000-0000-4000-8e57-000000000001', '07000000-0000-4000-8c57-000000000001'), ('07000000-0000-4000-8e57-000000000002', '07000000-0000-4000-8c57-000000000002'),
+ ('07000000-0000-4000-8e57-000000000003', '07000000-0000-4000-8c57-000000000003');
+INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT '07000000-0000-4000-8e57-000000000003', ID FROM SchemaObjectClass WHERE Name = 'PDRAudienceClass';
+INSERT INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) VALUES
+ ('07000000-0000-4000-8a57-000000000001', '07000000-0000-4000-8c57-000000000003', 'Service', 0, '07000000-0000-4000-8c57-000000000002'),
+ ('07000000-0000-4000-8a57-000000000002', '07000000-0000-4000-8c57-000000000002', 'WebServer', 0, '07000000-0000-4000-8c57-000000000001');
+CREATE TABLE IF NOT EXISTS PDRAudienceClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Unrestricted BIT, Configured BIT, ConsiderRelated BIT,
+ StrictAdminControl BIT, Users NVARCHAR(4000), Roles NVARCHAR(4000), Locations NVARCHAR(4000), OrgUnits NVARCHAR(4000), InheritedFrom NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS PLSLWebServerClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
+ ConnectionId UNIQUEIDENTIFIER, BaseUrl NVARCHAR(400), MetaInfoUrl NVARCHAR(400), AllowSynchronization BIT, ProxyBaseUrl NVARCHAR(400), Url NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS PLSLServiceClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), ImplementationType NVARCHAR(400),
+ ImplementationAssembly NVARCHAR(200), Documentation NVARCHAR(4000), RoutePrefix NVARCHAR(400), WebServer UNIQUEIDENTIFIER, IsPublished BIT, RunOnWorker BIT, SourceType INT,
+ TimeStamp INT DEFAULT 0);
+CREATE TRIGGER IF NOT EXISTS PLSLServiceClassBaseInserted AFTER INSERT ON PLSLServiceClassBase
+BEGIN UPDATE PLSLServiceClassBase SET TimeStamp = (SELECT IFNULL(MAX(TimeStamp), 0) + 1 FROM PLSLServiceClassBase) WHERE rowid = NEW.rowid; END;
+CREATE TRIGGER IF NOT EXISTS PLSLServiceClassBaseUpdated AFTER UPDATE ON PLSLServiceClassBase
+BEGIN UPDATE PLSLServiceClassBase SET TimeStamp = (SELECT IFNULL(MAX(TimeStamp), 0) + 1 FROM PLSLServiceClassBase) WHERE rowid = NEW.rowid; END;
+CREATE TABLE IF NOT EXISTS PLSLWebServiceOperation (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Service UNIQUEIDENTIFIER,
+ RouteTemplate NVARCHAR(400), Type NVARCHAR(10), Documentation NVARCHAR(4000), RequestContract NTEXT, ResponseContract NTEXT, SupportedOperation INT, IsPublic BIT,
+ IsScripted BIT, Script NTEXT, ReturnType NVARCHAR(200), IsArray BIT, ProxyHttpMethod NVARCHAR(10), ProxyRouteTemplate NVARCHAR(400), ResponsePlainText BIT, Timeout INT);
+-- servers: the default web server (this host) and Remote, whose catalogue the local replacement at 127.0.0.1:18917 serves
+INSERT INTO PLSLWebServerClassBase (ID, [Expression-ObjectID], Name, AllowSynchronization) VALUES ('a90d7a09-0fa9-e711-a182-f079595b3ec7', '07000000-0000-4000-8f57-000000000100', 'Default web server', 1);
+INSERT INTO PLSLWebServerClassBase (ID, [Expression-ObjectID], Name, BaseUrl, MetaInfoUrl, AllowSynchronization) VALUES
+ ('07000000-0000-4000-8f57-000000000011', '07000000-0000-4000-8f57-000000000101', 'Remote', 'http://127.0.0.1:18917', 'http://127.0.0.1:18917/api/meta/services', 1);
+INSERT INTO PLSLWebServerType (ID) VALUES ('07000000-0000-4000-8f57-000000000100'), ('07000000-0000-4000-8f57-000000000101');
+-- services of Remote: Tickets (published) and Archive (not published)
+INSERT INTO PLSLServiceClassBase (ID, [Expression-ObjectID], Name, ImplementationType, ImplementationAssembly, Documentation, RoutePrefix, WebServer, IsPublished, RunOnWorker, SourceType) VALUES
+ ('07000000-0000-4000-8f57-000000000021', '07000000-0000-4000-8f57-000000000201', 'Tickets', 'Remote.TicketsController', 'Remote.Api', 'Tickets of the service desk', 'api/tickets', '07000000-0000-4000-8f57-000000000011', 1, 0, 1000),
+ ('07000000-0000-4000-8f57-000000000022', '07000000-0000-4000-8f57-000000000202', 'Archive', 'Remote.ArchiveController', 'Remote.Api', '', 'api/archive', '07000000-0000-4000-8f57-000000000011', 0, 0, 1000);
+INSERT INTO PLSLServiceTypeWebAPI (ID) VALUES ('07000000-0000-4000-8f57-000000000201'), ('07000000-0000-4000-8f57-000000000202');
+-- operations of Tickets: GetTicket (GET {id}, query parameter full; open to everyone) and AddTicket (POST, ticket in the body;
+-- audience: role Managers); of Archive: Purge (DELETE)
+INSERT INTO PLSLWebServiceOperation (ID, [Expression-ObjectID], Name, Service, RouteTemplate, Type, Documentation, SupportedOperation, IsPublic, RequestContract, ResponseContract) VALUES
+ ('07000000-0000-4000-8f57-000000000301', '07000000-0000-4000-8f57-000000000301', 'GetTicket', '07000000-0000-4000-8f57-000000000021', '{id}', 'GET', 'Reads one ticket', 1, 1,
+  '{"ContractDescriptor":{"Type":"RequestContract"},"UsedTypes":{"RequestContract":{"Descriptor":{"id":{"Type":"GuidType","Required":true},"full":{"Type":"BoolType"}}}}}',
+  '{"ContractDescriptor":{"Type":"Remote_Ticket"},"UsedTypes":{"Remote_Ticket":{"Documentation":"A ticket","Descriptor":{"Subject":{"Type":"StringType"},"Priority":{"Type":"Remote_Priority"}}},"Remote_Priority":{"Enum":{"Low":{"Value":"0"},"High":{"Value":"1"}}}}}'),
+ ('07000000-0000-4000-8f57-000000000302', '07000000-0000-4000-8f57-000000000302', 'AddTicket', '07000000-0000-4000-8f57-000000000021', '', 'POST', 'Opens a ticket', 4, 1,
+  '{"ContractDescriptor":{"Type":"RequestContract"},"UsedTypes":{"RequestContract":{"Descriptor":{"ticket":{"Type":"Remote_Ticket","Source":true}}},"Remote_Ticket":{"Descriptor":{"Subject":{"Type":"StringType"},"Priority":{"Type":"Remote_Priority"}}},"Remote_Priority":{"Enum":{"Low":{"Value":"0"},"High":{"Value":"1"}}}}}',
+  '{"ContractDescriptor":{"Type":"GuidType"},"UsedTypes":{}}'),
+ ('07000000-0000-4000-8f57-000000000303', '07000000-0000-4000-8f57-000000000303', 'Purge', '07000000-0000-4000-8f57-000000000022', '', 'DELETE', '', 0, 1, NULL, NULL);
+INSERT INTO PLSLWebServiceOperationType (ID) VALUES ('07000000-0000-4000-8f57-000000000301'), ('07000000-0000-4000-8f57-000000000302'), ('07000000-0000-4000-8f57-000000000303');
+INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted, Configured, Roles) VALUES
+ ('07000000-0000-4000-8f57-000000000401', '07000000-0000-4000-8f57-000000000301', 1, 1, NULL),
+ ('07000000-0000-4000-8f57-000000000402', '07000000-0000-4000-8f57-000000000302', 0, 1, '07000000-0000-4000-8f20-000000000002');
+-- the data API's Objects service on Remote (GetObject: its code example is a text resource of the module)
+INSERT INTO PLSLServiceClassBase (ID, [Expression-ObjectID], Name, ImplementationType, ImplementationAssembly, Documentation, RoutePrefix, WebServer, IsPublished, RunOnWorker, SourceType) VALUES
+ ('07000000-0000-4000-8f57-000000000023', '07000000-0000-4000-8f57-000000000203', 'Objects', 'Remote.ObjectsController', 'Remote.Api', 'Objects', 'api/data/objects', '07000000-0000-4000-8f57-000000000011', 1, 0, 1000);
+INSERT INTO PLSLServiceTypeWebAPI (ID) VALUES ('07000000-0000-4000-8f57-000000000203');
+INSERT INTO PLSLWebServiceOperation (ID, [Expression-ObjectID], Name, Service, RouteTemplate, Type, Documentation, SupportedOperation, IsPublic, RequestContract, ResponseContract) VALUES
+ ('07000000-0000-4000-8f57-000000000304', '07000000-0000-4000-8f57-000000000304', 'GetObject', '07000000-0000-4000-8f57-000000000023', '{ciname}/{objectid}', 'GET', 'Reads one object', 1, 1,
+  '{"ContractDescriptor":{"Type":"RequestContract"},"UsedTypes":{"RequestContract":{"Descriptor":{"ciname":{"Type":"StringType"},"objectid":{"Type":"GuidType"},"full":{"Type":"BoolType"}}}}}',
+  '{"ContractDescriptor":{"Type":"StringType"},"UsedTypes":{}}');
+INSERT INTO PLSLWebServiceOperationType (ID) VALUES ('07000000-0000-4000-8f57-000000000304');
+
+-- 007 localization: localization strings (global "Save", the login texts, "Ticket" of a template) with German
+-- translations; German texts of the Yes/No pickup and of the global configuration's class name; the string kinds
+-- (pickup PDRLocalizationStringTypePickup); the localization settings of the global configuration (the component
+-- categories' data translated); the export's language columns (De shown, Fr hidden) and the signed-in user's grid.
+CREATE TABLE IF NOT EXISTS PDRLocalizationStringClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Value NVARCHAR(4000), FrontendKey NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS [PDRLocalizationStringClass-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Value NVARCHAR(4000));
+INSERT INTO PDRLocalizationStringClass (ID, [Expression-ObjectID], Value, FrontendKey) VALUES
+ ('07000000-0000-4000-1a05-000000000001', NULL, 'Save', NULL), ('07000000-0000-4000-1a05-000000000002', NULL, 'Welcome', 'login.title'),
+ ('07000000-0000-4000-1a05-000000000003', NULL, 'Cancel', 'login.btn.cancel'), ('07000000-0000-4000-1a05-000000000004', '07000000-0000-4000-1a02-000000000001', 'Ticket', NULL);
+INSERT INTO [PDRLocalizationStringClass-CI] (ID, Owner, LCID, Value) VALUES
+ ('07000000-0000-4000-1a06-000000000001', '07000000-0000-4000-1a05-000000000001', 7, 'Speichern'),
+ ('07000000-0000-4000-1a06-000000000002', '07000000-0000-4000-1a05-000000000002', 7, 'Willkommen'),
+ ('07000000-0000-4000-1a06-000000000003', '07000000-0000-4000-1a05-000000000002', 2055, 'Grüezi');
+CREATE TABLE IF NOT EXISTS [SPSGeneralPickupYesNo-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, DisplayString NVARCHAR(100));
+INSERT INTO [SPSGeneralPickupYesNo-CI] (ID, Owner, LCID, DisplayString) VALUES ('07000000-0000-4000-1a0e-000000000011', 'a3f0c2d1-0003-4000-8000-000000000401', 7, 'nein'),
+ ('07000000-0000-4000-1a0e-000000000012', 'a3f0c2d1-0003-4000-8000-000000000402', 7, 'ja');
+CREATE TABLE IF NOT EXISTS [SchemaObjectClass-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, DisplayName NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS [SchemaObjectAttribute-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, DisplayName NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS [SchemaObjectType-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, DisplayName NVARCHAR(400));
+INSERT INTO [SchemaObjectClass-CI] (ID, Owner, LCID, DisplayName) VALUES ('07000000-0000-4000-1a0b-000000000011', 'a3f0c2d1-0003-4000-8000-000000000301', 7, 'Globale Konfiguration');
+-- (the enumeration reader takes the text shown from DisplayExpression)
+CREATE TABLE IF NOT EXISTS PDRLocalizationStringTypePickup (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), DisplayExpression NVARCHAR(100), Hidden BIT);
+CREATE TABLE IF NOT EXISTS [PDRLocalizationStringTypePickup-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, DisplayString NVARCHAR(100));
+INSERT INTO PDRLocalizationStringTypePickup (ID, Value, DisplayString, DisplayExpression) VALUES ('07000000-0000-4000-1a0d-000000000001', 0, 'Localization string', 'Localization string'),
+ ('07000000-0000-4000-1a0d-000000000002', 1, 'Class display name', 'Class display name'), ('07000000-0000-4000-1a0d-000000000004', 5, 'Pickup', 'Pickup'),
+ ('07000000-0000-4000-1a0d-000000000005', 6, 'Data', 'Data'), ('07000000-0000-4000-1a0d-000000000003', 7, 'System data', 'System data');
+INSERT INTO [PDRLocalizationStringTypePickup-CI] (ID, Owner, LCID, DisplayString) VALUES ('07000000-0000-4000-1a0e-000000000001', '07000000-0000-4000-1a0d-000000000001', 7, 'Lokalisierungstext');
+CREATE TABLE IF NOT EXISTS SPSGlobalConfigurationClassLocalization (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, LocalizationBlackList NVARCHAR(4000), LocalizationClassesList NVARCHAR(4000));
+INSERT INTO SPSGlobalConfigurationClassLocalization (ID, [Expression-ObjectID], LocalizationBlackList, LocalizationClassesList) VALUES
+ ('07000000-0000-4000-1a0f-000000000001', 'cc0ea0cd-a84a-487c-ae1d-a68ef33e7de1', 'SPSComputerClassBase', 'PLSLComponentCategoryClassBase');
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-1a0c-000000000002', 'PDRDataQueryClassColumn', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-1a0c-000000000003', 'PDRDataQueryType', NULL);
+CREATE TABLE IF NOT EXISTS PDRDataQueryClassColumn (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Expression NVARCHAR(400), DisplayType INT);
+INSERT INTO PDRDataQueryClassColumn (ID, [Expression-ObjectID], Expression, DisplayType) VALUES
+ ('07000000-0000-4000-1a10-000000000001', 'b2ae1485-6360-cdb3-4806-08d61fcecd2a', 'ValueDe', 0), ('07000000-0000-4000-1a10-000000000002', 'b2ae1485-6360-cdb3-4806-08d61fcecd2a', 'ValueFr', 1);
+CREATE TABLE IF NOT EXISTS PDRUserStorage (ID UNIQUEIDENTIFIER PRIMARY KEY, UserId UNIQUEIDENTIFIER, [Key] NVARCHAR(200), Value NVARCHAR(100000));
+-- (the grid of the configured user, and of a call made without a signed-in principal: user ID empty)
+INSERT INTO PDRUserStorage (ID, UserId, [Key], Value) VALUES ('07000000-0000-4000-1a11-000000000001', '06000000-0000-4000-8f01-000000000001', 'gridPersonalization', '{"ValueDe":{"visible":true}}'),
+ ('07000000-0000-4000-1a11-000000000002', '00000000-0000-0000-0000-000000000000', 'gridPersonalization', '{"ValueDe":{"visible":true}}');
+
+-- 007 configuration projects: the exportable structure type PDRContentStructureType (structure S1 "Portal"), configuration
+-- project P1 (version 1.2) holding an update of S1 and the creation of S2 "Intranet" (owned by user Doe), the Host's signed-in user (Doe) recording into P1, and the
+-- configuration packages whose required licences ConfigurationPackageLicenseManager evaluates (refused: status 2)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES
+ ('07000000-0000-4000-8c07-000000000001', 'PDRContentStructureClassBase', 0), ('07000000-0000-4000-8c07-000000000002', 'PDRConfigurationProjectClassBase', 0),
+ ('07000000-0000-4000-8c07-000000000003', 'PDRConfigurationProjectClassChange', 0), ('07000000-0000-4000-8c07-000000000004', 'PDRConfigurationProjectClassFile', 0),
+ ('07000000-0000-4000-8c07-000000000005', 'PDRConfigurationPackageClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES
+ ('07000000-0000-4000-8e07-000000000001', 'PDRContentStructureType', '07000000-0000-4000-8c07-000000000001'),
+ ('07000000-0000-4000-8e07-000000000002', 'PDRConfigurationProjectType', '07000000-0000-4000-8c07-000000000002'),
+ ('07000000-0000-4000-8e07-000000000003', 'PDRConfigurationPackageType', '07000000-0000-4000-8c07-000000000005');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
+ ('07000000-0000-4000-8e07-000000000001', '07000000-0000-4000-8c07-000000000001'), ('07000000-0000-4000-8e07-000000000002', '07000000-0000-4000-8c07-000000000002'),
+ ('07000000-0000-4000-8e07-000000000002', '07000000-0000-4000-8c07-000000000003'), ('07000000-0000-4000-8e07-000000000002', '07000000-0000-4000-8c07-000000000004'),
+ ('07000000-0000-4000-8e07-000000000003', '07000000-0000-4000-8c07-000000000005');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Type', 'PDRContentStructureType', 'ProtectionLevel', '1'), ('Class', 'PDRContentStructureClassBase', 'DisplayExpression', 'Name');
+CREATE TABLE IF NOT EXISTS PDRContentStructureClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Owner UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS PDRConfigurationProjectClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), TechnicalName NVARCHAR(200),
+ Description NVARCHAR(4000), Owner UNIQUEIDENTIFIER, CreatedDate DATETIME, LastUpdateDate DATETIME, ExternalReferenceResolution NVARCHAR(100000),
+ MajorCurrentVersion INT, MinorCurrentVersion INT, MajorReleaseVersion INT, MinorReleaseVersion INT, UUXWorkspaces NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS PDRConfigurationProjectClassChange (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ArtifactType INT, Descriptor NVARCHAR(100000),
+ SchemaName NVARCHAR(200), ObjectId UNIQUEIDENTIFIER, ObjectIds NVARCHAR(4000), ObjectName NVARCHAR(400), Operation INT, Date DATETIME, ChangedBy UNIQUEIDENTIFIER,
+ MajorPackageVersion INT, MinorPackageVersion INT, SchemaScriptBuild INT, SchemaScriptMajor INT, SchemaScriptMinor INT, SchemaScriptName NVARCHAR(200),
+ SchemaScriptType NVARCHAR(50), FullExport BIT, AlwaysFullImport BIT);
+CREATE TABLE IF NOT EXISTS PDRConfigurationProjectClassFile (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, FileFolder INT, FilePath NVARCHAR(400), IsDeleted BIT);
+CREATE TABLE IF NOT EXISTS PDRConfigurationPackageClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), RequiredLicenses NVARCHAR(400), LicensingStatus INT);
+ALTER TABLE SPSUserClassBase ADD COLUMN ActiveConfigurationProject UNIQUEIDENTIFIER;
+INSERT INTO PDRContentStructureType (ID) VALUES ('07000000-0000-4000-c700-000000000010'), ('07000000-0000-4000-c700-000000000011');
+INSERT INTO PDRContentStructureClassBase (ID, [Expression-ObjectID], Name, Owner) VALUES ('07000000-0000-4000-c700-000000000010', '07000000-0000-4000-c700-000000000010', 'Portal', NULL),
+ ('07000000-0000-4000-c700-000000000011', '07000000-0000-4000-c700-000000000011', 'Intranet', '06000000-0000-4000-8f00-000000000001');
+INSERT INTO PDRConfigurationProjectType (ID) VALUES ('07000000-0000-4000-c700-000000000001');
+INSERT INTO PDRConfigurationProjectClassBase (ID, [Expression-ObjectID], Name, TechnicalName, MajorCurrentVersion, MinorCurrentVersion) VALUES
+ ('07000000-0000-4000-c700-000000000001', '07000000-0000-4000-c700-000000000001', 'Portal package', 'PortalPackage', 1, 2);
+INSERT INTO PDRConfigurationProjectClassChange (ID, [Expression-ObjectID], ArtifactType, SchemaName, ObjectId, ObjectIds, Operation, Date, MajorPackageVersion, MinorPackageVersion, SchemaScriptBuild, Descriptor) VALUES
+ ('07000000-0000-4000-c702-000000000001', '07000000-0000-4000-c700-000000000001', 3, 'PDRContentStructureType', '07000000-0000-4000-c700-000000000010', '07000000-0000-4000-c700-000000000010', 1, '2024-01-01 00:00:00', 1, 2, 40,
+  '[{"Type":1,"Id":"07000000-0000-4000-8a07-000000000001","Data":"Name","Operation":1}]'),
+ ('07000000-0000-4000-c702-000000000002', '07000000-0000-4000-c700-000000000001', 3, 'PDRContentStructureType', '07000000-0000-4000-c700-000000000011', '07000000-0000-4000-c700-000000000011', 2, '2024-01-02 00:00:00', 1, 2, 20, NULL);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type) VALUES ('07000000-0000-4000-8a07-000000000001', '07000000-0000-4000-8c07-000000000001', 'Name', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) SELECT '07000000-0000-4000-8a07-000000000004', '07000000-0000-4000-8c07-000000000001', 'Owner', 0, ID FROM SchemaObjectClass WHERE Name = 'SPSUserClassBase';
+CREATE TABLE IF NOT EXISTS PDRConfigurationProjectPickupFilesFolders (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), DisplayExpression NVARCHAR(200));
+INSERT INTO PDRConfigurationProjectPickupFilesFolders (ID, Value, DisplayString, DisplayExpression) VALUES ('07000000-0000-4000-c705-000000000001', 0, 'Bin', 'Bin');
+UPDATE SPSUserClassBase SET ActiveConfigurationProject = '07000000-0000-4000-c700-000000000001' WHERE ID = '06000000-0000-4000-8f01-000000000001';
+INSERT INTO PDRConfigurationPackageClassBase (ID, [Expression-ObjectID], Name, RequiredLicenses, LicensingStatus) VALUES
+ ('07000000-0000-4000-c703-000000000001', '07000000-0000-4000-c704-000000000001', 'Licensed add-on', 'A&B|C', 1);
+-- 005 (continued): Oracle instance I1 (installed on computer PC1) with the usage of option O1 (Partitioning): its summary and the
+-- analysis note (entries separated by a doubled backslash line break, lines by a backslash line break)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000060', 'ASMOracleInstanceClassBase', 'Oracle Instance', 1),
+ ('05000000-0000-4000-8c00-000000000061', 'ASMOracleOptionClassUsage', 'Oracle Option Usage', 0), ('05000000-0000-4000-8c00-000000000062', 'ASMOracleOptionClassBase', 'Oracle Option', 1),
+ ('05000000-0000-4000-8c00-000000000063', 'SPSApplicationClassInstance', 'Installation', 0);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000061', '05000000-0000-4000-8c00-000000000061', 'Option', '05000000-0000-4000-8c00-000000000062', 'Expression-ObjectID'),
+ ('05000000-0000-4000-8a00-000000000063', '05000000-0000-4000-8c00-000000000063', 'InstalledOn', '06000000-0000-4000-8c00-000000000001', 'Expression-ObjectID');
+CREATE TABLE IF NOT EXISTS ASMOracleInstanceClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS ASMOracleOptionClassUsage (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, [Option] UNIQUEIDENTIFIER, Summary NVARCHAR(400), Note NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS ASMOracleOptionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Abbrv NVARCHAR(50), Name NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS SPSApplicationClassInstance (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, InstalledOn UNIQUEIDENTIFIER);
+INSERT INTO ASMOracleInstanceClassBase (ID, [Expression-ObjectID], Name) VALUES ('05000000-0000-4000-8e00-000000000061', '05000000-0000-4000-8f00-000000000061', 'I1');
+INSERT INTO SPSApplicationClassInstance (ID, [Expression-ObjectID], InstalledOn) VALUES ('05000000-0000-4000-8e00-000000000063', '05000000-0000-4000-8f00-000000000061', '05000000-0000-4000-8f00-000000000064');
+INSERT INTO SPSComputerClassBase (ID, [Expression-ObjectID], Name) VALUES ('05000000-0000-4000-8e00-000000000064', '05000000-0000-4000-8f00-000000000064', 'PC1');
+INSERT INTO ASMOracleOptionClassBase (ID, [Expression-ObjectID], Abbrv, Name) VALUES ('05000000-0000-4000-8e00-000000000062', '05000000-0000-4000-8f00-000000000062', 'PART', 'Partitioning');
+INSERT INTO ASMOracleOptionClassUsage (ID, [Expression-ObjectID], [Option], Summary, Note) VALUES ('05000000-0000-4000-8e00-000000000065', '05000000-0000-4000-8f00-000000000061',
+ '05000000-0000-4000-8f00-000000000062', 'Used', 'Table T&nbsp;1\' || char(13, 10) || 'Partitioned\' || char(13, 10) || 'PART: 3 tables PART: 1 index\' || char(13, 10) || '\' || char(13, 10) || 'Index X\' || char(13, 10) || 'Local');
+
+-- 007 data queries: tickets of type DQTicketType (class DQTicketClassBase: subject, priority, cost, closed flag, owner user);
+-- data definition "Tickets" (object ...1d20-...1: columns Subject (keyword), Priority, Cost, Closed, Owner) and SQL data
+-- query "Open tickets" (...1d20-...2) over the open ones; both open to everyone. Data queries are objects of PDRDataQueryType.
+INSERT INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-1d00-000000000001', 'DQTicketClassBase', 0), ('07000000-0000-4000-1d00-000000000002', 'PDRDataQueryClassBase', 0);
+INSERT INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-1d00-000000000003', 'DQTicketType', '07000000-0000-4000-1d00-000000000001');
+UPDATE SchemaObjectType SET BaseClass = '07000000-0000-4000-1d00-000000000002' WHERE Name = 'PDRDataQueryType';
+INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('07000000-0000-4000-1d00-000000000003', '07000000-0000-4000-1d00-000000000001'),
+ ('07000000-0000-4000-1a0c-000000000003', '07000000-0000-4000-1d00-000000000002'), ('07000000-0000-4000-1a0c-000000000003', '07000000-0000-4000-1a0c-000000000002');
+INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT '07000000-0000-4000-1a0c-000000000003', ID FROM SchemaObjectClass WHERE Name = 'PDRAudienceClass';
+INSERT INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) SELECT '07000000-0000-4000-1d00-000000000004', '07000000-0000-4000-1d00-000000000001', 'Owner', 0, ID FROM SchemaObjectClass WHERE Name = 'SPSUserClassBase';
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSUserClassBase', 'DisplayExpression', 'LastName'), ('Class', 'PDRDataQueryClassColumn', 'Multiple', 'True');
+CREATE TABLE DQTicketClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Subject NVARCHAR(200), Priority INT, Cost DECIMAL(18,2), Closed BIT, Owner UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS DQTicketType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+INSERT INTO DQTicketType (ID) VALUES ('07000000-0000-4000-1d10-000000000001'), ('07000000-0000-4000-1d10-000000000002'), ('07000000-0000-4000-1d10-000000000003'), ('07000000-0000-4000-1d10-000000000004');
+INSERT INTO DQTicketClassBase VALUES ('07000000-0000-4000-1d11-000000000001', '07000000-0000-4000-1d10-000000000001', 'Printer jam', 1, 10.5, 0, '06000000-0000-4000-8f01-000000000001'),
+ ('07000000-0000-4000-1d11-000000000002', '07000000-0000-4000-1d10-000000000002', 'Mail down', 2, 20, 0, '06000000-0000-4000-8f01-000000000002'),
+ ('07000000-0000-4000-1d11-000000000003', '07000000-0000-4000-1d10-000000000003', 'New laptop', 2, 700, 1, '06000000-0000-4000-8f01-000000000001'),
+ ('07000000-0000-4000-1d11-000000000004', '07000000-0000-4000-1d10-000000000004', 'VPN slow', 3, NULL, 0, NULL);
+CREATE TABLE IF NOT EXISTS PDRDataQueryType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS PDRDataQueryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), SchemaClassName NVARCHAR(200), IsDefault BIT,
+ Tag UNIQUEIDENTIFIER, AllowCache BIT, CacheInterval INT, CultureSensitive BIT, ImplementationType NVARCHAR(10), Operation UNIQUEIDENTIFIER, PrimaryFilter NVARCHAR(4000), Priority INT,
+ SqlQuery NVARCHAR(4000), SubCollection NVARCHAR(200));
+ALTER TABLE PDRDataQueryClassColumn ADD COLUMN Name NVARCHAR(200);
+ALTER TABLE PDRDataQueryClassColumn ADD COLUMN Title NVARCHAR(200);
+ALTER TABLE PDRDataQueryClassColumn ADD COLUMN TitleType INT;
+ALTER TABLE PDRDataQueryClassColumn ADD COLUMN Position INT;
+ALTER TABLE PDRDataQueryClassColumn ADD COLUMN IsDeleted BIT;
+ALTER TABLE PDRDataQueryClassColumn ADD COLUMN IsSystem BIT;
+ALTER TABLE PDRDataQueryClassColumn ADD COLUMN IsKeyword BIT;
+INSERT INTO PDRDataQueryType (ID) VALUES ('07000000-0000-4000-1d20-000000000001'), ('07000000-0000-4000-1d20-000000000002');
+INSERT INTO PDRDataQueryClassBase (ID, [Expression-ObjectID], Name, SchemaClassName, IsDefault, ImplementationType, SqlQuery) VALUES
+ ('07000000-0000-4000-1d21-000000000001', '07000000-0000-4000-1d20-000000000001', 'Tickets', 'DQTicketClassBase', 1, 'd', NULL),
+ ('07000000-0000-4000-1d21-000000000002', '07000000-0000-4000-1d20-000000000002', 'Open tickets', NULL, 0, 'q', 'SELECT ID, Subject, Priority, Cost FROM DQTicketClassBase WHERE Closed = 0');
+INSERT INTO PDRDataQueryClassColumn (ID, [Expression-ObjectID], Name, Expression, Title, TitleType, Position, IsKeyword, DisplayType) VALUES
+ ('07000000-0000-4000-1d22-000000000001', '07000000-0000-4000-1d20-000000000001', 'Subject', 'Subject', 'Subject', 0, 10, 1, 0),
+ ('07000000-0000-4000-1d22-000000000002', '07000000-0000-4000-1d20-000000000001', 'Priority', 'Priority', 'Priority', 0, 20, 0, 0),
+ ('07000000-0000-4000-1d22-000000000003', '07000000-0000-4000-1d20-000000000001', 'Cost', 'Cost', 'Cost', 0, 30, 0, 0),
+ ('07000000-0000-4000-1d22-000000000004', '07000000-0000-4000-1d20-000000000001', 'Closed', 'Closed', 'Closed', 0, 40, 0, 0),
+ ('07000000-0000-4000-1d22-000000000005', '07000000-0000-4000-1d20-000000000001', 'Owner', 'Owner', 'Owner', 0, 50, 0, 0),
+ ('07000000-0000-4000-1d22-000000000006', '07000000-0000-4000-1d20-000000000002', 'Subject', 'Subject', 'Subject', 0, 10, 0, 0),
+ ('07000000-0000-4000-1d22-000000000007', '07000000-0000-4000-1d20-000000000002', 'Priority', 'Priority', 'Priority', 0, 20, 0, 0);
+-- stored data query filters (objects of PDRDataQueryFilterType; the condition, a filter group as JSON, in PDRDataQueryClassFilter)
+CREATE TABLE IF NOT EXISTS PDRDataQueryFilterType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS PDRDataQueryFilterClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Title NVARCHAR(200), TitleNeutral NVARCHAR(200),
+ Description NVARCHAR(4000), ConsiderParentFilters BIT, DataQuery UNIQUEIDENTIFIER, Parent UNIQUEIDENTIFIER, Position INT, QuickFilter BIT, ShowInNavigation BIT, Hidden BIT,
+ DatasetView UNIQUEIDENTIFIER, Owner UNIQUEIDENTIFIER, System BIT, NavigationItem UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS PDRDataQueryClassFilter (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, QueryFilter NVARCHAR(4000));
+INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted) VALUES ('07000000-0000-4000-1d23-000000000001', '07000000-0000-4000-1d20-000000000001', 1),
+ ('07000000-0000-4000-1d23-000000000002', '07000000-0000-4000-1d20-000000000002', 1);
+
+-- 007 localization (continued): the system languages (pickup with the culture symbol) and the countries (ISO code)
+-- the locale list of TranslationService reads.
+CREATE TABLE IF NOT EXISTS SPSSystemPickupLanguage (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), DisplayExpression NVARCHAR(100), Hidden BIT, CultureSymbol NVARCHAR(20));
+INSERT INTO SPSSystemPickupLanguage (ID, Value, DisplayString, DisplayExpression, CultureSymbol) VALUES ('07000000-0000-4000-1a12-000000000001', 9, 'English', 'English', 'en'),
+ ('07000000-0000-4000-1a12-000000000002', 7, 'German', 'German', 'de');
+CREATE TABLE IF NOT EXISTS SPSLocationPickupCountry (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), DisplayExpression NVARCHAR(100), Hidden BIT, ISOAlpha2 NVARCHAR(2));
+INSERT INTO SPSLocationPickupCountry (ID, Value, DisplayString, DisplayExpression, ISOAlpha2) VALUES ('07000000-0000-4000-1a13-000000000001', 49, 'Germany', 'Germany', 'DE'),
+ ('07000000-0000-4000-1a13-000000000002', 41, 'Switzerland', 'Switzerland', 'CH');
+
+-- 010 (continued): knowledge base: article class and type (state in the common class, ratings), relations (categories,
+-- activities, related articles, audience), localized texts, templates, category tags. Articles A1 "Reset the printer"
+-- (public, in the self service portal, category Printers, rated 4.5, newer version of A3, a German text), A2 "Replace
+-- the toner" (public, related to A1), A3 (the older version of A1); category Printers under Hardware with tag "Laser"
+-- and the incident in it (the category type has the ID the category delete behaviour knows). The users' OU is the 005 block's.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES
+ ('1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'SVMKBArticleClassBase', 1), ('10000000-0000-4000-8c30-000000000001', 'SPSRatingSummaryClassBase', 0),
+ ('10000000-0000-4000-8c30-000000000002', 'ESMKBArticleTemplateClass', 1), ('10000000-0000-4000-8c30-000000000003', 'SPSScCategoryClassTag', 0),
+ ('05000000-0000-4000-8c00-000000000001', 'SPSOrgUnitClassBase', 1), ('10000000-0000-4000-8c30-000000000004', 'SVMKBArticlePickupType', 2),
+ ('10000000-0000-4000-8c30-000000000005', 'SPSCommonPickupState', 2);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('10000000-0000-4000-8e30-000000000000', 'SVMKBArticleType', '1f3ef283-8d1a-5b07-b7b3-8bd539217182');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('10000000-0000-4000-8e30-000000000000', '06000000-0000-4000-8c00-000000000003'),
+ ('10000000-0000-4000-8e30-000000000000', '10000000-0000-4000-8c30-000000000001'), ('3355f9ef-08c5-4ccf-a2ef-671ab73ff62d', '10000000-0000-4000-8c30-000000000003');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSScCategoryClassTag', 'Multiple', 'True');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a30-000000000001', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'Categories', '10000000-0000-4000-8c00-000000000008', 'SVMKBArticleClassBase_Categories', 'Category'),
+ ('10000000-0000-4000-8a30-000000000002', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'RelatedActivities', '06000000-0000-4000-8c00-00000000000f', 'SVMKBArticleClassBase_RelatedActivities', 'Activity'),
+ ('10000000-0000-4000-8a30-000000000003', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'RelatedArticles', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'SVMKBArticleClassBase_RelatedArticles', 'Article'),
+ ('10000000-0000-4000-8a30-000000000004', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'Users', '06000000-0000-4000-8c00-00000000000b', 'SVMKBArticleClassBase_Users', 'Target'),
+ ('10000000-0000-4000-8a30-000000000005', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'OrgUnits', '05000000-0000-4000-8c00-000000000001', 'SVMKBArticleClassBase_OrgUnits', 'Target'),
+ ('10000000-0000-4000-8a30-000000000006', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'Roles', '10000000-0000-4000-8c00-000000000009', 'SVMKBArticleClassBase_Roles', 'Target'),
+ ('10000000-0000-4000-8a30-000000000007', '10000000-0000-4000-8c30-000000000002', 'Categories', '10000000-0000-4000-8c00-000000000008', 'ESMKBArticleTemplateClass_Categories', 'Target'),
+ ('10000000-0000-4000-8a30-000000000008', '10000000-0000-4000-8c30-000000000002', 'Users', '06000000-0000-4000-8c00-00000000000b', 'ESMKBArticleTemplateClass_Users', 'Target'),
+ ('10000000-0000-4000-8a30-000000000009', '10000000-0000-4000-8c30-000000000002', 'OrgUnits', '05000000-0000-4000-8c00-000000000001', 'ESMKBArticleTemplateClass_OrgUnits', 'Target'),
+ ('10000000-0000-4000-8a30-00000000000a', '10000000-0000-4000-8c30-000000000002', 'Roles', '10000000-0000-4000-8c00-000000000009', 'ESMKBArticleTemplateClass_Roles', 'Target'),
+ ('10000000-0000-4000-8a30-00000000000b', '06000000-0000-4000-8c00-00000000000b', 'MemberOf', '10000000-0000-4000-8c00-000000000009', 'SPSUserClassBase_MemberOf', 'Role');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn) VALUES
+ ('10000000-0000-4000-8a30-00000000000d', '06000000-0000-4000-8c00-00000000000f', 'Category', 0, '10000000-0000-4000-8c00-000000000008', 'ID'),
+ ('10000000-0000-4000-8a30-00000000000e', '10000000-0000-4000-8c00-000000000008', 'Parent', 0, '10000000-0000-4000-8c00-000000000008', 'ID'),
+ ('10000000-0000-4000-8a30-00000000000f', '1f3ef283-8d1a-5b07-b7b3-8bd539217182', 'Type', 0, '10000000-0000-4000-8c30-000000000004', 'Value'),
+ ('10000000-0000-4000-8a30-000000000010', '06000000-0000-4000-8c00-000000000003', 'State', 0, '10000000-0000-4000-8c30-000000000005', 'Value');
+CREATE TABLE IF NOT EXISTS SVMKBArticlePickupType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100));
+CREATE TABLE IF NOT EXISTS SPSCommonPickupState (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100));
+INSERT INTO SVMKBArticlePickupType (ID, Value, DisplayString) VALUES ('10000000-0000-4000-8f30-000000000071', 1, 'Solution');
+INSERT INTO SPSCommonPickupState (ID, Value, DisplayString) VALUES ('10000000-0000-4000-8f30-000000000072', 141, 'Draft'), ('10000000-0000-4000-8f30-000000000073', 144, 'Published');
+CREATE TABLE IF NOT EXISTS SPSOrgUnitClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200));
+ALTER TABLE SPSScCategoryClassBase ADD COLUMN Hidden BIT DEFAULT 0;
+ALTER TABLE SPSScCategoryClassBase ADD COLUMN Image NVARCHAR(400);
+ALTER TABLE SPSActivityClassBase ADD COLUMN Category UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN DescriptionHtml NVARCHAR(4000);
+CREATE TABLE IF NOT EXISTS SVMKBArticleType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SVMKBArticleClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ArticleID NVARCHAR(50), Subject NVARCHAR(400),
+  Solution NVARCHAR(4000), SolutionText NVARCHAR(4000), Keywords NVARCHAR(400), Type INT, VisibleInSSP INT, Restricted INT, Featured INT, Parent UNIQUEIDENTIFIER,
+  Workspace UNIQUEIDENTIFIER, LastRevisedBy UNIQUEIDENTIFIER, LastRevisedOn DATETIME, CreatedBy UNIQUEIDENTIFIER, CreatedOn DATETIME, ModifiedUUX BIT,
+  ProposalDate DATETIME, ProposalSource INT, ProposalStatus INT);
+CREATE TABLE IF NOT EXISTS [SVMKBArticleClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Subject NVARCHAR(400), Solution NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS [SPSScCategoryClassBase-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Name NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS SVMKBArticleClassBase_Categories (Categories UNIQUEIDENTIFIER, Category UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMKBArticleClassBase_RelatedActivities (RelatedActivities UNIQUEIDENTIFIER, Activity UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMKBArticleClassBase_RelatedArticles (RelatedArticles UNIQUEIDENTIFIER, Article UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMKBArticleClassBase_Users (Users UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMKBArticleClassBase_OrgUnits (OrgUnits UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SVMKBArticleClassBase_Roles (Roles UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSUserClassBase_MemberOf (MemberOf UNIQUEIDENTIFIER, Role UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSRatingSummaryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, [Average] FLOAT, [Count] INT);
+CREATE TABLE IF NOT EXISTS SPSScCategoryClassTag (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS ESMKBArticleTemplateClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Featured INT, Keywords NVARCHAR(400),
+  Restricted INT, Solution NVARCHAR(4000), Subject NVARCHAR(400), Type INT, VisibleInSSP INT);
+CREATE TABLE IF NOT EXISTS ESMKBArticleTemplateClass_Categories (Categories UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS ESMKBArticleTemplateClass_Users (Users UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS ESMKBArticleTemplateClass_OrgUnits (OrgUnits UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS ESMKBArticleTemplateClass_Roles (Roles UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+INSERT INTO SPSScCategoryType (ID) VALUES ('10000000-0000-4000-8e30-000000000011');
+INSERT INTO SPSScCategoryClassBase (ID, [Expression-ObjectID], Name, Parent, Hidden) VALUES ('10000000-0000-4000-8f30-000000000011', '10000000-0000-4000-8e30-000000000011', 'Printers', '10000000-0000-4000-8f22-000000000001', 0);
+INSERT INTO SPSScCategoryClassTag (ID, [Expression-ObjectID], Name) VALUES ('10000000-0000-4000-8f30-000000000021', '10000000-0000-4000-8e30-000000000011', 'Laser');
+INSERT INTO SVMKBArticleType (ID) VALUES ('10000000-0000-4000-8e30-000000000001'), ('10000000-0000-4000-8e30-000000000002'), ('10000000-0000-4000-8e30-000000000003');
+INSERT INTO SVMKBArticleClassBase (ID, [Expression-ObjectID], ArticleID, Subject, Solution, SolutionText, Keywords, Type, VisibleInSSP, Restricted, Parent, LastRevisedOn) VALUES
+ ('10000000-0000-4000-8f30-000000000001', '10000000-0000-4000-8e30-000000000001', 'KB-0001', 'Reset the printer',
+  '<p data-condition-tag-id="10000000-0000-4000-8f30-000000000021">Switch it off.</p><a href="#step2">Step two</a> <mx-kb-link data-id="10000000-0000-4000-8f30-000000000002" data-label="Toner"></mx-kb-link>',
+  'Switch the printer off and on', 'printer reset', 1, 1, 0, '10000000-0000-4000-8f30-000000000003', '2026-01-02'),
+ ('10000000-0000-4000-8f30-000000000002', '10000000-0000-4000-8e30-000000000002', 'KB-0002', 'Replace the toner', '<p>Open the cover.</p>', 'Open the cover', 'toner', 1, 0, 0, NULL, '2026-01-03'),
+ ('10000000-0000-4000-8f30-000000000003', '10000000-0000-4000-8e30-000000000003', 'KB-0003', 'Reset the printer (2019)', '<p>Old.</p>', 'Old steps for the printer', NULL, 1, 1, 0, NULL, '2019-01-01');
+INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], State) VALUES ('10000000-0000-4000-8f30-000000000051', '10000000-0000-4000-8e30-000000000001', 144),
+ ('10000000-0000-4000-8f30-000000000052', '10000000-0000-4000-8e30-000000000002', 144), ('10000000-0000-4000-8f30-000000000053', '10000000-0000-4000-8e30-000000000003', 144);
+INSERT INTO SPSRatingSummaryClassBase (ID, [Expression-ObjectID], [Average], [Count]) VALUES ('10000000-0000-4000-8f30-000000000041', '10000000-0000-4000-8e30-000000000001', 4.5, 2);
+INSERT INTO SVMKBArticleClassBase_Categories (Categories, Category) VALUES ('10000000-0000-4000-8f30-000000000001', '10000000-0000-4000-8f30-000000000011');
+INSERT INTO SVMKBArticleClassBase_RelatedArticles (RelatedArticles, Article) VALUES ('10000000-0000-4000-8f30-000000000002', '10000000-0000-4000-8f30-000000000001');
+INSERT INTO [SVMKBArticleClassBase-CI] (ID, Owner, LCID, Subject, Solution) VALUES ('10000000-0000-4000-8f30-000000000061', '10000000-0000-4000-8f30-000000000001', 7, 'Drucker neu starten', '<p>Aus- und einschalten.</p>');
+INSERT INTO ESMKBArticleTemplateClass (ID, [Expression-ObjectID], Featured, Keywords, Restricted, Solution, Subject, Type, VisibleInSSP) VALUES
+ ('10000000-0000-4000-8f30-000000000031', '10000000-0000-4000-8e30-000000000031', 1, 'printer', 0, '<p>Steps</p>', 'Printer how-to', 1, 1);
+INSERT INTO ESMKBArticleTemplateClass_Categories (Categories, Target) VALUES ('10000000-0000-4000-8f30-000000000031', '10000000-0000-4000-8f30-000000000011');
+UPDATE SPSActivityClassBase SET Category = '10000000-0000-4000-8f30-000000000011', DescriptionHtml = '<p>Printer jams</p>' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
+
+-- 010 (continued): queue management: queues Q1 and Q2 (type ITSMEQMType, same org unit, other cost centres), the incident in Q1.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c32-000000000001', 'ITSMEQMClassBase', 1);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('10000000-0000-4000-8e32-000000000000', 'ITSMEQMType', '10000000-0000-4000-8c32-000000000001');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn) VALUES
+ ('10000000-0000-4000-8a32-000000000001', '06000000-0000-4000-8c00-00000000000f', 'Queue', 0, '10000000-0000-4000-8c32-000000000001', 'ID');
+CREATE TABLE IF NOT EXISTS ITSMEQMClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(400),
+  NeedApproveOnUnassign INT, OU UNIQUEIDENTIFIER, Location UNIQUEIDENTIFIER, CostCenter UNIQUEIDENTIFIER, Category UNIQUEIDENTIFIER);
+ALTER TABLE SPSActivityClassBase ADD COLUMN Queue UNIQUEIDENTIFIER;
+INSERT INTO ITSMEQMType (ID) VALUES ('10000000-0000-4000-8e32-000000000001'), ('10000000-0000-4000-8e32-000000000002');
+INSERT INTO ITSMEQMClassBase (ID, [Expression-ObjectID], Name, OU, Location, CostCenter) VALUES
+ ('10000000-0000-4000-8f32-000000000011', '10000000-0000-4000-8e32-000000000001', 'First level', '10000000-0000-4000-8f32-000000000021', NULL, '10000000-0000-4000-8f32-000000000031'),
+ ('10000000-0000-4000-8f32-000000000012', '10000000-0000-4000-8e32-000000000002', 'Second level', '10000000-0000-4000-8f32-000000000021', NULL, '10000000-0000-4000-8f32-000000000032');
+UPDATE SPSActivityClassBase SET Queue = '10000000-0000-4000-8f32-000000000011' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
+-- 005 (continued): C1's connector settings: enabled, run by agent A1 through connector K1 (a catalogue update connector in state 10)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000004', 'SPSGenericConnectorConfigurationClassBase', 'Connector Configuration', 0),
+ ('05000000-0000-4000-8c00-000000000005', 'SPSGenericConnectorClassBase', 'Connector', 1);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('05000000-0000-4000-8d00-000000000003', '05000000-0000-4000-8c00-000000000004');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000004', '05000000-0000-4000-8c00-000000000004', 'Connector', '05000000-0000-4000-8c00-000000000005', 'Expression-ObjectID');
+CREATE TABLE IF NOT EXISTS SPSGenericConnectorConfigurationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Agent UNIQUEIDENTIFIER, Connector UNIQUEIDENTIFIER, Enabled BIT);
+CREATE TABLE IF NOT EXISTS SPSGenericConnectorClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ConfigurationCI NVARCHAR(200));
+INSERT INTO SPSGenericConnectorConfigurationClassBase (ID, [Expression-ObjectID], Agent, Connector, Enabled) VALUES
+ ('05000000-0000-4000-8e00-000000000022', '05000000-0000-4000-8f00-000000000021', '05000000-0000-4000-8f00-000000000023', '05000000-0000-4000-8f00-000000000024', 1);
+INSERT INTO SPSGenericConnectorClassBase (ID, [Expression-ObjectID], ConfigurationCI) VALUES ('05000000-0000-4000-8e00-000000000024', '05000000-0000-4000-8f00-000000000024', 'SPSGenericConnectorConfigurationTypeLisUpdate');
+INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], State) VALUES ('05000000-0000-4000-8e00-000000000025', '05000000-0000-4000-8f00-000000000024', 10);
+-- licence model LM1; licence L1 of S1 (10 purchased, 6 counted, 2 free) and licence requirement D1 of S1 (4 required,
+-- 3 assigned from L1, 1 missing), created today
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES
+ ('05000000-0000-4000-8c00-000000000050', 'LCMLicenseModelClassBase', 'License Model', 1), ('05000000-0000-4000-8c00-000000000051', 'SPSAssetClassLicense', 'License', 1),
+ ('05000000-0000-4000-8c00-000000000052', 'SPSAssetClassLicenseState', 'License State', 0), ('05000000-0000-4000-8c00-000000000053', 'LCMLicenseDemandClassBase', 'License Requirement', 1),
+ ('05000000-0000-4000-8c00-000000000054', 'LCMLicenseDemandClassState', 'License Requirement State', 0),
+ ('05000000-0000-4000-8c00-000000000055', 'SPSAssetClassLicenseBaseLicense', 'Base License', 0), ('05000000-0000-4000-8c00-000000000056', 'LCMLicenseDemandClassLicenseAssignment', 'License Assignment', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('05000000-0000-4000-8d00-000000000050', 'LCMLicenseModelType', 'License Model', '05000000-0000-4000-8c00-000000000050'),
+ ('05000000-0000-4000-8d00-000000000051', 'SPSAssetTypeLicense', 'License', '05000000-0000-4000-8c00-000000000051'),
+ ('05000000-0000-4000-8d00-000000000053', 'LCMLicenseDemandType', 'License Requirement', '05000000-0000-4000-8c00-000000000053');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('05000000-0000-4000-8d00-000000000051', '05000000-0000-4000-8c00-000000000052'),
+ ('05000000-0000-4000-8d00-000000000053', '05000000-0000-4000-8c00-000000000054');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000051', '05000000-0000-4000-8c00-000000000051', 'LicenseModel', '05000000-0000-4000-8c00-000000000050', 'ID'),
+ ('05000000-0000-4000-8a00-000000000052', '05000000-0000-4000-8c00-000000000051', 'Software', '05000000-0000-4000-8c00-000000000020', 'ID'),
+ ('05000000-0000-4000-8a00-000000000053', '05000000-0000-4000-8c00-000000000053', 'LicenseModel', '05000000-0000-4000-8c00-000000000050', 'ID'),
+ ('05000000-0000-4000-8a00-000000000054', '05000000-0000-4000-8c00-000000000053', 'Software', '05000000-0000-4000-8c00-000000000020', 'ID');
+CREATE TABLE IF NOT EXISTS LCMLicenseModelType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS LCMLicenseModelClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), SourceID NVARCHAR(100), Obsolete BIT);
+CREATE TABLE IF NOT EXISTS SPSAssetTypeLicense (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SPSAssetClassLicense (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Software UNIQUEIDENTIFIER, LicenseModel UNIQUEIDENTIFIER,
+  PurchasedCount INT, PurchasedCountInfinite BIT, UsageValidUntil DATETIME, Type INT, Language NVARCHAR(20), LicensePool UNIQUEIDENTIFIER, TransferedLicenses UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSAssetClassLicenseState (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, State INT, Reason INT, CountInfinite BIT, [Count] INT, FreeCount INT, AvailableCount INT);
+CREATE TABLE IF NOT EXISTS SPSAssetClassLicenseBaseLicense (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, BaseLicense UNIQUEIDENTIFIER, [Count] INT, BaseLicenseAvailable BIT);
+CREATE TABLE IF NOT EXISTS LCMLicenseDemandType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS LCMLicenseDemandClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Software UNIQUEIDENTIFIER, LicenseModel UNIQUEIDENTIFIER, [Count] INT, CreateDate DATETIME,
+  Qualification INT, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS LCMLicenseDemandClassState (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, State INT, Reason INT, MissingLicensesCount INT, AssignedLicensesCount INT);
+CREATE TABLE IF NOT EXISTS LCMLicenseDemandClassLicenseAssignment (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, AssignedLicense UNIQUEIDENTIFIER, [Count] INT);
+INSERT INTO LCMLicenseModelType (ID) VALUES ('05000000-0000-4000-8f00-000000000051');
+INSERT INTO LCMLicenseModelClassBase (ID, [Expression-ObjectID], Name) VALUES ('05000000-0000-4000-8e00-000000000051', '05000000-0000-4000-8f00-000000000051', 'LM1');
+INSERT INTO SPSAssetTypeLicense (ID) VALUES ('05000000-0000-4000-8f00-000000000052');
+INSERT INTO SPSAssetClassLicense (ID, [Expression-ObjectID], Software, LicenseModel, PurchasedCount, PurchasedCountInfinite) VALUES
+ ('05000000-0000-4000-8e00-000000000052', '05000000-0000-4000-8f00-000000000052', '05000000-0000-4000-8e00-000000000041', '05000000-0000-4000-8e00-000000000051', 10, 0);
+INSERT INTO SPSAssetClassLicenseState (ID, [Expression-ObjectID], State, CountInfinite, [Count], FreeCount, AvailableCount) VALUES
+ ('05000000-0000-4000-8e00-000000000053', '05000000-0000-4000-8f00-000000000052', 10, 0, 6, 2, 5);
+INSERT INTO LCMLicenseDemandType (ID) VALUES ('05000000-0000-4000-8f00-000000000055');
+INSERT INTO LCMLicenseDemandClassBase (ID, [Expression-ObjectID], Software, LicenseModel, [Count], CreateDate) VALUES
+ ('05000000-0000-4000-8e00-000000000055', '05000000-0000-4000-8f00-000000000055', '05000000-0000-4000-8e00-000000000041', '05000000-0000-4000-8e00-000000000051', 4, datetime('now'));
+INSERT INTO LCMLicenseDemandClassState (ID, [Expression-ObjectID], State, MissingLicensesCount, AssignedLicensesCount) VALUES
+ ('05000000-0000-4000-8e00-000000000056', '05000000-0000-4000-8f00-000000000055', 10, 1, 3);
+INSERT INTO LCMLicenseDemandClassLicenseAssignment (ID, [Expression-ObjectID], AssignedLicense, [Count]) VALUES
+ ('05000000-0000-4000-8e00-000000000057', '05000000-0000-4000-8f00-000000000055', '05000000-0000-4000-8e00-000000000052', 3);
+-- no requisitions (contract items of order template entries) and no workflow work items for S1
+CREATE TABLE IF NOT EXISTS SPSContractItemClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Contract UNIQUEIDENTIFIER, StockArticle UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSContractClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSOrderTemplateClassEntry (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSProcessQueueClassItem (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, RootObjectID UNIQUEIDENTIFIER, State INT);
+-- the catalogue (LIS) data: match entries ME1 (standard) and ME2 (premium), F3 (of S1) classified by ME2 (state 10); catalogue
+-- items CI1 (standard) and CI2 (premium); software templates P1 (with premium attributes, a suite of P2) and P2 (obsolete);
+-- a catalogue publisher and a catalogue licence model; one volume licence agreement
+CREATE TABLE IF NOT EXISTS LISApplicationMatchEntryType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS LISApplicationMatchEntryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, StandardSLA BIT, Obsolete BIT);
+INSERT INTO LISApplicationMatchEntryType (ID) VALUES ('05000000-0000-4000-8f00-000000000071'), ('05000000-0000-4000-8f00-000000000072');
+INSERT INTO LISApplicationMatchEntryClassBase (ID, [Expression-ObjectID], StandardSLA, Obsolete) VALUES
+ ('05000000-0000-4000-8e00-000000000071', '05000000-0000-4000-8f00-000000000071', 1, 0), ('05000000-0000-4000-8e00-000000000072', '05000000-0000-4000-8f00-000000000072', 0, 0);
+ALTER TABLE SPSApplicationClassBase ADD COLUMN ClassifiedUsing UNIQUEIDENTIFIER;
+ALTER TABLE SPSApplicationClassBase ADD COLUMN GlobalApp UNIQUEIDENTIFIER;
+ALTER TABLE SPSApplicationClassBase ADD COLUMN ReportAs UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS SPSApplicationClassState (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, State INT, Reason INT);
+INSERT INTO SPSApplicationType (ID) VALUES ('05000000-0000-4000-8f00-000000000013');
+INSERT INTO SPSApplicationClassBase (ID, [Expression-ObjectID], Name, Software, IgnoreReason, ClassifiedUsing, ReportAs) VALUES ('05000000-0000-4000-8e00-000000000013',
+ '05000000-0000-4000-8f00-000000000013', 'F3', '05000000-0000-4000-8f00-000000000041', 0, '05000000-0000-4000-8e00-000000000072', '05000000-0000-4000-8f00-000000000041');
+INSERT INTO SPSApplicationClassState (ID, [Expression-ObjectID], State, Reason) VALUES ('05000000-0000-4000-8e00-000000000014', '05000000-0000-4000-8f00-000000000013', 10, NULL);
+CREATE TABLE IF NOT EXISTS LISLicenseCatalogItemType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS LISLicenseCatalogItemClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, StandardSLA BIT, Obsolete BIT);
+INSERT INTO LISLicenseCatalogItemType (ID) VALUES ('05000000-0000-4000-8f00-000000000073'), ('05000000-0000-4000-8f00-000000000074');
+INSERT INTO LISLicenseCatalogItemClassBase (ID, [Expression-ObjectID], StandardSLA, Obsolete) VALUES
+ ('05000000-0000-4000-8e00-000000000073', '05000000-0000-4000-8f00-000000000073', 1, 0), ('05000000-0000-4000-8e00-000000000074', '05000000-0000-4000-8f00-000000000074', 0, 0);
+CREATE TABLE IF NOT EXISTS LISSoftwareProductClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, PID NVARCHAR(50), Obsolete BIT, ReleaseDate DATETIME,
+  EndOfSupport DATETIME, Discontinued BIT, ECLASS_ID NVARCHAR(50), ECLASS_Text NVARCHAR(200), UNSPSC_ID NVARCHAR(50), UNSPSC_Text NVARCHAR(200), ECCN NVARCHAR(50), LicenseLibrary NVARCHAR(400));
+INSERT INTO LISSoftwareProductClassBase (ID, [Expression-ObjectID], PID, Obsolete, Discontinued, UNSPSC_ID, ECCN) VALUES
+ ('05000000-0000-4000-8e00-000000000075', '05000000-0000-4000-8f00-000000000075', 'P1', 0, 0, '43230000', '5D992'), ('05000000-0000-4000-8e00-000000000076', '05000000-0000-4000-8f00-000000000076', 'P2', 1, 0, NULL, NULL);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-LISSoftwareProductClassBase2LISSoftwareProductClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, IncludedIntoSuite UNIQUEIDENTIFIER, SuiteSoftware UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-LISSoftwareProductClassBase2LISSoftwareProductClassBase0] (ID UNIQUEIDENTIFIER PRIMARY KEY, LicensesValidFor UNIQUEIDENTIFIER, LicensesValidFrom UNIQUEIDENTIFIER);
+INSERT INTO [SchemaRelation-LISSoftwareProductClassBase2LISSoftwareProductClassBase] (ID, IncludedIntoSuite, SuiteSoftware) VALUES
+ ('05000000-0000-4000-8b00-000000000075', '05000000-0000-4000-8e00-000000000076', '05000000-0000-4000-8e00-000000000075');
+CREATE TABLE IF NOT EXISTS SPSSupplierClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), SourceID NVARCHAR(100), Obsolete BIT);
+INSERT INTO SPSSupplierClassBase (ID, [Expression-ObjectID], Name, SourceID, Obsolete) VALUES ('05000000-0000-4000-8e00-000000000077', '05000000-0000-4000-8f00-000000000077', 'Publisher', 'LIS-1', 0);
+INSERT INTO LCMLicenseModelClassBase (ID, [Expression-ObjectID], Name, SourceID, Obsolete) VALUES ('05000000-0000-4000-8e00-000000000078', '05000000-0000-4000-8f00-000000000078', 'Per device', 'LIS-2', 0);
+CREATE TABLE IF NOT EXISTS LISVolumeLicenseAgreementClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, SourceID NVARCHAR(100));
+INSERT INTO LISVolumeLicenseAgreementClassBase (ID, [Expression-ObjectID], SourceID) VALUES ('05000000-0000-4000-8e00-000000000079', '05000000-0000-4000-8f00-000000000079', 'LIS-3');
+-- S1 is included into the suite S2 (by the user)
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSoftwareClassBase2SPSSoftwareClassBase3] (ID UNIQUEIDENTIFIER PRIMARY KEY, SuiteSoftwareByTheUser UNIQUEIDENTIFIER, IncludedIntoSuiteByTheUser UNIQUEIDENTIFIER);
+INSERT INTO [SchemaRelation-SPSSoftwareClassBase2SPSSoftwareClassBase3] (ID, SuiteSoftwareByTheUser, IncludedIntoSuiteByTheUser) VALUES
+ ('05000000-0000-4000-8b00-000000000041', '05000000-0000-4000-8f00-000000000041', '05000000-0000-4000-8f00-000000000042');
+-- S1 was made from the catalogue template P1
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000070', 'LISSoftwareProductClassBase', 'Software Template', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000070', '05000000-0000-4000-8c00-000000000020', 'Template', '05000000-0000-4000-8c00-000000000070', 'ID');
+UPDATE SPSSoftwareClassBase SET Template = '05000000-0000-4000-8e00-000000000075' WHERE [Expression-ObjectID] = '05000000-0000-4000-8f00-000000000041';
+-- a new licence inventory object also gets the asset classes (name, supplier, contract; order numbers) and the common class
+ALTER TABLE SPSAssetClassBase ADD COLUMN Name NVARCHAR(200);
+ALTER TABLE SPSAssetClassBase ADD COLUMN Supplier UNIQUEIDENTIFIER;
+ALTER TABLE SPSAssetClassBase ADD COLUMN PurchaseContract UNIQUEIDENTIFIER;
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000057', 'SPSAssetClassOrder', 'Order', 0);
+CREATE TABLE IF NOT EXISTS SPSAssetClassOrder (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ManufacturerOrderNumber NVARCHAR(100), OrderNumber NVARCHAR(100), InvoiceNumber NVARCHAR(100));
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('05000000-0000-4000-8d00-000000000051', '06000000-0000-4000-8c00-000000000002'),
+ ('05000000-0000-4000-8d00-000000000051', '05000000-0000-4000-8c00-000000000057'), ('05000000-0000-4000-8d00-000000000051', '06000000-0000-4000-8c00-000000000003');
+-- no exclusive usages or device restrictions of licences
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000058', 'SPSAssetClassLicenseExclusiveUsage', 'Exclusive Usage', 0);
+CREATE TABLE IF NOT EXISTS SPSAssetClassLicenseExclusiveUsage (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ValidForTarget UNIQUEIDENTIFIER, [Count] INT);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSAssetClassLicense2LCMDemandEntityClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, Licenses UNIQUEIDENTIFIER, RestrictedOnDevices UNIQUEIDENTIFIER);
+
+-- 001 (continued): the audience of the "start workflow" system action BC7701B3-...: the Host's signed-in user (Doe)
+INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted, Configured, Users) VALUES
+ ('01000000-0000-4000-8b52-000000000001', 'bc7701b3-f7c6-c946-673f-08d5178296a3', 0, 1, '06000000-0000-4000-8f01-000000000001');
+
+-- 007 content widgets (PDRContentWidgetClassBase and ...ClassDialog come from the 010 block above): tickets T1
+-- (state 1) and T2 (state 2) of type CWTicketType; dialogs D1 (edit, visible when State = 1) and D2 (create), preview P1 and list L1 of tickets, all of template TPL (data model, one view V1 whose
+-- text boxes, in a column of a row of its rows container, name the ticket's Subject and State and the data source src.Subject), unrestricted audiences of the
+-- dialogs, the preview and the view, and the control descriptors the data descriptor builder looks up.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES
+ ('07000000-0000-4000-9a00-000000000001', 'PDRContentWidgetClassBase', 0), ('07000000-0000-4000-9a00-000000000002', 'PDRContentWidgetClassDialog', 0),
+ ('07000000-0000-4000-9a00-000000000003', 'PDRContentWidgetClassList', 0), ('07000000-0000-4000-9a00-000000000004', 'PDRContentWidgetTemplateClassBase', 0),
+ ('07000000-0000-4000-9a00-000000000005', 'PDRContentWidgetTemplateCustom', 0), ('07000000-0000-4000-9a00-000000000006', 'PDRContentWidgetTemplateViewClassBase', 0),
+ ('07000000-0000-4000-9a00-000000000007', 'CWTicketClassBase', 0), ('07000000-0000-4000-9a00-000000000008', 'PDRControlDescriptorClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) SELECT '07000000-0000-4000-9a01-000000000001', 'PDRContentWidgetTypeDialog', ID FROM SchemaObjectClass WHERE Name = 'PDRContentWidgetClassBase';
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) SELECT '07000000-0000-4000-9a01-000000000002', 'PDRContentWidgetTypeObjectDetails', ID FROM SchemaObjectClass WHERE Name = 'PDRContentWidgetClassBase';
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) SELECT '07000000-0000-4000-9a01-000000000003', 'PDRContentWidgetTypeList', ID FROM SchemaObjectClass WHERE Name = 'PDRContentWidgetClassBase';
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) SELECT '07000000-0000-4000-9a01-000000000004', 'PDRContentWidgetTemplateType', ID FROM SchemaObjectClass WHERE Name = 'PDRContentWidgetTemplateClassBase';
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) SELECT '07000000-0000-4000-9a01-000000000005', 'PDRContentWidgetTemplateViewType', ID FROM SchemaObjectClass WHERE Name = 'PDRContentWidgetTemplateViewClassBase';
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-9a01-000000000006', 'CWTicketType', '07000000-0000-4000-9a00-000000000007');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT t.ID, c.ID FROM SchemaObjectType t JOIN SchemaObjectClass c ON
+ (t.Name IN ('PDRContentWidgetTypeDialog', 'PDRContentWidgetTypeObjectDetails') AND c.Name IN ('PDRContentWidgetClassBase', 'PDRContentWidgetClassDialog', 'PDRAudienceClass'))
+ OR (t.Name = 'PDRContentWidgetTypeList' AND c.Name IN ('PDRContentWidgetClassBase', 'PDRContentWidgetClassList'))
+ OR (t.Name = 'PDRContentWidgetTemplateType' AND c.Name IN ('PDRContentWidgetTemplateClassBase', 'PDRContentWidgetTemplateCustom'))
+ OR (t.Name = 'PDRContentWidgetTemplateViewType' AND c.Name = 'PDRContentWidgetTemplateViewClassBase') OR (t.Name = 'CWTicketType' AND c.Name = 'CWTicketClassBase');
+CREATE TABLE IF NOT EXISTS PDRContentWidgetClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Enabled BIT);
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Name NVARCHAR(200);
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Template UNIQUEIDENTIFIER;
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Tag UNIQUEIDENTIFIER;
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Description NVARCHAR(4000);
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Title NVARCHAR(200);
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Category UNIQUEIDENTIFIER;
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN System BIT;
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Applications NVARCHAR(400);
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN VisibleByCondition BIT;
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN EnablePersonalization BIT;
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN IgnoreWorkspace BIT;
+ALTER TABLE PDRContentWidgetClassBase ADD COLUMN Owner UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS PDRContentWidgetClassDialog (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Purpose INT);
+ALTER TABLE PDRContentWidgetClassDialog ADD COLUMN Entity NVARCHAR(200);
+ALTER TABLE PDRContentWidgetClassDialog ADD COLUMN VisibilityCondition NVARCHAR(4000);
+ALTER TABLE PDRContentWidgetClassDialog ADD COLUMN Priority INT;
+ALTER TABLE PDRContentWidgetClassDialog ADD COLUMN Service UNIQUEIDENTIFIER;
+ALTER TABLE PDRContentWidgetClassDialog ADD COLUMN ShowOwnership BIT;
+ALTER TABLE PDRContentWidgetClassDialog ADD COLUMN IconAdd NVARCHAR(200);
+CREATE TABLE IF NOT EXISTS PDRContentWidgetClassList (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, DefaultView INT, EntityClass NVARCHAR(200), SchemaTypes NVARCHAR(400),
+ FilterExpression NVARCHAR(4000), GridViewEnabled BIT, ListViewEnabled BIT, TileViewEnabled BIT, CalendarViewEnabled BIT, BoardViewEnabled BIT, DataQuery UNIQUEIDENTIFIER,
+ RedFilter UNIQUEIDENTIFIER, YellowFilter UNIQUEIDENTIFIER, GreenFilter UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS PDRContentWidgetTemplateClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, NonVisualControls NVARCHAR(100000), DataModelExtensions NVARCHAR(100000));
+CREATE TABLE IF NOT EXISTS PDRContentWidgetTemplateCustom (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, NonVisualControlsDiff NVARCHAR(100000),
+ DataModelExtentionDiff NVARCHAR(100000), Published BIT, Owner UNIQUEIDENTIFIER, [Order] INT, PartnerCustomization BIT);
+CREATE TABLE IF NOT EXISTS PDRContentWidgetTemplateViewClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Template UNIQUEIDENTIFIER, Title NVARCHAR(200), Content NVARCHAR(100000));
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN Header NVARCHAR(200);
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN Description NVARCHAR(4000);
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN Type INT;
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN Position INT;
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN [Key] NVARCHAR(200);
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN System BIT;
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN Owner UNIQUEIDENTIFIER;
+ALTER TABLE PDRContentWidgetTemplateViewClassBase ADD COLUMN Published BIT;
+CREATE TABLE IF NOT EXISTS PDRContentWidgetTemplateViewCustomClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, [View] UNIQUEIDENTIFIER, Template UNIQUEIDENTIFIER,
+ TemplateDiff NVARCHAR(100000), DataModelExtentionDiff NVARCHAR(100000), Published BIT, Owner UNIQUEIDENTIFIER, Position INT, [Order] INT, PartnerCustomization BIT);
+CREATE TABLE IF NOT EXISTS PDRControlDescriptorClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Title NVARCHAR(200), Description NVARCHAR(4000),
+ Category NVARCHAR(200), Icon NVARCHAR(200), TagName NVARCHAR(200), Position INT, Hidden BIT, NonVisual BIT, Inherits NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS PDRControlDescriptorClassProperty (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Title NVARCHAR(200), Category NVARCHAR(200),
+ RelatedProperty NVARCHAR(200), Position INT, Required BIT, Hidden BIT, Description NVARCHAR(4000), Editor NVARCHAR(200));
+CREATE TABLE IF NOT EXISTS PDRControlDescriptorClassStyle (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), StyleParts NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS CWTicketClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Subject NVARCHAR(200), State INT);
+INSERT INTO CWTicketType (ID) VALUES ('07000000-0000-4000-9a06-000000000001'), ('07000000-0000-4000-9a06-000000000002');
+INSERT INTO CWTicketClassBase (ID, [Expression-ObjectID], Subject, State) VALUES ('07000000-0000-4000-9a06-000000000001', '07000000-0000-4000-9a06-000000000001', 'Printer broken', 1),
+ ('07000000-0000-4000-9a06-000000000002', '07000000-0000-4000-9a06-000000000002', 'VPN down', 2);
+INSERT INTO PDRContentWidgetTemplateType (ID) VALUES ('07000000-0000-4000-9a04-000000000001');
+INSERT INTO PDRContentWidgetTemplateClassBase (ID, [Expression-ObjectID], DataModelExtensions, NonVisualControls) VALUES ('07000000-0000-4000-9a04-000000000001', '07000000-0000-4000-9a04-000000000001',
+ '{"Properties":[],"ExtraProperties":[],"Sources":[]}', '{"Id":"07000000-0000-4000-9a0b-000000000007","Name":"nonvisual","ControlName":"layout-container-nonvisual","Type":1,"Items":[]}');
+INSERT INTO PDRContentWidgetTemplateViewType (ID) VALUES ('07000000-0000-4000-9a05-000000000001');
+INSERT INTO PDRContentWidgetTemplateViewClassBase (ID, [Expression-ObjectID], Template, Title, Type, Position, System, Published, Content) VALUES
+ ('07000000-0000-4000-9a05-000000000001', '07000000-0000-4000-9a05-000000000001', '07000000-0000-4000-9a04-000000000001', 'Ticket', 1, 0, 1, 1,
+ '{"Id":"07000000-0000-4000-9a0b-000000000001","Name":"form","ControlName":"rows","Type":1008,"Items":[{"Id":"07000000-0000-4000-9a0b-000000000005","Name":"row","ControlName":"row","Type":1007,"Items":[{"Id":"07000000-0000-4000-9a0b-000000000006","Name":"column","ControlName":"column","Type":1003,"Items":[{"Id":"07000000-0000-4000-9a0b-000000000002","Name":"subject","ControlName":"textbox","Type":1014,"Properties":[{"Name":"value","Value":{"path":"CWTicketType.CWTicketClassBase.Subject"}}]},{"Id":"07000000-0000-4000-9a0b-000000000003","Name":"state","ControlName":"textbox","Type":1014,"Properties":[{"Name":"value","Value":{"path":"CWTicketType.CWTicketClassBase.State"}}]},{"Id":"07000000-0000-4000-9a0b-000000000004","Name":"source","ControlName":"textbox","Type":1014,"Properties":[{"Name":"value","Value":{"path":"src.Subject"}}]}]}]}]}');
+INSERT INTO PDRControlDescriptorClassBase (ID, [Expression-ObjectID], Name, Title, Position) VALUES
+ ('07000000-0000-4000-9a08-000000000001', '07000000-0000-4000-9a08-000000000001', 'textbox', 'Text box', 1), ('07000000-0000-4000-9a08-000000000002', '07000000-0000-4000-9a08-000000000002', 'rows', 'Rows', 0),
+ ('07000000-0000-4000-9a08-000000000003', '07000000-0000-4000-9a08-000000000003', 'row', 'Row', 0), ('07000000-0000-4000-9a08-000000000004', '07000000-0000-4000-9a08-000000000004', 'column', 'Column', 0);
+INSERT INTO PDRContentWidgetTypeDialog (ID) VALUES ('07000000-0000-4000-9a02-000000000001'), ('07000000-0000-4000-9a02-000000000002');
+INSERT INTO PDRContentWidgetTypeObjectDetails (ID) VALUES ('07000000-0000-4000-9a02-000000000003');
+INSERT INTO PDRContentWidgetTypeList (ID) VALUES ('07000000-0000-4000-9a02-000000000004');
+INSERT INTO PDRContentWidgetClassBase (ID, [Expression-ObjectID], Name, Template, Enabled, System) VALUES
+ ('07000000-0000-4000-9a02-000000000001', '07000000-0000-4000-9a02-000000000001', 'Ticket edit', '07000000-0000-4000-9a04-000000000001', 1, 1),
+ ('07000000-0000-4000-9a02-000000000002', '07000000-0000-4000-9a02-000000000002', 'Ticket create', '07000000-0000-4000-9a04-000000000001', 1, 1),
+ ('07000000-0000-4000-9a02-000000000003', '07000000-0000-4000-9a02-000000000003', 'Ticket preview', '07000000-0000-4000-9a04-000000000001', 1, 1),
+ ('07000000-0000-4000-9a02-000000000004', '07000000-0000-4000-9a02-000000000004', 'Tickets', '07000000-0000-4000-9a04-000000000001', 1, 1);
+INSERT INTO PDRContentWidgetClassDialog (ID, [Expression-ObjectID], Entity, VisibilityCondition, Priority, Purpose) VALUES
+ ('07000000-0000-4000-9a03-000000000001', '07000000-0000-4000-9a02-000000000001', 'CWTicketType', 'State = 1', 1, 2),
+ ('07000000-0000-4000-9a03-000000000002', '07000000-0000-4000-9a02-000000000002', 'CWTicketType', NULL, 2, 1),
+ ('07000000-0000-4000-9a03-000000000003', '07000000-0000-4000-9a02-000000000003', 'CWTicketType', NULL, 0, 0);
+INSERT INTO PDRContentWidgetClassList (ID, [Expression-ObjectID], DefaultView, SchemaTypes, GridViewEnabled) VALUES
+ ('07000000-0000-4000-9a03-000000000004', '07000000-0000-4000-9a02-000000000004', 0, 'CWTicketType', 1);
+INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted, Configured) VALUES ('07000000-0000-4000-9a07-000000000001', '07000000-0000-4000-9a02-000000000001', 1, 1),
+ ('07000000-0000-4000-9a07-000000000002', '07000000-0000-4000-9a02-000000000002', 1, 1), ('07000000-0000-4000-9a07-000000000003', '07000000-0000-4000-9a02-000000000003', 1, 1),
+ ('07000000-0000-4000-9a07-000000000004', '07000000-0000-4000-9a05-000000000001', 1, 1);
+-- the data query filters a saved list detaches from other queries (none stored)
+CREATE TABLE IF NOT EXISTS PDRDataQueryFilterClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Title NVARCHAR(200), TitleNeutral NVARCHAR(200),
+ Description NVARCHAR(4000), ConsiderParentFilters BIT, DataQuery UNIQUEIDENTIFIER, Parent UNIQUEIDENTIFIER, Position INT, QuickFilter BIT, ShowInNavigation BIT, Hidden BIT,
+ DatasetView UNIQUEIDENTIFIER, Owner UNIQUEIDENTIFIER, System BIT, NavigationItem UNIQUEIDENTIFIER);
+-- dashboard widget instances (WidgetInstanceService; an audience change checks the instances among its objects: none stored)
+CREATE TABLE IF NOT EXISTS PDRWidgetInstanceClass (ID UNIQUEIDENTIFIER PRIMARY KEY, Title NVARCHAR(200), TitleString UNIQUEIDENTIFIER, Priority INT, Hidden BIT, Width INT, Height INT,
+ Configuration NVARCHAR(100000), Customization NVARCHAR(100000), Widget UNIQUEIDENTIFIER, Owner UNIQUEIDENTIFIER, NavigationItem UNIQUEIDENTIFIER, Editors NVARCHAR(4000));
+-- navigation items (PDRNavigationItemClassBase comes from the 010 block) with the columns the navigation service reads, their
+-- controllers, and item N "Tickets" (unrestricted) opening the ticket list L1
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Name NVARCHAR(200);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Title NVARCHAR(200);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Description NVARCHAR(4000);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Parent UNIQUEIDENTIFIER;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Application UNIQUEIDENTIFIER;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Widget UNIQUEIDENTIFIER;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Owner UNIQUEIDENTIFIER;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN ImplementationType NVARCHAR(10);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN VisibilityCondition NVARCHAR(4000);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Url NVARCHAR(400);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Icon NVARCHAR(200);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Position INT;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN DataQuery UNIQUEIDENTIFIER;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN DefaultFilter UNIQUEIDENTIFIER;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN AvailableInSearch BIT;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Disabled BIT;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN OpenInNewWindow BIT;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN HideLeftSideNavigation BIT;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN M42UserRequired BIT;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Look INT;
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Editors NVARCHAR(4000);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-9a00-000000000009', 'PDRControllerClass', 0);
+CREATE TABLE IF NOT EXISTS PDRControllerClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Controller NVARCHAR(200), ControllerAs NVARCHAR(200), ControllerUrl NVARCHAR(400));
+INSERT INTO PDRNavigationItemClassBase (ID, [Expression-ObjectID], Name, Title, ImplementationType, Widget, Position, Enabled) VALUES
+ ('07000000-0000-4000-9a0c-000000000001', '07000000-0000-4000-9a0c-000000000001', 'Tickets', 'Tickets', 'D', '07000000-0000-4000-9a02-000000000004', 1, 1);
+INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted, Configured) VALUES ('07000000-0000-4000-9a07-000000000005', '07000000-0000-4000-9a0c-000000000001', 1, 1);
+-- data query Q (fragment ID = object ID) over the tickets of the
+-- content widgets block, for the user interface generated over it; the display names of the widget and navigation types
+INSERT INTO PDRDataQueryType (ID) VALUES ('07000000-0000-4000-9a0a-000000000001');
+INSERT INTO PDRDataQueryClassBase (ID, [Expression-ObjectID], Name, SchemaClassName, ImplementationType) VALUES ('07000000-0000-4000-9a0a-000000000001', '07000000-0000-4000-9a0a-000000000001', 'Ticket list', 'CWTicketClassBase', 'd');
+UPDATE SchemaObjectType SET DisplayName = CASE Name WHEN 'PDRContentWidgetTypeList' THEN 'Dataset View' WHEN 'PDRContentWidgetTypeDialog' THEN 'Dialog'
+ WHEN 'PDRContentWidgetTypeObjectDetails' THEN 'Preview' ELSE 'Navigation Item' END WHERE Name IN ('PDRContentWidgetTypeList', 'PDRContentWidgetTypeDialog', 'PDRContentWidgetTypeObjectDetails', 'PDRNavigationItemType');
+
+-- 010 (continued): service health: the mail service (in the availability centre, degraded) and the users' subscriptions.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('13000000-0000-4000-8c00-000000000004', 'SPSArticleClassBase', 1),
+ ('05bb51ec-067d-f011-4f89-000c29e37e5a', 'SPSServiceClassUserSubscription', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('13000000-0000-4000-8e00-000000000002', 'SPSArticleTypeService', '13000000-0000-4000-8c00-000000000004');
+CREATE TABLE IF NOT EXISTS SPSArticleClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, SSPName NVARCHAR(200));
+ALTER TABLE SPSArticleClassBase ADD COLUMN Name NVARCHAR(200);
+ALTER TABLE SPSArticleClassBase ADD COLUMN SSPImagePath NVARCHAR(400);
+ALTER TABLE SPSArticleClassBase ADD COLUMN ServiceType INT;
+ALTER TABLE SPSArticleClassBase ADD COLUMN CurrentAvailability INT;
+ALTER TABLE SPSArticleClassBase ADD COLUMN HealthStatusLastUpdate DATETIME;
+ALTER TABLE SPSArticleClassBase ADD COLUMN IncludeInServiceAvailabilityCenter INT;
+CREATE TABLE IF NOT EXISTS SPSServiceClassUserSubscription (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ServiceSubscribed UNIQUEIDENTIFIER);
+INSERT INTO SPSArticleTypeService (ID) VALUES ('10000000-0000-4000-8e33-000000000001');
+INSERT INTO SPSArticleClassBase (ID, [Expression-ObjectID], Name, ServiceType, CurrentAvailability, HealthStatusLastUpdate, IncludeInServiceAvailabilityCenter) VALUES
+ ('10000000-0000-4000-8f33-000000000001', '10000000-0000-4000-8e33-000000000001', 'Mail', 0, 1, '2026-12-01 08:00:00', 1);

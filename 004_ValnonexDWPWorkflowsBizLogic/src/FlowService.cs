@@ -46,7 +46,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
         private IFlowActionEditorFactory _flowActionEditorFactory;
         private IXamlBuilder _xamlBuilder;
         private IDocumentContextLoader _contextLoader;
-        private IDocumentService _flowDocumentService;
+        private Lazy<IDocumentService> _flowDocumentService;
 
         private const int ServiceApprovalContext = 1;
 
@@ -67,7 +67,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
             _flowActionEditorFactory = dependencyResolver.Get<IFlowActionEditorFactory>();
             _xamlBuilder = dependencyResolver.Get<IXamlBuilder>();
             _contextLoader = dependencyResolver.Get<IDocumentContextLoader>();
-            _flowDocumentService = dependencyResolver.Get<IDocumentService>();
+            _flowDocumentService = new Lazy<IDocumentService>(dependencyResolver.Get<IDocumentService>);
             _xamlComponentRepository = new Lazy<IXamlComponentRepository>(dependencyResolver.Get<IXamlComponentRepository>);
             _flowRepository = new Lazy<IFlowRepository>(dependencyResolver.Get<IFlowRepository>);
             _intermediateRepository = new Lazy<IFlowIntermediateRepository>(dependencyResolver.Get<IFlowIntermediateRepository>);
@@ -256,7 +256,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
             // Releases the current draft when one exists, otherwise the document already stored on
             // the flow.
             var flowInfo = GetFlowInfo(id);
-            var document = _flowDocumentService.Create(flowInfo.Document);
+            var document = _flowDocumentService.Value.Create(flowInfo.Document);
             var xaml = _xamlBuilder.Build(flowInfo.Name, document);
             // Same trigger-to-context rule as UpdateIntegrationContext; Array.Find returns null
             // when no context matches, so .Value then throws.
@@ -385,7 +385,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
                 // remaining ids.
                 _flowRepository.Value.SetStatus(id, status);
                 var flowInfo = GetFlowInfo(id);
-                var document = _flowDocumentService.Create(flowInfo.Document);
+                var document = _flowDocumentService.Value.Create(flowInfo.Document);
                 var postReleaseTriggerAction = GetPostReleaseTriggerAction(document);
 
                 if (isActivated)

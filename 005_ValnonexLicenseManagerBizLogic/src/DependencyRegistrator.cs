@@ -1,7 +1,6 @@
 namespace Valnonex.LicenseManager.BizLogic
 {
     using System.Diagnostics.CodeAnalysis;
-    using Valnonex.ComplianceReconciliation.BizLogic;
     using Valnonex.Contracts.Common.BackgroundProcessing;
     using Valnonex.Contracts.Common.Security;
     using Valnonex.Contracts.LicenseManagement.ServiceContracts;
@@ -14,9 +13,9 @@ namespace Valnonex.LicenseManager.BizLogic
     using Valnonex.Pandora.BizLogic.Audience;
     using Valnonex.Pandora.BizLogic.ContentWidget;
     using Valnonex.Pandora.BizLogic.DataQuery;
-    using Valnonex.Pandora.BizLogic.DataQuery.Filter;
     using Valnonex.Pandora.BizLogic.Help;
     using Valnonex.Pandora.BizLogic.Licensing;
+    using Valnonex.Pandora.BizLogicServices;
     using Valnonex.Pandora.Contracts;
     using Valnonex.Pandora.Contracts.Audience;
     using Valnonex.Pandora.Contracts.DataQuery;
@@ -24,15 +23,11 @@ namespace Valnonex.LicenseManager.BizLogic
     using Valnonex.Pandora.Contracts.Internationalization;
     using Valnonex.Pandora.Persistence;
     using Valnonex.Pandora.Persistence.Contracts;
-    using Valnonex.Pandora.ServiceStore;
-    using Valnonex.Pandora.ServiceStore.Persistence;
-    using Valnonex.Pandora.ServiceStore.Persistence.DataQuery;
+    using Valnonex.Pandora.Persistence.Contracts.ChangeSession;
     using Valnonex.Persistence.Contracts;
-    using Valnonex.WorkProcess.Core.StateManager;
     using talnerex.LicenseManager.BizLogic;
     using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
     using talnerex.LicenseManager.BizLogic.Services;
-    using talnerex.LicenseManager.BizLogic.Services.DataQuery;
     using talnerex.LicenseManager.LIS.BizLogic.Components.Processes;
 
     /// <summary>

@@ -65,6 +65,15 @@ namespace Valnonex.Pandora.Contracts
 
         public int? Timeout { get; set; }
 
+        /// <summary>The operation runs a stored script instead of a compiled method.</summary>
+        public bool IsScripted { get; set; }
+
+        /// <summary>The response is sent as plain text rather than JSON.</summary>
+        public bool ResponsePlainText { get; set; }
+
+        /// <summary>The route prefix of the operation's service.</summary>
+        public string ServiceRoutePrefix { get; set; }
+
         public override bool Equals(object obj)
         {
             return obj is OperationDescriptorEx other && this.Equals(other);

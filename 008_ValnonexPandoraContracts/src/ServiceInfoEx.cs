@@ -27,6 +27,13 @@ namespace Valnonex.Pandora.Contracts
 
         public bool RunOnWorker { get; set; }
 
+        /// <summary>The stored name of the prefix (column RoutePrefix).</summary>
+        public string RoutePrefix
+        {
+            get => this.Prefix;
+            set => this.Prefix = value;
+        }
+
         /// <summary>
         /// service must not be null, but server may be. With no server, BaseUrl and ServerName stay
         /// null and WebServer is Guid.Empty. ObjectId, IsPublished, RunOnWorker and TimeStamp keep

@@ -50,7 +50,7 @@ namespace Valnonex.Tests.Part001
                 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('01000000-0000-4000-8e00-0000000000f1', 'PLBEActivationType', '01000000-0000-4000-8c00-0000000000f1');
                 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('01000000-0000-4000-8e00-0000000000f1', '01000000-0000-4000-8c00-0000000000f1');
                 CREATE TABLE PLBEActivationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
-                CREATE TABLE PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ActivationParms BLOB, Engine UNIQUEIDENTIFIER);");
+                CREATE TABLE PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ActivationParms BLOB, ActivationParmsJson NTEXT, Engine UNIQUEIDENTIFIER);");
             Guid activation = Guid.NewGuid();
             var parameters = new MemoryStream();
             new BinaryFormatter().Serialize(parameters, new WorkflowFactoryData { WorkflowId = Id("8b02", 0x12), WorkflowName = "Sample.Draft" });

@@ -7,6 +7,7 @@ using Valnonex.Contracts.Common;
 using Valnonex.Queue.Contracts;
 using Valnonex.ServiceRepository.BizLogic.Components;
 using Valnonex.ServiceRepository.Contracts;
+using Valnonex.ServiceRepository.Contracts.Components;
 using Valnonex.ServiceRepository.Contracts.Components.Monitoring;
 using Valnonex.Services.Workflow;
 using Valnonex.Workflows.Contracts.Process;
@@ -22,10 +23,7 @@ namespace Valnonex.Tests.Part001
         private static void SetProcess(Guid processId, string column, object value)
             => Stubs.Data.SqlDb.Execute("UPDATE PLSLProcessInstanceClassBase SET [" + column + "] = @v WHERE [Expression-ObjectID] = @id", new Dictionary<string, object> { { "@v", value }, { "@id", processId } });
 
-        /// <summary>The workflow manager with the audience check of the portal module left out (not used by these jobs).</summary>
-        private WorkflowManager Manager() => new WorkflowManager(Get<IXamlComponentService>(), Get<IProcessTrackingService>(), Get<IWorkflowProcessTrackingManager>(),
-            Get<sr::Valnonex.ServiceRepository.Contracts.Components.IDbProvider>(), Get<IBackgroundProcessManager>(), null, Get<IWorkflowInstanceService>(),
-            Get<WorkflowEngineFactory>(), Get<InputArgumentsConverter>(), Get<Valnonex.Common.ILog>());
+        private IWorkflowManager Manager() => Get<IWorkflowManager>();
 
         // job 13: the tracked state and steps of a process
         [Fact]
@@ -57,6 +55,26 @@ namespace Valnonex.Tests.Part001
             Assert.Equal("T1", task.Task);
             Assert.Equal(P1, task.ProcessId);
             Assert.Equal("42", task.Parameters["order"]);
+        }
+
+        // job 10: a start is granted by the audience of the start-workflow system action (or of the calling action)
+        [Fact]
+        public void StartWorkflow_needs_the_audience_of_the_start_action()
+        {
+            AssertStoppedAtWf4(Record.Exception(() => Manager().StartWorkflow(W1, new JObject { ["Amount"] = 5 })));
+
+            var signedIn = System.Threading.Thread.CurrentPrincipal;
+            System.Threading.Thread.CurrentPrincipal = new talnerex.SPS.Security.SpsPrincipal(new talnerex.SPS.Security.SpsIdentity("Roe", Guid.NewGuid(), Guid.NewGuid(), Guid.Empty, Guid.Empty), null);
+            try
+            {
+                var denied = Assert.Throws<UnauthorizedAccessException>(() => Manager().StartWorkflow(W1, null,
+                    new[] { new KeyValuePair<string, IEnumerable<string>>("mx-Action", new[] { "a-" + Id("8b00", 0x51) + "-x" }) }));
+                Assert.Contains("\"Roe\". Action - [Approve order]", denied.Message);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentPrincipal = signedIn;
+            }
         }
 
         // job 10: the descriptor of a workflow is built from the arguments in its XAML, read through WF4
@@ -106,8 +124,9 @@ namespace Valnonex.Tests.Part001
         public void StartWorkflowAction_starts_the_actions_workflow_in_the_background()
         {
             Guid action = Id("8b00", 0x51);
-            var result = Manager().StartWorkflowAction(action, null);
-            Get<IBackgroundProcessManager>().GetProcess(result.OperationId).Task.Wait();
+            int before = WorkflowEngine.Requests.Count(r => r.Action == "Start");
+            Assert.NotNull(Get<IBackgroundProcessManager>().GetProcess(Manager().StartWorkflowAction(action, null).OperationId));
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => WorkflowEngine.Requests.Count(r => r.Action == "Start") > before, 10000));
             var start = WorkflowEngine.Requests.Last(r => r.Action == "Start");
             Assert.Equal("Sample.Approval", start.WorkflowName);
             var context = (Valnonex.Workflows.Contracts.ObjectActionContext[])((WorkflowArgument[])((object[])start.Data)[0]).Single(a => a.Name == "ObjectContexts").Value;

@@ -37,7 +37,7 @@ namespace Valnonex.Tests.Part001
                 ["SpsUserName"] = "Doe",
                 ["SpsUserObjectID"] = "06000000-0000-4000-8f00-000000000001",
                 ["SpsUserFragmentID"] = U1.ToString(),
-            }, new[] { typeof(XamlComponentService).Assembly });
+            }, new[] { System.Reflection.Assembly.Load("Valnonex.Pandora.BizLogic"), typeof(XamlComponentService).Assembly, System.Reflection.Assembly.Load("Valnonex.LicenseManager.BizLogic") });
             // the global configuration is process-wide: read it from this start's settings
             talnerex.SPS.Utility.GlobalConfiguration.GlobalConfigurationProvider.Instance.ReloadSettings();
         }

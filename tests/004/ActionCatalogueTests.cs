@@ -2,21 +2,17 @@ using System;
 using System.IO;
 using System.Linq;
 using Valnonex.Common;
-using Valnonex.Common.Collections;
 using Valnonex.DWP.Workflows.BizLogic;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
+using Valnonex.DWP.Workflows.Contracts.Services;
 using Xunit;
 
 namespace Valnonex.Tests.Part004
 {
     public class ActionCatalogueTests : Part004Fixture
     {
-        /// <summary>
-        /// The action service without the workflow repository's component services (the paths tested here do not
-        /// reach them) and without the entity data service of part 007, which does not build yet.
-        /// </summary>
-        private FlowActionService Service => new FlowActionService(null, null, Get<IFlowActionRepository>(), Get<ICacheProvider>(), null, Container);
+        private IFlowActionService Service => Get<IFlowActionService>();
 
         // job 9: the catalogue joins the stored steps with the built-in Assign step, whose type is WF4's: on Mono it stops there
         [Fact]

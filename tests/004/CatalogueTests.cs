@@ -53,7 +53,7 @@ namespace Valnonex.Tests.Part004
         [Fact]
         public void Initialize_is_refused_without_a_licence()
         {
-            var service = new WorkflowDesignerAccountService(null, Get<ICertificationManager>());
+            var service = Get<IWorkflowDesignerAccountService>();
             var ex = Assert.Throws<PandoraException>(() => service.Initialize());
             Assert.Contains("not licensed", ex.Message);
             Assert.False(Get<ICertificationManager>().IsLicensed("DWPWorkflowType"));

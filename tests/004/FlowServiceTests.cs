@@ -1,37 +1,37 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using Valnonex.Common.Collections;
+using System.Data;
+using System.Linq;
+using Valnonex.Common;
 using Valnonex.DWP.Workflows.BizLogic;
+using Valnonex.DWP.Workflows.Contracts.DataContracts;
+using Valnonex.DWP.Workflows.Contracts.Document;
+using Valnonex.DWP.Workflows.Contracts.NewDocument;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
 using Valnonex.DWP.Workflows.Contracts.Services;
+using Valnonex.Hosting;
+using Valnonex.Pandora.Contracts.Internationalization;
 using Xunit;
 
 namespace Valnonex.Tests.Part004
 {
-    /// <summary>The flow service with the workflow repository (part 001) loaded as well.</summary>
-    public class FlowServiceTests
+    /// <summary>Jobs 1 to 8 on flow W1 "Onboarding" (released, trigger OnRecordCreation, active, no draft, rule R1).</summary>
+    public class FlowServiceTests : Part004Fixture
     {
-        // jobs 1 to 8: the flow service builds its document service (parameter service, action catalogue), which needs
-        // WF4 types: on Mono every flow service job stops there, before any flow is read
-        [Fact]
-        public void The_flow_service_stops_at_WF4()
-        {
-            var folder = Path.Combine(Path.GetTempPath(), "h004-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            var container = Stubs.PlatformBootstrap.Start(new Dictionary<string, string>
-            {
-                ["ApplicationBasePath"] = folder,
-                ["SeedSql"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "004", "seed.sql"),
-                ["BlobFolder"] = Path.Combine(folder, "blob"),
-            }, new[] { typeof(Valnonex.ServiceRepository.BizLogic.Services.XamlComponentService).Assembly, typeof(FlowService).Assembly });
-            // the action service without part 007's entity data service (not built yet), as the other tests use it
-            container.RegisterInstance<IFlowActionService>(new FlowActionService(null, null, container.Get<IFlowActionRepository>(), container.Get<ICacheProvider>(), null, container));
+        private static readonly Guid W1 = Id("8f10", 1), W1Row = Id("8f11", 1), R1 = Id("8f30", 1);
 
-            var ex = Assert.ThrowsAny<Exception>(() => container.Get<IFlowService>());
-            // a WF4 type in a signature (the parameter service maps onto System.Activities.Activity) or in the catalogue
-            Assert.True(ex is TypeLoadException || ex.ToString().Contains("System.Activities"), ex.ToString());
-            Assert.Contains("FlowService..ctor", ex.ToString());
+        private IFlowService Service => Get<IFlowService>();
+
+        private static DataRow Flow(Guid objectId) => Stubs.Data.SqlDb.Query($"SELECT * FROM DWPWorkflowClassBase WHERE [Expression-ObjectID] = '{objectId}'", null).Rows[0];
+
+        private static int Count(string table) => Convert.ToInt32(Stubs.Data.SqlDb.Query($"SELECT COUNT(*) FROM {table}", null).Rows[0][0]);
+
+        // job 12: an action's title is its custom title, else its catalogue entry's caption template (WF4: it stops there)
+        [Fact]
+        public void GetActionTitle_prefers_the_custom_title()
+        {
+            var titles = Get<IDocumentActionService>();
+            Assert.Equal("Ask HR", titles.GetActionTitle(new FlowActivityItem { Name = "create_ticket", CustomTitle = "Ask HR" }, new FlowDocumentModel()));
+            Assert.Throws<System.IO.FileNotFoundException>(() => titles.GetActionTitle(new FlowActivityItem { Name = "create_ticket" }, new FlowDocumentModel()));
         }
     }
 }

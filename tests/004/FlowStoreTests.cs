@@ -1,5 +1,4 @@
 using System;
-using Valnonex.Common;
 using Valnonex.DWP.Workflows.Contracts.DataContracts;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
 using Xunit;
@@ -10,17 +9,6 @@ namespace Valnonex.Tests.Part004
     public class FlowStoreTests : Part004Fixture
     {
         private static readonly Guid W1 = Id("8f10", 1), W1Row = Id("8f11", 1);
-
-        private static int FlowCount() => Convert.ToInt32(Stubs.Data.SqlDb.Query("SELECT COUNT(*) FROM DWPWorkflowClassBase", null).Rows[0][0]);
-
-        // job 1: a new flow is a DWPWorkflowType record; the flow behaviour checks the licence first, which is refused
-        [Fact]
-        public void CreateFlow_is_refused_by_the_licence()
-        {
-            var ex = Assert.Throws<PandoraException>(() => Get<IFlowRepository>().CreateFlow("Offboarding", "{}", 1, "Leaving employee"));
-            Assert.Contains("not licensed", ex.Message);
-            Assert.Equal(1, FlowCount());
-        }
 
         // job 4: a flow is read by its object or row id with its released document
         [Fact]

@@ -102,6 +102,16 @@ INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('5b1a6d2e-0004-4000-8000-000000000001', '04000000-0000-4000-8c00-000000000011');
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
  ('04000000-0000-4000-8a00-000000000011', '04000000-0000-4000-8c00-000000000011', 'ReleasedVersion', '04000000-0000-4000-8c00-000000000012', NULL, NULL, NULL);
+-- the XAML workflow a flow is released as, and the workflow integration contexts (part 001's pickup)
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000012', (SELECT ID FROM SchemaObjectClass WHERE Name = 'DWPWorkflowClassBase'), 'XamlWorkflow',
+  (SELECT ID FROM SchemaObjectClass WHERE Name = 'PLSLXamlComponentClassBase'), NULL, NULL, NULL);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('04000000-0000-4000-8c00-000000000008', 'PLWEWorkflowPickupContext');
+-- the designers' change sessions (part 007): none open
+CREATE TABLE IF NOT EXISTS PDRSolutionBuilderChangeSession (UserId UNIQUEIDENTIFIER PRIMARY KEY, Data NVARCHAR(100000));
+CREATE TABLE IF NOT EXISTS PLWEWorkflowPickupContext (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), ExecuteOnClient INT);
+INSERT OR IGNORE INTO PLWEWorkflowPickupContext (ID, Value, DisplayString, ExecuteOnClient) VALUES
+ ('04000000-0000-4000-8a03-000000000001', 1, 'Server', 0), ('04000000-0000-4000-8a03-000000000002', 10003, 'Compliance rule', 0);
 CREATE TABLE IF NOT EXISTS DWPWorkflowType (ID UNIQUEIDENTIFIER PRIMARY KEY);
 CREATE TABLE IF NOT EXISTS DWPWorkflowClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
   Status INT, IntegrationContext INT, XamlWorkflow UNIQUEIDENTIFIER, ReleasedVersion UNIQUEIDENTIFIER, IsSystem BIT);
@@ -121,6 +131,26 @@ INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-
 CREATE TABLE IF NOT EXISTS SPSComplianceRuleType (ID UNIQUEIDENTIFIER PRIMARY KEY);
 CREATE TABLE IF NOT EXISTS SPSComplianceRuleClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400), Condition NVARCHAR(4000),
   GroupByAttribute NVARCHAR(200), ExecutionMode INT, ProcessingMode INT, ConditionType INT, DataDefinitionId UNIQUEIDENTIFIER);
+-- the rules' other classes
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('04000000-0000-4000-8c00-000000000032', 'SPSCommonClassBase'),
+ ('04000000-0000-4000-8c00-000000000033', 'SPSComplianceRuleClassRestrictedTypes'), ('04000000-0000-4000-8c00-000000000034', 'SPSComplianceRuleActions');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000032'),
+ ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000033'), ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000034');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSComplianceRuleClassRestrictedTypes', 'Multiple', 'True'), ('Class', 'SPSComplianceRuleActions', 'Multiple', 'True');
+CREATE TABLE IF NOT EXISTS SPSCommonClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, State INT, Status INT);
+CREATE TABLE IF NOT EXISTS SPSComplianceRuleClassRestrictedTypes (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ConfigurationItemId UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSComplianceRuleActions (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Action INT, ActionId UNIQUEIDENTIFIER, LCID INT, Configured BIT, Template NTEXT);
 INSERT INTO SPSComplianceRuleType (ID) VALUES ('04000000-0000-4000-8f30-000000000001');
 INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
  ('04000000-0000-4000-8f31-000000000001', '04000000-0000-4000-8f30-000000000001', 'Trigger for Workflow Onboarding 04000000-0000-4000-8f11-000000000001 - Create');
+
+-- the scheduler's activations: A1 of W1 (by name) from an earlier release
+CREATE TABLE IF NOT EXISTS PLBEActivationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Engine UNIQUEIDENTIFIER, WorkerType NVARCHAR(400), ActivationParms BLOB);
+CREATE TABLE IF NOT EXISTS PLBEActivationClassSchedule (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, UsedInTypePLBEActivationType UNIQUEIDENTIFIER, Name NVARCHAR(400),
+  Type INT, StartFrom DATETIME, EndAfter DATETIME, MaxCycle INT);
+INSERT INTO PLBEActivationClassBase (ID, [Expression-ObjectID], Name) VALUES
+ ('04000000-0000-4000-8f40-0000000000a1', '04000000-0000-4000-8f40-0000000000a1', 'Schedule for Workflow Onboarding 04000000-0000-4000-8f11-000000000001');
+-- the time zones a schedule may name
+CREATE TABLE IF NOT EXISTS SPSLocationPickupTimeZone (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), TimeZoneId NVARCHAR(200));
+INSERT OR IGNORE INTO SPSLocationPickupTimeZone (ID, Value, DisplayString, TimeZoneId) VALUES ('04000000-0000-4000-8f41-0000000000b1', 1, 'Berlin', 'W. Europe Standard Time');

@@ -4,7 +4,6 @@ using talnerex.SPS.Security.Cryptography;
 using Valnonex.Contracts.Common.Security;
 using Valnonex.Engines.Contracts.Services;
 using Valnonex.Hosting.Contracts;
-using Valnonex.LicenseManager.BizLogic.EntityBehaviors;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.Dialog;
 using Valnonex.Persistence.Contracts;
@@ -22,7 +21,6 @@ namespace Valnonex.Tests.Part005
         private IRecordRepository<DbRecord> GlobalConfiguration()
         {
             Container.RegisterInstance<IPandoraUserProfile>(new User { UserId = Guid.NewGuid() });
-            Container.Get<IEntityBehaviorProvider>().Register(new LicenseGlobalConfigurationEntityBehavior(Container), "SPSGlobalConfigurationType");
             return Container.Get<IGenericRecordRepositoryProvider>().GetRepository("SPSGlobalConfigurationType");
         }
 

@@ -3,20 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using talnerex.LicenseManager.BizLogic;
-using talnerex.LicenseManager.BizLogic.Common.ServiceContracts;
-using Valnonex.Contracts.Common.BackgroundProcessing;
-using Valnonex.Contracts.LicenseManagement.ServiceContracts;
 using Valnonex.Hosting;
-using Valnonex.LicenseManager.BizLogic;
 using Valnonex.LicenseManager.BizLogic.Services;
-using Valnonex.Pandora.Persistence.Contracts;
-using Valnonex.Pandora.ServiceStore.Persistence;
 
 namespace Valnonex.Tests.Part005
 {
     /// <summary>
-    /// Starts the platform as the Host does, with the seed SQL of tests/005, fresh folders for the
-    /// catalogue inbox and the data-processing queues, and an empty record of the legacy engine's steps.
+    /// Starts the platform as the Host does (the module's registrator registers its services), with the
+    /// seed SQL of tests/005, fresh folders for the catalogue inbox and the data-processing queues, and an
+    /// empty record of the legacy engine's steps.
     /// </summary>
     public abstract class Part005Fixture
     {
@@ -34,7 +29,6 @@ namespace Valnonex.Tests.Part005
                 ["LIS.ServerHostUrl"] = "http://127.0.0.1:18415/",
                 ["LIS.CurrentProductVersion"] = "2025.1",
             }, new[] { typeof(Valnonex.ServiceRepository.Contracts.Components.Monitoring.IWorkflowInstanceEventHandler).Assembly, typeof(ADDemandsService).Assembly });
-            RegisterWorkers();
             EngineCalls.Clear();
         }
 
@@ -43,32 +37,6 @@ namespace Valnonex.Tests.Part005
         protected DependencyContainer Container { get; }
 
         protected static string[] Steps => EngineCalls.Snapshot();
-
-        /// <summary>The workers the overnight run resolves, as the module's registrator registers them.</summary>
-        private void RegisterWorkers()
-        {
-            Container.RegisterType<IAsyncOperationRepository, AsyncOperationRepository>();
-            Container.RegisterType<IBackgroundProcessNotificationService, BackgroundProcessNotificationService>();
-            Container.RegisterSingletonType<IRecoveryWorker, RecoveryProcessService>();
-            Container.RegisterSingletonType<IImportedLicensesWorker, ImportedLicensesService>();
-            Container.RegisterSingletonType<ILicenseAssignmentWorker, LicenseAssignmentService>();
-            Container.RegisterSingletonType<IImportedFingerprintsWorker, ImportedFingerprintsService>();
-            Container.RegisterSingletonType<IADDemandsWorker, ADDemandsService>();
-            Container.RegisterSingletonType<IServiceBookingDemandsWorker, ServiceBookingDemandsService>();
-            Container.RegisterSingletonType<IImportedDemandsWorker, ImportedDemandsService>();
-            Container.RegisterSingletonType<IRuleDemandsWorker, RuleDemandsService>();
-            Container.RegisterSingletonType<ILicenseManagerService, LicenseManagerService>();
-            Container.RegisterSingletonType<IReconciliationWorkflowService, ReconciliationWorkflowService>();
-            Container.RegisterSingletonType<IFingerprintAssignmentWorker, FingerprintAssignmentService>();
-            Container.RegisterSingletonType<IOracleInventoryWorker, OracleInventoryService>();
-            Container.RegisterSingletonType<ILisPackageImportService, LisPackageImportService>();
-            Container.RegisterSingletonType<ILicenseDemand, LicenseDemandService>();
-            Container.RegisterSingletonType<ILcmMultiTenancy, LcmMultiTenancyService>();
-            Container.RegisterSingletonType<IFingerprint, FingerprintService>();
-            Container.RegisterSingletonType<ILicense, LicenseService>();
-            Container.RegisterSingletonType<ISoftware, SoftwareService>();
-            Container.RegisterSingletonType<IObjectStateWorkQueueService, ObjectStateWorkQueueService>();
-        }
 
         /// <summary>Holds a named mutex on another thread until the returned handle is disposed.</summary>
         protected static IDisposable HoldMutex(string name)

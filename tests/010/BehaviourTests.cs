@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Valnonex.Pandora.Contracts.Dialog;
 using Valnonex.Persistence.Contracts;
 using Valnonex.ServiceManager.BizLogic.Entities;
@@ -13,11 +14,9 @@ namespace Valnonex.Tests.Part010
         [Fact]
         public void AnnouncementFromAnnouncementCopiesTheSourceAndIsStampedWhenAdded()
         {
-            var behavior = new AnnouncementEntityBehavior(Container);
-            Container.Get<IEntityBehaviorProvider>().Register(behavior, "SVMAnnouncementType");
-            var records = Container.Get<IGenericRecordRepositoryProvider>();
-            records.RegisterRecordType<AnnouncementRecord>("SVMAnnouncementType");
-            var repository = records.GetRepository<AnnouncementRecord>("SVMAnnouncementType");
+            // the behaviour and the record type as the module's registrator registers them
+            var behavior = Container.Get<IEntityBehaviorProvider>().GetRegistered("SVMAnnouncementType").OfType<AnnouncementEntityBehavior>().Single();
+            var repository = Container.Get<IGenericRecordRepositoryProvider>().GetRepository<AnnouncementRecord>("SVMAnnouncementType");
 
             var record = repository.GetNewRecord();
             behavior.OnCreating(record, new DialogActionContext(Guid.Empty) { Parameters = "fromAnnouncement=true&selectedObjects=" + Announcement });

@@ -1,16 +1,16 @@
 using System;
 using Valnonex.Contracts.MasterData.ServiceContracts;
 using Valnonex.Persistence.Contracts;
-using Valnonex.ServiceManager.BizLogic.Services;
+using Valnonex.Contracts.ServiceManagement.ServiceContracts;
+using Valnonex.ServiceManager.Contracts.ServiceContracts;
 using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 4 (major incident proposal), job 5 (reset account check) and job 6 (close dialog: affected asset and service).</summary>
+    /// <summary>Job 3 (incident facade: status), job 4 (major incident proposal), job 5 (reset account check) and job 6 (close dialog: affected asset and service).</summary>
     public class IncidentJobsTests : Part010Fixture
     {
-        private IncidentManagementService Incidents => new IncidentManagementService(new JournalService(), Service<IDbProvider>(), Service<IAccountService>(),
-            Service<talnerex.SPS.Contracts.Portal.ServiceContracts.ISelfServiceOrder>());
+        private IIncidentManagementService Incidents => Service<IIncidentManagementService>();
 
         [Fact]
         public void DeclineProposeMajorSetsTheStatusAndWritesTheJournal()
@@ -37,13 +37,22 @@ namespace Valnonex.Tests.Part010
         [Fact]
         public void AffectedAssetWinsOverTheTicketAssetAndTheServiceFallsBack()
         {
-            var helper = new CloseTicketHelperService(null, null);
+            var helper = Service<ICloseTicketHelperService>();
 
             var affected = helper.GetAffectedByIncident(Incident);
 
             Assert.Equal(new Guid("10000000-0000-4000-8f16-000000000002"), affected.AssetId);
             Assert.Equal(new Guid("10000000-0000-4000-8f17-000000000001"), affected.ServiceId);
             Assert.Null(helper.GetAffectedByIncident(Problem1));
+        }
+
+        [Fact]
+        public void GetStatusReadsTheIncidentStateAndMinusOneForNone()
+        {
+            var incidents = (Valnonex.ServiceManager.BizLogic.Services.IncidentServiceNew)Service<IIncidentService>();
+
+            Assert.Equal(200, incidents.GetStatus(new Guid("10000000-0000-4000-8f15-000000000001")));
+            Assert.Equal(-1, incidents.GetStatus(Guid.NewGuid()));
         }
     }
 }

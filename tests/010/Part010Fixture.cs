@@ -38,7 +38,9 @@ namespace Valnonex.Tests.Part010
                 ["SpsUserFragmentID"] = User.ToString(),
             };
             foreach (var pair in extraSettings ?? new Dictionary<string, string>()) settings[pair.Key] = pair.Value;
-            Container = Stubs.PlatformBootstrap.Start(settings, new[] { typeof(JournalService).Assembly });
+            // the modules as the Host loads them: the configurable UI (007) and the licence manager (005, culture configuration) the services take
+            Container = Stubs.PlatformBootstrap.Start(settings, new[] { typeof(JournalService).Assembly,
+                System.Reflection.Assembly.Load("Valnonex.Pandora.BizLogic"), System.Reflection.Assembly.Load("Valnonex.LicenseManager.BizLogic") });
             talnerex.SPS.Utility.GlobalConfiguration.GlobalConfigurationProvider.Instance.ReloadSettings();
         }
 

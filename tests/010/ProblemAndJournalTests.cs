@@ -1,7 +1,7 @@
 using System;
 using Valnonex.Contracts.ServiceManagement.DataContracts;
 using Valnonex.Contracts.ServiceManagement.DataContracts.CallTracker;
-using Valnonex.ServiceManager.BizLogic.Services;
+using Valnonex.Contracts.ServiceManagement.ServiceContracts;
 using Xunit;
 
 namespace Valnonex.Tests.Part010
@@ -9,7 +9,7 @@ namespace Valnonex.Tests.Part010
     /// <summary>Job 6 (problems: close, merge check, known error) and the journal the jobs write (job 14: call tracker).</summary>
     public class ProblemAndJournalTests : Part010Fixture
     {
-        private ProblemManagementService Problems => new ProblemManagementService(Service<Valnonex.Persistence.Contracts.IDbProvider>(), new JournalService());
+        private IProblemManagementService Problems => Service<IProblemManagementService>();
 
         [Fact]
         public void FlagAsKnownErrorSetsTheFlagAndWritesTheJournal()
@@ -40,7 +40,7 @@ namespace Valnonex.Tests.Part010
         [Fact]
         public void CallTrackerJournalNeedsCallerAndIncident()
         {
-            var calls = new CallTrackerService(Service<Valnonex.Persistence.Contracts.IDbProvider>(), Service<Valnonex.Persistence.Contracts.ISchemaService>(), new JournalService());
+            var calls = Service<ICallTrackerService>();
             calls.AddJournalEntry(new JournalInfo { UserID = User, IsCallAnswered = true, UserName = "Doe", Phone = "+49 1" });
             Assert.Equal(0L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM sqlite_master WHERE name = 'JournalEntry'")));
 

@@ -3,7 +3,7 @@ using System.Linq;
 using talnerex.SPS.Contracts.ServiceManager.DataContracts;
 using Valnonex.Contracts.ServiceManagement.DataContracts;
 using Valnonex.Email.Contracts.ServiceContracts;
-using Valnonex.ServiceManager.BizLogic.Services;
+using Valnonex.Contracts.ServiceManagement.ServiceContracts;
 using Xunit;
 
 namespace Valnonex.Tests.Part010
@@ -11,8 +11,7 @@ namespace Valnonex.Tests.Part010
     /// <summary>Job 8: mails from an incident (through the platform mail stand-in's outbox).</summary>
     public class SendEmailTests : Part010Fixture
     {
-        private SendEmailService Mail => new SendEmailService(Service<Valnonex.Persistence.Contracts.IDbProvider>(), Service<IEmailService>(),
-            new talnerex.ServiceManager.BizLogic.Services.CommonActivityService());
+        private ISendEmailService Mail => Service<ISendEmailService>();
 
         [Fact]
         public void SendEmailSplitsTheAddressesAndSanitizesTheSubject()

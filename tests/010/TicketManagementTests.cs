@@ -1,6 +1,7 @@
 using System;
 using talnerex.SPS.Contracts.ServiceManager.DataContracts;
 using Valnonex.Contracts.ServiceManagement.DataContracts;
+using Valnonex.Contracts.ServiceManagement.ServiceContracts;
 using Valnonex.Persistence.Contracts;
 using Valnonex.ServiceManager.BizLogic.Services;
 using Xunit;
@@ -10,15 +11,7 @@ namespace Valnonex.Tests.Part010
     /// <summary>Jobs 1 and 2: creating tickets and their bulk operations (ticket and service request mode off).</summary>
     public class TicketManagementTests : Part010Fixture
     {
-        private TicketManagementService Tickets
-        {
-            get
-            {
-                var db = Service<IDbProvider>();
-                return new TicketManagementService(db, null, new ActivityService(db), new talnerex.ServiceManager.BizLogic.Services.TicketService(),
-                    new IncidentServiceNew(db, Container, null), new JournalService(), Service<ISchemaService>());
-            }
-        }
+        private ITicketManagementService Tickets => Service<ITicketManagementService>();
 
         [Fact]
         public void CreateMakesAnIncidentWithPriorityFromImpactAndUrgency()

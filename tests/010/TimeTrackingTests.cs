@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Valnonex.ServiceManager.BizLogic.Services;
+using Valnonex.Contracts.ServiceManagement.ServiceContracts;
 using Xunit;
 
 namespace Valnonex.Tests.Part010
@@ -11,7 +11,7 @@ namespace Valnonex.Tests.Part010
         [Fact]
         public void PersonalReportNamesTheRecordAndItsActivity()
         {
-            var record = new TimeTrackingService(new JournalService(), null).CollectTimeReportedByUser(User).Single();
+            var record = Service<ITimeTrackingService>().CollectTimeReportedByUser(User).Single();
 
             Assert.Equal(new Guid("10000000-0000-4000-8f31-000000000001"), record.ID);
             // the object is the incident the record belongs to, not the record's own ID

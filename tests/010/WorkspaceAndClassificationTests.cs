@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Valnonex.ServiceManager.BizLogic.Services;
+using Valnonex.ServiceManager.Contracts.ServiceContracts;
 using Valnonex.ServiceManager.Contracts.DataContracts;
 using Xunit;
 
@@ -13,7 +13,7 @@ namespace Valnonex.Tests.Part010
         [Fact]
         public void WorkspacesWithTheirCategoriesAndRoles()
         {
-            var service = Service<WorkspaceService>();
+            var service = Service<IWorkspaceService>();
             var all = service.GetWorkspaces(User, true);
 
             Assert.Equal(new[] { "HR", "IT" }, all.Select(w => w.Title).OrderBy(t => t));
@@ -27,7 +27,7 @@ namespace Valnonex.Tests.Part010
         [Fact]
         public void ClassifyTicketPicksTheHighestScore()
         {
-            var result = Service<TicketClassificationService>().ClassifyTicket(new TicketClassificationRequest
+            var result = Service<ITicketClassificationService>().ClassifyTicket(new TicketClassificationRequest
             {
                 TicketSubject = "Printer broken",
                 TicketDescription = "The printer is not working and shows an error"

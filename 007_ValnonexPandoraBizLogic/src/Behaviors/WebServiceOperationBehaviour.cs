@@ -88,14 +88,14 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
             var routeConfigurator = _dependencyResolver.Get<IVirtualRouteProviderConfigurator>();
             var serviceManager = _dependencyResolver.Get<IServiceManager>();
             
-            var op = serviceManager.LoadScriptedOperation(dbRecord.Operation.Id);
+            var op = serviceManager.LoadScriptedOperation(dbRecord.Id);
             if (op.IsScripted)
             {
                 routeConfigurator.AddQueueProxyRoute(op.Id, op.RelativePath, op.ServiceObjId, op.ImplementationType, null, op.ServiceName, op.ActionName, op.HttpMethod, isLoopback: true,
                     responsePlainText: op.ResponsePlainText);
             }
             
-            op = serviceManager.LoadQueueProxyOperations().FirstOrDefault(o => o.Id == dbRecord.Operation.Id);
+            op = serviceManager.LoadQueueProxyOperations().FirstOrDefault(o => o.Id == dbRecord.Id);
             if (op != null)
             {
                 routeConfigurator.AddQueueProxyRoute(op.Id, op.RelativePath, op.ServiceObjId, op.ImplementationType, op.BaseUrl, op.ServiceName, op.ActionName, op.HttpMethod,
@@ -105,7 +105,7 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
         private void EnsureRouteDeleted(ServiceOperationRecord dbRecord)
         {
             var routeConfigurator = _dependencyResolver.Get<IVirtualRouteProviderConfigurator>();
-            routeConfigurator.DeleteRoute( dbRecord.Operation.Id );
+            routeConfigurator.DeleteRoute( dbRecord.Id );
         }
 
         /// <summary>

@@ -498,7 +498,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             }
 
             //  create data info.
-            var requiredDataInfo = _templateService.GetDataInfo(templateId, parts?[0]);
+            var requiredDataInfo = _templateService.GetDataInfo(templateId, parts?[0], null);
 
             if (string.IsNullOrWhiteSpace(filter))
             {

@@ -242,7 +242,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             if (_widgetCommon == null)
                 _widgetCommon = _resolver.Get<IContentWidgetCommonService>();
 
-            var data = _widgetCommon.GetData(widgetId, objectId, alias, promptNew: false, loadLocalization: loadLocalization, context: null);
+            var data = _widgetCommon.GetData(widgetId, objectId, alias, archived: false, loadLocalization: loadLocalization, context: null);
             _mergeService.ApplyChanges(data, mergeEntities);
 
             return data;

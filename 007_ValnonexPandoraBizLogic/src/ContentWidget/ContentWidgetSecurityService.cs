@@ -126,7 +126,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             CheckSecurity(userFilters);
             var queryInfo = _listWidgetService.GetQueryInfo(widgetId, dsRequest, userFilters, null, nodeId);
 
-            return _dataQueryService.GetData(queryInfo, draftId: Guid.Empty);
+            return _dataQueryService.GetData(queryInfo, objectId: Guid.Empty);
         }
 
         public int GetDataQueryDataCount(Guid widgetId, DataQueryRequest dsRequest, QueryFilterGroup userFilters, Guid? nodeId = null)
@@ -134,7 +134,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             CheckSecurity(userFilters);
             var queryInfo = _listWidgetService.GetQueryInfo(widgetId, dsRequest, userFilters, null, nodeId);
 
-            return _dataQueryService.GetDataCount(queryInfo);
+            return _dataQueryService.GetDataCount(queryInfo, Guid.Empty);
         }
 
         public DataQueryGroupResult[] GetDataQueryGroupData(Guid widgetId, GroupDataQueryRequest dsRequest, QueryFilterGroup userFilters, Guid? nodeId = null)

@@ -296,7 +296,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             // Both an unknown object id and a manifest whose WidgetId is Guid.Empty are rejected.
             if (widgetId == null || widgetId == Guid.Empty)
             {
-                throw new PandoraException(HasLocalization: true, "NoWidget", "Widget '{0}' not found", objectId);
+                throw new PandoraException(isUserFriendlyMessage: true, "NoWidget", "Widget '{0}' not found", objectId);
             }
 
             return widgetId.Value;
@@ -353,7 +353,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             }
             else
             {
-                throw new PandoraException(HasLocalization: true, "UpdateConfiguration", "Configuration not updated. Widget instance '{0}' not found", id);
+                throw new PandoraException(isUserFriendlyMessage: true, "UpdateConfiguration", "Configuration not updated. Widget instance '{0}' not found", id);
             }
         }
 
@@ -443,7 +443,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
         {
             if (!CanBeModified(id))
             {
-                throw new PandoraException(HasLocalization: true, "NoUpdatePermissions", "You have no permissions to update widget instance");
+                throw new PandoraException(isUserFriendlyMessage: true, "NoUpdatePermissions", "You have no permissions to update widget instance");
             }
         }
 

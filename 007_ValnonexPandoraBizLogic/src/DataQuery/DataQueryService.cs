@@ -29,6 +29,7 @@ using Valnonex.ServiceRepository.Contracts.Settings;
 using Valnonex.Services.Description.Contracts;
 using talnerex.SPS.Config;
 using talnerex.SPS.DataLayer;
+using Valnonex.Contracts.Platform.Schema.DataContracts;
 using ObjectInfo = Valnonex.Pandora.Contracts.ObjectInfo;
 
 namespace Valnonex.Pandora.BizLogic.DataQuery
@@ -897,7 +898,7 @@ end catch";
             }
 
             bool hasFilters = isDataDefinition && entityTypeNames != null && entityTypeNames.Length > 0 &&
-                              Array.Exists(_schemaService.GetType(entityTypeNames[0]).RelatedClasses, f => 
+                              _schemaService.GetType(entityTypeNames[0]).RelatedClasses.Exists(f => 
                                   f.InternalName == schemaClassName && f.Cardinality is Cardinality.OneToMany or Cardinality.ManyToMany);
 
             //always add Id column for selection
@@ -1031,7 +1032,7 @@ end catch";
                 queryInfo.Service = listOperation.ServiceId;
 
                 queryInfo.ServiceInfo = _serviceManager.GetService(queryInfo.Service);
-                queryInfo.ServiceInfo.Operations = new List<OperationDescriptor> { listOperation };
+                queryInfo.ServiceInfo.Operations = new[] { listOperation };
 
                 var dataType = ServiceUtils.GetMainObjectName(listOperation, queryInfo.SubCollection);
                 var requestDataType = ServiceUtils.GetRequestMainObjectName(listOperation, queryInfo.SubCollection);
@@ -1122,7 +1123,7 @@ end catch";
                
                 column.Class = c.ClassName;
                 column.Attribute = c.AttributeName;
-                column.ValueType = c.DataType;
+                column.ValueType = c.ValueType;
                 column.TargetAttributePaths = GetTargetAttributePaths(column.Class, column.Expression);
                 ++idx;
                 if (c.RelationClass != null)
@@ -1620,7 +1621,7 @@ end catch";
                     : this._schemaService.ValidateColumns(entityClass, $"{strippedColumnExpression} AS Expr");
 
                 var columns = valResult?.Columns?.FirstOrDefault();
-                type = isCondition && (valResult?.IsValid ?? false) ? ColumnType.Boolean : columns?.DataType;
+                type = isCondition && (valResult?.IsValid ?? false) ? ColumnType.Boolean : columns?.ValueType;
                 refClass = columns?.RelationClass?.ToString();
 
                 //Possible fix SCSM Validation issue:
@@ -1662,13 +1663,13 @@ end catch";
                                           string whereExpression;
                                           if (pair.Value is long)
                                           {
-                                              var attribute = Array.Find(this._schemaService.GetClass(request.ClassName).Attributes, a => a.InternalName == pair.Key && a.IsPickup);
+                                              var attribute = this._schemaService.GetClass(request.ClassName).Attributes.Find(a => a.InternalName == pair.Key && a.IsPickup);
                                               className = attribute?.PickupClass.InternalName;
                                               whereExpression = $"{attribute?.PickupValueDbColumnName} = '{pair.Value}'";
                                           } 
                                           else
                                           {
-                                              className = Array.Find(this._schemaService.GetClass(request.ClassName).Relations,
+                                              className = this._schemaService.GetClass(request.ClassName).Relations.Find(
                                                   r => r.AttributeNameLeft == pair.Key)?.ClassRight.InternalName;
                                               var idValue = pair.Value?.ToString().Replace("'", "''");
                                               whereExpression = $"ID = '{idValue}'";

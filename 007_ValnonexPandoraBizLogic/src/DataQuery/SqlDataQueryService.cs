@@ -9,6 +9,7 @@ using Valnonex.DataLayer.Persistence;
 using Valnonex.Pandora.Contracts.DataQuery;
 using Valnonex.Pandora.Persistence.Contracts;
 using Valnonex.Persistence.Contracts;
+using talnerex.SPS.DataLayer;
 using talnerex.SPS.DataLayer.Query;
 using talnerex.SPS.DataLayer.Schema;
 

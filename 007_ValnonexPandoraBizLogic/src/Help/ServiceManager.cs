@@ -40,6 +40,7 @@ using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using talnerex.SPS.DataLayer;
 using IDataLayerProvider = Valnonex.Pandora.Contracts.Services.DataLayerProvider.IDataLayerProvider;
+using OperationInfo = Valnonex.Services.Description.Contracts.OperationDescriptor;
 
 namespace Valnonex.Pandora.BizLogic.Help
 {

@@ -13,7 +13,8 @@ namespace Valnonex.Pandora.BizLogic.Help
     /// <summary>
     /// Finds the web API services hosted in this process by reflection: a service is a loaded public class named by its
     /// implementation type (or "NameController" / "Name" for a controller name); its operations are its public declared
-    /// instance methods (GET for Get* methods, else POST), routed as "service/action".
+    /// instance methods (GET for Get* methods, else POST), routed as "service/action" (route template: "action", relative to the
+    /// service prefix).
     /// </summary>
     public class WebApiExplorer : IWebApiExplorer
     {
@@ -44,7 +45,7 @@ namespace Valnonex.Pandora.BizLogic.Help
                 ImplementationType = type.FullName,
                 ServiceName = ServiceName(type),
                 ActionName = method.Name,
-                RouteTemplate = routeTemplate ?? Route(type, method),
+                RouteTemplate = routeTemplate ?? method.Name,
                 RelativePath = Route(type, method),
                 HttpMethod = httpMethod ?? HttpMethod(method)
             };
@@ -67,11 +68,15 @@ namespace Valnonex.Pandora.BizLogic.Help
             var request = new ContractInfo();
             var requestDescriptor = new JObject();
             foreach (System.Reflection.ParameterInfo parameter in method.GetParameters())
-                requestDescriptor[parameter.Name] = DescribeType(parameter.ParameterType, request);
-            request.ContractDescriptor = requestDescriptor;
+            {
+                requestDescriptor[parameter.Name] = new JObject { ["Type"] = DescribeType(parameter.ParameterType, request) };
+                if (IsClass(parameter.ParameterType)) requestDescriptor[parameter.Name]["Source"] = true;
+            }
+            request.UsedTypes["RequestContract"] = new JObject { ["Descriptor"] = requestDescriptor };
+            request.ContractDescriptor = new JObject { ["Type"] = "RequestContract" };
 
             var response = new ContractInfo();
-            response.ContractDescriptor = method.ReturnType == typeof(void) ? null : DescribeType(method.ReturnType, response);
+            response.ContractDescriptor = new JObject { ["Type"] = method.ReturnType == typeof(void) ? "System_Void" : DescribeType(method.ReturnType, response) };
 
             return new OperationDescriptor
             {
@@ -79,7 +84,7 @@ namespace Valnonex.Pandora.BizLogic.Help
                 ServiceName = ServiceName(type),
                 ActionName = method.Name,
                 RelativePath = Route(type, method),
-                RouteTemplate = Route(type, method),
+                RouteTemplate = method.Name,
                 HttpMethod = HttpMethod(method),
                 ReturnType = method.ReturnType.FullName,
                 IsPublic = true,
@@ -88,13 +93,28 @@ namespace Valnonex.Pandora.BizLogic.Help
             };
         }
 
-        /// <summary>The type's name in the contract; a class type is described once in UsedTypes, property by property.</summary>
-        private JToken DescribeType(Type type, ContractInfo contract)
+        private static readonly Dictionary<Type, string> SimpleTypes = new Dictionary<Type, string>
+        {
+            [typeof(string)] = "StringType", [typeof(int)] = "IntType", [typeof(short)] = "IntType", [typeof(byte)] = "IntType", [typeof(long)] = "LongType",
+            [typeof(bool)] = "BoolType", [typeof(DateTime)] = "DateType", [typeof(Guid)] = "GuidType", [typeof(decimal)] = "DecimalType",
+            [typeof(double)] = "FloatType", [typeof(float)] = "FloatType"
+        };
+
+        private static bool IsClass(Type type) => (type.IsArray ? type.GetElementType() : type) is Type t && t.IsClass && t != typeof(string);
+
+        /// <summary>
+        /// The type's name in the contract ("[Name]" for an array): StringType, IntType, ... for simple types; a class type is
+        /// described once in UsedTypes ({"Descriptor": its properties}).
+        /// </summary>
+        private string DescribeType(Type type, ContractInfo contract)
         {
             Type element = type.IsArray ? type.GetElementType() : type;
-            if (element == null || element.IsPrimitive || element == typeof(string) || element == typeof(Guid) || element == typeof(decimal) ||
-                element == typeof(DateTime) || element.IsEnum || !element.IsClass)
-                return type.IsArray ? (JToken)new JArray(element?.Name) : element?.Name;
+            element = Nullable.GetUnderlyingType(element) ?? element;
+            if (!IsClass(element))
+            {
+                string name = SimpleTypes.TryGetValue(element, out string simple) ? simple : element.Name;
+                return type.IsArray ? "[" + name + "]" : name;
+            }
 
             if (!contract.UsedTypes.ContainsKey(element.Name))
             {
@@ -107,11 +127,13 @@ namespace Valnonex.Pandora.BizLogic.Help
                     if (ProcessExternalAttributes != null)
                         foreach (Attribute attribute in property.GetCustomAttributes())
                             ProcessExternalAttributes(attribute, member);
-                    descriptor[property.Name] = member.DescribeMember(options);
+                    JToken described = member.DescribeMember(options);
+                    described["Type"] = DescribeType(property.PropertyType, contract);
+                    descriptor[property.Name] = described;
                 }
             }
 
-            return type.IsArray ? (JToken)new JArray(element.Name) : element.Name;
+            return type.IsArray ? "[" + element.Name + "]" : element.Name;
         }
 
         private static IEnumerable<Type> FindTypes(string controllerName, string implementationType)

@@ -12,8 +12,10 @@ namespace Valnonex.Pandora.Contracts.ContentWidget
         // Members the business logic (part 007) uses; a name for a level 008 already has takes its value.
         Default = 1000,
         None = 1001,
-        Overlayway = 1002,
-        Partner = Partnered,
+        // Overlayway and Partner are another version's names of the published (company-wide) and the
+        // owner's unpublished (personal) layers, as the customization helper applies them.
+        Overlayway = Customized,
+        Partner = Personalized,
         TemplateOnly = 1004,
     }
 }

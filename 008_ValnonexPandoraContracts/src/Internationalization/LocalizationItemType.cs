@@ -13,11 +13,11 @@ namespace Valnonex.Pandora.Contracts.Internationalization
         Pickup,
         Data,
         SystemData,
-        // Members the business logic (part 007) uses.
-        ClassDisplayName = 1000,
-        EnumValueDisplayName = 1001,
-        GenericData = 1002,
-        String = 1003,
-        TypeDisplayName = 1004,
+        // Names the business logic (part 007) uses for the same kinds.
+        ClassDisplayName = DataDefinitionDisplayName,
+        EnumValueDisplayName = RelationAttribute,
+        GenericData = Data,
+        String = LocalizationString,
+        TypeDisplayName = ConfigurationItemDisplayName,
     }
 }

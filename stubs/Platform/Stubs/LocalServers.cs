@@ -12,6 +12,7 @@ namespace Stubs
             if (!string.IsNullOrEmpty(StubSettings.Get("AuroraUrl"))) Servers.AuroraServer.Start(StubSettings.Get("AuroraUrl"));
             if (!string.IsNullOrEmpty(StubSettings.Get("SilverbackTagsUrl"))) Servers.SilverbackServer.Start(StubSettings.Get("SilverbackTagsUrl"));
             if (!string.IsNullOrEmpty(StubSettings.Get("LIS.ServerHostUrl"))) Servers.LisLibraryServer.Start(StubSettings.Get("LIS.ServerHostUrl"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("WebServiceCatalogUrl"))) Servers.WebServiceCatalogServer.Start(StubSettings.Get("WebServiceCatalogUrl")).Load(StubSettings.Get("WebServiceCatalogServices"));
         }
     }
 }

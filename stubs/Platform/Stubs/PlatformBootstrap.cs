@@ -23,7 +23,12 @@ namespace Stubs
             string basePath = StubSettings.Get("ApplicationBasePath") ?? Path.Combine(Path.GetTempPath(), "valnonex-app");
             Directory.CreateDirectory(basePath);
             StubSettings.Set("ApplicationBasePath", basePath);
+            // the signed-in user the settings name is on the starting thread, where the server puts a request's user
+            System.Threading.Thread.CurrentPrincipal = talnerex.SPS.Security.SpsPrincipal.FromSettings()
+                ?? (System.Security.Principal.IPrincipal)new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(""), new string[0]);
 
+            // as an ASP.NET host does (autoConfig), outgoing connections to one server are not limited to two
+            System.Net.ServicePointManager.DefaultConnectionLimit = 12 * Environment.ProcessorCount;
             var container = new DependencyContainer();
             ContainerFactory.Container = container;
             ContainerFactory.Resolver = container;

@@ -46,6 +46,7 @@ namespace Stubs
             container.RegisterSingletonType<Valnonex.Common.Json.IJsonAdapterProvider, Valnonex.Common.Json.JsonAdapterProvider>(false);
             container.RegisterSingletonType<Valnonex.Auth.Contracts.Config.IUuxConfigManager, Valnonex.Auth.Contracts.Config.UuxConfigManager>(false);
             container.RegisterSingletonType<Valnonex.Common.IFileStorageService, Valnonex.Common.FileStorageService>(false);
+            container.RegisterSingletonType<Valnonex.StorageService.Contracts.IStorageService, Valnonex.StorageService.BizLogic.StorageService>(false);
             container.RegisterSingletonType<Valnonex.Pandora.BizLogicServices.ISchemaConfigurationProvider, Valnonex.Pandora.BizLogicServices.SchemaConfigurationProvider>(false);
             // cloud configuration and search, API tokens, sub-filters, merge, e-mail, protection, service connections (007 and others)
             container.RegisterSingletonType<Valnonex.Integration.Aurora.General.IAuroraConfigService, Valnonex.Integration.Aurora.General.AuroraConfigService>(false);
@@ -59,6 +60,9 @@ namespace Stubs
             container.RegisterSingletonType<Valnonex.Email.Contracts.ServiceContracts.IEmailService, Valnonex.Email.Contracts.ServiceContracts.EmailService>(false);
             container.RegisterSingletonType<Valnonex.DataLayer.Persistence.Services.IServiceConnectionFactory, Valnonex.DataLayer.Persistence.Services.ServiceConnectionFactory>(false);
             container.RegisterSingletonType<Valnonex.Http.Client.Contracts.IExternalAuthService, Valnonex.Http.Client.Contracts.ExternalAuthService>(false);
+            // scripted web operations (007): the script parameter parser and the host's route table
+            container.RegisterSingletonType<Valnonex.Powershell.Contracts.Operations.IPowershellParamParserFactory, Valnonex.Powershell.Contracts.Operations.PowershellParamParserFactory>(false);
+            container.RegisterSingletonType<Valnonex.Services.Description.Contracts.IVirtualRouteProviderConfigurator, Valnonex.Services.Description.Contracts.VirtualRouteProviderConfigurator>(false);
         }
 
         /// <summary>Creates the in-process database and runs the seed SQL file (a path; none: empty database).</summary>

@@ -9,6 +9,9 @@ namespace Valnonex.Pandora.Persistence.Contracts
     {
         Guid Start(string name, string statusDetails, string cancellationUrl, Guid initiatorUserId);
 
+        /// <summary>Starts an operation shared with the roles instead of one user.</summary>
+        Guid Start(string name, string statusDetails, string cancellationUrl, List<Guid> allowedRoles);
+
         /// <summary>Sets the details and the percentage; at 100 the operation is finished.</summary>
         void Update(Guid id, string statusDetails, int percentage);
 

@@ -24,7 +24,7 @@ namespace Valnonex.Pandora.Persistence.Contracts
 
         Guid GetDataQueryIdByName(string name);
 
-        Guid[] GetDataQueryIdsForClass(string className);
+        List<Guid> GetDataQueryIdsForClass(string className);
 
         DataQueryRecord Create(string name, string dataDefinition, IEnumerable<DataQueryColumn> columns);
 

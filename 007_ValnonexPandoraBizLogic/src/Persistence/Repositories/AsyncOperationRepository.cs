@@ -25,6 +25,14 @@ namespace Valnonex.Pandora.Persistence
             return id;
         }
 
+        public Guid Start(string name, string statusDetails, string cancellationUrl, List<Guid> allowedRoles)
+        {
+            var id = Guid.NewGuid();
+            Sql("INSERT INTO AsyncOperation (ID, Name, StatusDetails, CancellationUrl, AllowedRoles, Progress, StartTime) VALUES (@id, @name, @status, @url, @roles, 0, @start)",
+                ("@id", id), ("@name", name), ("@status", statusDetails), ("@url", cancellationUrl), ("@roles", JoinIds(allowedRoles)), ("@start", DateTime.UtcNow));
+            return id;
+        }
+
         public void Update(Guid id, string statusDetails, int percentage)
         {
             Sql("UPDATE AsyncOperation SET StatusDetails = @status, Progress = @progress, FinishTime = @finish WHERE ID = @id",

@@ -46,18 +46,23 @@ namespace Valnonex.Pandora.Persistence
         public Guid GetDataQueryIdByName(string name) =>
             FirstId($"SELECT [Expression-ObjectID] FROM {DataQueryClass} WHERE Name = @name", ("@name", name));
 
-        public Guid[] GetDataQueryIdsForClass(string className) =>
+        public List<Guid> GetDataQueryIdsForClass(string className) =>
             Sql($"SELECT [Expression-ObjectID] FROM {DataQueryClass} WHERE SchemaClassName = @class", ("@class", className)).Rows.Cast<DataRow>()
-                .Select(r => Stubs.Data.ValueConvert.To<Guid>(r[0])).ToArray();
+                .Select(r => Stubs.Data.ValueConvert.To<Guid>(r[0])).ToList();
 
         public DataQueryRecord Create(string name, string dataDefinition, IEnumerable<DataQueryColumn> columns) =>
-            Create(name, columns, q => q.SchemaClassName = dataDefinition);
+            Create(name, columns, q =>
+            {
+                q.SchemaClassName = dataDefinition;
+                q.ImplementationType = "d";
+            });
 
         public DataQueryRecord Create(string name, Guid serviceId, string subCollection, IEnumerable<DataQueryColumn> columns) =>
             Create(name, columns, q =>
             {
                 q.Operation = serviceId;
                 q.SubCollection = subCollection;
+                q.ImplementationType = "s";
             });
 
         /// <summary>Saves a new query with the source query's settings and columns under another name.</summary>

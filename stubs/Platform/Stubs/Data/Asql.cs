@@ -244,6 +244,13 @@ namespace Stubs.Data
                     int close = Matching(t, next, end);
                     var args = SplitArgs(t, next + 1, close);
                     string first = string.Concat(args[0].Select(x => x.Text)).Trim();
+                    if (args.Count == 1 && first.EndsWith(".*"))
+                    {
+                        sb.Append(tok.Text.ToUpperInvariant()).Append("(*)");
+                        prevPrev = prevSignificant; prevSignificant = new Token { Kind = Kind.Op, Text = ")" };
+                        i = close;
+                        continue;
+                    }
                     if (args.Count == 2 && (first.Equals("ALL", StringComparison.OrdinalIgnoreCase) || first.Equals("DISTINCT", StringComparison.OrdinalIgnoreCase)))
                     {
                         string arg = string.Concat(args[1].Select(x => x.Text)).Trim();

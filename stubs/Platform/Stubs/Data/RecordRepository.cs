@@ -95,9 +95,17 @@ namespace Stubs.Data
 
         public bool LoadCultures { get; set; }
 
-        public MinimalEntity GetNewMinimalEntity(DataDescriptor descriptor, BehaviorActionContext context)
+        public MinimalEntity GetNewMinimalEntity(DataDescriptor descriptor, BehaviorActionContext context) => ToMinimalEntity(GetNewRecord(), descriptor);
+
+        public MinimalEntity Get(Guid id, DataDescriptor descriptor, BehaviorActionContext context)
         {
-            T record = GetNewRecord();
+            foreach (IEntityBehavior b in Behaviors()) b.OnGetting(id, descriptor);
+            SPSObject source = ObjectRequest.GetSPSObject(TypeId, id);
+            return source == null ? null : ToMinimalEntity(Make(source), descriptor);
+        }
+
+        private static MinimalEntity ToMinimalEntity(T record, DataDescriptor descriptor)
+        {
             var data = record.Adapter.ToDataSet().Copy();
             var classes = descriptor?.Children?.Select(c => c.Name).ToList();
             if (classes != null)
@@ -105,6 +113,9 @@ namespace Stubs.Data
                     data.Tables.Remove(table);
             return new MinimalEntity(record, descriptor) { Data = data };
         }
+
+        public bool DataExists(string className, Guid id, string condition, bool unsecure) =>
+            Convert.ToInt64(SqlDb.Scalar(Asql.Count(className, $"[Expression-ObjectID] = '{id:D}' AND ({condition})"), new Dictionary<string, object>())) > 0;
 
         public void Add(T record) => Save(record, BehaviorAction.Add, null);
 

@@ -353,7 +353,15 @@ namespace Stubs.Data
             {
                 using (var cmd = Connection.CreateCommand())
                 {
-                    configure?.Invoke(cmd);
+                    try
+                    {
+                        configure?.Invoke(cmd);
+                    }
+                    catch (NotSupportedException) when (!string.IsNullOrEmpty(cmd.CommandText))
+                    {
+                        // SQLite commands refuse CommandType.StoredProcedure when it is set
+                        throw new NotSupportedException("Stored procedure " + cmd.CommandText + " is not part of the platform stand-in");
+                    }
                     if (cmd.CommandType == CommandType.StoredProcedure)
                         throw new NotSupportedException("Stored procedure " + cmd.CommandText + " is not part of the platform stand-in");
                     cmd.CommandText = Rewrite(cmd.CommandText);
@@ -475,7 +483,7 @@ namespace Stubs.Data
         public static string Rewrite(string sql)
         {
             if (string.IsNullOrEmpty(sql)) return sql;
-            string s = RewriteOutputInto(RewriteIfTableExists(RewriteVariables(sql)));
+            string s = RewriteOutputInto(RewriteIfTableExists(RewriteVariables(RewriteTryCatch(sql))));
             s = Regex.Replace(s, @"(\[[^\]]+\]|\w+)\.(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w\]])(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", RegexOptions.IgnoreCase);
@@ -501,6 +509,33 @@ namespace Stubs.Data
             var m = Regex.Match(s, @"^\s*IF\s+EXISTS\s*\(\s*SELECT\s+\*\s+FROM\s+information_schema\.tables\s+WHERE\s+TABLE_NAME\s*=\s*'([^']+)'\s*\)\s*(.*?)(?:\s+ELSE\s+(.*))?$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (!m.Success) return s;
             return TableExists(m.Groups[1].Value) ? m.Groups[2].Value : m.Groups[3].Success ? m.Groups[3].Value : "SELECT NULL WHERE 0";
+        }
+
+        /// <summary>
+        /// DECLARE @s NVARCHAR(MAX) = '..'; BEGIN TRY .. EXEC sp_ExecuteSQL @s .. END TRY BEGIN CATCH SELECT .. error_message() .. END CATCH:
+        /// SQLite has no TRY, so the statement in @s is compiled here (EXPLAIN, nothing runs): when it compiles the batch is that
+        /// statement, else the CATCH select with the error functions replaced by the error's message (error_message()) and NULL.
+        /// </summary>
+        private static string RewriteTryCatch(string s)
+        {
+            var m = Regex.Match(s, @"^\s*DECLARE\s+(@\w+)\s+N?VARCHAR\s*\(\s*MAX\s*\)\s*=\s*N?'((?:[^']|'')*)'\s*;?\s*BEGIN\s+TRY\b(.*?)\bEND\s+TRY\s+BEGIN\s+CATCH\b(.*?)\bEND\s+CATCH\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (!m.Success || !Regex.IsMatch(m.Groups[3].Value, @"\bEXEC(UTE)?\s+sp_ExecuteSQL\s+" + m.Groups[1].Value + @"\b", RegexOptions.IgnoreCase)) return s;
+            string statement = Rewrite(m.Groups[2].Value.Replace("''", "'"));
+            try
+            {
+                using (var cmd = Connection.CreateCommand())
+                {
+                    cmd.CommandText = "EXPLAIN " + statement;
+                    cmd.Transaction = _transaction;
+                    using (cmd.ExecuteReader()) { }
+                }
+                return statement;
+            }
+            catch (SqliteException ex)
+            {
+                string handler = Regex.Replace(m.Groups[4].Value, @"\berror_message\s*\(\s*\)", "'" + ex.Message.Replace("'", "''") + "'", RegexOptions.IgnoreCase);
+                return Regex.Replace(handler, @"\berror_(line|severity|number|state|procedure)\s*\(\s*\)", "NULL", RegexOptions.IgnoreCase);
+            }
         }
 
         /// <summary>

@@ -41,6 +41,8 @@ namespace Valnonex.Common
         }
 
         /// <summary>The value as a decimal, else 0.</summary>
+        public static double ParseDouble(this object value, double defaultValue) => IsNull(value) ? defaultValue : Convert.ToDouble(value, CultureInfo.InvariantCulture);
+
         public static decimal ParseDecimal(this object value, decimal defaultValue) => IsNull(value) ? defaultValue : ParseDecimal(value);
 
         public static decimal ParseDecimal(this object value)

@@ -17,10 +17,16 @@ namespace Valnonex.Pandora.Persistence.Contracts
         {
         }
 
-        public Guid Template
+        public Guid? Template
         {
-            get => Get<Guid>("Template");
+            get => Get<Guid?>("Template");
             set => Set("Template", value);
+        }
+
+        public string Title
+        {
+            get => Get<string>("Title");
+            set => Set("Title", value);
         }
 
         public int Type

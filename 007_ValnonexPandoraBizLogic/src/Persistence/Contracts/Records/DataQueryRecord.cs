@@ -10,6 +10,11 @@ namespace Valnonex.Pandora.Persistence.Contracts
         public DataQueryFragment DataQueryBase => Adapter?.GetFragment<DataQueryFragment>();
         /// <summary>The PDRDataQueryClassColumn fragments of the object.</summary>
         public DataQueryColumnFragment[] Columns => FragmentsOf<DataQueryColumnFragment>();
+        /// <summary>The translations of the column titles (PDRDataQueryClassColumn-CI rows: Owner = the column's ID, LCID, Title); null when there is no such table.</summary>
+        public System.Data.DataTable LocalizationStringTranslations =>
+            Adapter == null || !Stubs.Data.SqlDb.TableExists("PDRDataQueryClassColumn-CI") ? null
+            : Stubs.Data.SqlDb.Query("SELECT * FROM [PDRDataQueryClassColumn-CI] WHERE Owner IN (@owners)",
+                new System.Collections.Generic.Dictionary<string, object> { ["@owners"] = Columns.Select(c => c.Id).ToList() });
     }
 
     /// <summary>Row of class PDRDataQueryClassBase.</summary>
@@ -49,9 +54,9 @@ namespace Valnonex.Pandora.Persistence.Contracts
             set => Set("AllowCache", value);
         }
 
-        public int? CacheInterval
+        public int CacheInterval
         {
-            get => Get<int?>("CacheInterval");
+            get => Get<int>("CacheInterval");
             set => Set("CacheInterval", value);
         }
 
@@ -79,9 +84,9 @@ namespace Valnonex.Pandora.Persistence.Contracts
             set => Set("PrimaryFilter", value);
         }
 
-        public int? Priority
+        public int Priority
         {
-            get => Get<int?>("Priority");
+            get => Get<int>("Priority");
             set => Set("Priority", value);
         }
 
@@ -145,6 +150,18 @@ namespace Valnonex.Pandora.Persistence.Contracts
         {
             get => Get<bool>("IsDeleted");
             set => Set("IsDeleted", value);
+        }
+
+        public bool IsKeyword
+        {
+            get => Get<bool>("IsKeyword");
+            set => Set("IsKeyword", value);
+        }
+
+        public Valnonex.Pandora.Contracts.DataQuery.DataQueryColumnDisplayType DisplayType
+        {
+            get => (Valnonex.Pandora.Contracts.DataQuery.DataQueryColumnDisplayType)Get<int>("DisplayType");
+            set => Set("DisplayType", (int)value);
         }
     }
 }

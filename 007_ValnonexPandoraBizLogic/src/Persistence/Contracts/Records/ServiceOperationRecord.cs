@@ -10,10 +10,10 @@ namespace Valnonex.Pandora.Persistence.Contracts
         public ServiceOperationFragment Operation => Adapter?.GetFragment<ServiceOperationFragment>();
     }
 
-    /// <summary>Row of class PLSLWebServiceOperationClassBase.</summary>
+    /// <summary>Row of class PLSLWebServiceOperation.</summary>
     public class ServiceOperationFragment : PandoraFragment
     {
-        public ServiceOperationFragment() : base("PLSLWebServiceOperationClassBase")
+        public ServiceOperationFragment() : base("PLSLWebServiceOperation")
         {
         }
 
@@ -39,6 +39,12 @@ namespace Valnonex.Pandora.Persistence.Contracts
         {
             get => Get<string>("ProxyHttpMethod");
             set => Set("ProxyHttpMethod", value);
+        }
+
+        public string ProxyRouteTemplate
+        {
+            get => Get<string>("ProxyRouteTemplate");
+            set => Set("ProxyRouteTemplate", value);
         }
 
         public bool IsScripted

@@ -13,5 +13,8 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class BaseLocalizationInfo
     {
+        public Guid Owner { get; set; }
+        public string Name { get; set; }
+        public int Lcid { get; set; }
     }
 }

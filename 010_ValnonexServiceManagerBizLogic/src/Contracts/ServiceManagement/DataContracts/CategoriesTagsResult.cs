@@ -13,5 +13,6 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CategoriesTagsResult
     {
+        public CategoryTag[] Tags { get; set; }
     }
 }

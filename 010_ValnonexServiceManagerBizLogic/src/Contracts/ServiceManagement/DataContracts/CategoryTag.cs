@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class CategoryTag
     {
+        public Guid Id { get; set; }
+        public string Name { get; set; }
     }
 }

@@ -13,5 +13,16 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KBArticleTemplate
     {
+        public bool Featured { get; set; }
+        public string Keywords { get; set; }
+        public bool Restricted { get; set; }
+        public string Solution { get; set; }
+        public string Subject { get; set; }
+        public int Type { get; set; }
+        public bool VisibleInSSP { get; set; }
+        public Guid[] OrgUnits { get; set; }
+        public Guid[] Categories { get; set; }
+        public Guid[] Users { get; set; }
+        public Guid[] Roles { get; set; }
     }
 }

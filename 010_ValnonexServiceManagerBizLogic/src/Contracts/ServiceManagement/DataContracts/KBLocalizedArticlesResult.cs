@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KBLocalizedArticlesResult
     {
+        public talnerex.ServiceManager.BizLogic.Contracts.Data.KBArticle.KBLocalizedArticle BaseArticle { get; set; }
+        public talnerex.ServiceManager.BizLogic.Contracts.Data.KBArticle.KBLocalizedArticle[] LocalizedArticles { get; set; }
     }
 }

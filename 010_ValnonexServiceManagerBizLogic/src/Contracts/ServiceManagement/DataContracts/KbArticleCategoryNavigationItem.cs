@@ -13,5 +13,10 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleCategoryNavigationItem
     {
+        public string Name { get; set; }
+        public Guid NodeId { get; set; }
+        public Guid? ParentId { get; set; }
+        public string Image { get; set; }
+        public List<KbArticleCategoryNavigationItem> Children { get; set; }
     }
 }

@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleCheckResult
     {
+        public Guid ObjectID { get; set; }
+        public string Subject { get; set; }
     }
 }

@@ -13,5 +13,14 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleSearchPortalRequest
     {
+        public string SearchExpression { get; set; }
+        public SearchCriteriaCondition SearchCondition { get; set; }
+        public string ArticleId { get; set; }
+        public int ArticleType { get; set; }
+        public bool IsExcludeOldArticles { get; set; }
+        public Guid CategoryId { get; set; }
+        public string OrderBy { get; set; }
+        public int PageSize { get; set; }
+        public int PageIndex { get; set; }
     }
 }

@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleSearchPortalResult
     {
+        public KbArticleSearchResultItem[] KbArticles { get; set; }
+        public int Total { get; set; }
     }
 }

@@ -13,5 +13,18 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleSearchRequest
     {
+        public string ApplicationName { get; set; }
+        public bool OnlyPublishedToSSP { get; set; }
+        public string TicketNumber { get; set; }
+        public string Text { get; set; }
+        public string Keywords { get; set; }
+        public string Subject { get; set; }
+        public string CategoryName { get; set; }
+        public bool ExcludeOldVersions { get; set; }
+        public int State { get; set; }
+        public bool TypeNotSet { get; set; }
+        public int? Type { get; set; }
+        public talnerex.SPS.Contracts.Base.CommonTypes.SearchLogicalOperator Operator { get; set; }
+        public int MaxItemsCount { get; set; }
     }
 }

@@ -13,5 +13,6 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleSearchResult
     {
+        public KbArticleSearchResultItem[] KbArticles { get; set; }
     }
 }

@@ -13,5 +13,9 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleSolutionDetailsResult
     {
+        public string HTML { get; set; }
+        public CategoryTag[] Tags { get; set; }
+        public KbArticleSolutionHashtag[] Hashtags { get; set; }
+        public RelatedObjectLink[] RelatedArticles { get; set; }
     }
 }

@@ -13,5 +13,7 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class KbArticleSolutionHashtag
     {
+        public string ID { get; set; }
+        public string Title { get; set; }
     }
 }

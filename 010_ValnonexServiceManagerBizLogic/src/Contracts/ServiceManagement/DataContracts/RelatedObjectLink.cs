@@ -13,5 +13,8 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class RelatedObjectLink
     {
+        public Guid Id { get; set; }
+        public string Url { get; set; }
+        public string Title { get; set; }
     }
 }

@@ -11,7 +11,11 @@ using Valnonex.ServiceManager.Contracts.DataContracts;
 
 namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
-    public class SearchCriteriaCondition
+    /// <summary>How the words of a portal search expression must occur in an article.</summary>
+    public enum SearchCriteriaCondition
     {
+        AllWords = 0,
+        AnyWord = 1,
+        ExactPhrase = 2
     }
 }

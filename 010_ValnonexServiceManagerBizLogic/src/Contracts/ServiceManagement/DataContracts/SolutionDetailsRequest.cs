@@ -13,5 +13,6 @@ namespace Valnonex.Contracts.ServiceManagement.DataContracts
 {
     public class SolutionDetailsRequest
     {
+        public string Solution { get; set; }
     }
 }

@@ -33,6 +33,9 @@ namespace Valnonex.Persistence.Contracts
 
         public SchemaObjectInfo PickupClass { get; set; }
 
+        /// <summary>The column of the pickup class a pickup reference holds.</summary>
+        public string PickupValueDbColumnName { get; set; }
+
         public override void AcceptVisitor(ISchemaObjectVisitor visitor) => visitor.VisitAttributeSchema(this);
     }
 }

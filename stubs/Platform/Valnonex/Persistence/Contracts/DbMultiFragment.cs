@@ -37,6 +37,12 @@ namespace Valnonex.Persistence.Contracts
 
         public void RemoveFragment(System.Guid id) => Remove(this.First(f => f.Id == id));
 
+        /// <summary>Whether the object has a fragment (removed ones included) with the ID.</summary>
+        public bool Contains(System.Guid id) => this.Any(f => f.Id == id);
+
+        /// <summary>The fragment with the ID.</summary>
+        public T this[System.Guid id] => this.First(f => f.Id == id);
+
         private T Wrap(DataRow row)
         {
             if (!_fragments.TryGetValue(row, out T fragment))

@@ -7,8 +7,11 @@ namespace Valnonex.Persistence.Contracts
     /// A record: one object of a type, read and written through <see cref="Adapter"/> (which holds the
     /// object's fragments). Record classes expose their fragments by Adapter.GetFragment&lt;T&gt;().
     /// </summary>
-    public class DbRecord
+    public class DbRecord : ITransformable
     {
+        /// <summary>The changes the record makes to its transfer form (the behaviours' InitTransformations add none in the stand-in).</summary>
+        public System.Collections.Generic.IList<IDataTransformation> Transformations { get; } = new System.Collections.Generic.List<IDataTransformation>();
+
         private RecordAdapter _adapter;
 
         public RecordAdapter Adapter
@@ -17,12 +20,25 @@ namespace Valnonex.Persistence.Contracts
             set
             {
                 _adapter = value;
-                if (value != null) OnAdapterConnected?.Invoke(this);
+                if (value != null) OnAdapterConnected?.DynamicInvoke(this);
             }
         }
 
-        /// <summary>Called each time the record gets its adapter (its data).</summary>
-        public Action<DbRecord> OnAdapterConnected { get; set; }
+        private Delegate _onAdapterConnected;
+
+        /// <summary>
+        /// Called each time the record gets its adapter (its data): an Action of the record's class; set on a record
+        /// that has its data already (a new record of a repository), it is called at once.
+        /// </summary>
+        public Delegate OnAdapterConnected
+        {
+            get => _onAdapterConnected;
+            set
+            {
+                _onAdapterConnected = value;
+                if (value != null && _adapter != null) value.DynamicInvoke(this);
+            }
+        }
 
         /// <summary>
         /// Sets the values of the JSON form ({"Class": {"Column": value, ...}, ...}) on the record's fragments;

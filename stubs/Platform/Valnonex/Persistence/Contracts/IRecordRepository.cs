@@ -25,5 +25,9 @@ namespace Valnonex.Persistence.Contracts
         bool LoadCultures { get; set; }
         /// <summary>A new, not yet stored record (OnCreating runs) in its transfer form, its tables limited to the descriptor's classes.</summary>
         MinimalEntity GetNewMinimalEntity(DataDescriptor descriptor, BehaviorActionContext context);
+        /// <summary>The stored record in its transfer form, its tables limited to the descriptor's classes; null when there is none.</summary>
+        MinimalEntity Get(Guid id, DataDescriptor descriptor, BehaviorActionContext context);
+        /// <summary>Whether the object has a row of the class where the ASQL condition holds.</summary>
+        bool DataExists(string className, Guid id, string condition, bool unsecure);
     }
 }

@@ -5,6 +5,7 @@ using System.Data;
 namespace Valnonex.Persistence.Contracts
 {
     /// <summary>Data of one object or list in its smallest transfer form.</summary>
+    [Newtonsoft.Json.JsonConverter(typeof(MinimalEntityJsonConverter))]
     public class MinimalEntity
     {
         public MinimalEntity()
@@ -27,6 +28,9 @@ namespace Valnonex.Persistence.Contracts
 
         /// <summary>Leave the ID column out of the transfer form.</summary>
         public bool SuppressIdColumn { get; set; }
+
+        /// <summary>Leave the display strings out of the transfer form (the stand-in's form holds none).</summary>
+        public bool ExcludeDisplayStrings { get; set; }
 
         /// <summary>The tables and columns the transfer form may hold (null: all).</summary>
         public string[] AllowedData { get; set; }

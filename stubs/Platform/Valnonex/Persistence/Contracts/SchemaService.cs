@@ -17,6 +17,8 @@ namespace Valnonex.Persistence.Contracts
         {
             if (typeName == null || !SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(typeName, out ObjectType type)) return null;
             var info = new SchemaObjectInfo { Id = type.ID, Name = type.Name, DisplayName = type.DisplayName ?? type.Name, IsSimpleType = type.RelatedClasses.Count <= 1 };
+            // the protection flags of the type: its meta information "ProtectionLevel" (a number; none when absent)
+            if (int.TryParse(SPSDataEngineSchemaReader.TypeGetMetaInfo(type.ID, "ProtectionLevel"), out int protection)) info.ProtectionLevel = (ProtectionLevel)protection;
             if (type.BaseDataDefinition != null)
                 info.MainClass = new ObjectClassSchema { Id = type.BaseDataDefinition.ID, Name = type.BaseDataDefinition.Name, InternalName = type.BaseDataDefinition.Name, Title = type.BaseDataDefinition.DisplayName };
             info.RelatedClasses.AddRange(type.RelatedClasses.Select(c => new RelatedClassSchema
@@ -66,8 +68,34 @@ namespace Valnonex.Persistence.Contracts
         public SchemaValidationResult ValidateCondition(string className, string condition) =>
             Validate(() => SqlDb.Query(Asql.Select(className, "COUNT(1) AS Cnt", condition, null, 0, false, 0), null));
 
-        public SchemaValidationResult ValidateColumns(string className, string columns) =>
-            Validate(() => SqlDb.Query(Asql.Select(className, columns, null, null, 1, false, 0), null));
+        /// <summary>Runs the column list; when it runs, describes each column ("expr AS alias") by the attribute its expression ends on (a chain A.B of attributes).</summary>
+        public SchemaValidationResult ValidateColumns(string className, string columns)
+        {
+            SchemaValidationResult result = Validate(() => SqlDb.Query(Asql.Select(className, columns, null, null, 1, false, 0), null));
+            if (result.IsValid && SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass cls))
+                result.Columns = new talnerex.SPS.DataLayer.Query.ColumnExpressionParser().ParseAndAddSchemaInfo(cls.ID, columns)
+                    .Select(e => ToResultColumn(e.Expression, e)).ToArray();
+            return result;
+        }
+
+        private static SchemaValidationResultColumn ToResultColumn(string expression, talnerex.SPS.DataLayer.Query.BaseExpression e)
+        {
+            ObjectAttribute a = (e as talnerex.SPS.DataLayer.Query.Expressions.BaseExpressionWithChilds)?.AttributeExpressionChainEnd?.ObjectAttribute;
+            ColumnType type = a == null ? ColumnType.String : a.IsRelation ? ColumnType.Reference : ToColumnType(a.Type);
+            return new SchemaValidationResultColumn
+            {
+                Name = e.DataSetColumnName ?? expression,
+                AttributeName = a?.Name,
+                ClassName = a?.Class?.Name,
+                ValueType = type,
+                DataType = a != null && a.IsRelation ? QueryAttributeType.RelationAttribute
+                    : type == ColumnType.Int ? QueryAttributeType.Integer : type == ColumnType.Double || type == ColumnType.Decimal ? QueryAttributeType.Decimal
+                    : type == ColumnType.Date ? QueryAttributeType.DateTime : type == ColumnType.Boolean ? QueryAttributeType.Boolean
+                    : type == ColumnType.ObjectId ? QueryAttributeType.ID : type == ColumnType.LongText ? QueryAttributeType.Text : QueryAttributeType.String,
+                RelationClass = a?.RelationOtherSide,
+                RelationDisplayStringExpr = a?.RelationOtherSide != null && a.RelationOtherSide.MetaInfo.TryGetValue("DisplayExpression", out string display) ? display : null,
+            };
+        }
 
         public IConfigurationItem GetConfigurationItemByName(string typeName) =>
             typeName != null && SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(typeName, out ObjectType t) ? t : null;

@@ -14,6 +14,8 @@ namespace talnerex.SPS.DataLayer
 
         public void Add(string name, AttributeType type, object value) => Add(name, value);
 
+        public void Add(string name, Valnonex.Contracts.Platform.Schema.DataContracts.AttributeType type, object value) => Add(name, value);
+
         public int Count => _items.Count;
 
         public void Clear() => _items.Clear();

@@ -48,6 +48,13 @@ namespace talnerex.SPS.DataLayer
         {
         }
 
+        /// <summary>At most <paramref name="count"/> rows from row <paramref name="start"/> (count 0: all), ordered by the (column, direction) pairs given.</summary>
+        public FragmentRequestBase(Guid classId, ColumnSelectOption columnSelectOption, string columns, int count, int start, string[] orderBy)
+            : this(classId, columnSelectOption, columns)
+        {
+            AddExtension(new FragmentRequestExtensionOrdered(count, start, orderBy));
+        }
+
         public string ClassName { get; }
         public Guid ClassID => SPSDataEngineSchemaReader.ClassGetIDFromName(ClassName);
         public ColumnSelectOption ColumnSelectOption { get; set; }
@@ -138,9 +145,14 @@ namespace talnerex.SPS.DataLayer
 
         public static DataTable BasicLoad(Guid classId, string columns, string where = null) => SimpleLoad(classId, columns, where);
 
-        /// <summary>Loads rows ordered by the (column, direction) pairs of order; top rows when top &gt; 0 (after skipping skip rows).</summary>
+        /// <summary>
+        /// Loads rows ordered by the (column, direction) pairs of order; top rows when top &gt; 0 (after skipping skip rows).
+        /// The fragment's ID is always among the columns.
+        /// </summary>
         public static DataTable BasicLoad(Guid classId, string columns, string where, int top, int skip, string[] order, string groupBy)
         {
+            if (!System.Text.RegularExpressions.Regex.IsMatch(columns ?? "", @"(^|,)\s*(base\.)?\[?ID\]?\s*(,|$)", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                columns = "ID, " + columns;
             string orderBy = null;
             if (order != null)
                 for (int i = 0; i + 1 < order.Length; i += 2) orderBy = (orderBy == null ? "" : orderBy + ", ") + order[i] + " " + order[i + 1];

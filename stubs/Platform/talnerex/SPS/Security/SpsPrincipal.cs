@@ -22,7 +22,7 @@ namespace talnerex.SPS.Security
         /// </summary>
         public static SpsPrincipal Current => Thread.CurrentPrincipal as SpsPrincipal ?? FromSettings();
 
-        private static SpsPrincipal FromSettings()
+        internal static SpsPrincipal FromSettings()
         {
             string name = Stubs.StubSettings.Get("SpsUserName");
             if (string.IsNullOrEmpty(name)) return null;

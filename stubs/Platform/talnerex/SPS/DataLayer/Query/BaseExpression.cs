@@ -15,6 +15,9 @@ namespace talnerex.SPS.DataLayer.Query
 
         public string Expression { get; }
 
+        /// <summary>The result column's name (null when the expression has no alias).</summary>
+        public string DataSetColumnName => _dataSetColumnName;
+
         /// <summary>The value type of the expression's result.</summary>
         public AttributeType AttributeType { get; }
 

@@ -16,5 +16,13 @@ namespace Valnonex.Contracts.Platform.Schema.DataContracts
         /// <summary>The same as <see cref="Name"/>.</summary>
         public string ColumnName => Name;
         public QueryAttributeType DataType { get; set; }
+        /// <summary>The class of the attribute the column reads (null for a computed column).</summary>
+        public string ClassName { get; set; }
+        /// <summary>The column's value type as the data query columns name it.</summary>
+        public Valnonex.Services.Description.Contracts.ColumnType ValueType { get; set; }
+        /// <summary>The class a relation column leads to (null for other columns).</summary>
+        public talnerex.SPS.DataLayer.Schema.Internal.ObjectClass RelationClass { get; set; }
+        /// <summary>The display expression of <see cref="RelationClass"/> (null when it has none).</summary>
+        public string RelationDisplayStringExpr { get; set; }
     }
 }

@@ -1,0 +1,8 @@
+using Valnonex.Contracts.ServiceManagement.ServiceContracts;
+
+namespace Valnonex.ServiceManager.BizLogic.Services
+{
+    public class ChangeService : IChangeService
+    {
+    }
+}
