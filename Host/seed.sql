@@ -810,8 +810,8 @@ INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000001', 'SPSUserType', 'User', '06000000-0000-4000-8c00-00000000000b');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000001', '06000000-0000-4000-8c00-00000000000b');
 -- 010 (continued): incident fragment (major incident proposal, affected asset and service) for the incident jobs
-INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-00000000000a', 'SPSActivityClassIncident', 0);
-INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8c00-00000000000a');
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-00000000000c', 'SPSActivityClassIncident', 0);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8c00-00000000000c');
 ALTER TABLE SPSActivityClassBase ADD COLUMN Service UNIQUEIDENTIFIER;
 CREATE TABLE IF NOT EXISTS SPSActivityClassIncident (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, MajorIncident BIT, MajorIncidentProposalStatus INT,
   MajorIncidentProposalSource INT, MajorIncidentProposalDate DATETIME, ServiceAffected UNIQUEIDENTIFIER, Asset UNIQUEIDENTIFIER, AssetAffected UNIQUEIDENTIFIER);
@@ -896,6 +896,9 @@ INSERT INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) VALUE
  ('07000000-0000-4000-8a57-000000000002', '07000000-0000-4000-8c57-000000000002', 'WebServer', 0, '07000000-0000-4000-8c57-000000000001');
 CREATE TABLE IF NOT EXISTS PDRAudienceClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Unrestricted BIT, Configured BIT, ConsiderRelated BIT,
  StrictAdminControl BIT, Users NVARCHAR(4000), Roles NVARCHAR(4000), Locations NVARCHAR(4000), OrgUnits NVARCHAR(4000), InheritedFrom NVARCHAR(4000));
+-- (the applications of the user interface; the columns the application list and 010's queue management read)
+CREATE TABLE IF NOT EXISTS PDRApplicationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Enabled BIT, Name NVARCHAR(200), Title NVARCHAR(200),
+ Icon NVARCHAR(200), Position INT, Url NVARCHAR(400), NavigationItem UNIQUEIDENTIFIER, SearchEngine INT, HamletSearchEnabled BIT, IsPortal BIT);
 CREATE TABLE IF NOT EXISTS PLSLWebServerClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
  ConnectionId UNIQUEIDENTIFIER, BaseUrl NVARCHAR(400), MetaInfoUrl NVARCHAR(400), AllowSynchronization BIT, ProxyBaseUrl NVARCHAR(400), Url NVARCHAR(400));
 CREATE TABLE IF NOT EXISTS PLSLServiceClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), ImplementationType NVARCHAR(400),
@@ -973,7 +976,7 @@ CREATE TABLE IF NOT EXISTS SPSGlobalConfigurationClassLocalization (ID UNIQUEIDE
 INSERT INTO SPSGlobalConfigurationClassLocalization (ID, [Expression-ObjectID], LocalizationBlackList, LocalizationClassesList) VALUES
  ('07000000-0000-4000-1a0f-000000000001', 'cc0ea0cd-a84a-487c-ae1d-a68ef33e7de1', 'SPSComputerClassBase', 'PLSLComponentCategoryClassBase');
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-1a0c-000000000002', 'PDRDataQueryClassColumn', 0);
-INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-1a0c-000000000003', 'PDRDataQueryType', NULL);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('e35932d0-de1f-e511-9282-60d819b5ce8f', 'PDRDataQueryType', NULL);
 CREATE TABLE IF NOT EXISTS PDRDataQueryClassColumn (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Expression NVARCHAR(400), DisplayType INT);
 INSERT INTO PDRDataQueryClassColumn (ID, [Expression-ObjectID], Expression, DisplayType) VALUES
  ('07000000-0000-4000-1a10-000000000001', 'b2ae1485-6360-cdb3-4806-08d61fcecd2a', 'ValueDe', 0), ('07000000-0000-4000-1a10-000000000002', 'b2ae1485-6360-cdb3-4806-08d61fcecd2a', 'ValueFr', 1);
@@ -1052,8 +1055,8 @@ INSERT INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-
 INSERT INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-1d00-000000000003', 'DQTicketType', '07000000-0000-4000-1d00-000000000001');
 UPDATE SchemaObjectType SET BaseClass = '07000000-0000-4000-1d00-000000000002' WHERE Name = 'PDRDataQueryType';
 INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('07000000-0000-4000-1d00-000000000003', '07000000-0000-4000-1d00-000000000001'),
- ('07000000-0000-4000-1a0c-000000000003', '07000000-0000-4000-1d00-000000000002'), ('07000000-0000-4000-1a0c-000000000003', '07000000-0000-4000-1a0c-000000000002');
-INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT '07000000-0000-4000-1a0c-000000000003', ID FROM SchemaObjectClass WHERE Name = 'PDRAudienceClass';
+ ('e35932d0-de1f-e511-9282-60d819b5ce8f', '07000000-0000-4000-1d00-000000000002'), ('e35932d0-de1f-e511-9282-60d819b5ce8f', '07000000-0000-4000-1a0c-000000000002');
+INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT 'e35932d0-de1f-e511-9282-60d819b5ce8f', ID FROM SchemaObjectClass WHERE Name = 'PDRAudienceClass';
 INSERT INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) SELECT '07000000-0000-4000-1d00-000000000004', '07000000-0000-4000-1d00-000000000001', 'Owner', 0, ID FROM SchemaObjectClass WHERE Name = 'SPSUserClassBase';
 INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSUserClassBase', 'DisplayExpression', 'LastName'), ('Class', 'PDRDataQueryClassColumn', 'Multiple', 'True');
 CREATE TABLE DQTicketClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Subject NVARCHAR(200), Priority INT, Cost DECIMAL(18,2), Closed BIT, Owner UNIQUEIDENTIFIER);
@@ -1421,7 +1424,7 @@ CREATE TABLE IF NOT EXISTS PDRDataQueryFilterClassBase (ID UNIQUEIDENTIFIER PRIM
 -- dashboard widget instances (WidgetInstanceService; an audience change checks the instances among its objects: none stored)
 CREATE TABLE IF NOT EXISTS PDRWidgetInstanceClass (ID UNIQUEIDENTIFIER PRIMARY KEY, Title NVARCHAR(200), TitleString UNIQUEIDENTIFIER, Priority INT, Hidden BIT, Width INT, Height INT,
  Configuration NVARCHAR(100000), Customization NVARCHAR(100000), Widget UNIQUEIDENTIFIER, Owner UNIQUEIDENTIFIER, NavigationItem UNIQUEIDENTIFIER, Editors NVARCHAR(4000));
--- navigation items (PDRNavigationItemClassBase comes from the 010 block) with the columns the navigation service reads, their
+-- navigation items (PDRNavigationItemClassBase comes from the 010 block) with the columns the navigation service reads (a new item, as the 010 block's, opens a widget: D), their
 -- controllers, and item N "Tickets" (unrestricted) opening the ticket list L1
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Name NVARCHAR(200);
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Title NVARCHAR(200);
@@ -1430,7 +1433,7 @@ ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Parent UNIQUEIDENTIFIER;
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Application UNIQUEIDENTIFIER;
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Widget UNIQUEIDENTIFIER;
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Owner UNIQUEIDENTIFIER;
-ALTER TABLE PDRNavigationItemClassBase ADD COLUMN ImplementationType NVARCHAR(10);
+ALTER TABLE PDRNavigationItemClassBase ADD COLUMN ImplementationType NVARCHAR(10) NOT NULL DEFAULT 'D';
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN VisibilityCondition NVARCHAR(4000);
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Url NVARCHAR(400);
 ALTER TABLE PDRNavigationItemClassBase ADD COLUMN Icon NVARCHAR(200);
@@ -1471,3 +1474,447 @@ CREATE TABLE IF NOT EXISTS SPSServiceClassUserSubscription (ID UNIQUEIDENTIFIER 
 INSERT INTO SPSArticleTypeService (ID) VALUES ('10000000-0000-4000-8e33-000000000001');
 INSERT INTO SPSArticleClassBase (ID, [Expression-ObjectID], Name, ServiceType, CurrentAvailability, HealthStatusLastUpdate, IncludeInServiceAvailabilityCenter) VALUES
  ('10000000-0000-4000-8f33-000000000001', '10000000-0000-4000-8e33-000000000001', 'Mail', 0, 1, '2026-12-01 08:00:00', 1);
+
+-- 010 (continued): the tickets' deadline, the schedules of recurring tickets (PLBEActivationClassSchedule, also the columns
+-- the activation engine writes) and the activity type pickup the time-tracking journal names the work by.
+ALTER TABLE SPSActivityClassBase ADD COLUMN ProcessUntilDate DATETIME;
+CREATE TABLE IF NOT EXISTS PLBEActivationClassSchedule (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, UsedInTypePLBEActivationType UNIQUEIDENTIFIER,
+  Name NVARCHAR(400), Type INT, StartFrom DATETIME, EndAfter DATETIME, MaxCycle INT, RecurrenceID UNIQUEIDENTIFIER, ScheduleType INT, Definition NTEXT, Disabled BIT,
+  CycleLimit INT, CurrentCycle INT, RunTime DATETIME);
+CREATE TABLE IF NOT EXISTS SVMActivityPickupActivityType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100));
+INSERT INTO SVMActivityPickupActivityType (ID, Value, DisplayString) VALUES ('10000000-0000-4000-8f40-000000000001', 0, 'Others'), ('10000000-0000-4000-8f40-000000000002', 2, 'Identify resolutions');
+
+-- 007 (continued) for the Host's calls: the navigation structure columns of PDRContentStructureClassBase (none stored under an item)
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN Description NVARCHAR(4000);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN ParentNavigationItem UNIQUEIDENTIFIER;
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN NodeFilterExpression NVARCHAR(4000);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN NodeNameExpression NVARCHAR(400);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN ClassName NVARCHAR(200);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN NodeExpression NVARCHAR(400);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN ParentNodeExpression NVARCHAR(400);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN ImplementationType NVARCHAR(10);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN StructureImplementationType NVARCHAR(10);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN RouteTemplate NVARCHAR(400);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN RoutePrefix NVARCHAR(200);
+ALTER TABLE PDRContentStructureClassBase ADD COLUMN Widget UNIQUEIDENTIFIER;
+
+-- 005 (continued): licence pools and usage scopes, base licences, downgrade rights and device restrictions. D1 targets the demand
+-- entity E1 (computer PC1) of OU2; pool LP1 covers OU2 (not inherited); L2 (LM1, pool LP1, released, valid, state 112 in use)
+-- and L3 (LM1, no pool, released, valid, state 111, 2 free, restricted to E1) of S1; L1 is released and upgrades 2 of L3 (factor 1).
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000080', 'LCMDemandEntityClassBase', 'Demand Entity', 1),
+ ('05000000-0000-4000-8c00-000000000081', 'LCMLicensePoolClassBase', 'License Pool', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000080', '05000000-0000-4000-8c00-000000000053', 'Target', '05000000-0000-4000-8c00-000000000080', 'ID', NULL, NULL),
+ ('05000000-0000-4000-8a00-000000000081', '05000000-0000-4000-8c00-000000000051', 'LicensePool', '05000000-0000-4000-8c00-000000000081', 'ID', NULL, NULL),
+ ('05000000-0000-4000-8a00-000000000082', '05000000-0000-4000-8c00-000000000051', 'DelayedLicensePool', '05000000-0000-4000-8c00-000000000081', 'ID', NULL, NULL),
+ ('05000000-0000-4000-8a00-000000000083', '05000000-0000-4000-8c00-000000000055', 'BaseLicense', '05000000-0000-4000-8c00-000000000051', 'ID', NULL, NULL),
+ ('05000000-0000-4000-8a00-000000000084', '05000000-0000-4000-8c00-000000000020', 'LicensesValidFor', '05000000-0000-4000-8c00-000000000020', 'ID', 'SchemaRelation-SPSSoftwareClassBase2SPSSoftwareClassBase', 'LicensesValidFrom'),
+ ('05000000-0000-4000-8a00-000000000085', '05000000-0000-4000-8c00-000000000080', 'Licenses', '05000000-0000-4000-8c00-000000000051', 'ID', 'SchemaRelation-SPSAssetClassLicense2LCMDemandEntityClassBase', 'RestrictedOnDevices'),
+ ('05000000-0000-4000-8a00-000000000086', '05000000-0000-4000-8c00-000000000051', 'RestrictedOnDevices', '05000000-0000-4000-8c00-000000000080', 'ID', 'SchemaRelation-SPSAssetClassLicense2LCMDemandEntityClassBase', 'Licenses');
+CREATE TABLE IF NOT EXISTS LCMDemandEntityClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS LCMLicensePoolClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), FullHierarchyLocation BIT, FullHierarchyOU BIT);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-LCMLicensePoolClassBase2SPSLocationClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, UsageLocations UNIQUEIDENTIFIER, LicensePools UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, UsageOrgUnits UNIQUEIDENTIFIER, LicensePools UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-LCMLicensePoolClassBase2SPSCostCenterClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, UsageCostCenters UNIQUEIDENTIFIER, LicensePools UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [Schema-PC-SPSLocationType-SPSCommonClassBase-Location] (Parent UNIQUEIDENTIFIER, Child UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [Schema-PC-SPSOrgUnitType-SPSCommonClassBase-OU] (Parent UNIQUEIDENTIFIER, Child UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSoftwareClassBase2SPSSoftwareClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, LicensesValidFor UNIQUEIDENTIFIER, LicensesValidFrom UNIQUEIDENTIFIER);
+ALTER TABLE SPSAssetClassLicense ADD COLUMN AllowDowngrades BIT;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN ValidationResult INT;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN Availability INT;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN UsageValidFrom DATETIME;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN DelayedLicensePool UNIQUEIDENTIFIER;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN DelayedUsageValidFrom DATETIME;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN DelayedUsageValidUntil DATETIME;
+ALTER TABLE LCMLicenseDemandClassBase ADD COLUMN Ignored BIT;
+ALTER TABLE LCMLicenseDemandClassBase ADD COLUMN IgnoreReason NVARCHAR(400);
+ALTER TABLE LCMLicenseDemandClassBase ADD COLUMN BaseDemand UNIQUEIDENTIFIER;
+ALTER TABLE SPSAssetClassLicenseBaseLicense ADD COLUMN Factor DECIMAL;
+ALTER TABLE SPSAssetClassLicenseBaseLicense ADD COLUMN AllowUpgradeToUnlimited BIT;
+ALTER TABLE SPSAssetClassLicenseBaseLicense ADD COLUMN OrderedCount INT;
+INSERT INTO LCMDemandEntityClassBase (ID, [Expression-ObjectID]) VALUES ('05000000-0000-4000-8e00-000000000080', '05000000-0000-4000-8f00-000000000064');
+UPDATE LCMLicenseDemandClassBase SET Target = '05000000-0000-4000-8e00-000000000080' WHERE ID = '05000000-0000-4000-8e00-000000000055';
+INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], OU) VALUES ('05000000-0000-4000-8e00-000000000082', '05000000-0000-4000-8f00-000000000055', '05000000-0000-4000-8f00-000000000002');
+INSERT INTO LCMLicensePoolClassBase (ID, [Expression-ObjectID], Name, FullHierarchyLocation, FullHierarchyOU) VALUES ('05000000-0000-4000-8e00-000000000081', '05000000-0000-4000-8f00-000000000081', 'LP1', 0, 0);
+INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase] (ID, UsageOrgUnits, LicensePools) VALUES
+ ('05000000-0000-4000-8b00-000000000081', '05000000-0000-4000-8e00-000000000081', '05000000-0000-4000-8f00-000000000002');
+UPDATE SPSAssetClassLicense SET AllowDowngrades = 0, ValidationResult = 1, Availability = 1 WHERE ID = '05000000-0000-4000-8e00-000000000052';
+INSERT INTO SPSAssetTypeLicense (ID) VALUES ('05000000-0000-4000-8f00-000000000083'), ('05000000-0000-4000-8f00-000000000084');
+INSERT INTO SPSAssetClassLicense (ID, [Expression-ObjectID], Software, LicenseModel, PurchasedCount, PurchasedCountInfinite, LicensePool, AllowDowngrades, ValidationResult, Availability) VALUES
+ ('05000000-0000-4000-8e00-000000000083', '05000000-0000-4000-8f00-000000000083', '05000000-0000-4000-8e00-000000000041', '05000000-0000-4000-8e00-000000000051', 1, 0, '05000000-0000-4000-8e00-000000000081', 0, 1, 1),
+ ('05000000-0000-4000-8e00-000000000084', '05000000-0000-4000-8f00-000000000084', '05000000-0000-4000-8e00-000000000041', '05000000-0000-4000-8e00-000000000051', 2, 0, NULL, 0, 1, 1);
+INSERT INTO SPSAssetClassLicenseState (ID, [Expression-ObjectID], State, CountInfinite, [Count], FreeCount, AvailableCount) VALUES
+ ('05000000-0000-4000-8e00-000000000085', '05000000-0000-4000-8f00-000000000083', 112, 0, 1, 0, 0), ('05000000-0000-4000-8e00-000000000086', '05000000-0000-4000-8f00-000000000084', 111, 0, 2, 2, 2);
+INSERT INTO SPSAssetClassLicenseBaseLicense (ID, [Expression-ObjectID], BaseLicense, [Count], BaseLicenseAvailable, Factor) VALUES
+ ('05000000-0000-4000-8e00-000000000087', '05000000-0000-4000-8f00-000000000052', '05000000-0000-4000-8e00-000000000084', 2, 1, 1);
+INSERT INTO [SchemaRelation-SPSAssetClassLicense2LCMDemandEntityClassBase] (ID, Licenses, RestrictedOnDevices) VALUES
+ ('05000000-0000-4000-8b00-000000000084', '05000000-0000-4000-8e00-000000000080', '05000000-0000-4000-8e00-000000000084');
+-- 007 (continued): the user columns the user service reads for the signed-in user's profile (creation date, user type, display name, employment type
+-- (a pickup), applications)
+ALTER TABLE SPSUserClassBase ADD COLUMN CreatedDate DATETIME;
+ALTER TABLE SPSUserClassBase ADD COLUMN UserType INT;
+ALTER TABLE SPSUserClassBase ADD COLUMN DisplayName NVARCHAR(400);
+ALTER TABLE SPSUserClassBase ADD COLUMN EmploymentType UNIQUEIDENTIFIER;
+ALTER TABLE SPSUserClassBase ADD COLUMN Applications NVARCHAR(4000);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-8c08-000000000001', 'SPSUserPickupEmploymentType', 2);
+CREATE TABLE IF NOT EXISTS SPSUserPickupEmploymentType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100));
+INSERT INTO SPSUserPickupEmploymentType (ID, Value, DisplayString) VALUES ('07000000-0000-4000-8c09-000000000001', 0, 'Employee');
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-8c08-000000000002', 'SPSUserPickupType', 2);
+CREATE TABLE IF NOT EXISTS SPSUserPickupType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), DisplayExpression NVARCHAR(100), Hidden BIT);
+INSERT INTO SPSUserPickupType (ID, Value, DisplayString, DisplayExpression) VALUES ('07000000-0000-4000-8c09-000000000011', 0, 'Internal', 'Internal'), ('07000000-0000-4000-8c09-000000000012', 1, 'External', 'External');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) SELECT '07000000-0000-4000-8a08-000000000001', ID, 'EmploymentType', 0, '07000000-0000-4000-8c08-000000000001'
+ FROM SchemaObjectClass WHERE Name = 'SPSUserClassBase';
+UPDATE SPSUserClassBase SET CreatedDate = '2024-01-01 00:00:00', EmploymentType = '07000000-0000-4000-8c09-000000000001' WHERE ID = '06000000-0000-4000-8f01-000000000001';
+-- 007 (continued): the sign-in journal the profile's last activity comes from (the Host's user, by its user fragment ID, signed in once)
+CREATE TABLE IF NOT EXISTS DWPLoginTracking (ID UNIQUEIDENTIFIER PRIMARY KEY, UserId UNIQUEIDENTIFIER, DateTime DATETIME, Success BIT);
+INSERT INTO DWPLoginTracking (ID, UserId, DateTime, Success) VALUES ('07000000-0000-4000-8c0a-000000000001', '06000000-0000-4000-8f01-000000000001', '2024-06-01 08:00:00', 1);
+
+-- 004 (continued): the XAML workflow a flow is released as, the compliance-rule integration context 10003 (the trigger
+-- T1's), and the designer workflow a XAML workflow version was released from (n:m table of the link): flow W1 was
+-- released as version 1.0 of the 001 block's "Sample.Approval" (its process instances P1 to P3).
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000012', (SELECT ID FROM SchemaObjectClass WHERE Name = 'DWPWorkflowClassBase'), 'XamlWorkflow',
+  (SELECT ID FROM SchemaObjectClass WHERE Name = 'PLSLXamlComponentClassBase'), NULL, NULL, NULL),
+ ('04000000-0000-4000-8a00-000000000013', (SELECT ID FROM SchemaObjectClass WHERE Name = 'PLSLXamlComponentClassVersion'), 'ModernWorkflowVersion',
+  (SELECT ID FROM SchemaObjectClass WHERE Name = 'DWPWorkflowClassBase'), NULL, 'SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase', 'XamlVersions');
+INSERT OR IGNORE INTO PLWEWorkflowPickupContext (ID, Value, DisplayString, ExecuteOnClient) VALUES ('04000000-0000-4000-8a03-000000000002', 10003, 'Compliance rule', 0);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion UNIQUEIDENTIFIER, XamlVersions UNIQUEIDENTIFIER);
+INSERT INTO [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion, XamlVersions) VALUES
+ ('01000000-0000-4000-8b05-000000000111', '04000000-0000-4000-8f11-000000000001');
+-- the designer controls of the property editors (pickup DWPWorkflowActionPropertyPickupDesigner): text, enumeration, CI picker, schema path
+CREATE TABLE IF NOT EXISTS DWPWorkflowActionPropertyPickupDesigner (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), DisplayExpression NVARCHAR(200), Hidden BIT, ControlDescriptor NVARCHAR(200));
+INSERT OR IGNORE INTO DWPWorkflowActionPropertyPickupDesigner (ID, Value, DisplayString, DisplayExpression, ControlDescriptor) VALUES
+ ('04000000-0000-4000-8a04-000000000001', 1, 'Text', 'Text', 'wfdesigner-action-editor-string'), ('04000000-0000-4000-8a04-000000000004', 4, 'Enumeration', 'Enumeration', 'wfdesigner-action-editor-enum'),
+ ('04000000-0000-4000-8a04-000000000005', 5, 'CI', 'CI', 'wfdesigner-action-editor-objects'), ('04000000-0000-4000-8a04-000000000009', 9, 'Schema path', 'Schema path', 'wfdesigner-action-editor-schema');
+-- the users' last name as a text attribute (type 1) of their class, for the schema browsing
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type) VALUES ('04000000-0000-4000-8a00-000000000022', (SELECT ID FROM SchemaObjectClass WHERE Name = 'SPSUserClassBase'), 'LastName', 1);
+-- 007 (continued): the solution builder change sessions (one a user: the changes recorded while it is open, as JSON)
+CREATE TABLE IF NOT EXISTS PDRSolutionBuilderChangeSession (UserId UNIQUEIDENTIFIER PRIMARY KEY, Data NVARCHAR(100000));
+
+-- 005 (continued): software and template attributes the template comparison shows: product family and group (pickup), the
+-- template's name, version, licence model and publisher; S1 (PID P1, publisher "Publisher") differs from P1 in its version.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000090', 'SPSSoftwarePickupProductGroup', 'Product Group', 2),
+ ('05000000-0000-4000-8c00-000000000091', 'SPSSupplierClassBase', 'Supplier', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000090', '05000000-0000-4000-8c00-000000000020', 'ProductGroup', '05000000-0000-4000-8c00-000000000090', 'Value'),
+ ('05000000-0000-4000-8a00-000000000091', '05000000-0000-4000-8c00-000000000070', 'ProductGroup', '05000000-0000-4000-8c00-000000000090', 'Value'),
+ ('05000000-0000-4000-8a00-000000000092', '05000000-0000-4000-8c00-000000000020', 'Manufacturer', '05000000-0000-4000-8c00-000000000091', 'ID'),
+ ('05000000-0000-4000-8a00-000000000093', '05000000-0000-4000-8c00-000000000070', 'Publisher', '05000000-0000-4000-8c00-000000000091', 'ID'),
+ ('05000000-0000-4000-8a00-000000000094', '05000000-0000-4000-8c00-000000000070', 'LicenseModel', '05000000-0000-4000-8c00-000000000050', 'ID'),
+ ('05000000-0000-4000-8a00-000000000095', '05000000-0000-4000-8c00-000000000020', 'LicenseModel', '05000000-0000-4000-8c00-000000000050', 'ID');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSSupplierClassBase', 'DisplayExpression', 'Name'),
+ ('Class', 'LCMLicenseModelClassBase', 'DisplayExpression', 'Name'), ('Class', 'SPSSoftwareClassBase', 'DisplayExpression', 'Name');
+CREATE TABLE IF NOT EXISTS SPSSoftwarePickupProductGroup (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100));
+INSERT INTO SPSSoftwarePickupProductGroup (ID, Value, DisplayString) VALUES ('05000000-0000-4000-8e00-000000000090', 0, 'Commercial'), ('05000000-0000-4000-8e00-000000000091', 1, 'Own product');
+ALTER TABLE SPSSoftwareClassBase ADD COLUMN PID NVARCHAR(50);
+ALTER TABLE SPSSoftwareClassBase ADD COLUMN ProductFamily NVARCHAR(200);
+ALTER TABLE SPSSoftwareClassBase ADD COLUMN ProductGroup INT;
+ALTER TABLE LISSoftwareProductClassBase ADD COLUMN Name NVARCHAR(200);
+ALTER TABLE LISSoftwareProductClassBase ADD COLUMN Version NVARCHAR(50);
+ALTER TABLE LISSoftwareProductClassBase ADD COLUMN ProductFamily NVARCHAR(200);
+ALTER TABLE LISSoftwareProductClassBase ADD COLUMN ProductGroup INT;
+ALTER TABLE LISSoftwareProductClassBase ADD COLUMN LicenseModel UNIQUEIDENTIFIER;
+ALTER TABLE LISSoftwareProductClassBase ADD COLUMN Publisher UNIQUEIDENTIFIER;
+UPDATE SPSSoftwareClassBase SET PID = 'P1', ProductGroup = 0, Manufacturer = '05000000-0000-4000-8e00-000000000077' WHERE ID = '05000000-0000-4000-8e00-000000000041';
+UPDATE LISSoftwareProductClassBase SET Name = 'S1', Version = '2.0', ProductGroup = 0, Publisher = '05000000-0000-4000-8e00-000000000077' WHERE ID = '05000000-0000-4000-8e00-000000000075';
+-- 007 (continued): the navigation item type (classes: the item, its audience and its controller) holding the stored items
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) SELECT '07000000-0000-4000-8e08-000000000001', 'PDRNavigationItemType', ID FROM SchemaObjectClass WHERE Name = 'PDRNavigationItemClassBase';
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT '07000000-0000-4000-8e08-000000000001', ID FROM SchemaObjectClass
+ WHERE Name IN ('PDRNavigationItemClassBase', 'PDRAudienceClass', 'PDRControllerClass');
+INSERT INTO PDRNavigationItemType (ID) SELECT [Expression-ObjectID] FROM PDRNavigationItemClassBase;
+UPDATE SchemaObjectType SET DisplayName = 'Navigation Item' WHERE Name = 'PDRNavigationItemType';
+-- 007 (continued): a navigation item's description may hold HTML (sanitised on save)
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Attribute', 'PDRNavigationItemClassBase.Description', 'ContainsHtml', 'True');
+
+-- 005 (continued): the licence type pickup (full licences; updates need a base), L1 and L2 full licences, L3 an update; the reverse of
+-- the software downgrade relation; the parent and the OUFor unit of an organisational unit; SaaS applications and their usages: U1 (last used in 2020,
+-- expired) and U2 (used today, of application "a1").
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000092', 'SPSAssetPickupLicenseType', 'License Type', 2),
+ ('05000000-0000-4000-8c00-000000000093', 'SCIApplicationClassBase', 'SaaS Application', 1), ('05000000-0000-4000-8c00-000000000094', 'SCIApplicationUsageClassBase', 'SaaS Application Usage', 1);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('05000000-0000-4000-8d00-000000000093', 'SCIApplicationType', 'SaaS Application', '05000000-0000-4000-8c00-000000000093'),
+ ('05000000-0000-4000-8d00-000000000094', 'SCIApplicationUsageType', 'SaaS Application Usage', '05000000-0000-4000-8c00-000000000094');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000096', '05000000-0000-4000-8c00-000000000051', 'Type', '05000000-0000-4000-8c00-000000000092', 'Value', NULL, NULL),
+ ('05000000-0000-4000-8a00-000000000097', '05000000-0000-4000-8c00-000000000020', 'LicensesValidFrom', '05000000-0000-4000-8c00-000000000020', 'ID', 'SchemaRelation-SPSSoftwareClassBase2SPSSoftwareClassBase', 'LicensesValidFor');
+CREATE TABLE IF NOT EXISTS SPSAssetPickupLicenseType (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), NeedsBase BIT, IsSubscription BIT, IsMaintenance BIT);
+INSERT INTO SPSAssetPickupLicenseType (ID, Value, DisplayString, NeedsBase, IsSubscription, IsMaintenance) VALUES ('05000000-0000-4000-8e00-000000000092', 1, 'Full license', 0, 0, 0),
+ ('05000000-0000-4000-8e00-000000000093', 2, 'Update license', 1, 0, 0);
+UPDATE SPSAssetClassLicense SET Type = 1 WHERE ID IN ('05000000-0000-4000-8e00-000000000052', '05000000-0000-4000-8e00-000000000083');
+UPDATE SPSAssetClassLicense SET Type = 2 WHERE ID = '05000000-0000-4000-8e00-000000000084';
+ALTER TABLE SPSOrgUnitClassBase ADD COLUMN Parent UNIQUEIDENTIFIER;
+ALTER TABLE SPSOrgUnitClassBase ADD COLUMN OUFor UNIQUEIDENTIFIER;
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn) VALUES
+ ('05000000-0000-4000-8a00-0000000000a4', '05000000-0000-4000-8c00-000000000001', 'OUFor', '05000000-0000-4000-8c00-000000000001', 'Expression-ObjectID');
+CREATE TABLE IF NOT EXISTS SCIApplicationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SCIApplicationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, UsedInTypeSCIApplicationType UNIQUEIDENTIFIER,
+  Name NVARCHAR(200), ApplicationSourceID NVARCHAR(100), SourceID NVARCHAR(100), PortfolioType INT);
+CREATE TABLE IF NOT EXISTS SCIApplicationUsageType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS SCIApplicationUsageClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ApplicationID NVARCHAR(100), Application UNIQUEIDENTIFIER, LastUsed DATETIME);
+INSERT INTO SCIApplicationUsageType (ID) VALUES ('05000000-0000-4000-8f00-000000000095'), ('05000000-0000-4000-8f00-000000000096');
+INSERT INTO SCIApplicationUsageClassBase (ID, [Expression-ObjectID], ApplicationID, LastUsed) VALUES
+ ('05000000-0000-4000-8e00-000000000095', '05000000-0000-4000-8f00-000000000095', 'a1', '2020-01-01 00:00:00'), ('05000000-0000-4000-8e00-000000000096', '05000000-0000-4000-8f00-000000000096', 'a1', datetime('now'));
+-- 007 (continued): a second class of the structure type (its style), whose attributes a layout may set
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-8c07-000000000006', 'PDRContentStructureClassStyle', 0);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('07000000-0000-4000-8e07-000000000001', '07000000-0000-4000-8c07-000000000006');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type) VALUES ('07000000-0000-4000-8a07-000000000002', '07000000-0000-4000-8c07-000000000006', 'Name', 1),
+ ('07000000-0000-4000-8a07-000000000003', '07000000-0000-4000-8c07-000000000006', 'Color', 1);
+CREATE TABLE IF NOT EXISTS PDRContentStructureClassStyle (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Color NVARCHAR(50));
+
+-- 005 (continued): the n:m relations a software save compares (suites by the user, reporting fingerprints, licences, demand
+-- rules; none set for S1), the licence demand rule class and the software's relevant licence models (several rows, none for S1).
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000095', 'LCMLicenseDemandRuleClassBase', 'License Demand Rule', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-000000000098', '05000000-0000-4000-8c00-000000000020', 'SuiteSoftwareByTheUser', '05000000-0000-4000-8c00-000000000020', 'ID', 'SchemaRelation-SPSSoftwareClassBase2SPSSoftwareClassBase3', 'IncludedIntoSuiteByTheUser'),
+ ('05000000-0000-4000-8a00-000000000099', '05000000-0000-4000-8c00-000000000020', 'IncludedIntoSuiteByTheUser', '05000000-0000-4000-8c00-000000000020', 'ID', 'SchemaRelation-SPSSoftwareClassBase2SPSSoftwareClassBase3', 'SuiteSoftwareByTheUser'),
+ ('05000000-0000-4000-8a00-00000000009a', '05000000-0000-4000-8c00-000000000020', 'InventoryApplication', '05000000-0000-4000-8c00-000000000002', 'ID', 'SchemaRelation-SPSSoftwareClassBase2SPSApplicationClassBase', 'ReportedBy'),
+ ('05000000-0000-4000-8a00-00000000009b', '05000000-0000-4000-8c00-000000000020', 'Licenses', '05000000-0000-4000-8c00-000000000051', 'ID', 'SchemaRelation-SPSSoftwareClassBase2SPSAssetClassLicense', 'LicensedSoftware'),
+ ('05000000-0000-4000-8a00-00000000009c', '05000000-0000-4000-8c00-000000000020', 'SourceInDemandRule', '05000000-0000-4000-8c00-000000000095', 'ID', 'SchemaRelation-SPSSoftwareClassBase2LCMLicenseDemandRuleClassBase', 'BaseSoftware'),
+ ('05000000-0000-4000-8a00-00000000009d', '05000000-0000-4000-8c00-000000000020', 'TargetInDemandRule', '05000000-0000-4000-8c00-000000000095', 'ID', 'SchemaRelation-SPSSoftwareClassBase2LCMLicenseDemandRuleClassBase0', 'TargetSoftware');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSoftwareClassBase2SPSApplicationClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, InventoryApplication UNIQUEIDENTIFIER, ReportedBy UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSoftwareClassBase2SPSAssetClassLicense] (ID UNIQUEIDENTIFIER PRIMARY KEY, Licenses UNIQUEIDENTIFIER, LicensedSoftware UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSoftwareClassBase2LCMLicenseDemandRuleClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, SourceInDemandRule UNIQUEIDENTIFIER, BaseSoftware UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSoftwareClassBase2LCMLicenseDemandRuleClassBase0] (ID UNIQUEIDENTIFIER PRIMARY KEY, TargetInDemandRule UNIQUEIDENTIFIER, TargetSoftware UNIQUEIDENTIFIER);
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000096', 'SPSSoftwareClassRelevantLicenseModels', 'Relevant License Models', 0);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('05000000-0000-4000-8d00-000000000020', '05000000-0000-4000-8c00-000000000096');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSSoftwareClassRelevantLicenseModels', 'Multiple', 'True');
+CREATE TABLE IF NOT EXISTS SPSSoftwareClassRelevantLicenseModels (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, LicenseModel UNIQUEIDENTIFIER, CreatedByLIS BIT);
+-- the software's usage settings (one fragment) and executables (several rows)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000097', 'SPSApplicationUsageClassSettings', 'Usage Settings', 0),
+ ('05000000-0000-4000-8c00-000000000098', 'SPSApplicationUsageClassExecutable', 'Executables', 0);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('05000000-0000-4000-8d00-000000000020', '05000000-0000-4000-8c00-000000000097'),
+ ('05000000-0000-4000-8d00-000000000020', '05000000-0000-4000-8c00-000000000098');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSApplicationUsageClassExecutable', 'Multiple', 'True');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-00000000009e', '05000000-0000-4000-8c00-000000000097', 'RequirementWithSessionToSoftware', '05000000-0000-4000-8c00-000000000020', 'ID', 'SchemaRelation-SPSApplicationUsageClassSettings2SPSSoftwareClassBase', 'SessionSoftware');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSApplicationUsageClassSettings2SPSSoftwareClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, RequirementWithSessionToSoftware UNIQUEIDENTIFIER, SessionSoftware UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSApplicationUsageClassSettings (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TrackSessions BIT, TrackUsages BIT, InternetAccess BIT,
+  IntranetAccess BIT, CorporateLiableDeviceAccess BIT, EmployeeLiableDeviceAccess BIT);
+CREATE TABLE IF NOT EXISTS SPSApplicationUsageClassExecutable (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Executable NVARCHAR(260), Version NVARCHAR(50));
+-- S1 is licensed by LM1, with an entitlement period of 0 days
+ALTER TABLE SPSSoftwareClassBase ADD COLUMN EntitlementPeriod INT;
+UPDATE SPSSoftwareClassBase SET LicenseModel = '05000000-0000-4000-8e00-000000000051', EntitlementPeriod = 0 WHERE ID = '05000000-0000-4000-8e00-000000000041';
+
+-- 005 (continued): the licence classes a licence save reads: maintenance (one fragment), reservations (several rows), OEM computers,
+-- purchase contracts and contract items (none); the licence state's unlimited flag, the mails sent for a licence and the names of L1, L2, L3.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000099', 'SPSAssetClassLicenseMaintenance', 'Maintenance', 0),
+ ('05000000-0000-4000-8c00-00000000009b', 'SPSContractClassBase', 'Contract', 1), ('05000000-0000-4000-8c00-00000000009c', 'SPSContractItemClassBase', 'Contract Item', 1),
+ ('05000000-0000-4000-8c00-00000000009a', 'SPSAssetClassLicenseReservation', 'Reservations', 0);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('05000000-0000-4000-8d00-000000000051', '05000000-0000-4000-8c00-000000000099'),
+ ('05000000-0000-4000-8d00-000000000051', '05000000-0000-4000-8c00-00000000009a'), ('05000000-0000-4000-8d00-000000000051', '05000000-0000-4000-8c00-000000000055');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSAssetClassLicenseReservation', 'Multiple', 'True'), ('Class', 'SPSAssetClassLicenseBaseLicense', 'Multiple', 'True');
+CREATE TABLE IF NOT EXISTS SPSAssetClassLicenseMaintenance (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ValidFrom DATETIME, ValidUntil DATETIME, Settings INT,
+  ExpirationMailRecipient UNIQUEIDENTIFIER, ExpirationMailSent BIT, SendExpirationMail BIT, MailNumberOfDaysBeforeExpiration INT);
+CREATE TABLE IF NOT EXISTS SPSAssetClassLicenseReservation (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-00000000009f', '05000000-0000-4000-8c00-000000000051', 'OemComputers', '06000000-0000-4000-8c00-000000000001', 'ID', 'SchemaRelation-SPSAssetClassLicense2SPSComputerClassBase', 'OemLicenses');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSAssetClassLicense2SPSComputerClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, OemComputers UNIQUEIDENTIFIER, OemLicenses UNIQUEIDENTIFIER);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-0000000000a0', '06000000-0000-4000-8c00-000000000002', 'PurchaseContract', '05000000-0000-4000-8c00-00000000009b', 'ID', 'SchemaRelation-SPSAssetClassBase2SPSContractClassBase', 'PurchasedAssets'),
+ ('05000000-0000-4000-8a00-0000000000a1', '06000000-0000-4000-8c00-000000000002', 'ContractItems', '05000000-0000-4000-8c00-00000000009c', 'ID', 'SchemaRelation-SPSAssetClassBase2SPSContractItemClassBase', 'Assets');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSAssetClassBase2SPSContractClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, PurchaseContract UNIQUEIDENTIFIER, PurchasedAssets UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSAssetClassBase2SPSContractItemClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, ContractItems UNIQUEIDENTIFIER, Assets UNIQUEIDENTIFIER);
+ALTER TABLE SPSAssetClassLicenseState ADD COLUMN Unlimited BIT;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN ExpirationMailSent BIT;
+ALTER TABLE SPSAssetClassLicense ADD COLUMN ProvisionMailSent BIT;
+INSERT INTO SPSAssetClassBase (ID, [Expression-ObjectID], Name) VALUES ('05000000-0000-4000-8e00-00000000009b', '05000000-0000-4000-8f00-000000000052', 'L1'),
+ ('05000000-0000-4000-8e00-00000000009c', '05000000-0000-4000-8f00-000000000083', 'L2'), ('05000000-0000-4000-8e00-00000000009d', '05000000-0000-4000-8f00-000000000084', 'L3');
+
+-- 010 (continued): the close dialogs' sources: activity templates (task template T1 and quick call Q1 "Printer jam", both
+-- with a solution), the activity's initiator, notification and close-related flags, parent activities (n:m), category default
+-- solutions; the incident I1 comes from Q1, was opened by user U (Doe) and is the parent of problem PR1.
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-000000000002', 'SPSActivityTemplateClassBase', 1),
+ ('10000000-0000-4000-8c40-000000000003', 'SPSQuickCallClassBase', 1);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('10000000-0000-4000-8e40-000000000002', 'SPSActivityTemplateType', '10000000-0000-4000-8c40-000000000002'),
+ ('10000000-0000-4000-8e40-000000000003', 'SPSQuickCallType', '10000000-0000-4000-8c40-000000000003');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('10000000-0000-4000-8e40-000000000003', '10000000-0000-4000-8c40-000000000002');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000001', '06000000-0000-4000-8c00-00000000000f', 'TaskTemplate', 0, '10000000-0000-4000-8c40-000000000002', 'ID'),
+ ('10000000-0000-4000-8a40-000000000002', '10000000-0000-4000-8c00-00000000000c', 'QuickCall', 0, '10000000-0000-4000-8c40-000000000003', 'ID'),
+ ('10000000-0000-4000-8a40-000000000003', '06000000-0000-4000-8c00-00000000000f', 'Initiator', 0, '06000000-0000-4000-8c00-00000000000b', 'ID');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000004', '06000000-0000-4000-8c00-00000000000f', 'ParentActivities', '06000000-0000-4000-8c00-00000000000f', 'SPSActivityClassBase_ParentActivities', 'Activity');
+ALTER TABLE SPSActivityClassBase ADD COLUMN TaskTemplate UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN Initiator UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN SolutionHTML NVARCHAR(4000);
+ALTER TABLE SPSActivityClassBase ADD COLUMN NotificationMode INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN NotifyAttachedUsers INT DEFAULT 1;
+ALTER TABLE SPSActivityClassBase ADD COLUMN CloseRelatedIncidents INT DEFAULT 1;
+ALTER TABLE SPSActivityClassBase ADD COLUMN CloseRelatedProblems INT DEFAULT 1;
+ALTER TABLE SPSActivityClassIncident ADD COLUMN QuickCall UNIQUEIDENTIFIER;
+ALTER TABLE SPSScCategoryClassBase ADD COLUMN DefaultSolution NVARCHAR(4000);
+ALTER TABLE SPSScCategoryClassBase ADD COLUMN DefaultSolutionHTML NVARCHAR(4000);
+CREATE TABLE IF NOT EXISTS SPSActivityClassBase_ParentActivities (ParentActivities UNIQUEIDENTIFIER, Activity UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSActivityTemplateClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Solution NVARCHAR(4000),
+  SolutionHTML NVARCHAR(4000), ErrorType INT, RecipientRole UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSQuickCallClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200));
+INSERT INTO SPSActivityTemplateType (ID) VALUES ('10000000-0000-4000-8e40-000000000021');
+INSERT INTO SPSQuickCallType (ID) VALUES ('10000000-0000-4000-8e40-000000000031');
+INSERT INTO SPSActivityTemplateClassBase (ID, [Expression-ObjectID], Name, Solution, SolutionHTML, ErrorType) VALUES
+ ('10000000-0000-4000-8f40-000000000021', '10000000-0000-4000-8e40-000000000021', 'Hardware task', 'Check the hardware', '<p>Check the hardware</p>', NULL),
+ ('10000000-0000-4000-8f40-000000000032', '10000000-0000-4000-8e40-000000000031', 'Printer jam', 'Remove the jammed paper', '<p>Remove the jammed paper</p>', 1);
+INSERT INTO SPSQuickCallClassBase (ID, [Expression-ObjectID], Name) VALUES ('10000000-0000-4000-8f40-000000000031', '10000000-0000-4000-8e40-000000000031', 'Printer jam');
+UPDATE SPSActivityClassIncident SET QuickCall = '10000000-0000-4000-8f40-000000000031' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
+UPDATE SPSActivityClassBase SET Initiator = '06000000-0000-4000-8f01-000000000001' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
+INSERT INTO SPSActivityClassBase_ParentActivities (ParentActivities, Activity) VALUES ('10000000-0000-4000-8f11-000000000001', '10000000-0000-4000-8f10-000000000001');
+
+-- 005 (continued): licence demand rule R1 (type LCMLicenseDemandRuleType): demands for S1 under LM1, no base software, no query.
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('05000000-0000-4000-8d00-000000000095', 'LCMLicenseDemandRuleType', 'License Demand Rule', '05000000-0000-4000-8c00-000000000095');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-0000000000a2', '05000000-0000-4000-8c00-000000000095', 'BaseSoftware', '05000000-0000-4000-8c00-000000000020', 'ID', 'SchemaRelation-SPSSoftwareClassBase2LCMLicenseDemandRuleClassBase', 'SourceInDemandRule'),
+ ('05000000-0000-4000-8a00-0000000000a3', '05000000-0000-4000-8c00-000000000095', 'FilterBySoftware', '05000000-0000-4000-8c00-000000000020', 'ID', 'SchemaRelation-SPSSoftwareClassBase2LCMLicenseDemandRuleClassBase1', 'FilteredInDemandRule');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSoftwareClassBase2LCMLicenseDemandRuleClassBase1] (ID UNIQUEIDENTIFIER PRIMARY KEY, FilterBySoftware UNIQUEIDENTIFIER, FilteredInDemandRule UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS LCMLicenseDemandRuleType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS LCMLicenseDemandRuleClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), DataQuery UNIQUEIDENTIFIER,
+  LicenseModel UNIQUEIDENTIFIER, TargetSoftware UNIQUEIDENTIFIER, CombineCondition BIT, EffectiveStatuses NVARCHAR(200), QuerySchemaType NVARCHAR(200));
+INSERT INTO LCMLicenseDemandRuleType (ID) VALUES ('05000000-0000-4000-8f00-0000000000a2');
+INSERT INTO LCMLicenseDemandRuleClassBase (ID, [Expression-ObjectID], Name, LicenseModel, TargetSoftware, CombineCondition, EffectiveStatuses) VALUES
+ ('05000000-0000-4000-8e00-0000000000a2', '05000000-0000-4000-8f00-0000000000a2', 'R1', '05000000-0000-4000-8e00-000000000051', '05000000-0000-4000-8e00-000000000041', 0, '0');
+-- the feature usage records a withdrawal writes (type 97D005CD-... of the usage tracking), the computer's client ID on the
+-- distribution server and a mobile device's MDM device ID (asset A1: computer 1001, phone SB-7)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-000000000004', 'DWPFeatureTracking', 1),
+ ('10000000-0000-4000-8c40-000000000005', 'SPSInventoryClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('97d005cd-ae40-f011-a5be-e3f01274529b', 'DWPFeatureTrackingType', '10000000-0000-4000-8c40-000000000004');
+CREATE TABLE IF NOT EXISTS DWPFeatureTracking (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Created DATETIME, UserId UNIQUEIDENTIFIER, UserName NVARCHAR(200),
+  Feature INT, UseCase INT, Application NVARCHAR(200), ObjectId UNIQUEIDENTIFIER, RelatedObjects NVARCHAR(4000));
+CREATE TABLE IF NOT EXISTS SPSInventoryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, EmpirumClientID INT);
+ALTER TABLE SPSAssetClassMobile ADD COLUMN MDMSilverbackDeviceID NVARCHAR(100);
+INSERT INTO SPSInventoryClassBase (ID, [Expression-ObjectID], EmpirumClientID) VALUES ('10000000-0000-4000-8f40-000000000041', '10000000-0000-4000-8e40-000000000041', 1001);
+INSERT INTO SPSAssetClassMobile (ID, [Expression-ObjectID], MDMSilverbackDeviceID) VALUES ('10000000-0000-4000-8f40-000000000042', '10000000-0000-4000-8e40-000000000041', 'SB-7');
+-- major incidents and the incident's dependencies: the incident's asset, affected asset and service links (1:n), the
+-- activities' services (n:m), the services an incident affects (the reverse of ServiceAffected, as a view); asset A1 is
+-- the computer PC-A1 (the incident's affected asset), the mail service is a service (type in its common fragment)
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000005', '10000000-0000-4000-8c00-00000000000c', 'Asset', 0, '06000000-0000-4000-8c00-000000000003', 'ID'),
+ ('10000000-0000-4000-8a40-000000000006', '10000000-0000-4000-8c00-00000000000c', 'AssetAffected', 0, '06000000-0000-4000-8c00-000000000003', 'ID'),
+ ('10000000-0000-4000-8a40-000000000007', '10000000-0000-4000-8c00-00000000000c', 'ServiceAffected', 0, '13000000-0000-4000-8c00-000000000004', 'ID'),
+ ('10000000-0000-4000-8a40-000000000008', '06000000-0000-4000-8c00-00000000000f', 'Service', 0, '13000000-0000-4000-8c00-000000000004', 'ID');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000009', '06000000-0000-4000-8c00-00000000000f', 'Services', '13000000-0000-4000-8c00-000000000004', 'SPSActivityClassBase_Services', 'Service'),
+ ('10000000-0000-4000-8a40-00000000000a', '13000000-0000-4000-8c00-000000000004', 'IncidentAffected', '10000000-0000-4000-8c00-00000000000c', 'SPSArticleClassBase_IncidentAffected', 'Incident');
+CREATE TABLE IF NOT EXISTS SPSActivityClassBase_Services (Services UNIQUEIDENTIFIER, Service UNIQUEIDENTIFIER);
+CREATE VIEW IF NOT EXISTS SPSArticleClassBase_IncidentAffected AS SELECT ServiceAffected AS IncidentAffected, ID AS Incident FROM SPSActivityClassIncident;
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Type', 'SPSComputerType', 'DisplayExpression', 'T(SPSComputerClassBase).Name'),
+ ('Type', 'SPSArticleTypeService', 'DisplayExpression', 'T(SPSArticleClassBase).Name');
+INSERT INTO SPSComputerType (ID) VALUES ('10000000-0000-4000-8e40-000000000041');
+INSERT INTO SPSComputerClassBase (ID, [Expression-ObjectID], Name) VALUES ('10000000-0000-4000-8f40-000000000043', '10000000-0000-4000-8e40-000000000041', 'PC-A1');
+INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], TypeID) VALUES ('10000000-0000-4000-8f16-000000000002', '10000000-0000-4000-8e40-000000000041', '13000000-0000-4000-8e00-000000000001'),
+ ('10000000-0000-4000-8f40-000000000044', '10000000-0000-4000-8e33-000000000001', '13000000-0000-4000-8e00-000000000002');
+-- remediation: Doe's location (and state), the incident's service (S1 of the 006 block, repairable) and asset (A1), S1 in no service
+-- set; A1 is managed by the distribution server (management type 3) at location E1 (distribution server version 3) and
+-- assigned to Doe
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-000000000006', 'SPSArticleGroupClassArticle', 0),
+ ('10000000-0000-4000-8c40-000000000007', 'SPSArticleGroupClassBase', 1), ('10000000-0000-4000-8c40-000000000008', 'SPSEmpirumLocationClassBase', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn) VALUES
+ ('10000000-0000-4000-8a40-00000000000b', '06000000-0000-4000-8c00-00000000000c', 'ParentBooking', 0, '06000000-0000-4000-8c00-00000000000c', 'ID'),
+ ('10000000-0000-4000-8a40-00000000000c', '10000000-0000-4000-8c40-000000000006', 'SetName', 0, '10000000-0000-4000-8c40-000000000007', 'ID'),
+ ('10000000-0000-4000-8a40-00000000000d', '06000000-0000-4000-8c00-000000000001', 'LocationID', 0, '10000000-0000-4000-8c40-000000000008', 'ID');
+ALTER TABLE SVCServiceBookingClassBase ADD COLUMN ParentBooking UNIQUEIDENTIFIER;
+ALTER TABLE SVCServiceBookingClassBase ADD COLUMN AdditionalInstallationService BIT;
+ALTER TABLE SVCServiceClassBase ADD COLUMN RepairMode INT;
+ALTER TABLE SPSComputerClassBase ADD COLUMN LocationID UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS SPSArticleGroupClassArticle (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Article UNIQUEIDENTIFIER, SetName UNIQUEIDENTIFIER, IsMandatory BIT);
+CREATE TABLE IF NOT EXISTS SPSArticleGroupClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, AlternativeSet BIT);
+CREATE TABLE IF NOT EXISTS SPSEmpirumLocationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Version INT);
+INSERT INTO SPSEmpirumLocationClassBase (ID, [Expression-ObjectID], Name, Version) VALUES ('10000000-0000-4000-8f40-000000000051', '10000000-0000-4000-8e40-000000000051', 'E1', 3);
+INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], State, Location) VALUES ('10000000-0000-4000-8f40-000000000052', '06000000-0000-4000-8f00-000000000001', 0, '10000000-0000-4000-8f40-000000000053');
+INSERT INTO SPSAssetClassBase (ID, [Expression-ObjectID], ManagementType, AssignedUser) VALUES ('10000000-0000-4000-8f40-000000000054', '10000000-0000-4000-8e40-000000000041', 3, '06000000-0000-4000-8f01-000000000001');
+UPDATE SPSComputerClassBase SET LocationID = '10000000-0000-4000-8f40-000000000051' WHERE ID = '10000000-0000-4000-8f40-000000000043';
+UPDATE SVCServiceClassBase SET RepairMode = 1 WHERE ID = '06000000-0000-4000-8e20-000000000001';
+UPDATE SPSActivityClassBase SET Service = '06000000-0000-4000-8e20-000000000001' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
+UPDATE SPSActivityClassIncident SET Asset = '10000000-0000-4000-8f16-000000000002' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
+-- mail template M1 "Ticket solved" (from the service desk)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-000000000009', 'SVMEmailTemplateClassBase', 1);
+CREATE TABLE IF NOT EXISTS SVMEmailTemplateClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Subject NVARCHAR(400),
+  MessageHTML NVARCHAR(4000), SendersMailAddress NVARCHAR(200));
+INSERT INTO SVMEmailTemplateClassBase (ID, [Expression-ObjectID], Name, Subject, MessageHTML, SendersMailAddress) VALUES
+ ('10000000-0000-4000-8f40-000000000061', '10000000-0000-4000-8e40-000000000061', 'M1', 'Ticket solved', '<p>Your ticket is solved.</p>', 'servicedesk@example.org');
+-- the team report: security role "Mail team" (managed by Doe, member Berg) and Berg's time on the incident; the user's
+-- roles through the relation table (its Members column holds the roles, MemberOf the users), the roles a user manages
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-00000000000a', 'SPSSecurityClassRole', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID, TargetColumn) VALUES
+ ('10000000-0000-4000-8a40-00000000000e', '10000000-0000-4000-8c00-000000000007', 'User', 0, '06000000-0000-4000-8c00-00000000000b', 'ID');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-00000000000f', '06000000-0000-4000-8c00-00000000000b', 'ManagerOf', '10000000-0000-4000-8c40-00000000000a', 'SPSUserClassBase_ManagerOf', 'Role'),
+ ('10000000-0000-4000-8a40-000000000010', '10000000-0000-4000-8c40-00000000000a', 'Members', '06000000-0000-4000-8c00-00000000000b', 'SchemaRelation-SPSSecurityClassRole2SPSUserClassBase', 'MemberOf'),
+ ('10000000-0000-4000-8a40-000000000011', '06000000-0000-4000-8c00-00000000000b', 'SecurityRoles', '10000000-0000-4000-8c40-00000000000a', 'SchemaRelation-SPSSecurityClassRole2SPSUserClassBase', 'Members');
+CREATE TABLE IF NOT EXISTS SPSSecurityClassRole (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), ManagedBy UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSSecurityClassRole2SPSUserClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, Members UNIQUEIDENTIFIER, MemberOf UNIQUEIDENTIFIER);
+CREATE VIEW IF NOT EXISTS SPSUserClassBase_ManagerOf AS SELECT ManagedBy AS ManagerOf, ID AS Role FROM SPSSecurityClassRole;
+INSERT INTO SPSSecurityClassRole (ID, [Expression-ObjectID], Name, ManagedBy) VALUES ('10000000-0000-4000-8f40-000000000071', '10000000-0000-4000-8e40-000000000071', 'Mail team', '06000000-0000-4000-8f01-000000000001');
+INSERT INTO [SchemaRelation-SPSSecurityClassRole2SPSUserClassBase] (ID, Members, MemberOf) VALUES ('10000000-0000-4000-8f40-000000000072', '10000000-0000-4000-8f40-000000000071', '06000000-0000-4000-8f01-000000000002');
+INSERT INTO SPSActivityClassTimeTracking (ID, [Expression-ObjectID], [User], ActivityType, Begin, [End], Minutes, Description, ManuallyChanged, CreatedDate) VALUES
+ ('10000000-0000-4000-8f40-000000000073', '10000000-0000-4000-8e10-000000000001', '06000000-0000-4000-8f01-000000000002', 0, '2026-12-01 10:00:00', '2026-12-01 10:15:00', 15, 'call', 0, '2026-12-01 10:15:00');
+-- queue statistics: the queues' status (Q1 active: 10), their managers (Doe manages Q1), the activities addressed to a
+-- role (the reverse of Recipient, as a view), the activities' units of work and the types' display names
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-00000000000b', 'SPSActivityClassUnitOfWork', 0);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000012', '10000000-0000-4000-8c00-000000000009', 'AddressedActivities', '06000000-0000-4000-8c00-00000000000f', 'SPSScRoleClassBase_AddressedActivities', 'Activity');
+ALTER TABLE ITSMEQMClassBase ADD COLUMN Status INT;
+ALTER TABLE SPSActivityClassBase ADD COLUMN CreatedDate DATETIME;
+CREATE VIEW IF NOT EXISTS SPSScRoleClassBase_AddressedActivities AS SELECT Recipient AS AddressedActivities, ID AS Activity FROM SPSActivityClassBase;
+CREATE VIEW IF NOT EXISTS BasicSchemaObjectType AS SELECT ID, Name, DisplayName FROM SchemaObjectType;
+CREATE TABLE IF NOT EXISTS [SchemaRelation-ITSMEQMClassBase2SPSUserClassBase0] (ID UNIQUEIDENTIFIER PRIMARY KEY, ManagedBy UNIQUEIDENTIFIER, ManageQueue UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSActivityClassUnitOfWork (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, CreatedDate DATETIME);
+UPDATE ITSMEQMClassBase SET Status = 10 WHERE ID = '10000000-0000-4000-8f32-000000000011';
+INSERT INTO [SchemaRelation-ITSMEQMClassBase2SPSUserClassBase0] (ID, ManagedBy, ManageQueue) VALUES ('10000000-0000-4000-8f40-000000000081', '10000000-0000-4000-8f32-000000000011', '06000000-0000-4000-8f01-000000000001');
+-- a queue's managers (the relation table above: ManagedBy the queue, ManageQueue the user) and its agent role
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000013', '10000000-0000-4000-8c32-000000000001', 'ManagedBy', '06000000-0000-4000-8c00-00000000000b', 'SchemaRelation-ITSMEQMClassBase2SPSUserClassBase0', 'ManageQueue'),
+ ('10000000-0000-4000-8a40-000000000014', '10000000-0000-4000-8c32-000000000001', 'Role', '10000000-0000-4000-8c40-00000000000a', 'ITSMEQMClassBase_Role', 'Target');
+CREATE TABLE IF NOT EXISTS ITSMEQMClassBase_Role (Role UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+-- and a role's queues (the reverse, as a view)
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000016', '10000000-0000-4000-8c40-00000000000a', 'Queue', '10000000-0000-4000-8c32-000000000001', 'SPSSecurityClassRole_Queue', 'Eqm');
+CREATE VIEW IF NOT EXISTS SPSSecurityClassRole_Queue AS SELECT Target AS Queue, Role AS Eqm FROM ITSMEQMClassBase_Role;
+-- the queue management application (enabled)
+INSERT OR IGNORE INTO PDRApplicationClassBase (ID, [Expression-ObjectID], Enabled) VALUES ('96b8e0ef-a278-ea11-82bc-8c89a584d8da', '96b8e0ef-a278-ea11-82bc-8c89a584d8da', 1);
+-- moving a ticket to a workspace: the ticket's priority, service level and escalation columns, its recipient role
+ALTER TABLE SPSActivityClassBase ADD COLUMN Priority INT DEFAULT 2;
+ALTER TABLE SPSActivityClassBase ADD COLUMN SLA UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OLA UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaStartDate DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaPausedMinutes INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaReactionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaSolutionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN ReactionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN SolutionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN RecipientRole UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN EscalationStopped INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN NotifyResponsible INT DEFAULT 0;
+-- the change type (service communications are read from incidents and changes) and the communications' translations
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('baea41ff-ad4c-5618-8fe1-b1fb5a73c58e', 'SVMChangeRequestType', '06000000-0000-4000-8c00-00000000000f');
+CREATE TABLE IF NOT EXISTS [ESMActivityClassCommunication-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Message NVARCHAR(4000));
+-- the columns the activities' save behaviour writes (impact, urgency, escalation, new information, working time)
+ALTER TABLE SPSActivityClassBase ADD COLUMN Impact INT DEFAULT 2;
+ALTER TABLE SPSActivityClassBase ADD COLUMN Urgency INT DEFAULT 2;
+ALTER TABLE SPSActivityClassBase ADD COLUMN Creator UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN ErrorType INT;
+ALTER TABLE SPSActivityClassBase ADD COLUMN LatestNIRTriggerDate DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN LatestNIRTriggerUser UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN NewInformationReceived INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN PausedMinutes INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN ReactionTimeEscalated INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN ResubmissionDateNotified INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN SolutionTimeEscalated INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN TaskType INT;
+ALTER TABLE SPSActivityClassBase ADD COLUMN WorkingTimeDisplayString NVARCHAR(100);
+-- and the activity's children (the reverse of ParentActivities, as a view)
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000015', '06000000-0000-4000-8c00-00000000000f', 'ChildActivities', '06000000-0000-4000-8c00-00000000000f', 'SPSActivityClassBase_ChildActivities', 'Activity');
+CREATE VIEW IF NOT EXISTS SPSActivityClassBase_ChildActivities AS SELECT Activity AS ChildActivities, ParentActivities AS Activity FROM SPSActivityClassBase_ParentActivities;
+-- the call tracker finds users by their phone numbers (Doe: business phone +49 30 1234)
+ALTER TABLE SPSUserClassBase ADD COLUMN BusinessPhone NVARCHAR(50);
+ALTER TABLE SPSUserClassBase ADD COLUMN Fax NVARCHAR(50);
+ALTER TABLE SPSUserClassBase ADD COLUMN IPPhone NVARCHAR(50);
+ALTER TABLE SPSUserClassBase ADD COLUMN MobilePhone NVARCHAR(50);
+ALTER TABLE SPSUserClassBase ADD COLUMN Pager NVARCHAR(50);
+ALTER TABLE SPSUserClassBase ADD COLUMN PrivatePhone NVARCHAR(50);
+UPDATE SPSUserClassBase SET BusinessPhone = '+49 30 1234' WHERE ID = '06000000-0000-4000-8f01-000000000001';
+-- the knowledge base's data queries (their caches are cleared when an article is saved)
+INSERT INTO PDRDataQueryType (ID) VALUES ('efc465ea-d3eb-c80f-0e2b-08d4727b7df7'), ('e27b8fc2-3ef0-c0ec-73b8-08d474d587da'), ('950b4b4d-8897-c9ca-041c-08d47cc8a7aa');
+INSERT INTO PDRDataQueryClassBase (ID, [Expression-ObjectID], Name, SchemaClassName, IsDefault) VALUES
+ ('10000000-0000-4000-8f40-000000000091', 'efc465ea-d3eb-c80f-0e2b-08d4727b7df7', 'Articles', 'SVMKBArticleClassBase', 1),
+ ('10000000-0000-4000-8f40-000000000092', 'e27b8fc2-3ef0-c0ec-73b8-08d474d587da', 'Published articles', 'SVMKBArticleClassBase', 0),
+ ('10000000-0000-4000-8f40-000000000093', '950b4b4d-8897-c9ca-041c-08d47cc8a7aa', 'Draft articles', 'SVMKBArticleClassBase', 0);

@@ -32,6 +32,20 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(MessageType.Information, behavior.GetMessageType(Objects(S1)));
         }
 
+        // job 14: a workflow's suspended or running process instances (of the XAML versions released from it) go with it
+        [Fact]
+        public void A_workflows_unfinished_processes_are_related()
+        {
+            Stubs.Data.SqlDb.RunScript(System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "001", "seed.sql")));
+            var behavior = Get<IEntityBehaviorProvider>().GetRegistered("DWPWorkflowType").OfType<DeleteFlowBehavior>().Single();
+
+            // P1 (suspended) of Sample.Approval 1.0, not P2 (completed) or P3 (terminated)
+            var related = behavior.GetRelatedObjects(Objects(Id("8f10", 1))).Single();
+            Assert.Equal(new Guid("01000000-0000-4000-8b00-000000000041"), related.Id);
+            Assert.Equal(new Guid("3f84df74-ed0e-e211-3b89-70f1a151ae71"), related.TypeId);
+            Assert.Empty(behavior.GetRelatedObjects(Objects(Id("8f10", 2))));
+        }
+
         // job 14: a workflow is deleted with its drafts and the compliance rules that start it; a system workflow is not
         // deleted outside development mode (the licensing refuses the development certificate)
         [Fact]

@@ -25,6 +25,42 @@ namespace Valnonex.Tests.Part004
 
         private static int Count(string table) => Convert.ToInt32(Stubs.Data.SqlDb.Query($"SELECT COUNT(*) FROM {table}", null).Rows[0][0]);
 
+        // jobs 1 and 2: a new flow and a copy are added through the flow behaviour, which is licence-gated: the licensing
+        // stand-in refuses, nothing is stored
+        [Fact]
+        public void Create_and_Clone_are_refused_without_a_licence()
+        {
+            var ex = Assert.Throws<PandoraException>(() => Service.Create(new FlowInfoBase { Name = "Offboarding" }));
+            Assert.Contains("not licensed", ex.Message);
+            Assert.Throws<PandoraException>(() => Service.Clone(new[] { W1 }));
+            Assert.Equal(1, Count("DWPWorkflowClassBase"));
+            Assert.Equal(0, Count("DWPWorkflowClassIntermediateVersion"));
+        }
+
+        // jobs 3 and 4: an edit stores the header and the draft, which is read over the released document; the integration
+        // context then follows the trigger through the action catalogue (WF4's Assign step: it stops there); an unknown flow is refused
+        [Fact]
+        public void Update_stores_the_header_and_the_draft()
+        {
+            const string document = "{\"Trigger\":{\"Id\":\"t\",\"Name\":\"OnRecordUpdate\"},\"Actions\":[]}";
+            Assert.Throws<System.IO.FileNotFoundException>(() => Service.Update(W1, new FlowModel { Name = "Onboarding 2", Description = "d", Document = document }));
+            Assert.Equal("Onboarding 2", Flow(W1)["Name"]);
+            var flow = Service.Get(W1);
+            Assert.True(flow.HasIntermediateVersion);
+            Assert.Equal(document, flow.Document);
+            Assert.Throws<PandoraException>(() => Service.Update(Guid.NewGuid(), new FlowModel { Document = document }));
+        }
+
+        // job 5: the latest document is validated by the providers: a document without trigger and actions is valid; a
+        // trigger is checked against the action catalogue (WF4: it stops there)
+        [Fact]
+        public void Validate_checks_the_latest_document()
+        {
+            Assert.Throws<System.IO.FileNotFoundException>(() => Service.Validate(W1));
+            Get<IFlowIntermediateRepository>().Create(W1Row, U1, "{\"Actions\":[]}");
+            Assert.True(Service.Validate(W1).IsValid);
+        }
+
         // job 12: an action's title is its custom title, else its catalogue entry's caption template (WF4: it stops there)
         [Fact]
         public void GetActionTitle_prefers_the_custom_title()

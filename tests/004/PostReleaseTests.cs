@@ -69,6 +69,21 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(2, Convert.ToInt32(rule["ExecutionMode"]));
         }
 
+        // a major-incident trigger adds a create and a change rule on incidents, each opened by the two proposal clauses
+        [Fact]
+        public void Major_incident_trigger_adds_a_create_and_a_change_rule()
+        {
+            new MajorIncidentTriggerPostReleaseAction(Container).Execute(Onboarding, Document(new FlowTrigger { Name = "Major Incident Proposal Available" }));
+
+            var rules = Rules().OrderBy(r => r["Name"]).ToArray();
+            Assert.Equal(new[] { "Create", "Update" }, rules.Select(r => r["Name"].ToString().Split(' ').Last()));
+            Assert.All(rules, r => Assert.Equal("(UsedInTypeSPSActivityTypeIncident IS NOT NULL)", r["Condition"]));
+            var clauses = Stubs.Data.SqlDb.Query("SELECT [Expression-ObjectID], AttributePath, Operator FROM SPSComplianceRuleConditionClause ORDER BY [Order], Operator", null).Select();
+            Assert.Equal(new[] { "MajorIncidentProposalSource:1", "MajorIncidentProposalSource:2", "MajorIncidentProposalStatus:0", "MajorIncidentProposalStatus:0" },
+                clauses.Select(c => c["AttributePath"].ToString().Split('.').Last() + ":" + c["Operator"]));
+            Assert.Equal(rules[1]["Expression-ObjectID"], clauses[1]["Expression-ObjectID"]);
+        }
+
         // a schedule trigger replaces the flow's engine activation by one that starts its XAML workflow on the schedule;
         // without a schedule the old one is removed all the same
         [Fact]

@@ -154,3 +154,20 @@ INSERT INTO PLBEActivationClassBase (ID, [Expression-ObjectID], Name) VALUES
 -- the time zones a schedule may name
 CREATE TABLE IF NOT EXISTS SPSLocationPickupTimeZone (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), TimeZoneId NVARCHAR(200));
 INSERT OR IGNORE INTO SPSLocationPickupTimeZone (ID, Value, DisplayString, TimeZoneId) VALUES ('04000000-0000-4000-8f41-0000000000b1', 1, 'Berlin', 'W. Europe Standard Time');
+
+-- the rules' condition clauses and the incident type the major-incident trigger's rules watch
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('04000000-0000-4000-8c00-000000000035', 'SPSComplianceRuleConditionClause'), ('04000000-0000-4000-8c00-000000000041', 'SPSActivityClassBase');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000035');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SPSComplianceRuleConditionClause', 'Multiple', 'True');
+CREATE TABLE IF NOT EXISTS SPSComplianceRuleConditionClause (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Value NVARCHAR(400), ValueExpression NVARCHAR(4000),
+  AttributePath NVARCHAR(400), AttributeId UNIQUEIDENTIFIER, [Order] INT, [Group] INT, ClauseCondition INT, Operator INT, ConditionStart INT, ValueType INT);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000041', 'SPSActivityTypeIncident', 'Incident', '04000000-0000-4000-8c00-000000000041');
+-- the designer workflow a XAML workflow version (part 001) was released from, as an n:m table
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('376f5856-3e91-e111-489e-6cf049029115', 'PLSLXamlComponentClassVersion');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000013', '376f5856-3e91-e111-489e-6cf049029115', 'ModernWorkflowVersion', '04000000-0000-4000-8c00-000000000011', NULL,
+  'SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase', 'XamlVersions');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion UNIQUEIDENTIFIER, XamlVersions UNIQUEIDENTIFIER);
+-- W1 was released as 1.0 of "Sample.Approval" (tests/001/seed.sql: its process instances P1 to P3)
+INSERT INTO [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion, XamlVersions) VALUES
+ ('01000000-0000-4000-8b05-000000000111', '04000000-0000-4000-8f11-000000000001');

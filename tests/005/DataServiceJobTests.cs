@@ -43,6 +43,15 @@ namespace Valnonex.Tests.Part005
         }
 
         [Fact]
+        public void UnitWithATenantForItCannotBecomeATenant()
+        {
+            var service = new LcmMultiTenancyDataService();
+
+            Assert.Equal("ValidationError2", service.ValidateOUs2BeCompanyCode(new[] { OU1 }));
+            Assert.Equal(string.Empty, service.ValidateOUs2BeCompanyCode(new[] { OU2 }));
+        }
+
+        [Fact]
         public void FingerprintsAreAssignedResetAndIgnored()
         {
             var service = new FingerprintDataService();
@@ -141,6 +150,20 @@ namespace Valnonex.Tests.Part005
             {
                 holder.ReleaseLock();
             }
+        }
+
+        [Fact]
+        public void RequirementTrendCountsDemandsOfLicensedSoftwarePerDayOfTheLast30Days()
+        {
+            SqlDb.RunScript("CREATE TABLE LCMLicenseDemandClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, Software UNIQUEIDENTIFIER, CreateDate DATETIME);"
+                + "INSERT INTO LCMLicenseDemandClassBase (ID, Software, CreateDate) VALUES (NEWID(), '05000000-0000-4000-8e00-000000000041', datetime('now', 'localtime', '-2 days')),"
+                + " (NEWID(), '05000000-0000-4000-8e00-000000000041', datetime('now', 'localtime', '-2 days')),"
+                + " (NEWID(), '05000000-0000-4000-8e00-000000000041', datetime('now', 'localtime', '-40 days')), (NEWID(), NEWID(), datetime('now', 'localtime'));");
+            DateTime day = DateTime.Now.AddDays(-2);
+
+            LicenseRequirementTrendInfo trend = Assert.Single(new LicenseRequirementDataService().GetLicensesRequirementTrend());
+
+            Assert.Equal(new[] { day.Year, day.Month, day.Day, 2 }, new[] { trend.Year, trend.Month, trend.Day, trend.Value });
         }
 
         [Fact]

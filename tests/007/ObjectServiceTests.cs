@@ -14,7 +14,10 @@ namespace Valnonex.Tests.Part007
     {
         private const string Workspace = "ESMWorkspaceType", Main = "ESMWorkspaceClassBase";
 
-        private ObjectService Service => new ObjectService(new TraceLogger(), Container.Get<ISchemaService>(), new GenericObjectRepository(), null);
+        // saves run the type's entity behaviours, which read the signed-in user
+        public ObjectServiceTests() => Container.RegisterInstance<Valnonex.Pandora.Contracts.IPandoraUserProfile>(new User { UserId = U1 });
+
+        private ObjectService Service => new ObjectService(new TraceLogger(), Container.Get<ISchemaService>(), new GenericObjectRepository(Container.Get<IGenericRecordRepositoryProvider>()), null);
 
         [Fact]
         public void ObjectIsReadChangedAndSavedAsADataSet()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 12: the service availability centre (health of the services shown there).</summary>
+    /// <summary>Job 12: the service availability centre (health of the services shown there, subscriptions).</summary>
     public class ServiceHealthTests : Part010Fixture
     {
         [Fact]
@@ -19,6 +19,17 @@ namespace Valnonex.Tests.Part010
             Assert.Equal(ServiceHealthStatus.Degraded, mail.Status);
             Assert.False(mail.Subscribed);
             Assert.False(health.AllServicesOperational);
+        }
+
+        [Fact]
+        public void ASubscriptionBelongsToTheUser()
+        {
+            var service = Service<IServiceHealthService>();
+            var mail = service.GetServiceHealth(User).ServiceHealthInfos.Single().ID;
+
+            service.Subscribe(mail, User);
+
+            Assert.True(service.GetServiceHealth(User).ServiceHealthInfos.Single().Subscribed);
         }
     }
 }

@@ -263,3 +263,5 @@ CREATE TABLE IF NOT EXISTS SPSServiceClassUserSubscription (ID UNIQUEIDENTIFIER 
 INSERT INTO SPSArticleTypeService (ID) VALUES ('10000000-0000-4000-8e33-000000000001');
 INSERT INTO SPSArticleClassBase (ID, [Expression-ObjectID], Name, ServiceType, CurrentAvailability, HealthStatusLastUpdate, IncludeInServiceAvailabilityCenter) VALUES
  ('10000000-0000-4000-8f33-000000000001', '10000000-0000-4000-8e33-000000000001', 'Mail', 0, 1, '2026-12-01 08:00:00', 1);
+-- the signed-in user Doe (the services' user)
+INSERT INTO SPSUserClassBase (ID, [Expression-ObjectID], LastName) VALUES ('06000000-0000-4000-8f01-000000000001', '06000000-0000-4000-8f00-000000000001', 'Doe');

@@ -8,7 +8,7 @@ namespace Valnonex.Pandora.Persistence
     using Valnonex.Persistence.Contracts;
 
     /// <summary>
-    /// The users' profiles in class SPSUserClassBase (by object ID; Guid.Empty: the signed-in user) and
+    /// The users' profiles in class SPSUserClassBase (by object or fragment ID; Guid.Empty: the signed-in user; Id is the fragment ID) and
     /// their calendar entries in SPSCalendarEntryClassBase (column User) where the database has that class.
     /// </summary>
     public class UserProfileRepository : RepositoryBase, IUserProfileRepository
@@ -21,13 +21,13 @@ namespace Valnonex.Pandora.Persistence
         {
             if (userId == Guid.Empty)
                 userId = SpsIdentity.Current?.UserObjectID ?? Guid.Empty;
-            DataRow row = Sql("SELECT * FROM SPSUserClassBase WHERE [Expression-ObjectID] = @user", ("@user", userId)).Rows.Cast<DataRow>().FirstOrDefault();
+            DataRow row = Sql("SELECT * FROM SPSUserClassBase WHERE [Expression-ObjectID] = @user OR ID = @user", ("@user", userId)).Rows.Cast<DataRow>().FirstOrDefault();
             if (row == null)
                 return null;
             return new UserInfo
             {
-                Id = userId,
-                ObjectID = userId,
+                Id = (Guid)row["ID"],
+                ObjectID = (Guid)row["Expression-ObjectID"],
                 FirstName = Text(row, "FirstName"),
                 LastName = Text(row, "LastName"),
                 Email = Text(row, "MailAddress"),
@@ -40,8 +40,8 @@ namespace Valnonex.Pandora.Persistence
 
         public void SaveUserInfo(UserInfo info)
         {
-            Sql("UPDATE SPSUserClassBase SET FirstName = @first, LastName = @last, MailAddress = @mail, Phone = @phone WHERE [Expression-ObjectID] = @user",
-                ("@first", info.FirstName), ("@last", info.LastName), ("@mail", info.Email), ("@phone", info.Phone), ("@user", info.ObjectID == Guid.Empty ? info.Id : info.ObjectID));
+            Sql("UPDATE SPSUserClassBase SET FirstName = @first, LastName = @last, MailAddress = @mail, Phone = @phone WHERE [Expression-ObjectID] = @user OR ID = @id",
+                ("@first", info.FirstName), ("@last", info.LastName), ("@mail", info.Email), ("@phone", info.Phone), ("@user", info.ObjectID), ("@id", info.Id));
         }
 
         public CalendarEntryInfo[] GetCalendarEntries(Guid userId, DateTime? dateFrom, DateTime? dateTo)

@@ -48,7 +48,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
             if (info == null) throw new ArgumentNullException(nameof(info));
             foreach (var id in info.ObjectIds ?? new Guid[0])
             {
-                var command = new talnerex.SPS.DataLayer.Command.UpdateQueryCommand("SPSActivityClassBase", "QueueProfile", "@Queue AS QueueProfile", "[Expression-ObjectID] = @Id");
+                var command = new talnerex.SPS.DataLayer.Command.UpdateQueryCommand("SPSActivityClassBase", "Queue", "@Queue AS Queue", "[Expression-ObjectID] = @Id");
                 command.AsqlParameters.Add("@Queue", info.QueueProfile);
                 command.AsqlParameters.Add("@Id", id);
                 command.Execute();

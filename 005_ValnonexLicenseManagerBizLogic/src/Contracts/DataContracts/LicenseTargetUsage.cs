@@ -10,7 +10,7 @@ namespace Valnonex.Contracts.LicenseManagement.DataContracts
     {
         public DateTime? FromDate { get; set; }
         public DateTime? ToDate { get; set; }
-        public LicenseTargetOwner Usage { get; set; }
+        public LicenseTargetOwner Usage { get; set; } = new LicenseTargetOwner();
 
         public LicenseTargetUsage()
         {

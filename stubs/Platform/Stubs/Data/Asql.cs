@@ -26,6 +26,8 @@ namespace Stubs.Data
     ///   and <c>x IN SUBQUERY(..)</c> test all rows.</item>
     /// <item><c>Count(All|Distinct, expr)</c> (also Sum/Min/Max/Avg): the SQL aggregate; <c>A.*</c> counts rows.</item>
     /// <item><c>COMBINE(Class AS A, expr, condition)</c>: the values of expr over the rows, concatenated; <c>Cast(expr, type)</c>: CAST.</item>
+    /// <item><c>Recursive(Attr).X</c>: X of every row of the same class reached by following the 1:n attribute Attr repeatedly
+    ///   (to the target object's row of this class), the row itself included.</item>
     /// <item><c>JOIN(Class, L.a = R.b).X</c> / <c>JOIN(Class, L.a = R.b)[expr]</c>: LEFT JOIN on the given condition (L the
     ///   current row, R the joined one).</item>
     /// </list>
@@ -304,13 +306,13 @@ namespace Stubs.Data
 
         private string Path(List<Token> t, int i, int end, Query scope, Point defaultPoint, out int after)
         {
-            // read the segments: name | [name] | T(Class) | JOIN(Class, cond)
+            // read the segments: name | [name] | T(Class) | JOIN(Class, cond) | Recursive(Attr)
             var segs = new List<(string kind, string text, List<Token> cond)>();
             int k = i;
             while (k < end)
             {
                 Token tok = t[k];
-                if (tok.Kind == Kind.Ident && (tok.Text.Equals("T", StringComparison.OrdinalIgnoreCase) || tok.Text.Equals("JOIN", StringComparison.OrdinalIgnoreCase))
+                if (tok.Kind == Kind.Ident && (tok.Text.Equals("T", StringComparison.OrdinalIgnoreCase) || tok.Text.Equals("JOIN", StringComparison.OrdinalIgnoreCase) || tok.Text.Equals("Recursive", StringComparison.OrdinalIgnoreCase))
                     && k + 1 < end && t[NextSignificant(t, k + 1, end)].Text == "(")
                 {
                     int open = NextSignificant(t, k + 1, end);
@@ -423,6 +425,17 @@ namespace Stubs.Data
                 string cls = kind == "T" ? name : name.Substring(7);
                 p = new Point { Alias = alias, Table = cls, Owner = owner };
                 owner.Joins.Add("LEFT JOIN " + Quote(cls) + " AS " + alias + " ON " + alias + ".[Expression-ObjectID] = " + cur.ObjectId);
+            }
+            else if (kind == "RECURSIVE")
+            {
+                // the rows of this class reached by following the 1:n attribute again and again (this row included)
+                ObjectAttribute attr = FindAttribute(cur.Table, name);
+                if (attr == null || attr.TargetClassName == null || attr.RelationTable != null)
+                    throw new InvalidOperationException("ASQL: cannot follow " + cur.Table + ".Recursive(" + name + "): no 1:n SchemaObjectAttribute row for it");
+                string t = Quote(cur.Table), next = "(SELECT g.[Expression-ObjectID] FROM " + Quote(attr.TargetClassName) + " AS g WHERE g." + Quote(attr.TargetColumn ?? "ID") + " = c." + Quote(name) + ")";
+                p = new Point { Alias = alias, Table = cur.Table, Owner = owner };
+                owner.Joins.Add("LEFT JOIN (WITH RECURSIVE r(origin, id) AS (SELECT [ID], [ID] FROM " + t + " UNION SELECT r.origin, n.[ID] FROM r JOIN " + t + " AS c ON c.[ID] = r.id JOIN "
+                    + t + " AS n ON n.[Expression-ObjectID] = " + next + ") SELECT origin, id FROM r) AS " + alias + "r ON " + alias + "r.origin = " + cur.Alias + ".[ID] LEFT JOIN " + t + " AS " + alias + " ON " + alias + ".[ID] = " + alias + "r.id");
             }
             else if (kind == "JOIN")
             {

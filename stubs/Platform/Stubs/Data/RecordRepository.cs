@@ -10,7 +10,7 @@ namespace Stubs.Data
     /// <summary>
     /// Records of one type (objects of the type table <see cref="TypeName"/>). Behaviours run are the
     /// global ones and those registered under the type name or under the name of one of its classes;
-    /// a behaviour for another record class gets the record re-made as that class (same adapter).
+    /// a behaviour for another record class gets the record re-made as that class (same object).
     /// A save runs in one transaction with the behaviours' own writes.
     /// </summary>
     public class RecordRepository<T> : IRecordRepository<T> where T : DbRecord
@@ -57,11 +57,15 @@ namespace Stubs.Data
             return record;
         }
 
+        /// <summary>A plain adapter over an object (as a caller may make one) becomes the adapter the repositories hand out.</summary>
+        private static RecordAdapter PlatformAdapter(RecordAdapter adapter)
+            => adapter.GetType() == typeof(RecordAdapter) ? new Valnonex.DataLayer.Persistence.SpsDataRelationBaseAdapter<SPSObject>(adapter.Source) : adapter;
+
         private void Run(EntityBehaviorEvent behaviorEvent, T record, BehaviorActionContext context)
         {
             foreach (IEntityBehavior b in Behaviors())
             {
-                DbRecord arg = b.RecordType.IsInstanceOfType(record) ? record : MakeAs(b.RecordType, record.Adapter);
+                DbRecord arg = b.RecordType.IsInstanceOfType(record) ? record : MakeAs(b.RecordType, PlatformAdapter(record.Adapter));
                 b.Invoke(behaviorEvent, arg, context);
                 if (!ReferenceEquals(arg, record) && !string.IsNullOrEmpty(arg.ValidationError))
                     record.ValidationError = (record.ValidationError ?? string.Empty) + arg.ValidationError;
@@ -70,7 +74,8 @@ namespace Stubs.Data
 
         public T Get(Guid id)
         {
-            foreach (IEntityBehavior b in Behaviors()) b.OnGetting(id, null);
+            // a plain read describes the whole object (the type), as the platform's read does
+            foreach (IEntityBehavior b in Behaviors()) b.OnGetting(id, new DataDescriptor(TypeName));
             SPSObject source = ObjectRequest.GetSPSObject(TypeId, id);
             return source == null ? null : Make(source);
         }

@@ -34,7 +34,7 @@ namespace Stubs.Data
     /// </list>
     /// GUID columns are declared UNIQUEIDENTIFIER (read back as System.Guid; compared without case), bit
     /// columns BIT, dates DATETIME, integers INT. SQL Server forms that SQLite lacks are rewritten minimally
-    /// (<see cref="Rewrite"/>, ISNULL( becomes IFNULL(); sysobjects / sys.objects is a view of the tables and views); OBJECT_ID, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF and CURRENTUSERID are functions.
+    /// (<see cref="Rewrite"/>, ISNULL( becomes IFNULL(); sysobjects / sys.objects is a view of the tables and views); OBJECT_ID, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF, DATEADD, DATEPART, CONVERT and CURRENTUSERID are functions.
     /// </summary>
     public static class SqlDb
     {
@@ -478,7 +478,8 @@ namespace Stubs.Data
         /// Minimal rewrite of SQL Server forms: dbo./[dbo]. prefixes, WITH (NOLOCK), N'..' literals,
         /// SELECT TOP n (moved to LIMIT n of the same SELECT), DELETE t WHERE / DELETE a FROM t AS a,
         /// UPDATE a SET .. FROM t a JOIN .. (SQLite's UPDATE t AS a SET .. FROM ..), #date# literals,
-        /// ISNULL( (a keyword in SQLite) to IFNULL(, DATEDIFF(day, ..) to DATEDIFF('day', ..), '+' next to a string literal to '||'.
+        /// ISNULL( (a keyword in SQLite) to IFNULL(, DATEDIFF/DATEADD/DATEPART(day, ..) to DATEDIFF('day', ..),
+        /// CONVERT(nvarchar(10), ..) to CONVERT('nvarchar', '10', ..), CAST(x AS date) to DATE(x), '+' next to a string literal to '||'.
         /// </summary>
         public static string Rewrite(string sql)
         {
@@ -493,7 +494,9 @@ namespace Stubs.Data
             s = Regex.Replace(s, @"\bDELETE\s+(?!FROM\b)(\[[^\]]+\]|[\w\-]+)\s+(WHERE\b|;|$)", "DELETE FROM $1 $2", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bDELETE\s+(\w+)\s+FROM\s+(\[[^\]]+\]|[\w\-]+)\s+(AS\s+)?\1\b", "DELETE FROM $2 AS $1", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"\bDATEDIFF\s*\(\s*(\w+)\s*,", "DATEDIFF('$1',", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\b(DATEDIFF|DATEADD|DATEPART)\s*\(\s*\[?(\w+)\]?\s*,", "$1('$2',", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bCONVERT\s*\(\s*\[?(\w+)\]?(?:\s*\(\s*(\w+)\s*\))?\s*,", "CONVERT('$1', '$2',", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bCAST\s*\(((?:[^()]|\([^()]*\))+?)\s+AS\s+DATE\s*\)", "DATE($1)", RegexOptions.IgnoreCase);
             s = RewriteUpdateFrom(s);
             s = RewriteTop(s);
             s = RewriteConcat(s);

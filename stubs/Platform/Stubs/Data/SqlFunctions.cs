@@ -5,7 +5,7 @@ using Mono.Data.Sqlite;
 
 namespace Stubs.Data
 {
-    /// <summary>OBJECT_ID, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF and CURRENTUSERID for SQLite.</summary>
+    /// <summary>OBJECT_ID, GETDATE, GETUTCDATE, NEWID, LEN, DATEDIFF, DATEADD, DATEPART, CONVERT and CURRENTUSERID for SQLite.</summary>
     public static class SqlFunctions
     {
         private static bool _registered;
@@ -19,6 +19,12 @@ namespace Stubs.Data
         }
 
         internal static string Now(bool utc) => (utc ? DateTime.UtcNow : DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture);
+
+        internal static string Text(DateTime value) => value.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture);
+
+        internal static bool IsNull(object value) => value == null || value is DBNull;
+
+        internal static DateTime ToDate(object value) => value is DateTime d ? d : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 
         /// <summary>OBJECT_ID('[dbo].[Name]'): the name when such a table or view exists (see the sysobjects view), else NULL.</summary>
         [SqliteFunction(Name = "OBJECT_ID", Arguments = 1, FuncType = FunctionType.Scalar)]
@@ -81,8 +87,77 @@ namespace Stubs.Data
                     default: return (long)Math.Floor((b - a).TotalSeconds);
                 }
             }
+        }
 
-            private static DateTime ToDate(object value) => value is DateTime d ? d : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+        /// <summary>DATEADD(part, number, date) for year, quarter, month, week, day, hour, minute, second.</summary>
+        [SqliteFunction(Name = "DATEADD", Arguments = 3, FuncType = FunctionType.Scalar)]
+        public class DateAdd : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (IsNull(args[1]) || IsNull(args[2])) return DBNull.Value;
+                DateTime d = ToDate(args[2]);
+                int n = Convert.ToInt32(args[1], CultureInfo.InvariantCulture);
+                switch (Convert.ToString(args[0]).ToLowerInvariant())
+                {
+                    case "year": case "yy": case "yyyy": return Text(d.AddYears(n));
+                    case "quarter": case "qq": case "q": return Text(d.AddMonths(3 * n));
+                    case "month": case "mm": case "m": return Text(d.AddMonths(n));
+                    case "week": case "wk": case "ww": return Text(d.AddDays(7 * n));
+                    case "hour": case "hh": return Text(d.AddHours(n));
+                    case "minute": case "mi": case "n": return Text(d.AddMinutes(n));
+                    case "second": case "ss": case "s": return Text(d.AddSeconds(n));
+                    default: return Text(d.AddDays(n));
+                }
+            }
+        }
+
+        /// <summary>DATEPART(part, date) for year, quarter, month, dayofyear, day, weekday (Sunday = 1), hour, minute, second.</summary>
+        [SqliteFunction(Name = "DATEPART", Arguments = 2, FuncType = FunctionType.Scalar)]
+        public class DatePart : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (IsNull(args[1])) return DBNull.Value;
+                DateTime d = ToDate(args[1]);
+                switch (Convert.ToString(args[0]).ToLowerInvariant())
+                {
+                    case "year": case "yy": case "yyyy": return (long)d.Year;
+                    case "quarter": case "qq": case "q": return (long)(d.Month + 2) / 3;
+                    case "month": case "mm": case "m": return (long)d.Month;
+                    case "dayofyear": case "dy": case "y": return (long)d.DayOfYear;
+                    case "weekday": case "dw": return (long)d.DayOfWeek + 1;
+                    case "hour": case "hh": return (long)d.Hour;
+                    case "minute": case "mi": case "n": return (long)d.Minute;
+                    case "second": case "ss": case "s": return (long)d.Second;
+                    default: return (long)d.Day;
+                }
+            }
+        }
+
+        /// <summary>
+        /// CONVERT(type, value[, style]) in its rewritten form CONVERT('type', 'length', value[, style]): character
+        /// types give the value's text (cut to the length), integer and bit types a number, date types the date text,
+        /// others the value itself; the style is not applied.
+        /// </summary>
+        [SqliteFunction(Name = "CONVERT", Arguments = -1, FuncType = FunctionType.Scalar)]
+        public class ConvertTo : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                object value = args[2];
+                if (IsNull(value)) return DBNull.Value;
+                string type = Convert.ToString(args[0]).ToLowerInvariant();
+                if (type.EndsWith("char"))
+                {
+                    string text = value is DateTime d ? Text(d) : Convert.ToString(value, CultureInfo.InvariantCulture);
+                    return int.TryParse(Convert.ToString(args[1]), out int length) && text.Length > length ? text.Substring(0, length) : text;
+                }
+                if (type.EndsWith("int") || type == "bit") return Convert.ToInt64(value, CultureInfo.InvariantCulture);
+                if (type == "date") return ToDate(value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                if (type.StartsWith("datetime")) return Text(ToDate(value));
+                return value;
+            }
         }
     }
 }

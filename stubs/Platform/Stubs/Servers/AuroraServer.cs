@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -28,13 +29,16 @@ namespace Stubs.Servers
 
         private static readonly object StartLock = new object();
         private static AuroraServer _current;
-        private readonly HttpListener _listener;
+        private readonly TcpListener _listener;
 
         private AuroraServer(string url)
         {
             Url = url;
             var uri = new Uri(url);
-            _listener = ListenerLoop.Start(uri, Handle, "AuroraServer");
+            // a plain socket loop on its own thread (Mono's HttpListener at times read a request without handing it on)
+            _listener = new TcpListener(IPAddress.Parse(uri.Host), uri.Port);
+            _listener.Start();
+            new Thread(Accept) { IsBackground = true, Name = "AuroraServer" }.Start();
         }
 
         public static AuroraServer Current => _current;
@@ -49,21 +53,52 @@ namespace Stubs.Servers
             lock (StartLock)
             {
                 if (_current != null && _current.Url == url) return _current;
-                _current?._listener.Close();
+                _current?._listener.Stop();
                 return _current = new AuroraServer(url);
             }
         }
 
 
-        private void Handle(HttpListenerContext context)
+        private void Accept()
         {
-            if (context.Request.HttpMethod != "POST" || !context.Request.Url.AbsolutePath.EndsWith("/ai/classification", StringComparison.OrdinalIgnoreCase))
+            while (true)
             {
-                Reply(context, 404, "{}");
-                return;
+                TcpClient client;
+                try { client = _listener.AcceptTcpClient(); }
+                catch (Exception) { return; }
+                using (client)
+                using (var stream = client.GetStream())
+                {
+                    try
+                    {
+                        // request line and headers up to the blank line, then Content-Length bytes of body
+                        var head = new StringBuilder();
+                        while (!head.ToString().EndsWith("\r\n\r\n")) { int c = stream.ReadByte(); if (c < 0) break; head.Append((char)c); }
+                        string[] lines = head.ToString().Split(new[] { "\r\n" }, StringSplitOptions.None);
+                        string[] requestLine = lines[0].Split(' ');
+                        var length = lines.Select(l => Regex.Match(l, @"^Content-Length:\s*(\d+)", RegexOptions.IgnoreCase)).FirstOrDefault(m => m.Success);
+                        var body = new byte[length == null ? 0 : int.Parse(length.Groups[1].Value)];
+                        for (int read = 0; read < body.Length;) { int n = stream.Read(body, read, body.Length - read); if (n <= 0) break; read += n; }
+                        var (status, json) = Handle(requestLine[0], requestLine.Length > 1 ? requestLine[1] : "/", Encoding.UTF8.GetString(body));
+                        byte[] data = Encoding.UTF8.GetBytes(json);
+                        byte[] header = Encoding.ASCII.GetBytes($"HTTP/1.1 {status} {(status == 200 ? "OK" : "Not Found")}\r\nContent-Type: application/json\r\nContent-Length: {data.Length}\r\nConnection: close\r\n\r\n");
+                        stream.Write(header, 0, header.Length);
+                        stream.Write(data, 0, data.Length);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
-            JObject body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) body = JObject.Parse(reader.ReadToEnd());
+        }
+
+        private (int Status, string Json) Handle(string method, string path, string requestBody)
+        {
+            if (method != "POST" || !path.Split('?')[0].EndsWith("/ai/classification", StringComparison.OrdinalIgnoreCase))
+            {
+                return (404, "{}");
+            }
+            JObject body = JObject.Parse(requestBody);
             string text = (string)body["schema"]?["text"] ?? "";
             lock (Requests) Requests.Add(text);
             var labels = body["domain"]?.Values<string>().ToArray() ?? new string[0];
@@ -71,18 +106,7 @@ namespace Stubs.Servers
                 ? words.Count(w => Regex.IsMatch(text, @"\b" + Regex.Escape(w) + @"\b", RegexOptions.IgnoreCase)) : 0));
             double sum = raw.Values.Sum();
             var scores = raw.Select(p => new { Category = p.Key, Score = Math.Round(p.Value / sum, 4) });
-            Reply(context, 200, JsonConvert.SerializeObject(new { Categorisation = new { Type = scores } }));
-        }
-
-        private static void Reply(HttpListenerContext context, int status, string json)
-        {
-            byte[] data = Encoding.UTF8.GetBytes(json);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.KeepAlive = false;
-            context.Response.ContentLength64 = data.Length;
-            context.Response.OutputStream.Write(data, 0, data.Length);
-            context.Response.Close();
+            return (200, JsonConvert.SerializeObject(new { Categorisation = new { Type = scores } }));
         }
     }
 }

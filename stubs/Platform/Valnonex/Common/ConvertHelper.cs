@@ -24,8 +24,8 @@ namespace Valnonex.Common
 
         private static bool IsNull(object value) => value == null || value == DBNull.Value;
 
-        /// <summary>The value as text; null for null/DBNull.</summary>
-        public static string ParseString(this object value) => IsNull(value) ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
+        /// <summary>The value as text; empty for null/DBNull (callers split and trim the result unchecked).</summary>
+        public static string ParseString(this object value) => IsNull(value) ? string.Empty : Convert.ToString(value, CultureInfo.InvariantCulture);
 
         public static string ParseString(this object value, string defaultValue) => IsNull(value) ? defaultValue : Convert.ToString(value, CultureInfo.InvariantCulture);
 

@@ -40,10 +40,16 @@ namespace talnerex.SPS.DataLayer
         /// <summary><c>Related[className, attributeName]</c>: the references the fragment's relation attributes hold.</summary>
         public SPSRelatedCollection Related => _related ?? (_related = new SPSRelatedCollection(this));
 
+        /// <summary>A column of the row; setting <c>UsedInTypeX</c> (no such column) assigns the fragment to that object of type X.</summary>
         public object this[string column]
         {
             get => Row[column];
-            set => Row[column] = value;
+            set
+            {
+                if (!Row.Table.Columns.Contains(column) && column.StartsWith("UsedInType", StringComparison.OrdinalIgnoreCase) && Row.Table.Columns.Contains("Expression-ObjectID"))
+                    column = "Expression-ObjectID";
+                Row[column] = value;
+            }
         }
 
         /// <summary>The data set the fragment's row (and any localization rows) belong to.</summary>
