@@ -684,6 +684,7 @@ INSERT INTO SPSActivityClassTimeTracking (ID, [Expression-ObjectID], [User], Act
 -- the navigation items, actions, widgets and dialogs the ticket and service request switch turns on and off, and its pickup values
 CREATE TABLE IF NOT EXISTS PDRNavigationItemClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Enabled BIT);
 ALTER TABLE PDRActionClassBase ADD COLUMN Enabled BIT;
+ALTER TABLE PDRActionClassBase ADD COLUMN Widget UNIQUEIDENTIFIER;
 CREATE TABLE IF NOT EXISTS SPSGlobalConfigurationClassServiceDesk (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TicketAndServiceRequestEnabled BIT);
 CREATE TABLE IF NOT EXISTS PDRContentWidgetClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Enabled BIT);
 CREATE TABLE IF NOT EXISTS PDRContentWidgetClassDialog (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Purpose INT);
