@@ -1919,3 +1919,10 @@ INSERT INTO PDRDataQueryClassBase (ID, [Expression-ObjectID], Name, SchemaClassN
  ('10000000-0000-4000-8f40-000000000091', 'efc465ea-d3eb-c80f-0e2b-08d4727b7df7', 'Articles', 'SVMKBArticleClassBase', 1),
  ('10000000-0000-4000-8f40-000000000092', 'e27b8fc2-3ef0-c0ec-73b8-08d474d587da', 'Published articles', 'SVMKBArticleClassBase', 0),
  ('10000000-0000-4000-8f40-000000000093', '950b4b4d-8897-c9ca-041c-08d47cc8a7aa', 'Draft articles', 'SVMKBArticleClassBase', 0);
+
+-- 010 (continued): the announcements of activities (n:m relation table as the close dialog reads it, by its two ends)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-0000000000a1', 'SchemaRelation-SVMAnnouncementClassBase2SPSActivityClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID) VALUES
+ ('10000000-0000-4000-8a00-0000000000a1', '10000000-0000-4000-8c00-0000000000a1', 'Activities', '06000000-0000-4000-8c00-00000000000f'),
+ ('10000000-0000-4000-8a00-0000000000a2', '10000000-0000-4000-8c00-0000000000a1', 'Announcements', '10000000-0000-4000-8c00-000000000004');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SVMAnnouncementClassBase2SPSActivityClassBase] (Activities UNIQUEIDENTIFIER, Announcements UNIQUEIDENTIFIER);

@@ -94,6 +94,7 @@ namespace talnerex.SPS.DataLayer
             if (string.IsNullOrWhiteSpace(columns))
                 columns = (ColumnSelectOption & (ColumnSelectOption.All | ColumnSelectOption.AllSpecified)) != 0 || ColumnSelectOption == ColumnSelectOption.None ? "*" : "ID";
             if (columns.Trim() == "*") columns = null;
+            if (WithTypeIdHelperColumn(columns)) columns += ", [Expression-ObjectID] AS [Expression-TypeID]";
             var ordered = _extensions.OfType<FragmentRequestExtensionOrdered>().ToList();
             string order = OrderBy;
             if (string.IsNullOrWhiteSpace(order) && ordered.Count > 0) order = string.Join(", ", ordered.Select(o => o.ToOrderExpression()).Where(s => s.Length > 0));
@@ -111,11 +112,26 @@ namespace talnerex.SPS.DataLayer
             return Asql.Select(ClassName, columns, where, order, top, AllowDistinct, skip);
         }
 
+        /// <summary>
+        /// The data engine adds each row's object type (column Expression-TypeID) to a request of chosen columns,
+        /// unless suppressed; classes without objects (relation tables) have none.
+        /// </summary>
+        private bool WithTypeIdHelperColumn(string columns) =>
+            !SuppressTypeIDHelperColumn && !string.IsNullOrWhiteSpace(columns) && columns.Trim() != "*"
+            && columns.IndexOf("Expression-TypeID", StringComparison.OrdinalIgnoreCase) < 0
+            && ClassName != null && SqlDb.Columns(ClassName).Contains("Expression-ObjectID");
+
         /// <summary>Runs the request; the rows are in DataSet.Tables[0].</summary>
         public virtual void Load()
         {
             DataTable table = SqlDb.Query(ToSql(), AsqlParameters);
             table.TableName = ClassName;
+            if (table.Columns.Contains("Expression-TypeID") && WithTypeIdHelperColumn(Columns))
+                ObjectTypes.Fill(table, "Expression-TypeID");
+            // the fragment ID keys the rows, as the data engine's tables do
+            if (table.Columns.Contains("ID") && table.Columns["ID"].DataType == typeof(Guid) && !table.Rows.Cast<DataRow>().Any(r => r.IsNull("ID"))
+                && table.Rows.Cast<DataRow>().Select(r => r["ID"]).Distinct().Count() == table.Rows.Count)
+                table.PrimaryKey = new[] { table.Columns["ID"] };
             var set = new DataSet();
             set.Tables.Add(table);
             DataSet = set;
