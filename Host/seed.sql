@@ -1891,7 +1891,7 @@ CREATE TABLE IF NOT EXISTS [ESMActivityClassCommunication-CI] (ID UNIQUEIDENTIFI
 ALTER TABLE SPSActivityClassBase ADD COLUMN Impact INT DEFAULT 2;
 ALTER TABLE SPSActivityClassBase ADD COLUMN Urgency INT DEFAULT 2;
 ALTER TABLE SPSActivityClassBase ADD COLUMN Creator UNIQUEIDENTIFIER;
-ALTER TABLE SPSActivityClassBase ADD COLUMN ErrorType INT;
+ALTER TABLE SPSActivityClassBase ADD COLUMN ErrorType INT NOT NULL DEFAULT 0;
 ALTER TABLE SPSActivityClassBase ADD COLUMN LatestNIRTriggerDate DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN LatestNIRTriggerUser UNIQUEIDENTIFIER;
 ALTER TABLE SPSActivityClassBase ADD COLUMN NewInformationReceived INT DEFAULT 0;
@@ -1926,3 +1926,16 @@ INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID) V
  ('10000000-0000-4000-8a00-0000000000a1', '10000000-0000-4000-8c00-0000000000a1', 'Activities', '06000000-0000-4000-8c00-00000000000f'),
  ('10000000-0000-4000-8a00-0000000000a2', '10000000-0000-4000-8c00-0000000000a1', 'Announcements', '10000000-0000-4000-8c00-000000000004');
 CREATE TABLE IF NOT EXISTS [SchemaRelation-SVMAnnouncementClassBase2SPSActivityClassBase] (Activities UNIQUEIDENTIFIER, Announcements UNIQUEIDENTIFIER);
+-- 010 (continued): the users' side of activities (attached users n:m; initiated activities: the activities' Initiator column seen from the user),
+-- and the change class the change close dialog reads
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a00-0000000000a3', '06000000-0000-4000-8c00-00000000000b', 'AttachedActivities', '06000000-0000-4000-8c00-00000000000f', NULL, 'SchemaRelation-SPSActivityClassBase2SPSUserClassBase', 'AttachedUsers'),
+ ('10000000-0000-4000-8a00-0000000000a4', '06000000-0000-4000-8c00-00000000000b', 'InitiatedActivities', '06000000-0000-4000-8c00-00000000000f', NULL, 'SPSActivityInitiators', 'Activity');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSActivityClassBase2SPSUserClassBase] (AttachedActivities UNIQUEIDENTIFIER, AttachedUsers UNIQUEIDENTIFIER);
+CREATE VIEW IF NOT EXISTS SPSActivityInitiators AS SELECT Initiator AS InitiatedActivities, ID AS Activity FROM SPSActivityClassBase;
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-0000000000a2', 'SVMActivityClassChange', 0);
+CREATE TABLE IF NOT EXISTS SVMActivityClassChange (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER);
+-- 010 (continued): change approvals (their change) for the change close dialog
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-0000000000a3', 'SVMChangeApprovalClassBase', 0);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID) VALUES ('10000000-0000-4000-8a00-0000000000a5', '10000000-0000-4000-8c00-0000000000a3', 'Change', '10000000-0000-4000-8c00-0000000000a2');
+CREATE TABLE IF NOT EXISTS SVMChangeApprovalClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Change UNIQUEIDENTIFIER);

@@ -66,6 +66,18 @@ namespace talnerex.SPS.DataLayer
             set.Tables.Add(table);
             DataRow row = table.NewRow();
             if (table.Columns.Contains("ID")) row["ID"] = fragmentId;
+            // a new fragment starts with the attributes' default values
+            foreach (DataRow column in SqlDb.Query("PRAGMA table_info(" + Asql.Quote(className) + ")", null).Rows)
+            {
+                string name = (string)column["name"];
+                if (column["dflt_value"] is string text && table.Columns.Contains(name) && row.IsNull(name))
+                {
+                    text = text.Trim('(', ')');
+                    object value = text.StartsWith("'") ? text.Trim('\'') : (object)decimal.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                    try { row[name] = Convert.ChangeType(value, table.Columns[name].DataType, System.Globalization.CultureInfo.InvariantCulture); }
+                    catch (Exception) { }
+                }
+            }
             table.Rows.Add(row);
             return new SPSFragment(classId, row);
         }
