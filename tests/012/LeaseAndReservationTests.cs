@@ -25,6 +25,15 @@ namespace Valnonex.Tests.Part012
         }
 
         [Fact]
+        public void A_lease_past_its_ttl_that_nobody_read_cannot_be_completed()
+        {
+            var lease = new SlotLease(Guid.NewGuid(), 1, TimeSpan.Zero);
+
+            Assert.False(lease.Complete());
+            Assert.Equal(LeaseState.Expired, lease.State);
+        }
+
+        [Fact]
         public void A_lease_expires_after_its_ttl_unless_renewed()
         {
             var renewed = new SlotLease(Guid.NewGuid(), 1, TimeSpan.FromMilliseconds(300));

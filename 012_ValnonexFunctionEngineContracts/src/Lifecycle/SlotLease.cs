@@ -45,6 +45,7 @@ public sealed class SlotLease : IDisposable
     public bool Complete()
     {
         // Fails if the lease already expired, so a late completion cannot revive it.
+        if (State != LeaseState.Active) return false;
         return System.Threading.Interlocked.CompareExchange(location1: ref _state, (int)LeaseState.Completed, (int)LeaseState.Active)
                == (int)LeaseState.Active;
     }
