@@ -46,14 +46,17 @@ namespace Valnonex.Tests.Part001
             Assert.Equal(B1, related.ID);
         }
 
-        // the state check runs on the whole batch before any action reaches the engine
+        // the state check runs on the whole batch before any action reaches the engine: an instance already
+        // terminated (P3) can't be cancelled, a suspended one (P1) can
         [Fact]
         public void Instance_actions_check_the_state_of_every_instance_first()
         {
             var service = Get<IWorkflowInstanceService>();
             int before = WorkflowEngine.Requests.Count;
-            Assert.Throws<Valnonex.Common.PandoraException>(() => service.Suspend(new[] { P1 }));
+            Assert.Throws<Valnonex.Common.PandoraException>(() => service.Cancel(new[] { P1, Id("8b00", 0x43) }));
             Assert.Equal(before, WorkflowEngine.Requests.Count);
+            service.Cancel(new[] { P1 });
+            Assert.Equal(P1Instance, LastRequest("Cancel").InstanceId);
             service.Resume(new[] { P1 });
             Assert.Equal(P1Instance, LastRequest("Resume").InstanceId);
         }

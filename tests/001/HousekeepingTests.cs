@@ -46,11 +46,6 @@ namespace Valnonex.Tests.Part001
         [Fact]
         public void Deleting_a_workflow_takes_its_scheduled_activations_along()
         {
-            Stubs.Data.SqlDb.RunScript(@"INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('01000000-0000-4000-8c00-0000000000f1', 'PLBEActivationClassTask');
-                INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('01000000-0000-4000-8e00-0000000000f1', 'PLBEActivationType', '01000000-0000-4000-8c00-0000000000f1');
-                INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('01000000-0000-4000-8e00-0000000000f1', '01000000-0000-4000-8c00-0000000000f1');
-                CREATE TABLE PLBEActivationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
-                CREATE TABLE PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ActivationParms BLOB, ActivationParmsJson NTEXT, Engine UNIQUEIDENTIFIER);");
             Guid activation = Guid.NewGuid();
             var parameters = new MemoryStream();
             new BinaryFormatter().Serialize(parameters, new WorkflowFactoryData { WorkflowId = Id("8b02", 0x12), WorkflowName = "Sample.Draft" });
@@ -59,6 +54,7 @@ namespace Valnonex.Tests.Part001
 
             var deleted = CascadeDeleteOperation.Execute(new Guid("01000000-0000-4000-8e00-000000000001"), W2);
             Assert.Contains(deleted, d => d.Id == activation);
+            Assert.Equal(0, Convert.ToInt32(Value("SELECT COUNT(*) FROM PLBEActivationClassTask WHERE [Expression-ObjectID] = @id", activation)));
             Assert.False(Get<IXamlComponentService>().HasComponent(W2));
         }
     

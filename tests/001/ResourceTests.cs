@@ -8,6 +8,7 @@ using Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies;
 using Xunit;
 using IRepositoryResourceService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IRepositoryResourceService;
 using IBinaryComponentService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IBinaryComponentService;
+using IXamlComponentService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IXamlComponentService;
 
 namespace Valnonex.Tests.Part001
 {
@@ -71,6 +72,15 @@ namespace Valnonex.Tests.Part001
             Assert.Equal("png-bytes", Text(Service.ImageDownload("Workflows/flow.png")));
             Assert.Equal("Workflows/flow.png", Assert.Single(Service.GetImageVersions(new[] { "Workflows/flow.png" })).FileName);
             Assert.Null(Service.ImageDownload("Workflows/missing.png"));
+        }
+
+        // the workflow images are those of the image folder's Workflows/Workflow folder
+        [Fact]
+        public void GetWorkflowImages_lists_the_workflow_images_folder()
+        {
+            Service.ImageUpload("Workflows/Workflow/step.png", Bytes("png-bytes"));
+            Service.ImageUpload("Workflows/flow.png", Bytes("png-bytes"));
+            Assert.Equal("Workflows/Workflow/step.png", Assert.Single(Get<IXamlComponentService>().GetWorkflowImages()).RelativeUrl);
         }
 
         [Fact]

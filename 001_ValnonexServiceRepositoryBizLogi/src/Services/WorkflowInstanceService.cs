@@ -349,9 +349,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
         {
             var elements = ResolveWorkflow( selectedObjects );
 
-            if( elements.Any( a => ( ( action == WorkflowInstanceAction.Cancel || action == WorkflowInstanceAction.Terminate ) && !( a.State == ProcessTrackingState.Canceled || a.State == ProcessTrackingState.Terminated ) )
+            if( elements.Any( a => ( ( action == WorkflowInstanceAction.Cancel || action == WorkflowInstanceAction.Terminate ) && ( a.State == ProcessTrackingState.Canceled || a.State == ProcessTrackingState.Terminated ) )
                 || ( action == WorkflowInstanceAction.Resume && !( a.State == ProcessTrackingState.Terminated || a.State == ProcessTrackingState.Suspended ) )
-                || ( action == WorkflowInstanceAction.Suspend && !( a.State == ProcessTrackingState.Canceled ) ) ) )
+                || ( action == WorkflowInstanceAction.Suspend && ( a.State == ProcessTrackingState.Canceled ) ) ) )
             {
                 throw new PandoraException( string.Format( "{0}.WrongStatusError.Message", action ) );
             }

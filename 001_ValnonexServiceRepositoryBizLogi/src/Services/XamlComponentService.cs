@@ -1240,7 +1240,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
             }
         }
 
-        public ImageInfo[] GetWorkflowImages() => ResourcesService.GetImages(@"Workflows\Workflow\", "*.*");
+        public ImageInfo[] GetWorkflowImages() => ResourcesService.GetImages(Path.Combine("Workflows", "Workflow"), "*.*");
 
         public WorkflowIntegrationContext[] GetIntegrationContexts() => Repository.GetIntegrationContexts();
 
