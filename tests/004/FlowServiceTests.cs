@@ -51,6 +51,28 @@ namespace Valnonex.Tests.Part004
             Assert.Throws<PandoraException>(() => Service.Update(Guid.NewGuid(), new FlowModel { Document = document }));
         }
 
+        // job 3 by the flow's object id, then by its row id: one draft, which Get returns
+        [Fact]
+        public void Updates_by_either_id_keep_one_draft()
+        {
+            const string latest = "{\"Actions\":[{\"Id\":\"a1\",\"Name\":\"create_ticket\"}]}";
+            Assert.Throws<System.IO.FileNotFoundException>(() => Service.Update(W1, new FlowModel { Name = "Onboarding", Document = "{\"Actions\":[]}" }));
+            Assert.Throws<System.IO.FileNotFoundException>(() => Service.Update(W1Row, new FlowModel { Name = "Onboarding", Document = latest }));
+            Assert.Equal(1, Count("DWPWorkflowClassIntermediateVersion"));
+            Assert.Equal(latest, Service.Get(W1).Document);
+        }
+
+        // job 8: the status is saved through the flow behaviour, then the trigger document is built (WF4: it stops
+        // there); an unknown flow is refused and nothing is stored for it
+        [Fact]
+        public void SetStatus_saves_the_status_and_refuses_an_unknown_flow()
+        {
+            Assert.ThrowsAny<Exception>(() => Service.SetStatus(new[] { W1 }, 3011));
+            Assert.Equal(3011, Convert.ToInt32(Flow(W1)["Status"]));
+            Assert.Throws<PandoraException>(() => Service.SetStatus(new[] { Guid.NewGuid() }, 3010));
+            Assert.Equal(1, Count("DWPWorkflowClassBase"));
+        }
+
         // job 5: the latest document is validated by the providers: a document without trigger and actions is valid; a
         // trigger is checked against the action catalogue (WF4: it stops there)
         [Fact]

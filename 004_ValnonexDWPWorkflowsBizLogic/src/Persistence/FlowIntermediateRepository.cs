@@ -22,8 +22,10 @@ namespace Valnonex.DWP.Workflows.Persistence
             _dbProvider = dbProvider;
         }
 
+        /// <summary>Stores the draft under the flow's row id, also when the flow is given by its object id.</summary>
         public void Create(Guid flowId, Guid user, string document) =>
-            _dbProvider.ExecuteQuery($"INSERT INTO {ClassName} (ID, [Expression-ObjectID], Flow, [User], Document) VALUES (@new, @new, @id, @user, @document)",
+            _dbProvider.ExecuteQuery($"INSERT INTO {ClassName} (ID, [Expression-ObjectID], Flow, [User], Document) VALUES (@new, @new, " +
+                "COALESCE((SELECT ID FROM DWPWorkflowClassBase WHERE [Expression-ObjectID] = @id), @id), @user, @document)",
                 ("@new", Guid.NewGuid()), ("@id", flowId), ("@user", user), ("@document", document));
 
         public DWPWorkflowVersionInfo Get(Guid flowId) =>

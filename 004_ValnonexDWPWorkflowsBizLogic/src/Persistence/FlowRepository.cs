@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using Valnonex.Common;
 using Valnonex.Common.Extensions;
 using Valnonex.DWP.Workflows.Contracts.DataContracts;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
@@ -109,7 +110,7 @@ namespace Valnonex.DWP.Workflows.Persistence
         /// <summary>Changes the status through the record, telling the behaviour the status it had.</summary>
         public void SetStatus(Guid id, int status)
         {
-            var record = Records.Get(GetObjectId(id));
+            var record = Records.Get(GetObjectId(id)) ?? throw new PandoraException($"Flow {id} was not created yet");
             var data = new FlowModifiedBehaviorData { OldStatus = record.FlowFragment.Status };
             record.FlowFragment.Status = status;
             Records.Modify(ref record, new BehaviorActionContext { Data = data });

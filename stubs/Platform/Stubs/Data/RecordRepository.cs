@@ -77,7 +77,8 @@ namespace Stubs.Data
             // a plain read describes the whole object (the type), as the platform's read does
             foreach (IEntityBehavior b in Behaviors()) b.OnGetting(id, new DataDescriptor(TypeName));
             SPSObject source = ObjectRequest.GetSPSObject(TypeId, id);
-            return source == null ? null : Make(source);
+            // no row holds the object: the request gives an empty object without an ID, which is no record
+            return source == null || (source.ObjectID == Guid.Empty && source.IsEmpty) ? null : Make(source);
         }
 
         void IRepository<T>.Add(ref T item) => Add(item);
