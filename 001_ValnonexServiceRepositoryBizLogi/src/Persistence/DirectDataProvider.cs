@@ -32,7 +32,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Persistence
         {
             using (var command = connection.CreateCommand())
             {
-                command.CommandText = sql;
+                command.CommandText = SqlDb.Rewrite(sql);
                 command.Transaction = transaction;
                 command.CommandTimeout = commandTimeout;
                 return command.ExecuteNonQuery();
