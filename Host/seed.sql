@@ -1539,6 +1539,25 @@ INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], OU) VALUES ('05000000
 INSERT INTO LCMLicensePoolClassBase (ID, [Expression-ObjectID], Name, FullHierarchyLocation, FullHierarchyOU) VALUES ('05000000-0000-4000-8e00-000000000081', '05000000-0000-4000-8f00-000000000081', 'LP1', 0, 0);
 INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase] (ID, UsageOrgUnits, LicensePools) VALUES
  ('05000000-0000-4000-8b00-000000000081', '05000000-0000-4000-8e00-000000000081', '05000000-0000-4000-8f00-000000000002');
+-- the licence pool type (LP1, LP2) and the pool's relations as its record reads them: OUs, Locations and CostCenters (the pool's
+-- column of each relation table under the attribute's name) and Licenses (the licences in the pool); LP2 covers OU1, location X1
+-- (05000000-...-8f00-...89) and the global cost centre, and holds no licence.
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('05000000-0000-4000-8d00-000000000081', 'LCMLicensePoolType', 'License Pool', '05000000-0000-4000-8c00-000000000081');
+CREATE TABLE IF NOT EXISTS LCMLicensePoolType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+INSERT INTO LCMLicensePoolType (ID) VALUES ('05000000-0000-4000-8f00-000000000081'), ('05000000-0000-4000-8f00-000000000088');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-0000000000a5', '05000000-0000-4000-8c00-000000000081', 'OUs', '05000000-0000-4000-8c00-000000000001', 'Expression-ObjectID', 'SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase', 'LicensePools'),
+ ('05000000-0000-4000-8a00-0000000000a6', '05000000-0000-4000-8c00-000000000081', 'Locations', NULL, 'Expression-ObjectID', 'SchemaRelation-LCMLicensePoolClassBase2SPSLocationClassBase', 'LicensePools'),
+ ('05000000-0000-4000-8a00-0000000000a7', '05000000-0000-4000-8c00-000000000081', 'CostCenters', NULL, 'Expression-ObjectID', 'SchemaRelation-LCMLicensePoolClassBase2SPSCostCenterClassBase', 'LicensePools'),
+ ('05000000-0000-4000-8a00-0000000000a8', '05000000-0000-4000-8c00-000000000081', 'Licenses', '05000000-0000-4000-8c00-000000000051', 'ID', 'LCMLicensePoolLicenses', 'License');
+ALTER TABLE [SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase] ADD COLUMN OUs UNIQUEIDENTIFIER AS (UsageOrgUnits);
+ALTER TABLE [SchemaRelation-LCMLicensePoolClassBase2SPSLocationClassBase] ADD COLUMN Locations UNIQUEIDENTIFIER AS (UsageLocations);
+ALTER TABLE [SchemaRelation-LCMLicensePoolClassBase2SPSCostCenterClassBase] ADD COLUMN CostCenters UNIQUEIDENTIFIER AS (UsageCostCenters);
+CREATE VIEW IF NOT EXISTS LCMLicensePoolLicenses AS SELECT LicensePool AS Licenses, ID AS License FROM SPSAssetClassLicense;
+INSERT INTO LCMLicensePoolClassBase (ID, [Expression-ObjectID], Name, FullHierarchyLocation, FullHierarchyOU) VALUES ('05000000-0000-4000-8e00-000000000088', '05000000-0000-4000-8f00-000000000088', 'LP2', 0, 0);
+INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase] (ID, UsageOrgUnits, LicensePools) VALUES ('05000000-0000-4000-8b00-000000000088', '05000000-0000-4000-8e00-000000000088', '05000000-0000-4000-8f00-000000000001');
+INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSLocationClassBase] (ID, UsageLocations, LicensePools) VALUES ('05000000-0000-4000-8b00-000000000089', '05000000-0000-4000-8e00-000000000088', '05000000-0000-4000-8f00-000000000089');
+INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSCostCenterClassBase] (ID, UsageCostCenters, LicensePools) VALUES ('05000000-0000-4000-8b00-00000000008a', '05000000-0000-4000-8e00-000000000088', '816361e3-13e6-4b44-96a9-fb44c63a8e36');
 UPDATE SPSAssetClassLicense SET AllowDowngrades = 0, ValidationResult = 1, Availability = 1 WHERE ID = '05000000-0000-4000-8e00-000000000052';
 INSERT INTO SPSAssetTypeLicense (ID) VALUES ('05000000-0000-4000-8f00-000000000083'), ('05000000-0000-4000-8f00-000000000084');
 INSERT INTO SPSAssetClassLicense (ID, [Expression-ObjectID], Software, LicenseModel, PurchasedCount, PurchasedCountInfinite, LicensePool, AllowDowngrades, ValidationResult, Availability) VALUES
@@ -1655,6 +1674,11 @@ CREATE TABLE IF NOT EXISTS SCIApplicationUsageClassBase (ID UNIQUEIDENTIFIER PRI
 INSERT INTO SCIApplicationUsageType (ID) VALUES ('05000000-0000-4000-8f00-000000000095'), ('05000000-0000-4000-8f00-000000000096');
 INSERT INTO SCIApplicationUsageClassBase (ID, [Expression-ObjectID], ApplicationID, LastUsed) VALUES
  ('05000000-0000-4000-8e00-000000000095', '05000000-0000-4000-8f00-000000000095', 'a1', '2020-01-01 00:00:00'), ('05000000-0000-4000-8e00-000000000096', '05000000-0000-4000-8f00-000000000096', 'a1', datetime('now'));
+-- SaaS application A1 (source "a1", the application of U1 and U2) and the application class as the usage sync reads it
+INSERT INTO SCIApplicationType (ID) VALUES ('05000000-0000-4000-8f00-000000000097');
+INSERT INTO SCIApplicationClassBase (ID, [Expression-ObjectID], UsedInTypeSCIApplicationType, Name, ApplicationSourceID, SourceID) VALUES
+ ('05000000-0000-4000-8e00-000000000097', '05000000-0000-4000-8f00-000000000097', '05000000-0000-4000-8f00-000000000097', 'App One', 'a1', 'a1');
+CREATE VIEW IF NOT EXISTS SCIApplicationClass AS SELECT * FROM SCIApplicationClassBase;
 -- 007 (continued): a second class of the structure type (its style), whose attributes a layout may set
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-8c07-000000000006', 'PDRContentStructureClassStyle', 0);
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('07000000-0000-4000-8e07-000000000001', '07000000-0000-4000-8c07-000000000006');

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Net;
+using System.Threading;
 using Stubs.Data;
 using talnerex.LicenseManager.BizLogic.Common.DataContracts;
 using talnerex.LicenseManager.BizLogic.Components.LicenseDemand;
@@ -25,6 +26,9 @@ namespace Valnonex.Tests.Part005
         private static readonly Guid F2 = new Guid("05000000-0000-4000-8f00-000000000012");
         private static readonly Guid C1 = new Guid("05000000-0000-4000-8f00-000000000021");
         private static readonly Guid Software = new Guid("05000000-0000-4000-8f00-000000000031");
+        private static readonly Guid U1 = new Guid("05000000-0000-4000-8f00-000000000095");
+        private static readonly Guid U2 = new Guid("05000000-0000-4000-8f00-000000000096");
+        private static readonly Guid A1 = new Guid("05000000-0000-4000-8e00-000000000097");
 
         [Fact]
         public void TenancyIsEnabledForUnitsThatAreNoTenantYet()
@@ -175,6 +179,19 @@ namespace Valnonex.Tests.Part005
             var import = Assert.Throws<InvalidOperationException>(() => service.ImportApplications(new[] { new SaaSApplicationRecord { ID = "a1" } }));
             Assert.IsType<CertificateInvalidException>(import.InnerException);
         }
+
+        [Fact]
+        public void SaaSActivateLinksTheUsagesToTheirApplicationsInTheBackground()
+        {
+            ((SaaSManagementService)Container.Get<ISaaSManagementService>()).Activate();
+
+            Assert.True(SpinWait.SpinUntil(() => Application(U1) is Guid, 10000));
+            Assert.Equal(A1, Application(U1));
+            Assert.IsType<DBNull>(Application(U2));
+        }
+
+        private static object Application(Guid usage)
+            => SqlDb.Query("SELECT Application FROM SCIApplicationUsageClassBase WHERE [Expression-ObjectID] = @id", new Dictionary<string, object> { { "@id", usage } }).Rows[0][0];
 
         private static T Value<T>(string sql, Guid id)
             => (T)Convert.ChangeType(SqlDb.Query(sql, new Dictionary<string, object> { { "@id", id } }).Rows[0][0], typeof(T) == typeof(object) ? typeof(object) : typeof(T));

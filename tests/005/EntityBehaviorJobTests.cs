@@ -3,7 +3,9 @@ using System.Linq;
 using talnerex.SPS.Security.Cryptography;
 using Valnonex.Contracts.Common.Security;
 using Valnonex.Engines.Contracts.Services;
+using Valnonex.Contracts.LicenseManagement;
 using Valnonex.Hosting.Contracts;
+using Valnonex.LicenseManager.BizLogic.Entites;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.Dialog;
 using Valnonex.Persistence.Contracts;
@@ -11,17 +13,22 @@ using Xunit;
 
 namespace Valnonex.Tests.Part005
 {
-    /// <summary>Job 16: the entity behaviours on save (here the global licence settings dialog).</summary>
+    /// <summary>Job 16: the entity behaviours on save (here the global licence settings dialog and the licence pool).</summary>
     public class EntityBehaviorJobTests : Part005Fixture
     {
         private static readonly Guid G1 = new Guid("05000000-0000-4000-8f00-000000000031");
+        private static readonly Guid LP1 = new Guid("05000000-0000-4000-8f00-000000000081");
+        private static readonly Guid LP2 = new Guid("05000000-0000-4000-8f00-000000000088");
+        private static readonly Guid OU2 = new Guid("05000000-0000-4000-8f00-000000000002");
         private static readonly Guid SettingsDialog = new Guid("89e2f801-6513-c3ef-040e-08d500bea7e8");
         private const string Lm = "SPSGlobalConfigurationClassLicenseManagement";
 
-        private IRecordRepository<DbRecord> GlobalConfiguration()
+        private IRecordRepository<DbRecord> GlobalConfiguration() => Repository("SPSGlobalConfigurationType");
+
+        private IRecordRepository<DbRecord> Repository(string typeName)
         {
             Container.RegisterInstance<IPandoraUserProfile>(new User { UserId = Guid.NewGuid() });
-            return Container.Get<IGenericRecordRepositoryProvider>().GetRepository("SPSGlobalConfigurationType");
+            return Container.Get<IGenericRecordRepositoryProvider>().GetRepository(typeName);
         }
 
         [Fact]
@@ -63,6 +70,35 @@ namespace Valnonex.Tests.Part005
             DbRecord saved = repository.Get(G1);
             Assert.Equal("0,5", saved.Adapter.GetValue<string>(Lm, "RelevantForSoftwareStatuses"));
             Assert.Null(saved.Adapter.GetValue<string>(Lm, "RemoteUsageAPIToken"));
+        }
+
+        [Fact]
+        public void LicensePoolSave_WithOUsLocationAndCostCenter_IsStoredAndHandedToTheEngine()
+        {
+            IRecordRepository<DbRecord> repository = Repository(LicensePoolRecord.TypeName);
+            var record = (LicensePoolRecord)repository.Get(LP2);
+            record.LicensePoolBase.Name = "LP2b";
+
+            repository.Modify(record);
+
+            var saved = (LicensePoolRecord)repository.Get(LP2);
+            Assert.Equal("LP2b", saved.LicensePoolBase.Name);
+            Assert.Equal(new[] { OU2 }, saved.LicensePoolBase.UsageOrgUnits);
+            Assert.Equal(new[] { "LicenseManager.ApplyLicensePoolChanges" }, Steps);
+        }
+
+        [Fact]
+        public void LicensePoolSave_WithoutLocationAndCostCenter_IsRefused()
+        {
+            IRecordRepository<DbRecord> repository = Repository(LicensePoolRecord.TypeName);
+            var record = (LicensePoolRecord)repository.Get(LP1);
+            record.LicensePoolBase.Name = "LP1b";
+
+            var error = Assert.Throws<LicenseManagerException>(() => repository.Modify(record));
+
+            Assert.Contains("Validate.Error2! Validate.Error3!", error.Message);
+            Assert.Equal("LP1", ((LicensePoolRecord)repository.Get(LP1)).LicensePoolBase.Name);
+            Assert.Empty(Steps);
         }
 
         private sealed class NetworkRange : DbFragment

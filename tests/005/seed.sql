@@ -142,3 +142,44 @@ CREATE TABLE LCMLicenseModelClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Express
 INSERT INTO LCMLicenseModelClassBase (ID, [Expression-ObjectID], Name, SourceID, Obsolete) VALUES ('05000000-0000-4000-8e00-000000000078', '05000000-0000-4000-8f00-000000000078', 'Per device', 'LIS-2', 0);
 CREATE TABLE LISVolumeLicenseAgreementClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, SourceID NVARCHAR(100));
 INSERT INTO LISVolumeLicenseAgreementClassBase (ID, [Expression-ObjectID], SourceID) VALUES ('05000000-0000-4000-8e00-000000000079', '05000000-0000-4000-8f00-000000000079', 'LIS-3');
+-- SaaS applications (type SCIApplicationType): A1 (source "a1"); usages U1 (of "a1") and U2 (of "a2", no such application), both used
+-- today; the application class as the usage sync reads it (SCIApplicationClass)
+INSERT INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000093', 'SCIApplicationClassBase', 'SaaS Application', 1),
+ ('05000000-0000-4000-8c00-000000000094', 'SCIApplicationUsageClassBase', 'SaaS Application Usage', 1);
+INSERT INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('05000000-0000-4000-8d00-000000000093', 'SCIApplicationType', 'SaaS Application', '05000000-0000-4000-8c00-000000000093'),
+ ('05000000-0000-4000-8d00-000000000094', 'SCIApplicationUsageType', 'SaaS Application Usage', '05000000-0000-4000-8c00-000000000094');
+CREATE TABLE SCIApplicationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE SCIApplicationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, SourceID NVARCHAR(100));
+CREATE TABLE SCIApplicationUsageType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE SCIApplicationUsageClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, ApplicationID NVARCHAR(100), Application UNIQUEIDENTIFIER, LastUsed DATETIME);
+CREATE VIEW SCIApplicationClass AS SELECT * FROM SCIApplicationClassBase;
+INSERT INTO SCIApplicationType (ID) VALUES ('05000000-0000-4000-8f00-000000000097');
+INSERT INTO SCIApplicationClassBase (ID, [Expression-ObjectID], SourceID) VALUES ('05000000-0000-4000-8e00-000000000097', '05000000-0000-4000-8f00-000000000097', 'a1');
+INSERT INTO SCIApplicationUsageType (ID) VALUES ('05000000-0000-4000-8f00-000000000095'), ('05000000-0000-4000-8f00-000000000096');
+INSERT INTO SCIApplicationUsageClassBase (ID, [Expression-ObjectID], ApplicationID, LastUsed) VALUES
+ ('05000000-0000-4000-8e00-000000000095', '05000000-0000-4000-8f00-000000000095', 'a1', datetime('now')), ('05000000-0000-4000-8e00-000000000096', '05000000-0000-4000-8f00-000000000096', 'a2', datetime('now'));
+-- licence pools (type LCMLicensePoolType): LP1 covers OU1 only; LP2 covers OU2, location X1 and the global cost centre. The pool's
+-- relations as its record reads them: OUs, Locations, CostCenters (the pool's column of each relation table under the attribute's
+-- name) and Licenses (the licences in the pool).
+INSERT INTO SchemaObjectClass (ID, Name, DisplayName, ClassType) VALUES ('05000000-0000-4000-8c00-000000000081', 'LCMLicensePoolClassBase', 'License Pool', 1);
+INSERT INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('05000000-0000-4000-8d00-000000000081', 'LCMLicensePoolType', 'License Pool', '05000000-0000-4000-8c00-000000000081');
+INSERT INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('05000000-0000-4000-8a00-0000000000a5', '05000000-0000-4000-8c00-000000000081', 'OUs', '05000000-0000-4000-8c00-000000000001', 'Expression-ObjectID', 'SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase', 'LicensePools'),
+ ('05000000-0000-4000-8a00-0000000000a6', '05000000-0000-4000-8c00-000000000081', 'Locations', NULL, 'Expression-ObjectID', 'SchemaRelation-LCMLicensePoolClassBase2SPSLocationClassBase', 'LicensePools'),
+ ('05000000-0000-4000-8a00-0000000000a7', '05000000-0000-4000-8c00-000000000081', 'CostCenters', NULL, 'Expression-ObjectID', 'SchemaRelation-LCMLicensePoolClassBase2SPSCostCenterClassBase', 'LicensePools'),
+ ('05000000-0000-4000-8a00-0000000000a8', '05000000-0000-4000-8c00-000000000081', 'Licenses', NULL, 'ID', 'LCMLicensePoolLicenses', 'License');
+CREATE TABLE LCMLicensePoolType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE LCMLicensePoolClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200));
+CREATE TABLE [SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, UsageOrgUnits UNIQUEIDENTIFIER, LicensePools UNIQUEIDENTIFIER, OUs UNIQUEIDENTIFIER AS (UsageOrgUnits));
+CREATE TABLE [SchemaRelation-LCMLicensePoolClassBase2SPSLocationClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, UsageLocations UNIQUEIDENTIFIER, LicensePools UNIQUEIDENTIFIER, Locations UNIQUEIDENTIFIER AS (UsageLocations));
+CREATE TABLE [SchemaRelation-LCMLicensePoolClassBase2SPSCostCenterClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, UsageCostCenters UNIQUEIDENTIFIER, LicensePools UNIQUEIDENTIFIER, CostCenters UNIQUEIDENTIFIER AS (UsageCostCenters));
+CREATE TABLE SPSAssetClassLicense (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, LicensePool UNIQUEIDENTIFIER);
+CREATE VIEW LCMLicensePoolLicenses AS SELECT LicensePool AS Licenses, ID AS License FROM SPSAssetClassLicense;
+INSERT INTO LCMLicensePoolType (ID) VALUES ('05000000-0000-4000-8f00-000000000081'), ('05000000-0000-4000-8f00-000000000088');
+INSERT INTO LCMLicensePoolClassBase (ID, [Expression-ObjectID], Name) VALUES ('05000000-0000-4000-8e00-000000000081', '05000000-0000-4000-8f00-000000000081', 'LP1'),
+ ('05000000-0000-4000-8e00-000000000088', '05000000-0000-4000-8f00-000000000088', 'LP2');
+INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSOrgUnitClassBase] (ID, UsageOrgUnits, LicensePools) VALUES
+ ('05000000-0000-4000-8b00-000000000081', '05000000-0000-4000-8e00-000000000081', '05000000-0000-4000-8f00-000000000001'),
+ ('05000000-0000-4000-8b00-000000000088', '05000000-0000-4000-8e00-000000000088', '05000000-0000-4000-8f00-000000000002');
+INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSLocationClassBase] (ID, UsageLocations, LicensePools) VALUES ('05000000-0000-4000-8b00-000000000089', '05000000-0000-4000-8e00-000000000088', '05000000-0000-4000-8f00-000000000089');
+INSERT INTO [SchemaRelation-LCMLicensePoolClassBase2SPSCostCenterClassBase] (ID, UsageCostCenters, LicensePools) VALUES ('05000000-0000-4000-8b00-00000000008a', '05000000-0000-4000-8e00-000000000088', '816361e3-13e6-4b44-96a9-fb44c63a8e36');

@@ -580,7 +580,9 @@ namespace Stubs.Data
             var nextClause = Regex.Match(rest, @"\b(INNER\s+JOIN|LEFT\s+(OUTER\s+)?JOIN|JOIN|WHERE)\b", RegexOptions.IgnoreCase);
             string onCond = nextClause.Success ? rest.Substring(0, nextClause.Index) : rest;
             string after = nextClause.Success ? rest.Substring(nextClause.Index) : "";
-            string head = "UPDATE " + m.Groups[3].Value + " AS " + m.Groups[1].Value + " SET" + m.Groups[2].Value
+            // SQLite takes plain column names as SET targets: "a.C = .." becomes "C = .."
+            string set = Regex.Replace(m.Groups[2].Value, @"(^|,)(\s*)" + m.Groups[1].Value + @"\.(?=(\[[^\]]+\]|\w+)\s*=)", "$1$2", RegexOptions.IgnoreCase);
+            string head = "UPDATE " + m.Groups[3].Value + " AS " + m.Groups[1].Value + " SET" + set
                 + "FROM " + m.Groups[8].Value + " AS " + m.Groups[10].Value + " ";
             if (Regex.IsMatch(after, @"^\s*WHERE\b", RegexOptions.IgnoreCase))
                 after = Regex.Replace(after, @"^\s*WHERE\b", " WHERE (" + onCond.Trim() + ") AND ", RegexOptions.IgnoreCase);
