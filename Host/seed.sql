@@ -1939,3 +1939,39 @@ CREATE TABLE IF NOT EXISTS SVMActivityClassChange (ID UNIQUEIDENTIFIER PRIMARY K
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-0000000000a3', 'SVMChangeApprovalClassBase', 0);
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID) VALUES ('10000000-0000-4000-8a00-0000000000a5', '10000000-0000-4000-8c00-0000000000a3', 'Change', '10000000-0000-4000-8c00-0000000000a2');
 CREATE TABLE IF NOT EXISTS SVMChangeApprovalClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Change UNIQUEIDENTIFIER);
+-- 007 (continued): the role type SPSSecurityTypeRole (classes: the role of the 010 block and its type rules; role "Mail team"
+-- may read, change and create tickets) with the membership maintenance of its roles; the dashboards' report subscriptions;
+-- the relations the delete behaviours of data queries and dialogs follow (a list's data query, and from a dialog: templates,
+-- template views (under the class name the module's queries use), actions, lists that edit with it, filters of a dataset
+-- view); the location tree of restricted audiences; the display expressions of the audience types' main classes
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-7a23-000000000001', 'PLSCTypeRule', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-7a23-000000000002', 'SPSSecurityTypeRole', '10000000-0000-4000-8c40-00000000000a');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('07000000-0000-4000-7a23-000000000002', '10000000-0000-4000-8c40-00000000000a'),
+ ('07000000-0000-4000-7a23-000000000002', '07000000-0000-4000-7a23-000000000001');
+CREATE TABLE IF NOT EXISTS SPSSecurityTypeRole (ID UNIQUEIDENTIFIER PRIMARY KEY);
+CREATE TABLE IF NOT EXISTS PLSCTypeRule (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TypeID UNIQUEIDENTIFIER, ReadAccess INT, WriteAccess INT, CreateAccess INT, DeleteAccess INT);
+ALTER TABLE SPSSecurityClassRole ADD COLUMN MembershipMaintenance INT;
+ALTER TABLE SPSSecurityClassRole ADD COLUMN SecurityGroup UNIQUEIDENTIFIER;
+INSERT INTO SPSSecurityTypeRole (ID) VALUES ('10000000-0000-4000-8e40-000000000071');
+INSERT INTO PLSCTypeRule (ID, [Expression-ObjectID], TypeID, ReadAccess, WriteAccess, CreateAccess, DeleteAccess) VALUES
+ ('07000000-0000-4000-7a23-000000000011', '10000000-0000-4000-8e40-000000000071', '07000000-0000-4000-1d00-000000000003', 1, 1, 1, 0);
+CREATE TABLE IF NOT EXISTS PDRReportSubscription (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, Data NVARCHAR(4000));
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-7a23-000000000003', 'PDRContentWidgetTemplateView', 0),
+ ('07000000-0000-4000-7a23-000000000004', 'PDRDataQueryFilterClassBase', 0);
+CREATE VIEW IF NOT EXISTS PDRContentWidgetTemplateView AS SELECT * FROM PDRContentWidgetTemplateViewClassBase;
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) VALUES
+ ('07000000-0000-4000-7a23-000000000021', '07000000-0000-4000-9a00-000000000003', 'DataQuery', 0, '07000000-0000-4000-1d00-000000000002'),
+ ('07000000-0000-4000-7a23-000000000022', '07000000-0000-4000-9a00-000000000004', 'ContentWidget', 0, '10000000-0000-4000-8c01-000000000003'),
+ ('07000000-0000-4000-7a23-000000000023', '07000000-0000-4000-7a23-000000000003', 'Template', 0, '07000000-0000-4000-9a00-000000000004'),
+ ('07000000-0000-4000-7a23-000000000024', '01000000-0000-4000-8c00-0000000000a3', 'Widget', 0, '10000000-0000-4000-8c01-000000000003'),
+ ('07000000-0000-4000-7a23-000000000025', '07000000-0000-4000-9a00-000000000003', 'EditWidget', 0, '10000000-0000-4000-8c01-000000000003'),
+ ('07000000-0000-4000-7a23-000000000026', '07000000-0000-4000-7a23-000000000004', 'DatasetView', 0, '10000000-0000-4000-8c01-000000000003');
+ALTER TABLE PDRContentWidgetTemplateClassBase ADD COLUMN ContentWidget UNIQUEIDENTIFIER;
+ALTER TABLE PDRContentWidgetClassList ADD COLUMN EditWidget UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS SPSLocationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Parent UNIQUEIDENTIFIER);
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'PDRContentWidgetClassBase', 'DisplayExpression', 'Name'),
+ ('Class', 'PLSLWebServiceOperation', 'DisplayExpression', 'Name'), ('Class', 'PDRDataQueryClassBase', 'DisplayExpression', 'Name'),
+ ('Class', 'PDRNavigationItemClassBase', 'DisplayExpression', 'Title');
+-- a hidden column of data query Q1 (display type 3: left out of the data read)
+INSERT INTO PDRDataQueryClassColumn (ID, [Expression-ObjectID], Name, Expression, Title, TitleType, Position, IsKeyword, DisplayType) VALUES
+ ('07000000-0000-4000-7a23-000000000031', '07000000-0000-4000-1d20-000000000001', 'TicketId', '[Expression-ObjectID]', 'Ticket', 0, 60, 0, 3);

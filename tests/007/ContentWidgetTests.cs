@@ -8,6 +8,8 @@ using Valnonex.Common.Json;
 using Valnonex.Contracts.Common.Security;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.ContentWidget;
+using Valnonex.Pandora.Contracts.ContentWidget.Dashboard;
+using Valnonex.Pandora.Contracts.Security.ObjectAccess;
 using p007::Valnonex.Pandora.Persistence.Contracts;
 using Valnonex.Persistence.Contracts;
 using Valnonex.ServiceRepository.Contracts.Settings;
@@ -132,6 +134,33 @@ namespace Valnonex.Tests.Part007
 
             Assert.Contains(navigation.GetRawNavigation(), i => i.Id == Id("8f01", 1));
             Assert.Empty(navigation.GetNavigation(null, true));
+        }
+
+        [Fact]
+        public void DashboardCreate_PlacesTheBoardAfterTheLastItemUnderItsParent()
+        {
+            var dashboards = Container.Get<IDashboardService>();
+            dashboards.Create(new DashboardCreateRequest { Title = "Board 1", ParentId = Id("8f01", 1) });
+            dashboards.Create(new DashboardCreateRequest { Title = "Board 2", ParentId = Id("8f01", 1) });
+
+            Assert.Equal(2, Convert.ToInt32(Db.GetData("PDRNavigationItemClassBase", "Position", "Title = 'Board 2'").Rows[0][0]));
+        }
+
+        [Fact]
+        public void CheckAccess_OfATicketWithoutLicensedPreviewIsRefused()
+        {
+            _user.IsAdmin = false;
+            var result = Container.Get<IObjectAccessProvider>().CheckAccess(U1, new[] { new CheckAccessObject { CiName = "CWTicketType", ObjectId = T1 } });
+
+            Assert.False(Assert.Single(result).HasAccess);
+        }
+
+        [Fact]
+        public void EntityFragments_CarryTheTypeOfTheirObject()
+        {
+            var fragments = Container.Get<IEntityDataRepository>().GetEntityFragments(new EntityFragmentRequest { EntityClass = "PDRContentWidgetClassBase", UseObjectId = true, Ids = new[] { D1, L1 } });
+
+            Assert.Equal(new[] { "PDRContentWidgetTypeDialog", "PDRContentWidgetTypeList" }, fragments.Fragments.Select(f => f.EntityType).OrderBy(t => t));
         }
 
         [Fact]

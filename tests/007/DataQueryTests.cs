@@ -60,6 +60,17 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void GetData_LeavesHiddenColumnsOut()
+        {
+            Db.ExecuteQuery("INSERT INTO PDRDataQueryClassColumn (ID, [Expression-ObjectID], Name, Expression, Title, Position, DisplayType) VALUES (@id, @q, 'Internal', 'Cost', 'Internal', 60, @type)",
+                ("@id", Guid.NewGuid()), ("@q", Q1), ("@type", (int)DataQueryColumnDisplayType.Hidden));
+
+            var data = Service.GetData(Q1, new DataQueryRequest()).Data;
+            Assert.True(data.Columns.Contains("Cost"));
+            Assert.False(data.Columns.Contains("Internal"));
+        }
+
+        [Fact]
         public void GetGroupData_CountsTheRowsOfEachValue()
         {
             var groups = Service.GetGroupData(Q1, new GroupingRequestInfo { GroupByColumns = "Priority" });

@@ -438,3 +438,6 @@ INSERT INTO PDRDataQueryType (ID) VALUES ('07000000-0000-4000-9a0a-000000000001'
 INSERT INTO PDRDataQueryClassBase (ID, [Expression-ObjectID], Name, SchemaClassName, ImplementationType) VALUES ('07000000-0000-4000-9a0a-000000000001', '07000000-0000-4000-9a0a-000000000001', 'Ticket list', 'CWTicketClassBase', 'd');
 UPDATE SchemaObjectType SET DisplayName = CASE Name WHEN 'PDRContentWidgetTypeList' THEN 'Dataset View' WHEN 'PDRContentWidgetTypeDialog' THEN 'Dialog'
  WHEN 'PDRContentWidgetTypeObjectDetails' THEN 'Preview' ELSE 'Navigation Item' END WHERE Name IN ('PDRContentWidgetTypeList', 'PDRContentWidgetTypeDialog', 'PDRContentWidgetTypeObjectDetails', 'PDRNavigationItemType');
+-- dashboard widget instances (none stored)
+CREATE TABLE IF NOT EXISTS PDRWidgetInstanceClass (ID UNIQUEIDENTIFIER PRIMARY KEY, Title NVARCHAR(200), TitleString UNIQUEIDENTIFIER, Priority INT, Hidden BIT, Width INT, Height INT,
+ Configuration NVARCHAR(100000), Customization NVARCHAR(100000), Widget UNIQUEIDENTIFIER, Owner UNIQUEIDENTIFIER, NavigationItem UNIQUEIDENTIFIER, Editors NVARCHAR(4000));

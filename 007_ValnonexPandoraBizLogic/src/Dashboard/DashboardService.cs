@@ -217,7 +217,7 @@ namespace Valnonex.Pandora.BizLogic.Dashboard
 
             var navigationItem = new
             {
-                NewColumns = new
+                PDRNavigationItemClassBase = new
                 {
                     // bug31250: need to pass in the ObjectId, as this is not done by the objecthandler if it
                     // is created by a type that doesn't have the object concept (like PDRNaviationItemClassBase) anymore

@@ -9,10 +9,10 @@ namespace Valnonex.Pandora.Contracts.DataQuery
         InvisibleByDefault = 1,
         None = 2,
         Hidden = 3,
-        // Members the business logic (part 007) uses.
+        // Members the business logic (part 007) uses; a name for a value 008 already has takes its value.
         Default = 1000,
         Edit = 1001,
-        Invisible = 1002,
+        Invisible = Hidden,
         Regular = 1003,
     }
 }

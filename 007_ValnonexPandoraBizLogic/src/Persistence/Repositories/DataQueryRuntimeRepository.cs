@@ -156,10 +156,10 @@ namespace Valnonex.Pandora.Persistence
         private static string DisplayExpression(DataQueryRequestInfoEx requestInfo, DataQueryColumn column) =>
             requestInfo.QueryColumns?.FirstOrDefault(c => string.Equals(c.Key, column.Name, StringComparison.OrdinalIgnoreCase))?.Expression ?? column.Expression;
 
-        /// <summary>The query columns the request names (all when it names none), with the ID, the system columns (Sys-) and the helper columns of the named ones (Name_...).</summary>
+        /// <summary>The visible query columns the request names (all when it names none), with the ID, the system columns (Sys-) and the helper columns of the named ones (Name_...).</summary>
         private static IEnumerable<QueryColumn> RequestedColumns(DataQueryRequestInfoEx requestInfo)
         {
-            QueryColumn[] columns = requestInfo.QueryColumns ?? Array.Empty<QueryColumn>();
+            QueryColumn[] columns = (requestInfo.QueryColumns ?? Array.Empty<QueryColumn>()).Where(c => !c.IsInvisible).ToArray();
             if (requestInfo.Columns == null || requestInfo.Columns.Length == 0) return columns;
             return columns.Where(c => c.Key == null || string.Equals(c.Key, "Id", StringComparison.OrdinalIgnoreCase) || c.Key.StartsWith("Sys-", StringComparison.OrdinalIgnoreCase)
                                       || requestInfo.Columns.Any(n => string.Equals(c.Key, n, StringComparison.OrdinalIgnoreCase) || c.Key.StartsWith(n + "_", StringComparison.OrdinalIgnoreCase)));

@@ -32,11 +32,15 @@ namespace Valnonex.Pandora.Persistence
             string where = string.Join(" AND ", conditions.Where(c => !string.IsNullOrWhiteSpace(c)).Select(c => "(" + c + ")"));
 
             var options = new QueryOptions { WhereExpression = where, Top = request.Top ?? 0, Unsecure = unsecure };
-            var fragments = DbProvider.GetData(request.EntityClass, $"ID, [Expression-ObjectID], {display} AS DisplayString", options,
+            // one column per type the class is part of, set when the row's object is of that type
+            var types = SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(request.EntityClass, out var entityClass)
+                ? entityClass.UsedInTypes.Select(t => t.Name).ToArray() : Array.Empty<string>();
+            var fragments = DbProvider.GetData(request.EntityClass, $"ID, [Expression-ObjectID], {display} AS DisplayString" + string.Concat(types.Select(t => $", UsedInType{t} AS [{t}]")), options,
                 r => new EntityFragment
                 {
                     Id = r.Field<Guid>("ID"),
                     ObjectId = r.Field<Guid>("Expression-ObjectID"),
+                    EntityType = types.FirstOrDefault(t => !r.IsNull(t)),
                     DisplayString = r.IsNull("DisplayString") ? null : r["DisplayString"].ToString(),
                     DisplayExpression = display,
                 }).ToArray();
