@@ -24,17 +24,17 @@ namespace Valnonex.Tests.Part007
         [Fact]
         public void SavingARoleWithoutMembershipMaintenance_DropsItsSecurityGroup()
         {
-            var role = Roles.Get(R2);
+            var role = Roles.Get(Id("8f20", 2));
             role.UserRoleBase.SecurityGroup = Guid.NewGuid();
             Roles.Modify(role);
 
-            Assert.Equal(Guid.Empty, Roles.Get(R2).UserRoleBase.SecurityGroup);
+            Assert.Equal(Guid.Empty, Roles.Get(Id("8f20", 2)).UserRoleBase.SecurityGroup);
         }
 
         [Fact]
         public void SwitchingMembershipMaintenanceOn_RunsTheDatabasesMembershipProcedure()
         {
-            var role = Roles.Get(R2);
+            var role = Roles.Get(Id("8f20", 2));
             role.UserRoleBase.MembershipMaintenance = 1;
 
             // the procedure belongs to the platform's database, which the stand-in does not have
