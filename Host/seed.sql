@@ -1939,3 +1939,27 @@ CREATE TABLE IF NOT EXISTS SVMActivityClassChange (ID UNIQUEIDENTIFIER PRIMARY K
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-0000000000a3', 'SVMChangeApprovalClassBase', 0);
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID) VALUES ('10000000-0000-4000-8a00-0000000000a5', '10000000-0000-4000-8c00-0000000000a3', 'Change', '10000000-0000-4000-8c00-0000000000a2');
 CREATE TABLE IF NOT EXISTS SVMChangeApprovalClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Change UNIQUEIDENTIFIER);
+-- 010 (continued): the recovery images the distribution connector stand-in lists for a computer (its fragment ID): two of PC-A1
+CREATE TABLE IF NOT EXISTS EmpirumRecoveryImage (ID UNIQUEIDENTIFIER PRIMARY KEY, ComputerID UNIQUEIDENTIFIER, ImageID NVARCHAR(100), ImageName NVARCHAR(200), ImageDate DATETIME,
+  LastModified DATETIME, Partitions NVARCHAR(100), Version NVARCHAR(50));
+INSERT INTO EmpirumRecoveryImage (ID, ComputerID, ImageID, ImageName, ImageDate, LastModified, Partitions, Version) VALUES
+ ('10000000-0000-4000-8f40-0000000000a1', '10000000-0000-4000-8f40-000000000043', 'IMG-1', 'PC-A1 weekly', '2026-11-29 22:00:00', '2026-11-29 23:10:00', 'C:', '1'),
+ ('10000000-0000-4000-8f40-0000000000a2', '10000000-0000-4000-8f40-000000000043', 'IMG-2', 'PC-A1 weekly', '2026-12-06 22:00:00', '2026-12-06 23:05:00', 'C:;D:', '2');
+-- a role's fragment names its object in UsedInTypeSPSSecurityTypeRole (read by queue profile creation's security script)
+ALTER TABLE SPSSecurityClassRole ADD COLUMN UsedInTypeSPSSecurityTypeRole UNIQUEIDENTIFIER;
+UPDATE SPSSecurityClassRole SET UsedInTypeSPSSecurityTypeRole = [Expression-ObjectID];
+-- the roles' type rules (the security manager of 007 resets a role's rules after queue profile creation)
+CREATE TABLE IF NOT EXISTS PLSCTypeRule (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TypeID UNIQUEIDENTIFIER, ReadAccess INT, WriteAccess INT, CreateAccess INT, DeleteAccess INT);
+-- workspace visibility through roles: a role's manager and members (n:m to users); role R2 "HR desk" of workspace W2
+-- (visible to roles only), managed by Doe, member Berg
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a00-0000000000b1', '10000000-0000-4000-8c00-000000000009', 'Members', '06000000-0000-4000-8c00-00000000000b', 'SchemaRelation-SPSScRoleClassBase2SPSUserClassBase', 'MemberOf');
+ALTER TABLE SPSScRoleClassBase ADD COLUMN ManagedBy UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSScRoleClassBase2SPSUserClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, Members UNIQUEIDENTIFIER, MemberOf UNIQUEIDENTIFIER);
+INSERT INTO SPSScRoleClassBase (ID, [Expression-ObjectID], Name, ManagedBy) VALUES ('10000000-0000-4000-8f20-000000000002', '10000000-0000-4000-8e20-000000000002', 'HR desk', '06000000-0000-4000-8f01-000000000001');
+INSERT INTO [SchemaRelation-SPSScRoleClassBase2SPSUserClassBase] (ID, Members, MemberOf) VALUES ('10000000-0000-4000-8f20-000000000012', '10000000-0000-4000-8f20-000000000002', '06000000-0000-4000-8f01-000000000002');
+INSERT INTO ESMWorkspaceClassBase_Roles (Roles, Role) VALUES ('10000000-0000-4000-8f23-000000000002', '10000000-0000-4000-8f20-000000000002');
+-- the incident I1 affects the mail service (its communications are the service's in the availability centre)
+UPDATE SPSActivityClassIncident SET ServiceAffected = '10000000-0000-4000-8f33-000000000001' WHERE ID = '10000000-0000-4000-8f15-000000000001';
+-- the kind of work automatic time tracking books for reading a ticket in the preview (the setting TimeTracking.ReadingTicketDetailsActivityType)
+INSERT INTO SPSActivityPickupTimeTrackingType (ID, Value, DisplayString) VALUES ('10000000-0000-4000-8f31-000000000009', 1, 'Reading ticket details');

@@ -265,3 +265,45 @@ INSERT INTO SPSArticleClassBase (ID, [Expression-ObjectID], Name, ServiceType, C
  ('10000000-0000-4000-8f33-000000000001', '10000000-0000-4000-8e33-000000000001', 'Mail', 0, 1, '2026-12-01 08:00:00', 1);
 -- the signed-in user Doe (the services' user)
 INSERT INTO SPSUserClassBase (ID, [Expression-ObjectID], LastName) VALUES ('06000000-0000-4000-8f01-000000000001', '06000000-0000-4000-8f00-000000000001', 'Doe');
+
+-- 010 (continued): queue profile creation: the queues' managers (n:m to users) and agent role (n:m to security roles), the
+-- security role "Mail team" (its fragment names its object in UsedInTypeSPSSecurityTypeRole) and the roles' type rules
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-00000000000a', 'SPSSecurityClassRole', 1);
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a40-000000000013', '10000000-0000-4000-8c32-000000000001', 'ManagedBy', '06000000-0000-4000-8c00-00000000000b', 'SchemaRelation-ITSMEQMClassBase2SPSUserClassBase0', 'ManageQueue'),
+ ('10000000-0000-4000-8a40-000000000014', '10000000-0000-4000-8c32-000000000001', 'Role', '10000000-0000-4000-8c40-00000000000a', 'ITSMEQMClassBase_Role', 'Target');
+CREATE TABLE IF NOT EXISTS [SchemaRelation-ITSMEQMClassBase2SPSUserClassBase0] (ID UNIQUEIDENTIFIER PRIMARY KEY, ManagedBy UNIQUEIDENTIFIER, ManageQueue UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS ITSMEQMClassBase_Role (Role UNIQUEIDENTIFIER, Target UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS SPSSecurityClassRole (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), UsedInTypeSPSSecurityTypeRole UNIQUEIDENTIFIER);
+CREATE TABLE IF NOT EXISTS PLSCTypeRule (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, TypeID UNIQUEIDENTIFIER, ReadAccess INT, WriteAccess INT, CreateAccess INT, DeleteAccess INT);
+INSERT INTO SPSSecurityClassRole (ID, [Expression-ObjectID], Name, UsedInTypeSPSSecurityTypeRole) VALUES
+ ('10000000-0000-4000-8f40-000000000071', '10000000-0000-4000-8e40-000000000071', 'Mail team', '10000000-0000-4000-8e40-000000000071');
+-- workspace visibility through roles: a role's manager and members (n:m to users); role R2 "HR desk" of workspace W2, managed
+-- by Doe, member Berg
+INSERT INTO SPSUserClassBase (ID, [Expression-ObjectID], LastName) VALUES ('06000000-0000-4000-8f01-000000000002', '06000000-0000-4000-8f00-000000000002', 'Berg');
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
+ ('10000000-0000-4000-8a00-0000000000b1', '10000000-0000-4000-8c00-000000000009', 'Members', '06000000-0000-4000-8c00-00000000000b', 'SchemaRelation-SPSScRoleClassBase2SPSUserClassBase', 'MemberOf');
+ALTER TABLE SPSScRoleClassBase ADD COLUMN ManagedBy UNIQUEIDENTIFIER;
+CREATE TABLE IF NOT EXISTS [SchemaRelation-SPSScRoleClassBase2SPSUserClassBase] (ID UNIQUEIDENTIFIER PRIMARY KEY, Members UNIQUEIDENTIFIER, MemberOf UNIQUEIDENTIFIER);
+INSERT INTO SPSScRoleClassBase (ID, [Expression-ObjectID], Name, ManagedBy) VALUES ('10000000-0000-4000-8f20-000000000002', '10000000-0000-4000-8e20-000000000002', 'HR desk', '06000000-0000-4000-8f01-000000000001');
+INSERT INTO [SchemaRelation-SPSScRoleClassBase2SPSUserClassBase] (ID, Members, MemberOf) VALUES ('10000000-0000-4000-8f20-000000000012', '10000000-0000-4000-8f20-000000000002', '06000000-0000-4000-8f01-000000000002');
+INSERT INTO ESMWorkspaceClassBase_Roles (Roles, Role) VALUES ('10000000-0000-4000-8f23-000000000002', '10000000-0000-4000-8f20-000000000002');
+-- the recovery images the distribution connector stand-in lists for computer PC-A1 (its fragment ID)
+CREATE TABLE IF NOT EXISTS EmpirumRecoveryImage (ID UNIQUEIDENTIFIER PRIMARY KEY, ComputerID UNIQUEIDENTIFIER, ImageID NVARCHAR(100), ImageName NVARCHAR(200), ImageDate DATETIME,
+  LastModified DATETIME, Partitions NVARCHAR(100), Version NVARCHAR(50));
+INSERT INTO EmpirumRecoveryImage (ID, ComputerID, ImageID, ImageName, ImageDate, LastModified, Partitions, Version) VALUES
+ ('10000000-0000-4000-8f40-0000000000a1', '10000000-0000-4000-8f40-000000000043', 'IMG-1', 'PC-A1 weekly', '2026-11-29 22:00:00', '2026-11-29 23:10:00', 'C:', '1'),
+ ('10000000-0000-4000-8f40-0000000000a2', '10000000-0000-4000-8f40-000000000043', 'IMG-2', 'PC-A1 weekly', '2026-12-06 22:00:00', '2026-12-06 23:05:00', 'C:;D:', '2');
+-- moving a ticket to a workspace: the ticket's priority, service level and escalation columns, its recipient role
+ALTER TABLE SPSActivityClassBase ADD COLUMN Priority INT DEFAULT 2;
+ALTER TABLE SPSActivityClassBase ADD COLUMN SLA UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OLA UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaStartDate DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaPausedMinutes INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaReactionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN OlaSolutionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN ReactionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN SolutionPoint DATETIME;
+ALTER TABLE SPSActivityClassBase ADD COLUMN RecipientRole UNIQUEIDENTIFIER;
+ALTER TABLE SPSActivityClassBase ADD COLUMN EscalationStopped INT DEFAULT 0;
+ALTER TABLE SPSActivityClassBase ADD COLUMN NotifyResponsible INT DEFAULT 0;

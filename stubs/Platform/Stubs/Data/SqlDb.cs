@@ -487,6 +487,7 @@ namespace Stubs.Data
             string s = RewriteOutputInto(RewriteIfTableExists(RewriteVariables(RewriteTryCatch(sql))));
             s = Regex.Replace(s, @"(\[[^\]]+\]|\w+)\.(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w\]])(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
+            s = RewriteProcedures(s);
             s = Regex.Replace(s, @"\bWITH\s*\(\s*NOLOCK\s*\)", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.(objects|tables)\b", "sysobjects", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
@@ -557,6 +558,15 @@ namespace Stubs.Data
         /// </summary>
         private static string RewriteVariables(string s)
         {
+            // DECLARE @v [AS] type = (SELECT ..); : each later use of @v becomes that sub-select
+            for (Match d; (d = Regex.Match(s, @"\bDECLARE\s+(@\w+)\s+(AS\s+)?\w+(\s*\([^)]*\))?\s*=\s*\(", RegexOptions.IgnoreCase)).Success;)
+            {
+                int close = ClosingParenthesis(s, d.Index + d.Length - 1);
+                if (close < 0) break;
+                string value = s.Substring(d.Index + d.Length - 1, close - (d.Index + d.Length - 1) + 1);
+                int end = close + 1 < s.Length && s[close + 1] == ';' ? close + 2 : close + 1;
+                s = s.Substring(0, d.Index) + Regex.Replace(s.Substring(end), Regex.Escape(d.Groups[1].Value) + @"\b", value.Replace("$", "$$"));
+            }
             foreach (Match declaration in Regex.Matches(s, @"\bDECLARE\s+(@\w+)\s+\w+(\s*\([^)]*\))?\s*;?", RegexOptions.IgnoreCase).Cast<Match>().Reverse())
             {
                 string name = declaration.Groups[1].Value;
@@ -567,6 +577,70 @@ namespace Stubs.Data
                 s = Regex.Replace(s, Regex.Escape(name) + @"\b", value);
             }
             return s;
+        }
+
+        /// <summary>The platform's security procedures as plain stand-ins: each call stores its arguments as one row of a table named after the procedure.</summary>
+        private static readonly Dictionary<string, string[]> Procedures = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["usp_AddAudiencePermissions"] = new[] { "id UNIQUEIDENTIFIER COLLATE NOCASE", "audienceId UNIQUEIDENTIFIER COLLATE NOCASE", "roleId UNIQUEIDENTIFIER COLLATE NOCASE" },
+            ["usp_PLSC_UpdatePermissions"] = new[] { "Scope NVARCHAR(10)", "RoleObjectId UNIQUEIDENTIFIER COLLATE NOCASE", "EntityId UNIQUEIDENTIFIER COLLATE NOCASE",
+                "Read INT", "Write INT", "Insert INT", "Delete INT" },
+        };
+
+        /// <summary>
+        /// EXEC[UTE] proc arg, .., @name = value, .. (to a ';' or the end of the line) of a stand-in procedure (<see cref="Procedures"/>): an INSERT of the arguments
+        /// (positional ones in the order of the procedure's parameters) into the procedure's table, made first when missing.
+        /// </summary>
+        private static string RewriteProcedures(string s)
+        {
+            var calls = Regex.Matches(s, @"\bEXEC(?:UTE)?\s+\[?(\w+)\]?(?=\s|;|$)", RegexOptions.IgnoreCase).Cast<Match>().Where(c => Procedures.ContainsKey(c.Groups[1].Value)).ToList();
+            var made = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            var prefix = new StringBuilder();
+            for (int k = calls.Count - 1; k >= 0; k--)
+            {
+                Match call = calls[k];
+                string name = call.Groups[1].Value;
+                string[] parameters = Procedures[name].Select(p => p.Split(' ')[0]).ToArray();
+                var columns = new List<string>();
+                var values = new List<string>();
+                int i = call.Index + call.Length, depth = 0, start = i;
+                for (; ; i++)
+                {
+                    char c = i < s.Length ? s[i] : ';';
+                    if (c == '\'') { i = s.IndexOf('\'', i + 1); if (i < 0) i = s.Length - 1; continue; }
+                    if (c == '(') depth++;
+                    else if (c == ')') depth--;
+                    if (depth > 0 || c != ',' && c != ';' && c != '\n') continue;
+                    string arg = s.Substring(start, i - start).Trim();
+                    if (arg.Length > 0)
+                    {
+                        var named = Regex.Match(arg, @"^@(\w+)\s*=\s*(.+)$", RegexOptions.Singleline);
+                        string column = named.Success ? parameters.FirstOrDefault(p => p.Equals(named.Groups[1].Value, StringComparison.OrdinalIgnoreCase))
+                            : columns.Count < parameters.Length ? parameters[columns.Count] : null;
+                        if (column == null) throw new ArgumentException("Procedure " + name + " of the platform stand-in has no parameter for " + arg);
+                        columns.Add("[" + column + "]");
+                        values.Add(named.Success ? named.Groups[2].Value : arg);
+                    }
+                    start = i + 1;
+                    if (c != ',') break;
+                }
+                s = s.Substring(0, call.Index) + "INSERT INTO [" + name + "] (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")"
+                    + (i < s.Length && s[i] == '\n' ? ";" : "") + s.Substring(Math.Min(i, s.Length));
+                if (made.Add(name))
+                    prefix.Append("CREATE TABLE IF NOT EXISTS [" + name + "] (" + string.Join(", ", Procedures[name].Select(p => Regex.Replace(p, @"^\w+", "[$0]"))) + ");\n");
+            }
+            return prefix.ToString() + s;
+        }
+
+        private static int ClosingParenthesis(string s, int open)
+        {
+            for (int i = open, depth = 0; i < s.Length; i++)
+            {
+                if (s[i] == '\'') { i = s.IndexOf('\'', i + 1); if (i < 0) return -1; }
+                else if (s[i] == '(') depth++;
+                else if (s[i] == ')' && --depth == 0) return i;
+            }
+            return -1;
         }
 
         private static string RewriteUpdateFrom(string s)

@@ -61,10 +61,15 @@ namespace talnerex.SPS.DataLayer
         /// <summary>True when no fragment was found.</summary>
         public bool IsEmpty => Row == null || Row.RowState == DataRowState.Deleted || Row.RowState == DataRowState.Detached;
 
-        /// <summary>Writes the fragment's row (insert or update).</summary>
+        /// <summary>Writes the fragment's row (insert or update); a row without object belongs to the object its UsedInType column names.</summary>
         public void Update()
         {
             if (Row == null) throw new InvalidOperationException("The fragment does not exist.");
+            if (Row.RowState != DataRowState.Deleted && Row.Table.Columns.Contains("Expression-ObjectID") && Row["Expression-ObjectID"] is DBNull)
+            {
+                DataColumn owner = Row.Table.Columns.Cast<DataColumn>().FirstOrDefault(c => c.ColumnName.StartsWith("UsedInType", StringComparison.OrdinalIgnoreCase) && !(Row[c] is DBNull));
+                if (owner != null) Row["Expression-ObjectID"] = Row[owner];
+            }
             SPSObject.SaveRows(Row.Table);
             _related?.Save();
             Row.Table.AcceptChanges();

@@ -4,10 +4,13 @@ using Stubs.Data;
 
 namespace talnerex.SPS.DataLayer.Transaction
 {
-    /// <summary>Joins the one SQLite transaction; Commit keeps the work, Dispose without Commit rolls it back.</summary>
+    /// <summary>
+    /// Joins the one SQLite transaction; Commit, and Dispose without Rollback, keep the work (the modules' callers end their
+    /// transactions so) unless a data-layer operation within it failed; Rollback drops it.
+    /// </summary>
     public class SPSTransaction : IDisposable
     {
-        private bool _committed;
+        private bool _committed = true;
         private bool _ended;
 
         public SPSTransaction()
@@ -23,13 +26,13 @@ namespace talnerex.SPS.DataLayer.Transaction
         /// <summary>The running transaction (a handle that neither commits nor ends it), or null outside one.</summary>
         public static SPSTransaction Current => SqlDb.InTransaction ? new SPSTransaction(true) : null;
 
-        public void Commit()
+        public void Commit() => End();
+
+        public void Rollback()
         {
-            _committed = true;
+            _committed = false;
             End();
         }
-
-        public void Rollback() => End();
 
         public void Complete() => Commit();
 
