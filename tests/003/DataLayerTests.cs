@@ -12,6 +12,8 @@ namespace Valnonex.Tests.Part003
         [Fact]
         public void The_product_version_is_the_one_installed_last()
         {
+            DataLayerUtils.ExecuteNonQuery("INSERT INTO PLBAProductVersionClassBase (ID, VersionNumber, InstallationDate) VALUES (@id, '12.1.0.4100', '2024-03-01 10:00:00')",
+                new System.Collections.Generic.Dictionary<string, object> { { "@id", Guid.NewGuid() } });
             var connection = new DataLayerConnection(Connection, "SQLServer", false);
             Assert.Equal(new Version(12, 2, 0, 4200), connection.GetProductVersion());
             Assert.Equal(new DateTime(2025, 2, 1, 10, 0, 0), connection.InstallationDate);
@@ -51,9 +53,9 @@ namespace Valnonex.Tests.Part003
         [Fact]
         public void LoadTable_reads_a_table_with_a_condition()
         {
-            var result = DataLayerUtils.LoadTable("PLBAProductVersionClassBase", "MajorVersion = 12 AND ServicePack = 1");
+            var result = DataLayerUtils.LoadTable("PLBAProductVersionClassBase", "MajorVersion = 12 AND ServicePack = 2");
             Assert.True(result.Ok);
-            Assert.Equal("12.1.0.4100", result.Data.Rows.Cast<DataRow>().Single()["VersionNumber"]);
+            Assert.Equal("12.2.0.4200", result.Data.Rows.Cast<DataRow>().Single()["VersionNumber"]);
         }
 
         [Fact]

@@ -86,5 +86,17 @@ namespace Valnonex.Tests.Part003
             Assert.Equal("Valnonex GmbH", (string)json["Prerequisites"]["DependentPackages"][0]["Vendor"]);
             Assert.Null(json["SetupDirectives"]["Scripts"]);
         }
+
+        [Fact]
+        public void LoadAllTables_lists_the_seeded_tables_with_their_columns_and_models()
+        {
+            var result = DbSqlTable.LoadAllTables();
+            Assert.True(result.Ok, result.Message);
+            var table = result.Data["MPLProjectSettingsCustomValue"];
+            Assert.Equal("Custom Value", table.ModelDisplayName);
+            Assert.Equal("NVARCHAR(200)", table.FindColumn("Key").FullType);
+            Assert.True(result.Data["SchemaObjectAttribute"].FindColumn("ValueType").IsComputed);
+            Assert.False(result.Data["SchemaObjectAttribute"].FindColumn("Name").AllowsNull);
+        }
     }
 }

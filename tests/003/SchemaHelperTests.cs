@@ -43,7 +43,6 @@ namespace Valnonex.Tests.Part003
         [Fact]
         public void ExportSchemaSummaryXml_writes_the_installed_version_and_the_types()
         {
-            DataLayerUtils.ExecuteNonQuery("DELETE FROM PLBAProductVersionClassBase WHERE ServicePack = 1");
             var result = DataLayerUtils.ExportSchemaSummaryXml();
             Assert.True(result.Ok, result.Message);
             var root = XDocument.Parse(result.Data).Root;

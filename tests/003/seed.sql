@@ -33,10 +33,9 @@ CREATE TABLE IF NOT EXISTS SPSGeneralPickupYesNo (ID UNIQUEIDENTIFIER PRIMARY KE
 INSERT INTO SPSGeneralPickupYesNo (ID, Value, DisplayString) VALUES ('a3f0c2d1-0003-4000-8000-000000000401', 0, 'no'), ('a3f0c2d1-0003-4000-8000-000000000402', 1, 'yes');
 -- platform file table: the storage service's rows of the files attached to objects
 CREATE TABLE IF NOT EXISTS DWPFileInfo (ID UNIQUEIDENTIFIER PRIMARY KEY, Name NVARCHAR(400), BindAttribute NVARCHAR(200), Comment NVARCHAR(4000), FileId UNIQUEIDENTIFIER, ObjectId UNIQUEIDENTIFIER, ObjectTypeId UNIQUEIDENTIFIER, Size BIGINT, Storage UNIQUEIDENTIFIER, Thumbnail NVARCHAR(4000), TypeID UNIQUEIDENTIFIER, UniqueFileId UNIQUEIDENTIFIER, UpdatedBy NVARCHAR(200), UpdatedOn DATETIME, Uploaded BIT);
--- installed product versions (the newest installation wins)
+-- the installed product version
 CREATE TABLE IF NOT EXISTS PLBAProductVersionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, VersionNumber NVARCHAR(50), MajorVersion INT, ServicePack INT, Patch INT, BuildNumber INT, InstallationDate DATETIME);
 INSERT INTO PLBAProductVersionClassBase (ID, [Expression-ObjectID], VersionNumber, MajorVersion, ServicePack, Patch, BuildNumber, InstallationDate) VALUES
- ('a3f0c2d1-0003-4000-8000-000000000101', 'a3f0c2d1-0003-4000-8000-000000000101', '12.1.0.4100', 12, 1, 0, 4100, '2024-03-01 10:00:00'),
  ('a3f0c2d1-0003-4000-8000-000000000102', 'a3f0c2d1-0003-4000-8000-000000000102', '12.2.0.4200', 12, 2, 0, 4200, '2025-02-01 10:00:00');
 -- custom settings: type MPLProjectSettingsType (main class MPLProjectSettings = the namespace, values in MPLProjectSettingsCustomValue)
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType, DisplayExpression) VALUES ('a3f0c2d1-0003-4000-8000-000000000201', 'MPLProjectSettings', 'Project Settings', 1, 'Namespace');
