@@ -35,10 +35,9 @@ CREATE TABLE IF NOT EXISTS SPSGeneralPickupYesNo (ID UNIQUEIDENTIFIER PRIMARY KE
 INSERT INTO SPSGeneralPickupYesNo (ID, Value, DisplayString) VALUES ('a3f0c2d1-0003-4000-8000-000000000401', 0, 'no'), ('a3f0c2d1-0003-4000-8000-000000000402', 1, 'yes');
 -- platform file table: the storage service's rows of the files attached to objects
 CREATE TABLE IF NOT EXISTS DWPFileInfo (ID UNIQUEIDENTIFIER PRIMARY KEY, Name NVARCHAR(400), BindAttribute NVARCHAR(200), Comment NVARCHAR(4000), FileId UNIQUEIDENTIFIER, ObjectId UNIQUEIDENTIFIER, ObjectTypeId UNIQUEIDENTIFIER, Size BIGINT, Storage UNIQUEIDENTIFIER, Thumbnail NVARCHAR(4000), TypeID UNIQUEIDENTIFIER, UniqueFileId UNIQUEIDENTIFIER, UpdatedBy NVARCHAR(200), UpdatedOn DATETIME, Uploaded BIT);
--- installed product versions (the newest installation wins)
+-- the installed product version
 CREATE TABLE IF NOT EXISTS PLBAProductVersionClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, VersionNumber NVARCHAR(50), MajorVersion INT, ServicePack INT, Patch INT, BuildNumber INT, InstallationDate DATETIME);
 INSERT INTO PLBAProductVersionClassBase (ID, [Expression-ObjectID], VersionNumber, MajorVersion, ServicePack, Patch, BuildNumber, InstallationDate) VALUES
- ('a3f0c2d1-0003-4000-8000-000000000101', 'a3f0c2d1-0003-4000-8000-000000000101', '12.1.0.4100', 12, 1, 0, 4100, '2024-03-01 10:00:00'),
  ('a3f0c2d1-0003-4000-8000-000000000102', 'a3f0c2d1-0003-4000-8000-000000000102', '12.2.0.4200', 12, 2, 0, 4200, '2025-02-01 10:00:00');
 -- custom settings: type MPLProjectSettingsType (main class MPLProjectSettings = the namespace, values in MPLProjectSettingsCustomValue)
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, DisplayName, ClassType, DisplayExpression) VALUES ('a3f0c2d1-0003-4000-8000-000000000201', 'MPLProjectSettings', 'Project Settings', 1, 'Namespace');
@@ -71,6 +70,22 @@ INSERT INTO SPSObjectDialogTabType (ID) VALUES ('a3f0c2d1-0003-4000-8000-0000000
 INSERT INTO SPSContentClassObjectDialogTab (ID, [Expression-ObjectID], Name, FormXml, ObjectsType, IsPublished, ContentUserControl) VALUES ('a3f0c2d1-0003-4000-8000-000000000711', 'a3f0c2d1-0003-4000-8000-000000000710', 'Contact',
  X'1F8B08000000000002FFB371CB2FCA55F04BCC4DB55572CECF2B494C2E51B2B371CB4CCD49818A0664E4E7A52A29E8DBD9E883D4DA0100C3D7484432000000', 0, 0, '/SPS/Forms/Contact.ascx');
 INSERT INTO SPSCustomStringsClass (ID, [Expression-ObjectID], Name, Culture, Value) VALUES ('a3f0c2d1-0003-4000-8000-000000000721', 'a3f0c2d1-0003-4000-8000-000000000710', 'Phone', 'en', 'Phone number');
+-- the activity types (main class SPSActivityClassBase, made by the 006 and 010 blocks) the ticket helpers and 010 know: the six
+-- a queue holds (task, ticket, incident, service request, problem, change) with the IDs 010's queue statistics name, and the others
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('ae98d261-1761-4cdb-8675-9c1947799ad1', 'SPSActivityTypeBase', 'Task', '06000000-0000-4000-8c00-00000000000f'),
+ ('13f950a8-f2f8-e611-e182-60e327035d31', 'SPSActivityTypeTicket', 'Ticket', '06000000-0000-4000-8c00-00000000000f'),
+ ('fe098714-ac94-47f1-9724-df5bac86b3fb', 'SPSActivityTypeIncident', 'Incident', '06000000-0000-4000-8c00-00000000000f'),
+ ('173add94-1ff9-e611-e182-60e327035d31', 'SPSActivityTypeServiceRequest', 'Service Request', '06000000-0000-4000-8c00-00000000000f'),
+ ('2bd82345-74d9-4fa5-9159-9fd506343cc7', 'SPSActivityTypeGroupTicket', 'Problem', '06000000-0000-4000-8c00-00000000000f'),
+ ('036888d0-7e44-4e0b-8572-f53e76d10826', 'SVMChangeRequestType', 'Change', '06000000-0000-4000-8c00-00000000000f'),
+ ('1a0904fc-e7dd-582d-a646-36cc0f09c66a', 'SVMChangeApprovalType', 'Change Approval', '06000000-0000-4000-8c00-00000000000f'),
+ ('a3f0c2d1-0003-4000-8000-000000000508', 'SPSActivityTypeWorkflowTask', 'Workflow Task', '06000000-0000-4000-8c00-00000000000f'),
+ ('a3f0c2d1-0003-4000-8000-000000000509', 'SVCApprovalTaskType', 'Approval Task', '06000000-0000-4000-8c00-00000000000f');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
+ ('13f950a8-f2f8-e611-e182-60e327035d31', '06000000-0000-4000-8c00-000000000003'), ('173add94-1ff9-e611-e182-60e327035d31', '06000000-0000-4000-8c00-000000000003'),
+ ('036888d0-7e44-4e0b-8572-f53e76d10826', '06000000-0000-4000-8c00-000000000003'), ('1a0904fc-e7dd-582d-a646-36cc0f09c66a', '06000000-0000-4000-8c00-000000000003'),
+ ('a3f0c2d1-0003-4000-8000-000000000508', '06000000-0000-4000-8c00-000000000003'), ('a3f0c2d1-0003-4000-8000-000000000509', '06000000-0000-4000-8c00-000000000003');
 
 -- 006 Valnonex.MobileManagement: mobile devices, MDM connector locations (5.17 and 6.1, AirWatch server
 -- at 127.0.0.1), device platform blacklist, device configuration groups, users and accounts, enrolment
@@ -88,12 +103,11 @@ INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
  ('01000000-0000-4000-8c00-0000000000a2', 'SPSGenericConnectorClassWorkflow'), ('01000000-0000-4000-8c00-0000000000a3', 'PDRActionClassBase');
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES
  ('6fde3427-ec80-4436-8553-11ecbdb0ab43', 'SPSAssetTypeMobile', 'fa39c26a-fb1a-4912-9576-69095ba38845'),
- ('06000000-0000-4000-8e00-000000000001', 'SPSConnectorTypeMDM', '06000000-0000-4000-8c00-000000000006'),
- ('06000000-0000-4000-8e00-000000000002', 'SPSActivityTypeBase', '06000000-0000-4000-8c00-00000000000f');
+ ('06000000-0000-4000-8e00-000000000001', 'SPSConnectorTypeMDM', '06000000-0000-4000-8c00-000000000006');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
  ('6fde3427-ec80-4436-8553-11ecbdb0ab43', '06000000-0000-4000-8c00-000000000001'), ('6fde3427-ec80-4436-8553-11ecbdb0ab43', '06000000-0000-4000-8c00-000000000002'),
  ('6fde3427-ec80-4436-8553-11ecbdb0ab43', '06000000-0000-4000-8c00-000000000003'), ('6fde3427-ec80-4436-8553-11ecbdb0ab43', '06000000-0000-4000-8c00-000000000004'),
- ('6fde3427-ec80-4436-8553-11ecbdb0ab43', '06000000-0000-4000-8c00-000000000005'), ('06000000-0000-4000-8e00-000000000002', '06000000-0000-4000-8c00-000000000003');
+ ('6fde3427-ec80-4436-8553-11ecbdb0ab43', '06000000-0000-4000-8c00-000000000005'), ('ae98d261-1761-4cdb-8675-9c1947799ad1', '06000000-0000-4000-8c00-000000000003');
 -- relations the queries follow: account owner, user's primary account, booking target/service/installation booking,
 -- service form, task configuration items (n:m)
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
@@ -593,15 +607,14 @@ INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES
  ('10000000-0000-4000-8c00-000000000006', 'ESMWorkspaceClassBase', 1), ('10000000-0000-4000-8c00-000000000007', 'SPSActivityClassTimeTracking', 0),
  ('10000000-0000-4000-8c00-000000000008', 'SPSScCategoryClassBase', 1), ('10000000-0000-4000-8c00-000000000009', 'SPSScRoleClassBase', 1);
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES
- ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', 'SPSActivityTypeIncident', '06000000-0000-4000-8c00-00000000000f'),
- ('eb00c531-c171-5de2-a462-358f8dace9ee', 'SPSActivityTypeGroupTicket', '06000000-0000-4000-8c00-00000000000f'),
  ('10000000-0000-4000-8e00-000000000001', 'SVMServiceTimeProfileType', '10000000-0000-4000-8c00-000000000002'),
  ('9d7dd6de-2d89-5f24-8abe-7ad06878b582', 'SVMAnnouncementType', '10000000-0000-4000-8c00-000000000004'),
  ('10000000-0000-4000-8e00-000000000002', 'ESMWorkspaceType', '10000000-0000-4000-8c00-000000000006'),
  ('3355f9ef-08c5-4ccf-a2ef-671ab73ff62d', 'SPSScCategoryType', '10000000-0000-4000-8c00-000000000008');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
- ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '06000000-0000-4000-8c00-000000000003'), ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8c00-000000000007'),
- ('eb00c531-c171-5de2-a462-358f8dace9ee', '06000000-0000-4000-8c00-000000000003'), ('eb00c531-c171-5de2-a462-358f8dace9ee', '10000000-0000-4000-8c00-000000000001'),
+ ('fe098714-ac94-47f1-9724-df5bac86b3fb', '06000000-0000-4000-8c00-000000000003'), ('fe098714-ac94-47f1-9724-df5bac86b3fb', '10000000-0000-4000-8c00-000000000007'),
+ ('2bd82345-74d9-4fa5-9159-9fd506343cc7', '06000000-0000-4000-8c00-000000000003'), ('2bd82345-74d9-4fa5-9159-9fd506343cc7', '10000000-0000-4000-8c00-000000000001'),
+ ('13f950a8-f2f8-e611-e182-60e327035d31', '10000000-0000-4000-8c00-000000000007'), ('173add94-1ff9-e611-e182-60e327035d31', '10000000-0000-4000-8c00-000000000007'),
  ('10000000-0000-4000-8e00-000000000001', '10000000-0000-4000-8c00-000000000003');
 INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'SLMConfigClassBase', 'Multiple', 'True'), ('Class', 'SPSActivityClassTimeTracking', 'Multiple', 'True');
 -- n:m relations of announcements (organizational units, users, roles, activities) and workspaces (categories, roles)
@@ -652,9 +665,9 @@ INSERT INTO SPSActivityClassBase (ID, [Expression-ObjectID], Subject, TicketNumb
  ('10000000-0000-4000-8f11-000000000001', '10000000-0000-4000-8e11-000000000001', 'Mail queue stalls', 'P-1', NULL, 0, NULL),
  ('10000000-0000-4000-8f11-000000000002', '10000000-0000-4000-8e11-000000000002', 'Mail delays', 'P-2', '10000000-0000-4000-8e11-000000000001', 0, NULL);
 INSERT INTO SPSCommonClassBase (ID, [Expression-ObjectID], State, TypeID, UsedInType) VALUES
- ('10000000-0000-4000-8f12-000000000001', '10000000-0000-4000-8e10-000000000001', 200, '246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8e10-000000000001'),
- ('10000000-0000-4000-8f12-000000000002', '10000000-0000-4000-8e11-000000000001', 201, 'eb00c531-c171-5de2-a462-358f8dace9ee', '10000000-0000-4000-8e11-000000000001'),
- ('10000000-0000-4000-8f12-000000000003', '10000000-0000-4000-8e11-000000000002', 201, 'eb00c531-c171-5de2-a462-358f8dace9ee', '10000000-0000-4000-8e11-000000000002');
+ ('10000000-0000-4000-8f12-000000000001', '10000000-0000-4000-8e10-000000000001', 200, 'fe098714-ac94-47f1-9724-df5bac86b3fb', '10000000-0000-4000-8e10-000000000001'),
+ ('10000000-0000-4000-8f12-000000000002', '10000000-0000-4000-8e11-000000000001', 201, '2bd82345-74d9-4fa5-9159-9fd506343cc7', '10000000-0000-4000-8e11-000000000001'),
+ ('10000000-0000-4000-8f12-000000000003', '10000000-0000-4000-8e11-000000000002', 201, '2bd82345-74d9-4fa5-9159-9fd506343cc7', '10000000-0000-4000-8e11-000000000002');
 INSERT INTO SPSActivityClassGroupTicket (ID, [Expression-ObjectID], KnownError) VALUES
  ('10000000-0000-4000-8f13-000000000001', '10000000-0000-4000-8e11-000000000001', 0), ('10000000-0000-4000-8f13-000000000002', '10000000-0000-4000-8e11-000000000002', 0);
 INSERT INTO ESMActivityClassCommunication (ID, [Expression-ObjectID], Message, CreatedDate, Status, UsedInTypeSPSActivityTypeIncident) VALUES
@@ -810,12 +823,13 @@ INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
 -- the user type (a configuration item) the steps' User property picks from (its class SPSUserClassBase is made by the 006 block)
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000001', 'SPSUserType', 'User', '06000000-0000-4000-8c00-00000000000b');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000001', '06000000-0000-4000-8c00-00000000000b');
--- 010 (continued): incident fragment (major incident proposal, affected asset and service) for the incident jobs
+-- 010 (continued): incident fragment (major incident proposal, affected asset and service, the incident it was merged into) for the incident jobs
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-00000000000c', 'SPSActivityClassIncident', 0);
-INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('246e04dc-c2e2-5db6-994e-ff3d18f746d7', '10000000-0000-4000-8c00-00000000000c');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('fe098714-ac94-47f1-9724-df5bac86b3fb', '10000000-0000-4000-8c00-00000000000c'),
+ ('13f950a8-f2f8-e611-e182-60e327035d31', '10000000-0000-4000-8c00-00000000000c'), ('173add94-1ff9-e611-e182-60e327035d31', '10000000-0000-4000-8c00-00000000000c');
 ALTER TABLE SPSActivityClassBase ADD COLUMN Service UNIQUEIDENTIFIER;
 CREATE TABLE IF NOT EXISTS SPSActivityClassIncident (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, MajorIncident BIT, MajorIncidentProposalStatus INT,
-  MajorIncidentProposalSource INT, MajorIncidentProposalDate DATETIME, ServiceAffected UNIQUEIDENTIFIER, Asset UNIQUEIDENTIFIER, AssetAffected UNIQUEIDENTIFIER);
+  MajorIncidentProposalSource INT, MajorIncidentProposalDate DATETIME, ServiceAffected UNIQUEIDENTIFIER, Asset UNIQUEIDENTIFIER, AssetAffected UNIQUEIDENTIFIER, ParentMergedIncident UNIQUEIDENTIFIER);
 INSERT OR IGNORE INTO SPSActivityClassIncident (ID, [Expression-ObjectID], MajorIncident, MajorIncidentProposalStatus, MajorIncidentProposalSource, Asset, AssetAffected) VALUES
  ('10000000-0000-4000-8f15-000000000001', '10000000-0000-4000-8e10-000000000001', 0, 0, 2, '10000000-0000-4000-8f16-000000000001', '10000000-0000-4000-8f16-000000000002');
 UPDATE SPSActivityClassBase SET Service = '10000000-0000-4000-8f17-000000000001' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e10-000000000001';
@@ -1747,7 +1761,7 @@ ALTER TABLE SPSScCategoryClassBase ADD COLUMN DefaultSolution NVARCHAR(4000);
 ALTER TABLE SPSScCategoryClassBase ADD COLUMN DefaultSolutionHTML NVARCHAR(4000);
 CREATE TABLE IF NOT EXISTS SPSActivityClassBase_ParentActivities (ParentActivities UNIQUEIDENTIFIER, Activity UNIQUEIDENTIFIER);
 CREATE TABLE IF NOT EXISTS SPSActivityTemplateClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Solution NVARCHAR(4000),
-  SolutionHTML NVARCHAR(4000), ErrorType INT, RecipientRole UNIQUEIDENTIFIER);
+  SolutionHTML NVARCHAR(4000), ErrorType INT, RecipientRole UNIQUEIDENTIFIER, Priority INT);
 CREATE TABLE IF NOT EXISTS SPSQuickCallClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200));
 INSERT INTO SPSActivityTemplateType (ID) VALUES ('10000000-0000-4000-8e40-000000000021');
 INSERT INTO SPSQuickCallType (ID) VALUES ('10000000-0000-4000-8e40-000000000031');
@@ -1859,6 +1873,11 @@ CREATE VIEW IF NOT EXISTS BasicSchemaObjectType AS SELECT ID, Name, DisplayName 
 CREATE TABLE IF NOT EXISTS [SchemaRelation-ITSMEQMClassBase2SPSUserClassBase0] (ID UNIQUEIDENTIFIER PRIMARY KEY, ManagedBy UNIQUEIDENTIFIER, ManageQueue UNIQUEIDENTIFIER);
 CREATE TABLE IF NOT EXISTS SPSActivityClassUnitOfWork (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, CreatedDate DATETIME);
 UPDATE ITSMEQMClassBase SET Status = 10 WHERE ID = '10000000-0000-4000-8f32-000000000011';
+-- the statistics' activities: the incident I1 (opened by Doe) and the problem PR1 in Q1, created last week, worked on yesterday
+UPDATE SPSActivityClassBase SET CreatedDate = datetime('now', '-7 days') WHERE [Expression-ObjectID] IN ('10000000-0000-4000-8e10-000000000001', '10000000-0000-4000-8e11-000000000001');
+UPDATE SPSActivityClassBase SET Queue = '10000000-0000-4000-8f32-000000000011' WHERE [Expression-ObjectID] = '10000000-0000-4000-8e11-000000000001';
+INSERT INTO SPSActivityClassUnitOfWork (ID, [Expression-ObjectID], CreatedDate) VALUES ('10000000-0000-4000-8f32-000000000041', '10000000-0000-4000-8e10-000000000001', datetime('now', '-1 day')),
+ ('10000000-0000-4000-8f32-000000000042', '10000000-0000-4000-8e11-000000000001', datetime('now', '-1 day'));
 INSERT INTO [SchemaRelation-ITSMEQMClassBase2SPSUserClassBase0] (ID, ManagedBy, ManageQueue) VALUES ('10000000-0000-4000-8f40-000000000081', '10000000-0000-4000-8f32-000000000011', '06000000-0000-4000-8f01-000000000001');
 -- a queue's managers (the relation table above: ManagedBy the queue, ManageQueue the user) and its agent role
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, RelationTable, RelationTargetColumn) VALUES
@@ -1884,8 +1903,7 @@ ALTER TABLE SPSActivityClassBase ADD COLUMN SolutionPoint DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN RecipientRole UNIQUEIDENTIFIER;
 ALTER TABLE SPSActivityClassBase ADD COLUMN EscalationStopped INT DEFAULT 0;
 ALTER TABLE SPSActivityClassBase ADD COLUMN NotifyResponsible INT DEFAULT 0;
--- the change type (service communications are read from incidents and changes) and the communications' translations
-INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('baea41ff-ad4c-5618-8fe1-b1fb5a73c58e', 'SVMChangeRequestType', '06000000-0000-4000-8c00-00000000000f');
+-- the communications' translations (service communications are read from incidents and changes)
 CREATE TABLE IF NOT EXISTS [ESMActivityClassCommunication-CI] (ID UNIQUEIDENTIFIER PRIMARY KEY, Owner UNIQUEIDENTIFIER, LCID INT, Message NVARCHAR(4000));
 -- the columns the activities' save behaviour writes (impact, urgency, escalation, new information, working time)
 ALTER TABLE SPSActivityClassBase ADD COLUMN Impact INT DEFAULT 2;

@@ -1,16 +1,16 @@
-// Stand-in for the application platform: the legacy service manager's schema IDs and names (the Host seed defines the same IDs; task, activity class, user class, computer and service types are those the 006/013 seed blocks use).
+// Stand-in for the application platform: the legacy service manager's schema IDs and names (the Host seed defines the same IDs; the six activity types of a queue are those 010's queue statistics name; activity class, user class, computer and service types are those the 006/013 seed blocks use).
 using System;
 
 namespace talnerex.ServiceManager.Common.DataContracts
 {
     public static class SVMConst
     {
-        public static readonly Guid IncidentTypeId = new Guid("246E04DC-C2E2-5DB6-994E-FF3D18F746D7");
-        public static readonly Guid ProblemTypeId = new Guid("EB00C531-C171-5DE2-A462-358F8DACE9EE");
-        public static readonly Guid TaskTypeId = new Guid("06000000-0000-4000-8E00-000000000002");
-        public static readonly Guid ServiceRequestTypeId = new Guid("B47F9229-B165-530D-98D1-3D294901E6AD");
-        public static readonly Guid ChangeRequestTypeId = new Guid("BAEA41FF-AD4C-5618-8FE1-B1FB5A73C58E");
-        public static readonly Guid TicketTypeId = new Guid("CBD327E2-E1E7-5D07-9CA9-161049ECD403");
+        public static readonly Guid IncidentTypeId = new Guid("FE098714-AC94-47F1-9724-DF5BAC86B3FB");
+        public static readonly Guid ProblemTypeId = new Guid("2BD82345-74D9-4FA5-9159-9FD506343CC7");
+        public static readonly Guid TaskTypeId = new Guid("AE98D261-1761-4CDB-8675-9C1947799AD1");
+        public static readonly Guid ServiceRequestTypeId = new Guid("173ADD94-1FF9-E611-E182-60E327035D31");
+        public static readonly Guid ChangeRequestTypeId = new Guid("036888D0-7E44-4E0B-8572-F53E76D10826");
+        public static readonly Guid TicketTypeId = new Guid("13F950A8-F2F8-E611-E182-60E327035D31");
         public static readonly Guid KbArticleClassId = new Guid("1F3EF283-8D1A-5B07-B7B3-8BD539217182");
         public static readonly Guid ActivityClassBaseId = new Guid("06000000-0000-4000-8C00-00000000000F");
         public static readonly Guid SPSScRoleClassBaseId = new Guid("AEC22933-E3D4-59A6-A2C5-DDB713DAFE50");
