@@ -252,7 +252,7 @@ UPDATE SPSActivityClassBase SET CreatedDate = datetime('now', '-7 days') WHERE [
 INSERT INTO SPSActivityClassUnitOfWork (ID, [Expression-ObjectID], CreatedDate) VALUES ('10000000-0000-4000-8f32-000000000041', '10000000-0000-4000-8e10-000000000001', datetime('now', '-1 day')),
  ('10000000-0000-4000-8f32-000000000042', '10000000-0000-4000-8e11-000000000001', datetime('now', '-1 day'));
 -- the columns the legacy engine's update of a new ticket writes
-ALTER TABLE SPSActivityClassBase ADD COLUMN Priority INT;
+ALTER TABLE SPSActivityClassBase ADD COLUMN Priority INT DEFAULT 2;
 ALTER TABLE SPSActivityClassBase ADD COLUMN SLA UNIQUEIDENTIFIER;
 ALTER TABLE SPSActivityClassBase ADD COLUMN RecipientRole UNIQUEIDENTIFIER;
 ALTER TABLE SPSActivityClassBase ADD COLUMN NewInformationReceived INT DEFAULT 0;
@@ -315,9 +315,7 @@ CREATE TABLE IF NOT EXISTS EmpirumRecoveryImage (ID UNIQUEIDENTIFIER PRIMARY KEY
 INSERT INTO EmpirumRecoveryImage (ID, ComputerID, ImageID, ImageName, ImageDate, LastModified, Partitions, Version) VALUES
  ('10000000-0000-4000-8f40-0000000000a1', '10000000-0000-4000-8f40-000000000043', 'IMG-1', 'PC-A1 weekly', '2026-11-29 22:00:00', '2026-11-29 23:10:00', 'C:', '1'),
  ('10000000-0000-4000-8f40-0000000000a2', '10000000-0000-4000-8f40-000000000043', 'IMG-2', 'PC-A1 weekly', '2026-12-06 22:00:00', '2026-12-06 23:05:00', 'C:;D:', '2');
--- moving a ticket to a workspace: the ticket's priority, service level and escalation columns, its recipient role
-ALTER TABLE SPSActivityClassBase ADD COLUMN Priority INT DEFAULT 2;
-ALTER TABLE SPSActivityClassBase ADD COLUMN SLA UNIQUEIDENTIFIER;
+-- moving a ticket to a workspace: the ticket's escalation columns (priority, service level and recipient role: above)
 ALTER TABLE SPSActivityClassBase ADD COLUMN OLA UNIQUEIDENTIFIER;
 ALTER TABLE SPSActivityClassBase ADD COLUMN OlaStartDate DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN OlaPausedMinutes INT DEFAULT 0;
@@ -325,6 +323,5 @@ ALTER TABLE SPSActivityClassBase ADD COLUMN OlaReactionPoint DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN OlaSolutionPoint DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN ReactionPoint DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN SolutionPoint DATETIME;
-ALTER TABLE SPSActivityClassBase ADD COLUMN RecipientRole UNIQUEIDENTIFIER;
 ALTER TABLE SPSActivityClassBase ADD COLUMN EscalationStopped INT DEFAULT 0;
 ALTER TABLE SPSActivityClassBase ADD COLUMN NotifyResponsible INT DEFAULT 0;
