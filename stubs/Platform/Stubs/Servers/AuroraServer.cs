@@ -34,11 +34,7 @@ namespace Stubs.Servers
         private AuroraServer(string url)
         {
             Url = url;
-            var uri = new Uri(url);
-            // a plain socket loop on its own thread (Mono's HttpListener at times read a request without handing it on)
-            _listener = new TcpListener(IPAddress.Parse(uri.Host), uri.Port);
-            _listener.Start();
-            new Thread(Accept) { IsBackground = true, Name = "AuroraServer" }.Start();
+            _listener = ListenerLoop.Start(new Uri(url), Handle, "AuroraServer");
         }
 
         public static AuroraServer Current => _current;
@@ -59,37 +55,15 @@ namespace Stubs.Servers
         }
 
 
-        private void Accept()
+        private void Handle(ListenerLoop.Context context)
         {
-            while (true)
-            {
-                TcpClient client;
-                try { client = _listener.AcceptTcpClient(); }
-                catch (Exception) { return; }
-                using (client)
-                using (var stream = client.GetStream())
-                {
-                    try
-                    {
-                        // request line and headers up to the blank line, then Content-Length bytes of body
-                        var head = new StringBuilder();
-                        while (!head.ToString().EndsWith("\r\n\r\n")) { int c = stream.ReadByte(); if (c < 0) break; head.Append((char)c); }
-                        string[] lines = head.ToString().Split(new[] { "\r\n" }, StringSplitOptions.None);
-                        string[] requestLine = lines[0].Split(' ');
-                        var length = lines.Select(l => Regex.Match(l, @"^Content-Length:\s*(\d+)", RegexOptions.IgnoreCase)).FirstOrDefault(m => m.Success);
-                        var body = new byte[length == null ? 0 : int.Parse(length.Groups[1].Value)];
-                        for (int read = 0; read < body.Length;) { int n = stream.Read(body, read, body.Length - read); if (n <= 0) break; read += n; }
-                        var (status, json) = Handle(requestLine[0], requestLine.Length > 1 ? requestLine[1] : "/", Encoding.UTF8.GetString(body));
-                        byte[] data = Encoding.UTF8.GetBytes(json);
-                        byte[] header = Encoding.ASCII.GetBytes($"HTTP/1.1 {status} {(status == 200 ? "OK" : "Not Found")}\r\nContent-Type: application/json\r\nContent-Length: {data.Length}\r\nConnection: close\r\n\r\n");
-                        stream.Write(header, 0, header.Length);
-                        stream.Write(data, 0, data.Length);
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-            }
+            string requestBody;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) requestBody = reader.ReadToEnd();
+            var (status, json) = Handle(context.Request.HttpMethod, context.Request.Url.PathAndQuery, requestBody);
+            byte[] data = Encoding.UTF8.GetBytes(json);
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(data, 0, data.Length);
         }
 
         private (int Status, string Json) Handle(string method, string path, string requestBody)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
@@ -26,7 +27,7 @@ namespace Stubs.Servers
         private static readonly Dictionary<string, EmpirumServer> Running = new Dictionary<string, EmpirumServer>(StringComparer.OrdinalIgnoreCase);
 
         private readonly object _gate = new object();
-        private readonly HttpListener _listener;
+        private readonly TcpListener _listener;
         private readonly HashSet<string> _tokens = new HashSet<string>();
         private int _nextClientId = 1000;
 
@@ -108,7 +109,7 @@ namespace Stubs.Servers
             => string.Equals(objectType, "Computer", StringComparison.OrdinalIgnoreCase) ? (_nextClientId++).ToString() : Guid.NewGuid().ToString();
 
 
-        private void Handle(HttpListenerContext context)
+        private void Handle(ListenerLoop.Context context)
         {
             var doc = new XmlDocument();
             doc.Load(context.Request.InputStream);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -19,7 +20,7 @@ namespace Stubs.Servers
     {
         private static readonly object StartLock = new object();
         private static LisLibraryServer _current;
-        private readonly HttpListener _listener;
+        private readonly TcpListener _listener;
         private readonly string _root;
 
         private LisLibraryServer(string url)
@@ -45,13 +46,13 @@ namespace Stubs.Servers
             lock (StartLock)
             {
                 if (_current != null && _current.Url == url) return _current;
-                _current?._listener.Close();
+                _current?._listener.Stop();
                 return _current = new LisLibraryServer(url);
             }
         }
 
 
-        private void Handle(HttpListenerContext context)
+        private void Handle(ListenerLoop.Context context)
         {
             string path = context.Request.Url.AbsolutePath.TrimEnd('/');
             byte[] body = null;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security;
 using System.Text;
 using System.Threading;
@@ -25,7 +26,7 @@ namespace Stubs.Servers
         private static ReportServer _current;
 
         private readonly Dictionary<string, Item> _items = new Dictionary<string, Item>(StringComparer.OrdinalIgnoreCase);
-        private readonly HttpListener _listener;
+        private readonly TcpListener _listener;
 
         private ReportServer(string url)
         {
@@ -49,13 +50,13 @@ namespace Stubs.Servers
             lock (StartLock)
             {
                 if (_current != null && _current.Url == url) return _current;
-                _current?._listener.Close();
+                _current?._listener.Stop();
                 return _current = new ReportServer(url);
             }
         }
 
 
-        private void Handle(HttpListenerContext context)
+        private void Handle(ListenerLoop.Context context)
         {
             var doc = new XmlDocument();
             string operation = "Unknown", body;

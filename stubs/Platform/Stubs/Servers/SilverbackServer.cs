@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -17,7 +18,7 @@ namespace Stubs.Servers
     {
         private static readonly object StartLock = new object();
         private static SilverbackServer _current;
-        private readonly HttpListener _listener;
+        private readonly TcpListener _listener;
         private readonly string _path;
 
         private SilverbackServer(string tagsUrl)
@@ -40,13 +41,25 @@ namespace Stubs.Servers
             lock (StartLock)
             {
                 if (_current != null && _current.Url == tagsUrl) return _current;
-                _current?._listener.Close();
+                _current?._listener.Stop();
                 return _current = new SilverbackServer(tagsUrl);
             }
         }
 
+        /// <summary>Replaces the tags with those of a JSON file ([{ "Id", "Name", "Description" }]); no path: unchanged.</summary>
+        public SilverbackServer Load(string jsonPath)
+        {
+            if (string.IsNullOrEmpty(jsonPath)) return this;
+            lock (Tags)
+            {
+                Tags.Clear();
+                Tags.AddRange(JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(System.IO.File.ReadAllText(jsonPath)));
+            }
+            return this;
+        }
 
-        private void Handle(HttpListenerContext context)
+
+        private void Handle(ListenerLoop.Context context)
         {
             string auth = context.Request.Headers["Authorization"];
             string body;

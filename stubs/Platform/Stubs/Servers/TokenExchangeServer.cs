@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -20,8 +21,9 @@ namespace Stubs.Servers
     {
         private static readonly Dictionary<string, TokenExchangeServer> Running = new Dictionary<string, TokenExchangeServer>();
 
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly Uri _uri;
         private readonly string _path;
+        private TcpListener _listener;
         private readonly byte[] _signingKey = new byte[32];
         private readonly ConcurrentDictionary<string, bool> _revoked = new ConcurrentDictionary<string, bool>();
         private readonly ConcurrentDictionary<string, string> _issued = new ConcurrentDictionary<string, string>();
@@ -30,11 +32,10 @@ namespace Stubs.Servers
         /// <param name="lifetimeSeconds">exp - iat of the access tokens handed out.</param>
         public TokenExchangeServer(string exchangeUrl, int lifetimeSeconds = 3600)
         {
-            var uri = new Uri(exchangeUrl);
-            _path = uri.AbsolutePath.TrimEnd('/');
+            _uri = new Uri(exchangeUrl);
+            _path = _uri.AbsolutePath.TrimEnd('/');
             LifetimeSeconds = lifetimeSeconds;
             using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(_signingKey);
-            _listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
         }
 
         public int LifetimeSeconds { get; set; }
@@ -60,36 +61,19 @@ namespace Stubs.Servers
             }
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true, Name = "TokenExchangeServer" }.Start();
-        }
+        public void Start() => _listener = ListenerLoop.Start(_uri, Handle, "TokenExchangeServer");
 
         /// <summary>From now on the exchange refuses this API token with 406.</summary>
         public void Revoke(string apiToken) => _revoked[apiToken] = true;
 
         public void Dispose()
         {
-            try { _listener.Stop(); _listener.Close(); } catch (ObjectDisposedException) { }
+            _listener?.Stop();
         }
 
-        private void Serve()
+        private void Handle(ListenerLoop.Context context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Handle(context); }
-                catch (Exception) { context.Response.StatusCode = 500; }
-                finally { try { context.Response.Close(); } catch (Exception) { } }
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
-        {
-            HttpListenerResponse response = context.Response;
+            ListenerLoop.Response response = context.Response;
             if (!string.Equals(context.Request.Url.AbsolutePath.TrimEnd('/'), _path, StringComparison.OrdinalIgnoreCase))
             {
                 response.StatusCode = 404;

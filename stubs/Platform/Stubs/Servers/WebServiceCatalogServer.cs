@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -18,7 +19,7 @@ namespace Stubs.Servers
     {
         private static readonly object StartLock = new object();
         private static WebServiceCatalogServer _current;
-        private readonly HttpListener _listener;
+        private readonly TcpListener _listener;
         private readonly string _path;
 
         private WebServiceCatalogServer(string catalogUrl)
@@ -41,7 +42,7 @@ namespace Stubs.Servers
             lock (StartLock)
             {
                 if (_current != null && _current.Url == catalogUrl) return _current;
-                _current?._listener.Close();
+                _current?._listener.Stop();
                 return _current = new WebServiceCatalogServer(catalogUrl);
             }
         }
@@ -53,7 +54,7 @@ namespace Stubs.Servers
             return this;
         }
 
-        private void Handle(HttpListenerContext context)
+        private void Handle(ListenerLoop.Context context)
         {
             string body;
             if (context.Request.Url.AbsolutePath.TrimEnd('/') != _path)
