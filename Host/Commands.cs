@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -22,10 +23,13 @@ namespace Valnonex.Host
 
         private readonly DependencyContainer _container;
         private readonly List<Assembly> _assemblies;
+        private readonly string _workFolder;
 
-        public Commands(DependencyContainer container, IEnumerable<Assembly> modules)
+        /// <param name="workFolder">The folder a file named for a <see cref="Stream"/> parameter is relative to.</param>
+        public Commands(DependencyContainer container, IEnumerable<Assembly> modules, string workFolder)
         {
             _container = container;
+            _workFolder = workFolder;
             _assemblies = modules.Concat(new[] { typeof(DependencyContainer).Assembly }).ToList();
         }
 
@@ -41,8 +45,15 @@ namespace Valnonex.Host
                 }
                 if (args[0] == "call" && args.Length >= 3)
                 {
-                    object result = Call(args.Skip(1).ToList());
-                    Console.WriteLine(JsonConvert.SerializeObject(result, OutputSettings));
+                    try
+                    {
+                        object result = Call(args.Skip(1).ToList());
+                        Console.WriteLine(JsonConvert.SerializeObject(result, OutputSettings));
+                    }
+                    finally
+                    {
+                        Stubs.PlatformBootstrap.WebRequest(null);
+                    }
                     return 0;
                 }
                 Console.WriteLine("usage: list | call [--new <json array>] <service or class> <method> [json ...]");
@@ -66,6 +77,8 @@ namespace Valnonex.Host
             }
             Type type = FindType(args[0]);
             string methodName = args[1];
+            // each call runs inside a web request to the server, as the web server serves it
+            Stubs.PlatformBootstrap.WebRequest(type.Name + "/" + methodName);
             List<JToken> values = args.Skip(2).Select(ParseArgument).ToList();
 
             object target = null;
@@ -83,7 +96,8 @@ namespace Valnonex.Host
             BindingFlags flags = BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance | BindingFlags.Static);
             IEnumerable<MethodInfo> methods = (target?.GetType() ?? type).GetMethods(flags).Concat(type.IsInterface ? type.GetMethods() : new MethodInfo[0])
                 .Where(m => m.Name == methodName && Fits(m.GetParameters(), values.Count));
-            foreach (MethodInfo method in methods.OrderBy(m => m.GetParameters().Length))
+            // a text goes to a text parameter before it names a file for a stream
+            foreach (MethodInfo method in methods.OrderBy(m => m.GetParameters().Length).ThenBy(m => m.GetParameters().Count(p => typeof(Stream).IsAssignableFrom(p.ParameterType))))
             {
                 if (!TryConvert(method.GetParameters(), values, out object[] converted))
                     continue;
@@ -96,16 +110,34 @@ namespace Valnonex.Host
                     PropertyInfo resultProperty = task.GetType().GetProperty("Result");
                     result = resultProperty != null && resultProperty.PropertyType.Name != "VoidTaskResult" ? resultProperty.GetValue(task) : null;
                 }
+                if (result is Stream stream)
+                    result = Download(stream, methodName);
                 object[] outs = method.GetParameters().Where(p => p.ParameterType.IsByRef).Select(p => converted[p.Position]).ToArray();
                 return outs.Length == 0 ? result : new { result, @out = outs };
             }
             throw new MissingMethodException(type.FullName, methodName + " with " + values.Count + " argument(s)");
         }
 
+        /// <summary>
+        /// A stream is the body of the answer, as the web server sends it: saved as downloads/&lt;method&gt;&lt;extension of
+        /// its file&gt; under the working folder, then closed; the call prints that file and its length.
+        /// </summary>
+        private object Download(Stream stream, string methodName)
+        {
+            string file = Path.Combine("downloads", methodName + (stream is FileStream fileStream ? Path.GetExtension(fileStream.Name) : ".bin"));
+            Directory.CreateDirectory(Path.Combine(_workFolder, "downloads"));
+            using (stream)
+            using (FileStream output = File.Create(Path.Combine(_workFolder, file)))
+            {
+                stream.CopyTo(output);
+                return new { File = file, output.Length };
+            }
+        }
+
         private static bool Fits(ParameterInfo[] parameters, int count)
             => count <= parameters.Length && parameters.Skip(count).All(p => p.IsOptional || p.ParameterType.IsByRef && p.IsOut);
 
-        private static bool TryConvert(ParameterInfo[] parameters, List<JToken> values, out object[] converted)
+        private bool TryConvert(ParameterInfo[] parameters, List<JToken> values, out object[] converted)
         {
             converted = new object[parameters.Length];
             for (int i = 0; i < parameters.Length; i++)
@@ -115,6 +147,12 @@ namespace Valnonex.Host
                 if (i >= values.Count)
                 {
                     converted[i] = parameters[i].IsOptional ? parameters[i].DefaultValue : null;
+                    continue;
+                }
+                // a file name for a stream: that file, relative to the working folder
+                if (typeof(Stream).IsAssignableFrom(parameterType) && values[i].Type == JTokenType.String)
+                {
+                    converted[i] = File.OpenRead(Path.Combine(_workFolder, (string)values[i]));
                     continue;
                 }
                 try
@@ -145,7 +183,7 @@ namespace Valnonex.Host
             return row;
         }
 
-        private static object Construct(Type type, JArray args)
+        private object Construct(Type type, JArray args)
         {
             foreach (ConstructorInfo ctor in type.GetConstructors().Where(c => c.GetParameters().Length == args.Count))
                 if (TryConvert(ctor.GetParameters(), args.ToList(), out object[] converted))

@@ -20,16 +20,20 @@ namespace Valnonex.Host
         public static int Main(string[] args)
         {
             string baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            // the folder the Host starts in: the start moves into the server's bin folder
+            string workFolder = Directory.GetCurrentDirectory();
             var settings = ConfigurationManager.AppSettings.AllKeys.ToDictionary(k => k, k => ConfigurationManager.AppSettings[k]);
-            foreach (string key in new[] { "ApplicationBasePath", "SeedSql" })
-                if (settings.TryGetValue(key, out string path) && !Path.IsPathRooted(path))
-                    settings[key] = Path.Combine(key == "SeedSql" ? baseDir : Directory.GetCurrentDirectory(), path);
+            // relative paths: the files the Host ships beside the program, the folders a run makes under the working folder
+            string[] shipped = { "SeedSql", "EmpirumServerObjects", "WebServiceCatalogServices", "SilverbackTags" };
+            foreach (string key in shipped.Concat(new[] { "ApplicationBasePath", "BlobFolder", "DataProcessing.DataPath" }))
+                if (settings.TryGetValue(key, out string path) && !string.IsNullOrEmpty(path) && !Path.IsPathRooted(path))
+                    settings[key] = Path.Combine(shipped.Contains(key) ? baseDir : workFolder, path);
 
             List<Assembly> modules = Directory.GetFiles(baseDir, "Valnonex.*.dll")
                 .Where(f => !f.EndsWith("Valnonex.Platform.Stubs.dll"))
                 .Select(Assembly.LoadFrom).ToList();
             DependencyContainer container = Stubs.PlatformBootstrap.Start(settings, modules);
-            var commands = new Commands(container, modules);
+            var commands = new Commands(container, modules, workFolder);
 
             if (args.Length > 0)
                 return commands.Run(args);

@@ -11,9 +11,8 @@ namespace Valnonex.Tests.Part001
     /// <summary>
     /// Starts the platform as the Host does with the seed of tests/001: category K1 (by its row id), workflows W1
     /// (1.0 released, 1.1 current) and W2 (never released, hidden), activity B1 in assembly A1,
-    /// process instance P1 of W1 (suspended), signed-in user U1. The server's working folder is a
-    /// new "bin" folder of a temporary application folder (the repository keeps its images and
-    /// assemblies beside it, in WM/Images and ServiceRepository/BinaryComponents; blob storage: blob).
+    /// process instance P1 of W1 (suspended), signed-in user U1, in a new temporary application folder
+    /// (the start makes the server's folders there and moves into its "bin"; blob storage: blob).
     /// </summary>
     public abstract class Part001Fixture
     {
@@ -25,10 +24,6 @@ namespace Valnonex.Tests.Part001
         protected Part001Fixture()
         {
             AppFolder = Path.Combine(Path.GetTempPath(), "h001-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(AppFolder, "bin"));
-            Directory.CreateDirectory(Path.Combine(AppFolder, "WM", "Images", "Workflows"));
-            Directory.CreateDirectory(Path.Combine(AppFolder, "ServiceRepository", "BinaryComponents"));
-            Environment.CurrentDirectory = Path.Combine(AppFolder, "bin");
             Container = Stubs.PlatformBootstrap.Start(new Dictionary<string, string>
             {
                 ["ApplicationBasePath"] = AppFolder,

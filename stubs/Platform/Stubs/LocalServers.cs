@@ -10,7 +10,7 @@ namespace Stubs
             if (!string.IsNullOrEmpty(StubSettings.Get("TokenExchangeUrl"))) Servers.TokenExchangeServer.Start(StubSettings.Get("TokenExchangeUrl"));
             if (!string.IsNullOrEmpty(StubSettings.Get("EmpirumServerUrl"))) Servers.EmpirumServer.Start(StubSettings.Get("EmpirumServerUrl")).Load(StubSettings.Get("EmpirumServerObjects"));
             if (!string.IsNullOrEmpty(StubSettings.Get("AuroraUrl"))) Servers.AuroraServer.Start(StubSettings.Get("AuroraUrl"));
-            if (!string.IsNullOrEmpty(StubSettings.Get("SilverbackTagsUrl"))) Servers.SilverbackServer.Start(StubSettings.Get("SilverbackTagsUrl"));
+            if (!string.IsNullOrEmpty(StubSettings.Get("SilverbackTagsUrl"))) Servers.SilverbackServer.Start(StubSettings.Get("SilverbackTagsUrl")).Load(StubSettings.Get("SilverbackTags"));
             if (!string.IsNullOrEmpty(StubSettings.Get("LIS.ServerHostUrl"))) Servers.LisLibraryServer.Start(StubSettings.Get("LIS.ServerHostUrl"));
             if (!string.IsNullOrEmpty(StubSettings.Get("WebServiceCatalogUrl"))) Servers.WebServiceCatalogServer.Start(StubSettings.Get("WebServiceCatalogUrl")).Load(StubSettings.Get("WebServiceCatalogServices"));
         }

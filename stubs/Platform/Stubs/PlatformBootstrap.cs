@@ -10,8 +10,8 @@ using Valnonex.Hosting.Contracts;
 namespace Stubs
 {
     /// <summary>
-    /// Builds the container, registers the platform's own services, seeds the data layer, starts
-    /// the local server replacements and runs every module's registrator, in that order.
+    /// Makes the server's folders, builds the container, registers the platform's own services, seeds the data
+    /// layer, starts the local server replacements and runs every module's registrator, in that order.
     /// </summary>
     public static class PlatformBootstrap
     {
@@ -20,9 +20,12 @@ namespace Stubs
             StubSettings.Load(settings);
             // a start begins with the server's own bin folder, whatever code of an earlier start set
             talnerex.SPS.Config.Provider.Instance.OverrideApplicationBinFolder = null;
-            string basePath = StubSettings.Get("ApplicationBasePath") ?? Path.Combine(Path.GetTempPath(), "valnonex-app");
-            Directory.CreateDirectory(basePath);
+            string basePath = Path.GetFullPath(StubSettings.Get("ApplicationBasePath") ?? Path.Combine(Path.GetTempPath(), "valnonex-app"));
             StubSettings.Set("ApplicationBasePath", basePath);
+            // the server's folders: the modules run with its bin folder as the current folder, beside the folders it keeps
+            foreach (string folder in new[] { "bin", "ServiceRepository/BinaryComponents", "WM/Images/Workflows", "Certificates", "Licensing" })
+                Directory.CreateDirectory(Path.Combine(basePath, folder));
+            Directory.SetCurrentDirectory(Path.Combine(basePath, "bin"));
             // the signed-in user the settings name is on the starting thread, where the server puts a request's user
             System.Threading.Thread.CurrentPrincipal = talnerex.SPS.Security.SpsPrincipal.FromSettings()
                 ?? (System.Security.Principal.IPrincipal)new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(""), new string[0]);
@@ -46,6 +49,16 @@ namespace Stubs
                 }
             }
             return container;
+        }
+
+        /// <summary>Puts a web request to the server for <paramref name="path"/> on the calling thread, as the web server does around each call it serves; null: none.</summary>
+        public static void WebRequest(string path)
+        {
+            // the web application the requests run in: the application folder at the root path, as the web server sets it up
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".appPath", StubSettings.Get("ApplicationBasePath") + Path.DirectorySeparatorChar);
+            System.Web.HttpContext.Current = path == null ? null
+                : new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/" + path, ""), new System.Web.HttpResponse(TextWriter.Null));
         }
 
         /// <summary>The module's types that can be loaded (a type that needs WF4 cannot on Mono).</summary>
