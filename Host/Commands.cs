@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 using Valnonex.Hosting;
 
 namespace Valnonex.Host
@@ -16,6 +17,7 @@ namespace Valnonex.Host
         private static readonly JsonSerializerSettings OutputSettings = new JsonSerializerSettings
         {
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            ContractResolver = new PrintOnceResolver(),
             Formatting = Formatting.Indented,
             Error = (_, e) => e.ErrorContext.Handled = true,
             Converters = { new Newtonsoft.Json.Converters.StringEnumConverter() },
@@ -48,6 +50,7 @@ namespace Valnonex.Host
                     try
                     {
                         object result = Call(args.Skip(1).ToList());
+                        PrintOnceResolver.Printed = new HashSet<object>(new PrintOnceResolver());
                         Console.WriteLine(JsonConvert.SerializeObject(result, OutputSettings));
                     }
                     finally
@@ -236,6 +239,45 @@ namespace Valnonex.Host
             }
             if (inToken) parts.Add(current.ToString());
             return parts.ToArray();
+        }
+
+        /// <summary>
+        /// Prints each object of a result once: a property that reaches an object already printed (a table that
+        /// many relations point at) prints its name (<see cref="object.ToString"/>) instead.
+        /// </summary>
+        private sealed class PrintOnceResolver : DefaultContractResolver, IEqualityComparer<object>, IValueProvider
+        {
+            [ThreadStatic] internal static HashSet<object> Printed;
+            private readonly IValueProvider _inner;
+
+            public PrintOnceResolver(IValueProvider inner = null) => _inner = inner;
+
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                contract.OnSerializingCallbacks.Add((o, _) => Printed?.Add(o));
+                return contract;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty property = base.CreateProperty(member, memberSerialization);
+                if (!property.PropertyType.IsValueType && !property.PropertyType.IsSealed)
+                    property.ValueProvider = new PrintOnceResolver(property.ValueProvider);
+                return property;
+            }
+
+            public object GetValue(object target)
+            {
+                object value = _inner.GetValue(target);
+                return value != null && Printed != null && Printed.Contains(value) ? value.ToString() : value;
+            }
+
+            public void SetValue(object target, object value) => _inner.SetValue(target, value);
+
+            bool IEqualityComparer<object>.Equals(object x, object y) => ReferenceEquals(x, y);
+
+            int IEqualityComparer<object>.GetHashCode(object obj) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
         }
     }
 }

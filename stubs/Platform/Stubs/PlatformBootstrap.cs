@@ -23,7 +23,7 @@ namespace Stubs
             string basePath = Path.GetFullPath(StubSettings.Get("ApplicationBasePath") ?? Path.Combine(Path.GetTempPath(), "valnonex-app"));
             StubSettings.Set("ApplicationBasePath", basePath);
             // the server's folders: the modules run with its bin folder as the current folder, beside the folders it keeps
-            foreach (string folder in new[] { "bin", "ServiceRepository/BinaryComponents", "WM/Images/Workflows", "Certificates", "Licensing" })
+            foreach (string folder in new[] { "bin", "ServiceRepository/BinaryComponents", "WM/Images/Workflows/Workflow", "Certificates", "Licensing" })
                 Directory.CreateDirectory(Path.Combine(basePath, folder));
             Directory.SetCurrentDirectory(Path.Combine(basePath, "bin"));
             // the signed-in user the settings name is on the starting thread, where the server puts a request's user
