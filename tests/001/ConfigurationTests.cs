@@ -50,15 +50,27 @@ namespace Valnonex.Tests.Part001
             Assert.Equal(9, configuration.MailDefaultCulture);
         }
 
-        // the launch URL is built for a web request (HttpContext), which the Host has not; a token
-        // ID nobody handed out finds no token
+        // the launch URL is built inside the web request the server serves each call in, from the STS
+        // client config; a token ID nobody handed out finds no token
         [Fact]
-        public void WorkflowStudio_url_needs_a_web_request_and_unknown_token_ids_find_nothing()
+        public void WorkflowStudio_url_is_built_in_a_web_request_and_unknown_token_ids_find_nothing()
         {
             var provider = Get<IWorkflowStudioUrlProvider>();
             Assert.Equal(string.Empty, provider.GetAuthToken("unknown"));
             Assert.Equal(string.Empty, provider.GetAuthToken(null));
-            Assert.Throws<NullReferenceException>(() => provider.GetBaseUrl("token"));
+            Stubs.StubSettings.Set("Sts.ServiceStore.Wcf.Scope", "openid profile");
+            Stubs.StubSettings.Set("Sts.ServiceStore.Wcf.RedirectUri", "http://127.0.0.1/wm/WorkflowStudio/");
+            Stubs.PlatformBootstrap.WebRequest("IWorkflowStudioUrlProvider/GetUrlForWorkflowDefinition");
+            try
+            {
+                string url = provider.GetUrlForWorkflowDefinition(new Guid("01000000-0000-4000-8b00-000000000011"), "token");
+                Assert.Contains("WorkflowStudio", url);
+                Assert.Contains("01000000-0000-4000-8b00-000000000011", url);
+            }
+            finally
+            {
+                Stubs.PlatformBootstrap.WebRequest(null);
+            }
         }
     }
 }
