@@ -522,7 +522,7 @@ INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('01000000-0
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
  ('01000000-0000-4000-8e00-0000000000f0', '01000000-0000-4000-8c00-0000000000f0'), ('01000000-0000-4000-8e00-0000000000f0', '01000000-0000-4000-8c00-0000000000f1');
 CREATE TABLE IF NOT EXISTS PLBEActivationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
-CREATE TABLE IF NOT EXISTS PLBEActivationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400));
+CREATE TABLE IF NOT EXISTS PLBEActivationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400), Enabled BIT DEFAULT 1);
 CREATE TABLE IF NOT EXISTS PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Engine UNIQUEIDENTIFIER, WorkerType NVARCHAR(400), ActivationParms BLOB, ActivationParmsJson NTEXT);
 INSERT INTO PLBEActivationType (ID) VALUES ('01000000-0000-4000-8b00-000000000061');
 INSERT INTO PLBEActivationClassBase (ID, [Expression-ObjectID], Name) VALUES ('01000000-0000-4000-8b61-000000000001', '01000000-0000-4000-8b00-000000000061', 'Schedule for Sample.Approval');
@@ -1634,6 +1634,10 @@ INSERT OR IGNORE INTO PLWEWorkflowPickupContext (ID, Value, DisplayString, Execu
 CREATE TABLE IF NOT EXISTS [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion UNIQUEIDENTIFIER, XamlVersions UNIQUEIDENTIFIER);
 INSERT INTO [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion, XamlVersions) VALUES
  ('01000000-0000-4000-8b05-000000000111', '04000000-0000-4000-8f11-000000000001');
+-- the engine's schedule of flow W1's trigger, named as the schedule-trigger post-release action names it (on while W1 is active)
+INSERT INTO PLBEActivationType (ID) VALUES ('04000000-0000-4000-8b00-000000000061');
+INSERT INTO PLBEActivationClassBase (ID, [Expression-ObjectID], Name) VALUES
+ ('04000000-0000-4000-8b61-000000000001', '04000000-0000-4000-8b00-000000000061', 'Schedule for Workflow Onboarding 04000000-0000-4000-8f11-000000000001');
 -- the designer controls of the property editors (pickup DWPWorkflowActionPropertyPickupDesigner): text, enumeration, CI picker, schema path
 CREATE TABLE IF NOT EXISTS DWPWorkflowActionPropertyPickupDesigner (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), DisplayExpression NVARCHAR(200), Hidden BIT, ControlDescriptor NVARCHAR(200));
 INSERT OR IGNORE INTO DWPWorkflowActionPropertyPickupDesigner (ID, Value, DisplayString, DisplayExpression, ControlDescriptor) VALUES
