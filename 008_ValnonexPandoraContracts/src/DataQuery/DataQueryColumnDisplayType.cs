@@ -13,6 +13,6 @@ namespace Valnonex.Pandora.Contracts.DataQuery
         Default = 1000,
         Edit = 1001,
         Invisible = Hidden,
-        Regular = 1003,
+        Regular = Visible,
     }
 }
