@@ -50,7 +50,7 @@ namespace Valnonex.Host
                     try
                     {
                         object result = Call(args.Skip(1).ToList());
-                        PrintOnceResolver.Printed = new HashSet<object>(new PrintOnceResolver());
+                        PrintOnceResolver.Begin();
                         Console.WriteLine(JsonConvert.SerializeObject(result, OutputSettings));
                     }
                     finally
@@ -245,17 +245,17 @@ namespace Valnonex.Host
         /// Prints each object of a result once: a property that reaches an object already printed (a table that
         /// many relations point at) prints its name (<see cref="object.ToString"/>) instead.
         /// </summary>
-        private sealed class PrintOnceResolver : DefaultContractResolver, IEqualityComparer<object>, IValueProvider
+        private sealed class PrintOnceResolver : DefaultContractResolver
         {
-            [ThreadStatic] internal static HashSet<object> Printed;
-            private readonly IValueProvider _inner;
+            [ThreadStatic] private static HashSet<object> _printed;
 
-            public PrintOnceResolver(IValueProvider inner = null) => _inner = inner;
+            /// <summary>Starts a result: nothing of it is printed yet.</summary>
+            public static void Begin() => _printed = new HashSet<object>(new SameObject());
 
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract contract = base.CreateObjectContract(objectType);
-                contract.OnSerializingCallbacks.Add((o, _) => Printed?.Add(o));
+                contract.OnSerializingCallbacks.Add((o, _) => _printed?.Add(o));
                 return contract;
             }
 
@@ -263,21 +263,32 @@ namespace Valnonex.Host
             {
                 JsonProperty property = base.CreateProperty(member, memberSerialization);
                 if (!property.PropertyType.IsValueType && !property.PropertyType.IsSealed)
-                    property.ValueProvider = new PrintOnceResolver(property.ValueProvider);
+                    property.ValueProvider = new NameOncePrinted(property.ValueProvider);
                 return property;
             }
 
-            public object GetValue(object target)
+            /// <summary>A property's value, or its name once the value was printed.</summary>
+            private sealed class NameOncePrinted : IValueProvider
             {
-                object value = _inner.GetValue(target);
-                return value != null && Printed != null && Printed.Contains(value) ? value.ToString() : value;
+                private readonly IValueProvider _inner;
+
+                public NameOncePrinted(IValueProvider inner) => _inner = inner;
+
+                public object GetValue(object target)
+                {
+                    object value = _inner.GetValue(target);
+                    return value != null && _printed != null && _printed.Contains(value) ? value.ToString() : value;
+                }
+
+                public void SetValue(object target, object value) => _inner.SetValue(target, value);
             }
 
-            public void SetValue(object target, object value) => _inner.SetValue(target, value);
+            private sealed class SameObject : IEqualityComparer<object>
+            {
+                bool IEqualityComparer<object>.Equals(object x, object y) => ReferenceEquals(x, y);
 
-            bool IEqualityComparer<object>.Equals(object x, object y) => ReferenceEquals(x, y);
-
-            int IEqualityComparer<object>.GetHashCode(object obj) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
+                int IEqualityComparer<object>.GetHashCode(object obj) => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(obj);
+            }
         }
     }
 }

@@ -10,7 +10,7 @@ namespace talnerex.SPS.DataLayer.Transaction
     /// </summary>
     public class SPSTransaction : IDisposable
     {
-        private bool _committed = true;
+        private bool _rolledBack;
         private bool _ended;
 
         public SPSTransaction()
@@ -30,7 +30,7 @@ namespace talnerex.SPS.DataLayer.Transaction
 
         public void Rollback()
         {
-            _committed = false;
+            _rolledBack = true;
             End();
         }
 
@@ -40,7 +40,7 @@ namespace talnerex.SPS.DataLayer.Transaction
         {
             if (_ended) return;
             _ended = true;
-            SqlDb.EndTransaction(_committed);
+            SqlDb.EndTransaction(!_rolledBack);
         }
 
         public void Dispose() => End();

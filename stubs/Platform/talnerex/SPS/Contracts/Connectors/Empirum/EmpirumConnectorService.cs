@@ -40,8 +40,9 @@ namespace talnerex.SPS.Contracts.Connectors.Empirum
 
         private static void Record(string action, Guid computerId, Guid ticketObjectId, Guid ticketTypeId, string imageId)
         {
-            SqlDb.Execute("CREATE TABLE IF NOT EXISTS EmpirumConnectorRequest (ID UNIQUEIDENTIFIER COLLATE NOCASE PRIMARY KEY, Action NVARCHAR(20), ComputerID UNIQUEIDENTIFIER COLLATE NOCASE, "
-                + "TicketObjectID UNIQUEIDENTIFIER COLLATE NOCASE, TicketTypeID UNIQUEIDENTIFIER COLLATE NOCASE, ImageID NVARCHAR(100), CreatedDate DATETIME)", null);
+            if (!SqlDb.TableExists("EmpirumConnectorRequest"))
+                SqlDb.Execute("CREATE TABLE EmpirumConnectorRequest (ID UNIQUEIDENTIFIER COLLATE NOCASE PRIMARY KEY, Action NVARCHAR(20), ComputerID UNIQUEIDENTIFIER COLLATE NOCASE, "
+                    + "TicketObjectID UNIQUEIDENTIFIER COLLATE NOCASE, TicketTypeID UNIQUEIDENTIFIER COLLATE NOCASE, ImageID NVARCHAR(100), CreatedDate DATETIME)", null);
             SqlDb.Execute("INSERT INTO EmpirumConnectorRequest (ID, Action, ComputerID, TicketObjectID, TicketTypeID, ImageID, CreatedDate) VALUES (@id, @action, @computer, @ticket, @type, @image, @date)",
                 new Dictionary<string, object>
                 {
