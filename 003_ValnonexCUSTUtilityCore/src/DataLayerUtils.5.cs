@@ -94,7 +94,7 @@ namespace Valnonex.CUSTUtility.Core
 				DataTable schemaVersion = FragmentRequestBase.SimpleLoad(
 					SPSDataEngineSchemaReader.ClassGetIDFromName("PLBAProductVersionClassBase"),
 					"MajorVersion,ServicePack,Patch,BuildNumber,InstallationDate", "");
-				foreach (DataRow r in schemaVersion.Rows)
+				foreach (DataRow r in schemaVersion.Select("", "InstallationDate DESC").Take(1))
 				{
 					writer.WriteAttributeString("Major", r.GetInteger("MajorVersion"));
 					writer.WriteAttributeString("ServicePack", r.GetInteger("ServicePack"));

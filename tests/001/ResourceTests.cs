@@ -4,11 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Ionic.Zip;
+using Valnonex.BizLogic.Client.CascadeDelete;
+using Valnonex.ServiceRepository.BizLogic.Components;
 using Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies;
 using Xunit;
 using IRepositoryResourceService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IRepositoryResourceService;
 using IBinaryComponentService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IBinaryComponentService;
 using IXamlComponentService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IXamlComponentService;
+using IRepositoryManagementService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IRepositoryManagementService;
 
 namespace Valnonex.Tests.Part001
 {
@@ -119,6 +122,26 @@ namespace Valnonex.Tests.Part001
                 Assert.Equal(W1, Assert.Single(imported.XamlComponents).Id);
                 package.Position = 0;
                 AssertStoppedAtWf4(Record.Exception(() => Service.Import(false, package)));
+            }
+        }
+
+        // job 8: importing a package whose workflow and category are gone creates the category again and
+        // registers the workflow anew, which stops at WF4 (the XAML dependency parser)
+        [Fact]
+        public void Import_recreates_a_deleted_category_and_registers_the_deleted_workflow()
+        {
+            using (var package = new MemoryStream())
+            {
+                Service.Export(new[] { W1 }).CopyTo(package);
+                CascadeDeleteOperation.Execute(Id("8e00", 1), W1);
+                CascadeDeleteOperation.Execute(Id("8e00", 3), Id("8b00", 1));
+                Assert.False(Get<IRepositoryManagementService>().HasCategory(K1));
+
+                package.Position = 0;
+                var ex = Assert.Throws<ComponentException>(() => Service.Import(true, package));
+                Assert.Contains("XamlDependenciesParser", ex.Message);
+                Assert.Equal("Standard", Get<IRepositoryManagementService>().GetCategory(K1).Name);
+                Assert.False(Get<IXamlComponentService>().HasComponent(W1));
             }
         }
     }

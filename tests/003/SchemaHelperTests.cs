@@ -50,6 +50,19 @@ namespace Valnonex.Tests.Part003
             Assert.Contains(root.Descendants(), e => (string)e.Attribute("Name") == "MPLProjectSettingsType");
         }
 
+        // a database upgraded once has two installation rows: the summary names the one installed last
+        [Fact]
+        public void ExportSchemaSummaryXml_names_the_version_installed_last()
+        {
+            DataLayerUtils.ExecuteNonQuery("INSERT INTO PLBAProductVersionClassBase (ID, VersionNumber, MajorVersion, ServicePack, Patch, BuildNumber, InstallationDate) VALUES (@id, @v, 12, 3, 1, 4300, @d)",
+                new System.Collections.Generic.Dictionary<string, object> { { "@id", Guid.NewGuid() }, { "@v", "12.3.1.4300" }, { "@d", "2026-01-15 09:00:00" } });
+            var result = DataLayerUtils.ExportSchemaSummaryXml();
+            Assert.True(result.Ok, result.Message);
+            var root = XDocument.Parse(result.Data).Root;
+            Assert.Equal("3", root.Attribute("ServicePack").Value);
+            Assert.Equal("4300", root.Attribute("Build").Value);
+        }
+
         [Fact]
         public void CreateJournalEntry_adds_an_entry_for_the_object()
         {

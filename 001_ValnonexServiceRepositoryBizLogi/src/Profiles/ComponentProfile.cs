@@ -26,6 +26,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Profiles
             CreateMap<RepositoryCategory, DataRow>().ConvertUsing(new ToDataRowTypeConverter<RepositoryCategory>());
 
             CreateMap<RepositoryCategory, ExportRepositoryCategoryInfo>();
+            CreateMap<ExportRepositoryCategoryInfo, RepositoryCategory>();
         }
     }
 }

@@ -60,6 +60,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Profiles
 
                 //component info to update DTO
             CreateMap<ExportXamlComponentInfo, UpdateXamlComponentInfo>();
+            CreateMap<ExportXamlComponentInfo, RegisterXamlComponentInfo>();
 
             // String resources and their localizations convert to and from database rows and
             // resource records.
