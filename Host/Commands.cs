@@ -162,6 +162,7 @@ namespace Valnonex.Host
                 {
                     converted[i] = values[i].Type == JTokenType.Null ? null
                         : parameterType == typeof(System.Data.DataRow) && values[i] is JObject row ? ToDataRow(row)
+                        : parameterType == typeof(System.Data.DataTable) && values[i] is JArray rows ? rows.Aggregate(new System.Data.DataTable(), (t, r) => ToDataRow((JObject)r, t).Table)
                         : values[i].ToObject(parameterType);
                 }
                 catch (Exception)
@@ -172,11 +173,11 @@ namespace Valnonex.Host
             return true;
         }
 
-        /// <summary>A JSON object as the one row of a table whose columns are its properties (text holding a GUID becomes a Guid).</summary>
-        private static System.Data.DataRow ToDataRow(JObject json)
+        /// <summary>A JSON object as a row of a table (a new one unless given) whose columns are its properties (text holding a GUID becomes a Guid).</summary>
+        private static System.Data.DataRow ToDataRow(JObject json, System.Data.DataTable table = null)
         {
-            var table = new System.Data.DataTable();
-            foreach (JProperty p in json.Properties())
+            table = table ?? new System.Data.DataTable();
+            foreach (JProperty p in json.Properties().Where(p => !table.Columns.Contains(p.Name)))
                 table.Columns.Add(p.Name, typeof(object));
             System.Data.DataRow row = table.NewRow();
             foreach (JProperty p in json.Properties())
@@ -243,14 +244,24 @@ namespace Valnonex.Host
 
         /// <summary>
         /// Prints each object of a result once: a property that reaches an object already printed (a table that
-        /// many relations point at) prints its name (<see cref="object.ToString"/>) instead.
+        /// many relations point at) prints its name (<see cref="object.ToString"/>) instead. A platform object
+        /// prints as what names it (its type and object ID) and its fragments' values, not its schema and relations.
         /// </summary>
         private sealed class PrintOnceResolver : DefaultContractResolver
         {
             [ThreadStatic] private static HashSet<object> _printed;
 
+            private static readonly string[] PlatformObjectNames = { "TypeName", "ObjectID", "ObjectDataSet" };
+
             /// <summary>Starts a result: nothing of it is printed yet.</summary>
             public static void Begin() => _printed = new HashSet<object>(new SameObject());
+
+            protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
+            {
+                IList<JsonProperty> properties = base.CreateProperties(type, memberSerialization);
+                return typeof(talnerex.SPS.DataLayer.SPSObject).IsAssignableFrom(type)
+                    ? PlatformObjectNames.Select(n => properties.First(p => p.PropertyName == n)).ToList() : properties;
+            }
 
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
