@@ -20,7 +20,7 @@ namespace Valnonex.Host
             ContractResolver = new PrintOnceResolver(),
             Formatting = Formatting.Indented,
             Error = (_, e) => e.ErrorContext.Handled = true,
-            Converters = { new Newtonsoft.Json.Converters.StringEnumConverter() },
+            Converters = { new Newtonsoft.Json.Converters.StringEnumConverter(), new RowValuesConverter() },
         };
 
         private readonly DependencyContainer _container;
@@ -240,6 +240,22 @@ namespace Valnonex.Host
             }
             if (inToken) parts.Add(current.ToString());
             return parts.ToArray();
+        }
+
+        /// <summary>A data row prints as its values by column, not with its whole table.</summary>
+        private sealed class RowValuesConverter : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => typeof(System.Data.DataRow).IsAssignableFrom(objectType);
+
+            public override bool CanRead => false;
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => throw new NotSupportedException();
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                var row = (System.Data.DataRow)value;
+                serializer.Serialize(writer, row.Table.Columns.Cast<System.Data.DataColumn>().ToDictionary(c => c.ColumnName, c => row[c]));
+            }
         }
 
         /// <summary>
