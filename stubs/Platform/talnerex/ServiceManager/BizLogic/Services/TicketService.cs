@@ -1,6 +1,7 @@
 // Stand-in for the legacy service manager engine of the platform: creates and closes tickets in the data layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Stubs.Data;
 using talnerex.ServiceManager.Common;
 using talnerex.ServiceManager.Common.DataContracts;
@@ -14,8 +15,9 @@ namespace talnerex.ServiceManager.BizLogic.Services
     /// <summary>
     /// A new activity is an object of the type the ticket type names, with its SPSCommonClassBase row (State New, TypeID)
     /// and its SPSActivityClassBase row (TicketNumber "T-n" counted over the activities, CreatedDate, Initiator, Category,
-    /// Impact, Urgency, Priority, RecipientRole, SLA, Queue when the columns exist). Closing sets State Closed and the
-    /// comments as solution.
+    /// Impact, Urgency, Priority, RecipientRole, SLA, Queue when the columns exist), and an empty fragment of each other
+    /// single class of its type (SchemaObjectTypeClass), as the platform gives a new object. Closing sets State Closed and
+    /// the comments as solution.
     /// </summary>
     public class TicketService : ITicketService
     {
@@ -33,6 +35,8 @@ namespace talnerex.ServiceManager.BizLogic.Services
             if (typeId == Guid.Empty) throw new InvalidOperationException("Unknown activity type " + TypeNames[type]);
             Guid objectId = createInfo.ObjectID == Guid.Empty ? Guid.NewGuid() : createInfo.ObjectID;
             SPSObject activity = ObjectRequest.CreateObject(typeId, objectId);
+            foreach (var c in activity.ConfigurationItem.RelatedClassesSingleMandatory.Concat(activity.ConfigurationItem.RelatedClassesSingleOptional))
+                _ = activity[c.Name];
             Set(activity, "SPSCommonClassBase", "State", (int)ActivityState.New);
             Set(activity, "SPSCommonClassBase", "TypeID", typeId);
             Set(activity, "SPSCommonClassBase", "UsedInType", objectId);
