@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 15: the announcement behaviour (a new announcement made from another one, stamped when added).</summary>
+    /// <summary>Job 15: the announcement behaviour (a new announcement made from another one, stamped when added) and the quick
+    /// call behaviour (the template's priority from the quick call's impact and urgency).</summary>
     public class BehaviourTests : Part010Fixture
     {
         [Fact]
@@ -26,6 +27,20 @@ namespace Valnonex.Tests.Part010
             Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT Restricted FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{record.Id}'")));
             Assert.NotEqual(DBNull.Value, Scalar($"SELECT CreatedDate FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{record.Id}'"));
             Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT COUNT(*) FROM SVMAnnouncementClassBase_Roles WHERE Roles = (SELECT ID FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{record.Id}')")));
+        }
+
+        [Fact]
+        public void SavingAQuickCallSetsThePriorityFromImpactAndUrgency()
+        {
+            var quickCall = new Guid("10000000-0000-4000-8e40-000000000031");
+            var repository = Container.Get<IGenericRecordRepositoryProvider>().GetRepository<QuickCallRecord>("SPSQuickCallType");
+
+            var record = repository.Get(quickCall);
+            record.QuickCallBase.Impact = 2;
+            record.QuickCallBase.Urgency = 3;
+            repository.Modify(record);
+
+            Assert.Equal(4L, Convert.ToInt64(Scalar($"SELECT Priority FROM SPSActivityTemplateClassBase WHERE [Expression-ObjectID] = '{quickCall}'")));
         }
     }
 }

@@ -1,13 +1,15 @@
 using System;
+using talnerex.SPS.Contracts.ServiceManager.DataContracts;
 using Valnonex.Contracts.MasterData.ServiceContracts;
 using Valnonex.Persistence.Contracts;
+using Valnonex.Contracts.ServiceManagement.DataContracts;
 using Valnonex.Contracts.ServiceManagement.ServiceContracts;
 using Valnonex.ServiceManager.Contracts.ServiceContracts;
 using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 3 (incident facade: status), job 4 (major incident proposal), job 5 (reset account check) and job 6 (close dialog: affected asset and service).</summary>
+    /// <summary>Job 3 (incident facade: status), job 4 (major incident proposal, also of an incident made by job 1), job 5 (reset account check) and job 6 (close dialog: affected asset and service).</summary>
     public class IncidentJobsTests : Part010Fixture
     {
         private IIncidentManagementService Incidents => Service<IIncidentManagementService>();
@@ -20,6 +22,18 @@ namespace Valnonex.Tests.Part010
             Assert.Equal(2L, Convert.ToInt64(Scalar($"SELECT MajorIncidentProposalStatus FROM SPSActivityClassIncident WHERE [Expression-ObjectID] = '{Incident}'")));
             Assert.Equal(98L, Convert.ToInt64(Scalar($"SELECT Action FROM JournalEntry WHERE ObjectID = '{Incident}'")));
             Assert.Throws<ArgumentException>(() => Incidents.DeclineProposeMajor(Guid.Empty));
+        }
+
+        [Fact]
+        public void ProposeMajorOnAnIncidentMadeByCreateStoresTheProposal()
+        {
+            var id = Service<ITicketManagementService>().Create(TicketType.Incident, new TicketCreateInfo { User = User, Impact = 2, Urgency = 2 });
+
+            Incidents.ProposeMajor(id, new ProposeMajorIncidentInfo { ProposalSource = 2, Comment = "also down" });
+
+            Assert.Equal(0L, Convert.ToInt64(Scalar($"SELECT MajorIncidentProposalStatus FROM SPSActivityClassIncident WHERE [Expression-ObjectID] = '{id}'")));
+            Assert.Equal(2L, Convert.ToInt64(Scalar($"SELECT MajorIncidentProposalSource FROM SPSActivityClassIncident WHERE [Expression-ObjectID] = '{id}'")));
+            Assert.Equal(97L, Convert.ToInt64(Scalar($"SELECT Action FROM JournalEntry WHERE ObjectID = '{id}'")));
         }
 
         [Fact]

@@ -136,8 +136,8 @@ INSERT OR IGNORE INTO SVCServiceLevelPickupTicketType (ID, Value, DisplayString,
 CREATE TABLE IF NOT EXISTS SVMTaskAssignmentPickupTypes (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(100), Hidden BIT);
 INSERT OR IGNORE INTO SVMTaskAssignmentPickupTypes (ID, Value, DisplayString, Hidden) VALUES ('dfc28b02-6cca-e911-b79c-d850e6420719', 0, 'V0', 1), ('e1c28b02-6cca-e911-b79c-d850e6420719', 1, 'V1', 1);
 -- incident fragment (major incident proposal, affected asset and service) for the incident jobs
-INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-00000000000a', 'SPSActivityClassIncident', 0);
-INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('fe098714-ac94-47f1-9724-df5bac86b3fb', '10000000-0000-4000-8c00-00000000000a');
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c00-00000000000c', 'SPSActivityClassIncident', 0);
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('fe098714-ac94-47f1-9724-df5bac86b3fb', '10000000-0000-4000-8c00-00000000000c');
 CREATE TABLE IF NOT EXISTS SPSActivityClassIncident (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, MajorIncident BIT, MajorIncidentProposalStatus INT,
   MajorIncidentProposalSource INT, MajorIncidentProposalDate DATETIME, ServiceAffected UNIQUEIDENTIFIER, Asset UNIQUEIDENTIFIER, AssetAffected UNIQUEIDENTIFIER);
 INSERT OR IGNORE INTO SPSActivityClassIncident (ID, [Expression-ObjectID], MajorIncident, MajorIncidentProposalStatus, MajorIncidentProposalSource, Asset, AssetAffected) VALUES
@@ -325,3 +325,14 @@ ALTER TABLE SPSActivityClassBase ADD COLUMN ReactionPoint DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN SolutionPoint DATETIME;
 ALTER TABLE SPSActivityClassBase ADD COLUMN EscalationStopped INT DEFAULT 0;
 ALTER TABLE SPSActivityClassBase ADD COLUMN NotifyResponsible INT DEFAULT 0;
+-- saving a quick call: quick call Q1 "Printer jam" (type SPSQuickCallType: its class with impact and urgency, and the activity
+-- template class whose priority the behaviour sets)
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('10000000-0000-4000-8c40-000000000002', 'SPSActivityTemplateClassBase', 1),
+ ('10000000-0000-4000-8c40-000000000003', 'SPSQuickCallClassBase', 1);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('10000000-0000-4000-8e40-000000000003', 'SPSQuickCallType', '10000000-0000-4000-8c40-000000000003');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('10000000-0000-4000-8e40-000000000003', '10000000-0000-4000-8c40-000000000002');
+CREATE TABLE IF NOT EXISTS SPSActivityTemplateClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Priority INT);
+CREATE TABLE IF NOT EXISTS SPSQuickCallClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Impact INT, Urgency INT);
+INSERT INTO SPSQuickCallType (ID) VALUES ('10000000-0000-4000-8e40-000000000031');
+INSERT INTO SPSActivityTemplateClassBase (ID, [Expression-ObjectID], Name) VALUES ('10000000-0000-4000-8f40-000000000032', '10000000-0000-4000-8e40-000000000031', 'Printer jam');
+INSERT INTO SPSQuickCallClassBase (ID, [Expression-ObjectID], Name) VALUES ('10000000-0000-4000-8f40-000000000031', '10000000-0000-4000-8e40-000000000031', 'Printer jam');
