@@ -786,11 +786,11 @@ INSERT INTO SPSJournalEntryPickupType (ID, Value, DisplayString, HeaderTemplate,
 -- step S1 create_ticket (activity, category C1, caption "{Subject} for {required-group:who}", German name) with
 -- properties Subject (text), User and Group (required group "who"), TicketId (output)
 INSERT INTO DWPWorkflowActionClassBase (ID, [Expression-ObjectID], Name, TechnicalName, Description, CaptionTemplate, IsTrigger, Category, IntegrationContext, ImplementationType, WorkflowActivity, XamlWorkflow) VALUES
- ('04000000-0000-4000-8d01-000000000001', '04000000-0000-4000-8d00-000000000001', 'Record created', 'OnRecordCreation', 'Starts when a record is created', NULL, 1, NULL, 10003, 0, NULL, NULL),
- ('04000000-0000-4000-8d01-000000000002', '04000000-0000-4000-8d00-000000000002', 'Create ticket', 'create_ticket', 'Creates a ticket', '{Subject} for {required-group:who}', 0,
+ ('04000000-0000-4000-8d00-000000000001', '04000000-0000-4000-8d00-000000000001', 'Record created', 'OnRecordCreation', 'Starts when a record is created', NULL, 1, NULL, 10003, 0, NULL, NULL),
+ ('04000000-0000-4000-8d00-000000000002', '04000000-0000-4000-8d00-000000000002', 'Create ticket', 'create_ticket', 'Creates a ticket', '{Subject} for {required-group:who}', 0,
   '04000000-0000-4000-8a01-000000000001', NULL, 0, NULL, NULL);
 INSERT INTO [DWPWorkflowActionClassBase-CI] (ID, Owner, LCID, Name, Description, CaptionTemplate) VALUES
- ('04000000-0000-4000-8d02-000000000001', '04000000-0000-4000-8d01-000000000002', 7, 'Ticket anlegen', NULL, NULL);
+ ('04000000-0000-4000-8d02-000000000001', '04000000-0000-4000-8d00-000000000002', 7, 'Ticket anlegen', NULL, NULL);
 INSERT INTO DWPWorkflowActionClassProperty (ID, [Expression-ObjectID], TechnicalName, Title, DataType, Editor, EditorConfig, RequiredGroup, Required, Hidden, IsOutput, IsCi, IsMultiple, EntityName, Position) VALUES
  ('04000000-0000-4000-8d03-000000000001', '04000000-0000-4000-8d00-000000000001', 'CI', 'Configuration Item', 42, 5, NULL, NULL, 1, 0, 0, 1, 1, NULL, 1),
  ('04000000-0000-4000-8d03-000000000002', '04000000-0000-4000-8d00-000000000001', 'Condition', 'Condition', 3, 12, NULL, NULL, 0, 0, 0, 0, 0, NULL, 2),
@@ -800,12 +800,21 @@ INSERT INTO DWPWorkflowActionClassProperty (ID, [Expression-ObjectID], Technical
  ('04000000-0000-4000-8d03-000000000014', '04000000-0000-4000-8d00-000000000002', 'TicketId', 'Ticket', 27, 0, NULL, NULL, 0, 0, 1, 0, 0, NULL, 4);
 INSERT INTO [DWPWorkflowActionClassProperty-CI] (ID, Owner, LCID, Title, EditorTitle, Description) VALUES
  ('04000000-0000-4000-8d04-000000000001', '04000000-0000-4000-8d03-000000000011', 7, 'Betreff', NULL, NULL);
+-- the steps' type DWPWorkflowActionType (main class DWPWorkflowActionClassBase, the properties in DWPWorkflowActionClassProperty)
+-- holding T1 and S1 (a step's main fragment has the step's object ID)
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('5b1a6d2e-0004-4000-8000-000000000002', 'DWPWorkflowActionType', 'Workflow Step', '04000000-0000-4000-8c00-000000000003');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
+ ('5b1a6d2e-0004-4000-8000-000000000002', '04000000-0000-4000-8c00-000000000003'), ('5b1a6d2e-0004-4000-8000-000000000002', '04000000-0000-4000-8c00-000000000004');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'DWPWorkflowActionClassProperty', 'Multiple', 'True');
+CREATE TABLE IF NOT EXISTS DWPWorkflowActionType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+INSERT INTO DWPWorkflowActionType (ID) VALUES ('04000000-0000-4000-8d00-000000000001'), ('04000000-0000-4000-8d00-000000000002');
 -- XAML workflow X1 without a released version
 INSERT INTO PLSLXamlComponentClassBase (ID, [Expression-ObjectID], CurrentVersion, ReleasedVersion, IntegrationContext) VALUES
  ('04000000-0000-4000-8e01-000000000001', '04000000-0000-4000-8e00-000000000001', NULL, NULL, 1);
 -- designer workflows (type DWPWorkflowType, main class DWPWorkflowClassBase): released versions (DWPWorkflowClassVersion,
 -- reached by the ReleasedVersion relation), drafts (DWPWorkflowClassIntermediateVersion), translations; flow W1
--- (released document, no draft, active 3010)
+-- (released document, no draft, active 3010; its main fragment has its object ID)
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
  ('04000000-0000-4000-8c00-000000000011', 'DWPWorkflowClassBase'), ('04000000-0000-4000-8c00-000000000012', 'DWPWorkflowClassVersion'),
  ('04000000-0000-4000-8c00-000000000013', 'DWPWorkflowClassIntermediateVersion');
@@ -814,6 +823,10 @@ INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('5b1a6d2e-0004-4000-8000-000000000001', '04000000-0000-4000-8c00-000000000011');
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
  ('04000000-0000-4000-8a00-000000000011', '04000000-0000-4000-8c00-000000000011', 'ReleasedVersion', '04000000-0000-4000-8c00-000000000012', NULL, NULL, NULL);
+-- the designer workflow a workflow component (001's PLSLComponentClassBase) was made from, which the flow delete follows
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000014', (SELECT ID FROM SchemaObjectClass WHERE Name = 'PLSLComponentClassBase'), 'ModernWorkflow', '04000000-0000-4000-8c00-000000000011', NULL, NULL, NULL);
+ALTER TABLE PLSLComponentClassBase ADD COLUMN ModernWorkflow UNIQUEIDENTIFIER;
 CREATE TABLE IF NOT EXISTS DWPWorkflowType (ID UNIQUEIDENTIFIER PRIMARY KEY);
 CREATE TABLE IF NOT EXISTS DWPWorkflowClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), Description NVARCHAR(4000),
   Status INT, IntegrationContext INT, XamlWorkflow UNIQUEIDENTIFIER, ReleasedVersion UNIQUEIDENTIFIER, IsSystem BIT);
@@ -822,13 +835,13 @@ CREATE TABLE IF NOT EXISTS DWPWorkflowClassVersion (ID UNIQUEIDENTIFIER PRIMARY 
 CREATE TABLE IF NOT EXISTS DWPWorkflowClassIntermediateVersion (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Flow UNIQUEIDENTIFIER, [User] UNIQUEIDENTIFIER, Document NTEXT);
 INSERT INTO DWPWorkflowType (ID) VALUES ('04000000-0000-4000-8f10-000000000001');
 INSERT INTO DWPWorkflowClassBase (ID, [Expression-ObjectID], Name, Description, Status, IntegrationContext, ReleasedVersion, IsSystem) VALUES
- ('04000000-0000-4000-8f11-000000000001', '04000000-0000-4000-8f10-000000000001', 'Onboarding', 'New employee', 3010, 1, '04000000-0000-4000-8f12-000000000001', 0);
+ ('04000000-0000-4000-8f10-000000000001', '04000000-0000-4000-8f10-000000000001', 'Onboarding', 'New employee', 3010, 1, '04000000-0000-4000-8f12-000000000001', 0);
 INSERT INTO DWPWorkflowClassVersion (ID, [Expression-ObjectID], Flow, Document, MajorVersion, MinorVersion) VALUES
- ('04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f11-000000000001', '{"Trigger":{"Id":"t","Name":"OnRecordCreation"},"Actions":[]}', 1, 0);
+ ('04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f10-000000000001', '{"Trigger":{"Id":"t","Name":"OnRecordCreation"},"Actions":[]}', 1, 0);
 
 
 
--- compliance rule R1 that starts W1 when a record is created (its name holds W1's row id), rule type and classes
+-- compliance rule R1 that starts W1 when a record is created (its name holds W1's ID), rule type and classes
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('04000000-0000-4000-8c00-000000000031', 'SPSComplianceRuleClassBase');
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000031', 'SPSComplianceRuleType', 'Compliance Rule', '04000000-0000-4000-8c00-000000000031');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000031');
@@ -837,7 +850,7 @@ CREATE TABLE IF NOT EXISTS SPSComplianceRuleClassBase (ID UNIQUEIDENTIFIER PRIMA
   GroupByAttribute NVARCHAR(200), ExecutionMode INT, ProcessingMode INT, ConditionType INT, DataDefinitionId UNIQUEIDENTIFIER);
 INSERT INTO SPSComplianceRuleType (ID) VALUES ('04000000-0000-4000-8f30-000000000001');
 INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
- ('04000000-0000-4000-8f31-000000000001', '04000000-0000-4000-8f30-000000000001', 'Trigger for Workflow Onboarding 04000000-0000-4000-8f11-000000000001 - Create');
+ ('04000000-0000-4000-8f31-000000000001', '04000000-0000-4000-8f30-000000000001', 'Trigger for Workflow Onboarding 04000000-0000-4000-8f10-000000000001 - Create');
 
 -- the user type (a configuration item) the steps' User property picks from (its class SPSUserClassBase is made by the 006 block)
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000001', 'SPSUserType', 'User', '06000000-0000-4000-8c00-00000000000b');
@@ -1633,11 +1646,11 @@ INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, T
 INSERT OR IGNORE INTO PLWEWorkflowPickupContext (ID, Value, DisplayString, ExecuteOnClient) VALUES ('04000000-0000-4000-8a03-000000000002', 10003, 'Compliance rule', 0);
 CREATE TABLE IF NOT EXISTS [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion UNIQUEIDENTIFIER, XamlVersions UNIQUEIDENTIFIER);
 INSERT INTO [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion, XamlVersions) VALUES
- ('01000000-0000-4000-8b05-000000000111', '04000000-0000-4000-8f11-000000000001');
+ ('01000000-0000-4000-8b05-000000000111', '04000000-0000-4000-8f10-000000000001');
 -- the engine's schedule of flow W1's trigger, named as the schedule-trigger post-release action names it (on while W1 is active)
 INSERT INTO PLBEActivationType (ID) VALUES ('04000000-0000-4000-8b00-000000000061');
 INSERT INTO PLBEActivationClassBase (ID, [Expression-ObjectID], Name) VALUES
- ('04000000-0000-4000-8b61-000000000001', '04000000-0000-4000-8b00-000000000061', 'Schedule for Workflow Onboarding 04000000-0000-4000-8f11-000000000001');
+ ('04000000-0000-4000-8b61-000000000001', '04000000-0000-4000-8b00-000000000061', 'Schedule for Workflow Onboarding 04000000-0000-4000-8f10-000000000001');
 -- the designer controls of the property editors (pickup DWPWorkflowActionPropertyPickupDesigner): text, enumeration, CI picker, schema path
 CREATE TABLE IF NOT EXISTS DWPWorkflowActionPropertyPickupDesigner (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), DisplayExpression NVARCHAR(200), Hidden BIT, ControlDescriptor NVARCHAR(200));
 INSERT OR IGNORE INTO DWPWorkflowActionPropertyPickupDesigner (ID, Value, DisplayString, DisplayExpression, ControlDescriptor) VALUES

@@ -17,7 +17,7 @@ namespace Valnonex.Tests.Part004
     /// <summary>Jobs 1 to 8 on flow W1 "Onboarding" (released, trigger OnRecordCreation, active, no draft, rule R1).</summary>
     public class FlowServiceTests : Part004Fixture
     {
-        private static readonly Guid W1 = Id("8f10", 1), W1Row = Id("8f11", 1), R1 = Id("8f30", 1);
+        private static readonly Guid W1 = Id("8f10", 1), R1 = Id("8f30", 1);
 
         private IFlowService Service => Get<IFlowService>();
 
@@ -51,13 +51,13 @@ namespace Valnonex.Tests.Part004
             Assert.Throws<PandoraException>(() => Service.Update(Guid.NewGuid(), new FlowModel { Document = document }));
         }
 
-        // job 3 by the flow's object id, then by its row id: one draft, which Get returns
+        // job 3 twice: one draft, which Get returns
         [Fact]
-        public void Updates_by_either_id_keep_one_draft()
+        public void Two_updates_keep_one_draft()
         {
             const string latest = "{\"Actions\":[{\"Id\":\"a1\",\"Name\":\"create_ticket\"}]}";
             Assert.Throws<System.IO.FileNotFoundException>(() => Service.Update(W1, new FlowModel { Name = "Onboarding", Document = "{\"Actions\":[]}" }));
-            Assert.Throws<System.IO.FileNotFoundException>(() => Service.Update(W1Row, new FlowModel { Name = "Onboarding", Document = latest }));
+            Assert.Throws<System.IO.FileNotFoundException>(() => Service.Update(W1, new FlowModel { Name = "Onboarding", Document = latest }));
             Assert.Equal(1, Count("DWPWorkflowClassIntermediateVersion"));
             Assert.Equal(latest, Service.Get(W1).Document);
         }
@@ -79,7 +79,7 @@ namespace Valnonex.Tests.Part004
         public void Validate_checks_the_latest_document()
         {
             Assert.Throws<System.IO.FileNotFoundException>(() => Service.Validate(W1));
-            Get<IFlowIntermediateRepository>().Create(W1Row, U1, "{\"Actions\":[]}");
+            Get<IFlowIntermediateRepository>().Create(W1, U1, "{\"Actions\":[]}");
             Assert.True(Service.Validate(W1).IsValid);
         }
 

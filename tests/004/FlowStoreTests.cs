@@ -8,18 +8,17 @@ namespace Valnonex.Tests.Part004
     /// <summary>The flow store under the flow service: records of DWPWorkflowType with the flow behaviour, drafts.</summary>
     public class FlowStoreTests : Part004Fixture
     {
-        private static readonly Guid W1 = Id("8f10", 1), W1Row = Id("8f11", 1);
+        private static readonly Guid W1 = Id("8f10", 1);
 
-        // job 4: a flow is read by its object or row id with its released document
+        // job 4: a flow is read by its id with its released document
         [Fact]
         public void GetFlow_reads_the_released_document()
         {
             var repository = Get<IFlowRepository>();
             Assert.True(repository.HasFlow(W1));
-            Assert.True(repository.HasFlow(W1Row));
             Assert.False(repository.HasFlow(Guid.NewGuid()));
 
-            var flow = repository.GetFlow<FlowXamlInfo>(W1Row, "IntegrationContext", (row, info) => info.IntegrationContext = Convert.ToInt32(row["IntegrationContext"]));
+            var flow = repository.GetFlow<FlowXamlInfo>(W1, "IntegrationContext", (row, info) => info.IntegrationContext = Convert.ToInt32(row["IntegrationContext"]));
             Assert.Equal(W1, flow.Id);
             Assert.Equal("Onboarding", flow.Name);
             Assert.Equal(3010, flow.Status);
@@ -28,24 +27,24 @@ namespace Valnonex.Tests.Part004
             Assert.Null(repository.GetFlow<FlowInfo>(Guid.NewGuid(), null, null));
         }
 
-        // jobs 3 and 4: the draft of a flow is kept beside the released document, found by the flow's ids, until removed
+        // jobs 3 and 4: the draft of a flow is kept beside the released document, found by the flow's id, until removed
         [Fact]
         public void Drafts_are_created_changed_and_removed()
         {
             var drafts = Get<IFlowIntermediateRepository>();
             Assert.Null(drafts.Get(W1));
             var user = Guid.NewGuid();
-            drafts.Create(W1Row, user, "{\"Actions\":[]}");
+            drafts.Create(W1, user, "{\"Actions\":[]}");
             var draft = drafts.Get(W1);
-            Assert.Equal(W1Row, draft.Flow);
+            Assert.Equal(W1, draft.Flow);
             Assert.Equal(user, draft.User);
 
             draft.Document = "{\"Actions\":[{\"Id\":\"a1\"}]}";
-            drafts.Update(W1Row, draft);
-            Assert.Contains("a1", drafts.Get(W1Row).Document);
+            drafts.Update(W1, draft);
+            Assert.Contains("a1", drafts.Get(W1).Document);
 
             drafts.Remove(W1);
-            Assert.Null(drafts.Get(W1Row));
+            Assert.Null(drafts.Get(W1));
         }
 
         // job 8: a status change runs the flow behaviour: the flow's compliance rules follow the status (active

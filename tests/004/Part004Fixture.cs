@@ -15,7 +15,7 @@ namespace Valnonex.Tests.Part004
     public abstract class Part004Fixture
     {
         protected static readonly Guid C1 = Id("8a01", 1), C2 = Id("8a01", 2), F1 = Id("8b01", 1), F2 = Id("8b01", 2);
-        protected static readonly Guid T1 = Id("8d01", 1), S1 = Id("8d01", 2), S1Subject = Id("8d03", 0x11), X1 = Id("8e00", 1);
+        protected static readonly Guid T1 = Id("8d00", 1), S1 = Id("8d00", 2), S1Subject = Id("8d03", 0x11), X1 = Id("8e00", 1);
         protected static readonly Guid U1 = Id("8f41", 1), U1Object = Id("8f40", 1);
 
         protected Part004Fixture()

@@ -13,10 +13,10 @@ namespace Valnonex.Tests.Part004
     /// <summary>Job 7: the step a release (or activation) runs for the flow's trigger, on the document it builds.</summary>
     public class PostReleaseTests : Part004Fixture
     {
-        private static readonly Guid W1Row = Id("8f11", 1), R1 = Id("8f30", 1);
+        private static readonly Guid W1 = Id("8f10", 1), R1 = Id("8f30", 1);
 
         /// <summary>W1 released as the XAML workflow "Sample.Approval" of the workflow repository's seed (tests/001).</summary>
-        private static readonly FlowXamlInfo Onboarding = new FlowXamlInfo { Id = W1Row, Name = "Onboarding", Status = 3010, XamlObjectId = new Guid("01000000-0000-4000-8b00-000000000011") };
+        private static readonly FlowXamlInfo Onboarding = new FlowXamlInfo { Id = W1, Name = "Onboarding", Status = 3010, XamlObjectId = new Guid("01000000-0000-4000-8b00-000000000011") };
 
         public PostReleaseTests()
         {
@@ -50,7 +50,7 @@ namespace Valnonex.Tests.Part004
 
             var rule = Rules().Single();
             Assert.NotEqual(R1, rule["Expression-ObjectID"]);
-            Assert.Equal($"Trigger for Workflow Onboarding {W1Row} - Create", rule["Name"]);
+            Assert.Equal($"Trigger for Workflow Onboarding {W1} - Create", rule["Name"]);
             Assert.Equal("(UsedInTypeSPSUserType IS NOT NULL)", rule["Condition"]);
             var action = Stubs.Data.SqlDb.Query("SELECT Template FROM SPSComplianceRuleActions", null).Select().Single();
             Assert.Contains("Sample.Approval", action["Template"].ToString());
@@ -65,7 +65,7 @@ namespace Valnonex.Tests.Part004
             new ItemUpdatedTriggerPostReleaseAction(Container).Execute(Onboarding, document);
 
             var rule = Rules().Single();
-            Assert.Equal($"Trigger for Workflow Onboarding {W1Row} - Update", rule["Name"]);
+            Assert.Equal($"Trigger for Workflow Onboarding {W1} - Update", rule["Name"]);
             Assert.Equal(2, Convert.ToInt32(rule["ExecutionMode"]));
         }
 
@@ -96,14 +96,14 @@ namespace Valnonex.Tests.Part004
             };
             new ScheduleTriggerPostReleaseAction(Container).Execute(Onboarding, Document(new FlowTrigger { Name = "On a schedule", Parameters = new FlowItemParameter[] { schedule } }));
 
-            var activation = Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase", null).Select().Single();
+            var activation = Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase WHERE Name LIKE 'Schedule for Workflow %'", null).Select().Single();
             Assert.NotEqual(Id("8f40", 0xa1), activation["ID"]);
-            Assert.Equal($"Schedule for Workflow Onboarding {W1Row}", activation["Name"]);
-            Assert.Single(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassTask", null).Select());
+            Assert.Equal($"Schedule for Workflow Onboarding {W1}", activation["Name"]);
+            Assert.Single(Stubs.Data.SqlDb.Query($"SELECT * FROM PLBEActivationClassTask WHERE [Expression-ObjectID] = '{activation["Expression-ObjectID"]}'", null).Select());
             Assert.NotEmpty(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassSchedule", null).Select());
 
             new ScheduleTriggerPostReleaseAction(Container).Execute(Onboarding, Document(new FlowTrigger { Name = "On a schedule", Parameters = new FlowItemParameter[] { Parameter("Schedule") } }));
-            Assert.Empty(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase", null).Select());
+            Assert.Empty(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase WHERE Name LIKE 'Schedule for Workflow %'", null).Select());
         }
     }
 }

@@ -64,11 +64,11 @@ INSERT INTO SPSJournalEntryPickupType (ID, Value, DisplayString, HeaderTemplate,
 -- step S1 create_ticket (activity, category C1, caption "{Subject} for {required-group:who}", German name) with
 -- properties Subject (text), User and Group (required group "who"), TicketId (output)
 INSERT INTO DWPWorkflowActionClassBase (ID, [Expression-ObjectID], Name, TechnicalName, Description, CaptionTemplate, IsTrigger, Category, IntegrationContext, ImplementationType, WorkflowActivity, XamlWorkflow) VALUES
- ('04000000-0000-4000-8d01-000000000001', '04000000-0000-4000-8d00-000000000001', 'Record created', 'OnRecordCreation', 'Starts when a record is created', NULL, 1, NULL, 10003, 0, NULL, NULL),
- ('04000000-0000-4000-8d01-000000000002', '04000000-0000-4000-8d00-000000000002', 'Create ticket', 'create_ticket', 'Creates a ticket', '{Subject} for {required-group:who}', 0,
+ ('04000000-0000-4000-8d00-000000000001', '04000000-0000-4000-8d00-000000000001', 'Record created', 'OnRecordCreation', 'Starts when a record is created', NULL, 1, NULL, 10003, 0, NULL, NULL),
+ ('04000000-0000-4000-8d00-000000000002', '04000000-0000-4000-8d00-000000000002', 'Create ticket', 'create_ticket', 'Creates a ticket', '{Subject} for {required-group:who}', 0,
   '04000000-0000-4000-8a01-000000000001', NULL, 0, NULL, NULL);
 INSERT INTO [DWPWorkflowActionClassBase-CI] (ID, Owner, LCID, Name, Description, CaptionTemplate) VALUES
- ('04000000-0000-4000-8d02-000000000001', '04000000-0000-4000-8d01-000000000002', 7, 'Ticket anlegen', NULL, NULL);
+ ('04000000-0000-4000-8d02-000000000001', '04000000-0000-4000-8d00-000000000002', 7, 'Ticket anlegen', NULL, NULL);
 INSERT INTO DWPWorkflowActionClassProperty (ID, [Expression-ObjectID], TechnicalName, Title, DataType, Editor, EditorConfig, RequiredGroup, Required, Hidden, IsOutput, IsCi, IsMultiple, EntityName, Position) VALUES
  ('04000000-0000-4000-8d03-000000000001', '04000000-0000-4000-8d00-000000000001', 'CI', 'Configuration Item', 42, 5, NULL, NULL, 1, 0, 0, 1, 1, NULL, 1),
  ('04000000-0000-4000-8d03-000000000002', '04000000-0000-4000-8d00-000000000001', 'Condition', 'Condition', 3, 12, NULL, NULL, 0, 0, 0, 0, 0, NULL, 2),
@@ -78,6 +78,15 @@ INSERT INTO DWPWorkflowActionClassProperty (ID, [Expression-ObjectID], Technical
  ('04000000-0000-4000-8d03-000000000014', '04000000-0000-4000-8d00-000000000002', 'TicketId', 'Ticket', 27, 0, NULL, NULL, 0, 0, 1, 0, 0, NULL, 4);
 INSERT INTO [DWPWorkflowActionClassProperty-CI] (ID, Owner, LCID, Title, EditorTitle, Description) VALUES
  ('04000000-0000-4000-8d04-000000000001', '04000000-0000-4000-8d03-000000000011', 7, 'Betreff', NULL, NULL);
+-- the steps' type DWPWorkflowActionType (main class DWPWorkflowActionClassBase, the properties in DWPWorkflowActionClassProperty)
+-- holding T1 and S1 (a step's main fragment has the step's object ID)
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
+ ('5b1a6d2e-0004-4000-8000-000000000002', 'DWPWorkflowActionType', 'Workflow Step', '04000000-0000-4000-8c00-000000000003');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
+ ('5b1a6d2e-0004-4000-8000-000000000002', '04000000-0000-4000-8c00-000000000003'), ('5b1a6d2e-0004-4000-8000-000000000002', '04000000-0000-4000-8c00-000000000004');
+INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'DWPWorkflowActionClassProperty', 'Multiple', 'True');
+CREATE TABLE IF NOT EXISTS DWPWorkflowActionType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+INSERT INTO DWPWorkflowActionType (ID) VALUES ('04000000-0000-4000-8d00-000000000001'), ('04000000-0000-4000-8d00-000000000002');
 -- XAML workflow X1 without a released version
 INSERT INTO PLSLXamlComponentClassBase (ID, [Expression-ObjectID], CurrentVersion, ReleasedVersion, IntegrationContext) VALUES
  ('04000000-0000-4000-8e01-000000000001', '04000000-0000-4000-8e00-000000000001', NULL, NULL, 1);
@@ -93,7 +102,7 @@ CREATE TABLE IF NOT EXISTS SPSUserClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [E
 
 -- designer workflows (type DWPWorkflowType, main class DWPWorkflowClassBase): released versions (DWPWorkflowClassVersion,
 -- reached by the ReleasedVersion relation), drafts (DWPWorkflowClassIntermediateVersion), translations; flow W1
--- (released document, no draft, active 3010)
+-- (released document, no draft, active 3010; its main fragment has its object ID)
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES
  ('04000000-0000-4000-8c00-000000000011', 'DWPWorkflowClassBase'), ('04000000-0000-4000-8c00-000000000012', 'DWPWorkflowClassVersion'),
  ('04000000-0000-4000-8c00-000000000013', 'DWPWorkflowClassIntermediateVersion');
@@ -120,11 +129,11 @@ CREATE TABLE IF NOT EXISTS DWPWorkflowClassVersion (ID UNIQUEIDENTIFIER PRIMARY 
 CREATE TABLE IF NOT EXISTS DWPWorkflowClassIntermediateVersion (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Flow UNIQUEIDENTIFIER, [User] UNIQUEIDENTIFIER, Document NTEXT);
 INSERT INTO DWPWorkflowType (ID) VALUES ('04000000-0000-4000-8f10-000000000001');
 INSERT INTO DWPWorkflowClassBase (ID, [Expression-ObjectID], Name, Description, Status, IntegrationContext, ReleasedVersion, IsSystem) VALUES
- ('04000000-0000-4000-8f11-000000000001', '04000000-0000-4000-8f10-000000000001', 'Onboarding', 'New employee', 3010, 1, '04000000-0000-4000-8f12-000000000001', 0);
+ ('04000000-0000-4000-8f10-000000000001', '04000000-0000-4000-8f10-000000000001', 'Onboarding', 'New employee', 3010, 1, '04000000-0000-4000-8f12-000000000001', 0);
 INSERT INTO DWPWorkflowClassVersion (ID, [Expression-ObjectID], Flow, Document, MajorVersion, MinorVersion) VALUES
- ('04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f11-000000000001', '{"Trigger":{"Id":"t","Name":"OnRecordCreation"},"Actions":[]}', 1, 0);
+ ('04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f12-000000000001', '04000000-0000-4000-8f10-000000000001', '{"Trigger":{"Id":"t","Name":"OnRecordCreation"},"Actions":[]}', 1, 0);
 
--- compliance rule R1 that starts W1 when a record is created (its name holds W1's row id), rule type and classes
+-- compliance rule R1 that starts W1 when a record is created (its name holds W1's ID), rule type and classes
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name) VALUES ('04000000-0000-4000-8c00-000000000031', 'SPSComplianceRuleClassBase');
 INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES ('04000000-0000-4000-8f00-000000000031', 'SPSComplianceRuleType', 'Compliance Rule', '04000000-0000-4000-8c00-000000000031');
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES ('04000000-0000-4000-8f00-000000000031', '04000000-0000-4000-8c00-000000000031');
@@ -142,15 +151,23 @@ CREATE TABLE IF NOT EXISTS SPSComplianceRuleClassRestrictedTypes (ID UNIQUEIDENT
 CREATE TABLE IF NOT EXISTS SPSComplianceRuleActions (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Action INT, ActionId UNIQUEIDENTIFIER, LCID INT, Configured BIT, Template NTEXT);
 INSERT INTO SPSComplianceRuleType (ID) VALUES ('04000000-0000-4000-8f30-000000000001');
 INSERT INTO SPSComplianceRuleClassBase (ID, [Expression-ObjectID], Name) VALUES
- ('04000000-0000-4000-8f31-000000000001', '04000000-0000-4000-8f30-000000000001', 'Trigger for Workflow Onboarding 04000000-0000-4000-8f11-000000000001 - Create');
+ ('04000000-0000-4000-8f31-000000000001', '04000000-0000-4000-8f30-000000000001', 'Trigger for Workflow Onboarding 04000000-0000-4000-8f10-000000000001 - Create');
 
 -- the scheduler's activations: A1 of W1 (by name) from an earlier release
 CREATE TABLE IF NOT EXISTS PLBEActivationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400));
-CREATE TABLE IF NOT EXISTS PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Engine UNIQUEIDENTIFIER, WorkerType NVARCHAR(400), ActivationParms BLOB);
+CREATE TABLE IF NOT EXISTS PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Engine UNIQUEIDENTIFIER, WorkerType NVARCHAR(400), ActivationParms BLOB, ActivationParmsJson NTEXT);
 CREATE TABLE IF NOT EXISTS PLBEActivationClassSchedule (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, UsedInTypePLBEActivationType UNIQUEIDENTIFIER, Name NVARCHAR(400),
   Type INT, StartFrom DATETIME, EndAfter DATETIME, MaxCycle INT);
 INSERT INTO PLBEActivationClassBase (ID, [Expression-ObjectID], Name) VALUES
- ('04000000-0000-4000-8f40-0000000000a1', '04000000-0000-4000-8f40-0000000000a1', 'Schedule for Workflow Onboarding 04000000-0000-4000-8f11-000000000001');
+ ('04000000-0000-4000-8f40-0000000000a1', '04000000-0000-4000-8f40-0000000000a1', 'Schedule for Workflow Onboarding 04000000-0000-4000-8f10-000000000001');
+-- activation A2 of the workflow engine (9f909491-...) that starts the XAML workflow W1 was released as (tests/001/seed.sql: Sample.Approval,
+-- component row 8b02-11; the task's WorkflowFactoryData {WorkflowId 8b02-...11, WorkflowName Sample.Approval}, binary-serialized)
+CREATE TABLE IF NOT EXISTS PLBEActivationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
+INSERT INTO PLBEActivationType (ID) VALUES ('04000000-0000-4000-8f40-0000000000a2');
+INSERT INTO PLBEActivationClassBase (ID, [Expression-ObjectID], Name) VALUES ('04000000-0000-4000-8f40-0000000000a2', '04000000-0000-4000-8f40-0000000000a2', 'Schedule for Sample.Approval');
+INSERT INTO PLBEActivationClassTask (ID, [Expression-ObjectID], Engine, WorkerType, ActivationParms) VALUES ('04000000-0000-4000-8f40-0000000000b2', '04000000-0000-4000-8f40-0000000000a2',
+ '9f909491-1245-e211-dc8e-bc5ff41a70c0', 'Valnonex.ServiceRepository.Common.Engines.WorkflowWorker',
+ X'0001000000FFFFFFFF01000000000000000C020000005A56616C6E6F6E65782E536572766963655265706F7369746F72792E42697A4C6F6769632C2056657273696F6E3D302E302E302E302C2043756C747572653D6E65757472616C2C205075626C69634B6579546F6B656E3D6E756C6C05010000004D56616C6E6F6E65782E536572766963655265706F7369746F72792E436F6D6D6F6E2E456E67696E65732E576F726B666C6F77466163746F72792E576F726B666C6F77466163746F727944617461020000001B3C576F726B666C6F7749643E6B5F5F4261636B696E674669656C641D3C576F726B666C6F774E616D653E6B5F5F4261636B696E674669656C6403010B53797374656D2E477569640200000004FDFFFFFF0B53797374656D2E477569640B000000025F61025F62025F63025F64025F65025F66025F67025F68025F69025F6A025F6B0000000000000000000000080707020202020202020200000001000000408B0200000000001106040000000F53616D706C652E417070726F76616C0B');
 -- the time zones a schedule may name
 CREATE TABLE IF NOT EXISTS SPSLocationPickupTimeZone (ID UNIQUEIDENTIFIER PRIMARY KEY, Value INT, DisplayString NVARCHAR(200), TimeZoneId NVARCHAR(200));
 INSERT OR IGNORE INTO SPSLocationPickupTimeZone (ID, Value, DisplayString, TimeZoneId) VALUES ('04000000-0000-4000-8f41-0000000000b1', 1, 'Berlin', 'W. Europe Standard Time');
@@ -170,4 +187,8 @@ INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, T
 CREATE TABLE IF NOT EXISTS [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion UNIQUEIDENTIFIER, XamlVersions UNIQUEIDENTIFIER);
 -- W1 was released as 1.0 of "Sample.Approval" (tests/001/seed.sql: its process instances P1 to P3)
 INSERT INTO [SchemaRelation-PLSLXamlComponentClassVersion2DWPWorkflowClassBase] (ModernWorkflowVersion, XamlVersions) VALUES
- ('01000000-0000-4000-8b05-000000000111', '04000000-0000-4000-8f11-000000000001');
+ ('01000000-0000-4000-8b05-000000000111', '04000000-0000-4000-8f10-000000000001');
+-- the designer workflow a workflow component (part 001's PLSLComponentClassBase, tests/001/seed.sql) was made from, which the flow
+-- delete follows (its column is added where the 001 seed is loaded)
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, TargetClassID, TargetColumn, RelationTable, RelationTargetColumn) VALUES
+ ('04000000-0000-4000-8a00-000000000014', '120731cd-3391-e111-489e-6cf049029115', 'ModernWorkflow', '04000000-0000-4000-8c00-000000000011', NULL, NULL, NULL);
