@@ -32,14 +32,18 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
-        public void SwitchingMembershipMaintenanceOn_RunsTheDatabasesMembershipProcedure()
+        public void SwitchingMembershipMaintenanceOn_RunsTheDatabasesMembershipProcedureOnce()
         {
             var role = Roles.Get(Id("8f20", 2));
             role.UserRoleBase.MembershipMaintenance = 1;
+            role.UserRoleBase.SecurityGroup = Id("8f23", 1);
+            Roles.Modify(role);
+            // saved again with maintenance already on: no second run
+            Roles.Modify(Roles.Get(Id("8f20", 2)));
 
-            // the procedure belongs to the platform's database, which the stand-in does not have
-            var error = Assert.Throws<NotSupportedException>(() => Roles.Modify(role));
-            Assert.Contains("usp_MaintainRoleMembership", error.Message);
+            Assert.Equal(Id("8f23", 1), Roles.Get(Id("8f20", 2)).UserRoleBase.SecurityGroup);
+            // the data-layer stand-in keeps each call of the procedure as a row of its table
+            Assert.Equal(1L, Convert.ToInt64(Db.ExecuteQuery("SELECT COUNT(*) FROM usp_MaintainRoleMembership").Rows[0][0]));
         }
 
         [Fact]

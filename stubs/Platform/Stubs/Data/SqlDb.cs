@@ -361,6 +361,7 @@ namespace Stubs.Data
             {
                 using (var cmd = Connection.CreateCommand())
                 {
+                    bool procedure = false;
                     try
                     {
                         configure?.Invoke(cmd);
@@ -368,10 +369,16 @@ namespace Stubs.Data
                     catch (NotSupportedException) when (!string.IsNullOrEmpty(cmd.CommandText))
                     {
                         // SQLite commands refuse CommandType.StoredProcedure when it is set
-                        throw new NotSupportedException("Stored procedure " + cmd.CommandText + " is not part of the platform stand-in");
+                        procedure = true;
                     }
-                    if (cmd.CommandType == CommandType.StoredProcedure)
-                        throw new NotSupportedException("Stored procedure " + cmd.CommandText + " is not part of the platform stand-in");
+                    if (procedure || cmd.CommandType == CommandType.StoredProcedure)
+                    {
+                        // a stand-in procedure (Procedures) runs as its EXEC statement with the command's parameters; the others are refused
+                        string name = cmd.CommandText.Replace("[", "").Replace("]", "").Trim();
+                        if (!Procedures.ContainsKey(name.Substring(name.LastIndexOf('.') + 1)))
+                            throw new NotSupportedException("Stored procedure " + cmd.CommandText + " is not part of the platform stand-in");
+                        cmd.CommandText = "EXEC " + cmd.CommandText + " " + string.Join(", ", cmd.Parameters.Cast<SqliteParameter>().Select(p => "@" + p.ParameterName.TrimStart('@') + " = @" + p.ParameterName.TrimStart('@')));
+                    }
                     cmd.CommandText = Rewrite(cmd.CommandText);
                     cmd.Transaction = _transaction;
                     foreach (SqliteParameter p in cmd.Parameters) p.Value = ToDb(p.Value is DBNull ? null : p.Value);
@@ -593,6 +600,8 @@ namespace Stubs.Data
             ["usp_AddAudiencePermissions"] = new[] { "id UNIQUEIDENTIFIER COLLATE NOCASE", "audienceId UNIQUEIDENTIFIER COLLATE NOCASE", "roleId UNIQUEIDENTIFIER COLLATE NOCASE" },
             ["usp_PLSC_UpdatePermissions"] = new[] { "Scope NVARCHAR(10)", "RoleObjectId UNIQUEIDENTIFIER COLLATE NOCASE", "EntityId UNIQUEIDENTIFIER COLLATE NOCASE",
                 "Read INT", "Write INT", "Insert INT", "Delete INT" },
+            // no parameters: each call is a row numbered by its column
+            ["usp_MaintainRoleMembership"] = new[] { "Call INTEGER PRIMARY KEY" },
         };
 
         /// <summary>
@@ -632,7 +641,7 @@ namespace Stubs.Data
                     start = i + 1;
                     if (c != ',') break;
                 }
-                s = s.Substring(0, call.Index) + "INSERT INTO [" + name + "] (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")"
+                s = s.Substring(0, call.Index) + "INSERT INTO [" + name + "]" + (columns.Count == 0 ? " DEFAULT VALUES" : " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")")
                     + (i < s.Length && s[i] == '\n' ? ";" : "") + s.Substring(Math.Min(i, s.Length));
                 if (made.Add(name))
                     prefix.Append("CREATE TABLE IF NOT EXISTS [" + name + "] (" + string.Join(", ", Procedures[name].Select(p => Regex.Replace(p, @"^\w+", "[$0]"))) + ");\n");
