@@ -1084,7 +1084,8 @@ INSERT INTO ASMOracleOptionClassUsage (ID, [Expression-ObjectID], [Option], Summ
 
 -- 007 data queries: tickets of type DQTicketType (class DQTicketClassBase: subject, priority, cost, closed flag, owner user);
 -- data definition "Tickets" (object ...1d20-...1: columns Subject (keyword), Priority, Cost, Closed, Owner) and SQL data
--- query "Open tickets" (...1d20-...2) over the open ones; both open to everyone. Data queries are objects of PDRDataQueryType.
+-- query "Open tickets" (...1d20-...2) over the open ones; both open to everyone. Data queries are objects of PDRDataQueryType
+-- (fragment ID = object ID, as the delete behaviours name them); IsDefault is an integer flag (read as int by the delete behaviour).
 INSERT INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-1d00-000000000001', 'DQTicketClassBase', 0), ('07000000-0000-4000-1d00-000000000002', 'PDRDataQueryClassBase', 0);
 INSERT INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-1d00-000000000003', 'DQTicketType', '07000000-0000-4000-1d00-000000000001');
 UPDATE SchemaObjectType SET BaseClass = '07000000-0000-4000-1d00-000000000002' WHERE Name = 'PDRDataQueryType';
@@ -1101,7 +1102,7 @@ INSERT INTO DQTicketClassBase VALUES ('07000000-0000-4000-1d11-000000000001', '0
  ('07000000-0000-4000-1d11-000000000003', '07000000-0000-4000-1d10-000000000003', 'New laptop', 2, 700, 1, '06000000-0000-4000-8f01-000000000001'),
  ('07000000-0000-4000-1d11-000000000004', '07000000-0000-4000-1d10-000000000004', 'VPN slow', 3, NULL, 0, NULL);
 CREATE TABLE IF NOT EXISTS PDRDataQueryType (ID UNIQUEIDENTIFIER PRIMARY KEY);
-CREATE TABLE IF NOT EXISTS PDRDataQueryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), SchemaClassName NVARCHAR(200), IsDefault BIT,
+CREATE TABLE IF NOT EXISTS PDRDataQueryClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(200), SchemaClassName NVARCHAR(200), IsDefault INT,
  Tag UNIQUEIDENTIFIER, AllowCache BIT, CacheInterval INT, CultureSensitive BIT, ImplementationType NVARCHAR(10), Operation UNIQUEIDENTIFIER, PrimaryFilter NVARCHAR(4000), Priority INT,
  SqlQuery NVARCHAR(4000), SubCollection NVARCHAR(200));
 ALTER TABLE PDRDataQueryClassColumn ADD COLUMN Name NVARCHAR(200);
@@ -1113,8 +1114,8 @@ ALTER TABLE PDRDataQueryClassColumn ADD COLUMN IsSystem BIT;
 ALTER TABLE PDRDataQueryClassColumn ADD COLUMN IsKeyword BIT;
 INSERT INTO PDRDataQueryType (ID) VALUES ('07000000-0000-4000-1d20-000000000001'), ('07000000-0000-4000-1d20-000000000002');
 INSERT INTO PDRDataQueryClassBase (ID, [Expression-ObjectID], Name, SchemaClassName, IsDefault, ImplementationType, SqlQuery) VALUES
- ('07000000-0000-4000-1d21-000000000001', '07000000-0000-4000-1d20-000000000001', 'Tickets', 'DQTicketClassBase', 1, 'd', NULL),
- ('07000000-0000-4000-1d21-000000000002', '07000000-0000-4000-1d20-000000000002', 'Open tickets', NULL, 0, 'q', 'SELECT ID, Subject, Priority, Cost FROM DQTicketClassBase WHERE Closed = 0');
+ ('07000000-0000-4000-1d20-000000000001', '07000000-0000-4000-1d20-000000000001', 'Tickets', 'DQTicketClassBase', 1, 'd', NULL),
+ ('07000000-0000-4000-1d20-000000000002', '07000000-0000-4000-1d20-000000000002', 'Open tickets', NULL, 0, 'q', 'SELECT ID, Subject, Priority, Cost FROM DQTicketClassBase WHERE Closed = 0');
 INSERT INTO PDRDataQueryClassColumn (ID, [Expression-ObjectID], Name, Expression, Title, TitleType, Position, IsKeyword, DisplayType) VALUES
  ('07000000-0000-4000-1d22-000000000001', '07000000-0000-4000-1d20-000000000001', 'Subject', 'Subject', 'Subject', 0, 10, 1, 0),
  ('07000000-0000-4000-1d22-000000000002', '07000000-0000-4000-1d20-000000000001', 'Priority', 'Priority', 'Priority', 0, 20, 0, 0),
@@ -1359,7 +1360,8 @@ INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted, Configure
  ('01000000-0000-4000-8b52-000000000001', 'bc7701b3-f7c6-c946-673f-08d5178296a3', 0, 1, '06000000-0000-4000-8f01-000000000001');
 
 -- 007 content widgets (PDRContentWidgetClassBase and ...ClassDialog come from the 010 block above): tickets T1
--- (state 1) and T2 (state 2) of type CWTicketType; dialogs D1 (edit, visible when State = 1) and D2 (create), preview P1 and list L1 of tickets, all of template TPL (data model, one view V1 whose
+-- (state 1) and T2 (state 2) of type CWTicketType; dialogs D1 (edit, visible when State = 1) and D2 (create), preview P1 and list L1 of tickets (over data query Q
+-- below; each widget's fragments have the widget's object ID, as the delete behaviours name them), all of template TPL (data model, one view V1 whose
 -- text boxes, in a column of a row of its rows container, name the ticket's Subject and State and the data source src.Subject), unrestricted audiences of the
 -- dialogs, the preview and the view, and the control descriptors the data descriptor builder looks up.
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES
@@ -1443,11 +1445,11 @@ INSERT INTO PDRContentWidgetClassBase (ID, [Expression-ObjectID], Name, Template
  ('07000000-0000-4000-9a02-000000000003', '07000000-0000-4000-9a02-000000000003', 'Ticket preview', '07000000-0000-4000-9a04-000000000001', 1, 1),
  ('07000000-0000-4000-9a02-000000000004', '07000000-0000-4000-9a02-000000000004', 'Tickets', '07000000-0000-4000-9a04-000000000001', 1, 1);
 INSERT INTO PDRContentWidgetClassDialog (ID, [Expression-ObjectID], Entity, VisibilityCondition, Priority, Purpose) VALUES
- ('07000000-0000-4000-9a03-000000000001', '07000000-0000-4000-9a02-000000000001', 'CWTicketType', 'State = 1', 1, 2),
- ('07000000-0000-4000-9a03-000000000002', '07000000-0000-4000-9a02-000000000002', 'CWTicketType', NULL, 2, 1),
- ('07000000-0000-4000-9a03-000000000003', '07000000-0000-4000-9a02-000000000003', 'CWTicketType', NULL, 0, 0);
-INSERT INTO PDRContentWidgetClassList (ID, [Expression-ObjectID], DefaultView, SchemaTypes, GridViewEnabled) VALUES
- ('07000000-0000-4000-9a03-000000000004', '07000000-0000-4000-9a02-000000000004', 0, 'CWTicketType', 1);
+ ('07000000-0000-4000-9a02-000000000001', '07000000-0000-4000-9a02-000000000001', 'CWTicketType', 'State = 1', 1, 2),
+ ('07000000-0000-4000-9a02-000000000002', '07000000-0000-4000-9a02-000000000002', 'CWTicketType', NULL, 2, 1),
+ ('07000000-0000-4000-9a02-000000000003', '07000000-0000-4000-9a02-000000000003', 'CWTicketType', NULL, 0, 0);
+INSERT INTO PDRContentWidgetClassList (ID, [Expression-ObjectID], DefaultView, SchemaTypes, GridViewEnabled, DataQuery) VALUES
+ ('07000000-0000-4000-9a02-000000000004', '07000000-0000-4000-9a02-000000000004', 0, 'CWTicketType', 1, '07000000-0000-4000-9a0a-000000000001');
 INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted, Configured) VALUES ('07000000-0000-4000-9a07-000000000001', '07000000-0000-4000-9a02-000000000001', 1, 1),
  ('07000000-0000-4000-9a07-000000000002', '07000000-0000-4000-9a02-000000000002', 1, 1), ('07000000-0000-4000-9a07-000000000003', '07000000-0000-4000-9a02-000000000003', 1, 1),
  ('07000000-0000-4000-9a07-000000000004', '07000000-0000-4000-9a05-000000000001', 1, 1);
@@ -2024,6 +2026,11 @@ CREATE TABLE IF NOT EXISTS PDRReportSubscription (ID UNIQUEIDENTIFIER PRIMARY KE
 INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-7a23-000000000003', 'PDRContentWidgetTemplateView', 0),
  ('07000000-0000-4000-7a23-000000000004', 'PDRDataQueryFilterClassBase', 0);
 CREATE VIEW IF NOT EXISTS PDRContentWidgetTemplateView AS SELECT * FROM PDRContentWidgetTemplateViewClassBase;
+-- the type of the stored data query filters (their tables come from the 007 data queries block): the filter, its condition, its audience
+INSERT OR IGNORE INTO SchemaObjectClass (ID, Name, ClassType) VALUES ('07000000-0000-4000-7a23-000000000006', 'PDRDataQueryClassFilter', 0);
+INSERT OR IGNORE INTO SchemaObjectType (ID, Name, BaseClass) VALUES ('07000000-0000-4000-7a23-000000000005', 'PDRDataQueryFilterType', '07000000-0000-4000-7a23-000000000004');
+INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT '07000000-0000-4000-7a23-000000000005', ID FROM SchemaObjectClass
+ WHERE Name IN ('PDRDataQueryFilterClassBase', 'PDRDataQueryClassFilter', 'PDRAudienceClass');
 INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type, TargetClassID) VALUES
  ('07000000-0000-4000-7a23-000000000021', '07000000-0000-4000-9a00-000000000003', 'DataQuery', 0, '07000000-0000-4000-1d00-000000000002'),
  ('07000000-0000-4000-7a23-000000000022', '07000000-0000-4000-9a00-000000000004', 'ContentWidget', 0, '10000000-0000-4000-8c01-000000000003'),

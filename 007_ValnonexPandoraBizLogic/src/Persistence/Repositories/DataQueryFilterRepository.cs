@@ -14,7 +14,7 @@ using Valnonex.Persistence.Contracts;
 namespace Valnonex.Pandora.Persistence
 {
     /// <summary>
-    /// Filters in class PDRDataQueryFilterClassBase (the filter ID is the fragment ID) with their
+    /// Filters in class PDRDataQueryFilterClassBase (the filter ID is the fragment ID and the object ID) with their
     /// condition in PDRDataQueryClassFilter; audiences through the audience repository.
     /// </summary>
     public class DataQueryFilterRepository : RepositoryBase, IDataQueryFilterRepository
@@ -55,7 +55,7 @@ namespace Valnonex.Pandora.Persistence
         public Guid AddFilter(DataQueryFilterFull filter, bool unrestricted)
         {
             var id = filter.Id == Guid.Empty ? Guid.NewGuid() : filter.Id;
-            var objectId = Guid.NewGuid();
+            var objectId = id;
             Sql("INSERT INTO PDRDataQueryFilterType (ID) VALUES (@obj)", ("@obj", objectId));
             Sql("INSERT INTO PDRDataQueryFilterClassBase (ID, [Expression-ObjectID], Title, TitleNeutral, Description, ConsiderParentFilters, DataQuery, Parent, Position, QuickFilter, " +
                 "ShowInNavigation, Hidden, DatasetView, Owner, System, NavigationItem) VALUES (@id, @obj, @title, @neutral, @description, @parents, @dq, @parent, @position, @quick, " +
