@@ -108,14 +108,14 @@ namespace talnerex.SPS.DataLayer
             return table;
         }
 
-        /// <summary>A new fragment row of the class for this object (not yet added); the object's fragment of its type's main class has the object's ID.</summary>
+        /// <summary>A new fragment row of the class for this object (not yet added); the object's fragment of a single class (not Multiple) has the object's ID.</summary>
         public DataRow CreateFragment(string className)
         {
             DataTable table = GetFragmentTable(className);
             DataRow row = table.NewRow();
-            bool main = SPSDataEngineSchemaReader.ObjectTypes.TryGetValue(TypeID, out ObjectType type) && string.Equals(type.BaseDataDefinition?.Name, className, StringComparison.OrdinalIgnoreCase)
+            bool single = !(SPSDataEngineSchemaReader.ObjectClasses.TryGetValue(className, out ObjectClass objectClass) && objectClass.IsUsedMultipleInAnyType)
                 && !table.Rows.Cast<DataRow>().Any(r => ObjectID.Equals(r["ID", r.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Current]));
-            if (table.Columns.Contains("ID")) row["ID"] = main ? ObjectID : Guid.NewGuid();
+            if (table.Columns.Contains("ID")) row["ID"] = single ? ObjectID : Guid.NewGuid();
             if (table.Columns.Contains("Expression-ObjectID")) row["Expression-ObjectID"] = ObjectID;
             return row;
         }
