@@ -136,7 +136,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                 }
 
                 // Any existing row with one of these types means the implementation is already
-                // registered, so this throws whatever throwException says.
+                // registered, so the check fails.
                 if (checkTypeUniquety)
                 {
                     var implementedTypes = DbProvider.GetData(BinaryComponentRepository.PLSLBinaryComponentClassBase,
@@ -144,6 +144,11 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
 
                     if (implementedTypes.Rows.Count > 0)
                     {
+                        if (!throwException)
+                        {
+                            return false;
+                        }
+
                         var usedTypes = implementedTypes.Rows.Cast<DataRow>().Aggregate(
                             string.Empty,
                             (current, row) => current + (current.Length > 0 ? ", " : "") + string.Format("\"{0}\"", row["Type"])
@@ -184,10 +189,14 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                 {
                     foreach (DataRow row in types.Rows)
                     {
-                        // First throws if a returned Type matches no activity exactly, as happens
-                        // when only the bare class name was stored. Otherwise the matched activity
-                        // is marked as registered by nulling its Type.
-                        childActivities.First(ia => ia.Type == (string) row["Type"]).Type = null;
+                        // A returned Type may be the full name or only the bare class name. The
+                        // matched activity is marked as registered by nulling its Type.
+                        var rowType = (string) row["Type"];
+                        var matched = childActivities.FirstOrDefault(ia => ia.Type != null && (ia.Type == rowType || ia.Type.Split(',')[0] == rowType));
+                        if (matched != null)
+                        {
+                            matched.Type = null;
+                        }
                     }
 
                     childActivities = childActivities.Where(ia => ia.Type != null).ToList();
