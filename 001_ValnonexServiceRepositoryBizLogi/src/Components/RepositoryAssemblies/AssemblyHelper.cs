@@ -171,7 +171,16 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                 Assembly assembly = LoadAssembly(assemblyPath);
                 if (assembly != default(Assembly))
                 {
-                    return GetComponentProperties(fqType);
+                    ResolveEventHandler resolve = (s, e) => String.Equals(new AssemblyName(e.Name).Name, assembly.GetName().Name, StringComparison.OrdinalIgnoreCase) ? assembly : null;
+                    AppDomain.CurrentDomain.AssemblyResolve += resolve;
+                    try
+                    {
+                        return GetComponentProperties(fqType);
+                    }
+                    finally
+                    {
+                        AppDomain.CurrentDomain.AssemblyResolve -= resolve;
+                    }
                 }
 
                 return new WorkflowComponentPropertyInfo[] { };
@@ -222,7 +231,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                             {
                                 displayName = displayNameAttribute.DisplayName;
                             }
-                            else if (!String.IsNullOrEmpty(prop.Name))
+                            else if (displayName == null && !String.IsNullOrEmpty(prop.Name))
                             {
                                 displayName = prop.Name;
                             }
@@ -342,7 +351,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                                         // leaves the activity null, so no child list is set.
                                         if (ex is FileNotFoundException exception)
                                         {
-                                            type.UnableToLoadAssembly = exception.Source;
+                                            type.UnableToLoadAssembly = exception.FileName;
                                         }
                                     }
                                     AppDomain.CurrentDomain.AssemblyResolve -= AssemblyResolveHandler;
@@ -489,7 +498,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
 
         public AssemblyType[] ChildAcivityTypes { get; set; }
         /// <summary>
-        /// Holds the Source of the FileNotFoundException raised while building the template.
+        /// Holds the FileName of the FileNotFoundException raised while building the template.
         /// </summary>
         public String UnableToLoadAssembly { get; set; }
     }
