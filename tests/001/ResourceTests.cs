@@ -47,6 +47,12 @@ namespace Valnonex.Tests.Part001
                 download.CopyTo(copy);
                 Assert.Equal(new FileInfo(path).Length, copy.Length);
             }
+
+            // the stored copy is gone but the record stays: a new upload updates that record
+            File.Delete(Path.Combine(AppFolder, "ServiceRepository", "BinaryComponents", "Newtonsoft.Json.dll"));
+            using (var file = File.OpenRead(path))
+                Assert.Equal(id, Service.AssemblyUpload("Newtonsoft.Json.dll", file));
+            Assert.Single(Get<IBinaryComponentService>().GetAssemblies(), a => a.Name == "Newtonsoft.Json.dll");
         }
 
         [Fact]

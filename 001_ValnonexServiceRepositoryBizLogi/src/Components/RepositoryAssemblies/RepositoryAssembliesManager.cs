@@ -232,10 +232,10 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                 var uploadFile = new FileInfo(filePath);
                 var existingFile = new FileInfo(dest);
                 // An upload counts as identical when it has the same length and was created less
-                // than one second after the stored copy; Guid.Empty is then returned and nothing
+                // than one second apart from the stored copy; Guid.Empty is then returned and nothing
                 // is changed.
                 if (existingFile.Exists && uploadFile.Length == existingFile.Length 
-                        && uploadFile.CreationTime.Subtract(existingFile.CreationTime).TotalSeconds<1)
+                        && Math.Abs(uploadFile.CreationTime.Subtract(existingFile.CreationTime).TotalSeconds)<1)
                 {
                     _log.Info("The attempt to upload the file {0} identical to the existing file", dest);
                     return Guid.Empty;
@@ -257,12 +257,12 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
             if (isFileExists)
             {
                 FileHelper.CheckReadOnly(dest);
-                // When the file already exists and no ID was given, the existing record's ID is
-                // reused, which may be Guid.Empty if the file has no record.
-                if (assemblyId == Guid.Empty)
-                {
-                    assemblyId = id;
-                }
+            }
+            // When no ID was given, the existing record's ID is reused, which may be
+            // Guid.Empty if the file has no record.
+            if (assemblyId == Guid.Empty)
+            {
+                assemblyId = id;
             }
             // The local copy comes first because the blob upload reads from dest; the database
             // record is written only after both succeed.
