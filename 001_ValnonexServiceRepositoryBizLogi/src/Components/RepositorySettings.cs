@@ -20,6 +20,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
             else
             {
                 ServicesWebApplicationName = "M42Services";
+                ServicesWebApplicationPort = 80;
             }
 
             var hostName = Provider.Instance.GetString("Valnonex.ServiceLayer-servicesHost", "localhost");
