@@ -41,8 +41,8 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.Xaml
             _assemblyTempFolder = assemblyTempFolder;
             if (string.IsNullOrEmpty(assemblyTempFolder))
             {
-                // Each instance adds a handler to the process-wide AssemblyResolve event and never
-                // removes it, so handlers build up as instances are created.
+                // Each instance adds a handler to its domain's AssemblyResolve event for later calls;
+                // it is removed when loading fails, else when the isolated domain unloads.
                 AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolveHandler;
             }
             else
@@ -58,7 +58,16 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.Xaml
             _xaml = xaml;
             // Loading runs last, after the resolve handler is attached, because reading the XAML
             // may resolve activity assemblies from storage.
-            LoadXaml(xaml);
+            try
+            {
+                LoadXaml(xaml);
+            }
+            catch
+            {
+                AppDomain.CurrentDomain.AssemblyResolve -= AssemblyResolveHandler;
+                AppDomain.CurrentDomain.AssemblyResolve -= AssemblyResolveHandlerTemp;
+                throw;
+            }
         }
 
         private void LoadXaml(string xaml)
