@@ -31,11 +31,19 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.Xaml
             _isolated = new Isolated<DynamicActivityManagerFacade>(appFolder, binFolder, useShadowCopy);
             // Assemblies are probed in this order: bin folder, app folder, then the full path of
             // the assemblies folder. The first two may be null.
-            Manager.Load(new LoadRequest
-                         {
-                             AssemblyStorage = new[] { binFolder, appFolder, Path.GetFullPath(assembliesFolder) },
-                             Xaml = xaml,
-                         }, tempFolder);
+            try
+            {
+                Manager.Load(new LoadRequest
+                             {
+                                 AssemblyStorage = new[] { binFolder, appFolder, Path.GetFullPath(assembliesFolder) },
+                                 Xaml = xaml,
+                             }, tempFolder);
+            }
+            catch
+            {
+                _isolated.Dispose();
+                throw;
+            }
         }
 
         public void AddComponentId(Guid id)
