@@ -193,9 +193,11 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.Xaml
                 if (ns.Scheme == "clr-namespace")
                 {
                     var options = ns.LocalPath.Split(';');
+                    if (options.Length < 2)
+                        return null;
                     var typeBaseName = type.Name + (type.IsGeneric ? $"`{type.TypeArguments.Count}" : string.Empty);
                     var typeName = options[0] + "." + typeBaseName;
-                    // The namespace must carry an assembly part after ';'.
+                    // A namespace without an assembly part after ';' yields null.
                     var assemblyName = options[1].Split('=')[1];
 
                     return new ComponentDependency
