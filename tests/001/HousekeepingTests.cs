@@ -74,5 +74,17 @@ namespace Valnonex.Tests.Part001
             Assert.Equal("InstancesTermination", behavior.GetMessage(new[] { new DeleteObjectInfo { Id = P1, TypeId = instanceType } }));
             Assert.Null(behavior.GetMessage(new[] { new DeleteObjectInfo { Id = P3, TypeId = instanceType } }));
         }
+
+        // an instance without tracking data does not keep the engine from forgetting the others deleted with it
+        [Fact]
+        public void Deleting_an_untracked_instance_with_others_makes_the_engine_forget_the_others()
+        {
+            Guid instanceType = new Guid("3f84df74-ed0e-e211-3b89-70f1a151ae71"), untracked = Guid.NewGuid();
+            Stubs.Data.SqlDb.Execute("INSERT INTO PLSLWorkflowProcessInstanceType (ID) VALUES (@o)", new Dictionary<string, object> { { "@o", untracked } });
+            int before = WorkflowEngine.Requests.Count;
+            CascadeDeleteOperation.Execute(instanceType, untracked, P2);
+            Assert.False(ProcessExists(P2));
+            Assert.Contains(WorkflowEngine.Requests.Skip(before), r => r.Action == "CleanUp" && r.ProcessId == Id("8e01", 2));
+        }
     }
 }

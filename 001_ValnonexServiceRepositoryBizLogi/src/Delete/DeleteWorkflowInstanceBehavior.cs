@@ -116,9 +116,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Delete
                 }
                 else
                 {
-                    // A missing hierarchy, including when no tracking service was given, ends the
-                    // scan and leaves the remaining ids unrecorded.
-                    return;
+                    // An id without a hierarchy, including when no tracking service was given, is
+                    // skipped and the scan goes on with the remaining ids.
+                    wfInstances.RemoveAt(0);
                 }
             }
         }
