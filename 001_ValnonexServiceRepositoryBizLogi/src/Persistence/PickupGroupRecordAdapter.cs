@@ -118,7 +118,8 @@ namespace Valnonex.ServiceRepository.BizLogic.Persistence
                 _pickupGroupRecordData = _pickupData.Tables[_pickupGroupTable].NewRow();
                 _pickupData.Tables[_pickupGroupTable].Rows.Add(_pickupGroupRecordData);
                 _pickupGroupRecordData["Id"] = _pickupRecordId;
-                _pickupGroupRecordData["Value"] = (int)_pickupData.Tables[_pickupGroupTable].Compute("MAX(Value)", String.Empty) + 1;
+                var maxValue = _pickupData.Tables[_pickupGroupTable].Compute("MAX(Value)", String.Empty);
+                _pickupGroupRecordData["Value"] = (maxValue == DBNull.Value ? 0 : (int)maxValue) + 1;
             }
             else
             {
