@@ -104,6 +104,8 @@ namespace Valnonex.Tests.Part001
         public void XamlDownload_returns_a_versions_XAML()
         {
             Assert.Contains("Sample.Approval", Text(Service.XamlDownload(W1V10.ToString())));
+            Stubs.Data.SqlDb.Execute("UPDATE PLSLXamlComponentClassVersion SET Xaml = REPLACE(Xaml, 'Sample.Approval', 'Sample.Genehmigung für') WHERE ID = @id", new System.Collections.Generic.Dictionary<string, object> { { "@id", W1V10 } });
+            Assert.Contains("Sample.Genehmigung für", Text(Service.XamlDownload(W1V10.ToString())));
             Assert.Throws<ArgumentException>(() => Service.XamlDownload("no-guid"));
         }
 

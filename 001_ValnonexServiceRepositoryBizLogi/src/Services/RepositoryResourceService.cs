@@ -146,9 +146,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
 			var xamlRepository = ServiceLocator.Current.GetInstance<IXamlComponentRepository>();
 			var content = xamlRepository.GetVersionContent(versionGuid);
 
-			// ASCII encoding turns any non-ASCII character in the content into '?'; ContentLength
+			// UTF-8 encoding keeps every character in the content; ContentLength
 			// equals the byte count.
-			var stream = new MemoryStream(Encoding.ASCII.GetBytes(content));
+			var stream = new MemoryStream(Encoding.UTF8.GetBytes(content));
 			var wce = WebOperationContext.Current;
 			if (wce != null)
 			{
@@ -540,14 +540,14 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
 			}
 			directory = Path.GetFullPath(directory);
 			folderPath = Path.GetFullPath(Path.Combine(directory, folderPath));
-			return folderPath.StartsWith(directory);
+			return (folderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).StartsWith(directory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
 		}
 
 		private static bool IsPathSafe(string path)
 		{
 			// Rejects rooted paths and any ".." segment in either separator style, except a bare
 			// ".." or a trailing one, which the StartsWith check in the caller then has to catch.
-			return (!Path.IsPathRooted(path)) && !path.StartsWith(@"..\") && !path.Contains(@"\..\") && !path.StartsWith("../") && !path.Contains("/../");
+			return (!Path.IsPathRooted(path)) && !path.StartsWith(@"..\") && !path.Contains(@"\..\") && !path.StartsWith("../") && !path.Contains("/../") && !path.Contains(@"/..\") && !path.Contains(@"\../");
 		}
 	}
 }
