@@ -106,6 +106,7 @@ namespace Valnonex.Tests.Part001
             var snapshot = Get<IWorkflowSnapshot>().GetSnapshot(P1Instance.ToString());
             Assert.Equal(W1, snapshot.ComponentId);
             Assert.Equal(W1V10, snapshot.VersionId);
+            Assert.Equal(Guid.Empty, Get<IWorkflowSnapshot>().GetSnapshot(Guid.NewGuid().ToString()).VersionId);
 
             var activation = new WorkflowActivationManager();
             activation.ReportProcessFailure(W1V10, "boom");

@@ -63,13 +63,14 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
             // The filter is built by formatting the parsed Guid into the query text, so only a
             // canonical Guid string or the empty Guid reaches the database.
             var workflowInfo = this._dbProvider.GetData("PLSLWorkflowProcessInstanceClassBase", "Workflow.[Expression-ObjectID] as ComponentID, Workflow.Id AS VersionID", string.Format("[InstanceID] = '{0}'", instanceId));
-            // Only the first row is read; if the instance has no row, Rows[0] throws before the
-            // snapshot is built.
+            // Only the first row is read; if the instance has no row, the component and version
+            // ids stay empty.
+            var hasRow = workflowInfo.Rows.Count > 0;
             var snapshot = new WorkflowSnapshotInfo
             {
                 InstanceId = instanceId,
-                ComponentId = ConvertHelper.ParseGuid(workflowInfo.Rows[0]["ComponentID"], Guid.Empty),
-                VersionId = ConvertHelper.ParseGuid(workflowInfo.Rows[0]["VersionID"], Guid.Empty)
+                ComponentId = hasRow ? ConvertHelper.ParseGuid(workflowInfo.Rows[0]["ComponentID"], Guid.Empty) : Guid.Empty,
+                VersionId = hasRow ? ConvertHelper.ParseGuid(workflowInfo.Rows[0]["VersionID"], Guid.Empty) : Guid.Empty
             };
 
             // When this configuration value is missing or empty, the snapshot is returned with
