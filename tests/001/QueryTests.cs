@@ -53,6 +53,7 @@ namespace Valnonex.Tests.Part001
             Assert.Equal(ComponentVersionState.Review, Service.GetLatestVersion(W1).State);
             Assert.Contains("Sequence DisplayName=\"v1.1\"", Service.GetVersionContent(W1V11));
             Assert.Equal(Service.GetVersionContent(W1V11), Service.GetContent(W1));
+            Assert.Equal(Service.GetVersionContent(W1V10), Service.GetXaml("Sample.Approval", 1, 0));
         }
 
         // the last version of a name is the released one, else the current one

@@ -1500,13 +1500,12 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
         #endregion
 
         /// <summary>
-        /// Looks up the version by name and numbers but returns the component's committed content,
-        /// not that version's XAML.
+        /// Looks up the version by name and numbers and returns that version's XAML.
         /// </summary>
         public string GetXaml(string name, int majorVersion, int minorVersion)
         {
             var xamlVersion = Repository.GetVersion(name, majorVersion, minorVersion);
-            return Repository.GetContent(xamlVersion.ComponentId);
+            return Repository.GetVersionContent(xamlVersion.Id);
         }
 
         public Guid StartWorkflow(string workflowName, WorkflowArgument[] arguments,
