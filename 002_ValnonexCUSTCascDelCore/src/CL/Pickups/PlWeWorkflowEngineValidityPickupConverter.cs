@@ -22,14 +22,13 @@ namespace Valnonex.CUSTCascDel.Core.CL.Pickups
 
         private static void FillElements()
         {
-            _elements = new SortedList<PlWeWorkflowEngineValidityPickup, PlWeWorkflowEngineValidityPickupElement>();
+            var elements = new SortedList<PlWeWorkflowEngineValidityPickup, PlWeWorkflowEngineValidityPickupElement>();
             var dt = ConvenienceLayerCore.DataDefinition.LoadTable("PLWEWorkflowEngineValidityPickup", "");
             foreach (DataRow dr in dt.Rows)
             {
                 var id = (Guid)dr["ID"];
-                // This cast runs before the null check on Value below, so a row with a null Value
-                // throws here rather than being skipped.
-                var val = (int)dr["Value"];
+                // A row with a null Value gets 0 here and is then skipped by the null check on Value below.
+                var val = dr.IsNull("Value") ? 0 : (int)dr["Value"];
                 var displaystring = dr.IsNull("DisplayText") ? "" : (string)dr["DisplayText"];
                 var hidden = dr.IsNull("Hidden") ? (byte?)null : (byte?)dr["Hidden"];
                 var position = dr.IsNull("Position") ? (int?)null : (int?)dr["Position"];
@@ -42,10 +41,11 @@ namespace Valnonex.CUSTCascDel.Core.CL.Pickups
                     // the later one wins.
                     if (Enum.IsDefined(typeof(PlWeWorkflowEngineValidityPickup), value))
                     {
-                        _elements[(PlWeWorkflowEngineValidityPickup)value] = pickupelement;
+                        elements[(PlWeWorkflowEngineValidityPickup)value] = pickupelement;
                     }
                 }
             }
+            _elements = elements;
         }
     }
 }
