@@ -27,8 +27,8 @@ namespace Valnonex.CUSTCascDel.Core.CL.Pickups
             foreach (DataRow dr in dt.Rows)
             {
                 var id = (Guid)dr["ID"];
-                // This cast runs before the null check on Value below, so a row with a null Value
-                // throws here instead of being skipped.
+                // Rows with a null Value are skipped before the cast below.
+                if (dr.IsNull("Value")) continue;
                 var val = (int)dr["Value"];
                 var displaystring = dr.IsNull("DisplayString") ? "" : (string)dr["DisplayString"];
                 var hidden = dr.IsNull("Hidden") ? (byte?)null : (byte?)dr["Hidden"];
