@@ -6,29 +6,36 @@ namespace Valnonex.CUSTCascDel.Core.CL.Pickups
 {
     /// <summary>
     /// Lazily loaded, process-wide map from enum value to status pickup row. It is filled on first
-    /// access only and has no locking.
+    /// access only, under a lock.
     /// </summary>
     public class SpsCommonPickupObjectStatusConverter
     {
-        private static SortedList<SpsCommonPickupObjectStatus, SpsCommonPickupObjectStatusElement> _elements;
+        private static volatile SortedList<SpsCommonPickupObjectStatus, SpsCommonPickupObjectStatusElement> _elements;
+        private static readonly object _elementsLock = new object();
         public static SortedList<SpsCommonPickupObjectStatus, SpsCommonPickupObjectStatusElement> Elements
         {
             get
             {
-                if (_elements == null) FillElements();
+                if (_elements == null)
+                {
+                    lock (_elementsLock)
+                    {
+                        if (_elements == null) FillElements();
+                    }
+                }
                 return _elements;
             }
         }
 
         private static void FillElements()
         {
-            _elements = new SortedList<SpsCommonPickupObjectStatus, SpsCommonPickupObjectStatusElement>();
+            var elements = new SortedList<SpsCommonPickupObjectStatus, SpsCommonPickupObjectStatusElement>();
             var dt = ConvenienceLayerCore.DataDefinition.LoadTable("SPSCommonPickupObjectStatus", "");
             foreach (DataRow dr in dt.Rows)
             {
                 var id = (Guid)dr["ID"];
-                // This cast runs before the null check on Value below, so a row with a null Value
-                // throws here instead of being skipped.
+                // A row with a null Value is skipped.
+                if (dr.IsNull("Value")) continue;
                 var val = (int)dr["Value"];
                 var displaystring = dr.IsNull("DisplayString") ? "" : (string)dr["DisplayString"];
                 var hidden = dr.IsNull("Hidden") ? (byte?)null : (byte?)dr["Hidden"];
@@ -44,10 +51,11 @@ namespace Valnonex.CUSTCascDel.Core.CL.Pickups
                     // overwrites the earlier.
                     if (Enum.IsDefined(typeof(SpsCommonPickupObjectStatus), value))
                     {
-                        _elements[(SpsCommonPickupObjectStatus)value] = pickupelement;
+                        elements[(SpsCommonPickupObjectStatus)value] = pickupelement;
                     }
                 }
             }
+            _elements = elements;
         }
     }
 }
