@@ -337,6 +337,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Types
             // The delete event is sent before the delete itself, while the object still exists.
             if (sendDeleteEvent) EventService.Instance.SendOnDeleteEvent(_spsObject);
             _spsObject.Delete();
+            _repository.Remove(_spsObject.ObjectID);
 
             // After this, the class accessors return null, and ToString throws.
             _custm42deletionclassbase = null; 
