@@ -426,8 +426,8 @@ namespace Valnonex.CUSTCascDel.Core
                 var whereParts = new List<string>();
 
                 // The reverse path and the where clause are joined with AND, together with the
-                // type filter when there is one. If none of them is set, the where is empty and
-                // the query is not limited to the selected IDs.
+                // type filter when there is one. A rule with none of them set would select every
+                // fragment of the target class, so it is skipped.
                 if (!string.IsNullOrEmpty(q.ReversePath))
                     whereParts.Add("(" + q.ReversePath + ".[Expression-ObjectID] IN (" + idList + "))");
                 if (!string.IsNullOrEmpty(q.WhereClause))
@@ -437,6 +437,7 @@ namespace Valnonex.CUSTCascDel.Core
                 // Classes without it have no parent type to filter on.
                 if (hasExpression && q.TargetTypeIDs.Count > 0)
                     whereParts.Add("(" + typeIDColumn + " IN (" + Strings.JoinQuoted(",", "'", q.TargetTypeIDs) + "))");
+                if (whereParts.Count == 0) continue;
 
                 FragmentRequestReport fragReq;
                 if (!hasExpression)

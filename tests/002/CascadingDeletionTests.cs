@@ -75,6 +75,21 @@ namespace Valnonex.Tests.Part002
         }
 
         [Fact]
+        public void A_rule_with_no_reverse_path_where_clause_or_type_filter_is_skipped()
+        {
+            // R4: customer -> log entries, with neither a reverse path nor a where clause
+            var r4 = new Dictionary<string, object> { { "@id", new Guid("02000000-0000-4000-8d00-000000000004") }, { "@f", new Guid("02000000-0000-4000-8d01-000000000004") } };
+            Stubs.Data.SqlDb.Execute("INSERT INTO CUSTM42DeletionType (ID) VALUES (@id)", r4);
+            Stubs.Data.SqlDb.Execute("INSERT INTO CUSTM42DeletionClassBase (ID, [Expression-ObjectID], SourceClass, SourceType, TargetClass, OnlyFragment, [ReadOnly]) VALUES (@f, @id, 'CUSTDemoCustomerClassBase', 'CUSTDemoCustomerType', 'CUSTDemoLogEntry', 0, 0)", r4);
+
+            new CascadingDeletion().DeleteObjects(CustomerType, true, true, false, C1);
+
+            // C2's log entry L2 is not C1's: it stays
+            Assert.False(Exists("CUSTDemoLogEntry", L1));
+            Assert.True(Exists("CUSTDemoLogEntry", new Guid("02000000-0000-4000-8e03-000000000002")));
+        }
+
+        [Fact]
         public void Exists_tells_whether_rules_start_at_the_type()
         {
             Assert.True(CascadingDeletion.Exists(CustomerType));
