@@ -58,11 +58,11 @@ namespace ConvenienceLayerCore {
             _spsObject.Update(); }
 
         /// <summary>
-        /// Hash stays reference-based, so two wrappers that Equals treats as equal can hash
-        /// differently and land in separate dictionary or set entries.
+        /// Hash follows the wrapped object identifier, so wrappers that Equals treats as equal
+        /// hash alike and share one dictionary or set entry.
         /// </summary>
         public override int GetHashCode() {
-            return base.GetHashCode(); }
+            return _spsObject == null ? base.GetHashCode() : _spsObject.ObjectID.GetHashCode(); }
 
         /// <summary>
         /// Equal only when both are the exact same runtime type and wrap the same object
