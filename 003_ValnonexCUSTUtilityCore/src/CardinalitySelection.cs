@@ -43,7 +43,7 @@ namespace Valnonex.CUSTUtility.Core
         /// <summary>
         /// 1 or more
         /// </summary>
-        Multi = One | ZeroOrMany, 
+        Multi = OneOrMany | ZeroOrMany, 
         /// <summary>
         /// All
         /// </summary>
