@@ -279,7 +279,7 @@ namespace Valnonex.CUSTUtility.Core {
 			{
 				writer.WriteStartElementWithAttributes("script",
 					"type", "text/javascript");
-				writer.WriteString(Environment.NewLine + javaScript + Environment.NewLine);
+				writer.WriteRaw(Environment.NewLine + javaScript + Environment.NewLine);
 				writer.WriteEndElement();
 			}
 			writer.WriteEndElement(); // head
@@ -401,6 +401,8 @@ namespace Valnonex.CUSTUtility.Core {
 			if (string.IsNullOrWhiteSpace(path) || path.StartsWithAny(StringComparison.OrdinalIgnoreCase, @"\", Path.DirectorySeparatorChar == '/' ? "//" : "/"))
 				return false;
 			var pathRoot = Path.GetPathRoot(path);
+			if (string.IsNullOrEmpty(pathRoot))
+				return false;
 			var driveInfo = new DriveInfo(pathRoot);
 			return driveInfo.DriveType == DriveType.Fixed;
 		}
@@ -428,7 +430,7 @@ namespace Valnonex.CUSTUtility.Core {
 				// Drops a leading "\SPS" (4 characters) so that Path.Combine below does not double
 				// the virtual root.
 				if (relativeSourcePath.StartsWith(@"\SPS", StringComparison.OrdinalIgnoreCase))
-					relativeSourcePath = relativeSourcePath.Substring(4);
+					relativeSourcePath = relativeSourcePath.Substring(4).TrimStart('\\');
 
 				// Because Path.Combine discards earlier parts when a later part is rooted, a
 				// source path that still starts with '\' replaces the installation path.
@@ -538,14 +540,14 @@ namespace Valnonex.CUSTUtility.Core {
 			int endDay = endDate.Day;
 			int endYear = endDate.Year; 
 
-			// (years*12 + years)*30 counts 390 days per year difference; months are not included.
-			int totalDays = ((endYear - startYear) * 12 + (endYear - startYear)) * 30; //for full years
+			// (years*12 + months)*30 counts 30 days per month difference.
+			int totalDays = ((endYear - startYear) * 12 + (endDate.Month - startMonth)) * 30; //for full years
 
 			if (style == Days360Style.European)
 				return totalDays + Math.Min(endDay, 30) - Math.Min(startDay, 30);
 
-			// Here dayRangeEnd is compared against endDayCount, both taken from the end date; the
-			// start day is used only in the conditions.
+			// Here dayRangeEnd, taken from the end date, is compared against endDayCount, taken
+			// from the start date.
 			int dayRangeEnd = endDay;
 			if (endDay == 31 && startMonth == 2 && new[] {59, 60}.Contains(startDayOfYear))
 				dayRangeEnd = 30; //condition (A)
@@ -555,8 +557,8 @@ namespace Valnonex.CUSTUtility.Core {
 				dayRangeEnd = 30; //condition (B)
 
 			int endMonth = endDate.Month;
-			// Ends on the last day of February, or on day 30 or later, are counted as 30.
-			int endDayCount = (endDay <= 29 && (endMonth != 2 || !IsLastDayOfFebruary(endDate))) ? endDay : 30;
+			// Starts on the last day of February, or on day 30 or later, are counted as 30.
+			int endDayCount = (startDay <= 29 && (startMonth != 2 || !IsLastDayOfFebruary(startDate))) ? startDay : 30;
 			return totalDays + dayRangeEnd - endDayCount;
 		}
 

@@ -96,5 +96,14 @@ namespace Valnonex.Tests.Part003
             Assert.False(result.Ok);
             Assert.Equal("The local installation path is not set ot not rooted as local.", result.Message);
         }
+
+        [Fact]
+        public void PublishForm_refuses_a_relative_installation_path()
+        {
+            var page = new DialogPageInfo { ObjectID = Guid.NewGuid(), ContentUserControl = "/SPS/Forms/Form.ascx" };
+            var result = CommonUtils.PublishForm(page, "install", null, "Forms/Form.aspx");
+            Assert.False(result.Ok);
+            Assert.Equal("The local installation path is not set ot not rooted as local.", result.Message);
+        }
     }
 }
