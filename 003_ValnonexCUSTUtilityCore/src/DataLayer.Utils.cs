@@ -457,9 +457,9 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             if (string.IsNullOrWhiteSpace(className)) return null;
 
             var result = "";
-            // A cache hit returns the stored expression without checking sv, so results for sv and
-            // non-sv share one entry per class.
-            if (reload || !_classDisplayExpressions.TryGetValue(className, out result))
+            // Results for sv and non-sv are cached under separate keys per class.
+            var cacheKey = sv ? className + "|sv" : className;
+            if (reload || !_classDisplayExpressions.TryGetValue(cacheKey, out result))
             {
                 var cls = SPSDataEngineSchemaReader.ObjectClasses[className];
                 if (cls != null)
@@ -488,7 +488,7 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
                         try
                         { 
                             ColumnExpressionParser.Validate(cls.ID, result + " AS DisplayValue");
-                            _classDisplayExpressions[className] = result;
+                            _classDisplayExpressions[cacheKey] = result;
                         }
                         catch (Exception) { return null; }
                     }
@@ -503,7 +503,7 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
             PickupCorrection pickup = null;
             var result = "";
             // A null class skips the lookup and gives a failed result with an empty value.
-            if (cls != null && (reload || !_classDisplayExpressions.TryGetValue(cls.Name, out result)))
+            if (cls != null && (reload || !_classDisplayExpressions.TryGetValue(sv ? cls.Name + "|sv" : cls.Name, out result)))
             {
                 if (cls.ClassType == ObjectClassType.Enumeration) // Enumeration Display-Expression patching: Ticket 908328
                 {
@@ -525,7 +525,7 @@ WHERE d.TABLE_SCHEMA = 'dbo' AND r.TABLE_NAME IS NULL;");
                     try
                     {
                         ColumnExpressionParser.Validate(cls.ID, result + " AS DisplayValue");
-                        _classDisplayExpressions[cls.Name] = result;
+                        _classDisplayExpressions[sv ? cls.Name + "|sv" : cls.Name] = result;
                     }
                     catch (Exception) { result = ""; }
                 }
