@@ -122,7 +122,7 @@ namespace Valnonex.CUSTUtility.Core
 						cmd.ExecuteScalar();
 
 						// read all chunks (if any) and add them
-						while (readLength == _updateChunkSize)
+						while (readLength > 0)
 						{
 							readLength = stream.Read(buffer, 0, _updateChunkSize);
 							if (readLength > 0)
@@ -390,7 +390,7 @@ namespace Valnonex.CUSTUtility.Core
 			PairList<Guid> tupleList = objectsCollection.Flatten();
 			string sql = "DECLARE @objects TABLE (TypeId UNIQUEIDENTIFIER,ObjectId UNIQUEIDENTIFIER);\r\n" +
 			             "INSERT INTO @objects (TypeId, ObjectId) VALUES\r\n" + tupleList.Select(a => $"('{a.First}', '{a.Second}')").Join(",\r\n") + ";\r\n" +
-			             "SELECT f1.[UniqueFileId] FROM [DWPFileInfo] AS f1 INNER JOIN @objects AS o ON o.[TypeID]=f1.[ObjectTypeId] AND o.[ObjectId]=f1.[ObjectId] LEFT JOIN [DWPFileInfo] AS f2 ON f2.[ObjectTypeId]=o.[TypeID] AND f2.[ObjectId]=o.[ObjectId] AND f2.[ID] <> f1.[ID] WHERE f2.[ID] IS NULL;";
+			             "SELECT f1.[UniqueFileId] FROM [DWPFileInfo] AS f1 INNER JOIN @objects AS o ON o.[TypeID]=f1.[ObjectTypeId] AND o.[ObjectId]=f1.[ObjectId];";
 			// The lookup always uses 30 seconds; timeout applies only to the deletion. A failed
 			// lookup is not reported and ends up as "No Files were found".
 			CUSTUtility.Core.SqlResult resSqlTable = LoadRemoteSqlTable(databaseConnectionString, 30, sql);
