@@ -293,7 +293,7 @@ namespace Valnonex.CUSTUtility.Core
                         layout.Columns.Add(
                                 new GridColumn
                                 {
-                                    Kind = GridLayoutKind.Legacy,
+                                    Kind = GridLayoutKind.Uux,
                                     FragmentId = row.GetGuid("ColumnFragmentID"),
                                     Align = (GridColumnAlign)row.GetInteger("Alignment", (int)0),
                                     ColumnExpression = expr,
