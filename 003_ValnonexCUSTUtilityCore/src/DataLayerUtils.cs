@@ -129,7 +129,7 @@ namespace Valnonex.CUSTUtility.Core
                     clauseList.Add(whereClause);
                 }
 
-                if (ids.Length < 1 || clauseList.Count < 1) return infos;
+                if ((loading != default(LoadingBy) && ids.Length < 1) || clauseList.Count < 1) return infos;
 
                 var dataTable = FragmentRequestBase.SimpleLoad(
                     SPSDataEngineSchemaReader.ClassGetIDFromName("DWPFileInfo"),

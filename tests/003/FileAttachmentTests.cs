@@ -38,6 +38,15 @@ namespace Valnonex.Tests.Part003
         }
 
         [Fact]
+        public void A_stored_file_is_found_by_its_name_alone()
+        {
+            Store("hello.txt", "hello world");
+
+            var info = Assert.Single(DataLayerUtils.LoadDwpFileInfos(DataLayerUtils.LoadingBy.WhereClause, "hello.txt"));
+            Assert.Equal(ObjectId, info.ObjectID);
+        }
+
+        [Fact]
         public void CopyFile_gives_the_other_object_its_own_row_on_the_same_content()
         {
             Store("a.txt", "content");
