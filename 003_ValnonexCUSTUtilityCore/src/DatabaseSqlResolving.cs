@@ -57,15 +57,15 @@ namespace Valnonex.CUSTUtility.Core
                                                           + "INNER JOIN sys.schemas AS sch2 ON tab2.schema_id = sch2.schema_id ";
 
         /// <summary>
-        /// Columns of user tables owned by dbo only; the 'sysname' type is excluded so that sysname
-        /// columns do not appear twice through their nvarchar base type.
+        /// Columns of user tables owned by dbo only; each column is joined to its own type row
+        /// through its user type id, so it appears once.
         /// </summary>
         private static string _tableColumnsSql =
             "SELECT sysobjects.[name] AS [table_name],systypes.[name] AS [datatype_name],syscolumns.name," + Environment.NewLine
             + "syscolumns.[length],syscolumns.scale,syscolumns.prec,syscolumns.iscomputed,syscolumns.isnullable" + Environment.NewLine
             + "FROM sysobjects " + Environment.NewLine
             + "INNER JOIN syscolumns on sysobjects.id = syscolumns.id " + Environment.NewLine
-            + "INNER JOIN systypes on syscolumns.xtype = systypes.xtype AND systypes.name <> 'sysname' " + Environment.NewLine
+            + "INNER JOIN systypes on syscolumns.xusertype = systypes.xusertype " + Environment.NewLine
             + "INNER JOIN sysusers ON sysobjects.uid = sysusers.uid " + Environment.NewLine
             + "WHERE sysusers.name = 'dbo' AND sysobjects.xtype = 'U'";
 

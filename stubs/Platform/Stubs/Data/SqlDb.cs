@@ -64,11 +64,11 @@ namespace Stubs.Data
                 using (var cmd = _connection.CreateCommand())
                 {
                     cmd.CommandText = "CREATE VIEW sysobjects AS SELECT name, name AS id, name AS object_id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE type END AS type, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE type END AS xtype, 1 AS uid FROM sqlite_master WHERE type IN ('table', 'view');"
-                        + "CREATE TEMP VIEW syscolumns AS SELECT m.name AS id, c.name, c.cid + 1 AS colid, upper(trim(substr(c.type, 1, instr(c.type || '(', '(') - 1))) AS xtype,"
+                        + "CREATE TEMP VIEW syscolumns AS SELECT m.name AS id, c.name, c.cid + 1 AS colid, upper(trim(substr(c.type, 1, instr(c.type || '(', '(') - 1))) AS xtype, upper(trim(substr(c.type, 1, instr(c.type || '(', '(') - 1))) AS xusertype,"
                         + " CAST(substr(c.type, instr(c.type, '(') + 1) AS INT) * (instr(c.type, '(') > 0 AND instr(c.type, ',') = 0) AS length,"
                         + " CAST(substr(c.type, instr(c.type, ',') + 1) AS INT) * (instr(c.type, ',') > 0) AS scale, CAST(substr(c.type, instr(c.type, '(') + 1) AS INT) * (instr(c.type, ',') > 0) AS prec,"
                         + " c.hidden IN (2, 3) AS iscomputed, 1 - c.\"notnull\" AS isnullable FROM main.sqlite_master m JOIN pragma_table_xinfo(m.name) c WHERE m.type = 'table';"
-                        + "CREATE TEMP VIEW systypes AS SELECT DISTINCT xtype, lower(xtype) AS name FROM syscolumns;"
+                        + "CREATE TEMP VIEW systypes AS SELECT DISTINCT xtype, xusertype, lower(xtype) AS name FROM syscolumns;"
                         + "CREATE TEMP VIEW sysusers AS SELECT seq + 1 AS uid, CASE name WHEN 'main' THEN 'dbo' ELSE name END AS name FROM pragma_database_list";
                     cmd.ExecuteNonQuery();
                 }
