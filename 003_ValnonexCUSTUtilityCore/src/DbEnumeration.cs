@@ -100,6 +100,11 @@ namespace Valnonex.CUSTUtility.Core
       }
       return false;
     }
+
+    public override int GetHashCode()
+    {
+      return ID.GetHashCode();
+    }
     #endregion
 
     #region Data
