@@ -25,8 +25,13 @@ namespace Valnonex.CUSTUtility.Core
         {
             var str = _value.ToString();
             // GetField uses the ToString text, so a flags combination or an undefined value gives
-            // no field and GetField returns null, making this line throw.
-            var attrs = typeof(T).GetField(str).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            // no field and GetField returns null; the plain text is then shown.
+            var field = typeof(T).GetField(str);
+            if (field == null)
+            {
+                return str;
+            }
+            var attrs = field.GetCustomAttributes(typeof(DescriptionAttribute), false);
             // Only a single Description attribute is used; otherwise the plain member name is
             // shown.
             if (attrs.Length == 1)
