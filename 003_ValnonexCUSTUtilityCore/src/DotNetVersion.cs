@@ -86,7 +86,7 @@ namespace Valnonex.CUSTUtility.Core
                 using (var root = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32)
                            .OpenSubKey(@"SOFTWARE\Microsoft\Updates"))
                 {
-                    foreach (var name in root.GetSubKeyNames())
+                    foreach (var name in root?.GetSubKeyNames() ?? new string[0])
                     {
                         // Only update products whose key name contains ".NET Framework" are
                         // collected.
