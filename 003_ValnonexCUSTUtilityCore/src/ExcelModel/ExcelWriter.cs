@@ -108,9 +108,9 @@ namespace Valnonex.CUSTUtility.Core.ExcelModel
                 for(int i1 = 0; i1 < row.Cells.Count; i1++)
                 {
                     ExcelCell cell = row.Cells[i1];
-                    // A cell is skipped entirely when it has no value and no style, or only the
-                    // default style. The Index logic below then has to cover the gap.
-                    if(!string.IsNullOrEmpty(cell.Value) || (cell.Style != null && cell.Style != document.DefaultStyle))
+                    // A cell is skipped entirely when it has no value, no formula and no style, or
+                    // only the default style. The Index logic below then has to cover the gap.
+                    if(!string.IsNullOrEmpty(cell.Value) || !string.IsNullOrEmpty(cell.Formula) || (cell.Style != null && cell.Style != document.DefaultStyle))
                     {
                         writer.WriteStartElement("Cell");
 
