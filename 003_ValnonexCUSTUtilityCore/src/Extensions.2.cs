@@ -352,11 +352,11 @@ namespace Valnonex.CUSTUtility.Core
 					if (value is Guid && (Guid)value == Guid.Empty && emptyGuidToNull) row[column] = DBNull.Value;
 					else
 					{
-						// The DateTime is converted to SqlDateTime so the comparison is made in
-						// SQL datetime terms. SqlDateTime.MinValue is 1753-01-01, the smallest SQL
+						// The DateTime is compared with the DateTime value of SqlDateTime.MinValue.
+						// SqlDateTime.MinValue is 1753-01-01, the smallest SQL
 						// Server datetime, and a value equal to it becomes DBNull when
 						// minDateToNull is set.
-						if (value is DateTime && (SqlDateTime)(DateTime)value <= SqlDateTime.MinValue &&
+						if (value is DateTime && (DateTime)value <= SqlDateTime.MinValue.Value &&
 						    minDateToNull) row[column] = DBNull.Value;
 						else row[column] = value;
 					}
@@ -395,7 +395,7 @@ namespace Valnonex.CUSTUtility.Core
 					{						
 						// This uses the same SqlDateTime comparison as SetValue. Dates at the SQL
 						// minimum become DBNull when minDateToNull is set.
-						if (value is DateTime && (SqlDateTime)(DateTime)value <= SqlDateTime.MinValue && minDateToNull) row[columnName] = DBNull.Value;
+						if (value is DateTime && (DateTime)value <= SqlDateTime.MinValue.Value && minDateToNull) row[columnName] = DBNull.Value;
 						else row[columnName] = value;
 					}
 				}

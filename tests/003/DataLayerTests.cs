@@ -77,6 +77,14 @@ namespace Valnonex.Tests.Part003
         }
 
         [Fact]
+        public void SetValue_turns_the_minimum_date_of_a_loaded_row_into_null()
+        {
+            var row = DataLayerUtils.LoadSqlTable("SELECT InstallationDate FROM PLBAProductVersionClassBase").Data.Rows[0];
+            row.SetValue("InstallationDate", DateTime.MinValue);
+            Assert.Equal(DBNull.Value, row["InstallationDate"]);
+        }
+
+        [Fact]
         public void UpdateRemoteSqlTable_goes_to_the_sql_server_of_the_connection_and_reports_its_error()
         {
             var result = DataLayerUtils.UpdateRemoteSqlTable(Connection, 5, "UPDATE PDRDwpConfigurationClass SET [Value] = 'x'");
