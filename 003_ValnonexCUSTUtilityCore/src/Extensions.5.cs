@@ -147,12 +147,11 @@ namespace Valnonex.CUSTUtility.Core
                     var m64 = match.Groups["data"].Value;
                     var bytes = Convert.FromBase64String(m64);
 
-                    using (var ms = new MemoryStream(bytes)) {
-                        // The bitmap is built from a stream that is disposed right after. A GDI+
-                        // bitmap may still need its source stream later, so the stream lifetime
-                        // here matters if this is changed.
-                        img = new Bitmap(ms);
-                    }
+                    // The bitmap is built from a stream that is left open for its lifetime. A GDI+
+                    // bitmap may still need its source stream later, so the stream lifetime
+                    // here matters if this is changed.
+                    var ms = new MemoryStream(bytes);
+                    img = new Bitmap(ms);
                 } else {
                     message = "'" + type + "' is not a supported format.";
                     return false;
@@ -168,18 +167,16 @@ namespace Valnonex.CUSTUtility.Core
 
         public static Image ToImage(this byte[] data, bool useEmbeddedColorManagement = false) {
             if (data == null || data.Length == 0) return null;
-            using (var ms = new MemoryStream(data)) {
-                // The image is returned after its source stream is disposed. The same lifetime
-                // rule as for Bitmap applies. Null or empty data returns null instead of throwing.
-                return Image.FromStream(ms, useEmbeddedColorManagement);
-            }
+            var ms = new MemoryStream(data);
+            // The image is returned with its source stream left open. The same lifetime
+            // rule as for Bitmap applies. Null or empty data returns null instead of throwing.
+            return Image.FromStream(ms, useEmbeddedColorManagement);
         }
 
         public static Bitmap ToBitmap(this byte[] data, bool useColorCorrection = false) {
             if (data == null || data.Length == 0) return null;
-            using (var ms = new MemoryStream(data)) {
-                return new Bitmap(ms, useColorCorrection);
-            }
+            var ms = new MemoryStream(data);
+            return new Bitmap(ms, useColorCorrection);
         }
 
         public static Bitmap Cutout(this Bitmap source, int left, int top, int right, int bottom) {
@@ -576,7 +573,7 @@ namespace Valnonex.CUSTUtility.Core
                 if (sendMethod != null) {
                     // The second argument is passed as true, so the non-public Send runs in its
                     // blocking form rather than its asynchronous one.
-                    sendMethod.Invoke(message, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { mailWriter, true }, null);
+                    sendMethod.Invoke(message, BindingFlags.Instance | BindingFlags.NonPublic, null, sendMethod.GetParameters().Length == 3 ? new[] { mailWriter, true, true } : new[] { mailWriter, true }, null);
                 }
 
                 // Close has to be called on the writer so the final message parts are flushed to
@@ -677,14 +674,14 @@ namespace Valnonex.CUSTUtility.Core
                 if (t != null) return new GenericResult<T>((T) t);
 
                 // The text is encoded as UTF-16, and both serializers are expected to detect that
-                // encoding from the bytes. The settings object above is created but is not passed
-                // on, so the JSON path uses default dictionary handling, unlike SerializeJson.
+                // encoding from the bytes. The JSON path uses the simple dictionary format, like
+                // SerializeJson.
                 using (var ms = new MemoryStream(Encoding.Unicode.GetBytes(data))) {
                     // Any content type containing "json" in any case selects JSON. Everything else
                     // is read as a DataContract XML document.
                     if (contentType.ContainsString("json", StringComparison.OrdinalIgnoreCase)) {
-                        var settings = new DataContractJsonSerializerSettings();
-                        var serializer = new DataContractJsonSerializer(typeof(T));
+                        var settings = new DataContractJsonSerializerSettings { UseSimpleDictionaryFormat = true };
+                        var serializer = new DataContractJsonSerializer(typeof(T), settings);
                         return new GenericResult<T>((T)serializer.ReadObject(ms));
                     } else {
                         var serializer = new DataContractSerializer(typeof(T));
@@ -711,7 +708,7 @@ namespace Valnonex.CUSTUtility.Core
 
         public static string ToEcmaValue(this object value, bool dateAsMilliseconds = false) {
             if (value == null || value is DBNull) return "null";
-            if (value.IsNumber(false)) return value.ToString();
+            if (value.IsNumber(false)) return Convert.ToString(value, CultureInfo.InvariantCulture);
             if (value is bool b) return b ? "true" : "false";
             // The flag is reversed from its name. When it is true, the date is written as a quoted
             // RFC1123 string. When it is false, it is written as Unix milliseconds.
