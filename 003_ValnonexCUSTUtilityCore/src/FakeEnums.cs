@@ -56,7 +56,7 @@ namespace Valnonex.CUSTUtility.Core {
         /// <summary>
         /// Valid values per widget types
         /// </summary>
-        public static FakeEnums.Definition SupportedWidgetTypes = new FakeEnums.Definition("PDRControlDescriptorClassBase", "SupportedWidgetTypes", true, typeof(HelpConfiguration));
+        public static FakeEnums.Definition SupportedWidgetTypes = new FakeEnums.Definition("PDRControlDescriptorClassBase", "SupportedWidgetTypes", true, typeof(GridAttributeType));
         
         /// <summary>
         /// Valid values per action types
