@@ -129,6 +129,7 @@ namespace Valnonex.CUSTUtility.Core
                     if (nextFolder == null)
                     {
                         nextFolder = new Folder { Name = pathElement };
+                        folder._subfolders.Add(nextFolder);
                     }
                     folder = nextFolder;
                 }
@@ -208,14 +209,14 @@ namespace Valnonex.CUSTUtility.Core
 
         /// <summary>
         /// Returns null when the App Paths key is absent or any exception occurs. The key is opened
-        /// with write access even though it is only read.
+        /// read-only.
         /// </summary>
         public static string GetApplicationPath(string exeName)
         {
             try
             {
                 RegistryKey regkey = Registry.LocalMachine;
-                regkey = regkey.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\" + exeName, true);
+                regkey = regkey.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths\" + exeName, false);
                 if (regkey != null)
                     return regkey.GetValue("").ToString();
             }
@@ -330,7 +331,10 @@ namespace Valnonex.CUSTUtility.Core
                 filepath = Path.GetFullPath(filepath);
                 rootpath = Path.GetFullPath(rootpath);
 
-                if (filepath.StartsWith(rootpath, StringComparison.InvariantCultureIgnoreCase))
+                if (filepath.StartsWith(rootpath, StringComparison.InvariantCultureIgnoreCase)
+                    && (filepath.Length == rootpath.Length
+                        || rootpath[rootpath.Length - 1] == Path.DirectorySeparatorChar
+                        || filepath[rootpath.Length] == Path.DirectorySeparatorChar))
                 {
                     filepath = filepath.Substring(rootpath.Length).TrimStart(Path.DirectorySeparatorChar);
                 }
