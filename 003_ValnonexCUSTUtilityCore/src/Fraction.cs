@@ -162,8 +162,16 @@ namespace Valnonex.CUSTUtility.Core
 
             // Converting to decimal throws OverflowException for NaN, Infinity or magnitudes
             // beyond decimal range.
-            decimal num = new decimal(Numerator);
-            decimal denom = new decimal(Denominator);
+            decimal num, denom;
+            try
+            {
+                num = new decimal(Numerator);
+                denom = new decimal(Denominator);
+            }
+            catch (OverflowException)
+            {
+                return done;
+            }
 
             #endregion
 
@@ -188,8 +196,9 @@ namespace Valnonex.CUSTUtility.Core
             // returned.
             if (num - Math.Truncate(num) == 0 && denom - Math.Truncate(denom) == 0)
             {
-                // Casting to int throws OverflowException once the scaled value exceeds int range,
-                // which the 5 shifts can reach for inputs above roughly 21,000.
+                // Scaled values beyond int range are left uncanceled, since casting them to int
+                // would throw; the 5 shifts can reach that for inputs above roughly 21,000.
+                if (Math.Abs(num) > int.MaxValue || Math.Abs(denom) > int.MaxValue) return done;
                 int x1 = Math.Abs((int) Math.Truncate(num));
                 int y1 = Math.Abs((int) Math.Truncate(denom));
                 // A zero on either side would loop forever in the subtraction below, so the
@@ -383,6 +392,9 @@ namespace Valnonex.CUSTUtility.Core
                     double.TryParse(reader.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out Denominator);
                 }
             }
+
+            reader.MoveToElement();
+            reader.Skip();
         }
         /// <summary>
         /// Writes the XML serialized variable to the specified XML writer.
