@@ -13,7 +13,7 @@ namespace Valnonex.CUSTUtility.Core
         /// </summary>
         public static Bitmap PlaceGradient(this Bitmap bmp, Rectangle rect, Color start, Color end, double random, GradientOrientation orientation, GradientDirection direction, double offsetStart = 0.0, double offsetEnd = 1.0)
         {
-            return bmp.PlaceGradient(rect.Left, rect.Top, rect.Right, rect.Bottom, start, end, random, orientation, direction, GradientKind.Linear, GradientKind.Linear, GradientKind.Linear, GradientKind.Linear, offsetStart, offsetEnd);
+            return bmp.PlaceGradient(rect.Left, rect.Top, rect.Right - 1, rect.Bottom - 1, start, end, random, orientation, direction, GradientKind.Linear, GradientKind.Linear, GradientKind.Linear, GradientKind.Linear, offsetStart, offsetEnd);
         }
         public static Bitmap PlaceGradient(this Bitmap bmp, int left, int top, int right, int bottom, Color start, Color end, double random, GradientOrientation orientation, GradientDirection direction, double offsetStart = 0.0, double offsetEnd = 1.0)
         {
@@ -23,7 +23,7 @@ namespace Valnonex.CUSTUtility.Core
 
         public static Bitmap PlaceGradient(this Bitmap bmp, Rectangle rect, Color start, Color end, double random, GradientOrientation orientation, GradientDirection direction, GradientKind redGradient, GradientKind greenGradient, GradientKind blueGradient, GradientKind alphaGradient, double offsetStart = 0.0, double offsetEnd = 1.0)
         {
-            return bmp.PlaceGradient(rect.Left, rect.Top, rect.Right, rect.Bottom, start, end, random, orientation, direction, redGradient, greenGradient, blueGradient, alphaGradient, offsetStart, offsetEnd);
+            return bmp.PlaceGradient(rect.Left, rect.Top, rect.Right - 1, rect.Bottom - 1, start, end, random, orientation, direction, redGradient, greenGradient, blueGradient, alphaGradient, offsetStart, offsetEnd);
         }
 
         /// <summary>
