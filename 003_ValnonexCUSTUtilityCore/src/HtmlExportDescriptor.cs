@@ -103,18 +103,18 @@ namespace Valnonex.CUSTUtility.Core
             @"pre { background: " + PreBack.ToCss() + "; border: 1px solid " + PreBorder.ToCss() + "; padding: 5px; }",
             @".hier { background: " + HierarchyBack.ToCss() + "; border: 1px solid " + HierarchyBorder.ToCss() + "; padding: 0px 3px 0px 3px; }",
 
-            @".caption th,td { background: " + CaptionBackground.ToCss() + "; border: 1px solid " + Grid.ToCss() + "; padding: 0px 3px 0px 3px; }",
+            @".caption th, .caption td { background: " + CaptionBackground.ToCss() + "; border: 1px solid " + Grid.ToCss() + "; padding: 0px 3px 0px 3px; }",
             @".typeinfo th { background: " + CaptionBackground.ToCss() + "; border: 1px solid " + Grid.ToCss() + "; color: " + DataTypeInfo.ToCss() + "; padding: 0px 3px 0px 3px; }",
             @".typeinfo td { background: " + CaptionBackground.ToCss() + "; border: 1px solid " + Grid.ToCss() + "; color: " + DataTypeInfo.ToCss() + "; padding: 0px 3px 0px 3px; }",
 
-            @".section_odd th,td { /* font-weight: bold; */ background: " + OddSectionBack.ToCss() + "; color: " + OddSectionFore.ToCss() + "; }",
-            @".section_even th,td { /* font-weight: bold; */ background: " + EvenSectionBack.ToCss() + "; color: " + EvenSectionFore.ToCss() + "; }",
+            @".section_odd th, .section_odd td { /* font-weight: bold; */ background: " + OddSectionBack.ToCss() + "; color: " + OddSectionFore.ToCss() + "; }",
+            @".section_even th, .section_even td { /* font-weight: bold; */ background: " + EvenSectionBack.ToCss() + "; color: " + EvenSectionFore.ToCss() + "; }",
 
-            @".row_odd th,td { background: " + OddRowBack.ToCss() + "; color: " + OddRowFore.ToCss() + "; }",
-            @".row_alt_odd th,td { background: " + OddAlternativeRowBack.ToCss() + "; color: " + OddAlternativeRowFore.ToCss() + "; }",
+            @".row_odd th, .row_odd td { background: " + OddRowBack.ToCss() + "; color: " + OddRowFore.ToCss() + "; }",
+            @".row_alt_odd th, .row_alt_odd td { background: " + OddAlternativeRowBack.ToCss() + "; color: " + OddAlternativeRowFore.ToCss() + "; }",
 
-            @".row_even th,td { background: " + EvenRowBack.ToCss() + "; color: " + EvenRowFore.ToCss() + "; }",
-            @".row_alt_even th,td { background: " + EvenAlternativeRowBack.ToCss() + "; color: " + EvenAlternativeRowFore.ToCss() + "; }",
+            @".row_even th, .row_even td { background: " + EvenRowBack.ToCss() + "; color: " + EvenRowFore.ToCss() + "; }",
+            @".row_alt_even th, .row_alt_even td { background: " + EvenAlternativeRowBack.ToCss() + "; color: " + EvenAlternativeRowFore.ToCss() + "; }",
         };
 
         /// <summary>
