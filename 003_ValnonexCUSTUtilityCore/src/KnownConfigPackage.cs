@@ -258,7 +258,7 @@ namespace Valnonex.CUSTUtility.Core
             string packages = DependentPackages.IsNullOrEmpty() ? "null" : "\"" + DependentPackages.Select(a => a.Key).Join(",") + "\"";
             string assemblies = (!Assemblies.IsNullOrEmpty() ? "\"" + Assemblies.Join(",") + "\"" : "null");
             string schemaPath = (string.IsNullOrWhiteSpace(SchemaPath) ? "null" : "@\"" + SchemaPath + "\"");
-            var vendorExtra = !string.IsNullOrWhiteSpace(Vendor) && !Vendor.In(StringComparison.OrdinalIgnoreCase, "Valnonex GmbH", "Valnonex GmbH") ? "" : ",\r\n  \"" + Vendor + "\"";
+            var vendorExtra = string.IsNullOrWhiteSpace(Vendor) || Vendor.In(StringComparison.OrdinalIgnoreCase, "Valnonex GmbH", "Valnonex GmbH") ? "" : ",\r\n  \"" + Vendor + "\"";
             if (!string.IsNullOrWhiteSpace(ShortName))
             {
                 // ShortName is the last positional argument, so a vendor slot must come before it.
