@@ -31,12 +31,13 @@ namespace Valnonex.CUSTUtility.Core
             decimal h = new decimal(1, 0, 0, false, 25);
             // Starting with g = value and g1 = 1 brackets the root, because value/g lies on the
             // other side of it.
-            decimal g = value, g1 = decimal.One;
+            decimal g = value, g1 = decimal.One, d = decimal.MaxValue;
             // Babylonian iteration: g averages the bracket and g1 = value / g; for 4 the steps run
             // 2.5, 2.05, and so on down to 2. A value of 0 makes value / g tend to 0 and converge
             // as well.
-            while (Abs(g - g1) > h)
+            while (Abs(g - g1) > h && Abs(g - g1) < d)
             {
+                d = Abs(g - g1);
                 g = (g + g1) / new decimal(2);
                 g1 = value / g;
             }
