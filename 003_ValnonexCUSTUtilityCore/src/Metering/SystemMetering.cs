@@ -146,7 +146,7 @@ select isnull(stat.DisplayString + ' [' + cast(stat.value as nvarchar(10)) + ']'
 		from SPSAssetClassBase assets
 			left join SPSStockKeepingUnitClassBase sku on sku.id = assets.sku
 			left join SPSAssetPickupType atype on atype.[Value] = sku.[Type]
-			left join SPSCommonClassBase common on common.[Expression - ObjectID] = assets.[Expression - ObjectID]
+			left join SPSCommonClassBase common on common.[Expression-ObjectID] = assets.[Expression-ObjectID]
 				left join SPSCommonPickupObjectStatus stat on stat.Value = common.state
 				left join SPSGlobalConfigurationClassAssetManagement cfg on 1 = 1
 				left join SPSGlobalConfigurationClassServiceDesk cfg_sd on 1 = 1
@@ -170,7 +170,7 @@ select isnull(stat.DisplayString + ' [' + cast(stat.value as nvarchar(10)) + ']'
 		from SPSAssetClassBase assets
 			left join SPSStockKeepingUnitClassBase sku on sku.id = assets.sku
 			left join SPSAssetPickupType atype on atype.[Value] = sku.[Type]
-			left join SPSCommonClassBase common on common.[Expression - ObjectID] = assets.[Expression - ObjectID]
+			left join SPSCommonClassBase common on common.[Expression-ObjectID] = assets.[Expression-ObjectID]
 				left join SPSCommonPickupObjectStatus stat on stat.Value = common.state
 				left join SPSGlobalConfigurationClassAssetManagement cfg on 1 = 1
 				left join SPSGlobalConfigurationClassServiceDesk cfg_sd on 1 = 1
