@@ -249,10 +249,9 @@ namespace Valnonex.CUSTUtility.Core
             {
                 foreach (var customValue in myNamespace._customValues.Values)
                 {
-                    // CustomValue.Value is filled only by callers, never by LoadNamespace. For
-                    // values loaded from the database this is therefore null unless it was set
-                    // elsewhere.
-                    idx[customValue.Key] = customValue.Value;
+                    // LoadNamespace keeps the stored values in the entries, so the raw value of the
+                    // first entry is returned.
+                    idx[customValue.Key] = customValue._values.FirstOrDefault()?.RawValue;
                 }
             }
 
@@ -576,14 +575,15 @@ namespace Valnonex.CUSTUtility.Core
                 if (nsVal.Data2 == null && createIfMissing)
                 {
                     // OUTPUT INTO a table variable returns the generated row ID in the same batch.
-                    // All string parts have their quotes doubled. The data type is not written, so
-                    // the column keeps its database default.
-                    var newValue = DataLayerUtils.LoadSqlTable("DECLARE @valueId TABLE ( [ID] UNIQUEIDENTIFIER ); INSERT INTO [MPLProjectSettingsCustomValue] ([UsedInTypeMPLProjectSettingsType],[Key],[Value],[DisplayValue]) OUTPUT Inserted.[ID] INTO @valueId VALUES ('" + nsVal.Data.ObjectId + "','" + key.Replace("'", "''") + "','" + sqlValue.Replace("'", "''") + "','" + originalValue.Replace("'", "''") + "');SELECT [ID] FROM @valueId");
+                    // All string parts have their quotes doubled. The data type is written as its
+                    // numeric value.
+                    var newValue = DataLayerUtils.LoadSqlTable("DECLARE @valueId TABLE ( [ID] UNIQUEIDENTIFIER ); INSERT INTO [MPLProjectSettingsCustomValue] ([UsedInTypeMPLProjectSettingsType],[Key],[Value],[DisplayValue],[DataType]) OUTPUT Inserted.[ID] INTO @valueId VALUES ('" + nsVal.Data.ObjectId + "','" + key.Replace("'", "''") + "','" + sqlValue.Replace("'", "''") + "','" + originalValue.Replace("'", "''") + "'," + (int)dataType + ");SELECT [ID] FROM @valueId");
                     if (newValue.Ok)
                     {
                         // The OUTPUT clause returns one row, which holds the generated ID.
                         var newId = newValue.Data.Rows[0].GetGuid("ID");
                         nsVal.Data2 = new CustomValue(nsVal.Data, key);
+                        nsVal.Data2.DataType = dataType;
                         // The constructor adds this entry to nsVal.Data2, so it is linked to the
                         // value even though ver is not used again.
                         var ver = new CustomValueEntry(nsVal.Data2) { FragmentID = newId, RawValue = sqlValue, DisplayValue = originalValue };

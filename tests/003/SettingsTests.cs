@@ -56,6 +56,15 @@ namespace Valnonex.Tests.Part003
         }
 
         [Fact]
+        public void A_password_key_created_by_SetValue_keeps_its_data_type()
+        {
+            Assert.True(MplCustomData.SetValue("CUST.Demo", "Pin", "1234", true, MplCustomData.ValueDataType.Password).Ok);
+
+            MplCustomData.Reset();
+            Assert.Equal("1234", MplCustomData.GetPassword("CUST.Demo", "Pin"));
+        }
+
+        [Fact]
         public void LoadGlobalConfig_gives_the_single_class_attributes_and_the_key_value_rows()
         {
             var config = DataLayerUtils.LoadGlobalConfig();
