@@ -16,7 +16,7 @@ namespace Valnonex.CUSTUtility.Core
 
 		public MultiList(int dimX, int dimY, bool allowExtension, T defaultValue)
 		{
-			_data = new List<List<T>>();
+			_data = this;
 
 			_dimX = dimX;
 			_dimY = dimY;
