@@ -38,7 +38,7 @@ namespace Valnonex.CUSTUtility.Core
         {
             if (_defaults == null)
             {
-                _defaults = new List<PlcvSearchableField>();
+                var defaults = new List<PlcvSearchableField>();
 
                 talnerex.SPS.DataLayer.Schema.Internal.ObjectClass oClass;
                 if (SPSDataEngineSchemaReader.ObjectClasses.TryGetValue("PLCVSearchableField", out (oClass)))
@@ -73,9 +73,10 @@ namespace Valnonex.CUSTUtility.Core
                                                      null,
                                                      null),
                         };
-                        _defaults.Add(field);
+                        defaults.Add(field);
                     }
                 }
+                _defaults = defaults;
             }
             return _defaults.ToArray();
         }
