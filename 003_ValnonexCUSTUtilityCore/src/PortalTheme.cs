@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -482,10 +483,9 @@ namespace Valnonex.CUSTUtility.Core
             // back to Pixel instead of building a Font with an invalid unit.
             if (int.TryParse(root.GetAttribute("FU"), out var fuTmp) && Enum.IsDefined(typeof(GraphicsUnit), fuTmp))
                 fu = (GraphicsUnit)fuTmp;
-            // float.TryParse here uses the current culture, while the writer uses
-            // ToStringInvariant. On a machine whose decimal separator is a comma, "12.5" may not
-            // parse as written and the size falls back to 12.
-            if (float.TryParse(root.GetAttribute("FS"), out var fsTmp))
+            // float.TryParse here uses the invariant culture, matching the writer's
+            // ToStringInvariant. An unreadable size falls back to 12.
+            if (float.TryParse(root.GetAttribute("FS"), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var fsTmp))
                 fs = fsTmp;
             // The font is only applied if an installed family matches the F attribute by name,
             // ignoring case. Otherwise CustomFont keeps its default and FS and FU are ignored.
