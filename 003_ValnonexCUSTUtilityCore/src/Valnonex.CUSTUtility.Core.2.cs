@@ -179,9 +179,9 @@ namespace Valnonex.CUSTUtility.Core
 		{
 			get 
 			{
-				if(_objectTypes is not null)
+				if(_objectTypes is not null && _objectTypes.Count > 0)
 				{
-					// Rebuilt from the resolved types each time, so names the schema did not know
+					// Rebuilt from the resolved types once any resolve, so names the schema did not know
 					// are not returned.
 					_typeNames = _objectTypes.Select(a => a.Value.Name).Sorted(StringComparer.OrdinalIgnoreCase).ToArray();
 				}
@@ -440,13 +440,13 @@ namespace Valnonex.CUSTUtility.Core
 		/// </summary>
 		public bool In(params string[] names) => Name.Replace(' ', '_').Replace('_', ' ').InOic(names);
 		/// <summary>
-		/// Each entry must be non-null, since its Name is read. Only this kind's name is normalized
+		/// Null entries never match. Only this kind's name is normalized
 		/// before comparing.
 		/// </summary>
 		public bool In(params TransferItemKind[] kinds)
 		{
 			var name = Name.Replace(' ', '_').Replace('_', ' ');
-			var kind = kinds.FirstOrDefault(a => string.Equals(name, a.Name, StringComparison.OrdinalIgnoreCase));
+			var kind = kinds.FirstOrDefault(a => string.Equals(name, a?.Name, StringComparison.OrdinalIgnoreCase));
 			return kind != null;
 		}
 		[Obsolete("Please use the In() method.")]
