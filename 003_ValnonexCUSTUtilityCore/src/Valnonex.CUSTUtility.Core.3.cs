@@ -229,7 +229,7 @@ namespace Valnonex.CUSTUtility.Core
         /// <param name="includeBool">if true, Type for boolean will be counted as numeric, false always returns false</param>
         /// <returns></returns>
         public static bool IsNumeric( this Type type, bool includeBool = false ) =>
-            type != null && ( type.In( typeof( sbyte ), typeof( byte ), typeof( ushort ), typeof( int ), typeof( uint ), typeof( long ), typeof( ulong ), typeof( double ), typeof( float ), typeof( decimal ) )
+            type != null && ( type.In( typeof( sbyte ), typeof( byte ), typeof( short ), typeof( ushort ), typeof( int ), typeof( uint ), typeof( long ), typeof( ulong ), typeof( double ), typeof( float ), typeof( decimal ) )
                               || includeBool && type.In( typeof( bool ) ) );
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace Valnonex.CUSTUtility.Core
         /// <param name="includeBool">if true, Type for boolean will be counted as numeric, false always returns false</param>
         /// <returns></returns>
         public static bool IsNumericInteger( this Type type, bool includeBool = false ) =>
-            type != null && ( type.In( typeof( sbyte ), typeof( byte ), typeof( ushort ), typeof( int ), typeof( uint ), typeof( long ), typeof( ulong ) )
+            type != null && ( type.In( typeof( sbyte ), typeof( byte ), typeof( short ), typeof( ushort ), typeof( int ), typeof( uint ), typeof( long ), typeof( ulong ) )
                               || includeBool && type.In( typeof( bool ) ) );
 
         /// <summary>
