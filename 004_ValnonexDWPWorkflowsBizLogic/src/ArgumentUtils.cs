@@ -108,13 +108,14 @@ namespace Valnonex.DWP.Workflows.BizLogic
             T arg = (T) Argument.Create(type, GetDirection<T>());
 
             // Special handling of int, double, float, DateTime, bool types
-            if (type == typeof (int) || type == typeof (double) || type == typeof (float) || type == typeof (DateTime) || type == typeof(bool) )
+            if (value != null && (type == typeof (int) || type == typeof (double) || type == typeof (float) || type == typeof (DateTime) || type == typeof(bool) ))
             {
+                Func<object, Type, object> createVb = arg.Direction == ArgumentDirection.In ? (Func<object, Type, object>) CreateVbValue : CreateVbReference;
                 // Directly set the expression, instead of using CreateArgument
                 arg.Expression = value is string v
-                    ? CreateVbValue(v, type) as ActivityWithResult
-                    : CreateVbValue($"{type.Name}.Parse({value?.ToString().WrapWithBraces()})", type) as ActivityWithResult; // type handling
-                // These five types always return here with a VB expression. A string value is
+                    ? createVb(v, type) as ActivityWithResult
+                    : createVb($"{type.Name}.Parse({value?.ToString().WrapWithBraces()})", type) as ActivityWithResult; // type handling
+                // With a non-null value these five types return here with a VB expression. A string value is
                 // taken as expression text, and anything else becomes a parse call: type double
                 // yields text starting "Double.Parse(".
                 return arg;
