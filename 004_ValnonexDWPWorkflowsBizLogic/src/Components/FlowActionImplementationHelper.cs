@@ -71,10 +71,10 @@ namespace Valnonex.DWP.Workflows.BizLogic.Components
                             NamedAttributeArgumentAst namedAttributeArgumentAst = attributeAst.NamedArguments.FirstOrDefault((NamedAttributeArgumentAst na) => na.ArgumentName.ToLower() == "mandatory");
                             if (namedAttributeArgumentAst != null)
                             {
-                                // Required only for a literal true constant or the exact text
-                                // "$true"; "$True", "$false", an omitted value or any other
+                                // Required only for a literal true constant or the text "$true"
+                                // in any letter case; "$false", an omitted value or any other
                                 // expression all give false.
-                                flowActionImplementationPropertyInfo.Required = (namedAttributeArgumentAst.Argument is ConstantExpressionAst constantExpressionAst && constantExpressionAst.Value is bool flag && flag) || (namedAttributeArgumentAst.Argument is VariableExpressionAst variableExpressionAst && variableExpressionAst.Extent?.Text == "$true");
+                                flowActionImplementationPropertyInfo.Required = (namedAttributeArgumentAst.Argument is ConstantExpressionAst constantExpressionAst && constantExpressionAst.Value is bool flag && flag) || (namedAttributeArgumentAst.Argument is VariableExpressionAst variableExpressionAst && string.Equals(variableExpressionAst.Extent?.Text, "$true", StringComparison.OrdinalIgnoreCase));
                             }
                             continue;
                         }
