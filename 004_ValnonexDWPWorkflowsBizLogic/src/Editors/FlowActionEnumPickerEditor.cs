@@ -37,7 +37,7 @@ namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 			{
 				case StaticObjectValueType staticObject:
 					// The configured Dd takes precedence over the first entity name on the value.
-					var relation = Configuration.Dd ?? staticObject.EntityNames.FirstOrDefault();
+					var relation = Configuration?.Dd ?? staticObject.EntityNames.FirstOrDefault();
 					if (relation.IsNullOrEmpty())
 						return "";
 
