@@ -27,11 +27,12 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 
 		public IFlowActionEditor InitContext(FlowActionEditorContext context)
 		{
-			// Context is replaced on every call, so one editor instance shared by the container
-			// carries the last caller's document.
-			Context = context;
-			// Returns itself so the factory can chain initialisation onto the lookup.
-			return this;
+			// Each call works on its own copy, so an editor instance shared by the container
+			// keeps no caller's document.
+			var editor = (FlowActionPropertyEditorBase<T>)MemberwiseClone();
+			editor.Context = context;
+			// Returns the copy so the factory can chain initialisation onto the lookup.
+			return editor;
 		}
 
 		IFlowActionEditorConfiguration IFlowActionEditor.Configuration => Configuration;
