@@ -289,6 +289,13 @@ namespace Valnonex.DWP.Workflows.BizLogic
                 return actions;
             }
 
+            actions = actions.Select(a =>
+            {
+                var copy = ShallowCopy(a);
+                copy.Properties = copy.Properties?.Select(p => ShallowCopy(p)).ToArray();
+                return copy;
+            }).ToArray();
+
             LocalizeActions(actions);
             LocalizeActionsProperties(actions);
             return actions;
@@ -366,6 +373,12 @@ namespace Valnonex.DWP.Workflows.BizLogic
 
             ClearLocalizationCache();
         }
+
+        private static readonly MethodInfo MemberwiseCloneMethod =
+            typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static T ShallowCopy<T>(T source) where T : class =>
+            (T)MemberwiseCloneMethod.Invoke(source, null);
 
         private void ClearLocalizationCache()
         {
