@@ -150,11 +150,11 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                 },
                 {
                     ConditionOperator.IsSet,
-                    delegate(string a, string _) { return ToOperator("{0} is not {1}", a, "null"); }
+                    delegate(string a, string _) { return string.Format("{0} is not null", a.WrapWithBrackets()); }
                 },
                 {
                     ConditionOperator.IsNotSet,
-                    delegate(string a, string _) { return ToOperator("{0} is {1}", a, "null"); }
+                    delegate(string a, string _) { return string.Format("{0} is null", a.WrapWithBrackets()); }
                 }
             };
         }
