@@ -449,7 +449,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
 
         private string[] DynamicValueToStringArray(FlowDocument document, ActivityBase activity, FlowItemParameterExpressionBuilder expressionBuilder)
         {
-            IEnumerable<ExpressionBuilderValue> dynamicExpressionBuilder = expressionBuilder.Values.Select(v => v.Value);
+            IEnumerable<ExpressionBuilderValue> dynamicExpressionBuilder = (expressionBuilder.Values ?? Array.Empty<ExpressionBuilderValueInfo>()).Select(v => v.Value);
             // Functions are converted through GetFunctionObjectReference, which also adds an
             // argument to the activity. Variables use the document's declared type, which is null
             // when the variable is not found.
