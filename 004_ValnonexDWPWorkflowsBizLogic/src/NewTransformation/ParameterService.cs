@@ -170,7 +170,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
 
                     // Values are resolved in the order ParseExpression numbered them. Index i here
                     // therefore matches "##{i}##" in the template.
-                    var arguments = flowItemParameterExpression.Values.Select(v => GetExpressionBuilderValue
+                    var arguments = (flowItemParameterExpression.Values ?? Array.Empty<ExpressionBuilderValueInfo>()).Select(v => GetExpressionBuilderValue
                         (document, action, activity, v.Value, typeof(string), flowItemParameterExpression)
                         ?.ToString()).Select(ArgumentValueSelector).ToArray();
 
@@ -648,7 +648,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             var variableName2 = ArgumentUtils.GenerateName();
             // A static value is quoted as a string literal. Otherwise the argument is bound to the
             // named variable, which is created as a string if it is missing.
-            var str = (value != null) ? value.ToString().WrapWithQuotes() : null;
+            var str = (value != null) ? value.ToString().EscapeVbQuotes().WrapWithQuotes() : null;
             var inArgument = str == null ? new InArgument<string>(VariableService.GetOrAddVariable(document, variableName, ParameterDataType.String).XamlVariable) : ArgumentUtils.CreateInArgument(typeof(string), str);
 
             // This will insert the argument value in parameters of the activity
