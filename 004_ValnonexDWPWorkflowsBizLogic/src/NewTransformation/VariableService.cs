@@ -103,7 +103,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
 
         /// <summary>
         /// A Variable&lt;T&gt; cannot change its T, so a new one is built under the same name and
-        /// swapped in. The old Default expression is reused, and it keeps its original result type.
+        /// swapped in. The old Default expression text is reused, retyped to the new T when needed.
         /// </summary>
         public static void SetType(FlowVariable variable, Type type)
         {
@@ -112,7 +112,17 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             xamlVariable.Name = variable.Name;
             if (variable.XamlVariable.Default != null)
             {
-                xamlVariable.Default = variable.XamlVariable.Default;
+                var oldDefault = variable.XamlVariable.Default;
+                var textExpression = oldDefault as System.Activities.Expressions.ITextExpression;
+                if (oldDefault.ResultType != type && textExpression != null)
+                {
+                    xamlVariable.Default = Activator
+                        .CreateInstance(typeof(Microsoft.VisualBasic.Activities.VisualBasicValue<>).MakeGenericType(type), textExpression.ExpressionText) as System.Activities.ActivityWithResult;
+                }
+                else
+                {
+                    xamlVariable.Default = oldDefault;
+                }
             }
 
             variable.XamlVariable = xamlVariable;
