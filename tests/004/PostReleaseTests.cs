@@ -105,5 +105,23 @@ namespace Valnonex.Tests.Part004
             new ScheduleTriggerPostReleaseAction(Container).Execute(Onboarding, Document(new FlowTrigger { Name = "On a schedule", Parameters = new FlowItemParameter[] { Parameter("Schedule") } }));
             Assert.Empty(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase WHERE Name LIKE 'Schedule for Workflow %'", null).Select());
         }
+
+        // a days-of-week entry without a value does not stop the release: the new activation is stored
+        [Fact]
+        public void Schedule_trigger_with_an_empty_day_of_week_stores_the_activation()
+        {
+            var schedule = new FlowItemParameterExpressionBuilder
+            {
+                Name = "Schedule",
+                Dto = new System.Collections.Generic.Dictionary<string, FlowItemParameter[]>
+                {
+                    ["Cycle"] = new FlowItemParameter[] { Parameter("Cycle", "1") },
+                    ["DaysOfWeek"] = new FlowItemParameter[] { Parameter("DaysOfWeek", "1"), Parameter("DaysOfWeek") }
+                }
+            };
+            new ScheduleTriggerPostReleaseAction(Container).Execute(Onboarding, Document(new FlowTrigger { Name = "On a schedule", Parameters = new FlowItemParameter[] { schedule } }));
+
+            Assert.Single(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase WHERE Name LIKE 'Schedule for Workflow %'", null).Select());
+        }
     }
 }

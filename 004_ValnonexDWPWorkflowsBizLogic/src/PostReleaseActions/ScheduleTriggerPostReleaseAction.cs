@@ -175,7 +175,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.PostReleaseActions
                     Day = TryGetIntParam("RepeatDateDay")
                 },
                 RepeatType = TryGetEnumParam<ScheduleRepeatType>(nameof(Schedule.RepeatType)),
-                DaysOfWeek = TryGetParam(nameof(Schedule.DaysOfWeek))?.Select(x => (DayOfWeek) int.Parse(x)).ToList()
+                DaysOfWeek = TryGetParam(nameof(Schedule.DaysOfWeek))?.Where(x => int.TryParse(x, out _)).Select(x => (DayOfWeek) int.Parse(x)).ToList()
             };
 
             Guid fragmentedId;
@@ -203,9 +203,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.PostReleaseActions
             _engineActivationCreator.Value.StoreActivation(activationDefinition, "activationParms");
             // The activation is stored before the time zone update, because that update finds the
             // schedule row by the activation ID and would match nothing earlier. No update happens
-            // when the chosen Timezone number has no entry in the pickup data, and a missing
-            // parameter reads as 0.
-            if (wdDbHelper.GetPickupData("SPSLocationPickupTimeZone", "Value", "TimeZoneId").TryGetValue(TryGetIntParam("Timezone"), out var timezone))
+            // when no start is set or the chosen Timezone number has no entry in the pickup data,
+            // and a missing parameter reads as 0.
+            if (scheduleInput.Start.HasValue && wdDbHelper.GetPickupData("SPSLocationPickupTimeZone", "Value", "TimeZoneId").TryGetValue(TryGetIntParam("Timezone"), out var timezone))
                 UpdateTimezoneAndLocalRun(activationDefinition.ActivationID, timezone, scheduleInput.Start);
         }
 
@@ -214,8 +214,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.PostReleaseActions
             var tz = TimeZoneInfo.FindSystemTimeZoneById(timezone);
             // Only the hour and minute of the start are kept, pinned to 1970-01-01, so Runtime
             // holds a time of day. A start of 14:30 in a zone at UTC+2 (with no daylight saving on
-            // that date) gives 12:30 UTC. A null start gives an empty time, which DateTime.Parse
-            // rejects.
+            // that date) gives 12:30 UTC. It is called only when a start is set.
             var localRun = DateTime.Parse($"1970-01-01T{start:HH:mm}");
             var run = TimeZoneInfo.ConvertTimeToUtc(localRun, tz);
 
