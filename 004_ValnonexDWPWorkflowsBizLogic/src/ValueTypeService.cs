@@ -92,9 +92,8 @@ namespace Valnonex.DWP.Workflows.BizLogic
         {
             actionProperty = actionProperty ?? throw new ArgumentNullException(nameof(actionProperty));
             document = document ?? throw new ArgumentNullException(nameof(document));
-            // A null valueType or an empty list returns an empty array; a non-null valueType with
-            // a null Values list is not covered by this check.
-            if ((valueType?.Values.Count ?? 0) <= 0)
+            // A null valueType, a null Values list or an empty list returns an empty array.
+            if ((valueType?.Values?.Count ?? 0) <= 0)
             {
                 return Array.Empty<string>();
             }
@@ -113,7 +112,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
                 var expression = _schemaExpressionService.GetExpression(ref actionPropertyName, dynamicObjectValue.RelationIds, actionProperty.Editor == FlowActionPropertyEditorType.EntitySchemaItemPath, ParameterDataType.PropertyName, null);
                 // Unlike GetDisplayString, the display value replaces the title instead of being
                 // appended to it.
-                convertedValues.Add(expression.DisplayValue.IsNullOrEmpty() ? actionFlowActionPropertyInfo.Title : expression.DisplayValue);
+                convertedValues.Add(expression.DisplayValue.IsNullOrEmpty() ? actionFlowActionPropertyInfo?.Title : expression.DisplayValue);
             }
 
             return convertedValues.ToArray();
