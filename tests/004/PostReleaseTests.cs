@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Valnonex.DWP.Workflows.BizLogic.PostReleaseActions;
 using Valnonex.DWP.Workflows.Contracts.DataContracts;
+using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.NewDocument;
 using Valnonex.DWP.Workflows.Contracts.NewDocument.Items;
 using Valnonex.DWP.Workflows.Contracts.NewDocument.Parameters;
@@ -54,6 +55,20 @@ namespace Valnonex.Tests.Part004
             Assert.Equal("(UsedInTypeSPSUserType IS NOT NULL)", rule["Condition"]);
             var action = Stubs.Data.SqlDb.Query("SELECT Template FROM SPSComplianceRuleActions", null).Select().Single();
             Assert.Contains("Sample.Approval", action["Template"].ToString());
+        }
+
+        // a trigger condition of two sibling groups: each group's clause gets its own order number
+        [Fact]
+        public void Item_created_trigger_numbers_the_clauses_of_sibling_groups_apart()
+        {
+            ConditionItem Group(ConditionOperator op) => new ConditionItem { Items = new[] { new ConditionItem { ConditionOperator = op, Left = new[] { new ExpressionBuilderValueInfo {
+                Value = new DynamicValueItemDescriptor { Items = new[] { new DynamicItemValue { Value = "04000000-0000-4000-8a00-000000000022" } } } } } } } };
+            var condition = new FlowItemParameterCondition { Name = "Condition", Value = new ConditionItem { Items = new[] { Group(ConditionOperator.IsEmpty), Group(ConditionOperator.IsNotEmpty) } } };
+            var document = Document(new FlowTrigger { Name = "OnRecordCreation", Parameters = new FlowItemParameter[] { Parameter("CI", "SPSUserType"), Parameter("ProcessingTime"), condition } });
+            new ItemCreatedTriggerPostReleaseAction(Container).Execute(Onboarding, document);
+
+            var orders = Stubs.Data.SqlDb.Query("SELECT [Order] FROM SPSComplianceRuleConditionClause ORDER BY [Order]", null).Select();
+            Assert.Equal(new[] { 0, 1 }, orders.Select(c => Convert.ToInt32(c["Order"])));
         }
 
         // an item-updated trigger's rule is processed in controlled updates, at the trigger's processing time

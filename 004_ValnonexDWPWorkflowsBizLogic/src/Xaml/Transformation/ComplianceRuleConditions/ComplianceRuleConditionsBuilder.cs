@@ -60,12 +60,18 @@ namespace Valnonex.DWP.Workflows.BizLogic.Xaml.Transformation.ComplianceRuleCond
 			}
 
 			// Child groups go after all direct conditions and sit one group level deeper. Each
-			// child starts from the order reached here, but the counter is passed by value, so
-			// sibling groups begin at the same order number.
+			// child starts from the order reached here, and the counter then moves past every
+			// condition that child holds, so sibling groups do not share order numbers.
 			foreach (ConditionItem childGroup in group.Groups)
 			{
 				this.HandleConditionGroup(childGroup, rule, groupIndex + 1, conditionOrder, group.LogicalOperator);
+				conditionOrder += CountConditions(childGroup);
 			}
+		}
+
+		private static int CountConditions(ConditionItem group)
+		{
+			return group.Conditions.Count() + group.Groups.Sum(g => CountConditions(g));
 		}
 
 		private void HandleCondition(
@@ -251,10 +257,10 @@ namespace Valnonex.DWP.Workflows.BizLogic.Xaml.Transformation.ComplianceRuleCond
 						string dateDiffStr;
 						if (int.TryParse(functionParameters["daysOffset"]?.Value?.ToString(), out var intDateDiff))
 						{
-							// An offset of zero or a negative number never counts as past, and
-							// only the absolute value is kept. With backward true, 5 gives "Today
+							// A negative offset reverses the direction, zero never counts as past,
+							// and only the absolute value is kept. With backward true, 5 gives "Today
 							// - 5", while -5 gives "Today + 5".
-							isPast = isPast && intDateDiff > 0;
+							isPast = isPast ? intDateDiff > 0 : intDateDiff < 0;
 							dateDiffStr = Math.Abs(intDateDiff).ToString();
 						}
 						else
