@@ -130,8 +130,11 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
                 }
                 // Remove before Add, so an entry left behind by an earlier save that never reached
                 // OnSaved is replaced instead of making Add throw.
-                _usersChanges.Remove(umgcKey);
-                _usersChanges.Add(umgcKey, objectChanges);
+                lock (_usersChanges)
+                {
+                    _usersChanges.Remove(umgcKey);
+                    _usersChanges.Add(umgcKey, objectChanges);
+                }
             }
             base.OnSaving(dbRecord, context);
         }
@@ -139,7 +142,12 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
         public override void OnSaved(DbRecord dbRecord, BehaviorActionContext context)
         {
             ObjectChanges changes = null;
-            if (_usersChanges.TryGetValue(CurrentKey(dbRecord), out changes) && changes != null &&
+            bool found;
+            lock (_usersChanges)
+            {
+                found = _usersChanges.TryGetValue(CurrentKey(dbRecord), out changes);
+            }
+            if (found && changes != null &&
                 changes.Classes.ContainsKey("SPSGlobalConfigurationClassLicenseManagement"))
             {
                 ClassChanges settingsChanges = changes.Classes["SPSGlobalConfigurationClassLicenseManagement"];
@@ -165,7 +173,10 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
                     }
                 }
 
-                _usersChanges.Remove(CurrentKey(dbRecord));
+                lock (_usersChanges)
+                {
+                    _usersChanges.Remove(CurrentKey(dbRecord));
+                }
             }
             base.OnSaved(dbRecord, context);
         }
