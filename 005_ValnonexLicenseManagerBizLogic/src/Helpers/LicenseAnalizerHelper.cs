@@ -464,6 +464,8 @@ namespace Valnonex.LicenseManager.BizLogic.Helpers
                 }
             }
 
+            usageRightInfo.SumCount = usageRightInfo.ObjectIds.Count;
+
             return usageRightInfo;
         }
 
