@@ -134,6 +134,19 @@ namespace Valnonex.Tests.Part005
         }
 
         [Fact]
+        public void IgnoredDemandsGiveTheirSharedBaseDemandAlsoWithoutReason()
+        {
+            SqlDb.RunScript("CREATE TABLE LCMLicenseDemandClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Ignored BIT, IgnoreReason NVARCHAR(200), BaseDemand UNIQUEIDENTIFIER);"
+                + "INSERT INTO LCMLicenseDemandClassBase VALUES ('05000000-0000-4000-8e00-0000000000d1', '05000000-0000-4000-8f00-0000000000d1', 1, NULL, '05000000-0000-4000-8f00-0000000000d0'),"
+                + " ('05000000-0000-4000-8e00-0000000000d2', '05000000-0000-4000-8f00-0000000000d2', 1, NULL, '05000000-0000-4000-8f00-0000000000d0');");
+
+            IgnoreDemandsInfo info = new LicenseRequirementDataService().GetIgnoreDemandInfo(new[] { new Guid("05000000-0000-4000-8f00-0000000000d1"), new Guid("05000000-0000-4000-8f00-0000000000d2") });
+
+            Assert.Equal(new Guid("05000000-0000-4000-8f00-0000000000d0"), info.BaseDemandID);
+            Assert.Null(info.Reason);
+        }
+
+        [Fact]
         public void ProcessingStatusShowsTheQueueAndARunningReconciliation()
         {
             var service = new LicenseRequirementDataService();

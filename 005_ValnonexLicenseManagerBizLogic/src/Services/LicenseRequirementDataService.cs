@@ -156,8 +156,8 @@ namespace Valnonex.LicenseManager.BizLogic.Services
             var row = res.Rows[0];
             var info = new IgnoreDemandsInfo
                 {
-                    BaseDemandID = res.Rows.Count == 1 ? ConvertHelper.ParseGuid(row["BaseDemandID"], Guid.Empty) : Guid.Empty,
-                    Reason = (string)res.DataSet.Tables[0].Rows[0]["Reason"]
+                    BaseDemandID = ConvertHelper.ParseGuid(row["BaseDemandID"], Guid.Empty),
+                    Reason = res.DataSet.Tables[0].Rows[0]["Reason"] as string
                 };
 
             // Same merge rule as GetLicenseRequirementInfo: a differing base demand becomes
