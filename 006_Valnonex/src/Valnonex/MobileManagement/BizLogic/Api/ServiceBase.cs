@@ -122,8 +122,19 @@ namespace Valnonex.MobileManagement.BizLogic.Api
                 }
                 else if (this.ServiceProxy.State != CommunicationState.Closed)
                 {
-                    this.ServiceProxy.Close();
-                    Log.Debug("AirWatch service closed");
+                    try
+                    {
+                        this.ServiceProxy.Close();
+                        Log.Debug("AirWatch service closed");
+                    }
+                    catch (CommunicationException)
+                    {
+                        this.ServiceProxy.Abort();
+                    }
+                    catch (TimeoutException)
+                    {
+                        this.ServiceProxy.Abort();
+                    }
                 }
             }
         }
