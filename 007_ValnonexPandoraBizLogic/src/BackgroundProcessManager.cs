@@ -55,12 +55,18 @@ namespace Valnonex.Pandora.BizLogic
                 // still sees fresh progress and cancellation state.
                 var processUpdateTimer = new ProcessUpdateTimer(process,_processesCache,_processesToCancelCache);
                 processUpdateTimer.Start();
-                action?.Invoke(process);
-                // Only Normal processes get a finish time here; other types must set FinishTime
-                // themselves, or cleanup never removes them.
-                if (process.Type == BackgroundProcessType.Normal)
+                try
                 {
-                    process.FinishTime = DateTime.UtcNow;
+                    action?.Invoke(process);
+                }
+                finally
+                {
+                    // Only Normal processes get a finish time here; other types must set FinishTime
+                    // themselves, or cleanup never removes them.
+                    if (process.Type == BackgroundProcessType.Normal)
+                    {
+                        process.FinishTime = DateTime.UtcNow;
+                    }
                 }
             });
 

@@ -41,6 +41,16 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void ProcessWhoseActionFailsIsFinished()
+        {
+            var manager = Manager(U1);
+            var process = manager.StartNew(p => throw new InvalidOperationException("failed"));
+
+            for (var i = 0; i < 50 && !process.IsFinished; i++) System.Threading.Thread.Sleep(100);
+            Assert.True(manager.GetProcess(process.Id).IsFinished);
+        }
+
+        [Fact]
         public void OperationsSharedWithARoleAreSeenByItsMembersOnly()
         {
             var shared = Id("8f70", 1);
