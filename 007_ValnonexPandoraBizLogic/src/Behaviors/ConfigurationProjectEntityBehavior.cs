@@ -276,11 +276,11 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
             var folders = _filePackageGenerator.Value.GetFileFolders();
             foreach (var projectItem in projectRecord.Files.Where(f => !f.IsDeleted))
             {
-                // Paths that fail the validity check are skipped here rather than rejected. A
+                // Paths that fail the validity check reject the whole save. A
                 // FileFolder key that is missing from the folders map throws.
                 if (!this._filePackageGenerator.Value.IsConfigProjectFilePathValid(folders[projectItem.FileFolder], projectItem.FilePath, out var errorMsg, out var filePath, true))
                 {
-                    continue;
+                    throw new PandoraException(errorMsg);
                 }
 
                 var foundFiles = this._filePackageGenerator.Value.GetFilesByMask(filePath);
