@@ -32,7 +32,7 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
                 }
             }
 
-            base.OnAdding(dbRecord, context);
+            base.OnAdding(dbRecord, aContext);
         }
 
         public override void OnSaving(ContentWidgetTemplateViewRecord dbRecord, BehaviorActionContext context)
@@ -59,7 +59,7 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
                 }
             }
 
-            base.OnRemoving(dbRecord, context);
+            base.OnRemoving(dbRecord, aContext);
         }
 
         /// <summary>
