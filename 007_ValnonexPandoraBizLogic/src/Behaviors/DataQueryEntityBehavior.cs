@@ -76,7 +76,7 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
                     foreach (var changedFilter in changedFilters)
                     {
                         var qGroup = changedFilter.QueryFilter.FromJson<QueryFilterGroup>();
-                        var conditionsForRename = qGroup.Conditions;
+                        var conditionsForRename = CollectFromGroup(qGroup, g => g.Conditions).ToArray();
                         foreach (var con in conditionsForRename)
                         {
                             // Renames run before removals, so a renamed condition is kept under
@@ -109,6 +109,11 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
                     }
                 }
             }
+        }
+
+        private static IEnumerable<T> CollectFromGroup<T>(QueryFilterGroup filter, Func<QueryFilterGroup, IEnumerable<T>> select)
+        {
+            return select(filter).Concat(filter.Groups.SelectMany(g => CollectFromGroup(g, select)));
         }
 
         /// <summary>
