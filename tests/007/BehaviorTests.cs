@@ -74,6 +74,12 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void AddingANavigationItem_StoresTheTitleAsGiven()
+        {
+            Assert.Equal("Bob's items", Add("Bob's items").NavigationItemFragment.Title);
+        }
+
+        [Fact]
         public void AddingANavigationItem_WithoutTitleIsRefused()
         {
             Assert.Throws<Valnonex.Common.PandoraException>(() => Add(" "));

@@ -30,7 +30,6 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
 			dbRecord.NavigationItemFragment.Name =
 				Regex.Replace(dbRecord.NavigationItemFragment.Title, @"[^\w]",
 					me => me.Value == " " ? "_" : "", RegexOptions.Singleline);
-			dbRecord.NavigationItemFragment.Title = dbRecord.NavigationItemFragment.Title.Replace("'", "''");
 			int[] res =
 				_dbProvider.GetUnsecureData("PDRNavigationItemClassBase", "Name as Name",
 						"Name like '" + dbRecord.NavigationItemFragment.Name + "%'", r =>
@@ -68,6 +67,20 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
 				throw new PandoraException("TitleMustBeDefined", "`Title` must be defined");
 			var id = dbRecord.NavigationItemFragment.Id;
 			var parent = dbRecord.NavigationItemFragment.Parent;
+			if (!string.IsNullOrEmpty(dbRecord.NavigationItemFragment.VisibilityCondition))
+			{
+				var schemaValidationResult = DependencyResolver.Get<ISchemaService>().ValidateCondition("SPSUserClassBase", dbRecord.NavigationItemFragment.VisibilityCondition);
+				if (!schemaValidationResult.IsValid)
+					throw new PandoraException(true, "InvalidVisibilityCondition", "The provided Visibility Condition is invalid. {0}", schemaValidationResult.ErrorMessage);
+				try
+				{
+					DependencyResolver.Get<IDbProvider>().GetUnsecureData("SPSUserClassBase", "count(1) as cnt", dbRecord.NavigationItemFragment.VisibilityCondition);
+				}
+				catch (Exception e)
+				{
+					throw new PandoraException(true, "InvalidVisibilityCondition", "The provided Visibility Condition is invalid. {0}", e.Message);
+				}
+			}
 			if (parent == Guid.Empty)
 			{
 				base.OnModifing(dbRecord, context);
@@ -84,20 +97,6 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
 				.ToDictionary(k => k.Id, v => v.Parent);
 			if (!rows.ContainsKey(parent))
 				throw new PandoraException("ParentNavigationDoesNotExist", "Parent Navigation Item does not exist.");
-			if (!string.IsNullOrEmpty(dbRecord.NavigationItemFragment.VisibilityCondition))
-			{
-				var schemaValidationResult = DependencyResolver.Get<ISchemaService>().ValidateCondition("SPSUserClassBase", dbRecord.NavigationItemFragment.VisibilityCondition);
-				if (!schemaValidationResult.IsValid)
-					throw new PandoraException(true, "InvalidVisibilityCondition", "The provided Visibility Condition is invalid. {0}", schemaValidationResult.ErrorMessage);
-				try
-				{
-					DependencyResolver.Get<IDbProvider>().GetUnsecureData("SPSUserClassBase", "count(1) as cnt", dbRecord.NavigationItemFragment.VisibilityCondition);
-				}
-				catch (Exception e)
-				{
-					throw new PandoraException(true, "InvalidVisibilityCondition", "The provided Visibility Condition is invalid. {0}", e.Message);
-				}
-			}
 			var set = new HashSet<Guid> { id };
 			for (;;)
 			{
