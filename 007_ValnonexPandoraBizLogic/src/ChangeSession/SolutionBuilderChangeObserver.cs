@@ -93,10 +93,22 @@ namespace Valnonex.Pandora.BizLogic.ChangeSession
                         sessionObjects.Add(sessionObj);
                     }
                 }
+                else if (newObject == null && sessionObj != null && sessionObj.ChangeType != SolutionBuilderChangeType.Update)
+                {
+                    // An object inserted in this session is dropped; an earlier delete is kept.
+                    if (sessionObj.ChangeType == SolutionBuilderChangeType.Insert)
+                    {
+                        sessionObjects.Remove(sessionObj);
+                    }
+                }
                 else if (newObject == null)
                 {
-                    // A delete record is appended even if a record for this id already exists, so
-                    // the session can hold two entries for one object.
+                    // An earlier update record for this id is replaced by the delete record, so
+                    // the session holds one entry per object.
+                    if (sessionObj != null)
+                    {
+                        sessionObjects.Remove(sessionObj);
+                    }
                     sessionObj = new SolutionBuilderObjectChange
                     {
                         Id = oldObject.Id,
@@ -747,6 +759,25 @@ namespace Valnonex.Pandora.BizLogic.ChangeSession
                 }
             }
 
+            bool isCiTable = IsCiTable(current.TableName);
+
+            // Added rows are recorded through AddFragment or AddCiFragment, which save the session
+            // themselves, before the session is read below.
+            foreach (DataRow row in current.Rows)
+            {
+                if (row.RowState == DataRowState.Added)
+                {
+                    if (isCiTable)
+                    {
+                        AddCiFragment(GlobalObjectId, classSchema.InternalName, (Guid)row["Id"], (Guid)row["Owner"], (int)row["Lcid"], classSchema.InternalName);
+                    }
+                    else
+                    {
+                        AddFragment(GlobalObjectId, classSchema.InternalName, (Guid)row["Id"], classSchema.InternalName);
+                    }
+                }
+            }
+
             var session = GetChangeSessionFromRepository();
 
             if (session == null)
@@ -771,25 +802,6 @@ namespace Valnonex.Pandora.BizLogic.ChangeSession
                 sessionObjects.Add(sessionObj);
             }
 
-            bool isCiTable = IsCiTable(current.TableName);
-
-            // Added rows are recorded through AddFragment or AddCiFragment, which save the session
-            // themselves, before the comparison below runs.
-            foreach (DataRow row in current.Rows)
-            {
-                if (row.RowState == DataRowState.Added)
-                {
-                    if (isCiTable)
-                    {
-                        AddCiFragment(GlobalObjectId, classSchema.InternalName, (Guid)row["Id"], (Guid)row["Owner"], (int)row["Lcid"], classSchema.InternalName);
-                    }
-                    else
-                    {
-                        AddFragment(GlobalObjectId, classSchema.InternalName, (Guid)row["Id"], classSchema.InternalName);
-                    }
-                }
-            }
-
             if (isCiTable)
             {
                 CompareCiRow(current.Rows.OfType<DataRow>().ToArray(), original.Rows.OfType<DataRow>().ToArray(), sessionObj);
@@ -799,10 +811,8 @@ namespace Valnonex.Pandora.BizLogic.ChangeSession
                 CompareRow(current.Rows.OfType<DataRow>().ToArray(), original.Rows.OfType<DataRow>().ToArray(), sessionObj);
             }
 
-            // The session is saved here only when the object has plain fragment records. A
-            // comparison that produced only CI fragment records is not written by this call,
-            // though AddCiFragment above may already have saved inserts.
-            if (sessionObj.Fragments == null || !sessionObj.Fragments.Any())
+            // The session is saved here only when the object has plain or CI fragment records.
+            if ((sessionObj.Fragments == null || !sessionObj.Fragments.Any()) && (sessionObj.CiFragments == null || !sessionObj.CiFragments.Any()))
             {
                 return;
             }
