@@ -75,7 +75,8 @@ namespace Valnonex.Pandora.BizLogic
             lock (_locker)
             {
                 ConnectionCacheEntry entry;
-                _connections.TryRemove(connectionId, out entry);
+                if (_connections.TryGetValue(connectionId, out entry) && entry.ObjectId == objectId)
+                    _connections.TryRemove(connectionId, out entry);
 
                 var disconnectedClient = new ConcurrencyTrackingSessionItem(userId, userName, connectionId);
                 ICollection<ConcurrencyTrackingSessionItem> clients;
@@ -101,6 +102,17 @@ namespace Valnonex.Pandora.BizLogic
             lock (_locker)
             {
                 userName = null;
+                // Every object's sessions of this connection are removed, not only its latest object's.
+                foreach (var cacheItem in _clients.All)
+                {
+                    foreach (var session in cacheItem.Value.Where(x => x.ConnectionId == connectionId).ToArray())
+                    {
+                        userName = session.UserName;
+                        cacheItem.Value.Remove(session);
+                        if (cacheItem.Value.Count == 0 && Guid.TryParse(cacheItem.Key, out Guid objectId))
+                            _clients.RemoveEntry(objectId);
+                    }
+                }
                 ConnectionCacheEntry entry;
                 if (_connections.TryGetValue(connectionId, out entry))
                 {
