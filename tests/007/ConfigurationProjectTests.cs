@@ -113,6 +113,28 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void SavingAProject_KeepsTheDetailsOfALaterUpdateWhenTheFirstListedUpdateIsDropped()
+        {
+            SignIn(D1);
+            var projects = Container.Get<IGenericRecordRepositoryProvider>().GetRepository<ConfigurationProjectRecord>("PDRConfigurationProjectType");
+            var project = projects.Get(P1);
+            var changes = project.Adapter.GetMultiFragment<ConfigurationProjectChangeFragment>();
+            // the stored update of S1 (listed first) loses its details, so it repeats an earlier update of S1 listed after it
+            changes[S1Change].Descriptor = null;
+            foreach (var (date, descriptor) in new[] { (new DateTime(2023, 12, 31), null), (new DateTime(2024, 1, 3), "[{\"Type\":1,\"Id\":\"07000000-0000-4000-8a07-000000000001\",\"Data\":\"Name\",\"Operation\":1}]") })
+            {
+                var update = changes.Add();
+                update.SetNewID(Guid.NewGuid());
+                (update.ArtifactType, update.Operation, update.SchemaName, update.ObjectId, update.ObjectIds) = (3, 1, "PDRContentStructureType", S1, S1.ToString());
+                (update.Date, update.MajorPackageVersion, update.MinorPackageVersion, update.Descriptor) = (date, 1, 2, descriptor);
+            }
+            projects.Modify(project);
+
+            var stored = Db.ExecuteQuery("SELECT Descriptor FROM PDRConfigurationProjectClassChange WHERE ObjectId = @id", ("@id", S1)).Rows.Cast<DataRow>().Single();
+            Assert.Contains("\"Name\"", (string)stored[0]);
+        }
+
+        [Fact]
         public void GeneratePackage_IsRefusedWithoutThePackagingLicence()
         {
             SignIn(D1);

@@ -35,9 +35,9 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject
             // Null package versions default to 0, so a change with no version shares a group with
             // version 0.0.
             var changesByTarget = unorderedChanges.GroupBy(c => new Version(c.MajorPackageVersion.GetValueOrDefault(),c.MinorPackageVersion.GetValueOrDefault()));
-            foreach (var changes in changesByTarget)
+            foreach (var targetGroup in changesByTarget)
             {
-
+                var changes = targetGroup.Where(c => unorderedChanges.Contains(c));
                 RemoveObsoleteChanges<ConfigurationProjectGlobalLocalizationChange>(changes, unorderedChanges);
                 // Object changes are processed twice, once before and once after the CI and DD
                 // passes. The second pass sees the list as the first pass left it.
