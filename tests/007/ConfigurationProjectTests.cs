@@ -82,6 +82,16 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void DeleteObject_RecordsADeleteIntoTheActiveProject()
+        {
+            SignIn(D1);
+            var removed = Guid.NewGuid();
+            Container.Get<ISolutionBuilderChangeObserver>("ConfigurationProject").DeleteObject(removed, "PDRContentStructureType", "Extranet");
+
+            Assert.Contains(Projects.GetProject(P1).Changes, c => c.ObjectId == removed && c.Operation == (int)ConfigurationProjectChangeOperation.Delete);
+        }
+
+        [Fact]
         public void StopRecording_EndsTheRecording()
         {
             SignIn(D1);

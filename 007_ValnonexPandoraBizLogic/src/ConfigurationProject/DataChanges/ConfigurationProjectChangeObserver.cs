@@ -462,7 +462,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
                 {
                     Id = objectId,
                     SchemaName = typeName,
-                    ChangeType = ChangeType.Update
+                    ChangeType = ChangeType.Delete
                 };
 
                 UpdateRepository(change, new List<FragmentChange>(), new List<RelationChange>());
