@@ -112,7 +112,8 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges.Exporter
             var affectedRelationsMulti = changeSubChange
                 .Where(c =>
                     c.AffectedArtifactType == ConfigurationProjectChangeAffectedArtifactType.Fragments &&
-                    !string.IsNullOrWhiteSpace(c.Data)).Where(c => c.DataItems?.Any() == true).ToDictionary(key => key.Data, val => val.DataItems);
+                    !string.IsNullOrWhiteSpace(c.Data)).Where(c => c.DataItems?.Any() == true).GroupBy(c => c.Data)
+                .ToDictionary(g => g.Key, g => g.SelectMany(c => c.DataItems).Distinct().ToArray());
             bool hasAnyChildren = changeSubChange.Any(c => c.FullExport);
             // Included relations force a full export. Property or fragment changes give a partial
             // export unless some change asks for a full export of children.
