@@ -282,6 +282,10 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
                     {
                         var change = badAttr;
                         var di = badAttr.DataItems;
+                        if (di.Any(item => (Guid)item == attribute.Id))
+                        {
+                            continue;
+                        }
                         int i = 0;
                         var tmp = new Guid[1 + di.Length];
 
