@@ -116,7 +116,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject
 				hasFailures = !PackAssemblySafe(archiveCreator, name, _assemblyHelper.ServiceRepositoryDir, includeLocalization, includeConfig) || hasFailures;
 			}
 			
-			if (packageId != null)
+			if (packageId != null && string.IsNullOrEmpty(Path.GetDirectoryName(name)))
 			{
 				PackAssembly(archiveCreator, name, _assemblyHelper.PackageDir(packageId.Value), includeLocalization, includeConfig, true, true);
 			}
@@ -421,7 +421,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject
 			{
 				// A workspace name must be a single folder name, which prevents escaping the
 				// workspaces directory.
-				if (Path.IsPathRooted(space) || space.Contains(@"\") || space.Contains("/"))
+				if (Path.IsPathRooted(space) || space.Contains(@"\") || space.Contains("/") || space.Trim('.').Length == 0)
 				{
 					_logger.Warning($"{_logPrefix}: skipping wrong WorkSpace name ('{space}').");
 					continue;
