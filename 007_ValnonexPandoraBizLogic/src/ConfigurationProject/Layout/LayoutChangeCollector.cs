@@ -165,8 +165,8 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
             // view it surfaces as a View sub-change below, and for a template it produces nothing
             // here.
             if (_changeType == ConfigurationProjectChangeOperation.Delete
-                && _schemaName != TemplateViewType
-                && _schemaName != TemplateType)
+                && !_schemaName.Equals(TemplateViewType, StringComparison.InvariantCultureIgnoreCase)
+                && !_schemaName.Equals(TemplateType, StringComparison.InvariantCultureIgnoreCase))
             {
                 var objectNames = _objectService.GetObjectsDisplayStrings(
                     new[] { new ObjectDescriptor { EntityType = _schemaName, ObjectId = _changeId } });
@@ -183,7 +183,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
             }
             // Template views are reported for every operation, so the Update-only collectors below
             // never run for them.
-            if (_schemaName == TemplateViewType)
+            if (_schemaName.Equals(TemplateViewType, StringComparison.InvariantCultureIgnoreCase))
             {
                 CollectTemplateViewChanges(baseCi, id);
             }
@@ -495,13 +495,13 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Layout
             _result.Add(change);
         }
 
-        private bool IsTemplateCreation => _changeType == ConfigurationProjectChangeOperation.Create && _schemaName == TemplateType;
-        private bool IsTemplateViewCreation => _changeType == ConfigurationProjectChangeOperation.Create && _schemaName == TemplateViewType;
+        private bool IsTemplateCreation => _changeType == ConfigurationProjectChangeOperation.Create && _schemaName.Equals(TemplateType, StringComparison.InvariantCultureIgnoreCase);
+        private bool IsTemplateViewCreation => _changeType == ConfigurationProjectChangeOperation.Create && _schemaName.Equals(TemplateViewType, StringComparison.InvariantCultureIgnoreCase);
 
         /// <summary>
         /// Base layout types map to themselves with the change id; a template resolves through the
         /// repository by its id, and anything else is treated as a template view. The first list is
-        /// matched case-insensitively, but the template check earlier in Collect compares exactly.
+        /// matched case-insensitively, as is the template check earlier in Collect.
         /// </summary>
         private (string BaseCi, Guid Id) GetBaseObject() =>
             _layoutBaseCis.Any(s => s.Equals(_schemaName, StringComparison.InvariantCultureIgnoreCase))
