@@ -70,9 +70,9 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter
             }
 
             // Actions are collected with a leading separator, which is removed when the element is
-            // written. Each step assigns rather than appends, so only the last matching action
-            // survives. For example, an archive change plus an auto number change writes just
-            // "enableAutonumber".
+            // written. Each step appends, so every matching action is kept. For example, an
+            // archive change plus an auto number change writes
+            // "enableArchiveSchema|enableAutonumber".
             string actionOnUpdate = "";
 
             if (ContainsChangeType(_subChanges, ConfigurationProjectChangeOperationDetails.ConfigurationItemArchiveUsageEnabledChanged))
@@ -91,14 +91,14 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter
                 // written.
                 if (ObjectType.AutoNumberAttribute != null)
                 {
-                    actionOnUpdate = "|enableAutonumber";
+                    actionOnUpdate += "|enableAutonumber";
                     Writer.WriteElementString("AutoNumberAttribute", ObjectType.AutoNumberAttribute.ID.ToString());
                     Writer.WriteElementString("AutoNumberDigit", ObjectType.AutoNumberDigits.ToString());
                     Writer.WriteElementString("AutoNumberPrefix", ObjectType.AutoNumberPrefix);
                 }
                 else
                 {
-                    actionOnUpdate = "|disableAutonumber";
+                    actionOnUpdate += "|disableAutonumber";
                 }
             }
 
@@ -108,7 +108,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter
                 // values.
                 if (ObjectType.AutoNumberAttribute != null)
                 {
-                    actionOnUpdate = "|updateAutonumber";
+                    actionOnUpdate += "|updateAutonumber";
                     Writer.WriteElementString("AutoNumberDigit", ObjectType.AutoNumberDigits.ToString());
                     Writer.WriteElementString("AutoNumberPrefix", ObjectType.AutoNumberPrefix);
                 }
