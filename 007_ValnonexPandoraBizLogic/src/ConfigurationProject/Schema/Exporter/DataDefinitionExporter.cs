@@ -123,10 +123,10 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter
 
                 // ProtectionLevel is written on every update, whether or not it changed.
                 Writer.WriteElementString("ProtectionLevel", ((int)attr.ProtectionLevel).ToString());
-                // Both flags must be set on one change, because ContainsChangeTypeFlag tests that
-                // all bits of the mask are present.
-                if (ContainsChangeTypeFlag(attributeGroup, ConfigurationProjectChangeOperationDetails.AttributeDisplayTextChanged |
-                    ConfigurationProjectChangeOperationDetails.AttributeDescriptionChanged))
+                // Either flag on any change is enough, so each is tested on its own with
+                // ContainsChangeTypeFlag.
+                if (ContainsChangeTypeFlag(attributeGroup, ConfigurationProjectChangeOperationDetails.AttributeDisplayTextChanged) ||
+                    ContainsChangeTypeFlag(attributeGroup, ConfigurationProjectChangeOperationDetails.AttributeDescriptionChanged))
                 {
                     WriteCultureInfo(attr);
                 }
