@@ -32,10 +32,10 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema.Exporter
         {
             WriteIdentifierElements(ObjectRelation.ID, ObjectRelation.Name);
             Writer.WriteElementString("ActionOnImport", "update");
-            // Requires both the display text and description flags on the change; a change with
-            // only one of them writes just the identifier and action elements.
+            // Requires the display text or the description flag on the change; a change with
+            // neither of them writes just the identifier and action elements.
             if ((_subChange.OperationDetails & (ConfigurationProjectChangeOperationDetails.RelationDisplayTextChanged |
-                ConfigurationProjectChangeOperationDetails.RelationDescriptionChanged)) == (ConfigurationProjectChangeOperationDetails.RelationDisplayTextChanged | ConfigurationProjectChangeOperationDetails.RelationDescriptionChanged))
+                ConfigurationProjectChangeOperationDetails.RelationDescriptionChanged)) != 0)
             {
 
 
