@@ -235,6 +235,7 @@ END
                         if (changeDetails.Length == 0) yield break;
 
                         exporter.SaveUpdateSchema(schemaItem, changeDetails);
+                        forceMode = SchemaScriptMode.Merge;
                         break;
                     }
                     /* else:go on to create */
