@@ -83,6 +83,9 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Schema
                 case ConfigurationProjectChangeOperation.Update when _change.FullExport:
                     exporter.SaveCreateSchema(ci);
                     break;
+                case ConfigurationProjectChangeOperation.Update:
+                    exporter.SaveUpdateSchema(ci);
+                    break;
                 case ConfigurationProjectChangeOperation.Delete:
                     exporter.SaveDeletion(_change.ObjectId, _change.SchemaName);
 
