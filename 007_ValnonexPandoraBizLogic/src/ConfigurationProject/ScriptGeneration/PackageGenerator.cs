@@ -110,10 +110,13 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
                 var mergedAssemblies = MergeAssemblies(project.Assemblies);
                 foreach (var assemblyRef in mergedAssemblies)
                 {
-                    // The packer's return value decides whether the assembly is also marked for
-                    // sandbox deployment.
-                    assemblyRef.DeployToSandbox =
-                        _filePackageGenerator.PackAssembly(archiveCreator, assemblyRef, packageId: project.ObjectId);
+                    // The packer's return value decides whether the assembly, and each project
+                    // entry merged into it, is also marked for sandbox deployment.
+                    var deployToSandbox = _filePackageGenerator.PackAssembly(archiveCreator, assemblyRef, packageId: project.ObjectId);
+                    foreach (var projectAssembly in project.Assemblies.Where(a => a.AssemblyFileName.ToLower() == assemblyRef.AssemblyFileName.ToLower()))
+                    {
+                        projectAssembly.DeployToSandbox = deployToSandbox;
+                    }
                 }
             }
 
@@ -312,7 +315,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
                 }
             }
 
-            return assemblies;
+            return mergedAssemblies.Values.ToArray();
         }
 
         private string CreateFileName(ConfigurationProject project)
@@ -321,7 +324,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.ScriptGeneration
             // "MyVendor_SalesApp_3.1.zip". The technical name wins over the display name when it
             // is set.
             return
-                $"{MakeValidFileName(_vendorName)}_{MakeValidFileName(project.TechnicalName ?? project.Name)}_{project.MajorCurrentVersion}.{project.MinorCurrentVersion}.zip";
+                $"{MakeValidFileName(_vendorName ?? string.Empty)}_{MakeValidFileName(project.TechnicalName ?? project.Name)}_{project.MajorCurrentVersion}.{project.MinorCurrentVersion}.zip";
         }
 
         private string MakeValidFileName(string name)
