@@ -31,11 +31,11 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Validation
                 cycleSequence?.Add(this);
                 return true;
             }
-            // The sequence is filled as the recursion unwinds, so a null list is allowed only at
-            // the direct-child level and would throw at a deeper match.
+            // The sequence is filled as the recursion unwinds; a null list skips recording it
+            // at every level.
             if (Children.Any(c => c.HasChild(item, cycleSequence)))
             {
-                cycleSequence.Add(this);
+                cycleSequence?.Add(this);
                 return true;
             }
             return false;
