@@ -142,6 +142,8 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Validation
 		protected virtual bool ObjectExists(string typeName, Guid objectId)
 		{
 			var type = _schemaService.GetType(typeName);
+			if (type == null)
+				return false;
 			var objectsCount = _dbProvider.GetData(type.MainClass.InternalName, "ID",
 				$"ID = '{objectId}'").Rows.Count;
 
