@@ -148,9 +148,8 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Validation
         {
             errorMessage = string.Empty;
 
-            // ObjectIds takes precedence over Id whenever it is non-null, even if it is empty or
-            // whitespace.
-            if (change.ObjectIds != null)
+            // ObjectIds takes precedence over Id whenever it holds at least one non-empty Guid.
+            if (!string.IsNullOrWhiteSpace(change.ObjectIds) && change.ObjectIds.Split(',').Any(s => Guid.TryParse(s.Trim(), out var g) && g != Guid.Empty))
             {
                 // Duplicates and unparsable entries are dropped before counting, so "g1, g1"
                 // expects one row, not two.
@@ -163,8 +162,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.Validation
 
                 var mainClassInternalName = _schemaService.GetType(change.SchemaName).MainClass.InternalName;
 
-                // Passes only when every distinct id has a row; an empty id list asks for zero
-                // rows.
+                // Passes only when every distinct id has a row.
                 if(_dbProvider.GetData(mainClassInternalName, "ID", "ID in (@ids)", ("@ids", objectIds)).Rows.Count == objectIds.Length)
                 {
                     return true;
