@@ -155,10 +155,10 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             using (Locker.Read())
             {
                 var userId = systemUser.UserId;
-                // Lazy makes each value load from the repository once per key, even when GetOrAdd
-                // races and runs its factory on several threads.
+                // Lazy keeps one loaded value per key, even when GetOrAdd races and runs its
+                // factory on several threads; a load that throws is not kept and is retried later.
                 var widgetWithPersonalizations = _usersWithWidgetPersonalizations
-                    .GetOrAdd(widgetItem.Id, id => new Lazy<HashSet<Guid>>(() => GetPersonalizationUsers(id)))
+                    .GetOrAdd(widgetItem.Id, id => new Lazy<HashSet<Guid>>(() => GetPersonalizationUsers(id), LazyThreadSafetyMode.PublicationOnly))
                     .Value;
 
                 // Users with a personal change get an entry keyed by widget and user; everyone
@@ -166,14 +166,14 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 if (widgetWithPersonalizations.Contains(userId))
                 {
                     result =  _personalizedSourceFilters
-                        .GetOrAdd(GetWidgetUserKey(widgetItem.Id), _ => new Lazy<FiltersCacheItem>(() => GetUserSourceFilters(widgetItem)))
+                        .GetOrAdd(GetWidgetUserKey(widgetItem.Id), _ => new Lazy<FiltersCacheItem>(() => GetUserSourceFilters(widgetItem), LazyThreadSafetyMode.PublicationOnly))
                         .Value;
                     _logger.Debug($"Personalization exists for widget '{widgetItem.Id}'({widgetItem.Name}), source '{sourceId}' and user '{userId}'.");
                 }
                 else
                 {
                     var baseFilters = _baseSourceFilters
-                        .GetOrAdd(widgetItem.Id, _ => new Lazy<FiltersCacheItem>(() => GetSourceFilters(widgetItem))).Value;
+                        .GetOrAdd(widgetItem.Id, _ => new Lazy<FiltersCacheItem>(() => GetSourceFilters(widgetItem), LazyThreadSafetyMode.PublicationOnly)).Value;
                     _logger.Debug($"No personalization exists for widget '{widgetItem.Id}'({widgetItem.Name}), source '{sourceId}' and user '{userId}'. Returning base(or customized) version.");
                     result = baseFilters;
                 }
@@ -209,9 +209,21 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 }
 
                 // An entry built after the clear time already reflects the change, so it is kept;
-                // a Lazy not yet created is not forced here.
+                // a Lazy not yet created is not forced here. Personalised entries built at or
+                // before the clear time are still dropped.
                 if (_baseSourceFilters.TryGetValue(widget, out var baseSourceFilter) && baseSourceFilter.IsValueCreated && baseSourceFilter.Value.WidgetCachingTime > clearTime)
                 {
+                    if (_usersWithWidgetPersonalizations.TryGetValue(widget, out var personalizedUsers) && personalizedUsers.IsValueCreated)
+                    {
+                        foreach (Guid personalizedUser in personalizedUsers.Value)
+                        {
+                            string personalizedKey = GetWidgetUserKey(widget, personalizedUser);
+                            if (_personalizedSourceFilters.TryGetValue(personalizedKey, out var personalizedFilter) && personalizedFilter.IsValueCreated && personalizedFilter.Value.WidgetCachingTime <= clearTime)
+                            {
+                                _personalizedSourceFilters.TryRemove(personalizedKey, out _);
+                            }
+                        }
+                    }
                     _logger.Info($"Clearing filters cache for widget '{widgetId}'. Widget cache time is newer('{baseSourceFilter.Value.WidgetCachingTime}') than provided clear time('{clearTime}'), skipping cleanup process. ");
                     return;
                 }
