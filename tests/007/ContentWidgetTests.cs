@@ -183,6 +183,17 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void UpdateDataDefinition_KeepsTheStoredExtensionText()
+        {
+            var repository = Container.Get<IContentWidgetTemplateRepository>();
+            repository.UpdateDataModelExtensions(Tpl, "{\"Sources\":[{\"Name\":\"O'Brien\",\"Path\":\"src\"}]}");
+
+            Container.Get<IContentWidgetTemplateService>().UpdateDataDefinition(Tpl, "{}");
+
+            Assert.Contains("\"O'Brien\"", repository.GetDataModelExtensions(Tpl));
+        }
+
+        [Fact]
         public void TemplateUpdate_InCustomizationModeKeepsTheChangeForItsAuthor()
         {
             _user.IsCustomizationMode = true;

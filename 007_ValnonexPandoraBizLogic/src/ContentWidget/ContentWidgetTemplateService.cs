@@ -74,11 +74,9 @@ public class ContentWidgetTemplateService : IContentWidgetTemplateService, ICont
     private DataModelExtension GetDataModelExtensions(Guid templateId)
     {
         var dataModelExtensions = _templateRepository.GetDataModelExtensions(templateId);
-        // Single quotes are doubled before deserializing the JSON kept in the repository.
-        // UpdateDataDefinition and UpdateSubmitData write the result straight back, so stored
-        // quotes are doubled again on each such update.
+        // The JSON kept in the repository is deserialized as stored.
+        // UpdateDataDefinition and UpdateSubmitData write the result straight back.
         return string.IsNullOrEmpty(dataModelExtensions) ? null : dataModelExtensions
-            .Replace("\'", "\'\'")
             .FromJson<DataModelExtension>();
     }
 
@@ -448,10 +446,10 @@ public class ContentWidgetTemplateService : IContentWidgetTemplateService, ICont
             return "\"," + $"\"localizedValue\":{localeString.ToJson()}";
         }
 
-        // DME and LE markers sit inside JavaScript or JSON string literals, so backslashes are
+        // DME, LE, DMENL and LENL markers sit inside JavaScript or JSON string literals, so backslashes are
         // escaped before quotes. Reversing the order would double the backslashes added for the
         // quotes.
-        if (localeString != null && ( marker == "DME" || marker== "LE")) 
+        if (localeString != null && ( marker == "DME" || marker== "LE" || marker == "DMENL" || marker == "LENL")) 
         {
             
             localeString = localeString.Replace("\\", "\\\\").Replace("\"", "\\\"");
