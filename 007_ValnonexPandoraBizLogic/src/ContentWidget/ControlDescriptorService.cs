@@ -55,13 +55,13 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             // Each culture gets its own cache entry keyed by LCID. Only the neutral English LCID 9
             // skips localization; en-US (1033) is a different key and goes through the translation
             // path.
-            var cacheDescriptor = _controlDescriptorsCache.AddOrGetExisting(lcid, () =>
+            var cacheDescriptor = GetOrAddBucket(lcid, () =>
             {
                 if (lcid != 9)  // Do not return translations for English
                 {
                     // The English bucket is built or reused first, so non-English entries share
                     // its repository reads instead of querying again.
-                    var bucket = _controlDescriptorsCache.AddOrGetExisting(9, () =>
+                    var bucket = GetOrAddBucket(9, () =>
                     {
                         Dictionary<Guid, ControlDescriptor> baseDescriptors;
                         ILookup<Guid, ControlPropertyDescriptor> propertyDescriptors;
@@ -143,6 +143,9 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             return new ControlDescriptors { Base = cacheDescriptor.ControlDescriptors, Full = cacheDescriptor.FullDescriptors };
         }
 
+        private ControlDescriptorCacheBucket GetOrAddBucket(int lcid, Func<ControlDescriptorCacheBucket> factory) =>
+            _controlDescriptorsCache != null ? _controlDescriptorsCache.AddOrGetExisting(lcid, () => factory()) : factory();
+
         private static void LocalizeControlDescriptors(ControlDescriptorCacheBucket cacheBucket)
         {
             foreach (var c in cacheBucket.ControlDescriptors)
@@ -157,8 +160,8 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 {
                     // Property titles are replaced only when a non-empty translation exists;
                     // otherwise the stored title stays.
-                    var propertyAttributesLocalizations = cacheBucket.ControlDescriptorPropertiesLocalization[p.Id];
-                    p.Title = GetAttributeLocalization(propertyAttributesLocalizations, "Title") ?? p.Title;
+                    if (cacheBucket.ControlDescriptorPropertiesLocalization.TryGetValue(p.Id, out LocalizationDataAttribute[] propertyAttributesLocalizations))
+                        p.Title = GetAttributeLocalization(propertyAttributesLocalizations, "Title") ?? p.Title;
                 }
             }
         }
@@ -212,11 +215,11 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 
         public void ClearCache()
         {
-            _controlDescriptorsCache.Clear();
+            _controlDescriptorsCache?.Clear();
             ClearStylesCache();
         }
 
-		public void ClearStylesCache() => _stylesCache.Clear();
+		public void ClearStylesCache() => _stylesCache?.Clear();
 
         private static ControlDescriptor AddAncestorsProperties(ControlDescriptor controlDescriptor, ControlDescriptor[] baseDescriptors)
         {
