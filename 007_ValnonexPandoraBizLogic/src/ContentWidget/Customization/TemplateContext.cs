@@ -61,9 +61,8 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget.Customization
     /// </summary>
     public string NonVisualHtml
     {
-      // Reads only the parent's field, not the parent's property. In a chain three deep the
-      // grandparent's value is not seen, but this setter still walks up to the root.
-      get => _parent?._nonVisualHtml ?? _nonVisualHtml;
+      // Reads the parent's property, so the value comes from the root, where this setter writes.
+      get => _parent?.NonVisualHtml ?? _nonVisualHtml;
       set
       {
         if (_parent != null)
