@@ -921,12 +921,12 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget.Customization
                         updateInfo.Views.ForUpdate.Add(xChange.updatedView);
                     }
                 }
-                else if ((xChange.original.System || !(xChange.partnersDiffs.Length == 0 && !xChange.original.PartnerCustomization)) && !xChange.original.Published)
+                else if (xChange.original.System || xChange.original.Published || !(xChange.partnersDiffs.Length == 0 && !xChange.original.PartnerCustomization))
                 {
                     if (xChange.customizedDiff == null)
                     {
                         // A plain view hidden by the user (Position -1) is deleted.
-                        if (xChange.partnersDiffs.Length == 0 && !xChange.original.PartnerCustomization && xChange.personalizedDiff.Position == -1)
+                        if (xChange.partnersDiffs.Length == 0 && !xChange.original.System && !xChange.original.PartnerCustomization && xChange.personalizedDiff.Position == -1)
                         {
                             updateInfo.Views.ForDelete.Add(xChange.updatedView);
                         }
