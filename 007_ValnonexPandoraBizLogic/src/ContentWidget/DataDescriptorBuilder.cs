@@ -249,8 +249,10 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                     continue;
                 }
                 // Only control properties that name a RelatedProperty can add derived paths.
-                // Indexing the map throws if the control name is not present in it.
-                var controlPropertyDescriptors = _controlDescriptors.Value?[propertyPosition.Name]?.Properties.Where(w => !string.IsNullOrEmpty(w.RelatedProperty)).ToArray();
+                // Controls whose name is not present in the map are skipped.
+                ControlDescriptor controlDescriptor = null;
+                _controlDescriptors.Value?.TryGetValue(propertyPosition.Name, out controlDescriptor);
+                var controlPropertyDescriptors = controlDescriptor?.Properties.Where(w => !string.IsNullOrEmpty(w.RelatedProperty)).ToArray();
                 if (controlPropertyDescriptors == null || controlPropertyDescriptors.Length == 0)
                 {
                     continue;
@@ -322,9 +324,9 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             DataDescriptor prev = null;
             foreach (var one in arrayPaths)
             {
-                // Beyond level 1, a path only belongs under this parent when its previous segment
-                // equals parentPart. The full prefix is not compared.
-                if (one.Length <= level || (level > 1 && one[level - 1] != parentPart))
+                // Beyond level 1, a path only belongs under this parent when its segments after
+                // the first one match the parent's path.
+                if (one.Length <= level || (level > 1 && !path.EndsWith("." + string.Join(".", one, 1, level - 1), StringComparison.Ordinal)))
                 {
                     continue;
                 }
