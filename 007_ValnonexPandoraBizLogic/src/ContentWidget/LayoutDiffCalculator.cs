@@ -130,7 +130,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 var currentItems = decomposedCurrent[container].Item.Items;
                 // A container with fewer than two children on either side cannot have a reorder
                 // among its own items.
-                if (originalItems.Length > 1 && currentItems.Length > 1)
+                if (originalItems != null && originalItems.Length > 1 && currentItems.Length > 1)
                 {
                     AddShiftsWithinContainer(originalItems, currentItems, container);
                 }
