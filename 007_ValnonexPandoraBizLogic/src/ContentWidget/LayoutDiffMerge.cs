@@ -297,7 +297,12 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 
             foreach (var typeChange in typeChanges)
             {
-                var item = GetItemInfoOrFail(typeChange.Key, decomposedLayout).Item;
+                var item = GetItemInfoOrFail(typeChange.Key, decomposedLayout)?.Item;
+                if (item == null)
+                {
+                    continue;
+                }
+
                 item.Type = typeChange.Value;
             }
         }
