@@ -44,8 +44,8 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget.LayoutGenerator
 		[JsonIgnore]
 		public LayoutGridFlex FlexOption
 		{
-			// Throws when Flex is null, that is after a cell is set to FixedSize.
-			get => (LayoutGridFlex) Flex;
+			// Flex is null after a cell is set to FixedSize, so null reads back as FixedSize.
+			get => Flex == null ? LayoutGridFlex.FixedSize : (LayoutGridFlex) Flex;
 			set
 			{
 				if (value == LayoutGridFlex.FixedSize)
