@@ -542,9 +542,17 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
         {
             // This clears the cached items and the loaded flag, so the next call reloads every
             // source.
-            _localizationItems.Clear();
-            _isLoaded = false;
-            LoadAllToCache();
+            _lockSlim.EnterWriteLock();
+            try
+            {
+                _localizationItems.Clear();
+                _isLoaded = false;
+                LoadAllToCache();
+            }
+            finally
+            {
+                _lockSlim.ExitWriteLock();
+            }
         }
 
         public LocalizationItem[] GetAllTranslations()
