@@ -234,7 +234,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                     // would make ToDictionary throw.
                     widgetInstance.Localization = localization.ToDictionary(
                         l => l.FrontendKey,
-                        l => l.Translations.OrderByDescending(t => t.Lcid == culture.LCID).ThenByDescending(t => t.Lcid == culture.Parent.LCID).FirstOrDefault()?.Value ?? l.Value
+                        l => l.Translations.OrderByDescending(t => t.Lcid == culture.LCID).ThenByDescending(t => t.Lcid == culture.Parent.LCID).FirstOrDefault(t => t.Lcid == culture.LCID || t.Lcid == culture.Parent.LCID)?.Value ?? l.Value
                     );
                 }
 
