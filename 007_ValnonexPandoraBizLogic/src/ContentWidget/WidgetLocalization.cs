@@ -312,7 +312,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 					}
 
 					return true;
-				})).Value;
+				}, LazyThreadSafetyMode.PublicationOnly)).Value;
 		}
 
 		public LocalizationStringFull GetLocalizationString(string key)
