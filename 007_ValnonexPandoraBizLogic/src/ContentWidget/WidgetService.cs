@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -25,6 +26,8 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 
         private readonly ICollectionCache<string, Dictionary<Guid, LocalizationDataAttribute[]>> _localizationCache;
 
+        private readonly ConcurrentDictionary<Guid, string> _defaultTitles = new ConcurrentDictionary<Guid, string>();
+
         public WidgetService(ICacheProvider cacheProvider, IContentWidgetCommonService contentWidgetCommonService, IDataLocalizationRepository dataLocalizationRepository)
         {
             _contentWidgetCommonService = contentWidgetCommonService;
@@ -40,10 +43,15 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 AllWidgetsCacheKey,
                 () =>
                 {
-                    return _contentWidgetCommonService.GetWidgetsByType(ContentWidgetType.UserWidget)
+                    var widgets = _contentWidgetCommonService.GetWidgetsByType(ContentWidgetType.UserWidget)
                         .OrderBy(w => w.Name)
                         .Cast<WidgetInfo>()
                         .ToArray();
+                    foreach (var w in widgets)
+                    {
+                        _defaultTitles[w.WidgetId] = w.Title;
+                    }
+                    return widgets;
                 });
 
             // Runs on every call because the culture can differ per request; it writes titles onto
@@ -85,6 +93,10 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 if(translation?.Value != null)
                 {
                     widget.Title = translation.Value;
+                }
+                else if (_defaultTitles.TryGetValue(widget.WidgetId, out var defaultTitle))
+                {
+                    widget.Title = defaultTitle;
                 }
             }
         }
