@@ -494,8 +494,8 @@ namespace Valnonex.Pandora.BizLogic.Dashboard
                 {
                     var audience = item.Value;
                     audience.Unrestricted = audienceInfo.Unrestricted;
-                    audience.Roles = audience.Roles.Union( audienceInfo.Roles ).ToArray();
-                    audience.Users = audience.Users.Union( audienceInfo.Users ).ToArray();
+                    audience.Roles = audience.Roles.Union( audienceInfo.Roles ?? Array.Empty<Guid>() ).ToArray();
+                    audience.Users = audience.Users.Union( audienceInfo.Users ?? Array.Empty<Guid>() ).ToArray();
 
                     var id = item.Key;
                     audienceManager.UpdateAudience(new UpdateAudienceInfo { ObjectIds = new[] { id }, Audience = audience });
