@@ -305,6 +305,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
 		    try
 		    {
 				_dataQueryFilterRepository.RemoveFilter(filterId);
+				ClearFiltersCache();
 		    }
 		    catch (PersistenceException exception)
 		    {
@@ -339,7 +340,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
 
 		private DataQueryFilterData[] GetDataQueryFiltersCache()
 		{
-			var filters = _filterCache.AddOrGetExisting(SystemConfiguredFiltersCacheKey, () =>
+			var filters = _filterCache?.AddOrGetExisting(SystemConfiguredFiltersCacheKey, () =>
 			{
 				// When the filter set is reloaded, localization is dropped too, because it was
 				// fetched for the previous set of ids.
@@ -347,9 +348,10 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
 				var request = new DataQueryFilterRequest { ConfiguredAudience = true, SystemOrConfiguredAudience = true };
                 var filters = GetFiltersFromRepository(request);
 				return filters;
-			});
+			}) ?? GetFiltersFromRepository(new DataQueryFilterRequest { ConfiguredAudience = true, SystemOrConfiguredAudience = true });
 
-			// Localization is reapplied on every read to the cached instances themselves.
+			// Localization is reapplied on every read to copies of the cached instances.
+			filters = filters?.Select(f => new DataQueryFilterData(f)).ToArray();
 			LocalizeQueryFilters(filters);
 
             return filters;
