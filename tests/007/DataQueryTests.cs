@@ -202,6 +202,16 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void GetDataCountForRelation_CountsTheRowsTheRelationReads()
+        {
+            var relation = new DataQueryRelationInfo { EntityClassName = "DQTicketClassBase", RelationName = "Owner", FragmentId = Id("1d11", 1) };
+            Assert.Equal(1, Service.GetDataCountForRelation(relation));
+
+            relation.AddedRelations = Id("8f41", 2).ToString();
+            Assert.Equal(Service.GetDataForRelation(relation).Data.Rows.Count, Service.GetDataCountForRelation(relation));
+        }
+
+        [Fact]
         public void Create_MakesADataDefinitionWithAColumnPerAttribute()
         {
             var created = Service.Create("All tickets", "DQTicketClassBase");

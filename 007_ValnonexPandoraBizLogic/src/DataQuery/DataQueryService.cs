@@ -509,7 +509,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
                 _runtimeRepository.GetAggregatedValues(extendedRequest.Value.className, extendedRequest.Value.extendedRequestInfo, aggrColumnsList, PreferredCurrencyCode, groupByDQColumn);
         }
 
-        private string PreferredCurrencyCode => UserProfile.GetInteractiveUserInfo().Currency ?? _globalConfiguration.General.DefaultCurrencyCode;
+        private string PreferredCurrencyCode => UserProfile.GetInteractiveUserInfo()?.Currency ?? _globalConfiguration.General.DefaultCurrencyCode;
 
         private static DataQueryColumn FindColumn(DataQueryColumn[] columns, string name) => Array.Find(columns, c => name?.Equals(c.Name, StringComparison.OrdinalIgnoreCase) ?? false)
                                           ?? throw new PandoraException("DataQueryColumnMissing", "Column \"{0}\" was not found in DataQuery", name);
@@ -1403,14 +1403,14 @@ end catch";
             return _runtimeRepository.GetData(className, new DataQueryRequestInfoEx
             {
                 FilterExpression = filterExpression,
-                DataQueryId = dataQueryCacheInfo.DataQuery.Id,
+                DataQueryId = dataQueryCacheInfo?.DataQuery.Id ?? Guid.Empty,
                 QueryColumns = columns,
                 OrderBy = relationInfo.GetOrderBy(),
                 CustomFilters = GetAdditionalFilterWithParams(relationInfo),
                 RelationBaseClassName = relationInfo.EntityClassName,
                 RelationName = relationInfo.RelationName,
                 RelationBaseId = relationInfo.FragmentId,
-                PrimaryFilter = dataQueryCacheInfo.DataQuery.PrimaryFilter,
+                PrimaryFilter = dataQueryCacheInfo?.DataQuery.PrimaryFilter,
                 UseObjectId = relationInfo.UseObjectId
             });
         }
@@ -1513,6 +1513,7 @@ end catch";
 
             query = query ?? GetFromCacheByClass(className);
             var dataQuery = query?.DataQuery;
+            var filterIds = (relationInfo.SubFilters ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(f => ConvertHelper.ParseGuid(f)).Where(f => f != Guid.Empty);
             var dataQueryRequestInfo = new DataQueryRequestInfo
             {
                 Page = relationInfo.page,
@@ -1521,7 +1522,13 @@ end catch";
                 Search = relationInfo.search,
                 Filters = relationInfo.GetFilters(),
                 CustomFilters = GetAdditionalFilterWithParams(relationInfo),
-                EntityTypes = SplitTypes(relationInfo.EntityTypeName)
+                EntityTypes = SplitTypes(relationInfo.EntityTypeName),
+                DataQueryId = dataQuery?.Id ?? Guid.Empty,
+                FilterExpression = string.Join(" and ", filterIds.Select(f => {
+                    if (_filterCache.TryGetCacheItem(f, out var filterExpression))
+                        return filterExpression;
+                    return null;
+                }).Where(f => !string.IsNullOrEmpty(f)).Select(f => "(" + f + ")"))
             };
 
             var extendedRequestInfo = ExtendRequestInfo(dataQueryRequestInfo, LoadColumns(query, className), extraFilter);
@@ -1529,6 +1536,11 @@ end catch";
             extendedRequestInfo.AttachedFilterGroups = GetAttachedFilterGroups(queryFilters, dataQueryRequestInfo.Filters);
             extendedRequestInfo.PrimaryFilter = dataQuery?.PrimaryFilter;
             extendedRequestInfo.PrimaryFilter = this._workspaceFilterService.AddWorkspaceFilter(extendedRequestInfo.PrimaryFilter, className);
+            extendedRequestInfo.RelationBaseClassName = relationInfo.EntityClassName;
+            extendedRequestInfo.RelationName = relationInfo.RelationName;
+            extendedRequestInfo.RelationBaseId = relationInfo.FragmentId;
+            extendedRequestInfo.AddedRelations = relationInfo.AddedRelations;
+            extendedRequestInfo.UseObjectId = relationInfo.UseObjectId;
             return _runtimeRepository.GetDataCount(className, extendedRequestInfo);
         }
 
@@ -1819,7 +1831,7 @@ end catch";
 
             if (!string.IsNullOrWhiteSpace(dataQueryInfo.SchemaClassName))
             {
-                _dataQueryByClassNameCache.RemoveEntry(dataQueryInfo.SchemaClassName);
+                _dataQueryByClassNameCache.RemoveEntry(dataQueryInfo.SchemaClassName.ToLowerInvariant());
                 CachedDataQueryRemoved?.Invoke(dataQueryInfo.SchemaClassName);
             }
 
