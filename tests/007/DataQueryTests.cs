@@ -212,6 +212,15 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void SqlDataQuery_CachedResultsFollowTheRequestedOrder()
+        {
+            Db.ExecuteQuery("UPDATE PDRDataQueryClassBase SET AllowCache = 1, CacheInterval = 5 WHERE [Expression-ObjectID] = @q", ("@q", Q2));
+
+            Assert.Equal("Mail down", Column(Service.GetData(Q2, new DataQueryRequest { orderBy = "Subject" }), "Subject")[0]);
+            Assert.Equal("VPN slow", Column(Service.GetData(Q2, new DataQueryRequest { orderBy = "Subject desc" }), "Subject")[0]);
+        }
+
+        [Fact]
         public void Create_MakesADataDefinitionWithAColumnPerAttribute()
         {
             var created = Service.Create("All tickets", "DQTicketClassBase");

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Valnonex.Common;
 using Valnonex.Common.Collections;
+using Valnonex.Common.Json;
 using Valnonex.DataLayer.Common;
 using Valnonex.DataLayer.Persistence;
 using Valnonex.Pandora.Contracts.DataQuery;
@@ -72,7 +73,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
                 allowCache = false;
             }
 
-            string[] orderBy = requestInfo?.OrderBy
+            string[] orderBy = requestInfo?.OrderBy?
                 .Where(o => !string.IsNullOrWhiteSpace(o.Column) && SafeColumnNamePattern.IsMatch(o.Column))
                 .Select(o => o.Column + " " + (o.Type == OrderType.Asc ? "Asc" : "Desc"))
                 .ToArray() ?? Array.Empty<string>();
@@ -87,19 +88,21 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
                 return _repository.GetSqlQueryData(sqlText, SqlDataQueryTimeout, prepare);
             }
 
-            String cacheKey = cacheInfo.GetCacheKey(id);
+            String cacheKey = cacheInfo.GetCacheKey(id) + "|" + string.Join(",", orderBy) + "|"
+                              + string.Join(",", requestInfo?.CustomFilters?.Parameters?.Cast<QueryFilterParameter>()
+                                                     .Select(p => p.Name + "=" + p.Value.ToJson()) ?? Enumerable.Empty<string>());
 
             return _dataQuerySqlResultCache != null
                        ? _dataQuerySqlResultCache.AddOrGetExisting(
                            cacheKey,
-                           () => GetTaggedSqlQueryData(sqlText, cacheInfo, eTag),
+                           () => GetTaggedSqlQueryData(sqlText, cacheInfo, eTag, prepare),
                            cacheInfo.CacheInterval * 60)
-                       : GetTaggedSqlQueryData(sqlText, cacheInfo, eTag);
+                       : GetTaggedSqlQueryData(sqlText, cacheInfo, eTag, prepare);
         }
 
-        private DataQueryRequestResult GetTaggedSqlQueryData(String sql, DataQueryCacheInfo cache, Guid eTag)
+        private DataQueryRequestResult GetTaggedSqlQueryData(String sql, DataQueryCacheInfo cache, Guid eTag, Action<DbCommand> prepare)
         {
-            DataQueryRequestResult result = _repository.GetSqlQueryData(sql, SqlDataQueryTimeout * 2, null);
+            DataQueryRequestResult result = _repository.GetSqlQueryData(sql, SqlDataQueryTimeout * 2, prepare);
             result.CacheInfo = new DataQueryCacheInfo(cache.AllowCache, cache.CultureSensitive, cache.CacheInterval, eTag);
             return result;
         }
