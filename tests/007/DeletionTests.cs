@@ -42,6 +42,20 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void DeletingADataQuery_IsRefusedWhenItsAffectedSetChangedAfterTheEvaluation()
+        {
+            // the first filter's ID has a negative hash code, as about half of all new IDs do
+            var filters = Container.Get<IDataQueryFilterRepository>();
+            filters.AddFilter(new DataQueryFilterFull { Id = new Guid("07000000-0000-4000-9a0b-800000000081"), Title = "Open", DataQuery = Q, DatasetView = L1, QueryFilter = "{}" }, true);
+            var references = new Dictionary<Guid, string> { [Q] = "PDRDataQueryType" };
+            var evaluation = Manager.EvaluateDeleteObjects(new EvaluateDeleteObjectsRequest { ObjectReferences = references });
+            filters.AddFilter(new DataQueryFilterFull { Title = "Cheap", DataQuery = Q, DatasetView = L1, QueryFilter = "{}" }, true);
+
+            Assert.Throws<InvalidOperationException>(() => Manager.RunDeleteOperationAsync(new DeleteEntityObjectsRequest { ObjectReferences = references, OperationHash = evaluation.OperationHash }));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM PDRDataQueryClassBase WHERE [Expression-ObjectID] = @id", Q));
+        }
+
+        [Fact]
         public void DeletingTheDefaultDataQuery_MakesAnotherQueryOfItsClassTheDefault()
         {
             // a second data definition of the tickets' class, not the default

@@ -244,9 +244,9 @@ namespace Valnonex.Pandora.BizLogic.Delete
 		{
             var collector = CreateObjectCollector();
 		    var allAffectedObjects = collector.CollectAffectedObjects(delObjectInfo);
-		    // Combines ID hashes with bitwise OR, so the value depends only on which bits appear
-		    // across the set, not on order. Example: hashes 0b0101 and 0b0011 give 0b0111.
-		    hash = allAffectedObjects.Select(item => item.Id).Aggregate(0, (current, id) => current | id.GetHashCode());
+		    // Combines ID hashes over the sorted IDs, so the value does not depend on order; the
+		    // sign bit is cleared and the low bit set so the result is always positive.
+		    hash = (allAffectedObjects.Select(item => item.Id).OrderBy(id => id).Aggregate(17, (current, id) => unchecked(current * 31 + id.GetHashCode())) & int.MaxValue) | 1;
 			return allAffectedObjects;
 		}
 	}
