@@ -26,9 +26,10 @@ namespace Valnonex.Pandora.BizLogic.Export
             {
                 // Null string fields become a marker first so they are written as elements;
                 // otherwise WriteXml would leave them out.
-                FixEmptyStringFields(dataSet);
+                var exportSet = dataSet.Copy();
+                FixEmptyStringFields(exportSet);
 
-                dataSet.WriteXml(stream2, XmlWriteMode.IgnoreSchema);
+                exportSet.WriteXml(stream2, XmlWriteMode.IgnoreSchema);
                 SortByReferences(stream2, stream1);
 
                 string xmlString = Encoding.UTF8.GetString(stream1.ToArray());
@@ -41,11 +42,10 @@ namespace Valnonex.Pandora.BizLogic.Export
                 // out of the output.
                 xmlString = Regex.Replace(xmlString, @"[ \t]*<\w+>" + Regex.Escape("__REMOVE_STRING__") + @"</\w+>[ \t]*\r?\n", String.Empty);
 
-                // Adds the xsi namespace that the nil attributes need, assuming the root element
-                // is NewDataSet.
+                // Adds the xsi namespace that the nil attributes need to the root element.
                 if (!xmlString.Contains("xmlns:xsi"))
                 {
-                    xmlString = xmlString.Replace("<NewDataSet", "<NewDataSet xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"");
+                    xmlString = new Regex(@"<[^\s/>?!]+").Replace(xmlString, "$0 xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"", 1);
                     return Encoding.UTF8.GetBytes(xmlString);
                 }
 
