@@ -224,11 +224,11 @@ namespace Valnonex.Pandora.BizLogic.Export
 
         public byte[] MakeDelete(EntityObject[] selectedObjects)
         {
-            // Each item's SkipCondition is inserted into the XML as it stands, with no escaping.
+            // Each item's SkipCondition is XML-escaped before it is inserted into the XML.
             // The type id comes from the schema by TypeName.
             var deleteItems = selectedObjects.Select(s => string.IsNullOrEmpty(s.SkipCondition)
                                                             ? string.Format(DeleteItem, s.ObjectId, _schemaService.GetTypeByName(s.TypeName).Id)
-                                                            : string.Format(DeleteItemWithCondition, s.ObjectId, _schemaService.GetTypeByName(s.TypeName).Id, s.SkipCondition));
+                                                            : string.Format(DeleteItemWithCondition, s.ObjectId, _schemaService.GetTypeByName(s.TypeName).Id, System.Security.SecurityElement.Escape(s.SkipCondition)));
             // Items are joined with CRLF to match the line endings of the template.
             var export = string.Format(DeleteTpl, string.Join("\r\n", deleteItems));
 
@@ -1374,7 +1374,7 @@ namespace Valnonex.Pandora.BizLogic.Export
                                             Width = column.Width,
                                             DataType = TypeToOpenXml(column.ValueType),
                                             Format = column.Format,
-                                            Hidden = !columnsHashSet.Contains(column.Name),
+                                            Hidden = !string.IsNullOrEmpty(exportData.Columns) && !columnsHashSet.Contains(column.Name),
                                             Position = column.Position
                                         });
 
