@@ -45,6 +45,19 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void FragmentTextSetToNullIsStoredAsNull()
+        {
+            var row = new DataTable();
+            row.Columns.Add("ID", typeof(string));
+            row.Columns.Add("Title", typeof(object));
+            row.Rows.Add("07000000-0000-4000-8f31-000000000001", DBNull.Value);
+
+            Container.Get<IFragmentService>().Update(Main, new JsonDataRow(row.Rows[0]));
+
+            Assert.Equal(DBNull.Value, Db.ExecuteQuery("SELECT Title FROM ESMWorkspaceClassBase WHERE [Expression-ObjectID] = @id", ("@id", WS1)).Rows[0][0]);
+        }
+
+        [Fact]
         public void DeletedObjectIsGone()
         {
             Service.Delete(Workspace, WS2);

@@ -115,7 +115,7 @@ namespace Valnonex.Pandora.BizLogic.Generic
 
                 var value = ConvertType(userRow[name], dbColumn.DataType);
 
-                if (dbColumn.DataType == typeof(String) || value is string)
+                if (!(value is DBNull) && (dbColumn.DataType == typeof(String) || value is string))
                 {
                     value = value.ToString()?.Replace("'", "''");
                 }
