@@ -176,10 +176,12 @@ namespace Valnonex.Pandora.BizLogic.Generic
             if (classInfo == null) throw new ArgumentException("Data Definition with name '" + ddName + "' does not exist.");
             var relation = classInfo.Relations.FirstOrDefault(r => r.AttributeNameLeft == relationName);
             string className = relation?.AttributeNameRight;
+            string listClassName = relation?.ClassRight.InternalName;
             if (relation == null)
             {
                 relation = classInfo.Relations.FirstOrDefault(r => r.AttributeNameRight == relationName && r.ClassRight.InternalName == classInfo.InternalName);
                 className = relation?.AttributeNameLeft;
+                listClassName = relation?.ClassLeft.InternalName;
                 if(relation == null)
                     throw new ArgumentException("Relation '" + relationName + "' doesn't belong to Data Definition '" + ddName + "'.");
             }
@@ -197,7 +199,7 @@ namespace Valnonex.Pandora.BizLogic.Generic
                     : filter + " AND (" + request.Where + ")";
             }
 
-            return GetList(relation.ClassRight.InternalName, request);
+            return GetList(listClassName, request);
         }
 
         public void DeleteRelation(string ddName, Guid fragmentId, string relationName, Guid relationFragmentId)
@@ -304,7 +306,7 @@ namespace Valnonex.Pandora.BizLogic.Generic
                 columnName = relation.AttributeNameRight;
                 if (relation.AttributeNameLeft == relationName)
                 {
-                    setValue = $"'{fragmentId}' as fragId";
+                    setValue = setNull ? "null as fragId" : $"'{fragmentId}' as fragId";
                     filter = $"ID='{relationFragmentId}'";
                 }
             }
