@@ -278,7 +278,7 @@ namespace Valnonex.Pandora.BizLogic.Generic
                     // over plain "UsedInType". It is added to the user table so AddRow can stamp
                     // it with the owning object's id.
                     var typeColumnName = dbTable.Columns.Contains(typeColumnNameOld) ? typeColumnNameOld : dbTable.Columns.Contains("UsedInType") ? "UsedInType" : null;
-                    if (typeColumnName!=null)
+                    if (typeColumnName!=null && !userTable.Columns.Contains(typeColumnName))
                     {
                         userTable.Columns.Add(typeColumnName, typeof(string));
                     }
