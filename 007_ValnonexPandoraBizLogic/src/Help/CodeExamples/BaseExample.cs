@@ -97,13 +97,13 @@ namespace Valnonex.Pandora.BizLogic.Help.CodeExamples
             // An empty string means the type is not a simple type.
             if (simple != string.Empty)
             {
-                body.Append(simple);
+                body.Append(isStart && !isCollection ? "\"" + simple : simple);
             }
             else if (types.TryGetValue(type, out OperationTypeDescription type2))
             {
                 if (type2.IsEnum)
                 {
-                    body.Append("0");
+                    body.Append(isStart && !isCollection ? "\"0" : "0");
                 }
                 else if (recursionDepth > 20)
                 {
@@ -113,7 +113,7 @@ namespace Valnonex.Pandora.BizLogic.Help.CodeExamples
                 else
                 {
                     recursionDepth++;
-                    if (isStart) body.Append("\"");
+                    if (isStart && !isCollection) body.Append("\"");
                     body.Append("{\" +" + Environment.NewLine);
                     foreach (OperationParameterDescription property in type2.Properties)
                     {
@@ -129,7 +129,7 @@ namespace Valnonex.Pandora.BizLogic.Help.CodeExamples
 
                         // A property that refers back to its own type gets null or an empty array
                         // instead of recursing.
-                        if (thisPureType == type2.Name)
+                        if (thisPureType == type)
                         {
                             body.Append((thisIsCollection ? "[ ],\" +" : "null,\" +") + Environment.NewLine);
                         }
@@ -144,7 +144,7 @@ namespace Valnonex.Pandora.BizLogic.Help.CodeExamples
             else
             {
                 // An unknown type is written as an empty object.
-                body.Append("{ }");
+                body.Append(isStart && !isCollection ? "\"{ }" : "{ }");
             }
             if (isCollection)
             {
