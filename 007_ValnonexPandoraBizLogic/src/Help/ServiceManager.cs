@@ -138,6 +138,10 @@ namespace Valnonex.Pandora.BizLogic.Help
 				throw new PandoraException("No operation id");
 			}
 			var operation = GetOperationDescription(ids.First());
+			if (operation == null)
+			{
+				throw new PandoraException("No operation description");
+			}
 			// The host is everything before "/m42Services/"; if that is not found, Remove(0) makes
 			// the host empty.
 			var lower = uri.IndexOf("/m42Services/", StringComparison.OrdinalIgnoreCase);
@@ -899,6 +903,10 @@ namespace Valnonex.Pandora.BizLogic.Help
 		public OperationDescriptionProxy GetOperationDescriptionProxy(Guid id)
 		{
 			var description = GetOperationDescription(id);
+			if (description == null)
+			{
+				throw new PandoraException("No operation description");
+			}
 			return MapToOperationDescriptionProxy(description);
 		}
 
