@@ -165,8 +165,7 @@ namespace Valnonex.Pandora.BizLogic.Help
             if (!string.IsNullOrEmpty(path))
             {
                 mainTypeToken =
-                    operation.GetUsedTypes()?[mainTypeToken?.ToString() ?? ""]//Get main type descriptor
-                    ?["Descriptor"]//Get object descriptor
+                    operation.GetObjectDescriptor(mainTypeToken?.ToString())//Get main type object descriptor
                     ?[path]//Get array type descriptor
                     ?["Type"];// Get type of array
             }
@@ -188,10 +187,9 @@ namespace Valnonex.Pandora.BizLogic.Help
 
             if (!string.IsNullOrEmpty(path) && mainTypeToken?.ToString() != "RequestContract")
             {
-                // This lookup reads the response used types, not the request ones.
+                // This lookup reads the request used types.
                 mainTypeToken =
-                    operation.GetUsedTypes()?[mainTypeToken?.ToString() ?? ""]//Get main type descriptor
-                    ?["Descriptor"]//Get object descriptor
+                    operation.GetRequestObjectDescriptor(mainTypeToken?.ToString())//Get main type object descriptor
                     ?["Type"];// Get type of array
             }
 
