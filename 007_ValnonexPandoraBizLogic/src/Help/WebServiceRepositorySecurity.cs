@@ -111,12 +111,19 @@ namespace Valnonex.Pandora.BizLogic.Help
             AudienceInfo audienceInfo = null;
             var audienceInfos = new List<AudienceInfo>();
             
-            // Refreshes the published flags at most once per minute before they are read.
+            // Waits for the initial load, as GetPublishedWebApiOperation does, then refreshes the
+            // published flags at most once per minute before they are read.
+            _locker.WaitOne(TimeSpan.FromMinutes(10));
             CheckServicesIsPublishedChanged();
 
 
             bool isPublished;
-            if (!_publishedServices.TryGetValue(serviceObjId, out isPublished) || !isPublished)
+            bool isKnown;
+            lock (_publishedServices)
+            {
+                isKnown = _publishedServices.TryGetValue(serviceObjId, out isPublished);
+            }
+            if (!isKnown || !isPublished)
             {
                 return false;
             }
@@ -319,10 +326,13 @@ namespace Valnonex.Pandora.BizLogic.Help
                                                // service ids used for that type's unregistered
                                                // methods.
                                                _servicesByType[operation.ImplementationType.ToLower()] = operation;
-                                               _publishedServices[operation.ServiceObjId] = operation.IsPublished;
-                                               if (operation.TimeStamp > _maxTimeStamp)
+                                               lock (_publishedServices)
                                                {
-                                                   _maxTimeStamp = operation.TimeStamp;
+                                                   _publishedServices[operation.ServiceObjId] = operation.IsPublished;
+                                                   if (operation.TimeStamp > _maxTimeStamp)
+                                                   {
+                                                       _maxTimeStamp = operation.TimeStamp;
+                                                   }
                                                }
                                            });
                 }
