@@ -40,7 +40,7 @@ namespace Valnonex.Pandora.BizLogic
             }
 
             // ToDictionary throws if the same column appears twice in the stored data.
-            var userSettings = visibleFields.ToDictionary(a => "Value" + a.Substring(0, a.IndexOf("\":{\"visible")), b => b.Contains("visible\":true"));
+            var userSettings = visibleFields.ToDictionary(a => "Value" + a.Substring(0, a.IndexOf("\":{\"visible")), b => b.IndexOf("\":{\"visible\":true") == b.IndexOf("\":{\"visible"));
 
             foreach (var l in defaultSettings)
             {
