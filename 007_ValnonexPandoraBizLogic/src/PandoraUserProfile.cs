@@ -81,6 +81,7 @@ namespace Valnonex.Pandora.BizLogic
                 return dbProvider.GetData("DWPLoginTracking", "DateTime", $"UserId = '{userId}' And Success = 1", st => ConvertHelper.ParseDateTime(st["DateTime"], DateTime.MinValue))
                     .Where(r => r != DateTime.MinValue)
                     .OrderByDescending(r => r)
+                    .Select(r => (DateTime?)r)
                     .FirstOrDefault();
             }
         }
@@ -212,6 +213,10 @@ namespace Valnonex.Pandora.BizLogic
             {
                 var userInfo = this.GetInteractiveUserInfo();
                 // Without a first name only the last name is used, avoiding a leading space.
+                if (userInfo == null)
+                {
+                    return string.Empty;
+                }
                 return string.IsNullOrWhiteSpace(userInfo.FirstName) ? userInfo.LastName : userInfo.FirstName + " " + userInfo.LastName;
             }
         }
