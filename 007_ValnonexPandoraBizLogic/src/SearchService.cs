@@ -271,7 +271,7 @@ namespace Valnonex.Pandora.BizLogic
 
                 // The index reports mapped type names. These are mapped back to the configured
                 // type names so that only the matching type filters are queried.
-                var foundTypes = searchResults.Select(r => r.Type.ToUpperInvariant()).Distinct().SelectMany(t => typeMapping.Where(m => m.Value.ToUpperInvariant() == t).Select(m => m.Key.ToUpperInvariant()));
+                var foundTypes = searchResults.Select(r => r.Type.ToUpperInvariant()).Distinct().SelectMany(t => typeMapping.Where(m => m.Value?.ToUpperInvariant() == t).Select(m => m.Key.ToUpperInvariant()));
 
                 // Overwrite session relevant values with the ones for the search result
                 var searchedSession = new SessionInfo
@@ -605,7 +605,7 @@ namespace Valnonex.Pandora.BizLogic
                 // Types that share a data query are split again by their filter expression, so
                 // each pair of data query and filter runs once. The filter of the first type that
                 // has that expression is used for the whole group.
-                searchInfo.AddRange(typeGroup.Value.types.GroupBy(m => typeFilters[m].FilterExpression).Select(filterGroup => (typeGroup.Key, filterGroup.ToArray(), AdaptFilterExpression(typeGroup.Value.SchemaClassName, typeFilters.First(t => t.Value.FilterExpression == filterGroup.Key).Value))));
+                searchInfo.AddRange(typeGroup.Value.types.GroupBy(m => typeFilters[m].FilterExpression).Select(filterGroup => (typeGroup.Key, filterGroup.ToArray(), AdaptFilterExpression(typeGroup.Value.SchemaClassName, typeFilters[filterGroup.First()]))));
             }
 
             return searchInfo.ToArray();
@@ -696,6 +696,7 @@ namespace Valnonex.Pandora.BizLogic
 
             void PerformSearch(bool quickPick) => Parallel.ForEach(searchInfo, info =>
             {
+                var originalFilter = info.Item3.FilterExpression;
                 if (quickPick)
                 {
                     var types = info.Item2.Select(GetTypeInfo).ToArray();
@@ -715,15 +716,17 @@ namespace Valnonex.Pandora.BizLogic
                     extended.AddRange(search.Select(pattern => types[0].AutoNumberingAttribute + $" = '{pattern}'"));
                     var idFilter = CombineFilters(extended, "or");
                     // This replaces the FilterExpression on the shared SubstituteData instance.
-                    // The objects come from the session's TypeFilters, so the filter built here
-                    // stays on them for later calls.
+                    // The objects come from the session's TypeFilters, so the original filter is
+                    // put back after the search.
                     info.Item3.FilterExpression = CombineFilters(new List<string> { idFilter, filter, info.Item3.FilterExpression }, "and");
                     SearchInternal(info.Item2, info.Item1, info.Item3, null, true);
+                    info.Item3.FilterExpression = originalFilter;
                 }
                 else
                 {
                     info.Item3.FilterExpression = CombineFilters(new List<string> { filter, info.Item3.FilterExpression }, "and");
                     SearchInternal(info.Item2, info.Item1, info.Item3, session.SearchText, false);
+                    info.Item3.FilterExpression = originalFilter;
                 }
             });
 
@@ -738,11 +741,13 @@ namespace Valnonex.Pandora.BizLogic
                         var idFilters = ftsTypes.Select(type => GetIdFilterFromFts(type, searchedText)).Where(f => f != null).ToArray();
                         if (idFilters.Length != 0)
                         {
+                            var filterWithoutFts = filters.FilterExpression;
                             filters.FilterExpression = CombineFilters(new List<string> { filters.FilterExpression, CombineFilters(idFilters, "or") }, "and");
                             // An empty search text is passed because the id filter already holds
                             // the text match. Passing the text again would add LIKE conditions on
                             // top.
                             CollectResults(ftsTypes, dataQuery, filters, "", isQuickPick);
+                            filters.FilterExpression = filterWithoutFts;
                         }
 
                         // ... and use the standard search for all remaining types
