@@ -111,6 +111,8 @@ namespace Valnonex.Pandora.BizLogic.Security.ObjectAccess
                 this.principalManager.SetPrincipal(userId);
             }
 
+            try
+            {
             var allowedAccessObjects = new List<AccessObjectInfo>();
             foreach (var kvp in accessInfos)
             {
@@ -142,7 +144,7 @@ namespace Valnonex.Pandora.BizLogic.Security.ObjectAccess
                     // First cannot fail here: every id in accessInfos came from the input objects,
                     // and each distinct input ObjectId has a result.
                     var accessResult = accessResults.First(ar => ar.ObjectId == objectId);
-                    accessResult.HasAccess = hasAccess;
+                    accessResult.HasAccess = accessResult.HasAccess || hasAccess;
                 }
 
                 var allowedTypes = fragments.Fragments.GroupBy(f => f.EntityType)
@@ -196,12 +198,16 @@ namespace Valnonex.Pandora.BizLogic.Security.ObjectAccess
                 }
             }
 
-            // The principal is restored only on this normal path; an exception thrown between the
-            // switch and here leaves the impersonated principal in place.
+            }
+            finally
+            {
+            // The principal is restored on every path, including when an exception is thrown
+            // between the switch and here.
             if (bIsAdmin)
             {
                 log.Debug($"CheckAccess: Restoring original principal");
                 this.principalManager.SetPrincipal(currentPrincipal);
+            }
             }
 
             return accessResults.ToArray();
