@@ -49,9 +49,8 @@ namespace Valnonex.Pandora.BizLogic.Security
                                 GetDiff<UserRolePermissionsChange<Dimension>, Dimension>(newValue);
                             if (diff != null)
                             {
-                                // Dimensions are matched by InternalId here, while the diff
-                                // calculator keys them by Id.
-                                obj = (T)ProcessArray(obj, property, diff, (s) => s.InternalId.ToString());
+                                // Dimensions are matched by Id, as the diff calculator keys them.
+                                obj = (T)ProcessArray(obj, property, diff, (s) => s.Id.ToString());
                             }
                         }
                         else
@@ -71,7 +70,7 @@ namespace Valnonex.Pandora.BizLogic.Security
         {
             var result = base.MergeDiffs(diffs);
             // Treated as changed when there is no change map; otherwise recomputed from the
-            // collections below.
+            // collections below and any other changed property.
             result.HasChanges = true;
             if (result.Changes != null)
             {
@@ -90,7 +89,7 @@ namespace Valnonex.Pandora.BizLogic.Security
                     out var orgUnitsHasChanges);
                 
                 result.HasChanges = entitiesHasChanges || dimensionsHasChanges || locationsHasChanges || orgUnitsHasChanges ||
-                    dimensionsHasChanges || locationsHasChanges || orgUnitsHasChanges;
+                    result.Changes.Any(c => !new[] { EntitiesKey, CostCenterDimensionsKey, LocationsDimensionsKey, OrgUnitsDimensionsKey }.Contains(c.Key.ToLower()));
             }
 
             return result;
