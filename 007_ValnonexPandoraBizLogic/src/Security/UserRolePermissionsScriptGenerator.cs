@@ -50,6 +50,11 @@ namespace Valnonex.Pandora.BizLogic.Security
 					JsonConvert.DeserializeObject<UserRolePermissionsChange<EntityPermission>>(
 						permissionsDiff.Changes[EntitiesKey].ToJson());
 
+				if (entityPermissionsChanges.Modified == null)
+				{
+					return string.Empty;
+				}
+
 				foreach (var entityPermission in entityPermissionsChanges.Modified)
 				{
 					Guid entityId;
