@@ -233,7 +233,7 @@ namespace Valnonex.Pandora.BizLogic
             }
 
             // With no first name, the title and initials come from the last name alone. An empty
-            // last name makes the index [0] throw.
+            // last name adds no initial.
             var displayNameEmpty = string.IsNullOrWhiteSpace(user.FirstName);
 
             return new UserMinimumDisplayInfo
@@ -241,7 +241,7 @@ namespace Valnonex.Pandora.BizLogic
                 Id = user.Id,
                 Title = displayNameEmpty ? user.LastName : $"{user.FirstName} {user.LastName}",
                 Avatar = photoUrl,
-                Abbr = (displayNameEmpty ? $"{user.LastName[0]}" : $"{user.FirstName[0]}{user.LastName[0]}").ToUpperInvariant()
+                Abbr = (displayNameEmpty ? string.Concat((user.LastName ?? "").Take(1)) : $"{user.FirstName[0]}{string.Concat((user.LastName ?? "").Take(1))}").ToUpperInvariant()
             };
         });
 
