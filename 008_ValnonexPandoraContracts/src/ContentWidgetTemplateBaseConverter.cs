@@ -23,6 +23,8 @@ namespace Valnonex.Pandora.Contracts
             object existingValue,
             JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             JObject json = JObject.Load(reader);
             // A "WidgetType" key means ContentWidgetTemplateInfo. Without it the object becomes
             // ContentWidgetTemplateTransformation. A key whose value is JSON null still counts as

@@ -143,6 +143,15 @@ namespace Valnonex.Tests.Part008
         }
 
         [Fact]
+        public void Widget_saved_without_a_template_reads_back_with_none()
+        {
+            var widget = JsonConvert.DeserializeObject<ContentWidgetInfo>("{\"Name\":\"w\",\"Template\":null,\"Priority\":2}");
+
+            Assert.Null(widget.Template);
+            Assert.Equal(2, widget.Priority);
+        }
+
+        [Fact]
         public void Role_permissions_are_built_from_the_role_security_settings()
         {
             var typeId = Guid.NewGuid();
