@@ -99,10 +99,8 @@ namespace Valnonex.Pandora.Contracts {
             public override bool Equals(object obj) {
                 if ((obj is ContentWidgetTemplateInfo.ContentWidgetTemplateInfoKey)) {
                     ContentWidgetTemplateInfo.ContentWidgetTemplateInfoKey other = ((ContentWidgetTemplateInfo.ContentWidgetTemplateInfoKey)(obj));
-                    return (this.Id.Equals(other.Id) && ((this.Json != null) 
-                                && this.Json.Equals(other.Json)) 
-                                && ((this.DataModel != null) 
-                                && this.DataModel.Equals(other.DataModel)));
+                    return (this.Id.Equals(other.Id) && string.Equals(this.Json, other.Json) 
+                                && string.Equals(this.DataModel, other.DataModel));
                 }
                 return false;
             }
