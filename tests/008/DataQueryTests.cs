@@ -67,6 +67,8 @@ namespace Valnonex.Tests.Part008
             Assert.Empty(empty.GetColumns());
             Assert.Empty(empty.GetOrderBy());
             Assert.Throws<ArgumentException>(() => new DataQueryRequest { orderBy = "Name sideways" }.GetOrderBy());
+            Assert.Equal(new[] { "Name:Ascending", "Title:Descending" },
+                new DataQueryRequest { orderBy = "Name, Title desc " }.GetOrderBy().Select(o => o.Column + ":" + (o.Type == OrderType.Descending ? "Descending" : "Ascending")));
         }
 
         [Fact]

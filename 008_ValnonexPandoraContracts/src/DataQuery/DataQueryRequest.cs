@@ -60,6 +60,7 @@ namespace Valnonex.Pandora.Contracts.DataQuery
             if (string.IsNullOrEmpty(orderBy)) { return Array.Empty<Order>(); }
             return
                 orderBy.Split(new[] { ',' })
+                       .Select(p => p.Trim())
                        .Select(s => new {s, split = s.Split(' ')})
                        .Select(c => new Order
                                {
