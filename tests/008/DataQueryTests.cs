@@ -35,6 +35,22 @@ namespace Valnonex.Tests.Part008
         }
 
         [Fact]
+        public void Date_list_values_keep_their_dates_under_any_culture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var dates = JsonConvert.DeserializeObject<QueryFilterParameter>("{\"Name\":\"d\",\"Type\":\"DateTime\",\"Value\":[\"2020-01-05T00:00:00\"]}");
+                Assert.Equal(new[] { new DateTime(2020, 1, 5) }, Assert.IsType<DateTime[]>(dates.Value));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void Filter_parameter_is_written_without_recursing_into_its_converter()
         {
             var json = JsonConvert.SerializeObject(new QueryFilterParameter { Name = "n", Type = AttributeType.String, Value = "v" });

@@ -77,7 +77,7 @@ namespace Valnonex.Pandora.Contracts.DataQuery
                 {AttributeType.String, x => x.Select(y => y.ToString()).ToArray()},
                 {AttributeType.Integer, x => x.Select(y => int.Parse(y.ToString())).ToArray()},
                 {AttributeType.ID, x => x.Select(y => new Guid(y.ToString())).ToArray()},
-                {AttributeType.DateTime, x => x.Select(y => DateTime.Parse(y.ToString(), CultureInfo.InvariantCulture)).ToArray()}
+                {AttributeType.DateTime, x => x.Select(y => (DateTime)y).ToArray()}
             };
 
             /// <summary>
