@@ -52,6 +52,16 @@ namespace Valnonex.Tests.Part008
         }
 
         [Fact]
+        public void Integer_column_keeps_later_nulls_and_fractions()
+        {
+            var ds = JsonConvert.DeserializeObject<JsonDataSet>("{\"Rows\":[{\"N\":1},{\"N\":null},{\"N\":2.5}]}");
+
+            var rows = ds.DataSet.Tables["Rows"].Rows;
+            Assert.Equal(DBNull.Value, rows[1]["N"]);
+            Assert.Equal(2.5, Convert.ToDouble(rows[2]["N"]));
+        }
+
+        [Fact]
         public void Dataset_is_written_by_the_type_schema()
         {
             var typeId = Guid.NewGuid();

@@ -31,11 +31,16 @@ namespace Valnonex.Pandora.Contracts.Generic
 
             foreach (var rowData in rowDatas)
             {
-                // The first value that is not null decides a column's type. A column that is null
+                // The first value that is not null decides a column's type, except that an integer
+                // column widens when a later row holds a fractional number. A column that is null
                 // in every row keeps a null type, which is later created as a string column.
                 if (!columns.TryGetValue(rowData.Key, out var t) || t == null)
                 {
                     columns[rowData.Key] = rowData.Value?.GetType();
+                }
+                else if (t == typeof(long) && (rowData.Value is double || rowData.Value is decimal))
+                {
+                    columns[rowData.Key] = rowData.Value.GetType();
                 }
             }
             return rowDatas;
@@ -121,7 +126,7 @@ namespace Valnonex.Pandora.Contracts.Generic
                             // The value comes from the JSON as it is. Its type can differ from the
                             // column's type when a later row holds a different kind of value than
                             // the first one did.
-                            row[pair.Key] = pair.Value;
+                            row[pair.Key] = pair.Value ?? DBNull.Value;
                         }
                         table.Rows.Add(row);
                     }
