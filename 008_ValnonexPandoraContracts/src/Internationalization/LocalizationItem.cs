@@ -85,9 +85,9 @@ namespace Valnonex.Pandora.Contracts.Internationalization
             if (ietfPart == "")
                 return null;
             // The split happens before every capital letter except the first one. "EnUs" becomes
-            // "En-Us", which CultureInfo accepts regardless of case. Digits never start a segment,
-            // so they stay attached to the letters before them.
-            var decamelled = string.Join("-", Regex.Split(ietfPart, "(?<!^)(?=[A-Z])"));
+            // "En-Us", which CultureInfo accepts regardless of case. A run of digits after a letter
+            // also starts a segment, so "En029" becomes "En-029".
+            var decamelled = string.Join("-", Regex.Split(ietfPart, "(?<!^)(?=[A-Z])|(?<=[A-Za-z])(?=[0-9])"));
             // An unknown tag makes the constructor throw. That case, like every other failure, is
             // turned into a null result, so callers only need to check for null.
             try
