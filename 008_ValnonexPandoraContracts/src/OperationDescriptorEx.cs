@@ -85,7 +85,7 @@ namespace Valnonex.Pandora.Contracts
         /// </summary>
         protected bool Equals(OperationDescriptorEx other)
         {
-            return this.ActionName.Equals(other.ActionName) && this.HttpMethod.Equals(other.HttpMethod) && this.RouteTemplate.Equals(other.RouteTemplate) && this.ImplementationType.Equals(other.ImplementationType);
+            return object.Equals(this.ActionName, other.ActionName) && object.Equals(this.HttpMethod, other.HttpMethod) && object.Equals(this.RouteTemplate, other.RouteTemplate) && object.Equals(this.ImplementationType, other.ImplementationType);
         }
 
         /// <summary>
