@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Valnonex.Persistence.Contracts;
+using Valnonex.ServiceManager.BizLogic.Entities;
 using Valnonex.ServiceManager.BizLogic.Services;
 using Valnonex.ServiceManager.Contracts.ServiceContracts;
 using Xunit;
@@ -27,6 +29,21 @@ namespace Valnonex.Tests.Part010
 
             // Friday 16:00 UTC (17:00 profile time, the end of the day) to Monday 08:00 UTC (09:00): one working hour on Monday
             Assert.Equal(60, service.GetWorkingMinutesBetweenUtc(Profile, new DateTime(2026, 12, 11, 16, 0, 0), new DateTime(2026, 12, 14, 8, 0, 0)));
+        }
+
+        [Fact]
+        public void ASaturdaySpanPastMidnightContinuesOnSunday()
+        {
+            var repository = Container.Get<IGenericRecordRepositoryProvider>().GetRepository<ServiceTimeProfileRecord>(ServiceTimeProfileRecord.TypeName);
+            var record = repository.Get(Profile);
+            var saturday = record.WorkingTimes.CreateFragment();
+            saturday.WeekDayNumber = 6;
+            saturday.Weekday = "Saturday";
+            saturday.StartTime = 1320;
+            saturday.EndTime = 1560;
+            repository.Modify(record);
+
+            Assert.Equal("Sunday", Scalar($"SELECT Weekday FROM SLMConfigClassBase WHERE [Expression-ObjectID] = '{Profile}' AND WeekDayNumber = 0 AND EndTime = 120"));
         }
 
         [Fact]

@@ -105,20 +105,19 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
             // as 0 to 1440.
             while (remainingTimeToSplit > MinutesInDay)
             {
-                day++;
+                day = (day + 1) % 7;
 
                 var nextDayFragment = dbRecord.WorkingTimes.CreateFragment();
                 nextDayFragment.StartTime = 0;
                 nextDayFragment.EndTime = MinutesInDay;
-                // The day number is not wrapped, so a span starting Saturday produces day 7 or
-                // more.
+                // The day number wraps, so a span starting Saturday continues on Sunday (0).
                 nextDayFragment.Weekday = ((DayOfWeek)day).ToString();
                 nextDayFragment.WeekDayNumber = day;
 
                 remainingTimeToSplit -= MinutesInDay;
             }
 
-            day++;
+            day = (day + 1) % 7;
             var finalDayFragment = dbRecord.WorkingTimes.CreateFragment();
             finalDayFragment.StartTime = 0;
             // could still be lag minutes left after last full day split
