@@ -127,7 +127,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
 
             // A change of recipient role clears the agreement and its timers, including a restart
             // set just above, so this check must stay after the agreement-change check.
-            if (dbRecord.ActivityBase.RecipientRole != oldTicket?.ActivityBase.RecipientRole)
+            if (oldTicket != null && dbRecord.ActivityBase.RecipientRole != oldTicket.ActivityBase.RecipientRole)
             {
                 dbRecord.ActivityBase.OLA = null;
                 dbRecord.ActivityBase.OlaStartDate = null;
