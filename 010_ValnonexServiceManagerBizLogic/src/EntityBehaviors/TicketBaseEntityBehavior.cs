@@ -57,7 +57,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
                 if (configuration == null)
                 {
                     configuration = new Dictionary<string, object>();
-                    initialProperties.Add("Configuration", configuration);
+                    initialProperties["Configuration"] = configuration;
                 }
                 // Add throws if ShowRating is already present in the configuration.
                 configuration.Add("ShowRating", !GlobalConfigurationProvider.Instance.ServiceDeskConfiguration.DisableIncidentRating);
@@ -178,9 +178,9 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
             dbRecord.ActivityBase.ResubmissionDateNotified = ActivityBehaviour.GetResubmissionDateNotified(dbRecord, oldRecord);
             var newRole = dbRecord.ActivityBase.RecipientRole;
             // Runs after the recipient role has been recalculated, so a role change drops the OLA
-            // and all its timing even if it was just set above. On a new ticket the old role is
-            // null, so this always clears the OLA unless the computed role is also null.
-            if (newRole != oldRecord?.ActivityBase.RecipientRole)
+            // and all its timing even if it was just set above. On a new ticket there is no old
+            // role, so the OLA is kept.
+            if (oldRecord != null && newRole != oldRecord.ActivityBase.RecipientRole)
             {
                 dbRecord.ActivityBase.OLA = null;
                 dbRecord.ActivityBase.OlaStartDate = null;
