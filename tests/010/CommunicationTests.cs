@@ -30,12 +30,13 @@ namespace Valnonex.Tests.Part010
         }
 
         [Fact]
-        public void CopyKeepsTheIdentityOnTheCopyAndMovesTheActivities()
+        public void CopyKeepsTheIdentityOnTheCopyAndTheActivitiesOnTheSource()
         {
             Service<AnnouncementService>().Copy(Announcement);
 
             Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM SVMAnnouncementClassBase")));
-            // the activities moved to the copy; both keep the role
+            // the activities stay with the source; both keep the role
+            Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT COUNT(*) FROM SVMAnnouncementClassBase_Activities WHERE Activities = (SELECT ID FROM SVMAnnouncementClassBase WHERE [Expression-ObjectID] = '{Announcement}')")));
             Assert.Equal(1L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM SVMAnnouncementClassBase_Activities")));
             Assert.Equal(2L, Convert.ToInt64(Scalar("SELECT COUNT(*) FROM SVMAnnouncementClassBase_Roles")));
             Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT COUNT(*) FROM SVMAnnouncementClassBase WHERE ObjectID = '{Announcement}' AND [Expression-ObjectID] <> '{Announcement}'")));

@@ -45,9 +45,9 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 
 					targetAnnouncementBase[_objectID] = DBNull.Value;
 
-                    // Activities move to the copy: they were copied above and are then removed
-                    // from the source.
-                    source.Related[_announcementBaseFragment, _activities].ClearRefs();
+                    // Activities stay with the source: they were copied above and are then removed
+                    // from the copy.
+                    target.Related[_announcementBaseFragment, _activities].ClearRefs();
 				    targetAnnouncementBase[_createdDate] = sourceAnnouncementBase[_createdDate];
 				    sourceAnnouncementBase[_createdDate] = DateTime.UtcNow;
 
