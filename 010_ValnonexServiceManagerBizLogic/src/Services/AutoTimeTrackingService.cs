@@ -82,17 +82,22 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 
                         foreach (var enabledRoleID in enabledRoleIDs)
                         {
-                            // This throws KeyNotFoundException when a configured role is not
-                            // present in the role table.
-                            _roleIDs.Add(enabledRoleID, roleIDs[enabledRoleID]);
+                            // A configured role that is not present in the role table is skipped.
+                            if (roleIDs.TryGetValue(enabledRoleID, out var roleID))
+                            {
+                                _roleIDs.Add(enabledRoleID, roleID);
+                            }
                         }
 
                         _currentRoleIDsHash = enabledRoleIDsHash;
                     }
                 }
 
-                // The live dictionary's values are returned outside the lock.
-                return _roleIDs.Values;
+                // A copy of the dictionary's values is taken under the lock.
+                lock (_roleIDs)
+                {
+                    return _roleIDs.Values.ToArray();
+                }
             }
         }
 
