@@ -407,7 +407,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 					// quickCallIds, keeping the three lists aligned.
 					if ((activityDataType & ActivityDataTypes.Solution) == ActivityDataTypes.Solution && activityTypeId == typeId)
 					{
-						var journalEntry = JournalManager.GetUserNotPublishedEntry(objIds.First(), SpsPrincipal.Current.InteractivePrincipal.Identity.UserFragmentID);
+						var journalEntry = JournalManager.GetUserNotPublishedEntry(objId, SpsPrincipal.Current.InteractivePrincipal.Identity.UserFragmentID);
 
 						var currentSolutions = new Queue<string>(3);
 						var currentSolutionHtmls = new Queue<string>(3);
