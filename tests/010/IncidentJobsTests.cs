@@ -37,6 +37,14 @@ namespace Valnonex.Tests.Part010
         }
 
         [Fact]
+        public void SwitchToMajorWithoutSummaryOrAvailabilityCenterMarksTheIncident()
+        {
+            Incidents.SwitchToMajor(Incident, new MarkAsMajorIncidentInfo { VisibleInSac = false });
+
+            Assert.Equal(1L, Convert.ToInt64(Scalar($"SELECT MajorIncident FROM SPSActivityClassIncident WHERE [Expression-ObjectID] = '{Incident}'")));
+        }
+
+        [Fact]
         public void CheckResetAccountRefusesNonIncidentsAndIncidentsWithoutAccount()
         {
             var problem = Incidents.CheckResetAccount(Problem1, "SPSActivityTypeGroupTicket");

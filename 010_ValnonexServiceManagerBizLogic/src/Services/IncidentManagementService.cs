@@ -660,11 +660,14 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     }
 
                     // The title is written again with a direct update even when VisibleInSac is
-                    // false. info.Summary must therefore not be null.
-                    _dbProvider.RunInUiTransaction(() =>
-                        _dbProvider.Update("SPSActivityClassBase", "CommunicationTitle",
-                        "'" + info.Summary.Replace("'", "''") + "' AS CommunicationTitle",
-                        $"[Expression-ObjectID] = '{objectID}'"));
+                    // false. The update is skipped when no summary is given.
+                    if (info.Summary != null)
+                    {
+                        _dbProvider.RunInUiTransaction(() =>
+                            _dbProvider.Update("SPSActivityClassBase", "CommunicationTitle",
+                            "'" + info.Summary.Replace("'", "''") + "' AS CommunicationTitle",
+                            $"[Expression-ObjectID] = '{objectID}'"));
+                    }
 
                     var markAsMajorJournalEntry = new AddJournalEntryInfo
                     {
