@@ -94,7 +94,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 		private static readonly Regex _regExKbId = new Regex("data-id=\"(?<KBID>[^\"]*)", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 		private static readonly Regex _regExKbTitle = new Regex("data-label=\"(?<KBTitle>[^\"]*)", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 		private static readonly Regex _regExKbTag = new Regex("data-condition-tag-id=\"(?<KBTag>[^\"]*)", RegexOptions.IgnoreCase | RegexOptions.Multiline);
-		private static readonly Regex _regExKbHashTag = new Regex("<a\\s+(?:[^>]*?\\s+)?href=\"\\#(?<id>[^\"]*)\"\\s?[^>]*>(?<title>[^<].*)</a>", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+		private static readonly Regex _regExKbHashTag = new Regex("<a\\s+(?:[^>]*?\\s+)?href=\"\\#(?<id>[^\"]*)\"\\s?[^>]*>(?<title>[^<].*?)</a>", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
 		public KbArticleService(IDbProvider dbProvider, IGenericRecordRepositoryProvider repositoryProvider,
 			IPandoraUserProfile userProfile, ICacheProvider cacheProvider, ICultureConfuguration cultureConfiguration, IDependencyResolver resolver)
@@ -524,7 +524,9 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 				var requiredKbArticleCategories = GetRequiredKbArticleCategories();
 				var availableKbArticleCategories = GetAvailableServiceCategories(
 					allKbArticleCategories,
-					requiredKbArticleCategories);
+					requiredKbArticleCategories)
+					.Select(x => new KbArticleCategoryNavigationItem { Name = x.Name, NodeId = x.NodeId, ParentId = x.ParentId, Image = x.Image })
+					.ToList();
 
 				LocalizeKbArticleCategories(availableKbArticleCategories, buckedData.Item2);
 
