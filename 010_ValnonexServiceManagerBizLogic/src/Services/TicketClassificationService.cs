@@ -73,7 +73,13 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 
             HttpResponseMessage response = await auroraClient.PostAsync(ApiUrl, new StringContent(request, Encoding.UTF8, "application/json"));
 
-            ClassificationResponse classificationResponse = JsonConvert.DeserializeObject<ClassificationResponse>(await response.Content.ReadAsStringAsync());
+            string responseBody = await response.Content.ReadAsStringAsync();
+            if (!response.IsSuccessStatusCode)
+            {
+                throw new HttpRequestException($"Classification request failed with status {(int)response.StatusCode} {response.ReasonPhrase}: {responseBody}");
+            }
+
+            ClassificationResponse classificationResponse = JsonConvert.DeserializeObject<ClassificationResponse>(responseBody);
             // The service returns a score per label; the highest score wins. For example, Ticket
             // 0.2, Incident 0.7 and Service Request 0.1 give Incident with a score of 0.7. An
             // empty list yields a null type and a score of 0.
