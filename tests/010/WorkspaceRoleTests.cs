@@ -24,6 +24,14 @@ namespace Valnonex.Tests.Part010
         }
 
         [Fact]
+        public void AWorkspaceOfAnotherVisibilityIsNotShownToTheRolesMembers()
+        {
+            Stubs.Data.SqlDb.Execute("UPDATE ESMWorkspaceClassBase SET Visibility = 3 WHERE Title = 'HR'", null);
+
+            Assert.Equal(new[] { "IT" }, Workspaces.GetWorkspaces(Berg, false).Select(w => w.Title));
+        }
+
+        [Fact]
         public void TheCurrentWorkspaceIsTheOneTheRequestNames()
         {
             Assert.Null(Workspaces.GetUserCurrentWorkspace());
@@ -47,6 +55,17 @@ namespace Valnonex.Tests.Part010
             Assert.Equal(printers.ToString(), Convert.ToString(Scalar($"SELECT Category FROM SPSActivityClassBase WHERE [Expression-ObjectID] = '{Incident}'")), true);
             Assert.Equal(Role.ToString(), Convert.ToString(Scalar($"SELECT RecipientRole FROM SPSActivityClassBase WHERE [Expression-ObjectID] = '{Incident}'")), true);
             Assert.Equal(110L, Convert.ToInt64(Scalar($"SELECT Action FROM JournalEntry WHERE ObjectID = '{Incident}'")));
+        }
+
+        [Fact]
+        public void ATicketWhoseCategoryIsInNoWorkspaceIsMoved()
+        {
+            Stubs.Data.SqlDb.Execute("INSERT INTO SPSScCategoryClassBase (ID, [Expression-ObjectID], Name) VALUES ('10000000-0000-4000-9400-000000000001', '10000000-0000-4000-9400-000000000002', 'Misc')", null);
+            Stubs.Data.SqlDb.Execute($"UPDATE SPSActivityClassBase SET Category = '10000000-0000-4000-9400-000000000001' WHERE [Expression-ObjectID] = '{Incident}'", null);
+
+            Workspaces.MoveToWorkspace(new MoveToWorkspaceRequest { ObjectIds = new[] { Incident }, Category = Category, TargetWorkspaceId = WorkspaceIt, Comment = "belongs to IT" });
+
+            Assert.Equal(Category.ToString(), Convert.ToString(Scalar($"SELECT Category FROM SPSActivityClassBase WHERE [Expression-ObjectID] = '{Incident}'")), true);
         }
     }
 }

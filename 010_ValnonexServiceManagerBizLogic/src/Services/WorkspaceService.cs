@@ -62,7 +62,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                 {
                     // Visibility 1 is shown to everyone. Visibility 2 is limited through the
                     // workspace roles. loadAll skips this filter entirely.
-                    whereExpression = $"Visibility = 1 OR (Visibility = 2 AND Roles.ManagedBy = '{userId}' OR Roles.Members.ID = '{userId}')";
+                    whereExpression = $"Visibility = 1 OR (Visibility = 2 AND (Roles.ManagedBy = '{userId}' OR Roles.Members.ID = '{userId}'))";
                 }
 
                 return GetWorkspaces(whereExpression);
@@ -359,8 +359,8 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 
             // The old and new titles are looked up by id. Both lookups run the workspace query
             // again.
-            journalEntry.Parameters.Add(new JournalEntryParameter("old", GetWorkspaceById(currentWorkspaceId).Title));
-            journalEntry.Parameters.Add(new JournalEntryParameter("new", GetWorkspaceById(info.TargetWorkspaceId).Title));
+            journalEntry.Parameters.Add(new JournalEntryParameter("old", (currentWorkspaceId != Guid.Empty ? GetWorkspaceById(currentWorkspaceId)?.Title : null) ?? string.Empty));
+            journalEntry.Parameters.Add(new JournalEntryParameter("new", (info.TargetWorkspaceId != Guid.Empty ? GetWorkspaceById(info.TargetWorkspaceId)?.Title : null) ?? string.Empty));
 
             // Both change checks are built before the object is saved. The saved state is then the
             // new one, so these checks must stay ahead of Update.
