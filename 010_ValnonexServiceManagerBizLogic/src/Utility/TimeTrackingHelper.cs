@@ -120,7 +120,7 @@ namespace Valnonex.ServiceManager.BizLogic.Utility
 			mins = Math.Floor(mins);
 
 			var secondsStr = withSeconds
-							 ? $":{Math.Floor((totalMinutes - Math.Floor(totalMinutes)) / 0.01666666753590107):00}s"
+							 ? $":{Math.Floor((totalMinutes - Math.Floor(totalMinutes)) * 60):00}s"
 							 : "";
 
 			return $"{hours:00}h:{mins:00}m{secondsStr}";
