@@ -252,6 +252,11 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.EditorArguments
             // The initial selection is shared with the source, not duplicated.
             InitialSelectedObjects = copiedObject.InitialSelectedObjects;
             ShowRelatedDataDefinitions = copiedObject.ShowRelatedDataDefinitions;
+            HideRelatons = copiedObject.HideRelatons;
+            HideDisplayExpression = copiedObject.HideDisplayExpression;
+            TargetCIEqualsToBaseCI = copiedObject.TargetCIEqualsToBaseCI;
+            PropertyValueChangingHandler = copiedObject.PropertyValueChangingHandler;
+            PropertyValueChangedHandler = copiedObject.PropertyValueChangedHandler;
         }
 
         /// <summary>
