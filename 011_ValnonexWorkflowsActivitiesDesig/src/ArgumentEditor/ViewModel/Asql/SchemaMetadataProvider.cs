@@ -215,9 +215,9 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Asql
         {
             if (string.IsNullOrWhiteSpace(name)) throw new ArgumentNullException("name");
             var dataDefinition = SchemaMetadataClient.GetDataDefinitionByName(name).Result;
-            // The prefix is removed only when a definition with the full prefixed name already
+            // The prefix is removed only when no definition with the full prefixed name
             // exists; the lookup is then repeated with the shortened name.
-            if (dataDefinition != null && name.StartsWith("Related", StringComparison.OrdinalIgnoreCase))
+            if (dataDefinition == null && name.StartsWith("Related", StringComparison.OrdinalIgnoreCase))
             {
                 name = name.Remove(0, "Related".Length);
                 dataDefinition = SchemaMetadataClient.GetDataDefinitionByName(name).Result;
