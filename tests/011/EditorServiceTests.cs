@@ -7,6 +7,7 @@ using Valnonex.Hosting;
 using Valnonex.Hosting.Contracts;
 using Valnonex.WPF.Controls.Asql;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Asql;
+using Valnonex.Workflows.Activities.Design.Controls.Localization;
 using Xunit;
 
 namespace Valnonex.Tests.Part011
@@ -61,6 +62,20 @@ namespace Valnonex.Tests.Part011
 
             // GetTypeChilds names the composition's definitions "Related" + name.
             Assert.Equal(new[] { "Quantity" }, metadata.GetAttributes("RelatedOrderLine").Select(a => a.Name));
+        }
+
+        [Fact]
+        public void Localized_text_editor_is_valid_again_once_the_default_text_is_filled_in()
+        {
+            var popup = new LocalizationPopupViewModel(new[] { 1033, 1031 }, new Dictionary<int, string>()) { DefaultLanguage = 1033, SelectedCulture = 1033 };
+
+            popup.SelectedText = " ";
+            Assert.False(popup.SaveCommand.CanExecute(null));
+            Assert.False(popup.IsValid);
+
+            popup.SelectedText = "Ticket";
+            Assert.True(popup.SaveCommand.CanExecute(null));
+            Assert.True(popup.IsValid);
         }
     }
 }

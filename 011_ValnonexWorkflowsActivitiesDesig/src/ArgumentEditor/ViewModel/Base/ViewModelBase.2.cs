@@ -79,10 +79,12 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Base
 
             // Cleared first so a message from an earlier run cannot mark this run as failed.
             ErrorMessage = null;
+            // Reset first as well, so IsValid returns to true once the input is valid; OnValidate
+            // and this run's ErrorMessage may still set it to false.
+            IsValid = true;
             OnValidate(_errorMessageVisitor);
 
 
-            // IsValid is only ever set to false here, never back to true.
             if (string.IsNullOrEmpty(ErrorMessage) == false)
             {
                 IsValid = false;
