@@ -39,7 +39,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
 		private bool _isAddExpressionEnabled;
 		/// <summary>
 		/// Caches validation results per expression string, so CheckDataDefinitionAttributes asks
-		/// the schema service only once for each distinct expression. Entries are never removed.
+		/// the schema service only once for each distinct expression. Entries are cleared when the base CI changes.
 		/// </summary>
 		private Dictionary<string, CheckResult> _validationExpression = new Dictionary<string, CheckResult>();
 
@@ -58,6 +58,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
 			RaisePropertyChanged(() => IsEnabled);
 			EditorArguments.BaseCiChanged += (sender, args) =>
 			{
+				_validationExpression.Clear();
 				RaisePropertyChanged("BaseCIId");
 				RaisePropertyChanged("BaseCIType");
 				RaisePropertyChanged("IsBaseCiUsed");
@@ -609,8 +610,8 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
 			if (!result.IsValid || !result.Result.IsValid)
 			{
 				resultErrorMessage.IsValid = false;
-				// When the service call itself fails, this still reads result.Result.
-				resultErrorMessage.ErrorMessage = result.Result.ErrorMessage;
+				// When the service call itself fails, its own message is taken; there is no inner result.
+				resultErrorMessage.ErrorMessage = result.IsValid ? result.Result.ErrorMessage : result.ErrorMessage;
 				return resultErrorMessage;
 			}
 
