@@ -86,7 +86,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
             {
                 // Rows with an empty display text are moved after the named rows, and each gets a
                 // placeholder that shows its ID so it can still be told apart in the list.
-                data = data.OrderBy(row => string.IsNullOrEmpty(row.Row["DisplayExpression"].ToString())).ThenBy(row => row.Row["DisplayExpression"].ToString()).ToArray();
+                data = data.Take(_pageSize).OrderBy(row => string.IsNullOrEmpty(row.Row["DisplayExpression"].ToString())).ThenBy(row => row.Row["DisplayExpression"].ToString()).Concat(data.Skip(_pageSize)).ToArray();
                 data.Where(row => string.IsNullOrEmpty(row.Row["DisplayExpression"].ToString())).ToList().ForEach(row => row.Row["DisplayExpression"] = string.Format("[Object, ID = {0}]", row.Row["ID"]));
             }
 
