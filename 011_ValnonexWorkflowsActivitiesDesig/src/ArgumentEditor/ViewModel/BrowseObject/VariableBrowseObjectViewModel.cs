@@ -51,8 +51,8 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
         protected override object LoadDataContext()
         {
             LoadVariables(Variables);
-            // Brings each already chosen variable to the index of its reference in Content, so the
-            // chosen ones head the list in their saved order.
+            // Brings the already chosen variables to the front of the list, so the chosen ones
+            // head the list in their saved order.
             MoveSelectedItems();
             MultiSelectCollectionView<VariableItem> collection_view = new MultiSelectCollectionView<VariableItem>(Variables);
 
@@ -71,13 +71,14 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
         {
             if (Content != null)
             {
-                // Variables.Move here relies on Content[i] being at most as long as Variables; a
-                // reference to a missing variable is skipped without moving anything.
+                // Each found variable goes to the next front position; a reference to a missing
+                // variable, or a repeated one already moved, is skipped without moving anything.
+                int target = 0;
                 for (int i = 0; i < Content.Count; i += 1) {
                     if (Content[i] is InputVariableObjectReference reference) {
                         var variable = Variables.FirstOrDefault(x => x.Name == reference.Expression);
-                        if (variable != null) {
-                            Variables.Move(Variables.IndexOf(variable), i);
+                        if (variable != null && Variables.IndexOf(variable) >= target) {
+                            Variables.Move(Variables.IndexOf(variable), target++);
                         }
                     }
                 }
@@ -371,7 +372,10 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
                     var removedItem = multiSelectCollection.SelectedItems.FirstOrDefault(p => p.Name == value.Expression);
                     // removedItem is null when the reference was an expression with no matching
                     // variable row.
-                    multiSelectCollection.SelectedItems.Remove(removedItem);
+                    if (removedItem != null)
+                        multiSelectCollection.SelectedItems.Remove(removedItem);
+                    else
+                        SelectedItemsCollectionChanged(null, null);
                 }
             }
         }
@@ -540,7 +544,15 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
                         multiSelectCollection.SelectedItems.Add(item);
                         if(SelectionMode == SelectionMode.Single)
                             _selectedObjectCache.Clear();
-                        _selectedObjectCache.Add(item);
+                        if (!_selectedObjectCache.Any(p => p is VariableItem && ((VariableItem) p).Name == item.Name))
+                            _selectedObjectCache.Add(item);
+                    }
+                    else if (variable.IsExpression)
+                    {
+                        if(SelectionMode == SelectionMode.Single)
+                            _selectedObjectCache.Clear();
+                        if (!_selectedObjectCache.Any(p => p is ExpressionItem && ((ExpressionItem) p).Expression == variable.Expression))
+                            _selectedObjectCache.Add(new ExpressionItem { Expression = variable.Expression });
                     }
                 }
             }
