@@ -221,9 +221,9 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
                 else
                     Content.Clear();
 
-                // A non-null value is cast to Argument, so it must be an Argument.
+                // A non-null value must be an Argument or a ModelItem wrapping one.
                 if (value != null)
-                    Content.Add((Argument)value);
+                    Content.Add(value is ModelItem ? ((ModelItem)value).GetCurrentValue() as Argument : (Argument)value);
 
                 RaisePropertyChanged("Content");
                 RaisePropertyChanged("ValueExpression");
