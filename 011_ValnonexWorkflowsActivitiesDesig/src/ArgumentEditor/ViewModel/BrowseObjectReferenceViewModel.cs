@@ -243,7 +243,7 @@ public class BrowseObjectReferenceViewModel : BrowseContainerViewModel, ILoadDat
     private IEnumerable SearchForItems(string searchText)
     {
         // Names are sorted before filtering, so results come back in name order.
-        var dataDefinitions = DataDefinitions.OrderBy(a => a.Name);
+        var dataDefinitions = DataDefinitions.Where(a => a != null).OrderBy(a => a.Name);
 
         // A blank search returns every definition; otherwise the name or display name must start
         // with the text, ignoring case.
@@ -306,7 +306,10 @@ public class BrowseObjectReferenceViewModel : BrowseContainerViewModel, ILoadDat
                 var changedDataDefinition = changedContent.WhereExpression.DataDefinition;
                 // Writes the chosen type back into the editor arguments as BaseCI, class mapping
                 // to table and anything else to view.
-                changedContent.EditorArguments.BaseCI = new SchemaObjectDescriptor(changedDataDefinition.Id, changedDataDefinition.SchemaType == SchemaType.Class ? SchemaObjectType.Table : SchemaObjectType.View, changedDataDefinition.Name);
+                if (changedDataDefinition != null)
+                {
+                    changedContent.EditorArguments.BaseCI = new SchemaObjectDescriptor(changedDataDefinition.Id, changedDataDefinition.SchemaType == SchemaType.Class ? SchemaObjectType.Table : SchemaObjectType.View, changedDataDefinition.Name);
+                }
                 changedContent.LoadData();
             }
 
