@@ -166,7 +166,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowsePi
                 else
                     Content.Clear();
                 if (value != null)
-                    Content.Add(new ExpressionPickupReference { Argument = (Argument)value });
+                    Content.Add(new ExpressionPickupReference { Argument = (Argument)(value is ModelItem ? ((ModelItem)value).GetCurrentValue() : value) });
                 RaisePropertyChanged("Content");
                 RaisePropertyChanged("Expression");
             }
