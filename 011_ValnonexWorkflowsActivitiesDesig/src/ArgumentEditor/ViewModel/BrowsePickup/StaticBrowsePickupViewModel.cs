@@ -223,7 +223,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowsePi
             {
                 var multiSelectCollection = DataContext as MultiSelectCollectionView<PickupItemModel>;
                 if (multiSelectCollection != null && value != null)
-                    multiSelectCollection.SelectedItems.Remove(multiSelectCollection.SelectedItems.FirstOrDefault(p => p.Value == value.Value));
+                    multiSelectCollection.SelectedItems.Remove(multiSelectCollection.SelectedItems.FirstOrDefault(p => Equals(p.Value, value.Value)));
             }
         }
 
@@ -255,6 +255,10 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowsePi
             keyword = keyword.ToUpper();
 
             ICollectionView itemCollectionView = CollectionViewSource.GetDefaultView(DataContext);
+            if (itemCollectionView == null)
+            {
+                return;
+            }
             itemCollectionView.Filter = obj =>
             {
                 var item = obj as PickupItemModel;
