@@ -47,7 +47,7 @@ namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 				{
 					// Without a configured Dd, the entity type is taken from another property of
 					// the same action named by TakeCiFromProperty.
-					if (Configuration.Dd.IsNullOrEmpty() && !actionProperty.TakeCiFromProperty.IsNullOrEmpty())
+					if ((Configuration?.Dd).IsNullOrEmpty() && !actionProperty.TakeCiFromProperty.IsNullOrEmpty())
 					{
 						var name = "";
 						ObjectTypeInfo type = null;
@@ -73,8 +73,8 @@ namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 					}
 					// An explicit DisplayExpression wins; otherwise the class display expression
 					// for Dd is used, or null when Dd is empty.
-					var expression = Configuration.DisplayExpression.IsNullOrEmpty()
-						? (Configuration.Dd.IsNullOrEmpty() ? null : _schemaService.GetClassDisplayExpression(Configuration.Dd))
+					var expression = (Configuration?.DisplayExpression).IsNullOrEmpty()
+						? ((Configuration?.Dd).IsNullOrEmpty() ? null : _schemaService.GetClassDisplayExpression(Configuration.Dd))
 						: Configuration.DisplayExpression;
 
 					if (expression.IsNullOrEmpty() || !Guid.TryParse(staticObject.Value.ToString(), out var instance))
