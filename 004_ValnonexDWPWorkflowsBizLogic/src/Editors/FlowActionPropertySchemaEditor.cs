@@ -47,12 +47,12 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
                     var allSchemaItems = _schemaAttributeService.GetItems();
                     var items = new List<SchemaItem>();
 
-                    if (Configuration.ConfigurationItems)
+                    if (Configuration?.ConfigurationItems == true)
                     {
                         items = allSchemaItems.Where(item => item.Type == SchemaItemType.ConfigurationItem).ToList();
                     }
 
-                    if (Configuration.DataDefinitions)
+                    if (Configuration?.DataDefinitions == true)
                     {
                         items.AddRange(allSchemaItems.Where(item => item.Type == SchemaItemType.DataDefinition));
                     }
