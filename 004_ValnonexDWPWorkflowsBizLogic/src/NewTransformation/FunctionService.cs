@@ -80,7 +80,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             {
                 ParameterDataType.Integer or ParameterDataType.Double or ParameterDataType.FileName or ParameterDataType.Boolean =>value,
                 ParameterDataType.DateTime => $"DateTime.Parse({value.WrapWithQuotes()})",
-                _ => value.WrapWithQuotes()
+                _ => value.EscapeVbQuotes().WrapWithQuotes()
             } : syntaxService.NullValue;
         }
     }
