@@ -87,7 +87,7 @@ namespace Valnonex.Pandora.BizLogic.Help.CodeExamples
 
                         // A property of its own type gets null or an empty array, which prevents
                         // endless recursion.
-                        if (thisPureType == type2.Name)
+                        if (thisPureType == type)
                         {
                             body.Append((thisIsCollection ? "[ ]," : "null,") + Environment.NewLine);
                         }
