@@ -76,7 +76,7 @@ namespace Valnonex.Pandora.BizLogic
 
         private NavigationItemData[] GetNavigationItems(bool filterByLook = true, bool? isNewLook = null)
         {
-            var items = _navigationItemsCache.AddOrGetExisting(NavigationItemsCacheKey, () =>
+            Func<NavigationItemData[]> loadItems = () =>
             {
                 // Rebuilding the item list drops the cached translations too, so localization is
                 // reloaded against the same item set.
@@ -90,7 +90,8 @@ namespace Valnonex.Pandora.BizLogic
                     var nav = Repository.GetNavigationItems();
                     return nav;
                 }
-            });
+            };
+            var items = _navigationItemsCache != null ? _navigationItemsCache.AddOrGetExisting(NavigationItemsCacheKey, loadItems) : loadItems();
 
             // The filter runs after the cache lookup, so the shared cache keeps every item and
             // each caller gets its own filtered copy. An explicit isNewLook (for another user's
@@ -130,7 +131,7 @@ namespace Valnonex.Pandora.BizLogic
         {
             // The cached report list holds only the item-to-application mapping. License and
             // audience checks run on every call because they depend on the current user.
-            var allItems = _navigationItemsReportCache.AddOrGetExisting(NavigationItemsReportCacheKey, () =>
+            Func<NavigationItemData[]> loadReportItems = () =>
             {
 
                 var items = GetNavigationItems();
@@ -157,7 +158,8 @@ namespace Valnonex.Pandora.BizLogic
                 // Report items whose chain never reaches an application are left out.
                 var res = filteredItems.Where(w => w.Application.HasValue);
                 return res.ToArray();
-            });
+            };
+            var allItems = _navigationItemsReportCache != null ? _navigationItemsReportCache.AddOrGetExisting(NavigationItemsReportCacheKey, loadReportItems) : loadReportItems();
 
             // Each item is licensed on its own through a one-element list, so one unlicensed
             // report does not hide the others of the same application.
