@@ -317,14 +317,15 @@ namespace Valnonex.Pandora.BizLogic.Action
         /// </summary>
         public EntityActionInfo[] GetActionsWithCustomReportsFolder()
         {
-            var actions = _actionCustomReportsFolderCache.AddOrGetExisting(ActionCustomReportsFolderCacheKey, () =>
+            Func<IEnumerable<ActionData>> loadActions = () =>
             {
                 // Audience and localization are skipped here because the cached result is shared
                 // between users.
                 var result = GetActionsByTypes(new[] { $"{FilterByWebService}_{ServiceReportId}" }, false, false)
                     .Where(act => act.Name.StartsWith(ActionCustomReportsFolderPrefix));
                 return LicenseCheck.FilterLicensedItems(result);
-            });
+            };
+            var actions = _actionCustomReportsFolderCache != null ? _actionCustomReportsFolderCache.AddOrGetExisting(ActionCustomReportsFolderCacheKey, loadActions) : loadActions();
             return actions.Where(a => _audienceManager.CheckAudience(_userProfile, a.Audience)).ToArray();
         }
 
@@ -333,7 +334,7 @@ namespace Valnonex.Pandora.BizLogic.Action
             var guid = Guid.NewGuid();
             // Entries in this cache are created with a lifetime of 900, so the key must be used
             // soon after the check.
-            _actionsCheckedobjectIdsCache.AddEntry(guid, objectIds);
+            _actionsCheckedobjectIdsCache?.AddEntry(guid, objectIds);
             return guid;
         }
 
@@ -341,7 +342,7 @@ namespace Valnonex.Pandora.BizLogic.Action
         {
             // An entry can be read only once; it is removed on first retrieval, and null is
             // returned for an unknown or expired key.
-            if (_actionsCheckedobjectIdsCache.TryGetEntry(cacheId, out Guid[] ids))
+            if (_actionsCheckedobjectIdsCache != null && _actionsCheckedobjectIdsCache.TryGetEntry(cacheId, out Guid[] ids))
             {
                 RemoveCachedObjectIdsEntry(cacheId);
                 return ids;
@@ -353,7 +354,7 @@ namespace Valnonex.Pandora.BizLogic.Action
 
         private void RemoveCachedObjectIdsEntry(Guid cacheId)
         {
-            _actionsCheckedobjectIdsCache.RemoveEntry(cacheId);
+            _actionsCheckedobjectIdsCache?.RemoveEntry(cacheId);
         }
 	}
 }
