@@ -31,6 +31,11 @@ namespace Valnonex.DWP.Workflows.BizLogic
             }
 
             var interactiveUserInfo = _userProfile.GetInteractiveUserInfo();
+            if (interactiveUserInfo == null)
+            {
+                return new ProfileData();
+            }
+
             return new ProfileData()
             {
                 LanguageId = interactiveUserInfo.LanguageId,
