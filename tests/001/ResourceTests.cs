@@ -47,6 +47,12 @@ namespace Valnonex.Tests.Part001
                 download.CopyTo(copy);
                 Assert.Equal(new FileInfo(path).Length, copy.Length);
             }
+
+            // the stored copy is gone but the record stays: a new upload updates that record
+            File.Delete(Path.Combine(AppFolder, "ServiceRepository", "BinaryComponents", "Newtonsoft.Json.dll"));
+            using (var file = File.OpenRead(path))
+                Assert.Equal(id, Service.AssemblyUpload("Newtonsoft.Json.dll", file));
+            Assert.Single(Get<IBinaryComponentService>().GetAssemblies(), a => a.Name == "Newtonsoft.Json.dll");
         }
 
         [Fact]
@@ -98,6 +104,8 @@ namespace Valnonex.Tests.Part001
         public void XamlDownload_returns_a_versions_XAML()
         {
             Assert.Contains("Sample.Approval", Text(Service.XamlDownload(W1V10.ToString())));
+            Stubs.Data.SqlDb.Execute("UPDATE PLSLXamlComponentClassVersion SET Xaml = REPLACE(Xaml, 'Sample.Approval', 'Sample.Genehmigung für') WHERE ID = @id", new System.Collections.Generic.Dictionary<string, object> { { "@id", W1V10 } });
+            Assert.Contains("Sample.Genehmigung für", Text(Service.XamlDownload(W1V10.ToString())));
             Assert.Throws<ArgumentException>(() => Service.XamlDownload("no-guid"));
         }
 

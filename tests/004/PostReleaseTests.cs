@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Valnonex.DWP.Workflows.BizLogic.PostReleaseActions;
 using Valnonex.DWP.Workflows.Contracts.DataContracts;
+using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.NewDocument;
 using Valnonex.DWP.Workflows.Contracts.NewDocument.Items;
 using Valnonex.DWP.Workflows.Contracts.NewDocument.Parameters;
@@ -56,6 +57,20 @@ namespace Valnonex.Tests.Part004
             Assert.Contains("Sample.Approval", action["Template"].ToString());
         }
 
+        // a trigger condition of two sibling groups: each group's clause gets its own order number
+        [Fact]
+        public void Item_created_trigger_numbers_the_clauses_of_sibling_groups_apart()
+        {
+            ConditionItem Group(ConditionOperator op) => new ConditionItem { Items = new[] { new ConditionItem { ConditionOperator = op, Left = new[] { new ExpressionBuilderValueInfo {
+                Value = new DynamicValueItemDescriptor { Items = new[] { new DynamicItemValue { Value = "04000000-0000-4000-8a00-000000000022" } } } } } } } };
+            var condition = new FlowItemParameterCondition { Name = "Condition", Value = new ConditionItem { Items = new[] { Group(ConditionOperator.IsEmpty), Group(ConditionOperator.IsNotEmpty) } } };
+            var document = Document(new FlowTrigger { Name = "OnRecordCreation", Parameters = new FlowItemParameter[] { Parameter("CI", "SPSUserType"), Parameter("ProcessingTime"), condition } });
+            new ItemCreatedTriggerPostReleaseAction(Container).Execute(Onboarding, document);
+
+            var orders = Stubs.Data.SqlDb.Query("SELECT [Order] FROM SPSComplianceRuleConditionClause ORDER BY [Order]", null).Select();
+            Assert.Equal(new[] { 0, 1 }, orders.Select(c => Convert.ToInt32(c["Order"])));
+        }
+
         // an item-updated trigger's rule is processed in controlled updates, at the trigger's processing time
         [Fact]
         public void Item_updated_trigger_watches_changes()
@@ -104,6 +119,24 @@ namespace Valnonex.Tests.Part004
 
             new ScheduleTriggerPostReleaseAction(Container).Execute(Onboarding, Document(new FlowTrigger { Name = "On a schedule", Parameters = new FlowItemParameter[] { Parameter("Schedule") } }));
             Assert.Empty(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase WHERE Name LIKE 'Schedule for Workflow %'", null).Select());
+        }
+
+        // a days-of-week entry without a value does not stop the release: the new activation is stored
+        [Fact]
+        public void Schedule_trigger_with_an_empty_day_of_week_stores_the_activation()
+        {
+            var schedule = new FlowItemParameterExpressionBuilder
+            {
+                Name = "Schedule",
+                Dto = new System.Collections.Generic.Dictionary<string, FlowItemParameter[]>
+                {
+                    ["Cycle"] = new FlowItemParameter[] { Parameter("Cycle", "1") },
+                    ["DaysOfWeek"] = new FlowItemParameter[] { Parameter("DaysOfWeek", "1"), Parameter("DaysOfWeek") }
+                }
+            };
+            new ScheduleTriggerPostReleaseAction(Container).Execute(Onboarding, Document(new FlowTrigger { Name = "On a schedule", Parameters = new FlowItemParameter[] { schedule } }));
+
+            Assert.Single(Stubs.Data.SqlDb.Query("SELECT * FROM PLBEActivationClassBase WHERE Name LIKE 'Schedule for Workflow %'", null).Select());
         }
     }
 }

@@ -202,6 +202,25 @@ namespace Valnonex.Tests.Part007
         }
 
         [Fact]
+        public void GetDataCountForRelation_CountsTheRowsTheRelationReads()
+        {
+            var relation = new DataQueryRelationInfo { EntityClassName = "DQTicketClassBase", RelationName = "Owner", FragmentId = Id("1d11", 1) };
+            Assert.Equal(1, Service.GetDataCountForRelation(relation));
+
+            relation.AddedRelations = Id("8f41", 2).ToString();
+            Assert.Equal(Service.GetDataForRelation(relation).Data.Rows.Count, Service.GetDataCountForRelation(relation));
+        }
+
+        [Fact]
+        public void SqlDataQuery_CachedResultsFollowTheRequestedOrder()
+        {
+            Db.ExecuteQuery("UPDATE PDRDataQueryClassBase SET AllowCache = 1, CacheInterval = 5 WHERE [Expression-ObjectID] = @q", ("@q", Q2));
+
+            Assert.Equal("Mail down", Column(Service.GetData(Q2, new DataQueryRequest { orderBy = "Subject" }), "Subject")[0]);
+            Assert.Equal("VPN slow", Column(Service.GetData(Q2, new DataQueryRequest { orderBy = "Subject desc" }), "Subject")[0]);
+        }
+
+        [Fact]
         public void Create_MakesADataDefinitionWithAColumnPerAttribute()
         {
             var created = Service.Create("All tickets", "DQTicketClassBase");
