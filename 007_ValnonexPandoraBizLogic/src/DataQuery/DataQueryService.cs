@@ -1452,8 +1452,6 @@ end catch";
 
             dataQueryId = dataQuery?.Id;
 
-            var filterIds = (relationInfo.SubFilters ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(f => ConvertHelper.ParseGuid(f)).Where(f => f != Guid.Empty);
-
             var dataQueryRequestInfo = new DataQueryRequestInfo
             {
                 RedFilter = relationInfo.redFilter,
@@ -1468,11 +1466,7 @@ end catch";
                 CustomFilters = GetAdditionalFilterWithParams(relationInfo),
                 EntityTypes = SplitTypes(relationInfo.EntityTypeName),
                 Archived = relationInfo.Archived,
-                FilterExpression = string.Join(" and ", filterIds.Select(f => {
-                    if (_filterCache.TryGetCacheItem(f, out var filterExpression))
-                        return filterExpression;
-                    return null;
-                }).Where(f => !string.IsNullOrEmpty(f)).Select(f => "(" + f + ")"))
+                FilterExpression = GetSubFilterExpression(relationInfo)
             };
             var extendedRequestInfo = ExtendRequestInfo(dataQueryRequestInfo, LoadColumns(query, className), extraFilter);
             var queryFilters = GetQueryFilters(dataQueryRequestInfo);
@@ -1513,7 +1507,6 @@ end catch";
 
             query = query ?? GetFromCacheByClass(className);
             var dataQuery = query?.DataQuery;
-            var filterIds = (relationInfo.SubFilters ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(f => ConvertHelper.ParseGuid(f)).Where(f => f != Guid.Empty);
             var dataQueryRequestInfo = new DataQueryRequestInfo
             {
                 Page = relationInfo.page,
@@ -1524,11 +1517,7 @@ end catch";
                 CustomFilters = GetAdditionalFilterWithParams(relationInfo),
                 EntityTypes = SplitTypes(relationInfo.EntityTypeName),
                 DataQueryId = dataQuery?.Id ?? Guid.Empty,
-                FilterExpression = string.Join(" and ", filterIds.Select(f => {
-                    if (_filterCache.TryGetCacheItem(f, out var filterExpression))
-                        return filterExpression;
-                    return null;
-                }).Where(f => !string.IsNullOrEmpty(f)).Select(f => "(" + f + ")"))
+                FilterExpression = GetSubFilterExpression(relationInfo)
             };
 
             var extendedRequestInfo = ExtendRequestInfo(dataQueryRequestInfo, LoadColumns(query, className), extraFilter);
@@ -1542,6 +1531,17 @@ end catch";
             extendedRequestInfo.AddedRelations = relationInfo.AddedRelations;
             extendedRequestInfo.UseObjectId = relationInfo.UseObjectId;
             return _runtimeRepository.GetDataCount(className, extendedRequestInfo);
+        }
+
+        /// <summary>The stored filters named in the relation's SubFilters, each in brackets, joined by "and".</summary>
+        private string GetSubFilterExpression(DataQueryRelationInfo relationInfo)
+        {
+            var filterIds = (relationInfo.SubFilters ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(f => ConvertHelper.ParseGuid(f)).Where(f => f != Guid.Empty);
+            return string.Join(" and ", filterIds.Select(f => {
+                if (_filterCache.TryGetCacheItem(f, out var filterExpression))
+                    return filterExpression;
+                return null;
+            }).Where(f => !string.IsNullOrEmpty(f)).Select(f => "(" + f + ")"));
         }
 
         private static QueryFilterGroup GetAdditionalFilterWithParams(DataQueryRelationInfo relationInfo)
