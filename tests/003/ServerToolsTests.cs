@@ -88,20 +88,13 @@ namespace Valnonex.Tests.Part003
             Assert.Equal("/SPS/Forms/Contact.aspx", row["ContentUserControl"]);
         }
 
-        [Fact]
-        public void PublishForm_refuses_a_network_installation_path()
+        [Theory]
+        [InlineData("\\\\server\\share")]
+        [InlineData("install")]
+        public void PublishForm_refuses_a_network_or_relative_installation_path(string installationPath)
         {
             var page = new DialogPageInfo { ObjectID = Guid.NewGuid(), ContentUserControl = "/SPS/Forms/Form.ascx" };
-            var result = CommonUtils.PublishForm(page, "\\\\server\\share", null, "Forms/Form.aspx");
-            Assert.False(result.Ok);
-            Assert.Equal("The local installation path is not set ot not rooted as local.", result.Message);
-        }
-
-        [Fact]
-        public void PublishForm_refuses_a_relative_installation_path()
-        {
-            var page = new DialogPageInfo { ObjectID = Guid.NewGuid(), ContentUserControl = "/SPS/Forms/Form.ascx" };
-            var result = CommonUtils.PublishForm(page, "install", null, "Forms/Form.aspx");
+            var result = CommonUtils.PublishForm(page, installationPath, null, "Forms/Form.aspx");
             Assert.False(result.Ok);
             Assert.Equal("The local installation path is not set ot not rooted as local.", result.Message);
         }
