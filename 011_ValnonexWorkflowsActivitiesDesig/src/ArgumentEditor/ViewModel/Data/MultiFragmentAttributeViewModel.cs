@@ -257,6 +257,14 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
             {
                 multiFragmentAttributeViewModel._addObjectAttributes = (ObjectAttributesViewModel)this._addObjectAttributes.Clone();
             }
+            if (this._updateObjectAttributes != null)
+            {
+                multiFragmentAttributeViewModel._updateObjectAttributes = (ObjectAttributesViewModel)this._updateObjectAttributes.Clone();
+            }
+            if (this._removeObjectAttributes != null)
+            {
+                multiFragmentAttributeViewModel._removeObjectAttributes = (RemoveObjectsViewModel)this._removeObjectAttributes.Clone();
+            }
             return multiFragmentAttributeViewModel;
         }
 
