@@ -189,8 +189,8 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
             var i = 0;
 
             // Walks the flat list once: rows before the first row of the removed sub-record are
-            // kept as they are, rows of the removed sub-record are dropped, and every later
-            // visible row is taken out of the visible list, retitled with its new position and
+            // kept as they are, rows of the removed sub-record are dropped, and every later row
+            // is retitled with its new position; a visible one is taken out of the visible list and
             // added back at the end. Example: with sub-records titled 1, 2 and 3, removing 2 drops
             // its rows and retitles the rows of 3 as 2.
             while (i < _allAttributes.Count)
@@ -213,16 +213,16 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
                     }
                     else
                     {
-                        if (_attributes.Contains(_allAttributes[i]))
-                        {
+                        var visible = _attributes.Contains(_allAttributes[i]);
+                        if (visible)
                             _attributes.Remove(_allAttributes[i]);
-                            // The row is removed and added again so the visible list sees a
-                            // change. The title is rebuilt with the same resource format that is
-                            // used when the sub-record is created.
-                            var index = dataDefinitions.IndexOf(_allAttributes[i].DataDefinition);
-                            _allAttributes[i].DataDefinition = string.Format(Resources.MultiFragmentIndexedTitle, index + 1);
+                        // The row is removed and added again so the visible list sees a
+                        // change. The title is rebuilt with the same resource format that is
+                        // used when the sub-record is created.
+                        var index = dataDefinitions.IndexOf(_allAttributes[i].DataDefinition);
+                        _allAttributes[i].DataDefinition = string.Format(Resources.MultiFragmentIndexedTitle, index + 1);
+                        if (visible)
                             _attributes.Add(_allAttributes[i]);
-                        }
 
                         ++i;
                     }
@@ -799,7 +799,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
                 foreach (var attribute in _allAttributes)
                 {
                     var attributeClone = (ObjectAttributeViewModel) attribute.Clone();
-                    attributeClone.ParentModel = this;
+                    attributeClone.ParentModel = objectAttributesVm;
 
                     objectAttributesVm._allAttributes.Add(attributeClone);
 
@@ -923,11 +923,16 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
 
                 // Validate data definitions
                 var schemaDataDefinitions = AllAttributes.GroupBy(attribute => attribute.DataDefinition);
+                var ownErrorMessage = ErrorMessage;
 
                 foreach (var group in schemaDataDefinitions)
                 {
                     GetDataDefinitionError(group, errorMessageVisitor);
                 }
+
+                // Keeps the missing-attributes message; without one the last group error stays.
+                if (!string.IsNullOrEmpty(ownErrorMessage))
+                    ErrorMessage = ownErrorMessage;
             }
             finally
             {
