@@ -403,17 +403,15 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Paramete
         }
 
         /// <summary>
-        /// Inserts before the separator and sentinel. The loop stops at the first entry that
-        /// differs from the name, so the new name usually lands at index 0, ahead of the null
-        /// entry. The null entry at index 0 makes Equals throw unless the list has two entries or
-        /// fewer.
+        /// Inserts before the separator and sentinel, after the leading null entry, at the first
+        /// entry that sorts case-insensitively after the name.
         /// </summary>
         private void InsertVariable(string variableName)
         {
             var index = -1;
-            for (var i = 0; i < _variables.Count - 2; i++)
+            for (var i = 1; i < _variables.Count - 2; i++)
             {
-                if (_variables[i].Equals(variableName, StringComparison.Ordinal))
+                if (string.Compare(_variables[i].ToLower(), variableName.ToLower()) <= 0)
                 {
                     continue;
                 }
