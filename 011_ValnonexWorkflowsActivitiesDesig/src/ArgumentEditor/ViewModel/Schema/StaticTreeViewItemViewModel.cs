@@ -21,6 +21,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Schema
         private string _parentExpression;
 	    private string _name;
 	    private bool _isLeafItem;
+	    private bool _hasChildNodeLength;
 
 	    public StaticTreeViewItemViewModel(SchemaObjectDescriptor descriptor, string name, string filterId, string parentExpression, string additionalFilter, TreeViewItemViewModel parent, bool lazyLoadChildren)
 			: base(parent, lazyLoadChildren)
@@ -76,9 +77,9 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Schema
 		    if (result != null)
 		    {
 			    // Children reuse this node's parent expression and filter. A child gets an
-			    // expander only when its ChildNodeLength count is nonzero.
-			    Children.AddRange(from childRow in result.OrderBy(childRow => childRow.Row["DisplayExpression"] ?? string.Empty)
-                                  select new StaticTreeViewItemViewModel(Descriptor, childRow.Row["DisplayExpression"] == System.DBNull.Value ? string.Empty : childRow.Row["DisplayExpression"].ToString(), childRow.Row["ID"].ToString(), ParentExpression, AdditionalFilter, this, (int)childRow.Row["ChildNodeLength"] != 0));
+			    // expander when its ChildNodeLength count is nonzero, or when no count was read.
+			    Children.AddRange(from childRow in result.OrderBy(childRow => System.Convert.ToString(childRow.Row["DisplayExpression"]) ?? string.Empty)
+                                  select new StaticTreeViewItemViewModel(Descriptor, childRow.Row["DisplayExpression"] == System.DBNull.Value ? string.Empty : childRow.Row["DisplayExpression"].ToString(), childRow.Row["ID"].ToString(), ParentExpression, AdditionalFilter, this, !_hasChildNodeLength || (int)childRow.Row["ChildNodeLength"] != 0));
 		    }
 		}
 
@@ -143,6 +144,8 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Schema
 
             if (result.Result.Columns.Length > 0)
 				childColumnName = result.Result.Columns[0].AttributeName;
+
+			_hasChildNodeLength = !string.IsNullOrEmpty(childColumnName);
 
 			if (!string.IsNullOrEmpty(childColumnName))
 			{
