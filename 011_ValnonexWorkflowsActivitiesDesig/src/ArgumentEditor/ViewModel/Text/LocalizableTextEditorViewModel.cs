@@ -141,9 +141,10 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Text
                 if (_htmlSource != value)
                 {
                     _htmlSource = value;
-                    // Edits are written back to the dictionary only once a culture is selected
-                    // (greater than 0); before that they stay in _htmlSource alone.
-                    if (_localizations != null && _selectedCulture > 0)
+                    // Edits are written back to the dictionary once a culture is selected (greater
+                    // than 0) or when the selected culture is the default language; otherwise they
+                    // stay in _htmlSource alone.
+                    if (_localizations != null && (_selectedCulture > 0 || _selectedCulture == _defaultLanguage))
                     {
                         _localizations[_selectedCulture] = _htmlSource;
                     }
@@ -306,6 +307,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Text
                 ServiceResult<LocalizedResource<StringResource, StringResourceLocalization>> localizationResponse = _client.GetLocalization();
                 if (!localizationResponse.IsValid)
                 {
+                    HtmlSource = PlaceHolderViewModel.DeserializeDynamicTablesFromLocale(DefaultLanguage, _resDescriptor.Value);
                     return;
                 }
                 _xamlLocalization = localizationResponse.Result;
@@ -381,7 +383,10 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Text
             HtmlSource = null;
             if (_localizations != null)
             {
-                _localizations.Clear();
+                foreach (int key in _localizations.Keys.ToList())
+                {
+                    _localizations[key] = string.Empty;
+                }
             }
             if (_resDescriptor != null)
             {
