@@ -79,6 +79,10 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentLookups
             if (_editorAttribute == null)
                 return;
 
+            ModelItem modelItem = _modelItem;
+            PropertyValue propertyValue = _propertyValue;
+            LookupEditorAttribute editorAttribute = _editorAttribute;
+
             _lookup.SetValue(Lookup.SearchModeProperty, _editorAttribute.SearchMode);
             _lookup.SetValue(Lookup.SearchPatternProperty, _editorAttribute.SearchPattern);
             _lookup.SetValue(Lookup.ItemsProviderProperty, _editorAttribute.ItemsProvider);
@@ -91,7 +95,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentLookups
             // of the designer; nothing is set when the host offers no WindowHelperService.
             _lookup.SetOwnerAction = (window =>
             {
-                var service = new WorkflowModelManager().GetEditingContext(_modelItem);
+                var service = new WorkflowModelManager().GetEditingContext(modelItem);
                 var designerView = service.Services.GetService<System.Activities.Presentation.View.DesignerView>();
 
                 var windowHelperService = service.Services.GetService<System.Activities.Presentation.Hosting.WindowHelperService>();
@@ -136,12 +140,19 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentLookups
 
             // Subscribed after the initial setup so that setting SelectedItem above does not raise
             // change handlers.
-            _lookup.SelectedValueChanging += Editor_SelectedValueChanging;
-            _lookup.SelectedValueChanged += Editor_SelectedValueChanged;
+            _lookup.SelectedValueChanging += (s, e) => { RestoreState(propertyValue, modelItem, editorAttribute); Editor_SelectedValueChanging(s, e); };
+            _lookup.SelectedValueChanged += (s, e) => { RestoreState(propertyValue, modelItem, editorAttribute); Editor_SelectedValueChanged(s, e); };
 
             // Reports the current value once on load with selectionChanged false, so the handler
             // can tell initial state from a user pick.
             OnSelectedValueChanged(null, _propertyValue.Value, false);
+        }
+
+        private void RestoreState(PropertyValue propertyValue, ModelItem modelItem, LookupEditorAttribute editorAttribute)
+        {
+            _propertyValue = propertyValue;
+            _modelItem = modelItem;
+            _editorAttribute = editorAttribute;
         }
 
         #endregion Private Methods
