@@ -493,8 +493,17 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
             {
                 Format = DynamicColumnFormatProvider.FindFormat(_model.ColumnType, _model.AttributeType, _model.Format.Format);
             }
+            else
+            {
+                _format = null;
+                RaisePropertyChanged(() => Format);
+            }
             // The model was swapped without going through the setters, so bindings are refreshed
-            // by hand. MaskedWidth and IsWidthFlexible are not included.
+            // by hand. MaskedWidth is rebuilt from the restored Width without parsing it back.
+            _maskedWidth = IsWidthFlexible ? (Width > -1 ? string.Format("{0}%", Width) : "%") : Width.ToString();
+            RaisePropertyChanged(() => MaskedWidth);
+            RaisePropertyChanged(() => IsWidthFlexible);
+            RaisePropertyChanged(() => IsWidthEditingEnabled);
             RaisePropertyChanged(() => Alignment);
             RaisePropertyChanged(() => Alias);
             RaisePropertyChanged(() => Expression);
