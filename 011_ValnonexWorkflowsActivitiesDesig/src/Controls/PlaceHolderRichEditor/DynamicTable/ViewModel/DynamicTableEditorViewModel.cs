@@ -260,7 +260,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
         private bool OnUpCanExecute(object arg)
         {
             // Uses the column's stored Index, while the move below uses its position in the
-            // collection; UpdateColumnIndexes keeps the two in step after each move.
+            // collection; UpdateColumnIndexes keeps the two in step after each move or removal.
             return !IsReadOnly && DynamicTableViewModel.DynamicColumns.Count > 1 &&
                    DynamicTableViewModel.SelectedCurrentColumn != null &&
                    DynamicTableViewModel.SelectedCurrentColumn.Index > 0;
@@ -376,6 +376,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
                 l.ForEach(item =>
                     DynamicTableViewModel.DynamicColumns.Remove(item)
                 );
+                DynamicTableViewModel.UpdateColumnIndexes();
             }
         }
 
