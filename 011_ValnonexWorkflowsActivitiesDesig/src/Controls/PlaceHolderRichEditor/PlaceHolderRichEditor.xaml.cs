@@ -396,7 +396,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor
 			}
 			catch (Exception ex)
 			{
-				ViewModel.IsDynamicTableCopyBegin = false;
+				if (this.ViewModel != null) { this.ViewModel.IsDynamicTableCopyBegin = false; }
 				_log.Error("Placeholder style apply failed.", ex);
 			}
 		}
