@@ -20,9 +20,9 @@ namespace Valnonex.Workflows.Activities.Design.Converters
                 var arg = value as InArgument;
                 if (arg.Expression is System.Activities.Expressions.Literal<IList<ObjectReference>>)
                 {
-                    // Only the first element is shown; an empty list throws here before the null
-                    // check runs.
-                    if (((System.Activities.Expressions.Literal<IList<ObjectReference>>)(arg.Expression)).Value[0] != null)
+                    // Only the first element is shown; an empty list shows nothing.
+                    if (((System.Activities.Expressions.Literal<IList<ObjectReference>>)(arg.Expression)).Value.Count > 0 &&
+                        ((System.Activities.Expressions.Literal<IList<ObjectReference>>)(arg.Expression)).Value[0] != null)
                         return string.Format("{0}", ((System.Activities.Expressions.Literal<IList<ObjectReference>>)(arg.Expression)).Value[0]);
                 }
                 else
