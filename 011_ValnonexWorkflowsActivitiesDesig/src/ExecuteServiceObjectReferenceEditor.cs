@@ -36,10 +36,11 @@ namespace Valnonex.Workflows.Activities.Design
         /// <summary>
         /// Rebuilds the activity's Parameters from the selected operation's description.
         /// BaseClassName is reset first, so it stays empty unless a complex parameter sets it
-        /// again.
+        /// again; a refused change puts the previous name back.
         /// </summary>
         private static void ProcessStaticObjectReference(ModelItem activityModelItem, ObjectReference objectReference)
         {
+            object previousBaseClassName = activityModelItem.Properties["BaseClassName"]?.ComputedValue;
             activityModelItem.Properties["BaseClassName"]?.SetValue(string.Empty);
 
             ModelProperty parametersModelProperty = activityModelItem.Properties["Parameters"];
@@ -67,7 +68,7 @@ namespace Valnonex.Workflows.Activities.Design
             }
 
             bool allowChange = true;
-            var currentParameterValues = parametersFieldInfo.GetValue(activityModelItem.GetCurrentValue()) as Dictionary<string, Argument>;
+            var currentParameterValues = parametersFieldInfo.GetValue(activityModelItem.GetCurrentValue()) as IDictionary<string, Argument>;
 
             // Confirmation is asked only when parameters already exist. Answering No keeps them
             // and discards the newly built set.
@@ -84,6 +85,10 @@ namespace Valnonex.Workflows.Activities.Design
 
                 parametersFieldInfo.SetValue(activityModelItem.GetCurrentValue(), sortedParameters);
                 parametersModelProperty.SetValue(sortedParameters);
+            }
+            else
+            {
+                activityModelItem.Properties["BaseClassName"]?.SetValue(previousBaseClassName);
             }
         }
 
