@@ -150,8 +150,9 @@ namespace Valnonex.Workflows.Activities.Design
             var variableManager = new WorkflowVariableManager(modelItem);
 
             // Existing outputs are cloned so that cancelling leaves the model untouched. Building
-            // them dereferences DataDefinition, so outputs with no matching definition would
-            // throw.
+            // them dereferences DataDefinition, so outputs with no matching definition are not
+            // loaded.
+            if (viewModel.DataDefinition != null)
             foreach (var outputItem in objectAttributeReferencesProperty.Collection)
             {
                 var objectAttributeReference = (ObjectAttributeReference)outputItem.GetCurrentValue();
