@@ -282,7 +282,7 @@ namespace Valnonex.Workflows.Activities.Design.Metadata
 
             // Sorted by lower-case name to line up with the stored parameters sorted the same way
             // below.
-            proposedParameters = proposedParameters.OrderBy(item => item.ToLower()).ToArray();
+            proposedParameters = proposedParameters?.OrderBy(item => item.ToLower()).ToArray();
 
             var parametersCount = parameters == null ? 0 : parameters.Count;
 
