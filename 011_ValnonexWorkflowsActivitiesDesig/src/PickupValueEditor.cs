@@ -172,7 +172,7 @@ namespace Valnonex.Workflows.Activities.Design
                 var id = propertyValue.ParentProperty.PropertyName;
 
                 //clear previous inmodel-keys
-                var existingKeys = internalArguments.Dictionary.Where(p => p.Key.ToString().StartsWith(id)).Select(p => p.Key).ToArray();
+                var existingKeys = internalArguments.Dictionary.Where(p => { var k = p.Key.ToString(); return k.StartsWith(id) && k.Length > id.Length && k.Substring(id.Length).All(char.IsDigit); }).Select(p => p.Key).ToArray();
 
                 foreach (var existingKey in existingKeys)
                 {
