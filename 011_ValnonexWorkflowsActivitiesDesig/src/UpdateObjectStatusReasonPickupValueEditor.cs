@@ -73,16 +73,15 @@ namespace Valnonex.Workflows.Activities.Design
                 // supply the attribute whenever it is not inactive.
                 args.AllowStatic = true;
 
-                // A null NewStatus or SchemaType ends the scan at once. So when the first of them
-                // to be met is null, a later non-null one is never read and isValid may stay
-                // false.
+                // A null NewStatus or SchemaType is skipped, so a later non-null one is still
+                // read and can make the filter valid.
                 foreach (var prop in activityModelItem.Properties)
                 {
                     if (prop.Name.EqualsOrdIgnoreCase("NewStatus"))
                     {
                         if (prop.ComputedValue == null)
                         {
-                            break;
+                            continue;
                         }
                         isValid = true;
 
@@ -100,7 +99,7 @@ namespace Valnonex.Workflows.Activities.Design
                     {
                         if (prop.ComputedValue == null)
                         {
-                            break;
+                            continue;
                         }
                         isValid = true;
                         schemaType = prop.ComputedValue as string;
