@@ -47,6 +47,8 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Actions.Empirum.AssignmentGroup
             // No packages to link counts as success.
             if (softwares is null || softwares.Count() == 0)
                 return true;
+            if (!group.EmpirumId.HasValue)
+                return false;
 
             // Makes up to three attempts and stops at the first Done; the result of the final
             // failure is thrown away.
