@@ -205,7 +205,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
             // with that name already exists under the parent.
             if (result.FailedObjects.Length > 0)
             {
-                UEMAssignmentGroupDomain ds = GetByName(item.Name);
+                UEMAssignmentGroupDomain ds = Get(new CoreObjectFilter() { Name = item.Name, ObjectType = "Group", ParentObjectId = item.ParentId.ToString() });
                 if (ds != null)
                     throw new Valnonex.Common.PandoraException(TranslationManager.GetTranslation(TranslationKey.GroupWithThisName));
             }
@@ -246,6 +246,8 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 CustomProps = customProps
             };
             CoreResponse result = _empirumEndpointService.UpdateObject(groupToUpdate);
+            if (result.FailedObjects.Length > 0)
+                throw new InvalidOperationException("The group could not be updated.");
         }
 
         public void Insert(IEnumerable<UEMAssignmentGroupDomain> items)
