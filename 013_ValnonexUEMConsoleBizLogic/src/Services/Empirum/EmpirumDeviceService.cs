@@ -145,8 +145,10 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
         {
             var response = this._empirumEndpointService.GetObject(new[] { filter });
 
-            // Unlike GetComputers, the status code is not checked here, and SingleOrDefault throws
-            // if the response holds more than one entry.
+            if (response.StatusCode != ResponseStatusCode.Success)
+                return new ErrorOperationResult<EmpirumDeviceDomain>(response.FaultReason);
+
+            // SingleOrDefault throws if the response holds more than one entry.
             var resultFilteredObject = response.ResponseObjects.SingleOrDefault();
 
             if (resultFilteredObject == null)
