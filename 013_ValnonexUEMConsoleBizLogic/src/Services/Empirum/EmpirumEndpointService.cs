@@ -24,12 +24,16 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
         {
             get
             {
+                EmpirumEndpointPathes empirumEndpointPathes = EmpirumEndpointPathes.Create(ServiceStore.ServiceStoreUEMSettingsProvider.UEMSettings);
+                EndpointAddress endpointAddress = new EndpointAddress(empirumEndpointPathes.CoreServicePath);
                 if (_coreService == null ||
-                    _coreService.State != CommunicationState.Opened ||
-                    _coreService.ChannelFactory.State != CommunicationState.Created)
+                    _coreService.State == CommunicationState.Faulted ||
+                    _coreService.State == CommunicationState.Closed ||
+                    _coreService.ChannelFactory.State == CommunicationState.Faulted ||
+                    _coreService.Endpoint.Address.Uri != endpointAddress.Uri)
                 {
-                    EmpirumEndpointPathes empirumEndpointPathes = EmpirumEndpointPathes.Create(ServiceStore.ServiceStoreUEMSettingsProvider.UEMSettings);
-                    EndpointAddress endpointAddress = new EndpointAddress(empirumEndpointPathes.CoreServicePath);
+                    if (_coreService != null)
+                        _coreService.Abort();
                     System.ServiceModel.Channels.Binding binder = null;
                     switch (ServiceStore.ServiceStoreUEMSettingsProvider.UEMSettings.EmpirumSettings.Protocol.Trim().ToLower())
                     {
