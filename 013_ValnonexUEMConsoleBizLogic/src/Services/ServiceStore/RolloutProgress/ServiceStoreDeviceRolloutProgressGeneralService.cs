@@ -51,7 +51,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
         {
             int? installed = row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralInstall] == DBNull.Value ? (int?)null : ConvertHelper.ParseInt(row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralInstall]);
             int? total = row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralTotal] == DBNull.Value ? (int?)null : ConvertHelper.ParseInt(row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralTotal]);
-            decimal? progress = row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralProgress] == DBNull.Value ? (decimal?)null : ConvertHelper.ParseInt(row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralProgress]);
+            decimal? progress = row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralProgress] == DBNull.Value ? (decimal?)null : ConvertHelper.ParseDecimal(row[SPSComputerClassBaseColumnDefinitions.UEMDeviceRolloutProgressGeneralProgress]);
 
             var deviceInfo = new UEMDeviceRolloutProgressGeneralDomain()
             {
