@@ -186,6 +186,8 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             {
                 try
                 {
+                    if (!assignmentGroupSimpleModels.Any()) return;
+
                     var existingInfos = GetByGroups(assignmentGroupSimpleModels.Select(x => x.ObjectID));
 
                     var existingInfosGrouped = existingInfos.GroupBy(x => new { x.AssignmentGroupID, x.ObjectID });
@@ -207,6 +209,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
                 catch (Exception exc)
                 {
                     System.Diagnostics.Debug.WriteLine("ServiceStoreDeviceRolloutProgressPerAssignmentGroupService: Calculate: occured an error with message: {0}", exc.ToString());
+                    throw;
                 }
             }
         }
