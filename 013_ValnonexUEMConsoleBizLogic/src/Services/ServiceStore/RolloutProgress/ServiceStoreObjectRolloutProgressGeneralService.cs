@@ -65,7 +65,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
                 : ConvertHelper.ParseInt(row[SPSArticleClassBaseColumnDefinitions.UEMObjectRolloutProgressGeneralTotal]);
             var progress = row[SPSArticleClassBaseColumnDefinitions.UEMObjectRolloutProgressGeneralProgress] == DBNull.Value
                 ? (decimal?)null
-                : ConvertHelper.ParseInt(row[SPSArticleClassBaseColumnDefinitions.UEMObjectRolloutProgressGeneralProgress]);
+                : ConvertHelper.ParseDecimal(row[SPSArticleClassBaseColumnDefinitions.UEMObjectRolloutProgressGeneralProgress]);
             var result = new UEMObjectRolloutProgressGeneralDomain
             {
                 SysObjectID = ConvertHelper.ParseGuid(row[SPSArticleClassBaseColumnDefinitions.ObjectID]),
@@ -260,6 +260,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
 
         private IEnumerable<UEMObjectRolloutProgressGeneralDomain> GetNew()
         {
+            this.InitObjectRolloutProgressGeneralContainer();
             return ServiceStoreASQLQueryExecutor.Execute(this._objectRolloutProgressGeneralContainerNew);
         }
 
@@ -277,6 +278,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
         /// </summary>
         public IEnumerable<UEMObjectRolloutProgressGeneralDomain> Get()
         {
+            this.InitObjectRolloutProgressGeneralContainerExisting();
             return ServiceStoreASQLQueryExecutor.Execute(this._objectRolloutProgressGeneralContainerExisting);
         }
     }
