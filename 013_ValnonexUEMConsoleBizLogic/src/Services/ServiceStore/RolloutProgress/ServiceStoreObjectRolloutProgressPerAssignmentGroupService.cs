@@ -225,10 +225,12 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             // The containers' WhereClause is also changed on each query.
             lock (lockObject)
             {
-                // Any failure ends processing for this run, and the exception is not passed on.
+                // Any failure ends processing for this run, and the exception is passed on.
                 // Changes already written for earlier service objects stay in place.
                 try
                 {
+                    if (!assignmentGroupSimpleModels.Any()) return;
+
                     var existingInfos = GetByGroups(assignmentGroupSimpleModels.Select(x => x.ObjectID));
                     // Stored rows are keyed by group and service object. The first row of each key
                     // is kept and compared, and every further row is treated as a duplicate.
@@ -243,6 +245,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
         }
