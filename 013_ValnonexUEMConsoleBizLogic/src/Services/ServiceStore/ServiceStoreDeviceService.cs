@@ -224,15 +224,20 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
         /// sorted newest LastSeen first, and each field takes the first non-empty value in that
         /// order. So the most recent record wins, and older records only fill gaps. For example,
         /// take three records seen on 10, 8 and 5 March, where only the 8 March record has a Model.
-        /// The merged device gets the 10 March Name and the 8 March Model. ObjectID, ID,
-        /// RolloutProgressValues, ManagementTypeString and SPSTypeName are not copied, so they keep
-        /// their defaults on the merged object.
+        /// The merged device gets the 10 March Name and the 8 March Model. ObjectID, ID and
+        /// RolloutProgressValues come from the newest record. ManagementTypeString and SPSTypeName
+        /// are not copied, so they keep their defaults on the merged object.
         /// </summary>
         private UEMDeviceDomain MergeDevices(IEnumerable<UEMDeviceDomain> devices)
         {
             var merged = new UEMDeviceDomain();
 
             var orderedDevices = devices.OrderByDescending(x => x.LastSeen);
+
+            var newest = orderedDevices.First();
+            merged.ObjectID = newest.ObjectID;
+            merged.ID = newest.ID;
+            merged.RolloutProgressValues = newest.RolloutProgressValues;
 
             merged.InventoryNumber = orderedDevices.Select(x => x.InventoryNumber).FirstOrDefault(x => !String.IsNullOrEmpty(x));
             // DateTime.MinValue counts as "never seen", so a record without a date cannot hide a
