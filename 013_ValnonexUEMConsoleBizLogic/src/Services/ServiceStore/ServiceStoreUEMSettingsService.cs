@@ -182,7 +182,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
         row["Domain"] = item.EmpirumWebConsoleOptions.Domain ?? "";
         row["Location"] = item.EmpirumWebConsoleOptions.Location ?? "";
         row["Password"] = item.EmpirumWebConsoleOptions.Password ?? "";
-        row["PasswordStyle"] = item.EmpirumWebConsoleOptions.PasswordStyle;
+        row["PasswordStyle"] = item.EmpirumWebConsoleOptions.PasswordStyle.HasValue ? (object)item.EmpirumWebConsoleOptions.PasswordStyle.Value : System.DBNull.Value;
         row["PathToEwc"] = item.EmpirumWebConsoleOptions.PathToEwc ?? ""; 
         row["Protocol"] = item.EmpirumWebConsoleOptions.Protocol ?? "";
         row["Username"] = item.EmpirumWebConsoleOptions.Username ?? "";
