@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Valnonex.Contracts.Platform.Data;
 using Valnonex.Contracts.Platform.Schema.DataContracts;
 using Valnonex.Contracts.Platform.Schema.ServiceContracts;
 using Valnonex.Hosting;
 using Valnonex.Hosting.Contracts;
 using Valnonex.WPF.Controls.Asql;
+using Valnonex.Workflows.Activities.Common.Data;
+using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Schema;
 using Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Asql;
 using Valnonex.Workflows.Activities.Design.Controls.Localization;
 using Xunit;
@@ -32,10 +35,11 @@ namespace Valnonex.Tests.Part011
         private sealed class Schema : ISchemaMetaData
         {
             public readonly Dictionary<string, SchemaDataDefinition> Definitions = new Dictionary<string, SchemaDataDefinition>();
+            public SchemaValidationResult Column;
 
             public SchemaDataDefinition GetDataDefinitionByName(string name) => Definitions.TryGetValue(name, out var d) ? d : null;
             public SchemaDataDefinition GetDataDefinitionById(string id) => Definitions.Values.FirstOrDefault(d => d.Id.ToString() == id);
-            public SchemaValidationResult ValidateColumn(string id, string asql) => null;
+            public SchemaValidationResult ValidateColumn(string id, string asql) => Column;
             public SchemaValidationResult ValidateCondition(string id, string asql) => null;
             public SchemaConfigurationItem GetConfigurationItemByName(string name) => null;
             public SchemaConfigurationItem GetConfigurationItemById(string id) => null;
@@ -44,6 +48,13 @@ namespace Valnonex.Tests.Part011
             public SchemaEntryDescriptor[] GetDataDefinitions(string startsWith, DataDefinitionRequestOptions options) => new SchemaEntryDescriptor[0];
             public string[] GetCIMandatoryDataDefinitions() => new string[0];
             public Guid[] GetCIsOfDataDefinition(string dataDefinition) => new Guid[0];
+        }
+
+        private sealed class Objects : IObjectService
+        {
+            public JsonDataRow[] Rows = new JsonDataRow[0];
+
+            public JsonDataRow[] GetFragmentList(string dataDefinition, string where, string columns, int start, int count, string orderBy) => Rows;
         }
 
         [Fact]
@@ -76,6 +87,22 @@ namespace Valnonex.Tests.Part011
             popup.SelectedText = "Ticket";
             Assert.True(popup.SaveCommand.CanExecute(null));
             Assert.True(popup.IsValid);
+        }
+
+        [Fact]
+        public void Static_tree_lists_records_without_display_text_or_child_count_as_expandable_nodes()
+        {
+            var schema = new Schema { Column = new SchemaValidationResult { IsValid = true } };
+            schema.Definitions["Location"] = new SchemaDataDefinition { Id = Guid.NewGuid(), Name = "Location" };
+            // The parent column names no attribute, so the rows carry no child count.
+            var rows = new[] { "Berlin", (object)DBNull.Value }.Select(display => new JsonDataRow { Row = { ["ID"] = Guid.NewGuid(), ["DisplayExpression"] = display } });
+            _container.RegisterInstance<ISchemaMetaData>(schema);
+            _container.RegisterInstance<IObjectService>(new Objects { Rows = rows.ToArray() });
+
+            var top = new TopStaticTreeViewItemViewModel(new SchemaObjectDescriptor(Guid.Empty, SchemaObjectType.Object, "Location"), string.Empty, "Parent", null, null, false);
+
+            Assert.Equal(new[] { "", "Berlin" }, top.Children.Select(c => c.ToString()));
+            Assert.All(top.Children, c => Assert.True(c.HasDummyChild));
         }
     }
 }
