@@ -60,13 +60,13 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Actions.Empirum.AssignmentGroup
             {
                 return true;
             }
+            if (!group.EmpirumId.HasValue)
+                return false;
 
             // Up to 3 attempts; each sends the whole device list, and false after the third
             // failure. The result is not used by Execute.
             for (var iter = 0; iter < 3; iter++)
             {
-                // Assumes group.EmpirumId has a value; a group with no Empirum id throws
-                // InvalidOperationException here.
                 if (_empirumDeviceService.DeleteRelationFromParent(
                                                     devices.Select(x => x.EmpirumClientId.ToString()), group.EmpirumId.Value.ToString(),
                                                     ModelType.ASSIGNMENTGROUP).

@@ -60,12 +60,13 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Actions.Empirum.AssignmentGroup
             {
                 return true;
             }
+            if (!group.EmpirumId.HasValue)
+                return false;
 
             // Up to 3 attempts with the full list each time; Execute ignores the returned outcome.
             for (var iter = 0; iter < 3; iter++)
             {
-                // Softwares are matched on Empirum by EmpirumObjectId; a group with no EmpirumId
-                // throws InvalidOperationException.
+                // Softwares are matched on Empirum by EmpirumObjectId.
                 if (_empirumSoftwareService.DeleteRelationFromParent(
                                                     softwares.Select(x => x.EmpirumObjectId.ToString()),
                                                     group.EmpirumId.Value.ToString(),
