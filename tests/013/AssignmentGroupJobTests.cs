@@ -108,5 +108,37 @@ namespace Valnonex.Tests.Part013
             new ServiceStoreAssignmentGroupService(Container).LoadDevices(group);
             Assert.Empty(group.Devices);
         }
+
+        [Theory]
+        [InlineData("devices", "assign-devices-to-assignment-groups", "unassign-devices-from-assignment-groups")]
+        [InlineData("softwares", "assign-softwares-to-assignment-groups", "unassign-softwares-from-assignment-groups")]
+        public void GroupsActionsProvider_GroupNotOnTheServerChangesOnlyInTheStore(string kind, string assign, string unassign)
+        {
+            // G2 (Pilot) has no server group: the server part is left out, the store part still runs.
+            AddServerDevicesAndPackages();
+            var provider = new UEMGroupsActionsProvider(Container);
+            var ids = "[\"" + (kind == "devices" ? D1 : S1) + "\"]";
+            Func<int> stored = () =>
+            {
+                var group = StoredGroup(G2);
+                new ServiceStoreAssignmentGroupService(Container).LoadDevices(group);
+                return kind == "devices" ? group.Devices.Count() : new ServiceStoreSoftwareService(Container).GetByGroupId(G2).Count();
+            };
+
+            provider.ExecuteAction(assign, new[] { G2 }, ids);
+            Assert.Equal(1, stored());
+            provider.ExecuteAction(unassign, new[] { G2 }, ids);
+            Assert.Equal(0, stored());
+            Assert.Empty(Server.Assignments);
+        }
+
+        [Fact]
+        public void EmpirumGroupService_UpdateOfAGroupTheServerDoesNotHoldFails()
+        {
+            var service = new EmpirumAssignmentGroupService(Container);
+            var group = StoredGroup(G1);
+            group.EmpirumId = Guid.NewGuid();
+            Assert.Throws<InvalidOperationException>(() => service.Update(group));
+        }
     }
 }
