@@ -104,9 +104,8 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
             // distinguishable from one with zero installs.
             var installedCount = (row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesInstalledCountInActiveGroups] == DBNull.Value) ? (int?)null : ConvertHelper.ParseInt(row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesInstalledCountInActiveGroups]);
             var totalCount = (row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesTotalCountInActiveGroups] == DBNull.Value) ? (int?)null : ConvertHelper.ParseInt(row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesTotalCountInActiveGroups]);
-            // Progress is read as an integer and only then widened to decimal, so the domain value
-            // is always a whole number.
-            decimal? progress = (row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesProgressInActiveGroups] == DBNull.Value) ? (decimal?)null : (decimal)ConvertHelper.ParseInt(row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesProgressInActiveGroups]);
+            // Progress is read as a decimal, so the stored percentage keeps its fraction.
+            decimal? progress = (row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesProgressInActiveGroups] == DBNull.Value) ? (decimal?)null : ConvertHelper.ParseDecimal(row[DefinitionsName.SPSComputerClassBaseColumnDefinitions.UEMDevicesProgressInActiveGroups]);
 
             var rolloutProgressCount = new Domain.Models.RolloutProgress.UEMBaseRolloutProgressValuesDomain
             {
