@@ -55,11 +55,10 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
 
 		private UEMGroupRolloutProgressGeneralDomain MapRowToUEMGroupRolloutProgressGeneral(DataRow row)
 		{
-			// Percentages go through an integer parse on read, so any fraction saved by the
-			// calculation comes back as a whole number.
-			var fullyComplete = row[UEMGroupRolloutProgressGeneralClassColumnDefinition.FullyComplete] == DBNull.Value ? null : (decimal?)ConvertHelper.ParseInt(row[UEMGroupRolloutProgressGeneralClassColumnDefinition.FullyComplete]);
-			var partiallyComplete = row[UEMGroupRolloutProgressGeneralClassColumnDefinition.PartialyComplete] == DBNull.Value ? null : (decimal?)ConvertHelper.ParseInt(row[UEMGroupRolloutProgressGeneralClassColumnDefinition.PartialyComplete]);
-			var notStarted = row[UEMGroupRolloutProgressGeneralClassColumnDefinition.NotStarted] == DBNull.Value ? null : (decimal?)ConvertHelper.ParseInt(row[UEMGroupRolloutProgressGeneralClassColumnDefinition.NotStarted]);
+			// Percentages are read as decimals, so any fraction saved by the calculation is kept.
+			var fullyComplete = row[UEMGroupRolloutProgressGeneralClassColumnDefinition.FullyComplete] == DBNull.Value ? null : (decimal?)ConvertHelper.ParseDecimal(row[UEMGroupRolloutProgressGeneralClassColumnDefinition.FullyComplete]);
+			var partiallyComplete = row[UEMGroupRolloutProgressGeneralClassColumnDefinition.PartialyComplete] == DBNull.Value ? null : (decimal?)ConvertHelper.ParseDecimal(row[UEMGroupRolloutProgressGeneralClassColumnDefinition.PartialyComplete]);
+			var notStarted = row[UEMGroupRolloutProgressGeneralClassColumnDefinition.NotStarted] == DBNull.Value ? null : (decimal?)ConvertHelper.ParseDecimal(row[UEMGroupRolloutProgressGeneralClassColumnDefinition.NotStarted]);
 			// Absolute counts stay null when the column is null, matching how nulls are written
 			// back.
 			var fullyCompleteAbsolute = row[UEMGroupRolloutProgressGeneralClassColumnDefinition.FullyCompleteAbsolute] == DBNull.Value ? (int?)null : ConvertHelper.ParseInt(row[UEMGroupRolloutProgressGeneralClassColumnDefinition.FullyCompleteAbsolute]);
