@@ -121,6 +121,42 @@ namespace Valnonex.Tests.Part013
         }
 
         [Fact]
+        public void RolloutProgress_StoredPercentagesKeepTheirFraction()
+        {
+            // G1 gets PC-004 as third device, G2 gets PC-001 and Browser: Editor is on 1 of 3 devices,
+            // PC-001 has 1 of 3 packages, 1 of G1's 3 devices is partially complete.
+            var provider = new ServiceStoreAssignmentGroupsActionsProvider(Container);
+            provider.ExecuteAction("assign-devices-to-assignment-groups", new[] { G1 }, "[\"13000000-0000-4000-9d00-000000000004\"]");
+            provider.ExecuteAction("assign-devices-to-assignment-groups", new[] { G2 }, "[\"" + D1 + "\"]");
+            provider.ExecuteAction("assign-softwares-to-assignment-groups", new[] { G2 }, "[\"" + S2 + "\"]");
+            var perDevice = new ServiceStoreDeviceRolloutProgressPerAssignmentGroupService();
+            perDevice.Calculate();
+            var groups = new ServiceStoreGroupRolloutProgressGeneralService(perDevice);
+            groups.Calculate();
+            new ServiceStoreObjectRolloutProgressPerAssignmentGroupService().Calculate();
+            var objects = new ServiceStoreObjectRolloutProgressGeneralService();
+            objects.Calculate();
+            var devices = new ServiceStoreDeviceRolloutProgressGeneralService();
+            devices.Calculate();
+
+            Assert.Equal(33.33m, Math.Round(objects.Get(new[] { S1 }).Single().RolloutProgressValues.Progress.Value, 2));
+            Assert.Equal(33.33m, Math.Round(devices.Get(new[] { D1 }).Single().RolloutProgressValues.Progress.Value, 2));
+            Assert.Equal(33.33m, Math.Round(new ServiceStoreDeviceService(Container).Get(D1.ToString()).RolloutProgressValues.Progress.Value, 2));
+            Assert.Equal(33.33m, Math.Round(groups.Get().Single(g => g.SysObjectID == G1).PartiallyComplete.Value, 2));
+        }
+
+        [Fact]
+        public void RolloutProgress_OverallCalculateAndGetCoverEveryItemAfterASelection()
+        {
+            new ServiceStoreObjectRolloutProgressPerAssignmentGroupService().Calculate();
+            var objects = new ServiceStoreObjectRolloutProgressGeneralService();
+            objects.Calculate(new[] { S2 });
+            objects.Calculate();
+            Assert.Equal(2, objects.Get(new[] { S1 }).Single().RolloutProgressValues.Total);
+            Assert.Equal(2, objects.Get().Count(o => o.RolloutProgressValues.Total == 2));
+        }
+
+        [Fact]
         public void DeviceRemovedInTheConsoleIsDeletedOnTheServer()
         {
             AddServerDevicesAndPackages();
