@@ -19,6 +19,14 @@ namespace Valnonex.Tests.Part013
         }
 
         [Fact]
+        public void Devices_MergedDevicesKeepTheNewestRecordsIds()
+        {
+            var merged = new ServiceStoreDeviceService(Container).GetMerged(null).ToList();
+            Assert.Equal(D1, merged.Single(d => d.SerialNumber == "SN1").ObjectID);
+            Assert.Equal(D3, merged.Single(d => d.SerialNumber == "SN3").ObjectID);
+        }
+
+        [Fact]
         public void Software_GetAllReadsPackageIds()
         {
             var software = new ServiceStoreSoftwareService(Container).GetAll().ToList();
