@@ -98,6 +98,17 @@ namespace Valnonex.Tests.Part013
         }
 
         [Fact]
+        public void Settings_UpdateWithoutAPasswordStyle()
+        {
+            var service = new ServiceStoreUEMSettingsService(Container.Get<IDbProvider>());
+            var settings = service.Get();
+            settings.EmpirumWebConsoleOptions.PasswordStyle = null;
+            service.Update(settings);
+
+            Assert.Null(service.Get().EmpirumWebConsoleOptions.PasswordStyle);
+        }
+
+        [Fact]
         public void Settings_ConvertsUtcToTheServerTime()
         {
             var summer = new DateTime(2026, 7, 1, 10, 0, 0, DateTimeKind.Utc);
