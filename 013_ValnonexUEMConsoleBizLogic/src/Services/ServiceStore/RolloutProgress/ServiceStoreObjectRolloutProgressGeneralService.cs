@@ -260,7 +260,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
 
         private IEnumerable<UEMObjectRolloutProgressGeneralDomain> GetNew()
         {
-            this.InitObjectRolloutProgressGeneralContainer();
+            this._objectRolloutProgressGeneralContainerNew.WhereClause = string.Empty;
             return ServiceStoreASQLQueryExecutor.Execute(this._objectRolloutProgressGeneralContainerNew);
         }
 
@@ -278,7 +278,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
         /// </summary>
         public IEnumerable<UEMObjectRolloutProgressGeneralDomain> Get()
         {
-            this.InitObjectRolloutProgressGeneralContainerExisting();
+            this._objectRolloutProgressGeneralContainerExisting.WhereClause = string.Empty;
             return ServiceStoreASQLQueryExecutor.Execute(this._objectRolloutProgressGeneralContainerExisting);
         }
     }
