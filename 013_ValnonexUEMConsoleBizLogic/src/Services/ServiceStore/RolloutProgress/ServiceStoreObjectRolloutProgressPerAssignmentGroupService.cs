@@ -227,26 +227,19 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             {
                 // Any failure ends processing for this run, and the exception is passed on.
                 // Changes already written for earlier service objects stay in place.
-                try
-                {
-                    if (!assignmentGroupSimpleModels.Any()) return;
+                if (!assignmentGroupSimpleModels.Any()) return;
 
-                    var existingInfos = GetByGroups(assignmentGroupSimpleModels.Select(x => x.ObjectID));
-                    // Stored rows are keyed by group and service object. The first row of each key
-                    // is kept and compared, and every further row is treated as a duplicate.
-                    var existingInfoPerGroup = existingInfos.GroupBy(x => new { _ = x.AssignmentGroupID, __ = x.ObjectID });
-                    var existingInfosFiltered = existingInfoPerGroup.Select(x => x.First()).ToList();
-                    var existingInfosDuplicates = existingInfoPerGroup.SelectMany(x => x.Skip(1)).ToList();
+                var existingInfos = GetByGroups(assignmentGroupSimpleModels.Select(x => x.ObjectID));
+                // Stored rows are keyed by group and service object. The first row of each key
+                // is kept and compared, and every further row is treated as a duplicate.
+                var existingInfoPerGroup = existingInfos.GroupBy(x => new { _ = x.AssignmentGroupID, __ = x.ObjectID });
+                var existingInfosFiltered = existingInfoPerGroup.Select(x => x.First()).ToList();
+                var existingInfosDuplicates = existingInfoPerGroup.SelectMany(x => x.Skip(1)).ToList();
 
-                    // Duplicates are deleted before the compare step. The update lookup uses
-                    // Single, which throws if more than one row matches a group and object.
-                    ProcessUEMObjectInfosPerAssignmentGroupsExistingDuplicates(existingInfosDuplicates);
-                    ProcessUEMObjectInfosPerAssignmentGroupsExisting(existingInfosFiltered, assignmentGroupSimpleModels);
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                // Duplicates are deleted before the compare step. The update lookup uses
+                // Single, which throws if more than one row matches a group and object.
+                ProcessUEMObjectInfosPerAssignmentGroupsExistingDuplicates(existingInfosDuplicates);
+                ProcessUEMObjectInfosPerAssignmentGroupsExisting(existingInfosFiltered, assignmentGroupSimpleModels);
             }
         }
 
