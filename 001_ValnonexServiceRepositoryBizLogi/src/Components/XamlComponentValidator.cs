@@ -190,8 +190,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         {
             var s = DbProvider.GetClassValue(XamlComponentRepository.PLSLXamlComponentClassVersionId, versionId, "State");
             // A null or unparsable State falls back to 1 before the cast.
-            var state = (ComponentVersionState)ConvertHelper.ParseInt(s, 1);
-            return state;
+            return (ComponentVersionState)ConvertHelper.ParseInt(s, 1);
         }
 
 

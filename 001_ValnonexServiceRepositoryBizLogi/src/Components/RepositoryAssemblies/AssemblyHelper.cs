@@ -162,8 +162,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                         }
                     }
                 }
-                var resultTypes = fqTypes.ToArray();
-                return resultTypes;
+                return fqTypes.ToArray();
             }
 
             public WorkflowComponentPropertyInfo[] GetComponentProperties(String assemblyPath, string fqType)
@@ -387,8 +386,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                         type.NotFound = true;
                     }
                 }
-                var resultTypes = assemblyTypesDescriptor.Types;
-                return resultTypes;
+                return assemblyTypesDescriptor.Types;
             }
 
             public AssemblyType[] ValidateTypes(AssemblyTypesDescriptor assemblyTypesDescriptor)
@@ -446,8 +444,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies
                     {
                         try
                         {
-                            var resolvedAssembly = Assembly.LoadFrom(resolvedAssemblyPath);
-                            return resolvedAssembly;
+                            return Assembly.LoadFrom(resolvedAssemblyPath);
                         }
                         catch
                         {
