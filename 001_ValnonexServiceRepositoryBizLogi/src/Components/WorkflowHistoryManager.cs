@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using Valnonex.Common;
 using Valnonex.Hosting.Contracts;
+using Valnonex.ServiceRepository.Contracts.Components.Monitoring;
 using Valnonex.ServiceRepository.Contracts.Workflows;
 using Valnonex.Workflows.Contracts.Process;
 using Valnonex.Services.Workflow;
@@ -34,7 +35,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         {
             Log.Info("Start cleaning up completed success workflow history ...");
             // Only state 2 is treated as completed successfully.
-            this.CleanUp(expirationDays, 2);
+            this.CleanUp(expirationDays, (int)ProcessTrackingState.Completed);
             Log.Info("End cleaning up completed success workflow history ...");
         }
 
@@ -46,7 +47,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         {
             Log.Info("Start cleaning up failed workflow history ...");
             // States 4, 8 and 16 are all treated as failed.
-            this.CleanUp(expirationDays, 4, 8, 16);
+            this.CleanUp(expirationDays, (int)ProcessTrackingState.Canceled, (int)ProcessTrackingState.Terminated, (int)ProcessTrackingState.Stopped);
             Log.Info("End cleaning up failed workflow history ...");
         }
 

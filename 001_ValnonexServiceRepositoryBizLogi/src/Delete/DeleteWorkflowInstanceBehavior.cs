@@ -162,7 +162,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Delete
                 // one row matters, hence TopClause 1.
                 var frq = new FragmentRequestBase("PLSLProcessInstanceClassBase", ColumnSelectOption.Id, "ID")
                 {
-                    Where = string.Format("{0} AND State in ({1}, {2})", AsqlHelper.BuildInCondition("[Expression-ObjectID]", instances), 1, 32),
+                    Where = string.Format("{0} AND State in ({1}, {2})", AsqlHelper.BuildInCondition("[Expression-ObjectID]", instances), (int)ProcessTrackingState.Started, (int)ProcessTrackingState.Suspended),
                     TopClause = 1
                 };
                 frq.Load();
