@@ -202,7 +202,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
 			// This holds the template step ID of the last instance step that matched a template
 			// row. Because steps are ordered by Start, that is the most recently started known
 			// step.
-			var scorId = Guid.Empty;
+			var lastMatchedStepId = Guid.Empty;
 
 			// The first entry is always the start of the process, showing its start date in short
 			// date format.
@@ -223,16 +223,16 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
 				// icon.
 				if (sr["WorkflowStep"] is Guid)
 				{
-					Guid WorkloadStepID = (Guid)sr["WorkflowStep"];
+					Guid workflowStepId = (Guid)sr["WorkflowStep"];
 
-					var cstep = workflowTemplateSteps.FirstOrDefault(it => ((Guid)it["ID"]) == WorkloadStepID);
+					var cstep = workflowTemplateSteps.FirstOrDefault(it => ((Guid)it["ID"]) == workflowStepId);
 
 					if (cstep != null)
 					{
 						Title = cstep["Name"].ToString();
 						ImageUrl = this.AdjustImage(cstep["Image"].ToString());
 						Icon = cstep["Icon"].ToString();
-						scorId = WorkloadStepID;
+						lastMatchedStepId = workflowStepId;
 					}
 				}
 
@@ -251,14 +251,14 @@ namespace Valnonex.ServiceRepository.BizLogic.Services
 			// The template steps after the last matched one are added as pending. For example,
 			// with template steps A, B, C, D and B as the last matched step, A and B are skipped
 			// and C and D are added. If no step matched, every template step is added as pending.
-			bool foundCompleted = (scorId != Guid.Empty);
+			bool foundCompleted = (lastMatchedStepId != Guid.Empty);
 			foreach (var d in workflowTemplateSteps)
 			{
 				if (foundCompleted)
 				{
 					// The flag turns false at the matched step itself, so that step is skipped too
 					// and only the steps after it are added.
-					foundCompleted = ((Guid)d["ID"] != scorId);
+					foundCompleted = ((Guid)d["ID"] != lastMatchedStepId);
 				}
 				else
 				{
