@@ -93,11 +93,11 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         /// </returns>
         public List<KeyValuePair<Guid, WorkflowProcessTrackingState>> CleanUpWfInstanceCIs(int days, int[] processStatuses)
         {
-            bool done = true;
+            bool rowsFound = true;
             var result = new List<KeyValuePair<Guid, WorkflowProcessTrackingState>>();
-            var inTestCount= new Dictionary<Guid, int>();
-            var notInTestCount = new Dictionary<Guid, int>();
-            var modern = new Dictionary<Guid, int>();
+            var wdCount= new Dictionary<Guid, int>();
+            var wsCount = new Dictionary<Guid, int>();
+            var aiCount = new Dictionary<Guid, int>();
 
             // The modern-version columns exist only when the schema has this meta info; otherwise
             // WD and AI are selected as the constant 0.
@@ -107,9 +107,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
             
             // Loops until a batch comes back empty, so each pass re-queries the rows left after
             // the previous deletions.
-            while (done)
+            while (rowsFound)
             {
-                done = false;
+                rowsFound = false;
                 // The cutoff is recomputed per batch; with days = 30 it is now minus 30 days at
                 // the start of that pass.
                 var lastUpdate = DateTime.UtcNow;
@@ -127,7 +127,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                 {
                     // Any returned row, even one that then fails to delete, keeps the loop going,
                     // so a row that always fails is fetched again on every pass.
-                    done = true;
+                    rowsFound = true;
                     Guid id = (Guid)r["ID"];
                     try
                     {
@@ -141,16 +141,16 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                             // WD and AI may be null or non-int; both count as 0.
                             if ((r["WD"] as int?).GetValueOrDefault() == 1)
                             {
-                                CountWorkflow(inTestCount, workflow);
+                                CountWorkflow(wdCount, workflow);
                             }
                             else
                             {
-                                CountWorkflow(notInTestCount, workflow);
+                                CountWorkflow(wsCount, workflow);
                             }
 
                             if ((r["AI"] as int?).GetValueOrDefault() == 1)
                             {
-                                CountWorkflow(modern, workflow);
+                                CountWorkflow(aiCount, workflow);
                             }
                         }
                         // Added only after a successful delete, so the engine is never told about
@@ -168,9 +168,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
 
             // Tracking runs once after all batches, so each feature row gets one total update per
             // cleanup run.
-            TrackInstances(inTestCount, WdWorkflowInstancesTrackingFeatureId);
-            TrackInstances(notInTestCount, WsWorkflowInstancesTrackingFeatureId);
-            TrackInstances(modern, AiWorkflowInstancesTrackingFeatureId);
+            TrackInstances(wdCount, WdWorkflowInstancesTrackingFeatureId);
+            TrackInstances(wsCount, WsWorkflowInstancesTrackingFeatureId);
+            TrackInstances(aiCount, AiWorkflowInstancesTrackingFeatureId);
             return result;
         }
 
