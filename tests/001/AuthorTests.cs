@@ -16,7 +16,7 @@ namespace Valnonex.Tests.Part001
     {
         private IXamlComponentService Service => Get<IXamlComponentService>();
 
-        // job 2: a new workflow starts as the user's working copy; changes are saved to it and undone;
+        // a new workflow starts as the user's working copy; changes are saved to it and undone;
         // checking it in parses its dependencies through WF4
         [Fact]
         public void Create_SaveChanges_CheckIn_UndoChanges_work_on_the_working_copy()
@@ -47,7 +47,7 @@ namespace Valnonex.Tests.Part001
             Assert.Throws<ComponentException>(() => Service.SaveChanges(new UpdateXamlComponentInfo { Id = W1, Name = "Sample.Approval" }));
         }
 
-        // job 5: localized strings of the working copy, per key
+        // localized strings of the working copy, per key
         [Fact]
         public void Pending_localized_strings_are_kept_per_key()
         {
@@ -71,7 +71,7 @@ namespace Valnonex.Tests.Part001
             Assert.Empty(Service.GetPendingChanges());
         }
 
-        // job 3: registering a workflow checks the name is free, then parses the XAML's dependencies,
+        // registering a workflow checks the name is free, then parses the XAML's dependencies,
         // which needs WF4 (the parser's type cannot be loaded here)
         [Fact]
         public void Register_checks_the_name_then_parses_the_workflow_through_WF4()
@@ -82,7 +82,7 @@ namespace Valnonex.Tests.Part001
             Assert.False(Service.GetComponents(new ComponentSearchCreteria { Name = "Sample.Registered" }).Any());
         }
 
-        // job 6: activities are listed with their assembly; an activity needs a registered assembly, its
+        // activities are listed with their assembly; an activity needs a registered assembly, its
         // properties the assembly's file
         [Fact]
         public void Binary_components_are_listed_and_need_a_registered_assembly()

@@ -10,7 +10,7 @@ namespace Valnonex.Tests.Part001
     {
         private IRepositoryManagementService Service => Get<IRepositoryManagementService>();
 
-        // job 9: categories are created, read, changed and deleted by their id
+        // categories are created, read, changed and deleted by their id
         [Fact]
         public void Category_create_update_delete()
         {

@@ -21,7 +21,7 @@ namespace Valnonex.Tests.Part001
             GlobalConfigurationProvider.Instance.ReloadSettings();
         }
 
-        // job 15: the configuration service reports licences (refused here), cultures and tab permissions
+        // the configuration service reports licences (refused here), cultures and tab permissions
         [Fact]
         public void ConfigurationService_licence_cultures_and_permissions()
         {

@@ -19,7 +19,7 @@ namespace Valnonex.Tests.Part001
     {
         private static WorkflowEngine.EngineRequest LastRequest(string action) => WorkflowEngine.Requests.Last(r => r.Action == action);
 
-        // job 10: a start goes to the workflow engine (recorded by its stand-in: no WF4 run)
+        // a start goes to the workflow engine (recorded by its stand-in: no WF4 run)
         [Fact]
         public void StartWorkflow_hands_the_workflow_and_arguments_to_the_engine()
         {
@@ -34,7 +34,7 @@ namespace Valnonex.Tests.Part001
             Assert.Equal("waiting", LastRequest("Suspend").Data);
         }
 
-        // job 11: instances of a workflow, their steps and related objects
+        // instances of a workflow, their steps and related objects
         [Fact]
         public void Instances_steps_and_related_objects()
         {
@@ -61,7 +61,7 @@ namespace Valnonex.Tests.Part001
             Assert.Equal(P1Instance, LastRequest("Resume").InstanceId);
         }
 
-        // job 12: a bookmark is created for a process, listed for its instance, closed once
+        // a bookmark is created for a process, listed for its instance, closed once
         [Fact]
         public void Bookmarks_create_list_close()
         {
@@ -98,7 +98,7 @@ namespace Valnonex.Tests.Part001
             Assert.Equal(WorkflowBookmarkState.Closed, service.GetBookmarks(P1Instance).Single(b => b.Id == bookmark).State);
         }
 
-        // job 13: the snapshot names the workflow and version of an instance; the activation manager
+        // the snapshot names the workflow and version of an instance; the activation manager
         // records the engine's activation result on the version
         [Fact]
         public void Snapshot_and_activation_reports()

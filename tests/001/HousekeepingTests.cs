@@ -19,7 +19,7 @@ namespace Valnonex.Tests.Part001
 
         private static bool ProcessExists(Guid processId) => Convert.ToInt32(Value("SELECT COUNT(*) FROM PLSLWorkflowProcessInstanceType WHERE ID = @id", processId)) > 0;
 
-        // job 14: completed instances older than the given days are removed, and the engine forgets them
+        // completed instances older than the given days are removed, and the engine forgets them
         [Fact]
         public void CleanUp_of_successfully_completed_workflows_removes_old_completed_instances()
         {

@@ -13,7 +13,7 @@ namespace Valnonex.Tests.Part001
 
         private static int State(Guid componentId) => Convert.ToInt32(Value("SELECT State FROM SPSCommonClassBase WHERE [Expression-ObjectID] = @id", componentId));
 
-        // job 4: a version in review (given, or the component's current one) passes the release checks;
+        // a version in review (given, or the component's current one) passes the release checks;
         // the worker compatibility check then loads its XAML through WF4, so nothing is saved here
         [Fact]
         public void ReleaseVersion_checks_the_version_then_loads_it_through_WF4()

@@ -25,7 +25,7 @@ namespace Valnonex.Tests.Part001
 
         private IWorkflowManager Manager() => Get<IWorkflowManager>();
 
-        // job 13: the tracked state and steps of a process
+        // the tracked state and steps of a process
         [Fact]
         public void ProcessTracking_reports_state_steps_and_hierarchy()
         {
@@ -57,7 +57,7 @@ namespace Valnonex.Tests.Part001
             Assert.Equal("42", task.Parameters["order"]);
         }
 
-        // job 10: a start is granted by the audience of the start-workflow system action (or of the calling action)
+        // a start is granted by the audience of the start-workflow system action (or of the calling action)
         [Fact]
         public void StartWorkflow_needs_the_audience_of_the_start_action()
         {
@@ -77,7 +77,7 @@ namespace Valnonex.Tests.Part001
             }
         }
 
-        // job 10: the descriptor of a workflow is built from the arguments in its XAML, read through WF4
+        // the descriptor of a workflow is built from the arguments in its XAML, read through WF4
         [Fact]
         public void GetWorkflowDescriptor_reads_the_workflow_arguments_through_WF4()
         {
@@ -119,7 +119,7 @@ namespace Valnonex.Tests.Part001
         }
     
 
-        // job 10: an action starts its workflow in the background, with the action as the object context
+        // an action starts its workflow in the background, with the action as the object context
         [Fact]
         public void StartWorkflowAction_starts_the_actions_workflow_in_the_background()
         {

@@ -12,7 +12,7 @@ namespace Valnonex.Tests.Part001
     {
         private IXamlComponentService Service => Get<IXamlComponentService>();
 
-        // job 1: workflow definitions with current and released version, category, creator and context
+        // workflow definitions with current and released version, category, creator and context
         [Fact]
         public void GetComponents_lists_workflows_with_versions_category_and_creator()
         {
@@ -65,7 +65,7 @@ namespace Valnonex.Tests.Part001
             Assert.Throws<Exception>(() => Service.GetLastVersionId("Sample.Unknown"));
         }
 
-        // job 5: localized strings and visual steps of a workflow, with their cultures
+        // localized strings and visual steps of a workflow, with their cultures
         [Fact]
         public void Localized_strings_and_visual_group_of_a_workflow()
         {

@@ -26,7 +26,7 @@ namespace Valnonex.Tests.Part001
             using (var reader = new StreamReader(stream)) return reader.ReadToEnd();
         }
 
-        // job 6: an uploaded activity assembly is stored, copied to blob storage and downloaded again
+        // an uploaded activity assembly is stored, copied to blob storage and downloaded again
         [Fact]
         public void AssemblyUpload_stores_the_assembly_and_AssemblyDownload_returns_it()
         {
@@ -70,7 +70,7 @@ namespace Valnonex.Tests.Part001
                 Assert.Throws<RepositoryAssemblyOperationException>(() => Service.AssemblyUpload("Newtonsoft.Json.dll", file));
         }
 
-        // job 7: images are uploaded into the image folder, listed with their download URL and downloaded
+        // images are uploaded into the image folder, listed with their download URL and downloaded
         [Fact]
         public void Images_upload_list_and_download()
         {
@@ -109,7 +109,7 @@ namespace Valnonex.Tests.Part001
             Assert.Throws<ArgumentException>(() => Service.XamlDownload("no-guid"));
         }
 
-        // job 8: the export package holds the released workflow and its category, zipped with the package data
+        // the export package holds the released workflow and its category, zipped with the package data
         [Fact]
         public void ExportPreview_and_Export_package_the_released_workflow_with_its_category()
         {
@@ -133,7 +133,7 @@ namespace Valnonex.Tests.Part001
             }
         }
 
-        // job 8: importing a package whose workflow and category are gone creates the category again and
+        // importing a package whose workflow and category are gone creates the category again and
         // registers the workflow anew, which stops at WF4 (the XAML dependency parser)
         [Fact]
         public void Import_recreates_a_deleted_category_and_registers_the_deleted_workflow()
