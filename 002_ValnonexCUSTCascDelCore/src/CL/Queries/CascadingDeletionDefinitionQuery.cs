@@ -78,7 +78,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
             /// <summary>
             /// The rule's fragment ID, used to group rows into one result per rule.
             /// </summary>
-            internal readonly Guid gtc__001;
+            internal readonly Guid RuleFragmentID;
             public Guid? ObjectID;
             public string SourceClass;
             public string SourceType;
@@ -88,7 +88,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
             /// The target fragment's ID. It is empty when a rule has no targets, as happens with an
             /// outer-joined row.
             /// </summary>
-            internal readonly Guid gtc__002;
+            internal readonly Guid TargetFragmentID;
             public string TargetType;
 
             public CascadingDeletionDefinitionQueryRow()
@@ -98,13 +98,13 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
 
             internal CascadingDeletionDefinitionQueryRow(DataRow dataRow)
             {
-                if (dataRow.IsNull("gtc__001")) gtc__001 = Guid.Empty; else gtc__001 = (Guid)dataRow["gtc__001"];
+                if (dataRow.IsNull("gtc__001")) RuleFragmentID = Guid.Empty; else RuleFragmentID = (Guid)dataRow["gtc__001"];
                 if (dataRow.IsNull("ObjectID")) ObjectID = null; else ObjectID = (Guid)dataRow["ObjectID"];
                 if (dataRow.IsNull("SourceClass")) SourceClass = null; else SourceClass = dataRow["SourceClass"].ToString();
                 if (dataRow.IsNull("SourceType")) SourceType = null; else SourceType = dataRow["SourceType"].ToString();
                 if (dataRow.IsNull("TargetClass")) TargetClass = null; else TargetClass = dataRow["TargetClass"].ToString();
                 if (dataRow.IsNull("OnlyFragment")) OnlyFragment = false; else OnlyFragment = Convert.ToBoolean(dataRow["OnlyFragment"]);
-                if (dataRow.IsNull("gtc__002")) gtc__002 = Guid.Empty; else gtc__002 = (Guid)dataRow["gtc__002"];
+                if (dataRow.IsNull("gtc__002")) TargetFragmentID = Guid.Empty; else TargetFragmentID = (Guid)dataRow["gtc__002"];
                 if (dataRow.IsNull("TargetType")) TargetType = null; else TargetType = dataRow["TargetType"].ToString();
             }
         }
@@ -162,7 +162,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
 
                 // The rule's fields come from the first row seen for that rule. Later rows only
                 // add targets.
-                if (!results.TryGetValue(row.gtc__001, out result))
+                if (!results.TryGetValue(row.RuleFragmentID, out result))
                 {
                     result = new CascadingDeletionDefinitionQueryResult();
                     // Throws when ObjectID is null.
@@ -172,20 +172,20 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
                     result.TargetClass = row.TargetClass;
                     result.OnlyFragment = row.OnlyFragment;
 
-                    results[row.gtc__001] = result;
+                    results[row.RuleFragmentID] = result;
                     _result.Add(result);
                 }
 
                 // Skips rows without a target and removes duplicate targets within a rule.
-                if (row.gtc__002 != Guid.Empty)
+                if (row.TargetFragmentID != Guid.Empty)
                 {
-                    CascadingDeletionDefinitionQueryResult.TargetsResult TargetsResultResult;
-                    if (!result.TargetsResultIndex.TryGetValue(row.gtc__002, out TargetsResultResult))
+                    CascadingDeletionDefinitionQueryResult.TargetsResult targetsResult;
+                    if (!result.TargetsResultIndex.TryGetValue(row.TargetFragmentID, out targetsResult))
                     {
-                        TargetsResultResult = new CascadingDeletionDefinitionQueryResult.TargetsResult();
-                        TargetsResultResult.TargetType = row.TargetType;
-                        result.TargetsResultIndex[row.gtc__002] = TargetsResultResult;
-                        result.TargetsResultList.Add(TargetsResultResult);
+                        targetsResult = new CascadingDeletionDefinitionQueryResult.TargetsResult();
+                        targetsResult.TargetType = row.TargetType;
+                        result.TargetsResultIndex[row.TargetFragmentID] = targetsResult;
+                        result.TargetsResultList.Add(targetsResult);
                     }
                 }
             }

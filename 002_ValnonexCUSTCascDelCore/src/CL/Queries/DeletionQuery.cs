@@ -141,7 +141,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
             foreach (var row in _rows)
             {
                 DeletionQueryResult fragResult;
-                if (!fragResults.TryGetValue(row.gtc__001, out fragResult))
+                if (!fragResults.TryGetValue(row.RuleFragmentID, out fragResult))
                 {
                     fragResult = new DeletionQueryResult();
                     // Throws if a row has no ObjectID, because .Value is read on the nullable
@@ -154,19 +154,19 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
                     fragResult.AsqlPath = row.AsqlPath;
                     fragResult.ReversePath = row.ReversePath;
                     fragResult.OnlyFragment = row.OnlyFragment;
-                    fragResults[row.gtc__001] = fragResult;
+                    fragResults[row.RuleFragmentID] = fragResult;
                     _result.Add(fragResult);
                 }
                 // An empty target ID means the rule joined to no target row; the rule is kept with
                 // an empty target list.
-                if (row.gtc__002 != Guid.Empty)
+                if (row.TargetFragmentID != Guid.Empty)
                 {
                     DeletionQueryResult.TargetsResult targetsResult;
-                    if (!fragResult.TargetsResultIndex.TryGetValue(row.gtc__002, out targetsResult))
+                    if (!fragResult.TargetsResultIndex.TryGetValue(row.TargetFragmentID, out targetsResult))
                     {
                         targetsResult = new DeletionQueryResult.TargetsResult();
                         targetsResult.TargetType = row.TargetType;
-                        fragResult.TargetsResultIndex[row.gtc__002] = targetsResult;
+                        fragResult.TargetsResultIndex[row.TargetFragmentID] = targetsResult;
                         fragResult.TargetsResultList.Add(targetsResult);
                     }
                 }
@@ -211,7 +211,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
         [Serializable()]
         public class DeletionQueryRow
         {
-            internal readonly Guid gtc__001;
+            internal readonly Guid RuleFragmentID;
             public Guid? ObjectID;
             public string SourceClass;
             public string SourceType;
@@ -220,7 +220,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
             public string AsqlPath;
             public string ReversePath;
             public bool OnlyFragment;
-            internal readonly Guid gtc__002;
+            internal readonly Guid TargetFragmentID;
             public string TargetType;
 
             public DeletionQueryRow()
@@ -233,7 +233,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
             /// </summary>
             internal DeletionQueryRow(DataRow dataRow)
             {
-                if (dataRow.IsNull("gtc__001")) this.gtc__001 = Guid.Empty; else this.gtc__001 = (Guid)dataRow["gtc__001"];
+                if (dataRow.IsNull("gtc__001")) this.RuleFragmentID = Guid.Empty; else this.RuleFragmentID = (Guid)dataRow["gtc__001"];
                 if (dataRow.IsNull("ObjectID")) this.ObjectID = null; else this.ObjectID = (Guid?)dataRow["ObjectID"];
                 if (dataRow.IsNull("SourceClass")) this.SourceClass = null; else this.SourceClass = (Convert.ToString(dataRow["SourceClass"]));
                 if (dataRow.IsNull("SourceType")) this.SourceType = null; else this.SourceType = (Convert.ToString(dataRow["SourceType"]));
@@ -244,7 +244,7 @@ namespace Valnonex.CUSTCascDel.Core.CL.Queries
                 if (dataRow.IsNull("AsqlPath")) this.AsqlPath = null; else this.AsqlPath = (Convert.ToString(dataRow["AsqlPath"]));
                 if (dataRow.IsNull("ReversePath")) this.ReversePath = null; else this.ReversePath = (Convert.ToString(dataRow["ReversePath"]));
                 if (dataRow.IsNull("OnlyFragment")) this.OnlyFragment = false; else this.OnlyFragment = Convert.ToBoolean(dataRow["OnlyFragment"]);
-                if (dataRow.IsNull("gtc__002")) this.gtc__002 = Guid.Empty; else this.gtc__002 = (Guid)dataRow["gtc__002"];
+                if (dataRow.IsNull("gtc__002")) this.TargetFragmentID = Guid.Empty; else this.TargetFragmentID = (Guid)dataRow["gtc__002"];
                 if (dataRow.IsNull("TargetType")) this.TargetType = null; else this.TargetType = (Convert.ToString(dataRow["TargetType"]));
             }
         }
