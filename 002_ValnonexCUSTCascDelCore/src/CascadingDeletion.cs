@@ -315,12 +315,12 @@ namespace Valnonex.CUSTCascDel.Core
                         var req = new FragmentRequestReport(SPSDataEngineSchemaReader.ClassGetIDFromName(objClass.Name), selectList) { Where = "[ID] IN (" + ids + ")" };
                         req.Load();
                         var resultTable = req.DataSet.Tables[0];
-                        var prep = new Dictionary<Guid, string>();
+                        var displayNames = new Dictionary<Guid, string>();
 
                         foreach (DataRow row in resultTable.Rows)
                         {
                             var id = (Guid)row["ID"];
-                            prep[id] = row.IsNull("DisplayExpression") ? null : row["DisplayExpression"].ToString();
+                            displayNames[id] = row.IsNull("DisplayExpression") ? null : row["DisplayExpression"].ToString();
                         }
 
                         foreach (var obj in keyValue.Value)
@@ -328,7 +328,7 @@ namespace Valnonex.CUSTCascDel.Core
                             // Every requested ID is expected to come back in the result. An ID
                             // that is missing from the result makes the indexer throw, while a
                             // NULL expression falls back to the class name and ID.
-                            obj.DisplayName = prep[obj.FragmentID] ?? obj.ClassDisplayName + " " + obj.FragmentID;
+                            obj.DisplayName = displayNames[obj.FragmentID] ?? obj.ClassDisplayName + " " + obj.FragmentID;
                         }
                     }
                 }
@@ -357,12 +357,12 @@ namespace Valnonex.CUSTCascDel.Core
                         var req = new FragmentRequestReport(objType.BaseDataDefinition.ID, selectList) { Where = "[ID] IN (" + ids + ")" };
                         req.Load();
                         var resultTable = req.DataSet.Tables[0];
-                        var prep = new Dictionary<Guid, string>();
+                        var displayNames = new Dictionary<Guid, string>();
 
                         foreach (DataRow row in resultTable.Rows)
                         {
                             var id = (Guid)row["ID"];
-                            prep[id] = row.IsNull("DisplayExpression") ? null : row["DisplayExpression"].ToString();
+                            displayNames[id] = row.IsNull("DisplayExpression") ? null : row["DisplayExpression"].ToString();
                         }
 
                         foreach (var obj in keyValue.Value)
@@ -372,7 +372,7 @@ namespace Valnonex.CUSTCascDel.Core
 
                             // A NULL expression falls back to the type display name followed by
                             // the object ID.
-                            obj.DisplayName = prep[obj.ObjectID] ?? (objType.DisplayName + " " + obj.ObjectID);
+                            obj.DisplayName = displayNames[obj.ObjectID] ?? (objType.DisplayName + " " + obj.ObjectID);
                         }
                     }
                 }
