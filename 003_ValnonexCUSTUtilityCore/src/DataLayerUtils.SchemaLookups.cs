@@ -295,7 +295,7 @@ namespace Valnonex.CUSTUtility.Core
                                 {
                                     Kind = GridLayoutKind.Uux,
                                     FragmentId = row.GetGuid("ColumnFragmentID"),
-                                    Align = (GridColumnAlign)row.GetInteger("Alignment", (int)0),
+                                    Align = (GridColumnAlign)row.GetInteger("Alignment", 0),
                                     ColumnExpression = expr,
                                     Asql = row.GetString("Expression", null).TrimStart(new[] { '=' }),
                                     OrigCaption = Strings.CoalesceW(row.GetString("Caption", null), expr),
@@ -305,7 +305,7 @@ namespace Valnonex.CUSTUtility.Core
                                     Format = row.GetString("Format", null),
                                     Position = row.GetInteger("Position", 0),
                                     Sorting = (GridColumnSorting)row.GetInteger("Sorting", 0),
-                                    UseImage = row.GetInteger("DisplayImage", (int)0) > 0,
+                                    UseImage = row.GetInteger("DisplayImage", 0) > 0,
                                     Width = System.Web.UI.WebControls.Unit.Parse(row.GetString("Width", "100"), CultureInfo.InvariantCulture)
                                 }
                                 );
