@@ -162,20 +162,17 @@ namespace Valnonex.CUSTUtility.Core
 
         public static int Difference(Enumeration firstValue, Enumeration secondValue)
         {
-            var difference = Math.Abs(firstValue.Value - secondValue.Value);
-            return difference;
+            return Math.Abs(firstValue.Value - secondValue.Value);
         }
 
         public static T FromValue<T>(int value) where T : Enumeration, new()
         {
-            T matchingItem = parse<T, int>(value, "value", item => item.Value == value);
-            return matchingItem;
+            return parse<T, int>(value, "value", item => item.Value == value);
         }
 
         public static T FromDisplayName<T>(string displayName) where T : Enumeration, new()
         {
-            T matchingItem = parse<T, string>(displayName, "display name", item => item.DisplayName == displayName);
-            return matchingItem;
+            return parse<T, string>(displayName, "display name", item => item.DisplayName == displayName);
         }
 
         /// <summary>

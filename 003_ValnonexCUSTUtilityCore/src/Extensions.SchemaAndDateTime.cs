@@ -46,8 +46,7 @@ namespace Valnonex.CUSTUtility.Core {
 					c = string.Compare(a.First.Name, b.First.Name, StringComparison.OrdinalIgnoreCase);
 				return c;
 			});
-			SPSAttribute[] result = list.Select(a => a.First).ToArray();
-			return result;
+			return list.Select(a => a.First).ToArray();
 		}
 		/// <summary>
 		/// Same ordering as SortedAttributes, but returns each attribute paired with its sort-order
@@ -96,8 +95,7 @@ namespace Valnonex.CUSTUtility.Core {
 					c = string.Compare(a.First.DisplayNameLCID[lcid], b.First.DisplayNameLCID[lcid], StringComparison.OrdinalIgnoreCase);
 				return c;
 			});
-			SPSAttribute[] result = list.Select(a => a.First).ToArray();
-			return result;
+			return list.Select(a => a.First).ToArray();
 		}
 
 		// SPSDataEngine Extension

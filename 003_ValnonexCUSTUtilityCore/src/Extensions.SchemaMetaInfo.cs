@@ -29,13 +29,11 @@ namespace Valnonex.CUSTUtility.Core
             // ToDictionary throws on duplicate names, and it compares exactly. If two names differ
             // only by case, the SortedList constructor then throws, because it uses a
             // case-insensitive comparer.
-            var list = new SortedList<string, ObjectAttribute>(
+            return new SortedList<string, ObjectAttribute>(
                 objectClass.AttributeTable.ToDictionary(
                     a => a.Name,
                     a => a),
                 StringComparer.OrdinalIgnoreCase);
-
-            return list;
         }
 
 
@@ -98,8 +96,7 @@ namespace Valnonex.CUSTUtility.Core
         {
             // Returns null when the key is absent. A present but empty value is returned as it
             // stands.
-            string value = item.SPSMetaInfo.ContainsKey(name) ? item.SPSMetaInfo[name] : null;
-            return value;
+            return item.SPSMetaInfo.ContainsKey(name) ? item.SPSMetaInfo[name] : null;
         }
 
         /// <summary>
@@ -572,12 +569,10 @@ namespace Valnonex.CUSTUtility.Core
             DateTime result;
             // The date is parsed with the invariant culture, and a value without a zone is taken
             // as local time. An unparsable value gives null, the same as a missing key.
-            DateTime? dateTime = DateTime.TryParse(schemaItem.SPSMetaInfo["IntroductionDate"],
+            return DateTime.TryParse(schemaItem.SPSMetaInfo["IntroductionDate"],
                 CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out result)
                 ? result
                 : (DateTime?)null;
-
-            return dateTime;
         }
 
         /// <summary>
@@ -592,12 +587,10 @@ namespace Valnonex.CUSTUtility.Core
                 return null;
 
             DateTime result;
-            DateTime? dateTime = DateTime.TryParse(schemaItem.MetaInfo["IntroductionDate"].Value,
+            return DateTime.TryParse(schemaItem.MetaInfo["IntroductionDate"].Value,
                 CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out result)
                 ? result
                 : (DateTime?)null;
-
-            return dateTime;
         }
 
         /// <summary>
