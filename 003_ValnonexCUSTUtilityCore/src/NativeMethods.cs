@@ -68,7 +68,7 @@ namespace Valnonex.CUSTUtility.Core
 			SHFILEINFO shinfo = new SHFILEINFO(true);
 			// SHGFI_USEFILEATTRIBUTES makes the shell judge by the name and the given attribute
 			// alone, so the file need not exist.
-			IntPtr fileInfo = NativeMethods.SHGetFileInfo(fileName, (int)NativeMethods.FILE_ATTRIBUTE_NORMAL, ref shinfo, (uint)Marshal.SizeOf(shinfo), (int)(SHGFI.SHGFI_USEFILEATTRIBUTES | SHGFI.SHGFI_TYPENAME));
+			IntPtr fileInfo = NativeMethods.SHGetFileInfo(fileName, NativeMethods.FILE_ATTRIBUTE_NORMAL, ref shinfo, (uint)Marshal.SizeOf(shinfo), (int)(SHGFI.SHGFI_USEFILEATTRIBUTES | SHGFI.SHGFI_TYPENAME));
 			// A zero return means the call failed, and "File" is the fallback.
 			return fileInfo != IntPtr.Zero ? shinfo.szTypeName : "File";
 		}
