@@ -33,7 +33,7 @@ public class ExecutorStatus
     public bool IsShuttingDown { get; set; } = false;
 
     /// <summary>
-    /// Pro-Host-Disposition (Phase 1.5). Map: FunctionType → State.
+    /// Pro-Host-Disposition. Map: FunctionType → State.
     /// Re-aggregiert pro Heartbeat, NICHT kumulativ.
     /// Fehlende Keys = kein aktiver Host für diesen FunctionType.
     /// </summary>
