@@ -217,7 +217,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             
             string value;
             if (item.Value is Newtonsoft.Json.Linq.JObject) {
-                StaticValue staticValue = ((Newtonsoft.Json.Linq.JToken)(Newtonsoft.Json.Linq.JObject)item.Value).ToObject<StaticValue>();
+                StaticValue staticValue = ((Newtonsoft.Json.Linq.JObject)item.Value).ToObject<StaticValue>();
                 // A JSON object value is a StaticValue: its Value wins, then ObjectId when not
                 // empty, otherwise the enumeration value.
                 value = (staticValue.Value != null) ? staticValue.Value.ToString() : 

@@ -33,9 +33,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         /// and names differing only by case keep just the first one.
         /// </summary>
         private IDictionary<string, FlowFunctionFullInfo> Functions => _functionCache.AddOrGetExisting(true,
-            () => functionRepository.GetFunctions().Where(f => ((FlowFunctionInfo)f).Name.IsNotEmpty())
-                .DistinctBy(f => ((FlowFunctionInfo)f).Name.ToUpperInvariant())
-                .ToDictionary(f => ((FlowFunctionInfo)f).Name));
+            () => functionRepository.GetFunctions().Where(f => f.Name.IsNotEmpty())
+                .DistinctBy(f => f.Name.ToUpperInvariant())
+                .ToDictionary(f => f.Name));
 
         /// <summary>
         /// Lookup is case-sensitive even though duplicates were removed case-insensitively; an
@@ -56,9 +56,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     GetFunctionParameterValue(functionParameter), RegexOptions.IgnoreCase));
 
             // String-returning functions are never wrapped again when asString is set.
-            return asString && ((FlowFunctionInfo)function.Descriptor).ReturnType.DataType != ParameterDataType.String
+            return asString && function.Descriptor.ReturnType.DataType != ParameterDataType.String
                 ? syntaxService.ToString(fullCode,
-                    ((FlowFunctionInfo)function.Descriptor).ReturnType.DataType.ToMostSuitableType(false))
+                    function.Descriptor.ReturnType.DataType.ToMostSuitableType(false))
                 : fullCode;
         }
 
@@ -73,7 +73,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                 return eVariableName;
             }
 
-            var value = ((object)eValue?.StaticValue?.Value ?? eValue?.Value)?.ToString();
+            var value = (eValue?.StaticValue?.Value ?? eValue?.Value)?.ToString();
             // Numbers, file names and booleans go in unquoted, dates become a parse call, and
             // everything else is quoted; an empty value becomes the syntax's null literal.
             return value.IsNotEmpty() ? eValue?.Type switch

@@ -65,7 +65,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         {
             var activityPropertyDescriptors = ActivityDescriptorPropertyExtractor.ExtractProperties(activity);
             // The push-notification path is chosen only by an exact match on the action name.
-            var isPushNotification = ((FlowItem) action).Name == "Push Notification";
+            var isPushNotification = action.Name == "Push Notification";
 
             foreach (var activityProperty in activityPropertyDescriptors)
                 if (isPushNotification)
@@ -86,7 +86,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             }
 
             // Properties without a matching design parameter keep their default value.
-            var parameter = ((FlowItem) action).GetParameter(activityProperty.PropertyInfo.Name);
+            var parameter = action.GetParameter(activityProperty.PropertyInfo.Name);
             if (parameter == null)
             {
                 return;
@@ -118,7 +118,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     break;
                 case "EventName":
                     if (
-                        !(((FlowItem) action).GetParameter(activityProperty.PropertyInfo.Name) is
+                        !(action.GetParameter(activityProperty.PropertyInfo.Name) is
                             FlowItemParameterExpressionBuilder parameter))
                     {
                         break;
@@ -244,7 +244,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                 case FlowItemOutputParameter outputParameter:
                 {
                     var propertyType = activityPropertyInfo?.PropertyType;
-                    var variableName = VariableService.ComposeName(((FlowItem) action).Id, parameter.Name);
+                    var variableName = VariableService.ComposeName(action.Id, parameter.Name);
 
                     // Properties typed as OutArgument<T> take the variable type from T. All other
                     // output properties fall back to the parameter's declared data type and array
@@ -374,7 +374,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                             valueType = typeof(string);
                             activity.InternalArguments.AddArgument<string>(
                                 VariableService.ComposeName(
-                                    ((FlowItemParameter) parameters).Descriptor.TechnicalName, argumentName),
+                                    parameters.Descriptor.TechnicalName, argumentName),
                                 variableValue);
                             break;
 
@@ -435,7 +435,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                             isExpression = true;
                             activity.InternalArguments.AddArgument<string>(
                                 VariableService.ComposeName(
-                                    ((FlowItemParameter) parameters).Descriptor.TechnicalName, argumentName),
+                                    parameters.Descriptor.TechnicalName, argumentName),
                                 variableValue);
                             break;
                     }
@@ -548,7 +548,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     return staticValue.ObjectId;
                 }
 
-                var variableName = VariableService.ComposeName(((FlowItem) action).Id, parameter.Name, "TargetId");
+                var variableName = VariableService.ComposeName(action.Id, parameter.Name, "TargetId");
                 var inArgument = ArgumentUtils.CreateInArgument(typeof(Guid), staticValue.ObjectId);
 
                 return ToObjectExpression(document, action, activity,
@@ -617,7 +617,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             // per action.
             if (activity is GetSingleRecordData getSingleRecordData)
             {
-                var variableName2 = VariableService.ComposeName(((FlowItem) action).Id, "ObjectAttributeReferences");
+                var variableName2 = VariableService.ComposeName(action.Id, "ObjectAttributeReferences");
 
                 var objectAttributeReference = (schemaItem is ObjectClassSchema {IsPickup: true})
                     ? new ObjectAttributeReference
@@ -787,7 +787,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         public FlowItemParameter ParseParameter(FlowItemParameterRaw parameter)
         {
             FlowItemParameter parsedParameter;
-            switch (((FlowItemParameter)parameter).Type)
+            switch (parameter.Type)
             {
                 case PropertyValueType.Expression:
                     parsedParameter = ParseExpression(parameter);

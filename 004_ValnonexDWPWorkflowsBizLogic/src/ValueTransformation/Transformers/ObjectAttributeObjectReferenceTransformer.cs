@@ -152,9 +152,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers
                 }
 
                 var propertyInfo = actionService.GetActionProperty(action.Name, usedByAction.Value);
-                // valueType may be of another IVariableTypeGetter type, in which case getResult
-                // receives null.
-                return (getResult(valueType as DynamicVariableValueType, propertyInfo), propertyInfo);
+                return (getResult(valueType, propertyInfo), propertyInfo);
             }
 
             return (default, null);

@@ -29,7 +29,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers.Custo
         {
             // The position is worked out before the value type is checked, so the document lookup
             // runs even when the method then returns the default.
-            var actionPosition = GetProcessStepActionPosition(((FlowActionPropertyInfo)propertyInfo).TechnicalName, actionId);
+            var actionPosition = GetProcessStepActionPosition(propertyInfo.TechnicalName, actionId);
 
             var valueTypeValue = valueType as StaticObjectValueType;
 
