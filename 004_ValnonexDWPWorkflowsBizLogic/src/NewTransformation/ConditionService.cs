@@ -283,19 +283,19 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                 NormalizeInnerFunctions(group.Right);
             }
 
-            ExpressionBuilderValue expressionBuilderValue = group.Left?.FirstOrDefault()?.Value;
-            if (expressionBuilderValue != null)
+            ExpressionBuilderValue leftValue = group.Left?.FirstOrDefault()?.Value;
+            if (leftValue != null)
             {
-                var expressionBuilderValue2 = group.Right?.FirstOrDefault()?.Value;
+                var rightValue = group.Right?.FirstOrDefault()?.Value;
                 // Type precedence: a declared document variable wins, then the left value's own
                 // type if set, then the right value's type, then String. A comparison whose left
                 // side names no variable and has no type falls back to the right side's type.
                 var type = document.GetVariable(
-                        expressionBuilderValue.VariableName)
+                        leftValue.VariableName)
                     ?.Type
-                           ?? (expressionBuilderValue.Type.IsSet()
-                               ? expressionBuilderValue.Type
-                               : (expressionBuilderValue2?.Type ?? ParameterDataType.String)).ToMostSuitableType();
+                           ?? (leftValue.Type.IsSet()
+                               ? leftValue.Type
+                               : (rightValue?.Type ?? ParameterDataType.String)).ToMostSuitableType();
                 string text;
                 switch (target)
                 {
@@ -303,7 +303,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                         // In SQL the left side is a column, taken from the last item's value
                         // parsed as a schema object id; an id that does not parse becomes
                         // Guid.Empty, and an unknown object yields null and the exception below.
-                        string id = ((DynamicValueItemDescriptor) expressionBuilderValue).Items?.LastOrDefault()?.Value;
+                        string id = ((DynamicValueItemDescriptor) leftValue).Items?.LastOrDefault()?.Value;
 
                             
                         text = _schemaAttributeService.GetSchemaObjectOrDefault(
@@ -311,22 +311,22 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                             ?.InternalName;
                         break;
                     case Syntax.VB:
-                        text = GetConditionSideValue(expressionBuilderValue, type, target);
+                        text = GetConditionSideValue(leftValue, type, target);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException("target", target, null);
                 }
 
-                string text2 = text 
+                string leftSide = text 
                                ?? throw new PandoraException("Some left side expression is empty in " +
                                                              group.ToJson());
-                string text3 = GetConditionSideValue(expressionBuilderValue2, type, target);
+                string rightSide = GetConditionSideValue(rightValue, type, target);
                 // The right side is quoted by the type chosen for the left, so both sides of a
                 // comparison share one literal style; a null right side stays null and is ignored
                 // only by IsSet and IsNotSet.
                 string item = target == Syntax.SQL
-                    ? _sqlConditionOperators[group.ConditionOperator](text2, text3)
-                    : _vbConditionOperators[group.ConditionOperator](text2, text3, type);
+                    ? _sqlConditionOperators[group.ConditionOperator](leftSide, rightSide)
+                    : _vbConditionOperators[group.ConditionOperator](leftSide, rightSide, type);
                 list.Add(item);
             }
 
@@ -342,10 +342,10 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             }
 
             // Any operator other than And is treated as or.
-            string text4 = group.LogicalOperator == LogicalOperator.And ? "and" : "or";
+            string logicalOperator = group.LogicalOperator == LogicalOperator.And ? "and" : "or";
             // Joining an empty list gives an empty string when the group has neither a comparison
             // nor children.
-            return string.Join(text4.Wrap(" "), list);
+            return string.Join(logicalOperator.Wrap(" "), list);
         }
 
         private void NormalizeInnerFunctions(ExpressionBuilderValueInfo[] part)

@@ -263,9 +263,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     // Custom activities that yield simple values (not entire objects) will not have
                     // their ObjectReference information encapsulated into ResourceDescriptor. Instead, they
                     // are represented by a simple System.Activities.OutArgument.
-                    var variable2 = VariableService.GetOrAddVariable(document, variableName,
+                    var declaredTypeVariable = VariableService.GetOrAddVariable(document, variableName,
                         outputParameter.DataType, outputParameter.IsArray);
-                    return ArgumentUtils.CreateOutArgument(variable2.Type, null).WrapWithVbReference(variableName);
+                    return ArgumentUtils.CreateOutArgument(declaredTypeVariable.Type, null).WrapWithVbReference(variableName);
                 }
             }
 
@@ -617,7 +617,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             // per action.
             if (activity is GetSingleRecordData getSingleRecordData)
             {
-                var variableName2 = VariableService.ComposeName(action.Id, "ObjectAttributeReferences");
+                var resultVariableName = VariableService.ComposeName(action.Id, "ObjectAttributeReferences");
 
                 var objectAttributeReference = (schemaItem is ObjectClassSchema {IsPickup: true})
                     ? new ObjectAttributeReference
@@ -625,13 +625,13 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                         Expression = "Value",
                         ResultType = typeof(int),
                         ResultVariableName =
-                            VariableService.GetOrAddVariable(document, variableName2, ParameterDataType.Integer).Name
+                            VariableService.GetOrAddVariable(document, resultVariableName, ParameterDataType.Integer).Name
                     }
                     : new ObjectAttributeReference
                     {
                         Expression = "Id",
                         ResultType = typeof(Guid),
-                        ResultVariableName = VariableService.GetOrAddVariable(document, variableName2, ParameterDataType.Guid).Name
+                        ResultVariableName = VariableService.GetOrAddVariable(document, resultVariableName, ParameterDataType.Guid).Name
                     };
 
                 getSingleRecordData.ObjectAttributeReferences.Add(objectAttributeReference);
@@ -645,20 +645,20 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         private static ResourceDescriptor ToResourceDescriptor(FlowDocument document, ActivityBase activity, object value,
             string variableName = null)
         {
-            var variableName2 = ArgumentUtils.GenerateName();
+            var argumentKey = ArgumentUtils.GenerateName();
             // A static value is quoted as a string literal. Otherwise the argument is bound to the
             // named variable, which is created as a string if it is missing.
             var str = (value != null) ? value.ToString().EscapeVbQuotes().WrapWithQuotes() : null;
             var inArgument = str == null ? new InArgument<string>(VariableService.GetOrAddVariable(document, variableName, ParameterDataType.String).XamlVariable) : ArgumentUtils.CreateInArgument(typeof(string), str);
 
             // This will insert the argument value in parameters of the activity
-            activity.InternalArguments.Add(variableName2, inArgument);
+            activity.InternalArguments.Add(argumentKey, inArgument);
 
             return new ResourceDescriptor
             {
                 ObjectReference = new InputVariableObjectReference
                 {
-                    Expression = str ?? variableName, IsExpression = true, ArgumentKey = variableName2
+                    Expression = str ?? variableName, IsExpression = true, ArgumentKey = argumentKey
                 }
             };
         }
