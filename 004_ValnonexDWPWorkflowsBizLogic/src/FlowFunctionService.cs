@@ -37,7 +37,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
             _wdDbHelper = wdDbHelper;
 
             // we are using special cache for localization to make cache invalidation quicker because
-            // we don't know all albi entries in advance, so simple approach will lead to using constant string keys for albies
+            // we don't know all localization entries in advance, so simple approach will lead to using constant string keys for them
             _functionsLocalizationCache = cacheProvider?.Create<string, Dictionary<Guid, LocalizationDataAttribute[]>>(@"FlowActionsFunctionsLocalizationCache");
             _functionsCache = cacheProvider?.Create<string, FlowFunctionFullInfo[]>(@"FlowActionsFunctionsCache");
         }
@@ -106,12 +106,12 @@ namespace Valnonex.DWP.Workflows.BizLogic
             {
                 // A function with no localization entry, or an empty one, keeps its stored
                 // description.
-                if (!functionsLocalization.TryGetValue(function.Id, out var albies) || albies == null || albies.Length == 0)
+                if (!functionsLocalization.TryGetValue(function.Id, out var attributes) || attributes == null || attributes.Length == 0)
                     continue;
 
                 // A missing translation falls back to the stored description rather than clearing
                 // it.
-                function.Description = GetLocalizedAttribute(albies, "Description") ?? function.Description;
+                function.Description = GetLocalizedAttribute(attributes, "Description") ?? function.Description;
             }
         }
 

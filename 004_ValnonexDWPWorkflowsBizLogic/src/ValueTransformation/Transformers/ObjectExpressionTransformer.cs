@@ -124,10 +124,10 @@ namespace Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers
             void TransformDynamicVariableValueType(DynamicVariableValueType variableValueType)
             {
                 var types = schemaAttributeService.GetTypes();
-                var sct = Array.Find(types, t => t.Name == entityName);
+                var entityType = Array.Find(types, t => t.Name == entityName);
                 // Falls back to the variable's first base CI when the entity is not an expression
                 // type; both missing yields "Related.[Expression-ObjectID]".
-                var mainClassName = sct?.MainClassName ?? Array.Find(types, t => t.Name ==
+                var mainClassName = entityType?.MainClassName ?? Array.Find(types, t => t.Name ==
                                          variableValueType.BaseCIs.FirstOrDefault())?.MainClassName;
                 columnName = $"Related{mainClassName}.[Expression-ObjectID]";
                 Argument = new ArgumentPlaceholder
