@@ -22,6 +22,7 @@ using Valnonex.DWP.Workflows.Contracts.PostReleaseActions;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
 using Valnonex.DWP.Workflows.Contracts.NewDocument.Items;
+using Valnonex.DWP.Workflows.BizLogic.Behaviors;
 using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.BizLogic.PostReleaseActions;
 using Valnonex.DWP.Workflows.BizLogic.Services;
@@ -377,7 +378,7 @@ namespace Valnonex.DWP.Workflows.BizLogic
         {
             // Only the status value 3010 counts as activation; every other value is handled as
             // deactivation.
-            var isActivated = status == 3010;
+            var isActivated = status == FlowBehavior.ActivatedStatus;
             foreach (var id in ids)
             {
                 // Status is saved before the trigger document is loaded, so a flow without a saved

@@ -23,7 +23,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Behaviors
         private readonly ICertificationManager certificationManager;
         private const int ComplianceRuleIntegrationContext = 10003;
         private const int EngineActivationContext = 10005;
-        private const int ActivatedStatus = 3010;
+        internal const int ActivatedStatus = 3010;
         private readonly Lazy<IComplianceRuleService> _complianceRuleService;
         private readonly Lazy<IXamlWorkflowService> _xamlWorkflowService;
         private readonly Lazy<IEngineActivationService> _engineActivationService;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Valnonex.DWP.Workflows.BizLogic.Behaviors;
 using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.BizLogic.Services;
 using Valnonex.DWP.Workflows.Contracts.DataContracts;
@@ -71,7 +72,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.PostReleaseActions
                 r.ComplianceRule.ConditionType = (int)conditionType;
                 // A flow status of 3010 gives rule status 2035, and every other flow status gives
                 // 2036.
-                r.CommonBase.Status = flowInfo.Status == 3010 ? 2035 : 2036;
+                r.CommonBase.Status = flowInfo.Status == FlowBehavior.ActivatedStatus ? 2035 : 2036;
                 r.ComplianceRule.DataDefinitionId = dataDefinition.ID;
                 // With no configuration items the rule gets no type filter and no restricted
                 // types.
