@@ -47,8 +47,7 @@ namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 						return "";
 
 					// No matching entry yields an empty string rather than null.
-					var description = _entityDataService.GetEnumeration(relation).Values.FirstOrDefault(s => s.Value == parsedValue)?.DisplayString ?? "";
-					return description;
+					return _entityDataService.GetEnumeration(relation).Values.FirstOrDefault(s => s.Value == parsedValue)?.DisplayString ?? "";
 				case DynamicObjectValueType dynamicObject:
 					// Dynamic values are computed from the current document.
 					return _displayValueCalculator.GetDisplayValue(Context.Document, dynamicObject, actionProperty);

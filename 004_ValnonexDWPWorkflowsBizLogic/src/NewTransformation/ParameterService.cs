@@ -849,8 +849,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             // Raw values are arrays whose first element holds a "value" object. A null source, an
             // empty array or a missing key gives null instead of throwing.
             var valueObject = source?.FirstOrDefault()?[value];
-            var propertyValue = valueObject?[propertyName];
-            return propertyValue;
+            return valueObject?[propertyName];
         }
 
         private FlowItemParameterExpressionBuilder ParseExpressionBuilder(JToken parameterJson)

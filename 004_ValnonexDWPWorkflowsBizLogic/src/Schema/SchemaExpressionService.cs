@@ -243,10 +243,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.Schema
                     // with the Related navigation unless the entity is a subclass.
                     var value = isCiSubClass ? objectAttributes : $"{NavigateToClass(foundEntity)}[{objectAttributes}]";
 
-                    var ciObject = new CommonAsqlExpression(value,
+                    return new CommonAsqlExpression(value,
                         string.Join(".", names).ToDisplayString(),
                         castTo.MostSuitableType);
-                    return ciObject;
 
 
                 }
