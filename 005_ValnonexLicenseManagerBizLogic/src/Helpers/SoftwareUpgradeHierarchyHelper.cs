@@ -100,8 +100,7 @@ namespace Valnonex.LicenseManager.BizLogic.Helpers
                 parentId = parsedParentId;
             }
 
-            var result = new SoftwareUpgradeHierarchyItem(id, parentId);
-            return result;
+            return new SoftwareUpgradeHierarchyItem(id, parentId);
         }
     }
 }

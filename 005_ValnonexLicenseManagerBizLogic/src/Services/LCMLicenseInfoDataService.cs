@@ -1110,8 +1110,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 		public LicenseExtendedInfo GetLicenseEntitlementsInfo(Guid LicenseObjectId)
 		{
 			LicenseInventoryAnalyzeHelper licenseInventoryHelper = new LicenseInventoryAnalyzeHelper();
-			LicenseExtendedInfo info = licenseInventoryHelper.GetLicenseEntitlementsInfo(LicenseObjectId);
-			return info;
+			return licenseInventoryHelper.GetLicenseEntitlementsInfo(LicenseObjectId);
 		}
 
 		public Guid[] IsBaseLicenseFor(Guid[] licenseIds)

@@ -195,8 +195,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
                              : "1 = 0";
             // For example, alias "s" without aggregation gives "(s.[Expression-ObjectID] = '<id>'
             // or 1 = 0)".
-            var result = String.Format("({0}[Expression-ObjectID] = '{1}' or {2})", softwareAlias, software.ObjectId, filter);
-            return result;
+            return String.Format("({0}[Expression-ObjectID] = '{1}' or {2})", softwareAlias, software.ObjectId, filter);
         }
 
         /// <summary>
@@ -240,8 +239,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
             // dividing by 100 keeps two decimal places. For example, assigned 3 and demand 4 gives
             // 7500 / 100 = "75". Assigned 1 and demand 3 gives round(3333.33) = 3333, so "33.33".
             // The text uses the invariant culture, so the decimal separator is always a dot.
-            var result = (Math.Round((decimal)assignedCount / demandCount * 10000) / 100).ToString(CultureInfo.InvariantCulture);
-            return result;
+            return (Math.Round((decimal)assignedCount / demandCount * 10000) / 100).ToString(CultureInfo.InvariantCulture);
         }
 
         #region GetSoftwareInfo
@@ -876,8 +874,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 
             if (!packageInfo.IsEmpty)
             {
-                FileInfo file = new FileInfo(packageInfo.FilePath);
-                return file;
+                return new FileInfo(packageInfo.FilePath);
             }
 
             throw new Valnonex.Common.PandoraException(this.GetLocalizationString("UclassifiedDataFile.IsNotGenerated"));
@@ -982,9 +979,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
                     "ISNULL(COUNT('x'), 0) as [Count]",
                     "wi.State <> 2 AND " + productIdCondition);
 
-            int result = ConvertHelper.ParseInt(isScheduledValue, 0);
-
-            return result;
+            return ConvertHelper.ParseInt(isScheduledValue, 0);
         }
 
         /// <summary>
@@ -1438,8 +1433,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
                     },
                 result);
             // Only the first table of the result set is used.
-            var hierarchy = SoftwareUpgradeHierarchyHelper.CastToUIStructure(result.Tables[0].Rows);
-            return hierarchy;
+            return SoftwareUpgradeHierarchyHelper.CastToUIStructure(result.Tables[0].Rows);
         }
 
         public void DeleteLISPremiumData()
