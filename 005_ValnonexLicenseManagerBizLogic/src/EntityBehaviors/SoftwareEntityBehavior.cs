@@ -189,7 +189,7 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
             bool anyActive = dbRecord.RelevantLicenseModels.Where(lm => !lm.IsDeleted && lm.LicenseModel == softwareBase.LicenseModel).Any();
             if (!anyActive)
             {
-                bool isNew = ((SPSObject)dbRecord.Adapter.Source).IsNew;
+                bool isNew = dbRecord.Adapter.Source.IsNew;
                 if (dbRecord.RelevantLicenseModels.Where(lm => !lm.IsDeleted).Any() && !isNew)
                 {
                     SetValidationError(dbRecord, GRM.GetString(GetType(), "Validate.Error53"));

@@ -597,19 +597,19 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 				{
 					DisplayValue = GetLocalizationString("Purchased"),
 					Key = GetLocalizationString("Purchased"),
-					Value = (int) stats.Purchased
+					Value = stats.Purchased
 				},
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Invalid"),
 					Key = GetLocalizationString("Purchased"),
-					Value = (int) stats.Invalid
+					Value = stats.Invalid
 				},
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Upgraded"),
 					Key = GetLocalizationString("Purchased"),
-					Value = (int) stats.Upgraded
+					Value = stats.Upgraded
 				},
 
 
@@ -617,21 +617,21 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 				{
 					DisplayValue = GetLocalizationString("Available"),
 					Key = GetLocalizationString("Available"),
-					Value = (int) stats.Available
+					Value = stats.Available
 				},
 
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Used"),
 					Key = GetLocalizationString("Available"),
-					Value = (int) stats.Used
+					Value = stats.Used
 				},
 
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Unused"),
 					Key = GetLocalizationString("Available"),
-					Value = (int) stats.Free,
+					Value = stats.Free,
 				}
 			};
 
