@@ -107,9 +107,9 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 
 			if (validationDetails > 0)
 			{
-				// When validationDetails equals exactly 8, the failure header is left out and only
-				// the body lines are shown.
-				if (validationDetails != 8)
+				// When validationDetails is exactly the Maintenance flag, the failure header is left out
+				// and only the body lines are shown.
+				if (validationDetails != (int) LCMValidationResult.Maintenance)
 				{
 					validationErrors.Add(HeaderMessage(GetLocalizationString("LicenseValidationFailed")));
 				}
