@@ -65,17 +65,17 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
         /// </summary>
         private void Validate(LicenseDemandRuleRecord dbRecord)
         {
-            LicenseDemandRuleBaseFragment froLicenseDemandRule = dbRecord.LicenseDemandRuleBase;
-            List<Guid> baseSoftwares = froLicenseDemandRule.BaseSoftware.ToList();
-            List<Guid> filterBySoftware = froLicenseDemandRule.FilterBySoftware.ToList();
+            LicenseDemandRuleBaseFragment licenseDemandRule = dbRecord.LicenseDemandRuleBase;
+            List<Guid> baseSoftwares = licenseDemandRule.BaseSoftware.ToList();
+            List<Guid> filterBySoftware = licenseDemandRule.FilterBySoftware.ToList();
             // Target software inside the base set is only a conflict when it also has the same
             // license model as the rule.
-            if (baseSoftwares.Contains(froLicenseDemandRule.TargetSoftware)
-                && CheckEqualSoftwareLicenseModel(froLicenseDemandRule.TargetSoftware, froLicenseDemandRule.LicenseModel))
+            if (baseSoftwares.Contains(licenseDemandRule.TargetSoftware)
+                && CheckEqualSoftwareLicenseModel(licenseDemandRule.TargetSoftware, licenseDemandRule.LicenseModel))
             {
                 SetValidationError(dbRecord, GRM.GetString(GetType(), "Validate.Error1"));
             }
-            if (filterBySoftware.Contains(froLicenseDemandRule.TargetSoftware))
+            if (filterBySoftware.Contains(licenseDemandRule.TargetSoftware))
             {
                 SetValidationError(dbRecord, GRM.GetString(GetType(), "Validate.Error2"));
             }

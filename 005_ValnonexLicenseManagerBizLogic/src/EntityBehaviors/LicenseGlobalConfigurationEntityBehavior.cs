@@ -113,7 +113,7 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
                 // reflect the user's edits.
                 var objectChanges = DataLayerHelper.DetectSPSObjectChanges(obj);
 
-                string umgcKey = CurrentKey(dbRecord);
+                string changesKey = CurrentKey(dbRecord);
 
                 string encryptedValue;
                 // The plain values come from the dialog's raw JSON under the UI attribute names,
@@ -132,8 +132,8 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
                 // OnSaved is replaced instead of making Add throw.
                 lock (_usersChanges)
                 {
-                    _usersChanges.Remove(umgcKey);
-                    _usersChanges.Add(umgcKey, objectChanges);
+                    _usersChanges.Remove(changesKey);
+                    _usersChanges.Add(changesKey, objectChanges);
                 }
             }
             base.OnSaving(dbRecord, context);

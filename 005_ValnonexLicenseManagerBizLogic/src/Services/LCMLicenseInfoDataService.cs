@@ -1505,8 +1505,8 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 			}
 
 			// The query runs only when a pattern was chosen.
-			bool queryPatterIsEmpty = !string.IsNullOrEmpty(demandCountQueryPattern);
-			if (queryPatterIsEmpty)
+			bool hasQueryPattern = !string.IsNullOrEmpty(demandCountQueryPattern);
+			if (hasQueryPattern)
 			{
 				FragmentRequestBase licenseDemandsCountRequest = new FragmentRequestBase(SPSDataEngineSchemaReader.ClassGetIDFromName("LCMLicenseDemandClassBase"),
 								ColumnSelectOption.Select, string.Format(demandCountQueryPattern, countColumnName));
