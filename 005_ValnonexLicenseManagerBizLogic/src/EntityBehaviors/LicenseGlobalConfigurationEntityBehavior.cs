@@ -181,9 +181,9 @@ namespace Valnonex.LicenseManager.BizLogic.EntityBehaviors
             base.OnSaved(dbRecord, context);
         }
 
-        private static int ConvertIPAddressToNum(string startAddr)
+        private static int ConvertIPAddressToNum(string address)
         {
-            return BitConverter.ToInt32(Enumerable.Reverse(IPAddress.Parse(startAddr).GetAddressBytes()).ToArray(), 0);
+            return BitConverter.ToInt32(Enumerable.Reverse(IPAddress.Parse(address).GetAddressBytes()).ToArray(), 0);
         }
 
         private string CurrentKey(Guid id)
