@@ -26,7 +26,7 @@ namespace Valnonex.MobileManagement.BizLogic
         public static Guid GetWorkflowCommonClassId(Guid wfDescriptorClassBaseId)
         {
             // Guid.Empty is the fallback, so callers get it when no common class ID is found.
-            return talnerex.SPS.Utility.ConvertHelper.ParseGuid((object)talnerex.SPS.DataLayer.DataReader.ClassReader.GetValue("PLWEWorkflowDescriptorClassBase", wfDescriptorClassBaseId, "T(PLSLWorkflowComponentClassCommon).ID"), Guid.Empty);
+            return talnerex.SPS.Utility.ConvertHelper.ParseGuid(talnerex.SPS.DataLayer.DataReader.ClassReader.GetValue("PLWEWorkflowDescriptorClassBase", wfDescriptorClassBaseId, "T(PLSLWorkflowComponentClassCommon).ID"), Guid.Empty);
         }
 
         public static class Types

@@ -80,7 +80,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api.V_6_1
                         IsComprised = device.IsCompromised,
                         PhoneNumber = device.PhoneNumber,
                         LocationGroupName = device.DeviceLocationGroupName,
-                        LocationGroupId = (int)device.DeviceLocationGroupID.Value,
+                        LocationGroupId = device.DeviceLocationGroupID.Value,
                     };
 
                     var lastPingDate = device.LastPingDate;
