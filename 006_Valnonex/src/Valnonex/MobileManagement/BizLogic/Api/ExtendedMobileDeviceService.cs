@@ -30,11 +30,10 @@ namespace Valnonex.MobileManagement.BizLogic.Api
         {
             get
             {
-                var context = new AWOperationContext
+                return new AWOperationContext
                 {
                     Identity = new ServiceIdentity { Name = ServiceConnectionInfo.UserAccount }
                 };
-                return context;
             }
         }
 

@@ -39,8 +39,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api
                 // Type.GetType returns null for an unknown name, and CreateInstance then throws,
                 // so a bad setting fails on every call.
                 Type t = Type.GetType(xmlValue);
-                object ob = Activator.CreateInstance(t);
-                return (ILocationGroupMobileDevices)ob;
+                return (ILocationGroupMobileDevices)Activator.CreateInstance(t);
             }
         }
     }

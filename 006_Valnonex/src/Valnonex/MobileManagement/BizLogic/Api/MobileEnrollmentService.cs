@@ -88,7 +88,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api
 
 		private static EnrollmentUserEntity CreateUserEntity(EnrollmentUserInfo info, string activationCode)
 		{
-			var user = new EnrollmentUserEntity
+			return new EnrollmentUserEntity
 			{
 				ActivationCode = activationCode,
 				Authentication = ConvertAuthenticationType(info.Authentication),
@@ -100,7 +100,6 @@ namespace Valnonex.MobileManagement.BizLogic.Api
 				UserPassword = info.Password,
 				PhoneNumber = info.PhoneNumber
 			};
-			return user;
 		}
 
 		/// <summary>

@@ -89,7 +89,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api
                 // cached.
                 Log.Debug("Getting location group {0}:{1}. Thread: {2}", lg.Name, lg.Id, Thread.CurrentThread.Name);
                 LocationGroupEntity info = ServiceProxy.Load(new EntityKey { Value = lg.Id }, OperationContext);
-                var mlg = new MobileLocationGroup
+                return new MobileLocationGroup
                 {
                     Id = info.Id.Value,
                     ActivationCode = info.CustomerCode,
@@ -98,8 +98,6 @@ namespace Valnonex.MobileManagement.BizLogic.Api
                     ParentId = info.ParentLocationGroupReference == null ? -1 : info.ParentLocationGroupReference.Id.Value,
                     Name = info.Name
                 };
-
-                return mlg;
             }
             catch (FaultException<AirWatchLoggedServiceException> awException)
             {

@@ -187,9 +187,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api
         protected virtual TServiceProxyType CreateServiceProxy(Binding binding, EndpointAddress remoteAddress)
         {
             var containerType = typeof(TServiceProxyType);
-            var result = (TServiceProxyType)Activator.CreateInstance(containerType, binding, remoteAddress);
-
-            return result;
+            return (TServiceProxyType)Activator.CreateInstance(containerType, binding, remoteAddress);
         }
 
         #endregion

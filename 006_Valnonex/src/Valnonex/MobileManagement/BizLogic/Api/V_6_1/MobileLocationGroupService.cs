@@ -81,7 +81,7 @@ namespace Valnonex.MobileManagement.BizLogic.Api.V_6_1
                 // One service round trip per call; this result is not cached, unlike the
                 // hierarchy.
                 var entity = ServiceProxy.Load(new EntityKey { Value = lg.Id }, OperationContext);
-                var result = new MobileLocationGroup
+                return new MobileLocationGroup
                 {
                     Id = entity.Id.Value,
                     ActivationCode = entity.CustomerCode,
@@ -90,7 +90,6 @@ namespace Valnonex.MobileManagement.BizLogic.Api.V_6_1
                     ParentId = entity.ParentLocationGroupReference == null ? -1 : entity.ParentLocationGroupReference.Id.Value,
                     Name = entity.Name
                 };
-                return result;
             }
             catch (FaultException<AirWatchLoggedServiceException> faultEx)
             {
