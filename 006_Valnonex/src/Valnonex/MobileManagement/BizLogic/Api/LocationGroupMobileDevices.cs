@@ -158,9 +158,9 @@ namespace Valnonex.MobileManagement.BizLogic.Api
             MobileLocationGroupWithChildren lg,
             List<MobileLocationGroup> list)
         {
-            using (var tp = new MobileLocationGroupService(ServiceConnectionInfo))
+            using (var service = new MobileLocationGroupService(ServiceConnectionInfo))
             {
-                var mobileLocationGroup = tp.LoadLocationGroup(lg);
+                var mobileLocationGroup = service.LoadLocationGroup(lg);
                 list.Add(mobileLocationGroup);
             }
 
@@ -178,9 +178,9 @@ namespace Valnonex.MobileManagement.BizLogic.Api
         {
             var list = new List<MobileLocationGroup>();
             MobileLocationGroupWithChildren result = null;
-            using (var tp = new MobileLocationGroupService(ServiceConnectionInfo))
+            using (var service = new MobileLocationGroupService(ServiceConnectionInfo))
             {
-                result = tp.GetLocationGroupsHierarchy();
+                result = service.GetLocationGroupsHierarchy();
             }
 
             // A null hierarchy yields an empty array.

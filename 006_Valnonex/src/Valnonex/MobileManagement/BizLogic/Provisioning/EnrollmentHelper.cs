@@ -22,14 +22,14 @@ namespace Valnonex.MobileManagement.BizLogic.Provisioning
             foreach (DataRow row in accountData.Rows)
             {
                 string nbAccountName = row["NBAccountName"].ToString();
-                bool isPrA = ConvertHelper.ParseGuid(row["ID"], Guid.Empty).Equals(ConvertHelper.ParseGuid(row["PrimaryAccount"], Guid.Empty));
+                bool isPrimaryAccount = ConvertHelper.ParseGuid(row["ID"], Guid.Empty).Equals(ConvertHelper.ParseGuid(row["PrimaryAccount"], Guid.Empty));
                 bool isActive = ConvertHelper.ParseInt(row["State"], -1) == (int)SPSCommonState.SPSAccountActive;
                 // A later active row can overwrite an earlier active one, so among several active
                 // non-primary accounts the last one read is kept.
-                if (userNameFromGuid == null || isPrA || isActive)
+                if (userNameFromGuid == null || isPrimaryAccount || isActive)
                 {
                     userNameFromGuid = nbAccountName;
-                    if (isPrA)
+                    if (isPrimaryAccount)
                     {
                         break;
                     }                        
@@ -61,7 +61,7 @@ namespace Valnonex.MobileManagement.BizLogic.Provisioning
         /// </summary>
         public static void CheckMissingUninstallBookingsForUnEnrolledDevices()
         {
-            DataTable dtGroups = FragmentRequestBase.SimpleLoad(
+            DataTable dtBookings = FragmentRequestBase.SimpleLoad(
                 SPSDataEngineSchemaReader.ClassGetIDFromName(SVCServiceBookingClassBase.SPSClassName),
                 "ID, Target.T(SPSComputerClassBase).Name As DeviceName, [Expression-ObjectId] as ObjId",
                 string.Format(
@@ -74,21 +74,21 @@ namespace Valnonex.MobileManagement.BizLogic.Provisioning
                      , (int)ServiceApprovalStatus.Approved
                      , Constants.GetWorkflowCommonClassId(Constants.EnrollmentProvisioningWorkflow) ) );
 
-            if (dtGroups.Rows.Count > 0)
+            if (dtBookings.Rows.Count > 0)
             {
                 // Several rows can share one object id, so ids are deduplicated and empty ids
                 // dropped before the single service call.
-                List<Guid> bIds = new List<Guid>();
-                foreach (DataRow row in dtGroups.Rows)
+                List<Guid> bookingIds = new List<Guid>();
+                foreach (DataRow row in dtBookings.Rows)
                 {
                     Guid objId = ConvertHelper.ParseGuid(row["ObjId"], Guid.Empty);
-                    if (objId != Guid.Empty && !bIds.Contains(objId))
+                    if (objId != Guid.Empty && !bookingIds.Contains(objId))
                     {
-                        bIds.Add(objId);
+                        bookingIds.Add(objId);
                     }
                 }
                 ISelfServiceOrder proxy = ContainerFactory.Resolver.Get<ISelfServiceOrder>();
-                proxy.ManualBookingsUninstalling(bIds.ToArray());
+                proxy.ManualBookingsUninstalling(bookingIds.ToArray());
             }
         }
 
