@@ -16,8 +16,7 @@ namespace Valnonex.UEMConsole.BizLogic.Helpers
                 return true;
             if ((item1 == null && item2 != null) || (item1 != null && item2 == null))
                 return false;
-            var objectID = item1.ObjectID == item2.ObjectID;
-            return objectID;
+            return item1.ObjectID == item2.ObjectID;
         }
 
         /// <summary>

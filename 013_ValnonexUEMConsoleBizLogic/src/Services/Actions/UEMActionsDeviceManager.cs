@@ -35,8 +35,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Actions
         {
             // The type must have a public constructor taking (IDependencyResolver,
             // ActionMetadataBase), in that order, or Activator throws MissingMethodException.
-            var action = (IUEMActionProvider)Activator.CreateInstance(type, _resolver, actionData);
-            return action;
+            return (IUEMActionProvider)Activator.CreateInstance(type, _resolver, actionData);
         }
 
         public AsyncOperationResult Execute(IUEMActionProvider action)

@@ -61,8 +61,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.EWC
                 ewcPath = ewcOptions.PathToEwc;
             }
 
-            var logPath = $"{ewcOptions.Protocol}://{ewcPath}/logSWDepot.jsp?location={EncodeQueryValue(ewcOptions.Location)}&computer={EncodeQueryValue(device.Name)}&domain={EncodeQueryValue(device.Domain)}{userString}{passwordString}";
-            return logPath;
+            return $"{ewcOptions.Protocol}://{ewcPath}/logSWDepot.jsp?location={EncodeQueryValue(ewcOptions.Location)}&computer={EncodeQueryValue(device.Name)}&domain={EncodeQueryValue(device.Domain)}{userString}{passwordString}";
         }
 
         private static string EncodeQueryValue(object value)

@@ -109,8 +109,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 return null;
             // Several matching groups throw InvalidOperationException rather than returning the
             // first.
-            UEMAssignmentGroupDomain domainObj = ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
-            return domainObj;
+            return ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
         }
 
         public IEnumerable<UEMAssignmentGroupDomain> GetAll()
@@ -160,8 +159,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
             CoreObject uemConsoleGroup = resultedObject.FilteredObjects.SingleOrDefault();
             if (uemConsoleGroup != null)
             {
-                UEMAssignmentGroupDomain toReturn = ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
-                return toReturn;
+                return ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
             }
             return null;
         }
@@ -175,8 +173,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 ParentId = new Guid("1FDA1276-722E-4317-A42B-000000000020")
             };
 
-            var result = CreateNewGroup(newGroup);
-            return result;
+            return CreateNewGroup(newGroup);
         }
 
         public void Insert(UEMAssignmentGroupDomain item)
@@ -211,8 +208,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
             }
 
             // Exactly one created object is expected in the response.
-            var returnedGroup = ConvertToAssignmentGroup(result.ResponseObjects).Single();
-            return returnedGroup;
+            return ConvertToAssignmentGroup(result.ResponseObjects).Single();
         }
 
         private IEnumerable<UEMAssignmentGroupDomain> ConvertToAssignmentGroup(CoreObject[] objects)

@@ -245,24 +245,20 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
         {
             IEnumerable<UEMAssignmentGroupDomain> entities = GetAll();
 
-            IEnumerable<UEMAssignmentGroupDomain> filteredEntities = ODataService.Filter(entities.AsQueryable(), oDataQueryOptions);
-
-            return filteredEntities;
+            return ODataService.Filter(entities.AsQueryable(), oDataQueryOptions);
         }
 
         /// <inheritdoc />
         public IEnumerable<UEMAssignmentGroupDomain> GetByWhereExpression(string whereExpression = "")
         {
             // From SPS 
-            var data = _dbProvider.GetData(ASSIGNMENTS_CLASS_BASE, Columns, whereExpression, (row => MapRowToUEMAssignmentGroupDomain(row)));
-            return data;
+            return _dbProvider.GetData(ASSIGNMENTS_CLASS_BASE, Columns, whereExpression, (row => MapRowToUEMAssignmentGroupDomain(row)));
         }
 
         /// <inheritdoc />
         public IEnumerable<UEMAssignmentGroupDomain> GetAll()
         {
-            var data = _dbProvider.GetData(ASSIGNMENTS_CLASS_BASE, Columns, String.Empty, (row => MapRowToUEMAssignmentGroupDomain(row)));
-            return data;
+            return _dbProvider.GetData(ASSIGNMENTS_CLASS_BASE, Columns, String.Empty, (row => MapRowToUEMAssignmentGroupDomain(row)));
         }
 
         /// <inheritdoc />

@@ -162,8 +162,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
 
             // The OData filter runs after merging, so query conditions see merged values rather
             // than the individual source records.
-            var merged = list.AsQueryable().Filter(queryOptions);
-            return merged;
+            return list.AsQueryable().Filter(queryOptions);
         }
 
         private IEnumerable<UEMDeviceDomain> GetMergedDevices(IEnumerable<UEMDeviceDomain> devices, UEMDeviceOSPlatformDomain osPlatform)

@@ -72,8 +72,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
 		public IEnumerable<UEMSoftwareDomain> GetAll()
 		{
 			// An empty where expression requests every row.
-			var result = _dbProvider.GetData(ARTICLE_CLASS_BASE, Columns, string.Empty, row => ConvertRowToUEMSoftwareDomain(row));
-			return result;
+			return _dbProvider.GetData(ARTICLE_CLASS_BASE, Columns, string.Empty, row => ConvertRowToUEMSoftwareDomain(row));
 		}
 
 		public void Insert(IEnumerable<UEMSoftwareDomain> item)
@@ -100,8 +99,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
 		{
 			// The whereExpression is passed through verbatim, so callers must escape any values
 			// they embed in it.
-			var result = _dbProvider.GetData(ARTICLE_CLASS_BASE, Columns, whereExpression, row => ConvertRowToUEMSoftwareDomain(row));
-			return result;
+			return _dbProvider.GetData(ARTICLE_CLASS_BASE, Columns, whereExpression, row => ConvertRowToUEMSoftwareDomain(row));
 		}
 
 		private UEMSoftwareDomain ConvertRowToUEMSoftwareDomain(System.Data.DataRow row)

@@ -46,9 +46,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
       }
 
       TimeZoneInfo ValnonexTimeZone = GetEmpirumServerTimeZone();
-      DateTime ValnonexLocalTime = TimeZoneInfo.ConvertTimeFromUtc(dateTimeUtc, ValnonexTimeZone);
-
-      return ValnonexLocalTime;
+      return TimeZoneInfo.ConvertTimeFromUtc(dateTimeUtc, ValnonexTimeZone);
     }
 
     private static TimeZoneInfo GetEmpirumServerTimeZone()

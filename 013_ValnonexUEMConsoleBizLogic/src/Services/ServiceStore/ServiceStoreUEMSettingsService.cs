@@ -71,8 +71,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
       var items = _dbProvider.GetData(UEM_CONFIGURATION_CLASS, Columns, "", row => MapRowToUEMSettingsDomain(row));
       // The filter is empty, so every row is read. Single throws unless the store holds exactly
       // one UEM configuration.
-      var result = items.Single();
-      return result;
+      return items.Single();
     }
 
     public void Update(UEMSettingsDomain item)

@@ -289,9 +289,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
         {
             _assignmentGroupIdsContainer.WhereClause = string.Empty;
 
-            var result = ServiceStoreASQLQueryExecutor.Execute<UEMGroupSimpleModel>(_assignmentGroupIdsContainer);
-
-            return result;
+            return ServiceStoreASQLQueryExecutor.Execute<UEMGroupSimpleModel>(_assignmentGroupIdsContainer);
         }
 
         private IEnumerable<UEMGroupSimpleModel> GetAssignmentGroupSimpleModels(IEnumerable<Guid> groupObjIds)
@@ -301,9 +299,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             // absent from the result.
             _assignmentGroupIdsContainer.WhereClause = string.Format("[Expression-ObjectID] in ({0})", groups);
 
-            var result = ServiceStoreASQLQueryExecutor.Execute<UEMGroupSimpleModel>(_assignmentGroupIdsContainer);
-
-            return result;
+            return ServiceStoreASQLQueryExecutor.Execute<UEMGroupSimpleModel>(_assignmentGroupIdsContainer);
         }
 
         private IEnumerable<UEMRolloutProgressPerAssignmentGroupDomain> GetDevicesRolloutProgressPerAssignmentGroup(UEMGroupSimpleModel uemGroupSimpleModel)
@@ -496,9 +492,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
         {
             _uemDeviceInfoInAssignmentGroupClassContainer.WhereClause = string.Empty;
 
-            var result = ServiceStoreASQLQueryExecutor.Execute<UEMRolloutProgressPerAssignmentGroupDomain>(_uemDeviceInfoInAssignmentGroupClassContainer);
-
-            return result;
+            return ServiceStoreASQLQueryExecutor.Execute<UEMRolloutProgressPerAssignmentGroupDomain>(_uemDeviceInfoInAssignmentGroupClassContainer);
         }
 
         /// <summary>
@@ -510,9 +504,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             var groups = string.Join(",", groupObjIds.Select((id) => string.Format("'{0}'", id)));
             _uemDeviceInfoInAssignmentGroupClassContainer.WhereClause = string.Format("UEMAssignmentGroup.[Expression-ObjectID] in ({0})", groups);
 
-            var result = ServiceStoreASQLQueryExecutor.Execute<UEMRolloutProgressPerAssignmentGroupDomain>(_uemDeviceInfoInAssignmentGroupClassContainer);
-
-            return result;
+            return ServiceStoreASQLQueryExecutor.Execute<UEMRolloutProgressPerAssignmentGroupDomain>(_uemDeviceInfoInAssignmentGroupClassContainer);
         }
 
         #endregion Public Interface Methods

@@ -183,9 +183,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             // The container is reused, so the filter is reset to read all rows instead of keeping
             // the filter of an earlier call.
             _uemObjectInfoInAssignmentGroupClassContainer.WhereClause = string.Empty;
-            var uemObjectInfos = ServiceStoreASQLQueryExecutor.Execute(_uemObjectInfoInAssignmentGroupClassContainer);
-
-            return uemObjectInfos;
+            return ServiceStoreASQLQueryExecutor.Execute(_uemObjectInfoInAssignmentGroupClassContainer);
         }
 
         /// <summary>
@@ -437,9 +435,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress
             // UEMAssignmentGroup.
             _uemObjectInfoInAssignmentGroupClassContainer.WhereClause = $"UEMAssignmentGroup.[Expression-ObjectID] in ({inSql})";
 
-            var uemObjectInfos = ServiceStoreASQLQueryExecutor.Execute(_uemObjectInfoInAssignmentGroupClassContainer);
-
-            return uemObjectInfos;
+            return ServiceStoreASQLQueryExecutor.Execute(_uemObjectInfoInAssignmentGroupClassContainer);
         }
 
         #endregion Implementation of IServiceStoreObjectRolloutProgressPerAssignmentGroupService

@@ -34,51 +34,43 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Actions.ServiceStore.AssignmentG
            
             // Every handler passes a callback that returns null and the NotFound system type. Only
             // the action type differs between handlers.
-            var result = BasicAssignmentGroupAction(
+            return BasicAssignmentGroupAction(
                 ids, 
                 additionalParams,
                 typeof (ServiceStoreActionAssignmentGroupAssignDevices),
                 (metaDataAction) => null,
                 Domain.Models.Enums.UEMManagementSystemTypeDomain.NotFound );
-
-            return result;
         }
 
         private List<AsyncOperationResult> UnassignDevicesFromAssignmentGroups(Guid[] ids, string additionalParams)
         {
 
-            var result = BasicAssignmentGroupAction(
+            return BasicAssignmentGroupAction(
                 ids,
                 additionalParams,
                 typeof(ServiceStoreActionAssignmentGroupUnassignDevices),
                 (metaDataAction) => null,
                 Domain.Models.Enums.UEMManagementSystemTypeDomain.NotFound);
-
-            return result;
         }
 
         private List<AsyncOperationResult> AssignSoftwaresToAssignmentGroups(Guid[] ids, string additionalParams)
         {
-            var result = BasicAssignmentGroupAction(
+            return BasicAssignmentGroupAction(
                 ids,
                 additionalParams,
                 typeof(ServiceStoreActionAssignmentGroupAssignSoftwares),
                 (metaDataAction) => null,
                 Domain.Models.Enums.UEMManagementSystemTypeDomain.NotFound);
-
-            return result;
         }
 
         private List<AsyncOperationResult> UnassignSoftwaresFromAssignmentGroups(Guid[] ids, string additionalParams)
         {
-            var result = BasicAssignmentGroupAction(
+            return BasicAssignmentGroupAction(
                 ids,
                 additionalParams,
                 typeof(ServiceStoreActionAssignmentGroupUnassignSoftwares),
                 (metaDataAction) => null,
                 Domain.Models.Enums.UEMManagementSystemTypeDomain.NotFound);
-
-            return result;
         }
 
         #endregion
