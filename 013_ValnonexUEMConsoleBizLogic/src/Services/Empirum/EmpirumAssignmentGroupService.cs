@@ -202,8 +202,8 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
             // with that name already exists under the parent.
             if (result.FailedObjects.Length > 0)
             {
-                UEMAssignmentGroupDomain ds = Get(new CoreObjectFilter() { Name = item.Name, ObjectType = "Group", ParentObjectId = item.ParentId.ToString() });
-                if (ds != null)
+                UEMAssignmentGroupDomain existingGroup = Get(new CoreObjectFilter() { Name = item.Name, ObjectType = "Group", ParentObjectId = item.ParentId.ToString() });
+                if (existingGroup != null)
                     throw new Valnonex.Common.PandoraException(TranslationManager.GetTranslation(TranslationKey.GroupWithThisName));
             }
 

@@ -189,19 +189,19 @@ namespace Valnonex.UEMConsole.BizLogic.Services.ServiceStore
             var groupedDevices = devices.Where(device =>
                 device.OSPlatform == ExtentedMethods.ToDescriptionString(osPlatform)).GroupBy(selectKeyValueExpression);
 
-            foreach (var device in groupedDevices)
+            foreach (var deviceGroup in groupedDevices)
             {
-                var sameDevices = device.ToList();
+                var sameDevices = deviceGroup.ToList();
 
                 // A null or empty serial number cannot identify hardware. Those records are all
                 // kept as separate devices instead of being collapsed into one.
-                if (!String.IsNullOrEmpty(device.Key))
+                if (!String.IsNullOrEmpty(deviceGroup.Key))
                 {
                     result.Add(MergeDevices(sameDevices));
                 }
                 else
                 {
-                    result.AddRange(device.ToList());
+                    result.AddRange(deviceGroup.ToList());
                 }
             }
 
