@@ -23,6 +23,7 @@ using Valnonex.UEMConsole.BizLogic.Services.ServiceStore.RolloutProgress;
 using Valnonex.Pandora.Contracts.Dialog;
 using Valnonex.Pandora.Contracts;
 using Valnonex.UEMConsole.Domain.Models.Enums;
+using Valnonex.UEMConsole.Domain.Models.Empirum.AssignmentGroups.Enums;
 
 namespace Valnonex.UEMConsole.BizLogic.Behaviours
 {
@@ -215,14 +216,14 @@ namespace Valnonex.UEMConsole.BizLogic.Behaviours
         {
             // Start mode 2 rejects a start time already in the past. The times are compared in
             // UTC.
-            if(dbRecord.UEMGroupDistributionOptions.RolloutStartmode == 2 &&
+            if(dbRecord.UEMGroupDistributionOptions.RolloutStartmode == (int)UEMAssignmentGroupRolloutStartmodeDomain.SpecificDate &&
                 dbRecord.UEMGroupDistributionOptions.RolloutStart != null && dbRecord.UEMGroupDistributionOptions.RolloutStart < DateTime.UtcNow)
             {
                 throw new PandoraException(TranslationManager.GetTranslation(Common.Models.Enums.TranslationKey.AssignmentGroupWrongRolloutStartDate));
             }
 
             // End mode 1 rejects an end time already in the past.
-            if (dbRecord.UEMGroupDistributionOptions.RolloutEndmode == 1 &&
+            if (dbRecord.UEMGroupDistributionOptions.RolloutEndmode == (int)UEMAssignmentGroupRolloutEndmodeDomain.SpecificDate &&
                  dbRecord.UEMGroupDistributionOptions.RolloutEnd != null && dbRecord.UEMGroupDistributionOptions.RolloutEnd < DateTime.UtcNow)
             {
                 throw new PandoraException(TranslationManager.GetTranslation(Common.Models.Enums.TranslationKey.AssignmentGroupWrongRolloutEndDate));
@@ -239,7 +240,7 @@ namespace Valnonex.UEMConsole.BizLogic.Behaviours
             // When postponing is allowed, three checks share one message. Because the comparisons
             // are lifted, a null RevokeCount passes the count check and a null RevokeDate passes
             // the date check.
-            if (dbRecord.UEMGroupDistributionOptions.UserCanPostpone == 1)
+            if (dbRecord.UEMGroupDistributionOptions.UserCanPostpone == (int)UEMAssignmentGroupPostponeOptionDomain.Enabled)
             {
                 if (dbRecord.UEMGroupDistributionOptions.RevokeCount <= 0)
                 {
@@ -279,20 +280,20 @@ namespace Valnonex.UEMConsole.BizLogic.Behaviours
             dbRecord.UEMGroupAssignmentClass.LastChanged = DateTime.UtcNow;
 
             // Start mode 1 keeps no start time.
-            if (dbRecord.UEMGroupDistributionOptions.RolloutStartmode == 1)
+            if (dbRecord.UEMGroupDistributionOptions.RolloutStartmode == (int)UEMAssignmentGroupRolloutStartmodeDomain.Immediately)
             {
                 dbRecord.UEMGroupDistributionOptions.RolloutStart = null;
             }
 
             // End mode 0 keeps no end time.
-            if (dbRecord.UEMGroupDistributionOptions.RolloutEndmode == 0)
+            if (dbRecord.UEMGroupDistributionOptions.RolloutEndmode == (int)UEMAssignmentGroupRolloutEndmodeDomain.Indefinitely)
             {
                 dbRecord.UEMGroupDistributionOptions.RolloutEnd = null;
             }
 
             // When postponing is off, both revoke limits are cleared so stale values are not
             // stored.
-            if (dbRecord.UEMGroupDistributionOptions.UserCanPostpone == 0)
+            if (dbRecord.UEMGroupDistributionOptions.UserCanPostpone == (int)UEMAssignmentGroupPostponeOptionDomain.Disabled)
             {
                 dbRecord.UEMGroupDistributionOptions.RevokeDate = null;
                 dbRecord.UEMGroupDistributionOptions.RevokeCount = null;
