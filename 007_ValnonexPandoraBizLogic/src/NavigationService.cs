@@ -37,7 +37,7 @@ namespace Valnonex.Pandora.BizLogic
 		private readonly IFragmentService _fragmentService;
         private readonly ILog _log;
         private readonly IWorkspaceService _workspaceService;
-        private int _cnt;
+        private int _missingRootErrorsLogged;
 
         private const string NavigationItemsCacheKey = "NavigationItems";
 		private const string NavigationItemsLocalizationCacheKey = "NavigationItemsLocalization";
@@ -384,13 +384,13 @@ namespace Valnonex.Pandora.BizLogic
 			// the first two cases in this service instance only, to keep the log small.
 			if (!itemsWithStructureByParent.TryGetValue(Guid.Empty, out var childItems))
 			{
-				if (_cnt < 2)
+				if (_missingRootErrorsLogged < 2)
 				{
 					_log.Error($@"There is no Root Navigation Item in Items: 
  {navigationItems.ToJson()}
  Items, before Visibility Condition : 
 {itemsBeforeVisibilityCondition.ToJson()}");
-					_cnt++;
+					_missingRootErrorsLogged++;
 				}
 
 				

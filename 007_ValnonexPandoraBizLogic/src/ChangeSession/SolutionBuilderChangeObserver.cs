@@ -954,10 +954,10 @@ namespace Valnonex.Pandora.BizLogic.ChangeSession
                                                                                   r.OuterAttribute == relation.OuterAttribute;
 
                         // Delete old equal records, if their count is even, new relation is added
-                        var odd = sessionRelations.Count(r => predicate(r)) % 2 == 0;
+                        var countIsEven = sessionRelations.Count(r => predicate(r)) % 2 == 0;
                         sessionRelations.RemoveAll(predicate);
 
-                        if (odd)
+                        if (countIsEven)
                         {
                             sessionRelations.Add(relation);
                         }

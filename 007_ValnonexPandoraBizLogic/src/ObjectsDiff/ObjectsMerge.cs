@@ -93,13 +93,13 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
             var fulldiff = new TObjDiff();
             foreach (var diff in diffs)
             {
-                var jissueDiefiniotuib = fulldiff.ToJObject();
+                var fullDiffObject = fulldiff.ToJObject();
                 var objectDiff = diff.ToJObject();
 
-                jissueDiefiniotuib.Merge(objectDiff,
+                fullDiffObject.Merge(objectDiff,
                         new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Union });
 
-                fulldiff = jissueDiefiniotuib.ToJson().FromJson<TObjDiff>();
+                fulldiff = fullDiffObject.ToJson().FromJson<TObjDiff>();
             }
 
             return fulldiff;
