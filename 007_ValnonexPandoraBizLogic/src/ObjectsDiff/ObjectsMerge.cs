@@ -30,7 +30,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
         {
             return diff == null || !diff.HasChanges
                 ? obj
-                : this.ApplyObjectDiff(obj, (Dictionary<string, object>)diff.Changes);
+                : this.ApplyObjectDiff(obj, diff.Changes);
         }
 
         private static T[] ApplyAdd<T>(T[] baseArray, T[] addArray, Func<T, string> getKeyFunc)
@@ -151,7 +151,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
 
             baseValues = ApplyAdd(baseValues, diff.Added, getKeyFunc);
             baseValues = this.ApplyRemove(baseValues, diff.Removed, getKeyFunc);
-            baseValues = this.ApplyUpdate(baseValues, (Dictionary<string, Dictionary<string, object>>)diff.Modified, getKeyFunc);
+            baseValues = this.ApplyUpdate(baseValues, diff.Modified, getKeyFunc);
 
             if (objProperty.CanWrite)
             {

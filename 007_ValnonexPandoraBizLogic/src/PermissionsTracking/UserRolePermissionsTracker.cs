@@ -86,7 +86,7 @@ namespace Valnonex.Pandora.BizLogic.PermissionsTracking
         // Dimensions are taken from the current permissions, not the diff, so each record shows
         // the full resulting scope.
         ProcessDimensionsLog(currentPermissions, sbDimension);
-        foreach (var kvp in (Dictionary<string, object>)diff.Changes)
+        foreach (var kvp in diff.Changes)
         {
           // Each change value is round-tripped through JSON to map it onto the typed model.
           var model = JsonConvert.DeserializeObject<UserRolePermissionChange>(kvp.Value.ToJson());
