@@ -83,9 +83,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
 
             }
 
-            var result = baseArray;
-
-            return result;
+            return baseArray;
         }
 
         public virtual TObjDiff MergeDiffs(params TObjDiff[] diffs)
