@@ -88,9 +88,9 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
 
                     // Only artifact types 3, 4 and 6 that carry a schema name are looked up as
                     // object data; every other row keeps its own names.
-                    var isObjectDataChange = (artifactType == 4 ||
-                                              artifactType == 3 ||
-                                              artifactType == 6)
+                    var isObjectDataChange = (artifactType == (int)ConfigurationProjectChangeArtifactType.Layout ||
+                                              artifactType == (int)ConfigurationProjectChangeArtifactType.Object ||
+                                              artifactType == (int)ConfigurationProjectChangeArtifactType.Workflow)
                                              && !string.IsNullOrWhiteSpace(schemaName);
 
                     return new
@@ -193,20 +193,20 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
 
                 // FullExport is kept only for operation 1, and AlwaysFullImport only for operation
                 // 2.
-                if (item.FullExport && item.Operation != 1)
+                if (item.FullExport && item.Operation != (int)ConfigurationProjectChangeOperation.Update)
                 {
                     item.FullExport = false;
                 }
 
-                if (item.AlwaysFullImport && item.Operation != 2)
+                if (item.AlwaysFullImport && item.Operation != (int)ConfigurationProjectChangeOperation.Create)
                 {
                     item.AlwaysFullImport = false;
                 }
 
                 // The descriptor survives only for a non-full-export item with operation 1, or an
                 // artifact type 3 item with operation 1 or 2; in every other case it is dropped.
-                if (item.FullExport || (item.ArtifactType != 3 && item.Operation != 1) ||
-                    (item.ArtifactType == 3 && item.Operation != 2 && item.Operation != 1))
+                if (item.FullExport || (item.ArtifactType != (int)ConfigurationProjectChangeArtifactType.Object && item.Operation != (int)ConfigurationProjectChangeOperation.Update) ||
+                    (item.ArtifactType == (int)ConfigurationProjectChangeArtifactType.Object && item.Operation != (int)ConfigurationProjectChangeOperation.Create && item.Operation != (int)ConfigurationProjectChangeOperation.Update))
                 {
                     item.Descriptor = null;
                 }
@@ -218,13 +218,13 @@ namespace Valnonex.Pandora.BizLogic.Behaviors
         private static void PrefillAudienceData(ConfigurationProjectChangeFragment item)
         {
             // prefilling data for audience change
-            if (item.ArtifactType == 4 &&
-                item.Operation == 1 && item.Descriptor != null)
+            if (item.ArtifactType == (int)ConfigurationProjectChangeArtifactType.Layout &&
+                item.Operation == (int)ConfigurationProjectChangeOperation.Update && item.Descriptor != null)
             {
                 var audienceItems = item.Descriptor.FromJson<ConfigurationProjectChangeItem[]>();
                 foreach (var audienceItem in audienceItems)
                 {
-                    if (audienceItem.Type == 9 &&
+                    if (audienceItem.Type == (int)ConfigurationProjectChangeAffectedArtifactType.Audience &&
                         string.IsNullOrWhiteSpace(audienceItem.Data))
                     {
                         audienceItem.Data = GRM.GetString(typeof(ConfigurationProjectValidation), "Audience");
