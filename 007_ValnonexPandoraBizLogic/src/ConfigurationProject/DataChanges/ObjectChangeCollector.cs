@@ -251,12 +251,12 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
                     // Created or deleted data parts of the same type and operation are merged into
                     // one ObjectIds sub-change; the fragment id is not compared here, so all such
                     // parts share the first sub-change found.
-                    var badAttr = objectChange.SubChange?.FirstOrDefault(c => c.AffectedArtifactType == ConfigurationProjectChangeAffectedArtifactType.ObjectIds && c.SchemaName == attribute.SchemaName && c.Operation == attribute.ChangeType);
+                    var idsSubChange = objectChange.SubChange?.FirstOrDefault(c => c.AffectedArtifactType == ConfigurationProjectChangeAffectedArtifactType.ObjectIds && c.SchemaName == attribute.SchemaName && c.Operation == attribute.ChangeType);
 
-                    if (badAttr != null)
+                    if (idsSubChange != null)
                     {
-                        var change = badAttr;
-                        var di = badAttr.DataItems;
+                        var change = idsSubChange;
+                        var di = idsSubChange.DataItems;
                         int i = 0;
                         // DataItems is rebuilt one slot longer with the new id last, e.g. two
                         // existing ids become three with the new one at index 2; every item must
@@ -276,12 +276,12 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
                 }
                 if (attribute.IsPartOfFragment && attribute.ChangeType == ConfigurationProjectChangeOperation.Update)
                 {
-                    var badAttr = objectChange.SubChange?.FirstOrDefault(c => c.ObjectId == attribute.FragmentId && c.AffectedArtifactType == ConfigurationProjectChangeAffectedArtifactType.ObjectIds && c.SchemaName == attribute.SchemaName && c.Operation == attribute.ChangeType);
+                    var idsSubChange = objectChange.SubChange?.FirstOrDefault(c => c.ObjectId == attribute.FragmentId && c.AffectedArtifactType == ConfigurationProjectChangeAffectedArtifactType.ObjectIds && c.SchemaName == attribute.SchemaName && c.Operation == attribute.ChangeType);
 
-                    if (badAttr != null)
+                    if (idsSubChange != null)
                     {
-                        var change = badAttr;
-                        var di = badAttr.DataItems;
+                        var change = idsSubChange;
+                        var di = idsSubChange.DataItems;
                         if (di.Any(item => (Guid)item == attribute.Id))
                         {
                             continue;
