@@ -255,7 +255,6 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
 
                     if (idsSubChange != null)
                     {
-                        var change = idsSubChange;
                         var di = idsSubChange.DataItems;
                         int i = 0;
                         // DataItems is rebuilt one slot longer with the new id last, e.g. two
@@ -269,7 +268,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
                             i++;
                         }
                         tmp[i] = attribute.Id;
-                        change.DataItems = tmp;
+                        idsSubChange.DataItems = tmp;
                         continue;
                     }
 
@@ -280,7 +279,6 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
 
                     if (idsSubChange != null)
                     {
-                        var change = idsSubChange;
                         var di = idsSubChange.DataItems;
                         if (di.Any(item => (Guid)item == attribute.Id))
                         {
@@ -296,7 +294,7 @@ namespace Valnonex.Pandora.BizLogic.ConfigurationProject.DataChanges
                             i++;
                         }
                         tmp[i] = attribute.Id;
-                        change.DataItems = tmp;
+                        idsSubChange.DataItems = tmp;
                         continue;
                     }
                 }
