@@ -14,7 +14,7 @@ namespace Valnonex.Pandora.Contracts
     {
         public override bool CanConvert(Type objectType)
         {
-            return (Type) objectType == typeof (ContentWidgetTemplateBase);
+            return objectType == typeof (ContentWidgetTemplateBase);
         }
 
         public override object ReadJson(
