@@ -831,7 +831,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 		{
 			foreach (var incidentId in closeData.TicketObjectIds)
 			{
-				_svmIncidentService.Close(new[] { incidentId }, (talnerex.SPS.Contracts.ServiceManager.DataContracts.IncidentCloseInfo)closeData.CloseInfo);
+				_svmIncidentService.Close(new[] { incidentId }, closeData.CloseInfo);
 			}
 		}
 

@@ -799,7 +799,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     incidentRow["ServiceAffected"]
                         = info.AffectedServiceID != Guid.Empty ? (object)info.AffectedServiceID : DBNull.Value;
 
-                    incidentRow["MajorIncidentProposalSource"] = (int)info.ProposalSource;
+                    incidentRow["MajorIncidentProposalSource"] = info.ProposalSource;
                     // Each proposal resets the status to 0 and stamps the current time, replacing
                     // any earlier proposal.
                     incidentRow["MajorIncidentProposalStatus"] = 0;

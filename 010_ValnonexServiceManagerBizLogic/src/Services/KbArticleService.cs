@@ -282,7 +282,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 				Category = data.CategoryName,
 				ExcludeOldVersions = data.ExcludeOldVersions,
 				State = data.State > 0 ? data.State : -1,
-				Type = data.TypeNotSet || !data.Type.HasValue ? -1 : (int)data.Type.Value,
+				Type = data.TypeNotSet || !data.Type.HasValue ? -1 : data.Type.Value,
 				Operator = Enum.IsDefined(typeof(KBSearchAdvanced.LogicalOperator), logicalOperatorIndex) ? (KBSearchAdvanced.LogicalOperator)logicalOperatorIndex: KBSearchAdvanced.LogicalOperator.OR,
 				MaxItemsCount = data.MaxItemsCount,
 				Workspace = userWorkspace == null ? data.ApplicationName == SelfServicePortalInfo.ApplicationName && GlobalConfigurationProvider.Instance.ServiceDeskConfiguration.EnableWorkspaces ? Guid.Empty : (Guid?)null : userWorkspace.ID,

@@ -148,7 +148,7 @@ namespace Valnonex.ServiceManager.BizLogic.Utility
 
 		private static bool HasPausingInterval(ActivityAction action)
 		{
-			switch ((ActivityAction)action)
+			switch (action)
 			{
 				case ActivityAction.Pause:
 				case ActivityAction.Stop:
