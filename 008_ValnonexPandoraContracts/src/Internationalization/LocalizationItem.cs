@@ -128,8 +128,7 @@ namespace Valnonex.Pandora.Contracts.Internationalization
             }
             // Each language's parent comes first, followed by its differing variants, and groups
             // keep the order in which their languages first appeared.
-            var result = newTranslations.ToArray();
-            return result;
+            return newTranslations.ToArray();
         }
 
         public string GetValueByLcid(int? lcid)
