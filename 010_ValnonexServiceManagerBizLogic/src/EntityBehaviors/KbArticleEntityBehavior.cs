@@ -308,8 +308,7 @@ Category AS Category";
             if (!string.IsNullOrWhiteSpace(reason))
             {
                 // Single quotes are doubled so the display text can sit inside the quoted filter.
-                var typeId = this.DbProvider.GetData("SVMKBArticlePickupType", "Value", "DisplayString = '" + reason.Trim().Replace("'", "''") + "'", row => ConvertHelper.ParseInt(row["Value"], 0)).FirstOrDefault();
-                return typeId;
+                return this.DbProvider.GetData("SVMKBArticlePickupType", "Value", "DisplayString = '" + reason.Trim().Replace("'", "''") + "'", row => ConvertHelper.ParseInt(row["Value"], 0)).FirstOrDefault();
             }
 
             return 0;
@@ -339,8 +338,7 @@ Category AS Category";
                             // the last "iframe>" and the check covers the whole span.
                             if (match.Success && match.Value.IndexOf(_dataMediaAttribute, StringComparison.Ordinal) == -1)
                             {
-                                var output = $"<iframe media {match.Value.Substring(_frameLength)}";
-                                return output;
+                                return $"<iframe media {match.Value.Substring(_frameLength)}";
                             }
 
                             return match.Value;

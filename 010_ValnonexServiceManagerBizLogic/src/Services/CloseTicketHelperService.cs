@@ -602,8 +602,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 			};
 			activityRequest.Load();
 
-			var table = activityRequest.DataSet.Tables[0];
-			return table;
+			return activityRequest.DataSet.Tables[0];
 		}
 
 		public Guid[] GetInitiators(List<Guid> ticketIds)
