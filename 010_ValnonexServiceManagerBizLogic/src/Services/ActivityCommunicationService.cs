@@ -24,12 +24,12 @@ namespace Valnonex.ServiceManager.BizLogic.Services
         private static readonly Guid _communicationClassID = new Guid("7e3d8270-af60-f011-4089-000c29e37e5a");
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        private IDbProvider ef;
+        private IDbProvider _dbProvider;
 
         private const string _communicationClass = "ESMActivityClassCommunication";
         private const string _communicationClassCI = "ESMActivityClassCommunication-CI";
 
-        public ActivityCommunicationService(IDbProvider dbProvider) => ef = dbProvider;
+        public ActivityCommunicationService(IDbProvider dbProvider) => _dbProvider = dbProvider;
 
         public CommunicationInfo GetCommunicationList(Guid objectID, bool loadLocalization = false)
         {
@@ -41,17 +41,17 @@ namespace Valnonex.ServiceManager.BizLogic.Services
             using (new SpsBizLogicSecurityContext())
             using (new SchemaContextScope(DataHelper.GetTypeId(objectID) == Guid.Empty ? ArchiveContext.Archive : ArchiveContext.Default))
             {
-                var (isVisible, title, details) = ef.RunInUiTransaction(() =>
+                var (isVisible, title, details) = _dbProvider.RunInUiTransaction(() =>
                 {
                     // The same filter is used for the parent row and for the communication rows,
                     // which carry the parent id in their ObjectID expression.
                     string filterWhereExpression = $"[Expression-ObjectID] = '{objectID}'";
 
-                    var (visibleInSAC, communicationTitle) = ef.GetData<(bool, string)>("SPSActivityClassBase", "VisibleInServiceAvailabilityCenter, CommunicationTitle", filterWhereExpression, row =>
+                    var (visibleInSAC, communicationTitle) = _dbProvider.GetData<(bool, string)>("SPSActivityClassBase", "VisibleInServiceAvailabilityCenter, CommunicationTitle", filterWhereExpression, row =>
                         (row.Field<int>("VisibleInServiceAvailabilityCenter") == 1, row.Field<string>("CommunicationTitle"))).FirstOrDefault();
 
                     // Newest update first, ordered by CreatedDate descending.
-                    var communicationInfoDetails = ef.GetData(
+                    var communicationInfoDetails = _dbProvider.GetData(
                        _communicationClass,
                        "ID, CreatedDate, Message, Status",
                        new Valnonex.Persistence.Contracts.QueryOptions() {
@@ -77,7 +77,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     // per owner, not queried once per update.
                     if(loadLocalization)
                     {
-                        var communicationsInfoCultures = ef.GetData(
+                        var communicationsInfoCultures = _dbProvider.GetData(
                            _communicationClassCI,
                            "ID, Message, LCID, Owner",
                            AsqlHelper.BuildInCondition("Owner", communicationInfoDetails.Select(x => x.ID)),
@@ -167,11 +167,11 @@ namespace Valnonex.ServiceManager.BizLogic.Services
             {
                 using (new SpsBizLogicSecurityContext())
                 {
-                    ef.RunInUiTransaction(() =>
+                    _dbProvider.RunInUiTransaction(() =>
                     {
                         // Single quotes are doubled because the message is embedded as a quoted
                         // literal in the update expression, so "it's" becomes 'it''s'.
-                        ef.Update(_communicationClass, "Message", "'" + communicationInfo.Message?.Replace("'", "''") + "' as Message", $"ID = '{infoID}'");
+                        _dbProvider.Update(_communicationClass, "Message", "'" + communicationInfo.Message?.Replace("'", "''") + "' as Message", $"ID = '{infoID}'");
 
                         foreach (var culture in communicationInfo.Cultures ?? new Dictionary<string, CommunicationInfoCulture>())
                         {
@@ -196,12 +196,12 @@ namespace Valnonex.ServiceManager.BizLogic.Services
         {
             using (new SpsBizLogicSecurityContext())
             {
-                ef.RunInUiTransaction(() =>
+                _dbProvider.RunInUiTransaction(() =>
                 {
                     // Culture rows are deleted before their owner, inside one transaction, so no
                     // translation is left pointing at a missing update.
-                    ef.Delete(_communicationClassCI, $"Owner = '{communicationID}'");
-                    ef.Delete(_communicationClass, $"ID = '{communicationID}'");
+                    _dbProvider.Delete(_communicationClassCI, $"Owner = '{communicationID}'");
+                    _dbProvider.Delete(_communicationClass, $"ID = '{communicationID}'");
                 });
             }
         }
@@ -236,7 +236,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 
         private void UpdateCulture(string culture, CommunicationInfoCulture cultureInfo)
         {
-            ef.Update(_communicationClassCI, "Message", "'" + cultureInfo.Message?.Replace("'", "''") + "' as Message", $"ID = '{cultureInfo.ID}'");
+            _dbProvider.Update(_communicationClassCI, "Message", "'" + cultureInfo.Message?.Replace("'", "''") + "' as Message", $"ID = '{cultureInfo.ID}'");
         }
     }
 }

@@ -651,7 +651,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 		{
 			var retireAnnouncements = new Dictionary<Guid, Guid>();
 
-			var ssr = new FragmentRequestBase("SchemaRelation-SVMAnnouncementClassBase2SPSActivityClassBase",
+			var fragmentRequest = new FragmentRequestBase("SchemaRelation-SVMAnnouncementClassBase2SPSActivityClassBase",
 				ColumnSelectOption.OnlySelectedColumns,
 				"Activities.[Expression-ObjectID] as ObjectID, Activities.T(SPSCommonClassBase).TypeID as TypeID")
 			{
@@ -659,9 +659,9 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 				SuppressSecurityColumns = true,
 				SuppressTypeIDHelperColumn = true
 			};
-			ssr.Load();
+			fragmentRequest.Load();
 
-			var rows = ssr.DataSet.Tables[ssr.SelectTableName].Rows;
+			var rows = fragmentRequest.DataSet.Tables[fragmentRequest.SelectTableName].Rows;
 
 			foreach (DataRow row in rows)
 			{
@@ -680,7 +680,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 		/// </summary>
 		public Guid[] GetAttachedUsers(List<Guid> ticketIds, bool includeInitiator)
 		{
-			var ssr = new FragmentRequestBase("SPSUserClassBase", ColumnSelectOption.OnlySelectedColumns, "[Expression-ObjectID]");
+			var fragmentRequest = new FragmentRequestBase("SPSUserClassBase", ColumnSelectOption.OnlySelectedColumns, "[Expression-ObjectID]");
 
 			var whereClauses = new List<string>
 			{
@@ -692,12 +692,12 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 				whereClauses.Add(DALHelper.BuildInCondition("InitiatedActivities.[Expression-ObjectID]", ticketIds, false));
 			}
 
-			ssr.Where = string.Join(" OR ", whereClauses.ToArray());
-			ssr.AllowDistinct = true;
+			fragmentRequest.Where = string.Join(" OR ", whereClauses.ToArray());
+			fragmentRequest.AllowDistinct = true;
 
-			ssr.Load();
+			fragmentRequest.Load();
 
-			var attachedUserRows = ssr.DataSet.Tables[0].Rows;
+			var attachedUserRows = fragmentRequest.DataSet.Tables[0].Rows;
 			var attachedUsers = new Guid[attachedUserRows.Count];
 
 			for (var i = 0; i < attachedUserRows.Count; i++)

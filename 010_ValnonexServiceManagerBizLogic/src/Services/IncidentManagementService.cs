@@ -535,7 +535,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                 {
                     var images = empirumService.GetEasyRecoveryImages(computerID);
 
-                    var bii = Array.ConvertAll<EasyRecoveryImage, BackupImageInfo>(images, erImage => new BackupImageInfo
+                    var backupImageInfos = Array.ConvertAll<EasyRecoveryImage, BackupImageInfo>(images, erImage => new BackupImageInfo
                     {
                         ImageID = erImage.ImageID,
                         ImageName = erImage.ImageName,
@@ -548,7 +548,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     // A missing computer row becomes -1 and so never counts as requiring a
                     // password. The password is required only when the location version is 3.
                     isPasswordRequired = _dbProvider.GetData("SPSComputerClassBase", "LocationID.Version AS EVersion", $"ID = '{computerID}'", row => new int?(row.Field<int>("EVersion"))).FirstOrDefault().GetValueOrDefault(-1) == 3;
-                    backupImages = bii;
+                    backupImages = backupImageInfos;
                 }
             }
             return new RecoverComputerImageInfo

@@ -468,9 +468,9 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 			}
 			if (!string.IsNullOrEmpty(searchExpression))
 			{
-				var buBizlogic = new KBArticleService();
+				var legacyKbArticleService = new KBArticleService();
 
-				var foundIds = _dbProvider.RunInUiTransaction(() => buBizlogic.ExecuteSearchInPortal(userId, searchExpression, searchCondition, articleType, excludeOldArticles));
+				var foundIds = _dbProvider.RunInUiTransaction(() => legacyKbArticleService.ExecuteSearchInPortal(userId, searchExpression, searchCondition, articleType, excludeOldArticles));
 
 				if (foundIds.Length == 0)
 				{
@@ -715,7 +715,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 
 		public KBArticleTemplate GetKbArticleTemplate(Guid id)
 		{
-			var restultDeflt = _dbProvider.GetData("ESMKBArticleTemplateClass",
+			var template = _dbProvider.GetData("ESMKBArticleTemplateClass",
 					"Featured, Keywords, Restricted, Solution, Subject, Type, VisibleInSSP",
 					$"ID='{id}'",
 					row => new KBArticleTemplate
@@ -729,11 +729,11 @@ namespace Valnonex.ServiceManager.BizLogic.Services
 						VisibleInSSP = row.Field<int>("VisibleInSSP") == 1
 					})
 				.SingleOrDefault();
-			restultDeflt.OrgUnits = _dbProvider.GetData("ESMKBArticleTemplateClass", "OrgUnits.ID as OrgUnitId", $"ID='{id}'", row => row.Field<Guid?>("OrgUnitId").GetValueOrDefault()).ToArray();
-			restultDeflt.Categories = _dbProvider.GetData("ESMKBArticleTemplateClass", "Categories.ID as CategoryId", $"ID='{id}'", row => row.Field<Guid?>("CategoryId").GetValueOrDefault()).ToArray();
-			restultDeflt.Users = _dbProvider.GetData("ESMKBArticleTemplateClass", "Users.ID as UserId", $"ID='{id}'", row => row.Field<Guid?>("UserId").GetValueOrDefault()).ToArray();
-			restultDeflt.Roles = _dbProvider.GetData("ESMKBArticleTemplateClass", "Roles.ID as RoleId", $"ID='{id}'", row => row.Field<Guid?>("RoleId").GetValueOrDefault()).ToArray();
-			return restultDeflt;
+			template.OrgUnits = _dbProvider.GetData("ESMKBArticleTemplateClass", "OrgUnits.ID as OrgUnitId", $"ID='{id}'", row => row.Field<Guid?>("OrgUnitId").GetValueOrDefault()).ToArray();
+			template.Categories = _dbProvider.GetData("ESMKBArticleTemplateClass", "Categories.ID as CategoryId", $"ID='{id}'", row => row.Field<Guid?>("CategoryId").GetValueOrDefault()).ToArray();
+			template.Users = _dbProvider.GetData("ESMKBArticleTemplateClass", "Users.ID as UserId", $"ID='{id}'", row => row.Field<Guid?>("UserId").GetValueOrDefault()).ToArray();
+			template.Roles = _dbProvider.GetData("ESMKBArticleTemplateClass", "Roles.ID as RoleId", $"ID='{id}'", row => row.Field<Guid?>("RoleId").GetValueOrDefault()).ToArray();
+			return template;
 
 		}
 

@@ -112,8 +112,8 @@ namespace Valnonex.ServiceManager.BizLogic.Services
             // ticket type.
             if (info.QueueProfile != Guid.Empty)
             {
-                var spsClassitcePcCategory = SPSDataEngineSchemaReader.ClassGetIDFromName("ITSMEQMClassBase");
-                var dataRows = FragmentRequestBase.SimpleLoad(spsClassitcePcCategory, " Category", $"ID = '{info.QueueProfile}'");
+                var queueClassId = SPSDataEngineSchemaReader.ClassGetIDFromName("ITSMEQMClassBase");
+                var dataRows = FragmentRequestBase.SimpleLoad(queueClassId, " Category", $"ID = '{info.QueueProfile}'");
                 if (dataRows.Rows.Count > 0)
                 {
                     var dataRow = dataRows.Rows[0];
@@ -310,9 +310,9 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                 // Plain text and HTML versions are both built from the comment, whichever form the
                 // caller sent.
                 var isHtmlMessage = HtmlConverter.IsHtml(comments);
-                var comments2 = isHtmlMessage ? HtmlConverter.ConvertHtmlToPlainText(comments) : comments;
+                var commentsText = isHtmlMessage ? HtmlConverter.ConvertHtmlToPlainText(comments) : comments;
                 var commentsHtml = isHtmlMessage ? comments : HtmlConverter.ConvertPlainTextToHtml(comments);
-                commonActivityService.Postback(GetTypeId(ticketId), ticketId, comments2, commentsHtml);
+                commonActivityService.Postback(GetTypeId(ticketId), ticketId, commentsText, commentsHtml);
             }
         }
 
@@ -405,7 +405,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                 throw new ArgumentException(GetPageString("ReminderDateMandatory.Message"));
             }
             var isHtmlMessage = HtmlConverter.IsHtml(data.Comments);
-            var comments2 = isHtmlMessage ? HtmlConverter.ConvertHtmlToPlainText(data.Comments) : data.Comments;
+            var commentsText = isHtmlMessage ? HtmlConverter.ConvertHtmlToPlainText(data.Comments) : data.Comments;
             var commentsHtml = isHtmlMessage ? data.Comments : HtmlConverter.ConvertPlainTextToHtml(data.Comments);
             // Type ids are looked up outside the security context, in the same order as ObjectIds.
             var typeId = data.ObjectIds.Select(GetTypeId).ToArray();
@@ -415,7 +415,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                            {
                                TypeIds = typeId,
                                ObjectIds = data.ObjectIds,
-                               Comments = comments2,
+                               Comments = commentsText,
                                CommentsHtml = commentsHtml,
                                NotEscalateWhilePaused = data.NotEscalateWhilePaused,
                                Reason = data.Reason,
@@ -434,23 +434,23 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     throw new ArgumentException("Object ids are not defined");
                 }
                 string text;
-                string text2;
+                string reasonHtml;
                 // The reason is kept as plain text and as HTML. Only the HTML form is sanitized
                 // before it is passed on.
                 if (HtmlConverter.IsHtml(data.Reason))
                 {
                     text = HtmlConverter.ConvertHtmlToPlainText(data.Reason);
-                    text2 = data.Reason;
+                    reasonHtml = data.Reason;
                 }
                 else
                 {
                     text = data.Reason;
-                    text2 = HtmlConverter.ConvertPlainTextToHtml(data.Reason);
+                    reasonHtml = HtmlConverter.ConvertPlainTextToHtml(data.Reason);
                 }
                 var commonActivityService = new CommonActivityService();
                 foreach (var objectId in data.ObjectIds)
                 {
-                    commonActivityService.Reopen(GetTypeId(objectId), objectId, text, Valnonex.Common.Html.Helpers.HtmlSanitizer.SanitizeHtml(text2));
+                    commonActivityService.Reopen(GetTypeId(objectId), objectId, text, Valnonex.Common.Html.Helpers.HtmlSanitizer.SanitizeHtml(reasonHtml));
                 }
             }
         }
