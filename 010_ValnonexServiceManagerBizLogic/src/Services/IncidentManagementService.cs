@@ -612,7 +612,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     // and date are filled in only when they are not already set, so an earlier
                     // proposal keeps its origin and time.
                     incidentRow["MajorIncident"] = 1;
-                    incidentRow["MajorIncidentProposalStatus"] = 1;
+                    incidentRow["MajorIncidentProposalStatus"] = (int)MajorIncidentProposalStatus.Accepted;
                     if ((int)incidentRow["MajorIncidentProposalSource"] == 0)
                     {
                         incidentRow["MajorIncidentProposalSource"] = 1;
@@ -802,7 +802,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     incidentRow["MajorIncidentProposalSource"] = info.ProposalSource;
                     // Each proposal resets the status to 0 and stamps the current time, replacing
                     // any earlier proposal.
-                    incidentRow["MajorIncidentProposalStatus"] = 0;
+                    incidentRow["MajorIncidentProposalStatus"] = (int)MajorIncidentProposalStatus.Proposed;
                     incidentRow["MajorIncidentProposalDate"] = AsqlHelper.PrepareDateTime(DateTime.UtcNow);
 
                     if (info.AffectedServiceID != Guid.Empty)
