@@ -287,9 +287,7 @@ namespace Valnonex.ServiceManager.BizLogic.EntityBehaviors
         {
             // Read-only when the status is one of the listed codes; every other status is
             // editable.
-            var tmp = (dbRecord.CommonBase.Status == 203 || dbRecord.CommonBase.Status == 220);
-
-            return tmp || dbRecord.CommonBase.Status == 204 || dbRecord.CommonBase.Status == 10014 || dbRecord.CommonBase.Status == 10013;
+            return dbRecord.CommonBase.Status == 203 || dbRecord.CommonBase.Status == 220 || dbRecord.CommonBase.Status == 204 || dbRecord.CommonBase.Status == 10014 || dbRecord.CommonBase.Status == 10013;
         }
 
         /// <summary>
