@@ -30,36 +30,36 @@ namespace Valnonex.Pandora.Contracts
             this.FromBody = System.Convert.ToBoolean(value != null ? value[(object) "Source"] : null);
             // Strips spaces, line breaks and quotes, so a serialized JSON string reads as a bare
             // type name.
-            string input1 = value?[(object) "ReferenceTo"]?.ToString().Replace(" ", "").Replace("\r\n", "").Replace("\"", "");
-            string input2 = value?[(object) "Type"]?.ToString().Replace(" ", "").Replace("\r\n", "").Replace("\"", "");
+            string referenceTo = value?[(object) "ReferenceTo"]?.ToString().Replace(" ", "").Replace("\r\n", "").Replace("\"", "");
+            string typeName = value?[(object) "Type"]?.ToString().Replace(" ", "").Replace("\r\n", "").Replace("\"", "");
             // Without a type, Description, Default and Location also stay unset.
-            if (string.IsNullOrEmpty(input2))
+            if (string.IsNullOrEmpty(typeName))
                 return;
             // System_Void is shown as "Nothing" and gets no link, description, default or
             // location.
-            if (string.Compare("System_Void", input2, StringComparison.OrdinalIgnoreCase) == 0)
+            if (string.Compare("System_Void", typeName, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 this.Type = "Nothing";
             }
             else
             {
                 // Brackets mark an array: "[System_Int32]" becomes "System_Int32 [ ]".
-                if (input2.StartsWith("["))
-                    input2 = input2.Substring(1, input2.Length - 2) + " [ ]";
+                if (typeName.StartsWith("["))
+                    typeName = typeName.Substring(1, typeName.Length - 2) + " [ ]";
                 // Underscores stand for dots, so "System_String" searches for "System.String".
-                if (input2.StartsWith("System_") || input2.StartsWith("Microsoft_"))
-                    this.Link = "https://docs.microsoft.com/en-us/search/index?search=" + input2.Replace('_', '.') + "&scope=.NET";
-                else if (input2.Contains("ODataQueryOptions"))
-                    this.Link = "https://docs.microsoft.com/en-us/search/index?search=" + input2.Replace('_', '.') + "&scope=.NET";
+                if (typeName.StartsWith("System_") || typeName.StartsWith("Microsoft_"))
+                    this.Link = "https://docs.microsoft.com/en-us/search/index?search=" + typeName.Replace('_', '.') + "&scope=.NET";
+                else if (typeName.Contains("ODataQueryOptions"))
+                    this.Link = "https://docs.microsoft.com/en-us/search/index?search=" + typeName.Replace('_', '.') + "&scope=.NET";
                 // Only the last underscore segment is shown. "System_Int32" gives "Int32", and
                 // with ReferenceTo "Item" it gives "Int32 (Item)".
-                this.Type = string.IsNullOrEmpty(input1) ? ((IEnumerable<string>) input2.Split(new char[1]
+                this.Type = string.IsNullOrEmpty(referenceTo) ? ((IEnumerable<string>) typeName.Split(new char[1]
                 {
             '_'
-                })).Last() : ((IEnumerable<string>) input2.Split(new char[1]
+                })).Last() : ((IEnumerable<string>) typeName.Split(new char[1]
                 {
           '_'
-                })).Last() + " (" + input1 + ")";
+                })).Last() + " (" + referenceTo + ")";
                 this.Description = value?[(object) "Documentation"]?.ToString();
                 this.Default = value?[(object) "Default"]?.ToString();
                 this.Location = value?[(object) "Location"]?.ToString();
