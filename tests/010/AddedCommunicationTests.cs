@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 12: a communication added to an incident belongs to it.</summary>
+    /// <summary>A communication added to an incident belongs to it.</summary>
     public class AddedCommunicationTests : Part010Fixture
     {
         [Fact]

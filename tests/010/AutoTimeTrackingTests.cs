@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 9: automatic time tracking, on for everyone but one user.</summary>
+    /// <summary>Automatic time tracking, on for everyone but one user.</summary>
     public class AutoTimeTrackingTests : Part010Fixture
     {
         private static readonly Guid OptedOut = new Guid("10000000-0000-4000-8f01-000000000099");

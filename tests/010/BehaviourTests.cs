@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 15: the announcement behaviour (a new announcement made from another one, stamped when added) and the quick
+    /// <summary>The announcement behaviour (a new announcement made from another one, stamped when added) and the quick
     /// call behaviour (the template's priority from the quick call's impact and urgency).</summary>
     public class BehaviourTests : Part010Fixture
     {

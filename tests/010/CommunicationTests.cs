@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 12: service communications of incidents, announcement copies, ratings and feedback.</summary>
+    /// <summary>Service communications of incidents, announcement copies, ratings and feedback.</summary>
     public class CommunicationTests : Part010Fixture
     {
         public CommunicationTests() : base(new System.Collections.Generic.Dictionary<string, string> { ["FeedbackEnabled"] = "false" })

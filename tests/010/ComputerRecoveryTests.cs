@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 5: recovering a computer from one of its recovery images through the distribution connector.</summary>
+    /// <summary>Recovering a computer from one of its recovery images through the distribution connector.</summary>
     public class ComputerRecoveryTests : Part010Fixture
     {
         private static readonly Guid Computer = new Guid("10000000-0000-4000-8f40-000000000043");

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 3 (incident facade: status), job 4 (major incident proposal, also of an incident made by job 1), job 5 (reset account check) and job 6 (close dialog: affected asset and service).</summary>
+    /// <summary>The incident facade (status), the major incident proposal (also of an incident made by Create), the reset account check and the close dialog (affected asset and service).</summary>
     public class IncidentJobsTests : Part010Fixture
     {
         private IIncidentManagementService Incidents => Service<IIncidentManagementService>();

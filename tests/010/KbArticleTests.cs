@@ -8,7 +8,7 @@ using Xunit;
 namespace Valnonex.Tests.Part010
 {
     /// <summary>
-    /// Job 7: the knowledge base service over the seeded articles (A1 public in the portal, newer version of A3; A2 related to A1).
+    /// The knowledge base service over the seeded articles (A1 public in the portal, newer version of A3; A2 related to A1).
     /// </summary>
     public class KbArticleTests : Part010Fixture
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 6 (problems: close, merge check, known error) and the journal the jobs write (job 14: call tracker).</summary>
+    /// <summary>Problems (close, merge check, known error) and the journal the services write (call tracker).</summary>
     public class ProblemAndJournalTests : Part010Fixture
     {
         private IProblemManagementService Problems => Service<IProblemManagementService>();

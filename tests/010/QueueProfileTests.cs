@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 10: a queue profile is created with its managers and agent role, whose permissions the security script grants.</summary>
+    /// <summary>A queue profile is created with its managers and agent role, whose permissions the security script grants.</summary>
     public class QueueProfileTests : Part010Fixture
     {
         private static readonly Guid AgentRole = new Guid("10000000-0000-4000-8f40-000000000071");

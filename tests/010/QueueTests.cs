@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 10: queue management (the queue application's state, moving tickets to a queue, the ownership common to queues).</summary>
+    /// <summary>Queue management (the queue application's state, moving tickets to a queue, the ownership common to queues).</summary>
     public class QueueTests : Part010Fixture
     {
         private IQueueManagementService Queues => Service<IQueueManagementService>();

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>The module's registrator and module configuration (as the platform start runs them), and job 15's delete behaviours.</summary>
+    /// <summary>The module's registrator and module configuration (as the platform start runs them), and the delete behaviours.</summary>
     public class RegistratorTests : Part010Fixture
     {
         private static readonly Guid CategoryType = new Guid("3355f9ef-08c5-4ccf-a2ef-671ab73ff62d");

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 8: mails from an incident (through the platform mail stand-in's outbox).</summary>
+    /// <summary>Mails from an incident (through the platform mail stand-in's outbox).</summary>
     public class SendEmailTests : Part010Fixture
     {
         private ISendEmailService Mail => Service<ISendEmailService>();

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 12: the service availability centre (health of the services shown there, subscriptions).</summary>
+    /// <summary>The service availability centre (health of the services shown there, subscriptions).</summary>
     public class ServiceHealthTests : Part010Fixture
     {
         [Fact]

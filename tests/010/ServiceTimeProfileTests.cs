@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 14: service time profiles (working hours, time zone shift, working minutes).</summary>
+    /// <summary>Service time profiles (working hours, time zone shift, working minutes).</summary>
     public class ServiceTimeProfileTests : Part010Fixture
     {
         /// <summary>The service (an internal class of the module) as the container builds it.</summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 14: switching ticket and service request mode on turns its items on and the incident-only ones off.</summary>
+    /// <summary>Switching ticket and service request mode on turns its items on and the incident-only ones off.</summary>
     public class SettingsTests : Part010Fixture
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Jobs 1 and 2: creating tickets and their bulk operations (ticket and service request mode off).</summary>
+    /// <summary>Creating tickets and their bulk operations (ticket and service request mode off).</summary>
     public class TicketManagementTests : Part010Fixture
     {
         private ITicketManagementService Tickets => Service<ITicketManagementService>();

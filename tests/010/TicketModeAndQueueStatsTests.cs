@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Jobs 1 and 3 with ticket and service request mode on: a ticket made and transmuted; job 10: queue statistics per type.</summary>
+    /// <summary>Ticket and service request mode on: a ticket made and transmuted; queue statistics per type.</summary>
     public class TicketModeAndQueueStatsTests : Part010Fixture
     {
         public TicketModeAndQueueStatsTests() : base(new Dictionary<string, string> { ["TicketAndServiceRequestEnabled"] = "true" })

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 9: the personal time tracking report.</summary>
+    /// <summary>The personal time tracking report.</summary>
     public class TimeTrackingTests : Part010Fixture
     {
         [Fact]

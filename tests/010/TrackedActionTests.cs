@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 9: a user's action tracked automatically (reading a ticket in the preview, then booking it).</summary>
+    /// <summary>A user's action tracked automatically (reading a ticket in the preview, then booking it).</summary>
     public class TrackedActionTests : Part010Fixture
     {
         public TrackedActionTests() : base(new Dictionary<string, string>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 11 (workspaces) and job 13 (ticket classification through the cloud service stand-in).</summary>
+    /// <summary>Workspaces and ticket classification (through the cloud service stand-in).</summary>
     public class WorkspaceAndClassificationTests : Part010Fixture
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part010
 {
-    /// <summary>Job 11: the workspaces a user sees through the roles, the current workspace of the request, moving tickets to a workspace.</summary>
+    /// <summary>The workspaces a user sees through the roles, the current workspace of the request, moving tickets to a workspace.</summary>
     public class WorkspaceRoleTests : Part010Fixture
     {
         private static readonly Guid Berg = new Guid("06000000-0000-4000-8f01-000000000002");
