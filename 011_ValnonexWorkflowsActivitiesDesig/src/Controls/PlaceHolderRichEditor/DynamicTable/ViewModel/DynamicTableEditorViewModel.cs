@@ -327,9 +327,9 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
 
             // Save availability is recomputed by full validation on each query, which also sets or
             // clears the shown error text.
-            var scanBarrelViewModel = new ErrorMessageVisitor();
+            var errorMessageVisitor = new ErrorMessageVisitor();
 
-            var result = Validate(scanBarrelViewModel);
+            var result = Validate(errorMessageVisitor);
 
             if (result)
             {
@@ -337,7 +337,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
             }
             else
             {
-                SetError(scanBarrelViewModel.ToString());
+                SetError(errorMessageVisitor.ToString());
             }
             return result;
 
