@@ -95,10 +95,10 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentLookups
             // of the designer; nothing is set when the host offers no WindowHelperService.
             _lookup.SetOwnerAction = (window =>
             {
-                var service = new WorkflowModelManager().GetEditingContext(modelItem);
-                var designerView = service.Services.GetService<System.Activities.Presentation.View.DesignerView>();
+                var context = new WorkflowModelManager().GetEditingContext(modelItem);
+                var designerView = context.Services.GetService<System.Activities.Presentation.View.DesignerView>();
 
-                var windowHelperService = service.Services.GetService<System.Activities.Presentation.Hosting.WindowHelperService>();
+                var windowHelperService = context.Services.GetService<System.Activities.Presentation.Hosting.WindowHelperService>();
 
                 if (windowHelperService != null)
                 {
