@@ -108,13 +108,13 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.Data
 			var baseCi = new SchemaObjectDescriptor(ViewModel.DataDefinition != null ? ViewModel.DataDefinition.Id : Guid.Empty, ViewModel.SchemaObjectType,
 				ViewModel.DataDefinition != null ? ViewModel.DataDefinition.Name : null);
 			var objectAttributeArguments = new ObjectAttributeEditorArgumentsAttribute(baseCi);
-			var provider = new ModelItemArgumentContentRequest<ObjectAttributeEditorArgumentsAttribute, ObjectAttributeReference>(new List<ObjectAttributeReference> { expression },
+			var contentRequest = new ModelItemArgumentContentRequest<ObjectAttributeEditorArgumentsAttribute, ObjectAttributeReference>(new List<ObjectAttributeReference> { expression },
 				objectAttributeArguments, false, activityModelItem, isReadOnly);
 			var relatedObjectArguments = new RelatedObjectEditorArgumentsAttribute(
 				objectAttributeArguments.BaseCI, null, false, true, true, false, false,
 				null, true, true, null, true)
 			{ ShowRelatedDataDefinitions = true };
-			var contentViewModel = new ObjectAttributeBrowseObjectViewModel(provider, new PropertyNameContentRequest<RelatedObjectEditorArgumentsAttribute, ObjectReference>(
+			var contentViewModel = new ObjectAttributeBrowseObjectViewModel(contentRequest, new PropertyNameContentRequest<RelatedObjectEditorArgumentsAttribute, ObjectReference>(
 				relatedObjectArguments, false, this.ViewModel.ModelItem, isReadOnly: isReadOnly));
 			// The current expression is prefilled only when editing an existing reference.
 			if (expression != null)
