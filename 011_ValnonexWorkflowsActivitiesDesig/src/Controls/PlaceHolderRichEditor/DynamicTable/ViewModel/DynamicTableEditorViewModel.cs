@@ -349,9 +349,9 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
 
             // The new column's index is the current count, placing it last, e.g. 4 with columns 0
             // to 3; it takes the table's full-width setting and the first listed font size.
-            var editFormDescriptor = new DynamicColumn(DynamicTableViewModel.DynamicColumns.Count, isWidth100, FontSizeDataProvider.FontSizes[0].Model);
+            var dynamicColumn = new DynamicColumn(DynamicTableViewModel.DynamicColumns.Count, isWidth100, FontSizeDataProvider.FontSizes[0].Model);
 
-            var dynamicColumnViewModel = new DynamicColumnViewModel(DynamicTableViewModel, editFormDescriptor);
+            var dynamicColumnViewModel = new DynamicColumnViewModel(DynamicTableViewModel, dynamicColumn);
 
             // The column is added only if the add callback exists and returns true; with no
             // callback, Add does nothing.
