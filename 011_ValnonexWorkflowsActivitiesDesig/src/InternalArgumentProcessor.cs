@@ -69,8 +69,7 @@ namespace Valnonex.Workflows.Activities.Design
             {
                 if (String.IsNullOrEmpty(_initialPrefix))
                 {
-                    string initialPrefix = _propertyValue.ParentProperty.PropertyName + "_";
-                    return initialPrefix;
+                    return _propertyValue.ParentProperty.PropertyName + "_";
                 }
 
                 return _initialPrefix;

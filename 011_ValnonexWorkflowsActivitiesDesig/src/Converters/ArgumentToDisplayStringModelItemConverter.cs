@@ -49,8 +49,7 @@ namespace Valnonex.Workflows.Activities.Design.Converters
                             // expression text.
                             if (arg.Expression != null && arg.Expression.GetType().GetGenericArguments().Length > 0)
                             {
-                                var expression = new WorkflowModelManager().GetArgumentExpression(arg);
-                                return expression;
+                                return new WorkflowModelManager().GetArgumentExpression(arg);
                             }
                         }
                     }
@@ -62,8 +61,7 @@ namespace Valnonex.Workflows.Activities.Design.Converters
             {
                 if (value != null && value is OutArgument)
                 {
-                    var expression = new WorkflowModelManager().GetArgumentExpression(value as Argument);
-                    return expression;
+                    return new WorkflowModelManager().GetArgumentExpression(value as Argument);
                 }
                 else
                 {

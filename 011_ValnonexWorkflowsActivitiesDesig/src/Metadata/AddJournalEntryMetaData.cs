@@ -362,9 +362,7 @@ namespace Valnonex.Workflows.Activities.Design.Metadata
 
             // These three placeholders are left out of the list, and duplicates across header and
             // bodies keep one entry; the exclusion compares case-sensitively.
-            var result = parametersList.Except(new[] { "journalCreator", "journalComments", "ObjectID" }).Distinct().ToArray();
-
-            return result;
+            return parametersList.Except(new[] { "journalCreator", "journalComments", "ObjectID" }).Distinct().ToArray();
         }
     }
 }

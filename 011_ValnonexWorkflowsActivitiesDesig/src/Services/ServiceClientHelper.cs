@@ -31,8 +31,7 @@ namespace Valnonex.Workflows.Activities.Design.Services
 			// A named service is quoted, for example 'ObjectService'; a missing name uses the
 			// resource default.
 			string serviceNamePart = string.IsNullOrEmpty(serviceName) ? Resources.DefaultServiceName : $"'{serviceName}'";
-			string msg = string.Format(Resources.ServiceCallFailedMessage, serviceNamePart);
-			return msg;
+			return string.Format(Resources.ServiceCallFailedMessage, serviceNamePart);
 		}
 
 		private static readonly ILogger _log = LoggerManager.GetLog();

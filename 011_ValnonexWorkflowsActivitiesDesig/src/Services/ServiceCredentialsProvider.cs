@@ -87,9 +87,7 @@ namespace Valnonex.Workflows.Activities.Design.Services
 				var sz = new XmlSerializer(typeof(ServiceCredentialsProvider));
 				using (var fs = new FileStream(ConfigurationPath, FileMode.Open))
 				{
-					var result = (ServiceCredentialsProvider)sz.Deserialize(fs);
-
-					return result;
+					return (ServiceCredentialsProvider)sz.Deserialize(fs);
 				}
 			}
 			catch

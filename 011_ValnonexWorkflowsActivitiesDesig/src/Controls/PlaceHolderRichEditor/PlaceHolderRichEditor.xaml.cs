@@ -1052,9 +1052,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor
 
 		private List<Table> GetAllTables()
 		{
-			List<Table> tables = this.richEditor.Document.EnumerateChildrenOfType<Table>().ToList();
-
-			return tables;
+			return this.richEditor.Document.EnumerateChildrenOfType<Table>().ToList();
 		}
 
 		private Table FindParentTable(DocumentElement element)

@@ -671,8 +671,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowseOb
         private string TryGetExpressionError()
         {
             var expression = GetExpression();
-            var expressionErrorMessage = ActivityExpressionValidator.Validate(ActivityModelItem, VariableValueType, expression);
-            return expressionErrorMessage;
+            return ActivityExpressionValidator.Validate(ActivityModelItem, VariableValueType, expression);
         }
 
         private ActivityWithResult GetExpression()

@@ -175,8 +175,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowsePi
         private string TryGetExpressionError()
         {
             var expression = GetExpression();
-            var error = ActivityExpressionValidator.Validate(ActivityModelItem, EditorArguments.ValueType, expression);
-            return error;
+            return ActivityExpressionValidator.Validate(ActivityModelItem, EditorArguments.ValueType, expression);
         }
 
         private ActivityWithResult GetExpression()

@@ -267,8 +267,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.BrowsePi
                     var matcher =
                         new StringMatcherBuilder(new WildcardMatcher(keyword + "*"), new WildcardMatcher(keyword + "%", '_', '%'));
                     // Throws if an item has a null Name.
-                    var isMatch = matcher.IsMatch(item.Name.ToUpper());
-                    return isMatch;
+                    return matcher.IsMatch(item.Name.ToUpper());
                 }
                 return false;
             };

@@ -360,9 +360,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
 
             ErrorMessageVisitor errorMessageVisitor = new ErrorMessageVisitor();
 
-            bool isValid = Validate(errorMessageVisitor);
-
-            return isValid;
+            return Validate(errorMessageVisitor);
         }
 
         private void OnAddExecute(object arg)

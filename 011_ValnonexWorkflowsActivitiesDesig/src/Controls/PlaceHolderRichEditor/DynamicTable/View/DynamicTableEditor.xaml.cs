@@ -119,8 +119,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
             {
                 CurrentExpression = columnVm.Expression
             };
-            DynamicColumnEditor result = new DynamicColumnEditor(dynamicColumnEditorViewModel);
-            return result;
+            return new DynamicColumnEditor(dynamicColumnEditorViewModel);
         }
 
         private void DataGrid_MouseMove(object sender, MouseEventArgs e)

@@ -118,8 +118,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor.Dy
 
         private DynamicCellViewModel CreateDynamicCell(DynamicCell cellModel)
         {   
-            var data = new DynamicCellViewModel(cellModel, this);
-            return data;
+            return new DynamicCellViewModel(cellModel, this);
         }
 
         public void UpdateColumnFormatObjectDataProvider()
