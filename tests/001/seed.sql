@@ -188,7 +188,7 @@ CREATE TABLE IF NOT EXISTS PLBEActivationType (ID UNIQUEIDENTIFIER PRIMARY KEY);
 CREATE TABLE IF NOT EXISTS PLBEActivationClassBase (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Name NVARCHAR(400));
 CREATE TABLE IF NOT EXISTS PLBEActivationClassTask (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Engine UNIQUEIDENTIFIER, WorkerType NVARCHAR(400), ActivationParms BLOB, ActivationParmsJson NTEXT);
 
--- the audience of the "start workflow" system action BC7701B3-...: the signed-in user U1 only (job 10)
+-- the audience of the "start workflow" system action BC7701B3-...: the signed-in user U1 only
 CREATE TABLE IF NOT EXISTS PDRAudienceClass (ID UNIQUEIDENTIFIER PRIMARY KEY, [Expression-ObjectID] UNIQUEIDENTIFIER, Unrestricted BIT, Configured BIT, ConsiderRelated BIT,
  StrictAdminControl BIT, Users NVARCHAR(4000), Roles NVARCHAR(4000), Locations NVARCHAR(4000), OrgUnits NVARCHAR(4000), InheritedFrom NVARCHAR(4000));
 INSERT INTO PDRAudienceClass (ID, [Expression-ObjectID], Unrestricted, Configured, Users) VALUES

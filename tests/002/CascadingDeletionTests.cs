@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part002
 {
-    /// <summary>Jobs 1-3 and 7 and the rules they rest on: recursion, veto, batches of 50, protected data, files.</summary>
+    /// <summary>Cascading deletion and the rules it rests on: recursion, veto, batches of 50, protected data, files.</summary>
     public class CascadingDeletionTests : Part002Fixture
     {
         [Fact]

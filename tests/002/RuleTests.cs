@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part002
 {
-    /// <summary>Jobs 4-6: the rule query, the rule record wrapper and the pickup converters.</summary>
+    /// <summary>The rule query, the rule record wrapper and the pickup converters.</summary>
     public class RuleTests : Part002Fixture
     {
         [Fact]

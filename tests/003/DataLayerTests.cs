@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part003
 {
-    /// <summary>Jobs 1 and 2: the data layer connection and ad-hoc SQL on the seeded tables.</summary>
+    /// <summary>The data layer connection and ad-hoc SQL on the seeded tables.</summary>
     public class DataLayerTests : Part003Fixture
     {
         [Fact]

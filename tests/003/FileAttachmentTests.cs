@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part003
 {
-    /// <summary>Job 3: files attached to objects, kept by the storage service with a DWPFileInfo row.</summary>
+    /// <summary>Files attached to objects, kept by the storage service with a DWPFileInfo row.</summary>
     public class FileAttachmentTests : Part003Fixture
     {
         private static readonly Guid TypeId = new Guid("dc19c606-419c-4cc7-8986-fff9b592e3fe");

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part003
 {
-    /// <summary>Job 4: display expressions, type columns, resolved objects, schema summary, journal, model catalogue.</summary>
+    /// <summary>Display expressions, type columns, resolved objects, schema summary, journal, model catalogue.</summary>
     public class SchemaHelperTests : Part003Fixture
     {
         private static readonly Guid SettingsTypeId = new Guid("dc19c606-419c-4cc7-8986-fff9b592e3fe");

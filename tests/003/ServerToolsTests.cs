@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part003
 {
-    /// <summary>Jobs 7, 10 (credentials), 11 and 12: metering report, stored credentials, host administration, form publishing.</summary>
+    /// <summary>Metering report, stored credentials, host administration, form publishing.</summary>
     public class ServerToolsTests : Part003Fixture
     {
         private string Certificate(string product, string validUntil)

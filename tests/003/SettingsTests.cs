@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part003
 {
-    /// <summary>Jobs 5 and 6: custom settings of a namespace, the global configuration and the server's config file.</summary>
+    /// <summary>Custom settings of a namespace, the global configuration and the server's config file.</summary>
     public class SettingsTests : Part003Fixture
     {
         public SettingsTests()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part003
 {
-    /// <summary>Job 8: ticket information by number or object, and turning an incident into a ticket.</summary>
+    /// <summary>Ticket information by number or object, and turning an incident into a ticket.</summary>
     public class TicketingTests : Part003Fixture
     {
         private static readonly Guid Incident = new Guid("a3f0c2d1-0003-4000-8000-000000000601");

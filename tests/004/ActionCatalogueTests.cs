@@ -14,7 +14,7 @@ namespace Valnonex.Tests.Part004
     {
         private IFlowActionService Service => Get<IFlowActionService>();
 
-        // job 9: the catalogue joins the stored steps with the built-in Assign step, whose type is WF4's: on Mono it stops there
+        // the catalogue joins the stored steps with the built-in Assign step, whose type is WF4's: on Mono it stops there
         [Fact]
         public void GetActions_stops_at_WF4()
         {
@@ -23,7 +23,7 @@ namespace Valnonex.Tests.Part004
             Assert.Throws<FileNotFoundException>(() => Service.GetActionProperty("create_ticket", "Subject"));
         }
 
-        // job 9: the stored steps and triggers with their properties in order, and their translations
+        // the stored steps and triggers with their properties in order, and their translations
         [Fact]
         public void The_repository_reads_actions_properties_and_translations()
         {
@@ -43,7 +43,7 @@ namespace Valnonex.Tests.Part004
             Assert.Null(InCulture("en-US", () => BaseLocalizableService.GetLocalizedAttribute(titles, "Title")));
         }
 
-        // job 9: an entity is a configuration item when a type of that name exists
+        // an entity is a configuration item when a type of that name exists
         [Fact]
         public void IsEntityCi_asks_the_schema()
         {
@@ -51,7 +51,7 @@ namespace Valnonex.Tests.Part004
             Assert.False(Service.IsEntityCi("SPSUserClassBase"));
         }
 
-        // job 10: a XAML workflow must be released before its arguments can be analysed; no method gives nothing
+        // a XAML workflow must be released before its arguments can be analysed; no method gives nothing
         [Fact]
         public void AnalyseImplementation_needs_a_released_xaml_workflow()
         {
@@ -60,7 +60,7 @@ namespace Valnonex.Tests.Part004
             Assert.Null(Service.AnalyseImplementation(new FlowActionImplementationMethod()));
         }
 
-        // job 10: a PowerShell script's param block is parsed by the PowerShell engine, which is not here
+        // a PowerShell script's param block is parsed by the PowerShell engine, which is not here
         [Fact]
         public void AnalyseImplementation_of_a_script_stops_at_the_powershell_engine()
         {

@@ -9,7 +9,7 @@ namespace Valnonex.Tests.Part004
 {
     public class CatalogueTests : Part004Fixture
     {
-        // job 11: the action categories, localized to the current culture
+        // the action categories, localized to the current culture
         [Fact]
         public void GetCategories_localizes_to_the_current_culture()
         {
@@ -23,7 +23,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal("User steps", german.Single(c => c.Id == C2).Description);
         }
 
-        // job 11: the functions with their category name and localized description
+        // the functions with their category name and localized description
         [Fact]
         public void GetFunctions_names_the_category_and_filters_disabled_ones()
         {
@@ -39,7 +39,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(new[] { F1 }, service.GetFunctions(true).Select(f => f.Id));
         }
 
-        // job 15: the placeholders of a journal entry template, header first
+        // the placeholders of a journal entry template, header first
         [Fact]
         public void ExtractParameters_lists_the_template_placeholders()
         {
@@ -49,7 +49,7 @@ namespace Valnonex.Tests.Part004
             Assert.Throws<PandoraException>(() => service.ExtractParameters(99));
         }
 
-        // job 15: the designer account is licence-gated; the licensing stand-in refuses
+        // the designer account is licence-gated; the licensing stand-in refuses
         [Fact]
         public void Initialize_is_refused_without_a_licence()
         {

@@ -29,7 +29,7 @@ namespace Valnonex.Tests.Part004
         private static DeleteEntityObjectsRequest Request(Guid id, string typeName) =>
             new DeleteEntityObjectsRequest { ObjectReferences = new Dictionary<Guid, string> { [id] = typeName } };
 
-        // job 14: a workflow step used by the latest released version of a workflow cannot be deleted
+        // a workflow step used by the latest released version of a workflow cannot be deleted
         [Fact]
         public void A_step_used_by_a_released_workflow_is_not_deleted()
         {
@@ -45,7 +45,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(MessageType.Information, behavior.GetMessageType(Objects(S1)));
         }
 
-        // job 14: a workflow's suspended or running process instances (of the XAML versions released from it) go with it
+        // a workflow's suspended or running process instances (of the XAML versions released from it) go with it
         [Fact]
         public void A_workflows_unfinished_processes_are_related()
         {
@@ -58,7 +58,7 @@ namespace Valnonex.Tests.Part004
             Assert.Empty(behavior.GetRelatedObjects(Objects(Id("8f10", 2))));
         }
 
-        // job 14: a workflow is deleted with its drafts and the compliance rules that start it; a system workflow is not
+        // a workflow is deleted with its drafts and the compliance rules that start it; a system workflow is not
         // deleted outside development mode (the licensing refuses the development certificate)
         [Fact]
         public void A_workflow_goes_with_its_drafts_and_rules_but_not_a_system_one()
@@ -78,7 +78,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(0, System.Convert.ToInt32(Stubs.Data.SqlDb.Query("SELECT COUNT(*) FROM SPSComplianceRuleClassBase", null).Rows[0][0]));
         }
 
-        // job 14 through the platform's delete (by object id and type name): flow W1, released as the XAML workflow
+        // the platform's delete (by object id and type name): flow W1, released as the XAML workflow
         // Sample.Approval (tests/001), goes with its draft, rule R1, that XAML workflow and the engine activation that starts
         // it; as a system flow it is refused and nothing goes
         [Fact]
@@ -107,7 +107,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(0, Count($"SELECT COUNT(*) FROM PLBEActivationType WHERE ID = '{activation}'"));
         }
 
-        // job 14 through the platform's delete: trigger T1, used by W1's released document, is refused; step S1 is deleted
+        // the platform's delete: trigger T1, used by W1's released document, is refused; step S1 is deleted
         [Fact]
         public void The_platforms_delete_refuses_a_step_in_use_and_deletes_an_unused_one()
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part004
 {
-    /// <summary>Reading a stored flow document (jobs 4, 5 and 12 read it before anything else).</summary>
+    /// <summary>Reading a stored flow document (reading a flow, its validation and its display values read it before anything else).</summary>
     public class DocumentTests : Part004Fixture
     {
         private const string Document = @"{

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part004
 {
-    /// <summary>Jobs 1 to 8 on flow W1 "Onboarding" (released, trigger OnRecordCreation, active, no draft, rule R1).</summary>
+    /// <summary>The flow service on flow W1 "Onboarding" (released, trigger OnRecordCreation, active, no draft, rule R1).</summary>
     public class FlowServiceTests : Part004Fixture
     {
         private static readonly Guid W1 = Id("8f10", 1), R1 = Id("8f30", 1);
@@ -25,7 +25,7 @@ namespace Valnonex.Tests.Part004
 
         private static int Count(string table) => Convert.ToInt32(Stubs.Data.SqlDb.Query($"SELECT COUNT(*) FROM {table}", null).Rows[0][0]);
 
-        // jobs 1 and 2: a new flow and a copy are added through the flow behaviour, which is licence-gated: the licensing
+        // a new flow and a copy are added through the flow behaviour, which is licence-gated: the licensing
         // stand-in refuses, nothing is stored
         [Fact]
         public void Create_and_Clone_are_refused_without_a_licence()
@@ -37,7 +37,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(0, Count("DWPWorkflowClassIntermediateVersion"));
         }
 
-        // jobs 3 and 4: an edit stores the header and the draft, which is read over the released document; the integration
+        // an edit stores the header and the draft, which is read over the released document; the integration
         // context then follows the trigger through the action catalogue (WF4's Assign step: it stops there); an unknown flow is refused
         [Fact]
         public void Update_stores_the_header_and_the_draft()
@@ -51,7 +51,7 @@ namespace Valnonex.Tests.Part004
             Assert.Throws<PandoraException>(() => Service.Update(Guid.NewGuid(), new FlowModel { Document = document }));
         }
 
-        // job 3 twice: one draft, which Get returns
+        // an edit twice: one draft, which Get returns
         [Fact]
         public void Two_updates_keep_one_draft()
         {
@@ -62,7 +62,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(latest, Service.Get(W1).Document);
         }
 
-        // job 8: the status is saved through the flow behaviour, then the trigger document is built (WF4: it stops
+        // the status is saved through the flow behaviour, then the trigger document is built (WF4: it stops
         // there); an unknown flow is refused and nothing is stored for it
         [Fact]
         public void SetStatus_saves_the_status_and_refuses_an_unknown_flow()
@@ -73,7 +73,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal(1, Count("DWPWorkflowClassBase"));
         }
 
-        // job 5: the latest document is validated by the providers: a document without trigger and actions is valid; a
+        // the latest document is validated by the providers: a document without trigger and actions is valid; a
         // trigger is checked against the action catalogue (WF4: it stops there)
         [Fact]
         public void Validate_checks_the_latest_document()
@@ -83,7 +83,7 @@ namespace Valnonex.Tests.Part004
             Assert.True(Service.Validate(W1).IsValid);
         }
 
-        // job 12: an action's title is its custom title, else its catalogue entry's caption template (WF4: it stops there)
+        // an action's title is its custom title, else its catalogue entry's caption template (WF4: it stops there)
         [Fact]
         public void GetActionTitle_prefers_the_custom_title()
         {

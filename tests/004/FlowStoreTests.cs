@@ -10,7 +10,7 @@ namespace Valnonex.Tests.Part004
     {
         private static readonly Guid W1 = Id("8f10", 1);
 
-        // job 4: a flow is read by its id with its released document
+        // a flow is read by its id with its released document
         [Fact]
         public void GetFlow_reads_the_released_document()
         {
@@ -27,7 +27,7 @@ namespace Valnonex.Tests.Part004
             Assert.Null(repository.GetFlow<FlowInfo>(Guid.NewGuid(), null, null));
         }
 
-        // jobs 3 and 4: the draft of a flow is kept beside the released document, found by the flow's id, until removed
+        // the draft of a flow is kept beside the released document, found by the flow's id, until removed
         [Fact]
         public void Drafts_are_created_changed_and_removed()
         {
@@ -47,7 +47,7 @@ namespace Valnonex.Tests.Part004
             Assert.Null(drafts.Get(W1));
         }
 
-        // job 8: a status change runs the flow behaviour: the flow's compliance rules follow the status (active
+        // a status change runs the flow behaviour: the flow's compliance rules follow the status (active
         // 3010 enables them); an unchanged status ends it at once
         [Fact]
         public void SetStatus_switches_the_flows_compliance_rules()

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part004
 {
-    /// <summary>Job 7: the step a release (or activation) runs for the flow's trigger, on the document it builds.</summary>
+    /// <summary>The step a release (or activation) runs for the flow's trigger, on the document it builds.</summary>
     public class PostReleaseTests : Part004Fixture
     {
         private static readonly Guid W1 = Id("8f10", 1), R1 = Id("8f30", 1);

@@ -13,14 +13,14 @@ using Xunit;
 
 namespace Valnonex.Tests.Part004
 {
-    /// <summary>The parts of the release (job 6) and of the display values (job 12) that run without WF4.</summary>
+    /// <summary>The parts of the release and of the display values that run without WF4.</summary>
     public class ReleasePathTests : Part004Fixture
     {
         private FunctionService Functions => new FunctionService(Get<IFlowFunctionRepository>(), Get<ICacheProvider>(), new SyntaxService());
 
         private static ExpressionBuilderValueInfo[] Raw(ExpressionBuilderValue value) => new[] { new ExpressionBuilderValueInfo { NodeType = NodeValueType.ReferenceValue, Value = value } };
 
-        // job 6: a function call becomes the function's VB code with its parameters filled in
+        // a function call becomes the function's VB code with its parameters filled in
         [Fact]
         public void GetFunctionValue_fills_the_function_code()
         {
@@ -44,7 +44,7 @@ namespace Valnonex.Tests.Part004
             Assert.Null(Functions.GetFunction("Missing"));
         }
 
-        // job 6: the VB syntax of casts and set checks
+        // the VB syntax of casts and set checks
         [Fact]
         public void SyntaxService_writes_vb_casts_and_checks()
         {
@@ -55,7 +55,7 @@ namespace Valnonex.Tests.Part004
             Assert.Equal("Owner Is Nothing", syntax.GetIsNotSetExpression("Owner", typeof(object)));
         }
 
-        // job 12: editors are found by name (an unknown name or a second editor of one name is an error) and show
+        // editors are found by name (an unknown name or a second editor of one name is an error) and show
         // the display value of a property value: nothing for a static yes/no value, no values for a value that is
         // not a value type. One test: the editors' names are static state.
         [Fact]
@@ -83,7 +83,7 @@ namespace Valnonex.Tests.Part004
             Assert.Empty((string[])common.GetDisplayValue(new ValuePlaceholder("not json"), new FlowActionPropertyInfo(), null));
         }
 
-        // job 6: a transformer is found by the activity property's type (an enum by the Enum entry)
+        // a transformer is found by the activity property's type (an enum by the Enum entry)
         [Fact]
         public void TransformerExists_finds_transformers_by_type()
         {

@@ -12,7 +12,7 @@ namespace Valnonex.Tests.Part004
     {
         private SchemaAttributeService Service => new SchemaAttributeService(Get<ISchemaService>(), Get<ICacheProvider>());
 
-        // job 13: the types and classes of the schema, as one item list
+        // the types and classes of the schema, as one item list
         [Fact]
         public void Types_classes_and_items()
         {
@@ -25,7 +25,7 @@ namespace Valnonex.Tests.Part004
             Assert.Contains(items, i => i.Name == "SPSUserClassBase" && i.Type == SchemaItemType.DataDefinition);
         }
 
-        // job 13: a class's attributes through the types that use it (value attributes and relations); an unknown class has none
+        // a class's attributes through the types that use it (value attributes and relations); an unknown class has none
         [Fact]
         public void Class_attributes_and_relations()
         {
@@ -42,7 +42,7 @@ namespace Valnonex.Tests.Part004
             Assert.NotEmpty(service.GetClassAttributes("SPSUserType", new SchemaAttributeRequest { TargetType = 999, TargetClass = "SPSUserClassBase" }));
         }
 
-        // job 13: the ASQL expression of a relation path from an entity, with its display text
+        // the ASQL expression of a relation path from an entity, with its display text
         [Fact]
         public void GetExpression_follows_the_relation_path()
         {

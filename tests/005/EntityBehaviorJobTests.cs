@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part005
 {
-    /// <summary>Job 16: the entity behaviours on save (here the global licence settings dialog and the licence pool).</summary>
+    /// <summary>The entity behaviours on save (here the global licence settings dialog and the licence pool).</summary>
     public class EntityBehaviorJobTests : Part005Fixture
     {
         private static readonly Guid G1 = new Guid("05000000-0000-4000-8f00-000000000031");

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part005
 {
-    /// <summary>Job 15: the root-cause analysis of an Oracle option's usage.</summary>
+    /// <summary>The root-cause analysis of an Oracle option's usage.</summary>
     public class OracleAnalysisJobTests : Part005Fixture
     {
         private static readonly Guid UsageO1 = new Guid("05000000-0000-4000-8e00-000000000065");

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Valnonex.Tests.Part005
 {
-    /// <summary>Jobs 8 (catalogue data of the software data service) and 11 (software data and Set* operations).</summary>
+    /// <summary>The catalogue data of the software data service, and software data and Set* operations.</summary>
     public class SoftwareDataJobTests : Part005Fixture
     {
         private static readonly Guid S1 = new Guid("05000000-0000-4000-8f00-000000000041");

@@ -8,7 +8,7 @@ namespace Valnonex.Tests.Part006
 {
     public class DeviceActionTests : Part006Fixture
     {
-        // job 1: an MDM device with a 5.17 location goes up to the AirWatch proxy; no journal entry then
+        // an MDM device with a 5.17 location goes up to the AirWatch proxy; no journal entry then
         [Fact]
         public void LockDevice_reaches_the_device_service_proxy()
         {
@@ -61,7 +61,6 @@ namespace Valnonex.Tests.Part006
             Assert.Throws<ArgumentException>(() => Service.LockDevice(Guid.NewGuid()));
         }
 
-        // job 2
         [Fact]
         public void SetMobileDeviceActivity_with_a_connector_provider_starts_its_workflow()
         {
@@ -88,7 +87,6 @@ namespace Valnonex.Tests.Part006
             Assert.Equal(300, Assert.Single(Journal(D1)).Action);
         }
 
-        // job 3
         [Fact]
         public void RetrieveCurrentInfo_and_LocateDeviceOnMap_journal_a_success()
         {
@@ -105,7 +103,6 @@ namespace Valnonex.Tests.Part006
             });
         }
 
-        // job 4
         [Fact]
         public void GetMobileDeviceById_reads_name_MDM_id_location_and_lower_case_OS()
         {
@@ -120,7 +117,6 @@ namespace Valnonex.Tests.Part006
             Assert.Equal(Guid.Empty, missing.ObjectID);
         }
 
-        // job 5
         [Fact]
         public void GetNotSupportedActions_by_provider_and_OS()
         {

@@ -16,7 +16,7 @@ namespace Valnonex.Tests.Part006
             EmailAddress = "jdoe@example.org", MessageType = EnrollmentMessageType.Email, Authentication = EnrollmentUserAuthenticationType.AD,
         };
 
-        // job 6: group G1 has an activation code and the 5.17 location L1: the enrolment goes up to the proxy
+        // group G1 has an activation code and the 5.17 location L1: the enrolment goes up to the proxy
         [Fact]
         public void RegisterEnrollmentUser_reaches_the_enrollment_service_proxy()
         {
@@ -34,7 +34,6 @@ namespace Valnonex.Tests.Part006
             Assert.Contains("Sales tablets", Assert.Throws<InvalidOperationException>(() => Service.RegisterEnrollmentUser(User(G2))).Message);
         }
 
-        // job 7
         [Fact]
         public void Import_gateway_follows_the_location_version_and_reaches_the_location_group_proxy()
         {
@@ -54,7 +53,6 @@ namespace Valnonex.Tests.Part006
             Assert.Throws<Exception>(() => LocationGroupImportGatewayFactory.GetLocationGroupImportGateway(new ServiceConnectionInfo()));
         }
 
-        // job 8
         [Fact]
         public void LoadConfiguration_reads_the_location_with_its_connection_settings()
         {

@@ -12,7 +12,7 @@ namespace Valnonex.Tests.Part006
         private static object TaskValue(Guid task, string column)
             => Sql("SELECT c.State, a.ClosingReason, a.Solution FROM SPSActivityClassBase a JOIN SPSCommonClassBase c ON c.[Expression-ObjectID] = a.[Expression-ObjectID] WHERE a.[Expression-ObjectID] = @id", task).Rows[0][column];
 
-        // job 9: T1 waits on the removal of K1 from the unenrolled D6, T2 on the installation for U1, whose D1 is now enrolled
+        // T1 waits on the removal of K1 from the unenrolled D6, T2 on the installation for U1, whose D1 is now enrolled
         [Fact]
         public void ResumeSuspendedWorkflows_closes_the_tasks_of_finished_enrolments()
         {
@@ -39,7 +39,7 @@ namespace Valnonex.Tests.Part006
             Assert.Equal(204, Convert.ToInt32(TaskValue(T1, "State")));
         }
 
-        // job 10: K1 installed on D6, which is no longer enrolled; K2's D1 still is
+        // K1 installed on D6, which is no longer enrolled; K2's D1 still is
         [Fact]
         public void CheckMissingUninstallBookings_starts_the_removal_for_unenrolled_devices_only()
         {
