@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using Valnonex.Common;
 using Valnonex.Hosting.Contracts;
+using Valnonex.ServiceRepository.Contracts.Components.Monitoring;
 using Valnonex.ServiceRepository.Contracts.Workflows;
 using Valnonex.Workflows.Contracts.Process;
 using Valnonex.Services.Workflow;
@@ -34,7 +35,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         {
             Log.Info("Start cleaning up completed success workflow history ...");
             // Only state 2 is treated as completed successfully.
-            this.CleanUp(expirationDays, 2);
+            this.CleanUp(expirationDays, (int)ProcessTrackingState.Completed);
             Log.Info("End cleaning up completed success workflow history ...");
         }
 
@@ -46,7 +47,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         {
             Log.Info("Start cleaning up failed workflow history ...");
             // States 4, 8 and 16 are all treated as failed.
-            this.CleanUp(expirationDays, 4, 8, 16);
+            this.CleanUp(expirationDays, (int)ProcessTrackingState.Canceled, (int)ProcessTrackingState.Terminated, (int)ProcessTrackingState.Stopped);
             Log.Info("End cleaning up failed workflow history ...");
         }
 
@@ -92,11 +93,11 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
         /// </returns>
         public List<KeyValuePair<Guid, WorkflowProcessTrackingState>> CleanUpWfInstanceCIs(int days, int[] processStatuses)
         {
-            bool done = true;
+            bool rowsFound = true;
             var result = new List<KeyValuePair<Guid, WorkflowProcessTrackingState>>();
-            var inTestCount= new Dictionary<Guid, int>();
-            var notInTestCount = new Dictionary<Guid, int>();
-            var modern = new Dictionary<Guid, int>();
+            var wdCount= new Dictionary<Guid, int>();
+            var wsCount = new Dictionary<Guid, int>();
+            var aiCount = new Dictionary<Guid, int>();
 
             // The modern-version columns exist only when the schema has this meta info; otherwise
             // WD and AI are selected as the constant 0.
@@ -106,9 +107,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
             
             // Loops until a batch comes back empty, so each pass re-queries the rows left after
             // the previous deletions.
-            while (done)
+            while (rowsFound)
             {
-                done = false;
+                rowsFound = false;
                 // The cutoff is recomputed per batch; with days = 30 it is now minus 30 days at
                 // the start of that pass.
                 var lastUpdate = DateTime.UtcNow;
@@ -126,7 +127,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                 {
                     // Any returned row, even one that then fails to delete, keeps the loop going,
                     // so a row that always fails is fetched again on every pass.
-                    done = true;
+                    rowsFound = true;
                     Guid id = (Guid)r["ID"];
                     try
                     {
@@ -140,16 +141,16 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                             // WD and AI may be null or non-int; both count as 0.
                             if ((r["WD"] as int?).GetValueOrDefault() == 1)
                             {
-                                CountWorkflow(inTestCount, workflow);
+                                CountWorkflow(wdCount, workflow);
                             }
                             else
                             {
-                                CountWorkflow(notInTestCount, workflow);
+                                CountWorkflow(wsCount, workflow);
                             }
 
                             if ((r["AI"] as int?).GetValueOrDefault() == 1)
                             {
-                                CountWorkflow(modern, workflow);
+                                CountWorkflow(aiCount, workflow);
                             }
                         }
                         // Added only after a successful delete, so the engine is never told about
@@ -167,9 +168,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
 
             // Tracking runs once after all batches, so each feature row gets one total update per
             // cleanup run.
-            TrackInstances(inTestCount, WdWorkflowInstancesTrackingFeatureId);
-            TrackInstances(notInTestCount, WsWorkflowInstancesTrackingFeatureId);
-            TrackInstances(modern, AiWorkflowInstancesTrackingFeatureId);
+            TrackInstances(wdCount, WdWorkflowInstancesTrackingFeatureId);
+            TrackInstances(wsCount, WsWorkflowInstancesTrackingFeatureId);
+            TrackInstances(aiCount, AiWorkflowInstancesTrackingFeatureId);
             return result;
         }
 

@@ -65,7 +65,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         {
             var activityPropertyDescriptors = ActivityDescriptorPropertyExtractor.ExtractProperties(activity);
             // The push-notification path is chosen only by an exact match on the action name.
-            var isPushNotification = ((FlowItem) action).Name == "Push Notification";
+            var isPushNotification = action.Name == "Push Notification";
 
             foreach (var activityProperty in activityPropertyDescriptors)
                 if (isPushNotification)
@@ -86,7 +86,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             }
 
             // Properties without a matching design parameter keep their default value.
-            var parameter = ((FlowItem) action).GetParameter(activityProperty.PropertyInfo.Name);
+            var parameter = action.GetParameter(activityProperty.PropertyInfo.Name);
             if (parameter == null)
             {
                 return;
@@ -118,7 +118,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     break;
                 case "EventName":
                     if (
-                        !(((FlowItem) action).GetParameter(activityProperty.PropertyInfo.Name) is
+                        !(action.GetParameter(activityProperty.PropertyInfo.Name) is
                             FlowItemParameterExpressionBuilder parameter))
                     {
                         break;
@@ -244,7 +244,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                 case FlowItemOutputParameter outputParameter:
                 {
                     var propertyType = activityPropertyInfo?.PropertyType;
-                    var variableName = VariableService.ComposeName(((FlowItem) action).Id, parameter.Name);
+                    var variableName = VariableService.ComposeName(action.Id, parameter.Name);
 
                     // Properties typed as OutArgument<T> take the variable type from T. All other
                     // output properties fall back to the parameter's declared data type and array
@@ -263,9 +263,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     // Custom activities that yield simple values (not entire objects) will not have
                     // their ObjectReference information encapsulated into ResourceDescriptor. Instead, they
                     // are represented by a simple System.Activities.OutArgument.
-                    var variable2 = VariableService.GetOrAddVariable(document, variableName,
+                    var declaredTypeVariable = VariableService.GetOrAddVariable(document, variableName,
                         outputParameter.DataType, outputParameter.IsArray);
-                    return ArgumentUtils.CreateOutArgument(variable2.Type, null).WrapWithVbReference(variableName);
+                    return ArgumentUtils.CreateOutArgument(declaredTypeVariable.Type, null).WrapWithVbReference(variableName);
                 }
             }
 
@@ -374,7 +374,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                             valueType = typeof(string);
                             activity.InternalArguments.AddArgument<string>(
                                 VariableService.ComposeName(
-                                    ((FlowItemParameter) parameters).Descriptor.TechnicalName, argumentName),
+                                    parameters.Descriptor.TechnicalName, argumentName),
                                 variableValue);
                             break;
 
@@ -435,7 +435,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                             isExpression = true;
                             activity.InternalArguments.AddArgument<string>(
                                 VariableService.ComposeName(
-                                    ((FlowItemParameter) parameters).Descriptor.TechnicalName, argumentName),
+                                    parameters.Descriptor.TechnicalName, argumentName),
                                 variableValue);
                             break;
                     }
@@ -548,7 +548,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     return staticValue.ObjectId;
                 }
 
-                var variableName = VariableService.ComposeName(((FlowItem) action).Id, parameter.Name, "TargetId");
+                var variableName = VariableService.ComposeName(action.Id, parameter.Name, "TargetId");
                 var inArgument = ArgumentUtils.CreateInArgument(typeof(Guid), staticValue.ObjectId);
 
                 return ToObjectExpression(document, action, activity,
@@ -617,7 +617,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             // per action.
             if (activity is GetSingleRecordData getSingleRecordData)
             {
-                var variableName2 = VariableService.ComposeName(((FlowItem) action).Id, "ObjectAttributeReferences");
+                var resultVariableName = VariableService.ComposeName(action.Id, "ObjectAttributeReferences");
 
                 var objectAttributeReference = (schemaItem is ObjectClassSchema {IsPickup: true})
                     ? new ObjectAttributeReference
@@ -625,13 +625,13 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                         Expression = "Value",
                         ResultType = typeof(int),
                         ResultVariableName =
-                            VariableService.GetOrAddVariable(document, variableName2, ParameterDataType.Integer).Name
+                            VariableService.GetOrAddVariable(document, resultVariableName, ParameterDataType.Integer).Name
                     }
                     : new ObjectAttributeReference
                     {
                         Expression = "Id",
                         ResultType = typeof(Guid),
-                        ResultVariableName = VariableService.GetOrAddVariable(document, variableName2, ParameterDataType.Guid).Name
+                        ResultVariableName = VariableService.GetOrAddVariable(document, resultVariableName, ParameterDataType.Guid).Name
                     };
 
                 getSingleRecordData.ObjectAttributeReferences.Add(objectAttributeReference);
@@ -645,20 +645,20 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         private static ResourceDescriptor ToResourceDescriptor(FlowDocument document, ActivityBase activity, object value,
             string variableName = null)
         {
-            var variableName2 = ArgumentUtils.GenerateName();
+            var argumentKey = ArgumentUtils.GenerateName();
             // A static value is quoted as a string literal. Otherwise the argument is bound to the
             // named variable, which is created as a string if it is missing.
             var str = (value != null) ? value.ToString().EscapeVbQuotes().WrapWithQuotes() : null;
             var inArgument = str == null ? new InArgument<string>(VariableService.GetOrAddVariable(document, variableName, ParameterDataType.String).XamlVariable) : ArgumentUtils.CreateInArgument(typeof(string), str);
 
             // This will insert the argument value in parameters of the activity
-            activity.InternalArguments.Add(variableName2, inArgument);
+            activity.InternalArguments.Add(argumentKey, inArgument);
 
             return new ResourceDescriptor
             {
                 ObjectReference = new InputVariableObjectReference
                 {
-                    Expression = str ?? variableName, IsExpression = true, ArgumentKey = variableName2
+                    Expression = str ?? variableName, IsExpression = true, ArgumentKey = argumentKey
                 }
             };
         }
@@ -787,7 +787,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
         public FlowItemParameter ParseParameter(FlowItemParameterRaw parameter)
         {
             FlowItemParameter parsedParameter;
-            switch (((FlowItemParameter)parameter).Type)
+            switch (parameter.Type)
             {
                 case PropertyValueType.Expression:
                     parsedParameter = ParseExpression(parameter);
@@ -849,8 +849,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
             // Raw values are arrays whose first element holds a "value" object. A null source, an
             // empty array or a missing key gives null instead of throwing.
             var valueObject = source?.FirstOrDefault()?[value];
-            var propertyValue = valueObject?[propertyName];
-            return propertyValue;
+            return valueObject?[propertyName];
         }
 
         private FlowItemParameterExpressionBuilder ParseExpressionBuilder(JToken parameterJson)

@@ -107,9 +107,9 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 
 			if (validationDetails > 0)
 			{
-				// When validationDetails equals exactly 8, the failure header is left out and only
-				// the body lines are shown.
-				if (validationDetails != 8)
+				// When validationDetails is exactly the Maintenance flag, the failure header is left out
+				// and only the body lines are shown.
+				if (validationDetails != (int) LCMValidationResult.Maintenance)
 				{
 					validationErrors.Add(HeaderMessage(GetLocalizationString("LicenseValidationFailed")));
 				}
@@ -597,19 +597,19 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 				{
 					DisplayValue = GetLocalizationString("Purchased"),
 					Key = GetLocalizationString("Purchased"),
-					Value = (int) stats.Purchased
+					Value = stats.Purchased
 				},
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Invalid"),
 					Key = GetLocalizationString("Purchased"),
-					Value = (int) stats.Invalid
+					Value = stats.Invalid
 				},
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Upgraded"),
 					Key = GetLocalizationString("Purchased"),
-					Value = (int) stats.Upgraded
+					Value = stats.Upgraded
 				},
 
 
@@ -617,21 +617,21 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 				{
 					DisplayValue = GetLocalizationString("Available"),
 					Key = GetLocalizationString("Available"),
-					Value = (int) stats.Available
+					Value = stats.Available
 				},
 
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Used"),
 					Key = GetLocalizationString("Available"),
-					Value = (int) stats.Used
+					Value = stats.Used
 				},
 
 				new UsageRightsInfo
 				{
 					DisplayValue = GetLocalizationString("Unused"),
 					Key = GetLocalizationString("Available"),
-					Value = (int) stats.Free,
+					Value = stats.Free,
 				}
 			};
 
@@ -1110,8 +1110,7 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 		public LicenseExtendedInfo GetLicenseEntitlementsInfo(Guid LicenseObjectId)
 		{
 			LicenseInventoryAnalyzeHelper licenseInventoryHelper = new LicenseInventoryAnalyzeHelper();
-			LicenseExtendedInfo info = licenseInventoryHelper.GetLicenseEntitlementsInfo(LicenseObjectId);
-			return info;
+			return licenseInventoryHelper.GetLicenseEntitlementsInfo(LicenseObjectId);
 		}
 
 		public Guid[] IsBaseLicenseFor(Guid[] licenseIds)
@@ -1506,8 +1505,8 @@ namespace Valnonex.LicenseManager.BizLogic.Services
 			}
 
 			// The query runs only when a pattern was chosen.
-			bool queryPatterIsEmpty = !string.IsNullOrEmpty(demandCountQueryPattern);
-			if (queryPatterIsEmpty)
+			bool hasQueryPattern = !string.IsNullOrEmpty(demandCountQueryPattern);
+			if (hasQueryPattern)
 			{
 				FragmentRequestBase licenseDemandsCountRequest = new FragmentRequestBase(SPSDataEngineSchemaReader.ClassGetIDFromName("LCMLicenseDemandClassBase"),
 								ColumnSelectOption.Select, string.Format(demandCountQueryPattern, countColumnName));

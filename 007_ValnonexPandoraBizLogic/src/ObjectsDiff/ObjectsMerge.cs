@@ -30,7 +30,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
         {
             return diff == null || !diff.HasChanges
                 ? obj
-                : this.ApplyObjectDiff(obj, (Dictionary<string, object>)diff.Changes);
+                : this.ApplyObjectDiff(obj, diff.Changes);
         }
 
         private static T[] ApplyAdd<T>(T[] baseArray, T[] addArray, Func<T, string> getKeyFunc)
@@ -83,9 +83,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
 
             }
 
-            var result = baseArray;
-
-            return result;
+            return baseArray;
         }
 
         public virtual TObjDiff MergeDiffs(params TObjDiff[] diffs)
@@ -93,13 +91,13 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
             var fulldiff = new TObjDiff();
             foreach (var diff in diffs)
             {
-                var jissueDiefiniotuib = fulldiff.ToJObject();
+                var fullDiffObject = fulldiff.ToJObject();
                 var objectDiff = diff.ToJObject();
 
-                jissueDiefiniotuib.Merge(objectDiff,
+                fullDiffObject.Merge(objectDiff,
                         new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Union });
 
-                fulldiff = jissueDiefiniotuib.ToJson().FromJson<TObjDiff>();
+                fulldiff = fullDiffObject.ToJson().FromJson<TObjDiff>();
             }
 
             return fulldiff;
@@ -151,7 +149,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
 
             baseValues = ApplyAdd(baseValues, diff.Added, getKeyFunc);
             baseValues = this.ApplyRemove(baseValues, diff.Removed, getKeyFunc);
-            baseValues = this.ApplyUpdate(baseValues, (Dictionary<string, Dictionary<string, object>>)diff.Modified, getKeyFunc);
+            baseValues = this.ApplyUpdate(baseValues, diff.Modified, getKeyFunc);
 
             if (objProperty.CanWrite)
             {

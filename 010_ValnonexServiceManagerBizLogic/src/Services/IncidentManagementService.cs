@@ -535,7 +535,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                 {
                     var images = empirumService.GetEasyRecoveryImages(computerID);
 
-                    var bii = Array.ConvertAll<EasyRecoveryImage, BackupImageInfo>(images, erImage => new BackupImageInfo
+                    var backupImageInfos = Array.ConvertAll<EasyRecoveryImage, BackupImageInfo>(images, erImage => new BackupImageInfo
                     {
                         ImageID = erImage.ImageID,
                         ImageName = erImage.ImageName,
@@ -548,7 +548,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     // A missing computer row becomes -1 and so never counts as requiring a
                     // password. The password is required only when the location version is 3.
                     isPasswordRequired = _dbProvider.GetData("SPSComputerClassBase", "LocationID.Version AS EVersion", $"ID = '{computerID}'", row => new int?(row.Field<int>("EVersion"))).FirstOrDefault().GetValueOrDefault(-1) == 3;
-                    backupImages = bii;
+                    backupImages = backupImageInfos;
                 }
             }
             return new RecoverComputerImageInfo
@@ -612,7 +612,7 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     // and date are filled in only when they are not already set, so an earlier
                     // proposal keeps its origin and time.
                     incidentRow["MajorIncident"] = 1;
-                    incidentRow["MajorIncidentProposalStatus"] = 1;
+                    incidentRow["MajorIncidentProposalStatus"] = (int)MajorIncidentProposalStatus.Accepted;
                     if ((int)incidentRow["MajorIncidentProposalSource"] == 0)
                     {
                         incidentRow["MajorIncidentProposalSource"] = 1;
@@ -799,10 +799,10 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                     incidentRow["ServiceAffected"]
                         = info.AffectedServiceID != Guid.Empty ? (object)info.AffectedServiceID : DBNull.Value;
 
-                    incidentRow["MajorIncidentProposalSource"] = (int)info.ProposalSource;
+                    incidentRow["MajorIncidentProposalSource"] = info.ProposalSource;
                     // Each proposal resets the status to 0 and stamps the current time, replacing
                     // any earlier proposal.
-                    incidentRow["MajorIncidentProposalStatus"] = 0;
+                    incidentRow["MajorIncidentProposalStatus"] = (int)MajorIncidentProposalStatus.Proposed;
                     incidentRow["MajorIncidentProposalDate"] = AsqlHelper.PrepareDateTime(DateTime.UtcNow);
 
                     if (info.AffectedServiceID != Guid.Empty)

@@ -109,8 +109,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 return null;
             // Several matching groups throw InvalidOperationException rather than returning the
             // first.
-            UEMAssignmentGroupDomain domainObj = ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
-            return domainObj;
+            return ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
         }
 
         public IEnumerable<UEMAssignmentGroupDomain> GetAll()
@@ -160,8 +159,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
             CoreObject uemConsoleGroup = resultedObject.FilteredObjects.SingleOrDefault();
             if (uemConsoleGroup != null)
             {
-                UEMAssignmentGroupDomain toReturn = ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
-                return toReturn;
+                return ConvertToAssignmentGroup(resultedObject.FilteredObjects).SingleOrDefault();
             }
             return null;
         }
@@ -175,8 +173,7 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
                 ParentId = new Guid("1FDA1276-722E-4317-A42B-000000000020")
             };
 
-            var result = CreateNewGroup(newGroup);
-            return result;
+            return CreateNewGroup(newGroup);
         }
 
         public void Insert(UEMAssignmentGroupDomain item)
@@ -205,14 +202,13 @@ namespace Valnonex.UEMConsole.BizLogic.Services.Empirum
             // with that name already exists under the parent.
             if (result.FailedObjects.Length > 0)
             {
-                UEMAssignmentGroupDomain ds = Get(new CoreObjectFilter() { Name = item.Name, ObjectType = "Group", ParentObjectId = item.ParentId.ToString() });
-                if (ds != null)
+                UEMAssignmentGroupDomain existingGroup = Get(new CoreObjectFilter() { Name = item.Name, ObjectType = "Group", ParentObjectId = item.ParentId.ToString() });
+                if (existingGroup != null)
                     throw new Valnonex.Common.PandoraException(TranslationManager.GetTranslation(TranslationKey.GroupWithThisName));
             }
 
             // Exactly one created object is expected in the response.
-            var returnedGroup = ConvertToAssignmentGroup(result.ResponseObjects).Single();
-            return returnedGroup;
+            return ConvertToAssignmentGroup(result.ResponseObjects).Single();
         }
 
         private IEnumerable<UEMAssignmentGroupDomain> ConvertToAssignmentGroup(CoreObject[] objects)
