@@ -61,8 +61,7 @@ namespace Valnonex.CUSTUtility.Core {
             // Each entry becomes "Name (*.a, *.b)|*.a;*.b", e.g. "Hypertext file (*.html,
             // *.htm)|*.html;*.htm", and entries are joined by "|" as the dialog filter format
             // expects.
-            var filterString = whichFilters.Select(a => $"{a.Name} ({a.Extensions.Select(b => $"*.{b}").Join(", ")})|{a.Extensions.Select(b => $"*.{b}").Join(";")}").Join("|") + (anyfiles ? "|Any file (*.*)|*.*" : "");
-            return filterString;
+            return whichFilters.Select(a => $"{a.Name} ({a.Extensions.Select(b => $"*.{b}").Join(", ")})|{a.Extensions.Select(b => $"*.{b}").Join(";")}").Join("|") + (anyfiles ? "|Any file (*.*)|*.*" : "");
         }
 
         #endregion
