@@ -87,8 +87,7 @@ namespace Valnonex.Pandora.BizLogic
                 // request.
                 using (_resolver.Get<Valnonex.Persistence.Contracts.IInvariantCultureContext>())
                 {
-                    var nav = Repository.GetNavigationItems();
-                    return nav;
+                    return Repository.GetNavigationItems();
                 }
             };
             var items = _navigationItemsCache != null ? _navigationItemsCache.AddOrGetExisting(NavigationItemsCacheKey, loadItems) : loadItems();

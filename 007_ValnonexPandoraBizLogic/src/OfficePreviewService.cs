@@ -53,8 +53,7 @@ namespace Valnonex.Pandora.BizLogic
                 var link = this.GetPreviewOfficeFileUrl(fileId,localHostName);
                 using var httpClient = new HttpClient();
                 var result = httpClient.GetStringAsync(link).GetAwaiter().GetResult();
-                var canPreview = !result.Contains("_windowTitle = ''");
-                return canPreview;
+                return !result.Contains("_windowTitle = ''");
             }
             catch
             {

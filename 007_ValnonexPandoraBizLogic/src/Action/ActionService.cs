@@ -282,8 +282,7 @@ namespace Valnonex.Pandora.BizLogic.Action
 
 		    var actions = _repository.GetActions().ToArray();
 
-			var entity = new CacheItem(actions.ToDictionary(k => k.Id, v => v), actions);
-			return entity;
+			return new CacheItem(actions.ToDictionary(k => k.Id, v => v), actions);
 		}
 
         private CacheItem GetAllActions()

@@ -17,8 +17,7 @@ namespace Valnonex.Pandora.BizLogic.Action
 
         public ActionInfo[] GetActions(ActionsContext context)
         {
-            var actions = GetActions(context as EntityActionsContext);
-            return actions;
+            return GetActions(context as EntityActionsContext);
         }
 
         /// <summary>
@@ -31,8 +30,7 @@ namespace Valnonex.Pandora.BizLogic.Action
 
             // Returns every action from the repository; the context is only checked for null and
             // does not filter the result.
-            var actions = Repository.GetActions().ToArray();
-            return actions;
+            return Repository.GetActions().ToArray();
         }
     }
 }

@@ -747,8 +747,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             // Removal happens after enumeration because changing the dictionary while iterating it
             // would throw.
             removedTemp.ForEach(id => _widgetsCache.Remove(id));
-            var removed = removedTemp.ToArray();
-            return removed;
+            return removedTemp.ToArray();
         }
         #endregion
 

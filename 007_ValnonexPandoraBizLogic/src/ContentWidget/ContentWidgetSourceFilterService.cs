@@ -270,8 +270,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 }
             }
 
-            FiltersCacheItem result = new FiltersCacheItem(filtersDictionary, DateTime.UtcNow);
-            return result;
+            return new FiltersCacheItem(filtersDictionary, DateTime.UtcNow);
         }
 
         private FiltersCacheItem GetSourceFilters(WidgetCacheItem widgetItem)
@@ -290,8 +289,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 }
             }
 
-            FiltersCacheItem result = new FiltersCacheItem(filtersDictionary, DateTime.UtcNow);
-            return result;
+            return new FiltersCacheItem(filtersDictionary, DateTime.UtcNow);
         }
 
         private HashSet<Guid> GetPersonalizationUsers(Guid widgetId)
@@ -339,8 +337,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             // may be null when Sources is null, and null sources are skipped.
             var dataModelExtension = widget.Template?.DataModelExtensions?.FromJson<DataModelExtension>() ??
                                       new DataModelExtension();
-            var sources = dataModelExtension.Sources?.Where(x => x != null);
-            return sources;
+            return dataModelExtension.Sources?.Where(x => x != null);
         }
 
         private void ClearCache()

@@ -207,8 +207,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 
         public ILookup<Guid, ControlPropertyDescriptor> GetAllPropertyDescriptors()
         {
-            var descriptors = _repository.GetAllPropertyDescriptors();
-            return descriptors;
+            return _repository.GetAllPropertyDescriptors();
         }
 
         public ILookup<Guid, string> GetDescriptorInheritanceMap() => _repository.GetDescriptorInheritanceMap();

@@ -18,8 +18,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             IEnumerable<DiffLayoutInfo> diffLayoutInfos =
                 serializedDiffs.Select(d => d.FromJson<DiffLayoutInfo>());
             var originalItem = serializedOriginal.FromJson<LayoutItem>();
-            var newLayout = diffLayoutInfos.Aggregate(originalItem, LayoutDiffMerge.ApplyDiff);
-            return newLayout;
+            return diffLayoutInfos.Aggregate(originalItem, LayoutDiffMerge.ApplyDiff);
         }
 
         public static string MergeLayoutDiffs(string serializedOriginal,

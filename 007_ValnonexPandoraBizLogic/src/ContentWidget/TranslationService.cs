@@ -270,8 +270,7 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
             // Blacklisted classes and the classes handled by dedicated loaders are never offered
             // as generic localizable data.
             var excludedClassesList = new HashSet<string>(_classesBlackList.Union(_manuallyProcessedClasses));
-            var result = _dataLocalizationRepository.GetLocalizableDataResourcesList(excludedClassesList, _classesWhiteList, includedOnly);
-            return result;
+            return _dataLocalizationRepository.GetLocalizableDataResourcesList(excludedClassesList, _classesWhiteList, includedOnly);
         }
 
         public void SetGenericDataConfig(IEnumerable<LocalizableDataResource> classList)

@@ -346,8 +346,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
 				// fetched for the previous set of ids.
 				_filterLocalizationCache?.RemoveEntry(SystemConfiguredFiltersLocalizationCacheKey);
 				var request = new DataQueryFilterRequest { ConfiguredAudience = true, SystemOrConfiguredAudience = true };
-                var filters = GetFiltersFromRepository(request);
-				return filters;
+                return GetFiltersFromRepository(request);
 			}) ?? GetFiltersFromRepository(new DataQueryFilterRequest { ConfiguredAudience = true, SystemOrConfiguredAudience = true });
 
 			// Localization is reapplied on every read to copies of the cached instances.

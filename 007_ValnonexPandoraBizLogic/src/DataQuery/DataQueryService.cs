@@ -340,8 +340,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
                 filters = filters
             });
 
-            var result = GetGroupData(requestInfo, groupingInfo);
-            return result;
+            return GetGroupData(requestInfo, groupingInfo);
         }
 
         public DataQueryGroupResult[] GetGroupData(DataQueryRequestInfo requestInfo, GroupingRequestInfo groupingInfo)

@@ -196,8 +196,7 @@ namespace Valnonex.Pandora.BizLogic.Delete
 
 			// For a synchronous delete process is null, and the result stands for an operation
 			// that has already finished.
-			var result = _processManager.CreateAsyncOperation(process, info => info.OperationName = GRM.GetString(type, OperationNameResourceKey));
-			return result;
+			return _processManager.CreateAsyncOperation(process, info => info.OperationName = GRM.GetString(type, OperationNameResourceKey));
 		}
 		
 		private void NotifyObjectsDeleted(DeleteObjectInfo[] objectInfos)

@@ -20,8 +20,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
                 ? baseObjectJson.FromJson<TObj>()
                 : new TObj();
             TObj newObject = string.IsNullOrWhiteSpace(newObjectJson) ? null : newObjectJson.FromJson<TObj>();
-            var diff = CalculateDiff(baseObject, newObject);
-            return diff;
+            return CalculateDiff(baseObject, newObject);
         }
         public virtual TObjDiff CalculateDiff(TObj baseObject, TObj newObject)
         {

@@ -22,8 +22,7 @@ namespace Valnonex.Pandora.BizLogic.ObjectsDiff
                 : new TObj();
             TObjDiff diffObj = string.IsNullOrWhiteSpace(diff) ? null : diff.FromJson<TObjDiff>();
 
-            var result = ApplyDiff(obj, diffObj);
-            return result;
+            return ApplyDiff(obj, diffObj);
         }
 
         public TObj ApplyDiff(TObj obj, TObjDiff diff)

@@ -23,8 +23,7 @@ namespace Valnonex.Pandora.BizLogic.Security
         {
             // Loads type-scoped settings with readOnly always false; the parameter passed in is
             // not used.
-            var settings = talnerex.SPS.BizLayer.Database.RoleSecurityGateway.LoadSettings(roleObjectId, talnerex.SPS.BizLayer.Database.RoleSecurityScope.Type, false);
-            return settings;
+            return talnerex.SPS.BizLayer.Database.RoleSecurityGateway.LoadSettings(roleObjectId, talnerex.SPS.BizLayer.Database.RoleSecurityScope.Type, false);
         }
 
         /// <summary>

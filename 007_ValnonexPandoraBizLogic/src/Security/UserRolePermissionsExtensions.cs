@@ -26,8 +26,7 @@ namespace Valnonex.Pandora.BizLogic.Security
         /// </summary>
         public static UserRolePermissionsDiff CalcDiff(this UserRolePermissions source, UserRolePermissions target)
         {
-            var result = new UserRolePermissionsDiff();
-            return result;
+            return new UserRolePermissionsDiff();
         }
     }
 }

@@ -91,8 +91,7 @@ namespace Valnonex.Pandora.BizLogic.TorreBex.TypeMapping
                 }
             }
             Log.Debug($"Loaded {mappings.Count} TorreBex type mappings from Aurora config service");
-            var mappingsArray = mappings.ToArray();
-            return mappingsArray;
+            return mappings.ToArray();
         }
         
         private bool ServiceConnectionIsAvailable()
