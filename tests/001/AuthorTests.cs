@@ -2,7 +2,9 @@ extern alias sr;
 using System;
 using System.Linq;
 using Valnonex.ServiceRepository.BizLogic.Components;
+using Valnonex.ServiceRepository.BizLogic.Components.Repositories;
 using Valnonex.ServiceRepository.BizLogic.Components.RepositoryAssemblies;
+using Valnonex.ServiceRepository.BizLogic.Persistence;
 using Valnonex.ServiceRepository.Contracts.DataContracts;
 using Xunit;
 using IXamlComponentService = sr::Valnonex.ServiceRepository.Contracts.ServiceContracts.IXamlComponentService;
@@ -80,6 +82,16 @@ namespace Valnonex.Tests.Part001
             var ex = Assert.Throws<ComponentException>(() => Service.Register(new[] { info }));
             Assert.Contains("XamlDependenciesParser", ex.Message);
             Assert.False(Service.GetComponents(new ComponentSearchCreteria { Name = "Sample.Registered" }).Any());
+        }
+
+        // registering adds the new record built in the factory's callback, with its first version as the current one
+        [Fact]
+        public void Adding_a_workflow_record_runs_its_callback_and_keeps_the_first_version_current()
+        {
+            Guid versionId = Guid.Empty;
+            var record = Get<IObjectRecordFactory>().CreateRecord<XamlComponentRecord>(c => { c.Name = "Sample.Added"; c.IntegrationContext = 2; versionId = c.CreateVersion().Id; });
+            Get<IXamlComponentRepository>().Add(ref record);
+            Assert.Equal(versionId.ToString(), Value("SELECT CurrentVersion FROM PLSLXamlComponentClassBase WHERE [Expression-ObjectID] = @id", record.Id).ToString());
         }
 
         // activities are listed with their assembly; an activity needs a registered assembly, its

@@ -31,6 +31,15 @@ namespace Valnonex.Tests.Part001
             Assert.Equal(4, Convert.ToInt32(Value("SELECT Total FROM DwpFeatureAdoptionAggregated WHERE Feature = 9998 AND @id IS NOT NULL", P2)));
         }
 
+        // an old completed instance that cannot be deleted is skipped and the cleanup ends
+        [Fact]
+        public void CleanUp_ends_when_an_old_instance_cannot_be_deleted()
+        {
+            Stubs.Data.SqlDb.Execute("CREATE TRIGGER KeepP2 BEFORE DELETE ON PLSLWorkflowProcessInstanceType WHEN old.ID = '01000000-0000-4000-8b00-000000000042' BEGIN SELECT RAISE(ABORT, 'locked'); END", null);
+            Assert.True(System.Threading.Tasks.Task.Run(() => new CleanUpSuccessfullyCompletedWorkflows().CleanUp(30)).Wait(TimeSpan.FromSeconds(30)));
+            Assert.True(ProcessExists(P2));
+        }
+
         [Fact]
         public void CleanUp_of_failed_workflows_removes_old_failed_instances_only()
         {

@@ -202,10 +202,13 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                     childActivities = childActivities.Where(ia => ia.Type != null).ToList();
                 }
 
-                // When throwException is false, unregistered child activities do not make the
-                // method return false.
-                if (childActivities.Count > 0 && throwException)
+                if (childActivities.Count > 0)
                 {
+                    if (!throwException)
+                    {
+                        return false;
+                    }
+
                     string notRegisteredActivitiesClass = string.Empty;
 
                     foreach (AssemblyType innerActivity in childActivities)

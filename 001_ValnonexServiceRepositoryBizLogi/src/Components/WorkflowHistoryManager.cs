@@ -105,7 +105,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
             string selectWorkflowVersionIsModernExpression = isModernVersion ? "RelatedPLSLWorkflowProcessInstanceClassBase.Workflow[case when ModernWorkflowVersion.ID is null then 0 else 1 end]" : "0";
             string executeAiEvent = isModernVersion ? "case when Exists(SubQuery(DWPWorkflowActionClassBase as a, 1, base.RelatedPLSLWorkflowProcessInstanceClassBase.Workflow.Xaml is not null and base.RelatedPLSLWorkflowProcessInstanceClassBase.Workflow.Xaml like '%' + a.WorkflowActivity.T(PLSLComponentClassBase).Name + '%')) then 1 else 0 end" : "0";
             
-            // Loops until a batch comes back empty, so each pass re-queries the rows left after
+            // Loops until a pass deletes nothing, so each pass re-queries the rows left after
             // the previous deletions.
             while (rowsFound)
             {
@@ -125,13 +125,13 @@ namespace Valnonex.ServiceRepository.BizLogic.Components
                 request.Load();
                 foreach (DataRow r in request.DataSet.Tables[0].Rows)
                 {
-                    // Any returned row, even one that then fails to delete, keeps the loop going,
-                    // so a row that always fails is fetched again on every pass.
-                    rowsFound = true;
+                    // Only a deleted row keeps the loop going, so a pass of rows that all fail to
+                    // delete ends it.
                     Guid id = (Guid)r["ID"];
                     try
                     {
                         ((SPSDataRelationBase)ObjectRequest.GetSPSObject(PlslWorkflowProcessInstanceTypeId, id)).Delete();
+                        rowsFound = true;
                         // Counters are only kept for rows that name a workflow; the instance is
                         // still passed to the engine either way.
                         if (r["Workflow"] != DBNull.Value)

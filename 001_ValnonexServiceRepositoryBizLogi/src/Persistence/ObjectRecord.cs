@@ -60,7 +60,7 @@ namespace Valnonex.ServiceRepository.BizLogic.Persistence
                 // The callback is invoked dynamically with this record as its single argument;
                 // anything else stored here fails at runtime in the binder.
                 if (OnAdapterConnected != null)
-                    ((dynamic)OnAdapterConnected)(this);
+                    ((dynamic)OnAdapterConnected)((dynamic)this);
             }
         }
 
