@@ -710,9 +710,9 @@ namespace Valnonex.CUSTUtility.Core
             if (value == null || value is DBNull) return "null";
             if (value.IsNumber(false)) return Convert.ToString(value, CultureInfo.InvariantCulture);
             if (value is bool b) return b ? "true" : "false";
-            // The flag is reversed from its name. When it is true, the date is written as a quoted
-            // RFC1123 string. When it is false, it is written as Unix milliseconds.
-            if (value is DateTime time) return dateAsMilliseconds ? "\"" + time.ToString("r", CultureInfo.InvariantCulture) + "\"" : time.ToUnixTimestampMilliseconds().ToString(CultureInfo.InvariantCulture);
+            // When the flag is true, the date is written as Unix milliseconds. When it is false, it
+            // is written as a quoted RFC1123 string.
+            if (value is DateTime time) return dateAsMilliseconds ? time.ToUnixTimestampMilliseconds().ToString(CultureInfo.InvariantCulture) : "\"" + time.ToString("r", CultureInfo.InvariantCulture) + "\"";
             return value.ToString().ToEcmaString();
         }
     }

@@ -428,7 +428,7 @@ namespace Valnonex.CUSTUtility.Core
             {
                 // Only the first value per key, by lowest sort order, goes into the output. An
                 // empty inner list would make First() throw.
-                return "{" + Environment.NewLine + Data.Select(a => a.Key.ToEcmaString() + ": " + a.Value.First().Value.Second.ToEcmaValue()).Join("," + Environment.NewLine) + Environment.NewLine + "}";
+                return "{" + Environment.NewLine + Data.Select(a => a.Key.ToEcmaString() + ": " + a.Value.First().Value.Second.ToEcmaValue(true)).Join("," + Environment.NewLine) + Environment.NewLine + "}";
             }
         }
 

@@ -53,8 +53,7 @@ WHERE v.Content LIKE '%{""__type"":2,""datatype"":""global"",""Id"":""________-_
 				var regEntryControls2 = new Regex(@"\{(\s)*string(\s)*:(\s)*[{]?[0-9A-Fa-f]{8}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{12}[}]?(\s)*\}", RegexOptions.Singleline);
 				var regGuid = new Regex(@"[0-9A-Fa-f]{8}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{12}", RegexOptions.Singleline);
 
-				// The command has no connection set here, so one must be assigned before
-				// ExecuteReader runs.
+				// ExecuteReader runs the command on the production database's connection.
 				ExecuteReader(command, reader =>
 				{
 					var id = reader.GetGuid(0);
@@ -142,11 +141,16 @@ WHERE t.DataModelExtention LIKE '%""path"":""$[GL]S$\[________-____-____-____-__
 
 		private void ExecuteReader(IDbCommand dbCommand, Action<IDataReader> processReader)
 		{
-			using (var sqlDataReader = dbCommand.ExecuteReader())
+			using (var connection = new SqlConnection(DataLayerUtils.Configuration.DatabaseConnectionString))
 			{
-				while (sqlDataReader.Read())
+				connection.Open();
+				dbCommand.Connection = connection;
+				using (var sqlDataReader = dbCommand.ExecuteReader())
 				{
-					processReader.Invoke(sqlDataReader);
+					while (sqlDataReader.Read())
+					{
+						processReader.Invoke(sqlDataReader);
+					}
 				}
 			}
 		}

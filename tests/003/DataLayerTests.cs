@@ -91,5 +91,20 @@ namespace Valnonex.Tests.Part003
             Assert.False(result.Ok);
             Assert.Equal("hello", DataLayerUtils.LoadSqlTable("SELECT [Value] FROM PDRDwpConfigurationClass WHERE [Key] = 'CUST.Host-Text'").Data.Rows[0][0]);
         }
+
+        [Fact]
+        public void Widget_relations_are_read_over_the_production_connection()
+        {
+            DataLayerUtils.Configuration.SetConnection(new DataLayerConnection(Connection, "SQLServer", false));
+            try
+            {
+                var error = Record.Exception(() => new WidgetRelationsExtractor().LoadStringToWidgetRelations());
+                Assert.Contains("SqlConnection.Open", error.StackTrace);
+            }
+            finally
+            {
+                DataLayerUtils.Configuration.SetConnection(null);
+            }
+        }
     }
 }

@@ -25,6 +25,14 @@ namespace Valnonex.Tests.Part003
         }
 
         [Fact]
+        public void ToEcmaValue_writes_a_date_as_milliseconds_when_asked_and_as_text_otherwise()
+        {
+            var date = new DateTime(2024, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            Assert.Equal("1704164645000", date.ToEcmaValue(true));
+            Assert.Equal("\"Tue, 02 Jan 2024 03:04:05 GMT\"", date.ToEcmaValue());
+        }
+
+        [Fact]
         public void A_missing_key_or_namespace_gives_the_default()
         {
             Assert.Equal(7, MplCustomData.GetInteger("CUST.Demo", "NoSuchKey", 7));

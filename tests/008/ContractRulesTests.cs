@@ -130,6 +130,14 @@ namespace Valnonex.Tests.Part008
         }
 
         [Fact]
+        public void Param_block_spans_its_lines_and_nested_parentheses()
+        {
+            var script = new Valnonex.Pandora.Contracts.DynamicOperations.PowershellScriptSource(
+                "param(\n    [Parameter(Mandatory = $true)]\n    [string]$Name,\n    [int]$Count = 5\n)\nWrite-Output $Name");
+            Assert.Equal("param(\n    [Parameter(Mandatory = $true)]\n    [string]$Name,\n    [int]$Count = 5\n)", script.ParamBlock);
+        }
+
+        [Fact]
         public void Widget_type_converter_handles_the_widget_type_enum()
         {
             var converter = new SupportedWidgetTypeConverter();

@@ -15,10 +15,10 @@ namespace Valnonex.Pandora.Contracts.DynamicOperations
         public string NoCustomAnnotations => LocationAnnotation.RemoveAnnotationsRegardlessOfCase(_script);
 
         /// <summary>
-        /// Takes the text from the first case-sensitive "param" to the end of its line, or an empty
-        /// string if there is none.
+        /// Takes the first case-sensitive "param" with its parenthesized block, over several lines
+        /// and nested parentheses, or an empty string if there is none.
         /// </summary>
-        public string ParamBlock => Regex.Match(_script, "param.*(.*)").Value;
+        public string ParamBlock => Regex.Match(_script, @"param\s*\((?>[^()]+|\((?<open>)|\)(?<-open>))*(?(open)(?!))\)").Value;
 
         public string Original => _script;
 
