@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Valnonex.Common.Collections;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions.Categories;
 using Valnonex.DWP.Workflows.Contracts.Persistence;
@@ -25,7 +26,12 @@ namespace Valnonex.DWP.Workflows.BizLogic
         public FlowActionCategoryInfo[] GetCategories(bool localize = true)
         {
             var categories = GetAllCategories();
-            if (localize) LocalizeCategories(categories);
+            if (localize)
+            {
+                // Localization is written onto copies, so the cached categories keep their own text.
+                categories = categories?.Select(c => new FlowActionCategoryInfo { Id = c.Id, Name = c.Name, Description = c.Description }).ToArray();
+                LocalizeCategories(categories);
+            }
             return categories;
         }
 
@@ -51,8 +57,8 @@ namespace Valnonex.DWP.Workflows.BizLogic
         }
 
         /// <summary>
-        /// Localization is written onto the category objects themselves. When they come from the
-        /// cache, the shared cached instances are changed.
+        /// Localization is written onto the category objects given, which are copies of the cached
+        /// ones.
         /// </summary>
         private void LocalizeCategories(IReadOnlyCollection<FlowActionCategoryInfo> categories)
         {

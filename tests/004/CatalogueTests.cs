@@ -21,6 +21,8 @@ namespace Valnonex.Tests.Part004
             var german = InCulture("de-DE", () => service.GetCategories());
             Assert.Equal("Tickets (de)", german.Single(c => c.Id == C1).Name);
             Assert.Equal("User steps", german.Single(c => c.Id == C2).Description);
+            // the cached categories keep their own text
+            Assert.Equal("Tickets", service.GetCategories(false).Single(c => c.Id == C1).Name);
         }
 
         // the functions with their category name and localized description

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using Valnonex.Common.Collections;
 using Valnonex.DWP.Workflows.BizLogic.Code;
 using Valnonex.DWP.Workflows.BizLogic.Editors;
+using Valnonex.DWP.Workflows.BizLogic.Extensions;
 using Valnonex.DWP.Workflows.BizLogic.NewTransformation;
 using Valnonex.DWP.Workflows.Contracts.DataContracts.Actions;
 using Valnonex.DWP.Workflows.Contracts.Exceptions.Descriptors;
@@ -78,10 +79,20 @@ namespace Valnonex.Tests.Part004
             twice.Register(() => new FlowActionPropertyBooleanEditor(null));
             Assert.Throws<FlowActionEditorDescriptorRegisterException>(() => twice.Get("Boolean"));
 
+            // editors made after the first ones keep their own names
+            var again = new FlowActionEditorContainer();
+            again.Register(() => new FlowActionPropertyCommonEditor(null));
+            again.Register(() => new FlowActionPropertyBooleanEditor(null));
+            Assert.IsType<FlowActionPropertyCommonEditor>(again.Get("Common"));
+
             var staticValue = "{{{\"Kind\":\"Expression\",\"IsStaticValue\":true,\"Expression\":\"true\"}}}".GetValuePlaceholder();
             Assert.Equal("", boolean.GetDisplayValue(staticValue, new FlowActionPropertyInfo(), null));
             Assert.Empty((string[])common.GetDisplayValue(new ValuePlaceholder("not json"), new FlowActionPropertyInfo(), null));
         }
+
+        // a Float value is typed as a fractional number
+        [Fact]
+        public void Float_is_a_fractional_type() => Assert.Equal(typeof(float), ParameterDataType.Float.ToMostSuitableType());
 
         // a transformer is found by the activity property's type (an enum by the Enum entry)
         [Fact]

@@ -42,6 +42,14 @@ namespace Valnonex.Tests.Part004
             Assert.NotEmpty(service.GetClassAttributes("SPSUserType", new SchemaAttributeRequest { TargetType = 999, TargetClass = "SPSUserClassBase" }));
         }
 
+        // an integer attribute is listed with the integer data type
+        [Fact]
+        public void Integer_attribute_has_the_integer_type()
+        {
+            var steps = Service.GetClassAttributes("DWPWorkflowActionType", new SchemaAttributeRequest()).Single(c => c.Name == "DWPWorkflowActionClassBase");
+            Assert.Equal((int)Valnonex.DWP.Workflows.Contracts.DataContracts.Actions.ParameterDataType.Integer, steps.Attributes.Single(a => a.Name == "IntegrationContext").Type);
+        }
+
         // the ASQL expression of a relation path from an entity, with its display text
         [Fact]
         public void GetExpression_follows_the_relation_path()

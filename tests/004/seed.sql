@@ -85,6 +85,8 @@ INSERT OR IGNORE INTO SchemaObjectType (ID, Name, DisplayName, BaseClass) VALUES
 INSERT OR IGNORE INTO SchemaObjectTypeClass (TypeID, ClassID) VALUES
  ('5b1a6d2e-0004-4000-8000-000000000002', '04000000-0000-4000-8c00-000000000003'), ('5b1a6d2e-0004-4000-8000-000000000002', '04000000-0000-4000-8c00-000000000004');
 INSERT OR IGNORE INTO SchemaMetaInfo (Target, Name, [Key], Value) VALUES ('Class', 'DWPWorkflowActionClassProperty', 'Multiple', 'True');
+-- (the steps' integration context as an integer attribute)
+INSERT OR IGNORE INTO SchemaObjectAttribute (ID, ClassID, Name, Type) VALUES ('04000000-0000-4000-8a00-000000000031', '04000000-0000-4000-8c00-000000000003', 'IntegrationContext', 2);
 CREATE TABLE IF NOT EXISTS DWPWorkflowActionType (ID UNIQUEIDENTIFIER PRIMARY KEY);
 INSERT INTO DWPWorkflowActionType (ID) VALUES ('04000000-0000-4000-8d00-000000000001'), ('04000000-0000-4000-8d00-000000000002');
 -- XAML workflow X1 without a released version

@@ -21,10 +21,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 		public FlowActionArrayPickerEditor(IValueTypeService valueTypeService) => ValueTypeService = valueTypeService;
 
 		/// <summary>
-		/// The static constructor sets the shared static Name on the base class, so the value
-		/// depends on which editor type was initialised last.
+		/// The static constructor files the name under this editor's own type in the base class.
 		/// </summary>
-		static FlowActionArrayPickerEditor() => Name = "ArrayPicker";
+		static FlowActionArrayPickerEditor() => Names[typeof(FlowActionArrayPickerEditor)] = "ArrayPicker";
 
 		public override object GetDisplayValue(ValuePlaceholder valuePlaceholder,
                                                FlowActionPropertyInfo actionProperty,

@@ -27,7 +27,7 @@ namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 			_displayValueCalculator = displayValueCalculator;
 		}
 
-		static FlowActionEnumPickerEditor() => Name = "wfdesigner-action-editor-enum";
+		static FlowActionEnumPickerEditor() => Names[typeof(FlowActionEnumPickerEditor)] = "wfdesigner-action-editor-enum";
 
 		public override object GetDisplayValue(ValuePlaceholder valuePlaceholder,
 											   FlowActionPropertyInfo actionProperty,

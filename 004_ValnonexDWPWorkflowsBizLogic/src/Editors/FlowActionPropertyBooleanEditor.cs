@@ -19,7 +19,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 
         public FlowActionPropertyBooleanEditor(IValueTypeService valueTypeService) => ValueTypeService = valueTypeService;
 
-        static FlowActionPropertyBooleanEditor() => Name = "Boolean";
+        static FlowActionPropertyBooleanEditor() => Names[typeof(FlowActionPropertyBooleanEditor)] = "Boolean";
 
         public override object GetDisplayValue(
             ValuePlaceholder valuePlaceholder,

@@ -20,7 +20,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 
 		public FlowActionPropertyCommonEditor(IValueTypeService valueTypeService) => ValueTypeService = valueTypeService;
 
-		static FlowActionPropertyCommonEditor() => Name = "Common"; 
+		static FlowActionPropertyCommonEditor() => Names[typeof(FlowActionPropertyCommonEditor)] = "Common"; 
 
 		public override object GetDisplayValue(ValuePlaceholder valuePlaceholder,
                                                FlowActionPropertyInfo actionProperty,

@@ -19,7 +19,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 
         public FlowActionPropertyDateEditor(IValueTypeService valueTypeService) => _valueTypeService = valueTypeService;
 
-        static FlowActionPropertyDateEditor() => Name = "Date";
+        static FlowActionPropertyDateEditor() => Names[typeof(FlowActionPropertyDateEditor)] = "Date";
 
         public override object GetDisplayValue(
             ValuePlaceholder valuePlaceholder,

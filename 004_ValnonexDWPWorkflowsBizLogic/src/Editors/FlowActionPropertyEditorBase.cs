@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Concurrent;
 using Valnonex.DWP.Workflows.Contracts.Editors;
 using Valnonex.DWP.Workflows.Contracts.Transformation.Placeholders;
 using Newtonsoft.Json;
@@ -9,19 +11,17 @@ using Valnonex.DWP.Workflows.Contracts.Document;
 namespace Valnonex.DWP.Workflows.BizLogic.Editors
 {
 	/// <summary>
-	/// Base for all editors: holds the shared static Name, the per-call context and the
+	/// Base for all editors: holds each editor's name, the per-call context and the
 	/// configuration parsed from JSON.
 	/// </summary>
 	public abstract class FlowActionPropertyEditorBase<T> : IFlowActionEditor
 		where T : class, IFlowActionEditorConfiguration, new()
 	{
-		public static string Name { get; protected set; }
+		// Editors with the same configuration type share this base type and its statics, so each
+		// editor's static constructor files its name under its own type.
+		protected static readonly ConcurrentDictionary<Type, string> Names = new ConcurrentDictionary<Type, string>();
 
-		// Editors with the same configuration type share the static Name, so each instance keeps the
-		// value its own static constructor set (it runs just before the first instance is made).
-		private readonly string _name = Name;
-
-		string IFlowActionEditor.Name => _name;
+		string IFlowActionEditor.Name => Names[GetType()];
 
 		protected FlowActionEditorContext Context { get; private set; }
 

@@ -19,7 +19,7 @@ namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 
 		public FlowActionPropertyNumericEditor(IValueTypeService valueTypeService) => ValueTypeService = valueTypeService;
 
-		static FlowActionPropertyNumericEditor() => Name = "Numeric";
+		static FlowActionPropertyNumericEditor() => Names[typeof(FlowActionPropertyNumericEditor)] = "Numeric";
 
         
         public override object GetDisplayValue(ValuePlaceholder valuePlaceholder,

@@ -35,7 +35,7 @@ namespace  Valnonex.DWP.Workflows.BizLogic.Editors
 			_displayValueCalculator = displayValueCalculator;
 		}
 
-		static FlowActionPropertyObjectEditor() => Name = "wfdesigner-action-editor-objects";
+		static FlowActionPropertyObjectEditor() => Names[typeof(FlowActionPropertyObjectEditor)] = "wfdesigner-action-editor-objects";
 
 		public override object GetDisplayValue(ValuePlaceholder valuePlaceholder,
                                                FlowActionPropertyInfo actionProperty,

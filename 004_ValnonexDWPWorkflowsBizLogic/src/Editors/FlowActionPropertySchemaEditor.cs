@@ -28,7 +28,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 
         static FlowActionPropertySchemaEditor()
         {
-            Name = "wfdesigner-action-editor-schema";
+            Names[typeof(FlowActionPropertySchemaEditor)] = "wfdesigner-action-editor-schema";
         }
 
         public override object GetDisplayValue(ValuePlaceholder valuePlaceholder, FlowActionPropertyInfo actionProperty, FlowActionItemBase documentAction)

@@ -10,7 +10,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Editors
 
         static FlowActionPropertyTextEditor()
         {
-            Name = "wfdesigner-action-editor-string";
+            Names[typeof(FlowActionPropertyTextEditor)] = "wfdesigner-action-editor-string";
         }
     }
 }

@@ -51,9 +51,8 @@ namespace Valnonex.DWP.Workflows.BizLogic.Extensions
                 case ParameterDataType.Enum:
                     suitableType = typeof(Guid);
                     break;
-                // Float is mapped to int, not float; Single is the type that maps to float.
                 case ParameterDataType.Float:
-                    suitableType = typeof(int);
+                    suitableType = typeof(float);
                     break;
                 case ParameterDataType.ObjectCondition:
                     suitableType = typeof(ComplianceRuleObjectActionContext);

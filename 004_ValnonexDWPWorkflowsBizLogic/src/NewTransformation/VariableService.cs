@@ -39,10 +39,9 @@ namespace Valnonex.DWP.Workflows.BizLogic.NewTransformation
                     return typeof(string);
                 case ParameterDataType.ObjectId:
                     return typeof(Guid);
-                // Float maps to int here, the same as in ToMostSuitableType, so both mappings must
-                // change together.
+                // Float maps to float, the same as in ToMostSuitableType.
                 case ParameterDataType.Float:
-                    return typeof(int);
+                    return typeof(float);
                 default:
                     return typeof(object);
             }

@@ -306,6 +306,7 @@ namespace Valnonex.DWP.Workflows.BizLogic.Schema
                 case AttributeType.Decimal:
                     return ParameterDataType.Long;
                 case AttributeType.Integer:
+                    return ParameterDataType.Integer;
                 case AttributeType.NToOneRelation:
                 case AttributeType.NToMRelation:
                     return ParameterDataType.String;

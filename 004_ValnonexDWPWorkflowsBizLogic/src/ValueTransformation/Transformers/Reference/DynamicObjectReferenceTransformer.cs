@@ -32,15 +32,14 @@ namespace Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers.Refer
         protected override DynamicObjectReference TransformToObjectReference(DynamicObjectValueType valueType, ActivityPropertyInfo propertyInfo, ObjectEditorConfiguration editorConfiguration, string actionId)
         {
             // The result object carries no id; only its name and kind are known here. A Class data
-            // type maps to Type and everything else to Class, the reverse of what the names
-            // suggest.
+            // type maps to Class and everything else to Type.
             var resultSchemaObject = new SchemaObjectDescriptor
             {
                 ObjectId = Guid.Empty,
                 SchemaObjectName = propertyInfo.EntityName,
                 SchemaObjectType = propertyInfo.DataType == ParameterDataType.Class
-                    ? SchemaObjectType.Type
-                    : SchemaObjectType.Class
+                    ? SchemaObjectType.Class
+                    : SchemaObjectType.Type
             };
 
             // entityName comes from the referenced action, not from propertyInfo, so the base
