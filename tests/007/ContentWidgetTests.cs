@@ -208,5 +208,11 @@ namespace Valnonex.Tests.Part007
             _user.UserId = U2;
             Assert.Equal(3, Controls(templates.GetContentWidgetTemplate(Tpl)).Length);
         }
+
+        [Fact]
+        public void Copy_OfAnUnknownWidgetReportsTheFailure()
+        {
+            Assert.Equal("WidgetNotFound", Assert.Throws<PandoraException>(() => Widgets.Copy(Id("9a02", 0xee), "Copy", "PDRContentWidgetTypeDialog", false, false, 0)).Key);
+        }
     }
 }

@@ -252,6 +252,13 @@ namespace Valnonex.Tests.Part007
             Assert.Throws<PandoraException>(() => NewSqlQuery("DELETE FROM DQTicketClassBase"));
         }
 
+        [Fact]
+        public void SavingASqlDataQuery_ValidatesWithoutKeepingChanges()
+        {
+            NewSqlQuery("REPLACE INTO DQTicketClassBase (ID, Subject) VALUES ('07000000-0000-4000-1d11-000000000001', 'Renamed')");
+            Assert.Equal(1, Db.GetRecordCount("DQTicketClassBase", "Subject = 'Printer jam'"));
+        }
+
         private sealed class Adapters : Valnonex.Common.DomainModel.ITypeAdapterFactory
         {
             public Valnonex.Common.DomainModel.ITypeAdapter Create() => new Valnonex.Common.DomainModel.Adapter.AutomapperTypeAdapter();

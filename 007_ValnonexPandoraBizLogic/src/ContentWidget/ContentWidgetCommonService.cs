@@ -765,12 +765,13 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 }
                 catch (PandoraException ex)
                 {
-                    // Only unique-name failures are rethrown; other repository errors are
-                    // swallowed and leave objInfo null.
+                    // Unique-name failures are reported with their own message; other repository
+                    // errors are rethrown.
                     if (ex.Message?.IndexOf("unique") > 0)
                     {
                         throw new PandoraException("NotUniqueName", "The name of the Layout Template copy has to be unique");
                     }
+                    throw;
                 }
 
                 // Non-short-circuit & is used, but both sides are plain bools, so the result
@@ -796,7 +797,6 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                 // The whole cache is dropped so the new copy is loaded on the next request.
                 ClearWidgetsCache();
 
-                // Can be null when the copy failed with an error other than a duplicate name.
                 return objInfo!;
             }
         }

@@ -720,7 +720,7 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
         public void ValidateSqlOnServer(string sqlText, string errorKey, string errorMessageTemplate)
         {
             var errors = new List<string>();
-            if (Regex.IsMatch(sqlText, @"\b(UPDATE|INSERT|DELETE|CREATE|ALTER|DROP|EXEC)\b", RegexOptions.IgnoreCase))
+            if (Regex.IsMatch(sqlText, @"\b(UPDATE|INSERT|DELETE|CREATE|ALTER|DROP|EXEC|COMMIT|ROLLBACK)\b", RegexOptions.IgnoreCase))
             {
                 throw new PandoraException(false, errorKey, errorMessageTemplate, GRM.GetString(typeof(DataQueryService), "OnlySelectQueryIsAllowedInThisField"));
             }
@@ -729,6 +729,8 @@ namespace Valnonex.Pandora.BizLogic.DataQuery
                 var wrapQueryToIteration =
                     $@"
 declare @SqlText nvarchar(max) = '{sqlText.Replace("'", "''")}';
+begin tran
+save tran SqlTextCheck
 begin try
 	declare @start_time datetime = GetDate()
 	exec sp_ExecuteSQL @SqlText, N'@LCID_long int, @LCID_short int, @CurrentUserId UniqueIdentifier', @LCID_long = @LCID_long, @LCID_short = @LCID_short, @CurrentUserId = @CurrentUserId
@@ -739,7 +741,14 @@ begin try
 end try
 begin catch
 	select error_line() AS ErrorLine ,error_message() AS ErrorMessage, error_severity() AS ErrorSeverity, error_number() AS ErrorNumber, error_state() AS ErrorState, error_procedure() AS ErrorProcedure
-end catch";
+end catch
+if xact_state() = -1
+	rollback tran
+else
+begin
+	rollback tran SqlTextCheck
+	commit tran
+end";
                 var dataQueryResult = _repository.GetSqlQueryData(wrapQueryToIteration, SqlDataQueryTimeout);
 
                 if (dataQueryResult.TotalCount > 0)

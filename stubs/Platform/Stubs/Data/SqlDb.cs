@@ -531,13 +531,14 @@ namespace Stubs.Data
         }
 
         /// <summary>
-        /// DECLARE @s NVARCHAR(MAX) = '..'; BEGIN TRY .. EXEC sp_ExecuteSQL @s .. END TRY BEGIN CATCH SELECT .. error_message() .. END CATCH:
-        /// SQLite has no TRY, so the statement in @s is compiled here (EXPLAIN, nothing runs): when it compiles the batch is that
-        /// statement, else the CATCH select with the error functions replaced by the error's message (error_message()) and NULL.
+        /// DECLARE @s NVARCHAR(MAX) = '..'; [BEGIN TRAN SAVE TRAN name] BEGIN TRY .. EXEC sp_ExecuteSQL @s .. END TRY BEGIN CATCH SELECT .. error_message() .. END CATCH
+        /// [IF .. ROLLBACK TRAN ..]: SQLite has no TRY, so the statement in @s is compiled here (EXPLAIN, nothing runs): when it compiles the batch is that
+        /// statement (nothing when the batch rolls its transaction back and the statement writes), else the CATCH select with the error functions
+        /// replaced by the error's message (error_message()) and NULL.
         /// </summary>
         private static string RewriteTryCatch(string s)
         {
-            var m = Regex.Match(s, @"^\s*DECLARE\s+(@\w+)\s+N?VARCHAR\s*\(\s*MAX\s*\)\s*=\s*N?'((?:[^']|'')*)'\s*;?\s*BEGIN\s+TRY\b(.*?)\bEND\s+TRY\s+BEGIN\s+CATCH\b(.*?)\bEND\s+CATCH\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            var m = Regex.Match(s, @"^\s*DECLARE\s+(@\w+)\s+N?VARCHAR\s*\(\s*MAX\s*\)\s*=\s*N?'((?:[^']|'')*)'\s*;?\s*(?:BEGIN\s+TRAN\w*\s+SAVE\s+TRAN\w*\s+\w+\s+)?BEGIN\s+TRY\b(.*?)\bEND\s+TRY\s+BEGIN\s+CATCH\b(.*?)\bEND\s+CATCH\s*;?(\s*IF\b.*\bROLLBACK\s+TRAN\b.*?)?\s*;?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             if (!m.Success || !Regex.IsMatch(m.Groups[3].Value, @"\bEXEC(UTE)?\s+sp_ExecuteSQL\s+" + m.Groups[1].Value + @"\b", RegexOptions.IgnoreCase)) return s;
             string statement = Rewrite(m.Groups[2].Value.Replace("''", "'"));
             try
@@ -546,7 +547,10 @@ namespace Stubs.Data
                 {
                     cmd.CommandText = "EXPLAIN " + statement;
                     cmd.Transaction = _transaction;
-                    using (cmd.ExecuteReader()) { }
+                    bool writes = false;
+                    using (var reader = cmd.ExecuteReader())
+                        while (reader.Read()) writes |= reader.GetString(1) == "Transaction" && Convert.ToInt64(reader.GetValue(3)) != 0;
+                    if (writes && m.Groups[5].Success) return "SELECT NULL WHERE 0";
                 }
                 return statement;
             }
