@@ -184,6 +184,9 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor
                     // the new text differs.
                     PreviousHtmlSource = _htmlSource;
                     _htmlSource = value;
+                    // Changed text may name other variables, so the next validation checks the
+                    // placeholders again.
+                    _isAllPlaceHoldersExist = false;
 
                     RaisePropertyChanged(() => HtmlSource);
                 }
@@ -430,8 +433,7 @@ namespace Valnonex.Workflows.Activities.Design.Controls.PlaceHolderRichEditor
 
         protected override void OnValidate(ErrorMessageVisitor errorMessageVisitor)
         {
-            // After one validation passes, the flag is never reset here, so later text changes are
-            // not checked again.
+            // A passed check is kept until HtmlSource changes.
             if (!_isAllPlaceHoldersExist)
             {
                 StringBuilder strError = new StringBuilder();

@@ -91,24 +91,23 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
         }
 
         /// <summary>
-        /// This command opens the variable or expression browser for every type; CreateViewModel
-        /// returns true on cancel, so no change is raised.
+        /// This command opens the localized text editor for string attributes and the variable
+        /// browser for other types; CreateViewModel returns true on cancel, so no change is raised.
         /// </summary>
         public void ShowEditorDialog()
         {
-            if (CreateViewModel(EditorType.VariableOrExpression))
+            if (CreateViewModel(EditorType.Default))
                 return;
 
             RaiseValueChanged();
         }
 
         /// <summary>
-        /// Despite its name this command opens the localized text editor for string attributes and
-        /// the variable browser for other types.
+        /// This command opens the variable or expression browser for every type.
         /// </summary>
         public void ShowSelectVariableEditorDialog()
         {
-            if (CreateViewModel(EditorType.Default))
+            if (CreateViewModel(EditorType.VariableOrExpression))
                 return;
 
             RaiseValueChanged();
