@@ -371,9 +371,9 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
 
             if (objAttribute != null)
             {
-                // Rows are always created with Link type whatever the definition is, and with an
-                // empty id when no definition is chosen.
-                OutputItems.Add(new OutputItem(ModelItem, new SchemaObjectDescriptor(DataDefinition?.Id ?? Guid.Empty, SchemaObjectType.Link, DataDefinition?.Name))
+                // Rows take the definition's schema object type, and an empty id when no
+                // definition is chosen.
+                OutputItems.Add(new OutputItem(ModelItem, new SchemaObjectDescriptor(DataDefinition?.Id ?? Guid.Empty, SchemaObjectType, DataDefinition?.Name))
                 {
                     ObjectAttributeReference = objAttribute
                 });

@@ -166,7 +166,7 @@ namespace Valnonex.Workflows.Activities.Design.ArgumentEditor.ViewModel.Data
         {
             ResourceDescriptor resourceDescriptor;
             ResourceDescriptorObjectReference resDescRef = ObjectReference as ResourceDescriptorObjectReference;
-            if (resDescRef != null)
+            if (resDescRef != null && resDescRef.ResourceDescriptor != null)
             {
                 // The descriptor is cloned so cancelling the dialog leaves the stored value
                 // unchanged.
