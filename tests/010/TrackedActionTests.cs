@@ -36,5 +36,21 @@ namespace Valnonex.Tests.Part010
             Assert.Null(tracking.GetStatus(User));
             Assert.Equal(10.0, Convert.ToDouble(Scalar($"SELECT Minutes FROM SPSActivityClassTimeTracking WHERE [Expression-ObjectID] = '{Incident}' AND ActivityType = 1")));
         }
+
+        [Fact]
+        public void APreviewOfAnotherTicketIsTrackedWhileOneIsInProgress()
+        {
+            var tracking = Service<IAutoTimeTrackingService>();
+            tracking.SetStatus(User, new[] { new TrackTimeItemStatus { ObjectId = Problem1, TypeName = "SPSActivityTypeGroupTicket", StartDate = DateTime.UtcNow } });
+            tracking.TrackUserAction(User, new TrackTimeUserAction
+            {
+                ID = Guid.NewGuid(), WidgetAction = TrackTimeWidgetActionTypes.NewTracking, WidgetType = TrackTimeWidgetTypes.ContentPreview,
+                Items = new[] { new TrackTimeItemStatus { ObjectId = Incident, TypeName = "SPSActivityTypeIncident" } }
+            });
+
+            var ticket = tracking.GetStatus(User).Single().TicketId;
+            tracking.Stop(User);
+            Assert.Equal("I-1", ticket);
+        }
     }
 }

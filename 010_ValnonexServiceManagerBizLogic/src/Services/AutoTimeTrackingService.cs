@@ -321,9 +321,15 @@ namespace Valnonex.ServiceManager.BizLogic.Services
                 if (itemsInProgress != null && itemsInProgress.Length == 1)
                 {
                     var itemInProgress = itemsInProgress[0];
-                    // Nothing is booked when the new ticket is not the user's in-progress work, or
-                    // when it is the same ticket already in progress.
-                    if (!IsProgressActivityForUser(activeTicketInfo, userID) || itemInProgress.ObjectId == activeTicketInfo.Id)
+                    // Nothing is booked when the new ticket is not the user's in-progress work (its
+                    // action is then tracked, as without in-progress items), or when it is the same
+                    // ticket already in progress.
+                    if (!IsProgressActivityForUser(activeTicketInfo, userID))
+                    {
+                        return true;
+                    }
+
+                    if (itemInProgress.ObjectId == activeTicketInfo.Id)
                     {
                         return false;
                     }

@@ -205,8 +205,9 @@ namespace Valnonex.ServiceRepository.BizLogic.Components.Xaml
 
         public ValidationResults Validate()
         {
-            // This needs a non-null Root, which means the workflow must contain a Flowchart.
-            return ActivityValidationServices.Validate((Activity)Root.GetCurrentValue());
+            // The Flowchart Root is validated when there is one; a workflow without a Flowchart,
+            // such as a sequence-based one, has its implementation validated instead.
+            return ActivityValidationServices.Validate(Root != null ? (Activity)Root.GetCurrentValue() : _workflow.Implementation);
         }
 
         private static ModelItemCollection CheckVariables(ModelItem scope)

@@ -46,14 +46,14 @@ namespace Valnonex.DWP.Workflows.BizLogic.ValueTransformation.Transformers.Refer
             // object can differ from the result object.
             var (entityName, flowActionPropertyInfo) = _flowActionService.GetEntityName(Context.Document, valueType.ActionId, valueType, propertyInfo);
             
-            bool isCi = _flowActionService.IsEntityCi(entityName);
-
             // entityName is passed by ref and may be rewritten while the expression is validated,
-            // so the CI check above was made on the value before that rewrite.
+            // so the CI check below is made on the value after that rewrite.
             var validExpression = _schemaExpressionService.GetValidExpression(ref entityName, propertyInfo.EntityName, valueType, propertyInfo.Editor == FlowActionPropertyEditorType.ReferenceList);
 
-            // The id lookup must use the possibly rewritten entityName, while the name shown is
-            // the one from the referenced action's property info.
+            bool isCi = _flowActionService.IsEntityCi(entityName);
+
+            // The CI check and the id lookup use the possibly rewritten entityName, while the name
+            // shown is the one from the referenced action's property info.
             var baseSchemaObject = new SchemaObjectDescriptor
             {
                 ObjectId = isCi ? _schemaService.GetTypeIdByName(entityName) : _schemaService.GetClassIdFromName(entityName),
