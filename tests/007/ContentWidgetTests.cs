@@ -9,6 +9,7 @@ using Valnonex.Contracts.Common.Security;
 using Valnonex.Pandora.Contracts;
 using Valnonex.Pandora.Contracts.ContentWidget;
 using Valnonex.Pandora.Contracts.ContentWidget.Dashboard;
+using Valnonex.Pandora.Contracts.ContentWidget.Widget;
 using Valnonex.Pandora.Contracts.Security.ObjectAccess;
 using p007::Valnonex.Pandora.Persistence.Contracts;
 using Valnonex.Persistence.Contracts;
@@ -92,6 +93,29 @@ namespace Valnonex.Tests.Part007
             Assert.Equal(string.Empty, Widgets.CheckWidgetForApplication("CWTicketType", "sd", null));
             // without create dialogs (type 2) only D1 is left, which edits, and agents may not edit
             Assert.Equal("DialogShouldBePurpose", Assert.Throws<PandoraException>(() => Widgets.CheckWidgetForApplication("CWTicketType", "sd", 2)).Key);
+        }
+
+        [Fact]
+        public void CheckWidgetForApplication_DialogWithoutApplicationsServesEveryApplication()
+        {
+            _user.Roles = new[] { Id("8f21", 1).ToString() };
+            Assert.Equal(string.Empty, Widgets.CheckWidgetForApplication("CWTicketType", "sd", null));
+            Assert.Equal(string.Empty, Widgets.CheckWidgetForApplication("CWTicketType", "portal", null));
+        }
+
+        [Fact]
+        public void GetMobileWidget_OfAMissingWidgetIsNull() => Assert.Null(Widgets.GetMobileWidget(Id("9a02", 0xee)));
+
+        [Fact]
+        public void WidgetInstances_KeepEachUsersEditFlag()
+        {
+            var instances = Container.Get<IWidgetInstanceService>();
+            _user.UserId = U2;
+            var owners = instances.GetByNavigationId(Id("9a0d", 1), true);
+            _user.UserId = U1;
+            var others = instances.GetByNavigationId(Id("9a0d", 1), true);
+
+            Assert.Equal((true, false), (owners.Single().IsEditable, others.Single().IsEditable));
         }
 
         [Fact]

@@ -460,6 +460,7 @@ INSERT INTO SchemaObjectTypeClass (TypeID, ClassID) SELECT '07000000-0000-4000-7
  WHERE Name IN ('PDRDataQueryFilterClassBase', 'PDRDataQueryClassFilter', 'PDRAudienceClass');
 UPDATE SchemaObjectType SET DisplayName = CASE Name WHEN 'PDRContentWidgetTypeList' THEN 'Dataset View' WHEN 'PDRContentWidgetTypeDialog' THEN 'Dialog'
  WHEN 'PDRContentWidgetTypeObjectDetails' THEN 'Preview' ELSE 'Navigation Item' END WHERE Name IN ('PDRContentWidgetTypeList', 'PDRContentWidgetTypeDialog', 'PDRContentWidgetTypeObjectDetails', 'PDRNavigationItemType');
--- dashboard widget instances (none stored)
+-- dashboard widget instances: I1 of user U2 on page 9a0d-01
 CREATE TABLE IF NOT EXISTS PDRWidgetInstanceClass (ID UNIQUEIDENTIFIER PRIMARY KEY, Title NVARCHAR(200), TitleString UNIQUEIDENTIFIER, Priority INT, Hidden BIT, Width INT, Height INT,
  Configuration NVARCHAR(100000), Customization NVARCHAR(100000), Widget UNIQUEIDENTIFIER, Owner UNIQUEIDENTIFIER, NavigationItem UNIQUEIDENTIFIER, Editors NVARCHAR(4000));
+INSERT INTO PDRWidgetInstanceClass (ID, Title, Owner, NavigationItem) VALUES ('07000000-0000-4000-9a0e-000000000001', 'Tickets', '07000000-0000-4000-8f40-000000000002', '07000000-0000-4000-9a0d-000000000001');

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Valnonex.Common;
 using Valnonex.Common.Collections;
@@ -220,9 +221,8 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
         public ContentWidgetBase? GetMobileWidget(Guid widgetId)
         {
             var result = GetWidgetTemplate(widgetId);
-            // Assumes GetWidgetTemplate found the widget; a missing widget ends in a null
-            // reference here.
-            if (result!.Template is not ContentWidgetTemplateInfo template)
+            // A missing widget (null) is returned as it is.
+            if (result?.Template is not ContentWidgetTemplateInfo template)
             {
                 return result;
             }
@@ -879,17 +879,13 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
                     .Where(item => item.Enabled)
                     .SelectMany(item =>
                     {
-                        if (string.IsNullOrEmpty(item.Applications))
-                        {
-                            // A widget without applications is assigned the caller's application
-                            // code; this writes to the shared cache item while only a read lock is
-                            // held.
-                            item.Applications = applicationCode ?? "";
-                        }
+                        // A widget without applications counts for the caller's application
+                        // code; the shared cache item is left unchanged.
+                        var applications = string.IsNullOrEmpty(item.Applications) ? applicationCode ?? "" : item.Applications;
 
                         // Each application code of a widget maps to that widget. A code listed
                         // twice for one widget makes ToDictionary throw.
-                        return item.Applications.Replace(", ", ",").Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToDictionary(x => x, _ => item);
+                        return applications.Replace(", ", ",").Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToDictionary(x => x, _ => item);
                     })
                     .ToLookup(x => x.Key, x => x.Value)
                     .ToDictionary(x => x.Key, s => s.Where(x => allowedWidgetTypes.Contains(x.WidgetType)).OrderBy(x => x.Priority).ToList());
@@ -1108,10 +1104,9 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 
             widgets = result.ToList();
 
-            var value = widgets.ToArray();
+            // Localization writes to copies, so the shared cache items keep their stored titles.
+            var value = widgets.Select(w => ShallowCopy(w)).ToArray();
 
-            // Localization writes to the shared cache items, so titles follow the culture of the
-            // latest request that read them.
             LocalizeWidgetsFinishTitle(value);
 
             LocalizeWidgetsDisplayName(value);
@@ -1120,6 +1115,12 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
 
             return value;
         }
+
+        private static readonly MethodInfo MemberwiseCloneMethod =
+            typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        internal static T ShallowCopy<T>(T source) where T : class =>
+            (T)MemberwiseCloneMethod.Invoke(source, null);
 
         private void ReliveWidgetsCache()
         {

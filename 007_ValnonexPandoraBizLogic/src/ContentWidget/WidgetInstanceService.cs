@@ -60,10 +60,11 @@ namespace Valnonex.Pandora.BizLogic.ContentWidget
         {
             // The audience check only runs when skipAudienceCheck is false, so
             // DeleteByNavigationId sees every widget on the page, not just the ones this user may
-            // view.
+            // view. Each request works on copies, so the per-user edit flag and titles stay out of
+            // the shared cache.
             var widgetInstances = _allWidgetInstancesCache
                 .Where(w => w.Value.NavigationItem == navigationId && w.Value.Id != null && (skipAudienceCheck || _audienceManager.CheckAudience(w.Value.Id.Value)))
-                .Select(wi => CustomizeWidgetInstanceInfo(wi.Value))
+                .Select(wi => CustomizeWidgetInstanceInfo(ContentWidgetCommonService.ShallowCopy(wi.Value)))
                 .ToArray();
 
             foreach (WidgetInstanceInfo widget in widgetInstances)
