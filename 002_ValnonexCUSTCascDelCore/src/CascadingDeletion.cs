@@ -634,6 +634,7 @@ namespace Valnonex.CUSTCascDel.Core
                     if (ObjectAfterDeletion != null)
                         foreach (var obj in batch)
                             ObjectAfterDeletion(null, new DeletionEventArgs(obj, (obj.IsFragment ? "Fragment" : "Object") + " could not be deleted.", ex));
+                    else throw;
                 }
             }
 

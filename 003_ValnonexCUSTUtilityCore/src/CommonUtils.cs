@@ -496,9 +496,13 @@ namespace Valnonex.CUSTUtility.Core {
 		public static int Days360(DateTime startDate, DateTime endDate, Days360Style style = Days360Style.European) {
 			// Counts 30 days per month difference, then adds the day difference. In the European
 			// style, day 31 counts as 30: 31 Jan to 31 Mar gives 2*30 + 30 - 30 = 60. In the USA
-			// style raw days are used: 30 Jan to 31 Mar gives 61.
+			// (NASD) style a start on day 31 or the last day of February counts as 30, and an end on
+			// day 31 counts as 30 when the start does (30 Jan to 31 Mar gives 60), as does an end on
+			// the last day of February when the start is one too.
+			int usStartDay = startDate.Day == 31 || IsLastDayOfFebruary(startDate) ? 30 : startDate.Day;
+			int usEndDay = (endDate.Day == 31 && usStartDay == 30) || (IsLastDayOfFebruary(startDate) && IsLastDayOfFebruary(endDate)) ? 30 : endDate.Day;
 			return style == Days360Style.USA
-				? (endDate.Year * 12 + endDate.Month - (startDate.Year * 12 + startDate.Month)) * 30 + endDate.Day - startDate.Day
+				? (endDate.Year * 12 + endDate.Month - (startDate.Year * 12 + startDate.Month)) * 30 + usEndDay - usStartDay
 				: (endDate.Year * 12 + endDate.Month - (startDate.Year * 12 + startDate.Month)) * 30 + Math.Min(endDate.Day, 30) - Math.Min(startDate.Day, 30);
 		}
 
@@ -555,6 +559,8 @@ namespace Valnonex.CUSTUtility.Core {
 				dayRangeEnd = 31; //condition (C)
 			else if (endDay == 31)
 				dayRangeEnd = 30; //condition (B)
+			else if (IsLastDayOfFebruary(startDate) && IsLastDayOfFebruary(endDate))
+				dayRangeEnd = 30;
 
 			int endMonth = endDate.Month;
 			// Starts on the last day of February, or on day 30 or later, are counted as 30.

@@ -541,18 +541,18 @@ namespace Valnonex.CUSTUtility.Core
 		public static GenericResult<MplStorageFileInfo[]> ListStorageFilesByObjects(string databaseConnectionString, Guid[] objectIds) => ListStorageFiles(databaseConnectionString, null, objectIds);
 
 		/// <summary>
-		/// Internal overload shared by the list methods. The whereClause is accepted here but not
-		/// passed on to either loader.
+		/// Internal overload shared by the list methods. The whereClause is passed on to the
+		/// DWPFileInfo loader; the old loader takes none.
 		/// </summary>
 		private static GenericResult<MplStorageFileInfo[]> ListStorageFiles(string databaseConnectionString, string whereClause, params Guid[] objectIds)
 		{
 			List<MplStorageFileInfo> result;
 			try
 			{
-				// The loaders receive the whole objectIds array. The public callers pass null for
-				// whereClause, and the folder overload passes the ObjectId parsed from each
-				// folder.
-				result = (NewStorageMechanism) ? LoadDwpFileInfos(LoadingBy.ObjectId, null, objectIds) : LoadOldFileInfos(LoadingBy.ObjectId, null, false, databaseConnectionString, objectIds);
+				// The loaders receive the whole objectIds array. The public callers other than the
+				// whereClause overload pass null for whereClause, and the folder overload passes the
+				// ObjectId parsed from each folder.
+				result = (NewStorageMechanism) ? LoadDwpFileInfos(LoadingBy.ObjectId, null, whereClause, objectIds) : LoadOldFileInfos(LoadingBy.ObjectId, null, false, databaseConnectionString, objectIds);
 			}
 			catch (Exception ex)
 			{

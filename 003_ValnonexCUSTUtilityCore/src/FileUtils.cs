@@ -429,7 +429,7 @@ namespace Valnonex.CUSTUtility.Core
                 }
                 return execFile;
             }
-            return execFile;
+            return null;
         }
 
         private static string FileExtentionInfo(AssocStr assocStr, string doctype, string verb)

@@ -147,5 +147,15 @@ namespace Valnonex.Tests.Part002
             Assert.True(Exists("CUSTDemoCustomerType", C2));
             Assert.True(Exists("CUSTDemoContractClassBase", K4));
         }
+
+        [Fact]
+        public void Without_an_after_deletion_handler_a_failed_batch_reaches_the_caller()
+        {
+            var deletion = new CascadingDeletion();
+            deletion.ObjectBeforeDeletion += (s, e) => { if (e.Key == K4) throw new InvalidOperationException("K4 is in use"); };
+
+            Assert.Throws<InvalidOperationException>(() => deletion.DeleteObjects(CustomerType, true, C2));
+            Assert.True(Exists("CUSTDemoContractClassBase", K4));
+        }
     }
 }

@@ -38,6 +38,16 @@ namespace Valnonex.Tests.Part003
         }
 
         [Fact]
+        public void ListStorageFiles_with_a_where_clause_lists_only_the_matching_files()
+        {
+            Store("a.txt", "a");
+            Store("b.txt", "b");
+
+            var listed = DataLayerUtils.ListStorageFiles(Connection, ObjectId, "[Name] = 'b.txt'");
+            Assert.Equal("b.txt", Assert.Single(listed.Data).Name);
+        }
+
+        [Fact]
         public void A_stored_file_is_found_by_its_name_alone()
         {
             Store("hello.txt", "hello world");

@@ -98,5 +98,14 @@ namespace Valnonex.Tests.Part003
             Assert.False(result.Ok);
             Assert.Equal("The local installation path is not set ot not rooted as local.", result.Message);
         }
+
+        [Fact]
+        public void Days360_in_USA_style_counts_day_31_and_the_end_of_February_as_30()
+        {
+            Assert.Equal(60, CommonUtils.Days360(new DateTime(2023, 1, 30), new DateTime(2023, 3, 31), Days360Style.USA));
+            Assert.Equal(30, CommonUtils.Days360(new DateTime(2023, 2, 28), new DateTime(2023, 3, 31), Days360Style.USA));
+            Assert.Equal(360, CommonUtils.Days360(new DateTime(2023, 2, 28), new DateTime(2024, 2, 29), Days360Style.USA));
+            Assert.Equal(62, CommonUtils.Days360(new DateTime(2023, 1, 29), new DateTime(2023, 3, 31), Days360Style.USA));
+        }
     }
 }
